@@ -1,0 +1,22 @@
+using System;
+namespace C1.Phone
+{
+    /// <summary>
+    /// Specifies the edit mode of the <see cref="C1.Phone.C1DateTimePicker"/>.
+    /// </summary>
+    public enum C1DateTimePickerEditMode
+    {
+        /// <summary>
+        /// Lets user edit the Date value only.
+        /// </summary>
+        Date,
+        /// <summary>
+        /// Lets user edit the Time value only.
+        /// </summary>
+        Time,
+        /// <summary>
+        /// Lets user edit both date and time values.
+        /// </summary>
+        DateTime,
+    };
+}

@@ -1,0 +1,14 @@
+/// <summary>
+/// Types of environment
+/// </summary>
+internal enum HostType
+{
+	/// <summary>
+	/// SketchFlow
+	/// </summary>
+	Expression,
+	/// <summary>
+	/// Visual Studio
+	/// </summary>
+	VisualStudio
+}

@@ -1,0 +1,12 @@
+namespace C1.Phone.FlexGrid
+{
+	using System.Collections.Generic;
+	using System.Windows;
+
+	/// <summary>
+	/// Provides a dictionary that is used to cache merged cells.
+	/// </summary>
+	internal class CellRangeDictionary : Dictionary<CellRange, FrameworkElement>
+	{
+	}
+}

@@ -1,0 +1,7 @@
+namespace C1.Phone.RichTextBox.Documents
+{
+    /// <summary>
+    /// Auto carries no numeric length.
+    /// </summary>
+    public enum C1LengthUnitType { Auto, Pixel, Percent }
+}

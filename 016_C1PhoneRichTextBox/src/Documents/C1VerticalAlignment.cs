@@ -1,0 +1,15 @@
+namespace C1.Phone.RichTextBox.Documents
+{
+    /// <summary>
+    /// Super and Sub shift the text relative to the baseline.
+    /// </summary>
+    public enum C1VerticalAlignment
+    {
+        Baseline,
+        Top,
+        Bottom,
+        Middle,
+        Super,
+        Sub
+    }
+}

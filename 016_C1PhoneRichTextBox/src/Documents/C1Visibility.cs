@@ -1,0 +1,13 @@
+using System.Windows;
+using u32 = System.UInt32;
+
+namespace C1.Phone.RichTextBox.Documents
+{
+    /// <summary>
+    /// Hidden keeps its space, while Collapsed takes no layout at all.
+    /// </summary>
+    public enum C1Visibility
+    {
+        Visible, Hidden, Collapsed
+    }
+}

@@ -1,0 +1,10 @@
+namespace C1.Data.ClientDb
+{
+	/// <summary>
+	/// Repair restores the implementer's internal consistency.
+	/// </summary>
+	internal interface IRepairable
+	{
+		void Repair();
+	}
+}

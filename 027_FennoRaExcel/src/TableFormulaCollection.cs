@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+
+namespace FennoRa.Excel
+{
+    internal class TableFormulaCollection : Collection<BiffFormula>
+    {
+        internal XLSheet _sheet;
+        internal TableFormulaCollection(XLSheet sheet)
+        {
+            _sheet = sheet;
+        }
+
+        public XLSheet Sheet
+        {
+            get { return _sheet; }
+        }
+
+        public C1XLBook Book
+        {
+            get
+            {
+                if (_sheet == null) return null;
+                return _sheet.Book;
+            }
+        }
+
+        /// <summary>
+        /// Returns the index of the formula whose SharedArea holds the cell with the smallest adv
+        /// from Contains. For adv values 3 and 0, the one with 0 wins. Returns -1 when no area
+        /// contains the cell.
+        /// </summary>
+        public int IndexOf(int row, int col)
+        {
+            Dictionary<int, int> list = new Dictionary<int, int>();
+            for (int i = 0; i < this.Count; i++)
+            {
+                AreaReference area = this[i].SharedArea;
+                int adv;
+                if (area.Contains(row, col, out adv))
+                    list.Add(adv, i);
+            }
+            // The value stays int.MaxValue when no area matched.
+            int res = int.MaxValue;
+            foreach (int k in list.Keys)
+                res = Math.Min(res, k);
+            if (res != int.MaxValue)
+                return list[res];
+            return -1;
+        }
+
+    }
+}

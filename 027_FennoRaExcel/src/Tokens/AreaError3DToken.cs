@@ -1,0 +1,34 @@
+namespace FennoRa.Excel.Tokens
+{
+    /// <summary>
+    /// Token for a 3-D area reference that has become invalid; it keeps the Area3DToken layout but
+    /// prints as "?".
+    /// </summary>
+    internal class AreaError3DToken : Area3DToken
+    {
+        #region ** ctor
+        public AreaError3DToken(C1XLBook book)
+            : base(book)
+        {
+        }
+        public AreaError3DToken(C1XLBook book, string sheetName, string areaRef)
+            : base(book, sheetName, areaRef)
+        {
+        }
+        #endregion
+
+        #region ** object model
+        #endregion
+
+        #region ** base members over-ride
+        public override TokenType Identifier
+        {
+            get { return TokenType.AreaErr3d; }
+        }
+        public override string ToString()
+        {
+            return "?";
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+
+namespace FennoRa
+{
+    /// <summary>
+    /// Carries the original routed args, plus a flag that tells right taps apart from left taps.
+    /// </summary>
+    internal class C1TappedEventArgs : C1InputEventArgs
+    {
+        public C1TappedEventArgs(RoutedEventArgs originalArgs, bool isRightTapped = false)
+            : base(originalArgs)
+        {
+            this.IsRightTapped = isRightTapped;
+        }
+
+        public bool IsRightTapped { get; private set; }
+    }
+}

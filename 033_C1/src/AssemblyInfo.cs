@@ -1,0 +1,5 @@
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1Data.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1Data.SilverlightTests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("C1.LiveLinq.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("AFT.Simple.CollectionCheck")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Sandbox")]

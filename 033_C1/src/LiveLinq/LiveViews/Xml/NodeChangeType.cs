@@ -1,0 +1,11 @@
+namespace C1.LiveLinq.LiveViews.Xml
+{
+	internal enum NodeChangeType
+	{
+		Add,
+		Name,
+		Value,
+		Remove,
+		Reset
+	}
+}

@@ -1,0 +1,4 @@
+namespace C1.LiveLinq.Metadata
+{
+	internal delegate PropertyDescriptorCollection CustomPropertyCollectionSource();
+}

@@ -1,0 +1,9 @@
+using System;
+
+internal class VersionInfo
+{
+    /// <summary>
+    /// Build version string of this assembly.
+    /// </summary>
+    internal const string Version = "20141.391";
+}

@@ -1,0 +1,106 @@
+using System;
+using C1.Util.Design.Floaties;
+using C1.Framework;
+using System.Windows.Forms;
+using C1.Util.Localization;
+
+namespace C1.Win.C1Ribbon.Design
+{
+	/// <summary>
+	/// Floatie for the application menu, with image, text and miscellaneous settings buttons. Cut,
+	/// copy, paste and delete are all disabled through the three overrides below.
+	/// </summary>
+	internal class ApplicationMenuFloatie : RibbonActionsFloatie
+	{
+		private RibbonApplicationMenu menu;
+
+		internal ApplicationMenuFloatie(RibbonApplicationMenu applicationMenu)
+		{
+			menu = applicationMenu;
+		}
+
+		internal override ViewElement IsVisible()
+		{
+			return menu.GetViewElement();
+		}
+
+		protected override bool Opacity()
+		{
+			return false;
+		}
+
+		protected override bool Location()
+		{
+			return false;
+		}
+
+		protected override bool Show()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Shown only when the menu element is visible and selected, and the cursor is not over
+		/// another adorner.
+		/// </summary>
+		internal override bool CanShow()
+		{
+			return designer.IsViewElementVisible(menu.GetViewElement()) && designer.IsSelected(menu) && !designer.IsCursorOverAnyAdorner();
+		}
+
+		/// <summary>
+		/// Puts the popup at the bottom-left corner of the menu element, converted to screen
+		/// coordinates.
+		/// </summary>
+		internal override System.Drawing.Point HostForm()
+		{
+			System.Drawing.Rectangle itemBounds = designer.GetRootControl().GetElementBounds(menu.GetViewElement());
+			return designer.GetRootControl().PointToScreen(new System.Drawing.Point(itemBounds.X, itemBounds.Y + itemBounds.Height));
+		}
+
+		/// <summary>
+		/// Called by Attach when there is no popup yet. It has to set popup, since Attach then uses
+		/// it.
+		/// </summary>
+		internal override void IsActive()
+		{
+			popup = new PopupFloatie(this);
+			popup.HelpVisibleChanged += new EventHandler(this.OnHelpVisibleChanged);
+			ToolStripButton button = new ToolStripButton();
+			button.Image = C1.Win.C1Ribbon.RibbonCursors.GetChangeImageImage();
+			button.Click += new EventHandler(this.OnChangeImageClick);
+			button.ToolTipText = LocalizedStrings.GetString("Change Image");
+			popup.Items.Add(button);
+			ToolStripButton button2 = new ToolStripButton();
+			button2.Image = C1.Win.C1Ribbon.RibbonCursors.GetTextSettingsImage();
+			button2.Click += new EventHandler(OnTextSettingsClick);
+			button2.ToolTipText = LocalizedStrings.GetString("Text Settings");
+			popup.Items.Add(button2);
+			ToolStripButton button3 = new ToolStripButton();
+			button3.Image = C1.Win.C1Ribbon.RibbonCursors.GetMiscSettingsImage();
+			button3.Click += new EventHandler(OnMiscSettingsClick);
+			button3.ToolTipText = LocalizedStrings.GetString("Miscellaneous Settings");
+			popup.Items.Add(button3);
+		}
+
+		/// <summary>
+		/// Each button opens its editor attached to the clicked toolbar item. The sender is
+		/// expected to be a ToolStripItem.
+		/// </summary>
+		private void OnChangeImageClick(object sender, EventArgs args)
+		{
+			EditCommand tempRef0 = new ChangeImageCommand(menu);
+			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, tempRef0);
+		}
+
+		private void OnTextSettingsClick(object sender, EventArgs args)
+		{
+			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new TextFloatieForm(menu));
+		}
+
+		private void OnMiscSettingsClick(object sender, EventArgs args)
+		{
+			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(menu));
+		}
+	}
+}

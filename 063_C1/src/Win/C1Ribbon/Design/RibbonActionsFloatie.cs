@@ -1,0 +1,431 @@
+using System;
+using C1.Util.Design.Floaties;
+using C1.Framework;
+using System.Windows.Forms;
+using C1.Util.Localization;
+using System.IO;
+using System.Xml;
+using System.ComponentModel.Design;
+using System.Drawing;
+
+namespace C1.Win.C1Ribbon.Design
+{
+	/// <summary>
+	/// Base for design-time floating toolbars with cut, copy, paste and delete actions. The
+	/// clipboard carries a ribbon XML fragment under a private format name.
+	/// </summary>
+	internal abstract class RibbonActionsFloatie : IFloatieHost, IDisposable
+	{
+		protected RibbonDesignContext designer;
+		protected ToolStripDropDownButton dropDownButton;
+		protected PopupFloatie popup;
+
+		internal ToolStripMenuItem cutItem;
+		internal ToolStripMenuItem copyItem;
+		internal ToolStripMenuItem pasteItem;
+		internal ToolStripMenuItem deleteItem;
+
+		internal static readonly string ClipboardFormat = "C1Ribbon Format";
+
+		/// <summary>
+		/// Subclasses supply the element, the visibility test, the screen location and popup
+		/// creation.
+		/// </summary>
+		internal abstract ViewElement IsVisible();
+		internal abstract bool CanShow();
+		internal abstract Point HostForm();
+		internal abstract void IsActive();
+
+		public void Dispose()
+		{
+			if (popup != null)
+			{
+				popup.Dispose();
+				popup = null;
+			}
+		}
+
+		internal virtual void Attach(RibbonDesignContext context)
+		{
+			designer = context;
+			// IsActive must assign popup before it is used on the next line. The popup is created
+			// only once per instance.
+			if (popup == null)
+			{
+				this.IsActive();
+				popup.AutoPopupDelay = TimeSpan.Zero;
+			}
+		}
+
+		internal void OnHelpVisibleChanged(object sender, EventArgs args)
+		{
+			designer.SetHelpVisible(((PopupFloatie)sender).HelpVisible);
+			// While suppressed, the help text names the current group. For a status bar it names
+			// the left or right pane instead.
+			if (designer.IsSuppressed())
+			{
+				object tempRefObj = designer.GetCurrentGroup();
+				string str = string.Empty;
+				if (tempRefObj is C1StatusBar)
+				{
+					if (!designer.GetOverlayE2().IsRightPane())
+					{
+						str = LocalizedStrings.GetString("C1StatusBar LeftPaneItems");
+					}
+					else
+					{
+						str = LocalizedStrings.GetString("C1StatusBar RightPaneItems");
+					}
+				}
+				else if (tempRefObj is RibbonQatGroupButton)
+				{
+					str = ((RibbonQatGroupButton)tempRefObj).InnerGroup.ToString();
+				}
+				else if (tempRefObj != null)
+				{
+					str = tempRefObj.ToString();
+				}
+				designer.SetGroupNameChanged(str);
+			}
+		}
+
+		/// <summary>
+		/// With deleteOnly set, the menu gets only Delete. Cut, copy and paste are then left null.
+		/// </summary>
+		internal void BuildMenuItems(bool deleteOnly)
+		{
+			this.CreateDropDownButton();
+
+			if (!deleteOnly)
+			{
+				cutItem = new ToolStripMenuItem();
+				cutItem.Image = C1.Win.C1Ribbon.RibbonCursors.GetCutImage();
+				cutItem.Click += new EventHandler(this.OnCutClick);
+				cutItem.Text = LocalizedStrings.GetString("Cut");
+				cutItem.ShortcutKeys = Keys.X | Keys.Control;
+				dropDownButton.DropDown.Items.Add(cutItem);
+
+				copyItem = new ToolStripMenuItem();
+				copyItem.Image = C1.Win.C1Ribbon.RibbonCursors.GetCopyImage();
+				copyItem.Click += new EventHandler(this.OnCopyClick);
+				copyItem.Text = LocalizedStrings.GetString("Copy");
+				copyItem.ShortcutKeys = Keys.C | Keys.Control;
+				dropDownButton.DropDown.Items.Add(copyItem);
+
+				pasteItem = new ToolStripMenuItem();
+				pasteItem.Image = C1.Win.C1Ribbon.RibbonCursors.GetPasteImage();
+				pasteItem.Click += new EventHandler(OnPasteClick);
+				pasteItem.Text = LocalizedStrings.GetString("Paste");
+				pasteItem.ShortcutKeys = Keys.V | Keys.Control;
+				dropDownButton.DropDown.Items.Add(pasteItem);
+			}
+
+			deleteItem = new ToolStripMenuItem();
+			deleteItem.Image = C1.Win.C1Ribbon.RibbonCursors.GetDeleteImage();
+			deleteItem.Click += new EventHandler(OnDeleteClick);
+			deleteItem.Text = LocalizedStrings.GetString("Delete");
+			deleteItem.ShortcutKeys = Keys.Delete;
+			dropDownButton.DropDown.Items.Add(deleteItem);
+		}
+
+		protected void CreateDropDownButton()
+		{
+			dropDownButton = new ToolStripDropDownButton();
+			dropDownButton.Image = C1.Win.C1Ribbon.RibbonCursors.GetActionsImage();
+			dropDownButton.DropDownOpening += new EventHandler(this.OnDropDownOpening);
+			dropDownButton.DropDownClosed += new EventHandler(this.OnDropDownClosed);
+			dropDownButton.ToolTipText = LocalizedStrings.GetString("Actions");
+			// Needs popup to exist already, so it can only run after Attach.
+			popup.Items.Add(dropDownButton);
+		}
+
+		private void OnDropDownOpening(object sender, EventArgs args)
+		{
+			this.ShowActions();
+		}
+
+		private void OnDropDownClosed(object sender, EventArgs args)
+		{
+			this.HideActions();
+		}
+
+		protected virtual void ShowActions()
+		{
+			designer.GetErrorHandler().Show();
+			designer.GetErrorHandler().AllowMove(true);
+		}
+
+		protected virtual void HideActions()
+		{
+			designer.GetErrorHandler().AllowMove(false);
+		}
+
+		private void OnCutClick(object sender, EventArgs args)
+		{
+			try
+			{
+				// Cut needs both the copy check and the delete check to pass. Subclasses can turn
+				// off either one.
+				if (this.Opacity() && this.Show())
+				{
+					this.CutItems();
+				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(LocalizedStrings.GetString("Cut failed:\n") + e.Message);
+			}
+		}
+
+		private void OnCopyClick(object sender, EventArgs args)
+		{
+			try
+			{
+				if (this.Opacity())
+				{
+					this.CopyToClipboard();
+				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(LocalizedStrings.GetString("Copy failed:\n") + e.Message);
+			}
+		}
+
+		private void OnPasteClick(object sender, EventArgs args)
+		{
+			try
+			{
+				if (this.Location())
+				{
+					this.PasteFromClipboard();
+				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(LocalizedStrings.GetString("Paste failed:\n") + e.Message);
+			}
+		}
+
+		private void OnDeleteClick(object sender, EventArgs args)
+		{
+			try
+			{
+				if (this.Show())
+				{
+					this.Hide();
+				}
+			}
+			catch (Exception e)
+			{
+				MessageBox.Show(LocalizedStrings.GetString("Delete failed:\n") + e.Message);
+			}
+		}
+
+		protected virtual bool Opacity()
+		{
+			return true;
+		}
+
+		protected virtual bool Location()
+		{
+			return true;
+		}
+
+		protected virtual bool Show()
+		{
+			return true;
+		}
+
+		/// <summary>
+		/// Copy runs before the removal, so the data is on the clipboard before the element is
+		/// gone.
+		/// </summary>
+		protected virtual void CutItems()
+		{
+			this.CopyToClipboard();
+			this.Hide();
+		}
+
+		protected virtual void WriteItemXml(XmlTextWriter writer)
+		{
+		}
+
+		/// <summary>
+		/// The root element is always "ribbon". Subclasses write the payload and its "element"
+		/// kind.
+		/// </summary>
+		protected virtual void CopyToClipboard()
+		{
+			StringWriter writer = new StringWriter();
+			XmlTextWriter xmlWriter = new XmlTextWriter(writer);
+			xmlWriter.WriteStartElement("ribbon");
+			this.WriteItemXml(xmlWriter);
+			xmlWriter.WriteEndElement();
+			xmlWriter.Close();
+			Clipboard.SetData(ClipboardFormat, writer.ToString());
+		}
+
+		protected virtual RibbonTab CreateTab(XmlNode node)
+		{
+			RibbonTab tempRefObj = new RibbonTab();
+			tempRefObj.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
+			return tempRefObj;
+		}
+
+		protected virtual RibbonGroup CreateGroup(XmlNode node)
+		{
+			RibbonGroup tempRefObj2 = new RibbonGroup();
+			tempRefObj2.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
+			return tempRefObj2;
+		}
+
+		protected virtual RibbonItem CreateItem(XmlNode node)
+		{
+			return RibbonItem.FromXml(node);
+		}
+
+		protected virtual void PasteFromClipboard()
+		{
+			if (!Clipboard.ContainsData(ClipboardFormat))
+			{
+				return;
+			}
+			string tempRef0 = Clipboard.GetData(ClipboardFormat) as string;
+			if (string.IsNullOrEmpty(tempRef0))
+			{
+				return;
+			}
+			StringReader reader = new StringReader(tempRef0);
+			XmlDocument doc = new XmlDocument();
+			// Turns off external entity and DTD resolution while the clipboard text is loaded.
+			doc.XmlResolver = null;
+			doc.Load(reader);
+			XmlNode node = doc.SelectSingleNode("ribbon");
+			string str6 = XmlAttributeReader.GetAttribute(node, "element", string.Empty);
+			// Only the first child element is used; the loop breaks after it. The "element"
+			// attribute picks Item, Group or Tab. Any other value creates nothing.
+			foreach (XmlNode node2 in node.ChildNodes)
+			{
+				if (node2.NodeType == XmlNodeType.Element)
+				{
+					if (str6 == "Item")
+					{
+						this.CreateItem(node2);
+					}
+					else if (str6 == "Group")
+					{
+						this.CreateGroup(node2);
+					}
+					else if (str6 == "Tab")
+					{
+						this.CreateTab(node2);
+					}
+					break;
+				}
+			}
+			// Layout is refreshed even when nothing was created.
+			designer.GetRibbonControl().UpdateLayout();
+		}
+
+		protected virtual void Hide()
+		{
+		}
+
+		internal void HideHelp()
+		{
+			if (popup != null)
+			{
+				popup.ShowHelp = false;
+			}
+		}
+
+		internal void ShowHelp()
+		{
+			if (popup != null)
+			{
+				popup.ShowHelp = true;
+			}
+		}
+
+		protected virtual void RefreshSelection()
+		{
+			designer.GetErrorHandler().Opacity();
+		}
+
+		protected virtual void OnHidden()
+		{
+		}
+
+		#region Implementation of IFloatieHost
+
+		Control IFloatieHost.Control
+		{
+			get
+			{
+				return designer.GetRootControl();
+			}
+		}
+
+		bool IFloatieHost.IsActive()
+		{
+			bool flag = false;
+			// The floatie is active only at design time, with no guides shown, a clean adorner and
+			// no hover. A hidden owner control also hides it.
+			if (RibbonDesignContext.IsDesignTimeActive() && 
+				!designer.GetErrorHandler().ShowGuides() && 
+				!designer.IsAdornerDirty() && 
+				!designer.IsHoverActive()
+			)
+			{
+				RibbonItemContext item = this.IsVisible() as RibbonItemContext;
+				if (item != null && item.GetOwnerControl() != null)
+				{
+					flag = item.GetOwnerControl().Visible;
+				}
+				else
+				{
+					flag = true;
+				}
+			}
+			return flag;
+		}
+
+		Form IFloatieHost.HostForm()
+		{
+			return designer.GetRootControl().FindForm();
+		}
+
+		IDesignerEventService IFloatieHost.GetDesignerEventService()
+		{
+			return designer.GetDesignerEventService();
+		}
+
+		bool IFloatieHost.IsVisible()
+		{
+			return this.CanShow();
+		}
+
+		Point IFloatieHost.Location()
+		{
+			return this.HostForm();
+		}
+
+		double IFloatieHost.Opacity()
+		{
+			return 1;
+		}
+
+		void IFloatieHost.Show()
+		{
+			this.RefreshSelection();
+		}
+
+		void IFloatieHost.Hide()
+		{
+			this.OnHidden();
+		}
+
+		#endregion
+	}
+}

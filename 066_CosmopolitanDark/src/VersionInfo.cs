@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds the product version string as a compile-time constant.
+/// </summary>
+internal class VersionInfo
+{
+	internal const string Version = "20141.391";
+}

@@ -1,0 +1,94 @@
+namespace C1.C1Flash.Base
+{
+	public class FActionPush : FActionRecord
+	{
+		/// <summary>
+		/// The value type is fixed by the constructor used: 0 string, 1 float, 5 bool, 7 integer.
+		/// Only these four are written.
+		/// </summary>
+		private uint _type;
+
+		private FString _string;
+
+		private float _float;
+
+		private bool _bool;
+
+		private uint _int;
+
+		public FActionPush(string value) : base()
+		{
+			this._string = new FString(value, true);
+			this._float = 0f;
+			this._type = 0;
+		}
+
+		public FActionPush(float value) : base()
+		{
+			this._float = value;
+			this._type = 1;
+		}
+
+		public FActionPush(bool value) : base()
+		{
+			// A bool is stored in the integer field as 0 or 1 and written as a single byte.
+			this._int = (uint)(value ? 1 : 0);
+			this._type = 5;
+		}
+
+		public FActionPush(uint value) : base()
+		{
+			this._int = value;
+			this._type = 7;
+		}
+
+		public override void WriteToSWFStream(FSWFStream stream)
+		{
+			stream.WriteByte(0x96);
+			uint num = 0;
+			uint type = this._type;
+			if (type == 0)
+			{
+				// The string length plus one byte. For example, "abc" gives 4.
+				num = (uint)(this._string.Length + 1);
+			}
+			else if (type == 1)
+			{
+				num = 2;
+			}
+			else if (type == 5)
+			{
+				num = 1;
+			}
+			else if (type == 7)
+			{
+				num = 2;
+			}
+			stream.WriteWord(num);
+			// The type byte follows the length word and selects which value layout comes next.
+			stream.WriteByte(this._type);
+			uint num1 = this._type;
+			if (num1 == 0)
+			{
+				this._string.WriteToSWFStream(stream);
+				return;
+			}
+			if (num1 == 1)
+			{
+				stream.WriteDWord((uint)this._float);
+				return;
+			}
+			if (num1 == 5)
+			{
+				stream.WriteByte(this._int);
+				num = 1;
+				return;
+			}
+			if (num1 != 7)
+			{
+				return;
+			}
+			stream.WriteDWord(this._int);
+		}
+	}
+}

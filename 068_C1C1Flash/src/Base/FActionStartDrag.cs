@@ -1,0 +1,16 @@
+namespace C1.C1Flash.Base
+{
+	public class FActionStartDrag : FActionRecord
+	{
+		public FActionStartDrag() {}
+
+		/// <summary>
+		/// Writes only a one-byte action code. This action carries no payload, so no length word
+		/// follows.
+		/// </summary>
+		public override void WriteToSWFStream(FSWFStream stream)
+		{
+			stream.WriteByte(0x27);
+		}
+	}
+}

@@ -1,0 +1,21 @@
+namespace C1.C1Flash.Base
+{
+	public class FActionWaitForFrame2 : FActionRecord
+	{
+		private ushort _skipCount;
+
+		public FActionWaitForFrame2(ushort skipCount)
+		{
+			this._skipCount = skipCount;
+		}
+
+		public override void WriteToSWFStream(FSWFStream stream)
+		{
+			// Uses the same action code as FActionWaitForFrame, but the payload holds only the
+			// one-byte skip count.
+			stream.WriteByte(0x8a);
+			stream.WriteWord(1);
+			stream.WriteByte(this._skipCount);
+		}
+	}
+}

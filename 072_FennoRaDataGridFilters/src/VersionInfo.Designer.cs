@@ -1,0 +1,3 @@
+internal class VersionInfo {
+    internal const string Version = "20141.391";
+}

@@ -1,0 +1,9 @@
+using System; using C1.Win.C1FlexGrid.Util; namespace C1.Win.C1FlexGrid {
+
+/// <summary>
+/// Represents the method that will handle the GridChanged event of a C1FlexGrid control.
+/// </summary>
+public delegate void GridChangedEventHandler(
+	object sender, 
+	GridChangedEventArgs e);
+}
