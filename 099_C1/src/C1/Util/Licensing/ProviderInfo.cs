@@ -10,7 +10,7 @@ namespace C1.Util.Licensing
 	/// <summary>
 	/// Serves as the nested class for all LicenseProviderAttribute-derived classes.
 	/// </summary>
-	public class ProviderInfo
+	public partial class ProviderInfo
 	{
 		private static bool _nagged;
 		private string _licToken;
