@@ -217,7 +217,7 @@ namespace C1.C1Flash
 								// The edge back to the start is added for explicitly closed
 								// subpaths, and for open ones when a fill is set so the filled
 								// area is closed.
-								if (closed || _fillType != DrawingFillType.None)
+								if (closed || _fillType != FFillType.NO_FILL)
 								{
 									int dx = (int)((startPoint.X - prevSectionEndPoint.X) * 20);
 									int dy = (int)((startPoint.Y - prevSectionEndPoint.Y) * 20);

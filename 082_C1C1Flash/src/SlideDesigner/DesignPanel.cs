@@ -23,7 +23,7 @@ namespace C1.C1Flash.SlideDesigner
 		private bool _showRuler;
 		private bool _showGrid;
 		internal decimal _delay = 3.0m;
-		internal SlideMode _slideMode = SlideMode.Presentation;
+		internal SlideMode _slideMode = SlideMode.Manual;
 
 
 		private UIElementCollection _elements;
