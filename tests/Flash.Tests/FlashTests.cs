@@ -161,18 +161,13 @@ namespace C1.Tests
 		}
 
 		[Fact]
-		public void AMovieOnADesignSurfaceGetsTheFlashDesignerWithItsAboutVerb()
+		public void AMovieGetsTheFlashDesignerThatItNamesWithItsAboutVerb()
 		{
-			// not disposed: Mono's designer host cannot dispose the root designer
-			var surface = new System.ComponentModel.Design.DesignSurface();
-			{
-				surface.BeginLoad(typeof(Form));
-				var host = (System.ComponentModel.Design.IDesignerHost)surface.GetService(typeof(System.ComponentModel.Design.IDesignerHost));
-				var movie = DismissingNag(() => (C1FlashMovie)host.CreateComponent(typeof(C1FlashMovie)));
-				var designer = (System.ComponentModel.Design.ComponentDesigner)host.GetDesigner(movie);
-				Assert.Equal("C1.C1Flash.Design.C1FlashDesigner", designer.GetType().FullName);
-				Assert.Contains(designer.Verbs.Cast<System.ComponentModel.Design.DesignerVerb>(), v => v.Text == "About C1FlashMovie...");
-			}
+			C1FlashMovie movie = DismissingNag(() => new C1FlashMovie());
+			var designer = (System.ComponentModel.Design.ComponentDesigner)System.ComponentModel.TypeDescriptor.CreateDesigner(movie, typeof(System.ComponentModel.Design.IDesigner));
+			designer.Initialize(movie);
+			Assert.Equal("C1.C1Flash.Design.C1FlashDesigner", designer.GetType().FullName);
+			Assert.Contains(designer.Verbs.Cast<System.ComponentModel.Design.DesignerVerb>(), v => v.Text == "About C1FlashMovie...");
 		}
 	}
 }
