@@ -15,8 +15,6 @@ using System.Windows.Forms.Design;
 
 using C1.Util.Licensing;
 using C1.Util.Localization;
-using C1.Win.C1Chart.Internal;
-using C1.Win.C1Chart.Objects;
 using C1.Util;
 
 namespace C1.Win.C1Chart {

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using C1.Util.Licensing;
 using C1.Util.Localization;
 using C1.Win.C1Chart;
-using C1.Util.Data;
 using System.Xml.Serialization;
 using System.Windows.Forms;
 using System.ComponentModel.Design.Serialization;
@@ -12,7 +11,6 @@ using System.ComponentModel.Design;
 
 using baseCRect = C1.Win.C1ChartBase.baseChartRect;
 using baseCMargin = C1.Win.C1ChartBase.baseChartMargin;
-using C1.Util.Win;
 
 using System.Reflection.Emit;
 

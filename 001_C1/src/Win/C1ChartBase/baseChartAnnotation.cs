@@ -60,7 +60,7 @@ namespace C1.Win.C1ChartBase
 			/// <summary>
 			/// The arguments are not stored, and a struct constructor can't be overridden.
 			/// </summary>
-			public baseAnnoTextRectData(bool valid, C1.Win.C1Chart.PointF ptData, RectangleF rectClient)
+			public baseAnnoTextRectData(bool valid, PointF ptData, RectangleF rectClient)
 			{
 			}
 

@@ -6,6 +6,7 @@ using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
 using System.Reflection;
+using C1.Win.C2.Chart;
 
 namespace C1.Win.C1Chart.Designer
 {

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 
 
-using Resources=C1.Win.C1Chart.Localization.C1Localizer;
+using Resources=C1.Util.Localization.C1Localizer;
 
 namespace C1.Win.C1Chart 
 {
