@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Diagnostics.CodeAnalysis;
 using C1.Util.Localization;
 using C1.Win.C1ChartBase;
+using C1.Util.Styles;
 
 namespace C1.Win.C1Chart
 {

@@ -9,55 +9,6 @@ using System.Reflection;
 namespace C1.Win.C1ChartBase
 {		
 	/// <summary>
-	/// Class that allow to get a string representation of the specified
-	/// type and convert back this string representation to the type.
-	/// </summary>
-	public class MemberTypeEncoderHelper
-	{
-		/// <summary>
-		/// The table argument is not kept, so its shape and contents have no effect.
-		/// </summary>
-		public MemberTypeEncoderHelper(object [,] table)
-		{
-		}
-	}
-	
-	#region Custom Attributes
-	/// <summary>
-	/// Custom attribute to define the string serialisation
-	/// of an object.
-	/// </summary>
-	public class TypeSerializationAttribute: Attribute
-	{
-		/// <summary>
-		/// Serialization type.
-		/// </summary>
-		public TypeSerialization TypeSerialization
-		{
-			// Always TypeString, whatever the attribute was applied with.
-			get {return TypeSerialization.TypeString;}
-		}
-	}
-
-	/// <summary>
-	/// Custom attribute to define the element type
-	/// in a list of object
-	/// </summary>
-	public class CollectionElementTypeAttribute: Attribute
-	{
-		/// <summary>
-		/// Type of the list element.
-		/// </summary>
-		public Type CollectionElementType
-		{
-			// Always null, so callers that read the element type must handle null.
-			get {return null;}
-		}
-	}
-
-	#endregion
-
-	/// <summary>
 	/// Helper class to serialize to/unserialize from
 	/// XML strings.
 	/// </summary>

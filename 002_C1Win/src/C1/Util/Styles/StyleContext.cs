@@ -341,7 +341,6 @@ namespace C1.Util.Styles
 			if ((flags & RenderFlags.Content) != 0)
 				RenderContent(s, g, r, str, img);
 		}
-		#endregion
 
 		/// <summary>
 		/// Fills with the back brush, or blends into BackColor2 or hatches with it when the style
