@@ -8,20 +8,85 @@ namespace C1.Win.C1Chart
 	/// <summary>
 	/// The ChartDataSeries class describes a data series to be graphed.
 	/// </summary>
-	public class ChartDataSeries
+	public class ChartDataSeries : iNotifyChanges
 	{
+		// the values, and one array view for each of them
+		internal ChartPointData m_cpdata;
+		internal ChartDataArray m_cdaX, m_cdaY, m_cdaY1, m_cdaY2, m_cdaY3, m_cdaPoints;
+		internal ChartData m_parent;
+		internal string m_label = "";
+		// true once the label was set, so that a label cleared on purpose is not renamed
+		internal bool m_labelchanged;
+		internal int m_offset;
+		internal FitTypeEnum m_fitType = FitTypeEnum.Line;
+		internal ChartLineStyle m_lstyle;
+		internal ChartSymbolStyle m_sstyle;
+		internal SeriesDisplayEnum m_seriesDisplay = SeriesDisplayEnum.Show;
+		internal bool m_legendEntry = true;
+
 		/// <summary>
 		/// Creates a series not tied to any ChartData.
 		/// </summary>
 		public ChartDataSeries()
 		{
+			m_cpdata = new ChartPointData(this);
+			m_cdaX = new ChartDataArray(this, ChartPointData._arrayIndexEnum.X);
+			m_cdaY = new ChartDataArray(this, ChartPointData._arrayIndexEnum.Y);
+			m_cdaY1 = new ChartDataArray(this, ChartPointData._arrayIndexEnum.Y1);
+			m_cdaY2 = new ChartDataArray(this, ChartPointData._arrayIndexEnum.Y2);
+			m_cdaY3 = new ChartDataArray(this, ChartPointData._arrayIndexEnum.Y3);
+			m_cdaPoints = new ChartDataArray(this, ChartPointData._arrayIndexEnum.PointData);
+			m_lstyle = new ChartLineStyle(this);
+			m_sstyle = new ChartSymbolStyle(this);
 		}
 			
 		/// <summary>
-		/// The owning data argument is not stored.
+		/// Creates a series held by the given ChartData.
 		/// </summary>
-		public ChartDataSeries(ChartData data)
+		public ChartDataSeries(ChartData data) : this()
 		{
+			m_parent = data;
+		}
+
+		/// <summary>
+		/// The chart data that holds the series, and its group.
+		/// </summary>
+		internal ChartData _parent
+		{
+			get { return m_parent; }
+			set { m_parent = value; }
+		}
+
+		internal ChartGroup _group
+		{
+			get { return m_parent == null ? null : m_parent._group; }
+		}
+
+		internal void SetChartData(ChartData data)
+		{
+			m_parent = data;
+		}
+
+		/// <summary>
+		/// True for the value that marks a missing point in this series' chart data.
+		/// </summary>
+		public bool IsHole(double value)
+		{
+			return double.IsNaN(value) || double.IsInfinity(value) || (m_parent != null && m_parent.IsHole(value));
+		}
+
+		/// <summary>
+		/// The x value, then the y values of one point, with the hole value where an array is
+		/// shorter than the series.
+		/// </summary>
+		internal double[] getExtendedPointData(int index)
+		{
+			double hole = m_parent != null ? m_parent.Hole : double.MaxValue;
+			double[] d = new double[1 + m_cpdata._seriesCount];
+			double[][] arrays = { m_cpdata.m_xData, m_cpdata.m_yData, m_cpdata.m_y1Data, m_cpdata.m_y2Data, m_cpdata.m_y3Data };
+			for (int i = 0; i < d.Length; i++)
+				d[i] = ChartPointData._getElement(arrays[i], index, hole);
+			return d;
 		}
 
 		#region ** Series data properties
@@ -35,8 +100,13 @@ namespace C1.Win.C1Chart
 		]
 		public string Label
 		{
-			// Write-only; the label set here can't be read back.
-			set {}
+			get { return m_label; }
+			set
+			{
+				m_label = value == null ? "" : value;
+				m_labelchanged = true;
+				NotifyChanges();
+			}
 		}
 
 		/// <summary>
@@ -48,8 +118,12 @@ namespace C1.Win.C1Chart
 		]
 		public int Offset
 		{
-			// Write-only; which chart types use the offset is not decided in this class.
-			set {}
+			get { return m_offset; }
+			set
+			{
+				m_offset = value;
+				NotifyChanges();
+			}
 		}
 
 		/// <summary>
@@ -61,8 +135,7 @@ namespace C1.Win.C1Chart
 		]		
 		public int Length
 		{
-			// Always zero, whatever has been assigned to the arrays.
-			get{return 0;}
+			get{return m_cpdata.Count;}
 		}
 
 		/// <summary>
@@ -75,9 +148,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataSeries SeriesData
 		{
-			// Hidden from editors and given the base TypeConverter so that property grids don't
-			// expand it. It returns null, not this.
-			get{return null;}
+			get{return this;}
 		}
 
 		/// <summary>
@@ -88,9 +159,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray PointData
 		{
-			// Returns null, so series.PointData[i] = value throws NullReferenceException. The same
-			// holds for X, Y and Y1 through Y3.
-			get{return null;}
+			get{return m_cdaPoints;}
 		}
 		
 		/// <summary>
@@ -101,8 +170,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray X
 		{
-			// Null; check before indexing.
-			get{return null;}
+			get{return m_cdaX;}
 		}
 
 		/// <summary>
@@ -113,8 +181,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray Y
 		{
-			// Null; check before indexing.
-			get{return null;}
+			get{return m_cdaY;}
 		}
 
 		/// <summary>
@@ -125,8 +192,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray Y1
 		{
-			// Null; check before indexing.
-			get{return null;}
+			get{return m_cdaY1;}
 		}
 
 		/// <summary>
@@ -137,8 +203,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray Y2
 		{
-			// Null; check before indexing.
-			get{return null;}
+			get{return m_cdaY2;}
 		}
 
 		/// <summary>
@@ -149,8 +214,7 @@ namespace C1.Win.C1Chart
 		]
 		public ChartDataArray Y3
 		{
-			// Null; check before indexing.
-			get{return null;}
+			get{return m_cdaY3;}
 		}	
 	
 		/// <summary>
@@ -163,8 +227,8 @@ namespace C1.Win.C1Chart
 		public double MaxX
 		{
 			// Hidden from designer serialization because the value is derived from the data rather
-			// than stored. It always reads zero.
-			get{return 0d;}
+			// than stored.
+			get{return m_cpdata._maxVal(m_cpdata.m_xData, null);}
 		}
 
 		/// <summary>
@@ -176,8 +240,7 @@ namespace C1.Win.C1Chart
 		]
 		public double MinX
 		{
-			// Always zero, and hidden from the designer for the same reason as MaxX.
-			get{return 0d;}
+			get{return m_cpdata._minVal(m_cpdata.m_xData, null);}
 		}
 
 		/// <summary>
@@ -189,8 +252,7 @@ namespace C1.Win.C1Chart
 		]
 		public double MaxY
 		{
-			// Always zero.
-			get{return 0d;}
+			get{return m_cpdata._maxVal(m_cpdata.m_yData, null);}
 		}
 
 		/// <summary>
@@ -202,8 +264,21 @@ namespace C1.Win.C1Chart
 		]
 		public double MinY
 		{
-			// Always zero.
-			get{return 0d;}
+			get{return m_cpdata._minVal(m_cpdata.m_yData, null);}
+		}
+
+		[
+		RefreshProperties(RefreshProperties.Repaint),
+		Description("Gets or sets how the line is fitted through the points")
+		]
+		public FitTypeEnum FitType
+		{
+			get { return m_fitType; }
+			set
+			{
+				m_fitType = value;
+				NotifyChanges();
+			}
 		}
 
 		#endregion
@@ -219,8 +294,13 @@ namespace C1.Win.C1Chart
 		]
 		public ChartLineStyle LineStyle
 		{
-			// Write-only.
-			set {}
+			get { return m_lstyle; }
+			set
+			{
+				m_lstyle = value;
+				m_lstyle.m_notify = this;
+				NotifyChanges();
+			}
 		}
 
 		/// <summary>
@@ -232,7 +312,13 @@ namespace C1.Win.C1Chart
 		]
 		public ChartSymbolStyle SymbolStyle
 		{
-			set {}
+			get { return m_sstyle; }
+			set
+			{
+				m_sstyle = value;
+				m_sstyle.m_notify = this;
+				NotifyChanges();
+			}
 		}
 
 		/// <summary>
@@ -244,8 +330,12 @@ namespace C1.Win.C1Chart
 		]
 		public SeriesDisplayEnum Display
 		{
-			// Write-only; the current display mode can't be read back.
-			set {}
+			get { return m_seriesDisplay; }
+			set
+			{
+				m_seriesDisplay = value;
+				NotifyChanges();
+			}
 		}
 
 		/// <summary>
@@ -257,8 +347,12 @@ namespace C1.Win.C1Chart
 		]
 		public bool LegendEntry
 		{
-			// Write-only.
-			set {}
+			get { return m_legendEntry; }
+			set
+			{
+				m_legendEntry = value;
+				NotifyChanges();
+			}
 		}
 
 		#endregion
@@ -279,6 +373,8 @@ namespace C1.Win.C1Chart
 		/// <param name="e">A ChartDataSeriesEventArgs that contains the event data.</param>
 		public virtual void OnDataSeriesChanged(ChartDataSeriesEventArgs e)
 		{
+			if (DataSeriesChanged != null)
+				DataSeriesChanged(this, e);
 		}
 
 		#endregion
@@ -290,6 +386,9 @@ namespace C1.Win.C1Chart
 		/// </summary>
 		public virtual void NotifyChanges()
 		{
+			OnDataSeriesChanged(new ChartDataSeriesEventArgs(this));
+			if (m_parent != null)
+				m_parent.NotifyChanges();
 		}
 		#endregion
 	}
