@@ -70,6 +70,9 @@ namespace C1.Win.C1Chart
 
 		private int m_unique;
 
+		// the wizard form open on this chart, while the designer runs it
+		internal C1.Win.C1Chart.Designer.ChartWizardForm m_wizForm;
+
 		private Style l_style;
 		private Title l_header;
 		private Title l_footer;
