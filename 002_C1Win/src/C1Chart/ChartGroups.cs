@@ -535,6 +535,20 @@ namespace C1.Win.C1Chart {
       get { return m_plotCache; }
       set { m_plotCache = value; }
     }
+
+    // the 3D faces of the last drawing, for hit testing
+    internal IndexedPolyList _polyList;
+
+    // a drawing starts from an empty cache and leaves its own for hit testing and labels
+    internal void clearPlotCache()
+    {
+      m_plotCache = null;
+      _polyList = null;
+    }
+    internal void setPlotCache(iPlotCache cache)
+    {
+      m_plotCache = cache;
+    }
     internal bool Is3DPlot
     {
       get

@@ -92,6 +92,17 @@ namespace C1.Win.C1ChartBase
 		}
 
 		/// <summary>
+		/// Puts back a clip saved before a temporary one; no saved clip clears the clip.
+		/// </summary>
+		public static void CFGraphicsResetClip(Graphics g, Region oldClip)
+		{
+			if (oldClip == null)
+				g.ResetClip();
+			else
+				g.Clip = oldClip;
+		}
+
+		/// <summary>
 		/// Converts a double value to an integer
 		/// </summary>
 		/// <param name="fval">double value for conversion</param>

@@ -115,6 +115,21 @@ namespace C1.Win.C1ChartBase
 			}
 		}
 
+		internal void setStyle(baseChartStyle style)
+		{
+			m_ChartStyle = style;
+		}
+
+		protected PointF asPointF(Point p)
+		{
+			return new PointF(p.X, p.Y);
+		}
+
+		protected int asInt(double d)
+		{
+			return baseChartUtils.AsInt(d);
+		}
+
 		internal Rectangle _rect
 		{
 			get { return new Rectangle(m_location, m_size); }

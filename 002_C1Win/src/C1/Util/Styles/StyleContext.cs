@@ -100,7 +100,7 @@ namespace C1.Util.Styles
 		{
 			// Every key is added to the base style here; Hashtable.Add throws if an override adds
 			// a key that is already there.
-			Hashtable ht = _baseStyle._atts;
+			Hashtable ht = _baseStyle.m_Atts;
 			ht.Add("BackColor", SystemBrushes.Window);
 			ht.Add("ForeColor", SystemBrushes.WindowText);
 			ht.Add("Opaque", true);
