@@ -159,7 +159,7 @@ namespace C1.Win.C1ChartBase
 				m_ChartStyle.replaceStyle(styleInNewContext.utilStyle());
 		}
 
-		public int getRegionCode(int x, int y)
+		public virtual int getRegionCode(int x, int y)
 		{
 			return m_visible && _rect.Contains(x, y) ? m_regionCode : 0;
 		}
