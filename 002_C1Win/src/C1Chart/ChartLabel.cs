@@ -233,7 +233,7 @@ namespace C1.Win.C1Chart {
             }
         }
     
-        public override void AutoPosition( Graphics g, Rectangle r ) {
+        public override void AutoPosition( Graphics g, Rectangle rc ) {
             // Connector ends are cleared first so that an early return leaves no stale line for
             // Draw.
             m_pointConnect[0] = m_pointConnect[1] = nopoint;

@@ -14,7 +14,7 @@ namespace C1.Win.C1Chart
 		internal int _series;
 		internal int _point;
 		// the depth of the face: faces with a smaller value are drawn first
-		internal float dist;
+		internal double dist;
 		internal Pen pen;
 		internal Brush brush;
 

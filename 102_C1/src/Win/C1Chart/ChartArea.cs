@@ -138,9 +138,9 @@ namespace C1.Win.C1Chart
 		internal C1Chart _chart { get { return m_chart; } }
 		internal ChartPlot _plotarea { get { return m_plotarea; } }
 		internal ChartPlot PlotArea { get { return m_plotarea; } }
-		internal ChartAxis AxisX { get { return m_axisX; } }
-		internal ChartAxis AxisY { get { return m_axisY; } }
-		internal ChartAxis AxisY2 { get { return m_axisY2; } }
+		internal ChartAxis AxisX { get { return m_axisX; } set { m_axisX = value; } }
+		internal ChartAxis AxisY { get { return m_axisY; } set { m_axisY = value; } }
+		internal ChartAxis AxisY2 { get { return m_axisY2; } set { m_axisY2 = value; } }
 		internal baseChartMargin Margins { get { return m_margin; } }
 
 		internal AxesCollection Axes
@@ -227,6 +227,28 @@ namespace C1.Win.C1Chart
 			}
 		}
 
+		// the lengths of the axes at the last layout
+		private int m_lenX = 300, m_lenY = 200;
+
+		/// <summary>
+		/// Sets the automatic ranges and units of the axes from the data of the groups.
+		/// </summary>
+		internal void calcRanges()
+		{
+			double xmin = double.MaxValue, xmax = double.MinValue, ymin = double.MaxValue, ymax = double.MinValue;
+			double y2min = double.MaxValue, y2max = double.MinValue, x2min = double.MaxValue, x2max = double.MinValue;
+			dataRange(0, m_axisX.IsLogarithmic, m_axisY.IsLogarithmic, ref xmin, ref xmax, ref ymin, ref ymax);
+			dataRange(1, m_axisX.IsLogarithmic, m_axisY2.IsLogarithmic, ref x2min, ref x2max, ref y2min, ref y2max);
+			xmin = Math.Min(xmin, x2min);
+			xmax = Math.Max(xmax, x2max);
+			if (y2min > y2max) { y2min = ymin; y2max = ymax; }
+			if (m_axisX._isCircular && ymin <= ymax)
+				ymin = Math.Min(0, ymin);
+			m_axisX.calcRange(xmin, xmax, m_lenX);
+			m_axisY.calcRange(ymin, ymax, m_lenY);
+			m_axisY2.calcRange(y2min, y2max, m_lenY);
+		}
+
 		/// <summary>
 		/// Lays out the area, then draws the plot with its grids, data and axes.
 		/// </summary>
@@ -241,22 +263,9 @@ namespace C1.Win.C1Chart
 			ChartGroup g0 = m_chart.ChartGroups.ChartGroupsCollection[0];
 			bool pie = g0.ChartType == Chart2DTypeEnum.Pie;
 			bool circular = m_axisX._isCircular;
-
-			// ranges from the data
-			double xmin = double.MaxValue, xmax = double.MinValue, ymin = double.MaxValue, ymax = double.MinValue;
-			double y2min = double.MaxValue, y2max = double.MinValue, x2min = double.MaxValue, x2max = double.MinValue;
-			dataRange(0, m_axisX.IsLogarithmic, m_axisY.IsLogarithmic, ref xmin, ref xmax, ref ymin, ref ymax);
-			dataRange(1, m_axisX.IsLogarithmic, m_axisY2.IsLogarithmic, ref x2min, ref x2max, ref y2min, ref y2max);
-			xmin = Math.Min(xmin, x2min);
-			xmax = Math.Max(xmax, x2max);
-			if (y2min > y2max) { y2min = ymin; y2max = ymax; }
-			if (circular && ymin <= ymax)
-				ymin = Math.Min(0, ymin);
-
-			int lenX = m_inverted ? inner.Height : inner.Width, lenY = m_inverted ? inner.Width : inner.Height;
-			m_axisX.calcRange(xmin, xmax, lenX);
-			m_axisY.calcRange(ymin, ymax, lenY);
-			m_axisY2.calcRange(y2min, y2max, lenY);
+			m_lenX = m_inverted ? inner.Height : inner.Width;
+			m_lenY = m_inverted ? inner.Width : inner.Height;
+			calcRanges();
 
 			// the plot takes what the margins leave; unset margins make room for the axes
 			Rectangle plot = inner;

@@ -265,6 +265,15 @@ namespace C1.Win.C1Chart
 		}
 
 		/// <summary>
+		/// Works the automatic range and units out again from the data.
+		/// </summary>
+		internal void calculateParameters(Graphics g)
+		{
+			if (m_owner != null)
+				m_owner.calcRanges();
+		}
+
+		/// <summary>
 		/// Sets the scaling that maps Min..Max onto the pixels from..to.
 		/// </summary>
 		internal void setScaling(double from, double to)

@@ -52,7 +52,7 @@ namespace C1.Win.C1Chart
 			get
 			{
 				if (m_orientation == C1.Win.C1ChartBase.LegendOrientationEnum.Auto)
-					return m_compass == CompassEnum.North || m_compass == CompassEnum.South;
+					return m_compass == C1.Win.C1ChartBase.CompassEnum.North || m_compass == C1.Win.C1ChartBase.CompassEnum.South;
 				return m_orientation == C1.Win.C1ChartBase.LegendOrientationEnum.Horizontal;
 			}
 		}

@@ -8,6 +8,8 @@ using System.ComponentModel;
 using C1.Util.Styles;
 using C1.Util.Styles.Borders;
 using C1.Win.C1ChartBase;
+using BorderStyleEnum = C1.Win.C1ChartBase.BorderStyleEnum;
+using Border = C1.Util.Styles.Borders.Border;
 
 namespace C1.Win.C1Chart
 {
