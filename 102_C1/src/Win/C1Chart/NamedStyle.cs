@@ -9,10 +9,10 @@ using C1.Util.Styles;
 using C1.Util.Styles.Borders;
 using C1.Win.C1ChartBase;
 using BorderStyleEnum = C1.Win.C1ChartBase.BorderStyleEnum;
-using Border = C1.Util.Styles.Borders.Border;
 
 namespace C1.Win.C1Chart
 {
+	using Border = C1.Util.Styles.Borders.Border;
 	/// <summary>
 	/// Serializable holder for one named style: either wraps a live style, whose getters then read
 	/// from it, or carries plain strings read back from XML.
