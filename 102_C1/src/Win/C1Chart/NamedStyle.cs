@@ -12,7 +12,6 @@ using BorderStyleEnum = C1.Win.C1ChartBase.BorderStyleEnum;
 
 namespace C1.Win.C1Chart
 {
-	using Border = C1.Util.Styles.Borders.Border;
 	/// <summary>
 	/// Serializable holder for one named style: either wraps a live style, whose getters then read
 	/// from it, or carries plain strings read back from XML.
@@ -89,9 +88,9 @@ namespace C1.Win.C1Chart
 		/// </summary>
 		internal  string buildBorder(object val )
 		{
-			Border b=null;
-			if (val is Border)
-				b = (Border)val;
+			C1.Util.Styles.Borders.Border b=null;
+			if (val is C1.Util.Styles.Borders.Border)
+				b = (C1.Util.Styles.Borders.Border)val;
 
 			string s = String.Empty;
 			if(b!=null)
@@ -210,7 +209,7 @@ namespace C1.Win.C1Chart
 					strR=strR+","+cs[cc];
 			Color cr = (Color)fromString(strR, typeof(Color));
 			int bt = (int)fromString(cs[cs.Length-1], typeof(int));
-			Border b = AnyBorder.Create((C1.Util.Styles.Borders.BorderStyleEnum)bs, cr, bt );
+			C1.Util.Styles.Borders.Border b = AnyBorder.Create((C1.Util.Styles.Borders.BorderStyleEnum)bs, cr, bt );
 			return(b);
 		}
 		/// <summary>
