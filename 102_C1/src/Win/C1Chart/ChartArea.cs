@@ -76,15 +76,22 @@ namespace C1.Win.C1Chart
 		}
 
 		/// <summary>
-		/// Paints the background, then each group that has data, the second group first so it
-		/// stays behind the first, then the border.
+		/// Paints the background of the plot area.
+		/// </summary>
+		internal void DrawBackground(Graphics g)
+		{
+			if (m_visible && m_ChartStyle != null)
+				m_ChartStyle.DrawNoBorder(g, _rect, null, null);
+		}
+
+		/// <summary>
+		/// Draws each group that has data, the second group first so it stays behind the first,
+		/// then the border.
 		/// </summary>
 		public override void Draw(Graphics g, Rectangle r)
 		{
 			if (!m_visible || m_ChartStyle == null)
 				return;
-			Rectangle rc = _rect;
-			m_ChartStyle.DrawNoBorder(g, rc, null, null);
 			ChartGroupsCollection groups = m_chart.ChartGroups.ChartGroupsCollection;
 			m_pos3D = 0;
 			for (int i = groups.Count - 1; i >= 0; i--)
@@ -103,7 +110,7 @@ namespace C1.Win.C1Chart
 				g.Clip = clip;
 			}
 			m_pos3D = Math.Max(1, m_pos3D);
-			m_ChartStyle.DrawBorder(g, rc);
+			m_ChartStyle.DrawBorder(g, _rect);
 		}
 	}
 
@@ -304,7 +311,7 @@ namespace C1.Win.C1Chart
 			if (circular)
 			{
 				m_axisX.setCircle(plot, m_axisY.Min, m_axisY.Max);
-				m_axisY.setScaling(0, plot.Height / 2.0);
+				m_axisY.setRadial(m_axisX.Scaling, m_axisX._circularCenterF.Y);
 			}
 			else if (m_inverted)
 			{
@@ -319,6 +326,7 @@ namespace C1.Win.C1Chart
 				m_axisY2.setScaling(plot.Bottom, plot.Top);
 			}
 
+			m_plotarea.DrawBackground(g);
 			if (pie)
 			{
 				m_plotarea.Draw(g, r);
@@ -326,7 +334,6 @@ namespace C1.Win.C1Chart
 			else if (circular)
 			{
 				int spokes = g0.ChartType == Chart2DTypeEnum.Radar ? new barPointList(g0.ChartData).Count : 0;
-				m_ChartStyle.DrawBorder(g, rc);
 				m_axisX.DrawCircular(g, m_axisY, spokes);
 				m_plotarea.Draw(g, r);
 			}

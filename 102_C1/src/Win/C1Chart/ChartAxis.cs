@@ -536,8 +536,18 @@ namespace C1.Win.C1Chart
 			m_circularRect = new Rectangle(plot.X + (plot.Width - d) / 2, plot.Y + (plot.Height - d) / 2, d, d);
 			m_circularCenter = new PointF(m_circularRect.X + d / 2f, m_circularRect.Y + d / 2f);
 			m_scaling = radiusMax > radiusMin ? (d / 2.0) / (radiusMax - radiusMin) : 1;
-			m_translation = 0;
+			m_translation = m_circularCenter.X;
 			m_rect = m_circularRect;
+		}
+
+		/// <summary>
+		/// The radial axis of a polar or radar chart: the circle's pixels per unit, from its
+		/// centre.
+		/// </summary>
+		internal void setRadial(double scaling, double center)
+		{
+			m_scaling = scaling;
+			m_translation = center;
 		}
 
 		/// <summary>
