@@ -15,6 +15,7 @@ namespace C1.Win.C1Chart
 	/// <summary>
 	/// C1Chart class
 	/// </summary>
+	[Designer(typeof(C1.Win.C1Chart.Designer.ChartDesigner))]
 	public class C1Chart : baseChart
 	{
 		private System.ComponentModel.Container components = null;
