@@ -3,8 +3,8 @@ namespace C1.Win.C1Chart
     using C1.Win.C1ChartBase;
     using C1.Util.Localization;
     using System.ComponentModel;
-    using DesignerSerializationVisibility = System.ComponentModel.DesignerSerializationVisibility;
-    using DesignerSerializationVisibilityAttribute = System.ComponentModel.DesignerSerializationVisibilityAttribute;
+    using DesignerSerializationVisibility = C1.Win.C1ChartBase.DesignerSerializationVisibility;
+    using DesignerSerializationVisibilityAttribute = C1.Win.C1ChartBase.DesignerSerializationVisibilityAttribute;
     using System.Xml.Serialization;
     using System.Xml;
     using System.Drawing;
