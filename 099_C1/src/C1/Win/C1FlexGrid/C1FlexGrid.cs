@@ -9,7 +9,6 @@ namespace C1.Win.C1FlexGrid
     using System.Resources;
     using System.Windows.Forms;
     using System.Runtime.Serialization.Formatters.Binary;
-    using C1.Win.C1FlexGrid.Util.DataSources;
     using C1.Win.C1FlexGrid.Util.Styles;
 
   /// <summary>

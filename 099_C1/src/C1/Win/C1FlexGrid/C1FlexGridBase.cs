@@ -9,9 +9,7 @@ using System.Collections.Generic;
 using C1.Util;
 using C1.Util.Licensing;
 using C1.Win.C1FlexGrid.Util;
-using C1.Win.C1FlexGrid.Util.Data;
 using C1.Win.C1FlexGrid.Util.Styles;
-using C1.Win.C1FlexGrid.Util.Imports;
 
 namespace C1.Win.C1FlexGrid
 {
@@ -2225,7 +2223,7 @@ namespace C1.Win.C1FlexGrid
         /// </remarks>
         public Control Editor
         {
-            get { return EditHandler._editor; }
+            get { return (Control)EditHandler._editor; }
         }
 
         /// <summary>

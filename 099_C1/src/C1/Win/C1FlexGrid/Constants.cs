@@ -1201,6 +1201,7 @@ internal enum RowColFlags : short
     /// <summary>
     /// The values are distinct single bits, so they can be combined within the short backing type.
     /// </summary>
+    None = 0,
     Hidden = 1,
     Selected = 2,
     NoDrag = 4,
@@ -1210,6 +1211,7 @@ internal enum RowColFlags : short
     Merge = 64,
     ImageAndText = 128,
     IsNode = 256,
+    Node = IsNode,
     Collapsed = 512
 };
 
@@ -1229,7 +1231,10 @@ internal enum MoveCursorEnum
     HomeUp,
     EndDown,
     HomeLeft,
-    EndRight
+    EndRight,
+    // the names the keyboard handler uses
+    Up = CellUp, Down = CellDown, Previous = CellPrev, Next = CellNext, Left = CellLeft, Right = CellRight,
+    HomeCol = HomeUp, EndCol = EndDown, HomeRow = HomeLeft, EndRow = EndRight
 };
 
 //-------------------------------------------------------

@@ -3,7 +3,6 @@ namespace C1.Win.C1FlexGrid
 	using System;
 	using System.Windows.Forms;
 	using System.Drawing;
-	using C1.Win.C1FlexGrid.Util.Enums;
 	using C1.Win.C1FlexGrid.Util.Styles;
 
 	#region BeforeMouseDownEventArgs class

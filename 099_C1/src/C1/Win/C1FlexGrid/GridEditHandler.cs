@@ -45,7 +45,7 @@ namespace C1.Win.C1FlexGrid
 				return false;
 
 			// ensure cell is updated
-			if (_view._showButtons == ShowButtonsEnum.None)
+			if (_view._showButtons == ShowButtonsEnum.WhenEditing)
 				_view.Invalidate(row, col);
 
 			// get proper editor
@@ -112,7 +112,7 @@ namespace C1.Win.C1FlexGrid
 				return false;
 
 			// ensure cell is updated
-			if (_view._showButtons == ShowButtonsEnum.None)
+			if (_view._showButtons == ShowButtonsEnum.WhenEditing)
 				_view.Invalidate(row, col);
 
 			// ensure cell is selected

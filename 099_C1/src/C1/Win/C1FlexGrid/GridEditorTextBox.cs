@@ -8,7 +8,7 @@ namespace C1.Win.C1FlexGrid
 	#region GridEditorTextBox
 
 	// text editor control
-	internal class GridEditorTextBox : MaskedTextBox , IGridEditor
+	internal class GridEditorTextBox : Util.BaseControls.MaskedTextBox , IGridEditor
 	{
 		#region Construction
 

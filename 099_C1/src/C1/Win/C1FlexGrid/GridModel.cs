@@ -1145,8 +1145,7 @@ namespace C1.Win.C1FlexGrid
 
 			// insert subtotals
 			int top = -1, bot = -1;
-			int r;
-			for (r = _rows.Fixed; r < _rows.Count; r++)
+			for (int r = _rows.Fixed; r < _rows.Count; r++)
 			{
 				// do not add subtotals to or inside other subtotals
 				if (!_rows[r].IsNode)

@@ -267,8 +267,8 @@ namespace C1.Win.C1FlexGrid
 			_imgCollapsed = _imgCollapsedUser;
 			_imgExpanded = _imgExpandedUser;
 			// Falls back to the built-in glyphs, so the images are never null after Update.
-			if (_imgCollapsed == null) _imgCollapsed = C1FlexGridBase._glyphs[(int)GlyphsEnum.NodeClosed];
-			if (_imgExpanded == null) _imgExpanded = C1FlexGridBase._glyphs[(int)GlyphsEnum.NodeOpen];
+			if (_imgCollapsed == null) _imgCollapsed = C1FlexGridBase._glyphs[(int)GlyphEnum.Collapsed];
+			if (_imgExpanded == null) _imgExpanded = C1FlexGridBase._glyphs[(int)GlyphEnum.Expanded];
 			_imgSize.Width = Math.Max(_imgCollapsed.Width, _imgExpanded.Width);
 			_imgSize.Height = Math.Max(_imgCollapsed.Height, _imgExpanded.Height);
 			// The indent grows to fit the widest button image. It never shrinks back when smaller

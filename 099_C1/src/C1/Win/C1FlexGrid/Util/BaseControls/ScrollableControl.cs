@@ -6,7 +6,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Printing;
 using C1.Util;
 using C1.Win.C1FlexGrid;
-using C1.Data;
 
 namespace C1.Win.C1FlexGrid.Util.BaseControls
 {

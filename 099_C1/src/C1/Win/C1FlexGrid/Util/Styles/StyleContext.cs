@@ -27,13 +27,6 @@ namespace C1.Win.C1FlexGrid.Util.Styles
 		}
 	}
 
-	/// <summary>
-	/// The StyleEventHandler defines the type of the delegate required
-	/// to broadcast style related events.
-	/// </summary>
-	
-		
-	internal delegate void StyleEventHandler(object sender, StyleEventArgs e);
 	/// <summary>Container for a set of common public display styles.</summary>
 	
 	internal class StyleContext
