@@ -126,6 +126,10 @@ namespace C1.Win.C1FlexGrid
         internal bool _showSort;                  // draw glyph to indicate sort order
         internal bool _allowEditing;              // allow interactive editing
         internal bool _extendLastCol;             // extends last column to grid width
+        internal bool _autoClipboard;             // cut, copy and paste with the keyboard
+        internal bool _autoGenerateColumns = true; // create a column for each bound field
+        internal VisualStyle _visualStyle;
+        ToolTip _cellLabel;                       // shows truncated cell text under the mouse
 
         // AutoResize column widths after DataSource update. Bug# 20058
         internal bool _autoResize;
@@ -163,6 +167,7 @@ namespace C1.Win.C1FlexGrid
 
             // when grid is created, _designMode is false (grid is not parented)
             _grid._designMode = true;
+            _grid._view = this;
 
             // create handlers
             _mouseHandler = new GridMouseHandler(this);
@@ -1030,6 +1035,14 @@ namespace C1.Win.C1FlexGrid
         }
 
         /// <summary>
+        /// Sets the style of a cell to the style of <see cref="Styles"/> with the given name.
+        /// </summary>
+        public void SetCellStyle(int row, int col, string styleName)
+        {
+            SetCellStyle(row, col, Styles[styleName]);
+        }
+
+        /// <summary>
         /// Gets the <see cref="C1.Win.C1FlexGrid.CellStyle"/> that will be used to render the
         /// content of a cell of the grid.
         /// </summary>
@@ -1872,6 +1885,47 @@ namespace C1.Win.C1FlexGrid
                 Styles.ParseString(value);
             }
         }
+
+        /// <summary>
+        /// Gets or sets the look of the built-in styles (headers, highlight, empty area).
+        /// </summary>
+        [DefaultValue(VisualStyle.System)]
+        public VisualStyle VisualStyle
+        {
+            get { return _visualStyle; }
+            set
+            {
+                _visualStyle = value;
+                Styles.ApplyVisualStyle(value);
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the column layout in string format: the column count, fixed and frozen
+        /// columns, minimum, maximum and default width, then "Columns:" and the settings of each
+        /// column.
+        /// </summary>
+        public string ColumnInfo
+        {
+            get
+            {
+                ColumnCollection cols = Cols;
+                return string.Format("{0},{1},{2},{3},{4},{5},Columns:{6}", cols.Count, cols.Fixed, cols.Frozen,
+                    cols.MinSize, cols.MaxSize, cols.DefaultSize, cols.BuildString(false));
+            }
+            set
+            {
+                string[] parts = value.Split(new char[] { ',' }, 7);
+                ColumnCollection cols = Cols;
+                cols.Count = int.Parse(parts[0]);
+                cols.Fixed = int.Parse(parts[1]);
+                cols.Frozen = int.Parse(parts[2]);
+                cols.MinSize = int.Parse(parts[3]);
+                cols.MaxSize = int.Parse(parts[4]);
+                cols.DefaultSize = int.Parse(parts[5]);
+                cols.ParseString(parts[6].Substring(parts[6].IndexOf(':') + 1));
+            }
+        }
         #endregion
 
         //--------------------------------------------------------------------------------
@@ -1904,6 +1958,41 @@ namespace C1.Win.C1FlexGrid
 			get { return _kbdHandler.AutoSearchDelay; }
 			set { _kbdHandler.AutoSearchDelay = value; }
 		}
+
+        /// <summary>
+        /// Gets or sets whether the grid cuts, copies and pastes the selection with the
+        /// clipboard keys (CTRL+X, CTRL+C or CTRL+INSERT, CTRL+V or SHIFT+INSERT).
+        /// </summary>
+        [DefaultValue(false)]
+        public bool AutoClipboard
+        {
+            get { return _autoClipboard; }
+            set { _autoClipboard = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the full text of a cell that does not fit is shown in a label
+        /// when the mouse is over it.
+        /// </summary>
+        [DefaultValue(false)]
+        public bool ShowCellLabels
+        {
+            get { return _cellLabel != null; }
+            set
+            {
+                if (value == ShowCellLabels)
+                    return;
+                if (value)
+                {
+                    _cellLabel = new ToolTip();
+                }
+                else
+                {
+                    _cellLabel.Dispose();
+                    _cellLabel = null;
+                }
+            }
+        }
 
         /// <summary>
         /// Gets or sets a value that determines the type of automatic action
@@ -2454,6 +2543,17 @@ namespace C1.Win.C1FlexGrid
 
 		//--------------------------------------------------------------------------------
 		#region ** autosizing options
+
+		/// <summary>
+		/// Gets or sets whether binding to a data source creates a column for each field; when
+		/// false, the grid keeps its columns and shows the fields whose names they carry.
+		/// </summary>
+		[DefaultValue(true)]
+		public bool AutoGenerateColumns
+		{
+			get { return _autoGenerateColumns; }
+			set { _autoGenerateColumns = value; }
+		}
 
 		/// <summary>
 		/// Gets or sets a value indicating whether the column widths
@@ -4607,7 +4707,31 @@ namespace C1.Win.C1FlexGrid
         protected override void OnMouseMove(MouseEventArgs e)
         {
             _mouseHandler.HandleMove(e);
+            if (_cellLabel != null)
+            {
+                UpdateCellLabel(e.X, e.Y);
+            }
             base.OnMouseMove(e);
+        }
+
+        // shows the text of the cell under the mouse when it is wider than the cell
+        void UpdateCellLabel(int x, int y)
+        {
+            string text = null;
+            Point cell = GetCellAt(x, y, true);
+            if (cell.X >= 0 && cell.Y >= 0)
+            {
+                text = GetDataDisplay(cell.Y, cell.X);
+                Font font = GetCellStyleDisplay(cell.Y, cell.X).Font ?? Font;
+                if (TextRenderer.MeasureText(text, font).Width <= GetCellRect(cell.Y, cell.X, false).Width)
+                {
+                    text = null;
+                }
+            }
+            if (_cellLabel.GetToolTip(this) != (text ?? string.Empty))
+            {
+                _cellLabel.SetToolTip(this, text);
+            }
         }
 
         protected override void OnMouseUp(MouseEventArgs e)

@@ -517,6 +517,22 @@ namespace C1.Win.C1FlexGrid
 			}
 		}
 
+		// sets the colors of the built-in styles for a visual style
+		internal void ApplyVisualStyle(VisualStyle visualStyle)
+		{
+			InitializeBuiltIns();
+			if (visualStyle == VisualStyle.Office2010Silver)
+			{
+				Fixed.BackColor = Color.FromArgb(233, 236, 240);
+				Fixed.ForeColor = Color.FromArgb(59, 59, 59);
+				Fixed.Border.Color = Color.FromArgb(197, 202, 208);
+				Highlight.BackColor = Color.FromArgb(255, 227, 149);
+				Highlight.ForeColor = Color.Black;
+				EmptyArea.BackColor = Color.White;
+				EmptyArea.Border.Color = Color.FromArgb(197, 202, 208);
+			}
+		}
+
 		// called when creating a new CellStyleCollection, or when moving to another grid.
 		internal void Attach(GridModel grid)
 		{

@@ -313,6 +313,21 @@ public enum DrawCellFlags
 };
 
 /// <summary>
+/// Specifies the look of the grid's built-in styles.
+/// </summary>
+public enum VisualStyle
+{
+	/// <summary>
+	/// The system colors.
+	/// </summary>
+	System,
+	/// <summary>
+	/// Silver headers with a warm highlight.
+	/// </summary>
+	Office2010Silver
+}
+
+/// <summary>
 /// Indicates the action taken when the ENTER or TAB key moves the selection.
 /// </summary>
 public enum KeyActionEnum

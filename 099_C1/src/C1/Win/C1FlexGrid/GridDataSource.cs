@@ -187,11 +187,14 @@ namespace C1.Win.C1FlexGrid
 				_view.Rows.SetCount(_view.Rows.Fixed + _currencyManager.Count, false);	// add fixed!
 				// Only the fixed columns are kept; every bound column is re-added from _props
 				// below.
-				_view.Cols.Count = _view.Cols.Fixed;
-
-				foreach (PropertyDescriptor pd in _props)
+				if (_view.AutoGenerateColumns)
 				{
-					AddColumn(pd);
+					_view.Cols.Count = _view.Cols.Fixed;
+
+					foreach (PropertyDescriptor pd in _props)
+					{
+						AddColumn(pd);
+					}
 				}
 				// when a data source is bound, no row is selected by default
 				_view.Row = -1;

@@ -98,6 +98,10 @@ namespace C1.Win.C1FlexGrid
 			if (!_view.HasCursor())
 				return false;
 
+			// clipboard keys
+			if (_view.AutoClipboard && HandleClipboardKey(e))
+				return true;
+
 			// f2 starts edit
 			if (e.KeyCode == Keys.F2)
 				return StartEditing((char)Keys.Return);
@@ -153,6 +157,29 @@ namespace C1.Win.C1FlexGrid
 			}
 
 			// nothing to process
+			return false;
+		}
+
+		//--------------------------------------------------------------------
+		// cut, copy and paste the selection (AutoClipboard)
+		internal bool HandleClipboardKey(KeyEventArgs e)
+		{
+			bool cut = e.Control && e.KeyCode == Keys.X;
+			if (cut || e.Control && (e.KeyCode == Keys.C || e.KeyCode == Keys.Insert))
+			{
+				string clip = _view.Clip;
+				if (!string.IsNullOrEmpty(clip))
+					Clipboard.SetText(clip);
+				if (cut && _view.AllowEditing)
+					_view.Clear(ClearFlags.Content, _view.Selection);
+				return true;
+			}
+			if (e.Control && e.KeyCode == Keys.V || e.Shift && e.KeyCode == Keys.Insert)
+			{
+				if (_view.AllowEditing && Clipboard.ContainsText())
+					_view.Clip = Clipboard.GetText();
+				return true;
+			}
 			return false;
 		}
 

@@ -68,6 +68,9 @@ namespace C1.Win.C1FlexGrid
 
 		internal bool _designMode;
 
+		// the grid control that shows this model
+		internal C1FlexGridBase _view;
+
 		#endregion
 
 		//----------------------------------------------------------------------

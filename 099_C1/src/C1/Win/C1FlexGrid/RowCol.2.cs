@@ -169,6 +169,27 @@ namespace C1.Win.C1FlexGrid
 
 		#endregion
 
+		#region Data
+
+		/// <summary>
+		/// Gets or sets the data in the cell of this row at the given column.
+		/// </summary>
+		public object this[int col]
+		{
+			get { return _coll._grid.GetData( Index, col ); }
+			set { _coll._grid.SetData( Index, col, value ); }
+		}
+
+		/// <summary>
+		/// Gets the grid that contains the row.
+		/// </summary>
+		public C1FlexGridBase Grid
+		{
+			get { return _coll != null ? _coll._grid._view : null; }
+		}
+
+		#endregion
+
 		#region Node Support
 
 		/// <summary>

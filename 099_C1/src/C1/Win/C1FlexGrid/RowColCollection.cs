@@ -736,6 +736,14 @@ namespace C1.Win.C1FlexGrid
 		} 
 
 		/// <summary>
+		/// Gets all selected rows in the grid (see <see cref="GetSelection"/>).
+		/// </summary>
+		public RowCollection Selected
+		{
+			get { return GetSelection(); }
+		}
+
+		/// <summary>
 		/// Gets all selected rows in the grid.
 		/// </summary>
 		/// <returns>A RowCollection containing all Row objects that are Selected.</returns>
