@@ -15,6 +15,7 @@ namespace C1.Win.C1FlexGrid
     /// A grid suitable for Microsoft .NET applications.
     /// Supports merging and lookup list functionality.
   /// </summary>
+    [Designer("C1.Win.C1FlexGrid.Design.Designer, C1.Win.C1FlexGrid.2.Design")]
 	public class C1FlexGrid
     : C1FlexGridBase
   {

@@ -409,6 +409,12 @@ namespace C1.Win.C1FlexGrid.Util
 				return string.Format(ic, "Margins({0},{1},{2},{3})", m.Left, m.Right, m.Top, m.Bottom);
 			}
 
+			// types by name, as FromString reads them
+			if (data is System.Type)
+			{
+				return ((System.Type)data).FullName;
+			}
+
 			// code enums with their names
 			if (data is Enum)
 			{
