@@ -14,6 +14,7 @@ static class Program
 
         C1FlexGrid grid = new C1FlexGrid();
         grid.Dock = DockStyle.Fill;
+        grid.VisualStyle = VisualStyle.Office2010Silver;
         grid.Cols.Count = 4;
         grid.Rows.Count = 1;
         grid[0, 1] = "Region";

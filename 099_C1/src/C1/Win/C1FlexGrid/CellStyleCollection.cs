@@ -517,20 +517,17 @@ namespace C1.Win.C1FlexGrid
 			}
 		}
 
-		// sets the colors of the built-in styles for a visual style
+		// sets the colors of the header, highlight and empty area styles for a visual style
 		internal void ApplyVisualStyle(VisualStyle visualStyle)
 		{
-			InitializeBuiltIns();
-			if (visualStyle == VisualStyle.Office2010Silver)
-			{
-				Fixed.BackColor = Color.FromArgb(233, 236, 240);
-				Fixed.ForeColor = Color.FromArgb(59, 59, 59);
-				Fixed.Border.Color = Color.FromArgb(197, 202, 208);
-				Highlight.BackColor = Color.FromArgb(255, 227, 149);
-				Highlight.ForeColor = Color.Black;
-				EmptyArea.BackColor = Color.White;
-				EmptyArea.Border.Color = Color.FromArgb(197, 202, 208);
-			}
+			bool silver = visualStyle == VisualStyle.Office2010Silver;
+			Fixed.BackColor = silver ? Color.FromArgb(233, 236, 240) : SystemColors.Control;
+			Fixed.ForeColor = silver ? Color.FromArgb(59, 59, 59) : SystemColors.ControlText;
+			Fixed.Border.Color = silver ? Color.FromArgb(197, 202, 208) : SystemColors.ControlDark;
+			Highlight.BackColor = silver ? Color.FromArgb(255, 227, 149) : SystemColors.Highlight;
+			Highlight.ForeColor = silver ? Color.Black : SystemColors.HighlightText;
+			EmptyArea.BackColor = silver ? Color.White : SystemColors.AppWorkspace;
+			EmptyArea.Border.Color = silver ? Color.FromArgb(197, 202, 208) : SystemColors.ControlDarkDark;
 		}
 
 		// called when creating a new CellStyleCollection, or when moving to another grid.
