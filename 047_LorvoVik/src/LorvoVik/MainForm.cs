@@ -1693,7 +1693,7 @@ namespace LorvoVik
 				res = UpdateEngine.GetLatestQuarterProductUrl(true, p.Prefix, year, version, null/*user stop flag not applicable*/, out url);
 			}
 			this.Cursor = Cursors.Default;
-			if (res.Code != UpdateEngine.ResultCode.Success)
+			if (res.Code != UpdateEngine.ResultCodeEnum.Success)
 			{
 				MessageForm.Show(this, MessageForm.Caption.Error, Strings.MainForm.DownloadCantGetUrl, MessageBoxButtons.OK, MessageBoxIcon.Error);
 				return false;

@@ -214,7 +214,7 @@ namespace LorvoVik
             }
             // An empty active-filter list means every platform is shown. Test mode ignores the
             // filters.
-            bool act = UpdateEngine.Options.ActivePlatformFilters.Count == 0 || UpdateEngine.Options.ActivePlatformFilters.Exists(pf => pf.Match(p)) || UpdateEngine.CommandLine.TestMode;
+            bool act = Options.ProgramOptions.Instance.ActivePlatformFilters.Count == 0 || Options.ProgramOptions.Instance.ActivePlatformFilters.Exists(pf => pf.Match(p)) || UpdateEngine.CommandLine.TestMode;
             if (!act)
             {
                 return null;

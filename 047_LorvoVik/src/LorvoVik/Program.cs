@@ -131,7 +131,7 @@ namespace LorvoVik
                 var content = (File.Exists(config)) ? File.ReadAllText(config) : string.Empty;
 
                 var hasRuntime = content.Contains("v2.0.50727");
-                var hasService = content.Contains("LorvoVik_com_componentone_prerelease_UpdateService");
+                var hasService = content.Contains("LorvoVik_com_veltenor_prerelease_UpdateService");
 
                 // Both marker strings must be present; if either is missing the whole file is
                 // replaced by the embedded fallback and the app restarts.

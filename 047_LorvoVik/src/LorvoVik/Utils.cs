@@ -336,7 +336,7 @@ namespace LorvoVik
                 }
             }
             UpdateEngine.Result r1 = UpdateEngine.DownloadFile(url, targetFile, true);
-            if (r1.Code != UpdateEngine.Result.OK)
+            if (r1.Code != UpdateEngine.ResultCodeEnum.Success)
             {
                 MessageForm.Show(parentWindow, MessageForm.Caption.Error, string.Format(Strings.Utils.DownloadFailedFmt, r1.Message), MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

@@ -17,7 +17,7 @@ namespace C1.Win.C1FlexGrid
   /// </summary>
     [Designer("C1.Win.C1FlexGrid.Design.Designer, C1.Win.C1FlexGrid.2.Design")]
 	public class C1FlexGrid
-    : C1FlexGridBase
+    : C1FlexGridBase, ISupportInitialize
   {
     /// <summary>
     /// Defaults to None, so no merging or spilling happens until it is set.
@@ -30,6 +30,22 @@ namespace C1.Win.C1FlexGrid
     public C1FlexGrid() : base()
     {
         _allowMerging = AllowMergingEnum.None;
+    }
+
+    /// <summary>
+    /// Defers the grid's layout while a form designer's code sets it up (see <see cref="EndInit"/>).
+    /// </summary>
+    public void BeginInit()
+    {
+        SuspendLayout();
+    }
+
+    /// <summary>
+    /// Lays the grid out once it is set up.
+    /// </summary>
+    public void EndInit()
+    {
+        ResumeLayout();
     }
 
     //------------------------------------------------------
