@@ -104,7 +104,9 @@ namespace LorvoVik
 			row[LogCols.Product] = li.Product.Name;
 			row[LogCols.OldVersion] = li.OldBuild == null ? string.Empty : li.OldBuild.ToString();
 			row[LogCols.NewVersion] = li.NewBuild == null ? string.Empty : li.NewBuild.ToString();
-			row[LogCols.Status] = li.Result == null ? Strings.Processing : li.Result.Message;
+			row[LogCols.Status] = li.Result == null ? Strings.Processing :
+				li.Result.Code == UpdateEngine.ResultCodeEnum.Failed ? Strings.Failed :
+				li.Result.Code == UpdateEngine.ResultCodeEnum.Aborted ? Strings.Aborted : li.Result.Message;
 			fgLog.SetCellImage(row.Index, LogCols.Status, li.Result == null ? null :
 				li.Result.Code == UpdateEngine.ResultCodeEnum.Failed ? Utils.Failed :
 				li.Result.Code == UpdateEngine.ResultCodeEnum.Aborted ? Utils.Aborted : Utils.Success);
