@@ -176,11 +176,16 @@ namespace LorvoVik
 		private ArrayList _GetC1PathsInGac()
 		{
 			String windir = Environment.SystemDirectory;
-			// The Windows directory is taken as the parent of the system directory.
-			windir = windir.Substring(0, windir.LastIndexOf("\\"));
+			// The Windows directory is taken as the parent of the system directory. Where there is
+			// none (the system directory is empty under Mono), no cache folder exists and the
+			// list stays empty.
+			windir = windir.Substring(0, Math.Max(windir.LastIndexOf("\\"), 0));
 			
 			String[] gac,gac_msil;
-			gac = System.IO.Directory.GetDirectories(windir + "\\assembly\\Gac");
+			if (System.IO.Directory.Exists(windir + "\\assembly\\Gac"))
+				gac = System.IO.Directory.GetDirectories(windir + "\\assembly\\Gac");
+			else
+				gac = new string[] {};
 			if (System.IO.Directory.Exists(windir + "\\assembly\\Gac_MSIL"))
 				gac_msil = System.IO.Directory.GetDirectories(windir + "\\assembly\\Gac_MSIL");
 			else

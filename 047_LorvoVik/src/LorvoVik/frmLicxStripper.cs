@@ -239,8 +239,14 @@ namespace LorvoVik
 			Ram					= 6
 		}
 
-		[DllImport("kernel32.dll", CharSet=CharSet.Auto, SetLastError=true)]
-		internal static extern Int32 GetDriveType(string drive);
+		/// <summary>
+		/// The drive type as Win32's GetDriveType reports it, read through the framework (whose
+		/// DriveType numbers are the same) so that it also works where kernel32 is absent.
+		/// </summary>
+		internal static Int32 GetDriveType(string drive)
+		{
+			return (Int32)new System.IO.DriveInfo(drive).DriveType;
+		}
 
 		/// <param name="ro">флаг: файл только для чтения</param>
 		private delegate void ShowProgressHandler(object sender, ShowProgressArgs e, bool ro);
@@ -282,7 +288,8 @@ namespace LorvoVik
 		private void FillCombo()
 		{
 			// Search for Default Web Site
-			string root			= System.IO.Directory.GetDirectoryRoot(Environment.SystemDirectory);
+			// The drive of the framework's folder is the system drive (Mono has no system directory).
+			string root			= System.IO.Directory.GetDirectoryRoot(System.Runtime.InteropServices.RuntimeEnvironment.GetRuntimeDirectory());
 			string defWebSite   = root + @"Inetpub\wwwroot";
 			if(System.IO.Directory.Exists(defWebSite))
 				_cbxSearchPath.Items.Add(new DriveInfo("Default Web Site", defWebSite));

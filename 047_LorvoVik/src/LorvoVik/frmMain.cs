@@ -916,7 +916,7 @@ namespace LorvoVik
 
 		private void cmdHelp_Click(object sender, C1.Win.C1Command.ClickEventArgs e)
 		{
-			string name = Application.StartupPath + "\\ElveRa.chm";
+			string name = Path.Combine(Application.StartupPath, "ElveRa.chm");
 
 			if (File.Exists(name))
 				Process.Start(name);
@@ -1472,7 +1472,7 @@ namespace LorvoVik
 
 		private System.Drawing.Image _GetInfoIcon() 
 		{
-			Assembly r = Assembly.LoadFrom(Application.StartupPath + "\\elveRaResource.2.dll");
+			Assembly r = Assembly.LoadFrom(Path.Combine(Application.StartupPath, "elveRaResource.2.dll"));
 			ResourceManager resources = new ResourceManager("ElveRaResource.ElveRa", r);
 			// The info icon is loaded from the resource DLL next to the executable. If the file is
 			// missing, LoadFrom throws during grid setup.
@@ -1754,7 +1754,7 @@ namespace LorvoVik
 		/// </summary>
 		private void _writeErrorLog(string Message) 
 		{
-			StreamWriter w = new StreamWriter(Application.StartupPath + "\\log.txt", true);
+			StreamWriter w = new StreamWriter(Path.Combine(Application.StartupPath, "log.txt"), true);
 			w.WriteLine(DateTime.Now.ToString("yyyyMMdd hhmmss") + ": " + Message);
 			w.Close();
 		}
@@ -1772,7 +1772,7 @@ namespace LorvoVik
 			paths.Clear();
 			bool readingLocations = false;
 			bool readingForms = false;
-			string fileName = Application.StartupPath + "\\options.cfg";
+			string fileName = Path.Combine(Application.StartupPath, "options.cfg");
 			if (File.Exists(fileName)) 
 			{
 				string line;
@@ -1827,7 +1827,7 @@ namespace LorvoVik
 		private void _SaveOptions() 
 		{
 			ArrayList paths = UpdateEngine.UserPaths;
-			string fileName = Application.StartupPath + "\\options.cfg";
+			string fileName = Path.Combine(Application.StartupPath, "options.cfg");
 			// Rewrites the whole file each time. ViewAll is written back as [view] only when it is
 			// set.
 			StreamWriter writer = new StreamWriter(fileName, false, System.Text.Encoding.ASCII);

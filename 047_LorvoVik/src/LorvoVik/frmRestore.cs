@@ -125,7 +125,7 @@ namespace LorvoVik
 						{
 							foreach ( string folder in oDirs )
 							{
-								string dScrub = folder.Substring(folder.LastIndexOf("\\") + 1);
+								string dScrub = folder.Substring(folder.LastIndexOf(Path.DirectorySeparatorChar) + 1);
 								string  vScrub = dScrub.Substring(dScrub.LastIndexOf("_") + 1);
                                 fgRest.Rows.Add();
 								i++;
@@ -136,7 +136,7 @@ namespace LorvoVik
 								string[] xmlfile = System.IO.Directory.GetFiles(folder, "*.dat");
 								if (xmlfile.Length > 0)
 								{
-									string fileName = xmlfile[0].Substring(xmlfile[0].LastIndexOf("\\")+1);
+									string fileName = xmlfile[0].Substring(xmlfile[0].LastIndexOf(Path.DirectorySeparatorChar)+1);
 									fileName = fileName.Substring(0, fileName.LastIndexOf("."));
 									string instDate = fileName.Substring(4,2) + "/" + fileName.Substring(6,2) + "/"
 										+ fileName.Substring(0,4);
@@ -210,10 +210,10 @@ namespace LorvoVik
 			prod.UpdateUrl = this.GetUpdateUrl(myprefix,myversion);
 			if (prod.UpdateUrl != null)		// canceled by the user?
 			{
-				string mylog = Application.StartupPath + "\\RestoreLogs";
+				string mylog = Path.Combine(Application.StartupPath, "RestoreLogs");
 				string temp = madre.UpdateEngine.GetTempPath();
 				Directory.CreateDirectory( mylog );
-				mylog = mylog + "\\" + myprefix + "_" + myversion + ".txt";
+				mylog = Path.Combine(mylog, myprefix + "_" + myversion + ".txt");
 
 				StreamWriter sw;
 				if ( !File.Exists( mylog ) )
