@@ -257,10 +257,10 @@ namespace LorvoVik
 		#region updates
 
 		/// <summary>
-		/// Downloads a drop into the temporary folder and unpacks it into a folder of its own;
-		/// returns that folder.
+		/// Downloads a drop into the temporary folder and unpacks it into a folder of its own,
+		/// keeping the drop's folders (such as bin); returns the files' paths inside the drop.
 		/// </summary>
-		private string DownloadAndUnzip(string url, string targetDir)
+		private string[] DownloadAndUnzip(string url, string targetDir)
 		{
 			string zipFile = GetTempPath() + Path.GetFileName(new Uri(url).LocalPath);
 			using (WebClient client = new WebClient())
@@ -269,21 +269,28 @@ namespace LorvoVik
 				client.DownloadFile(url, zipFile);
 			}
 			DeleteFolder(targetDir);
-			Directory.CreateDirectory(targetDir);
+			ArrayList files = new ArrayList();
 			using (C1ZipFile zip = new C1ZipFile(zipFile))
 			{
 				for (int i = 0; i < zip.Entries.Count; i++)
 				{
-					zip.Entries.Extract(i, Path.Combine(targetDir, Path.GetFileName(zip.Entries[i].FileName)));
+					string name = zip.Entries[i].FileName;
+					if (name.EndsWith("/"))
+						continue;
+					string target = Path.Combine(targetDir, name);
+					Directory.CreateDirectory(Path.GetDirectoryName(target));
+					zip.Entries.Extract(i, target);
+					files.Add(name);
 				}
 			}
-			return targetDir;
+			return (string[])files.ToArray(typeof(string));
 		}
 
 		/// <summary>
-		/// Updates an installed product to the build at its UpdateUrl: the files it replaces are
-		/// backed up first, and the main file goes into the GAC when PutInGac is set. Steps go to
-		/// the status window and the log; returns false, with the error logged, when a step fails.
+		/// Updates an installed product to the drop at its UpdateUrl: the files that the drop
+		/// replaces are backed up first, and the product goes into the GAC when PutInGac is set.
+		/// Steps go to the status window and the log; returns false, with the error logged, when a
+		/// step fails.
 		/// </summary>
 		public bool UpdateComponent(C1Product product, StreamWriter log, frmStatus status)
 		{
@@ -291,7 +298,8 @@ namespace LorvoVik
 			{
 				status.SetProductText("Downloading " + product.Name);
 				log.WriteLine("Downloading {0}", product.UpdateUrl);
-				string newFiles = DownloadAndUnzip(product.UpdateUrl, GetTempPath() + product.Prefix);
+				string newDir = GetTempPath() + product.Prefix;
+				string[] files = DownloadAndUnzip(product.UpdateUrl, newDir);
 
 				status.SetProductText("Backing up " + product.Name);
 				string backup = GetBackupPath() + product.Prefix + "_" + product.Build.toVerString();
@@ -299,23 +307,26 @@ namespace LorvoVik
 				Directory.CreateDirectory(backup);
 				using (StreamWriter list = new StreamWriter(Path.Combine(backup, DateTime.Now.ToString("yyyyMMddHHmmss") + ".dat")))
 				{
-					foreach (string file in Directory.GetFiles(newFiles))
+					foreach (string file in files)
 					{
-						string old = Path.Combine(product.BinDir, Path.GetFileName(file));
+						string old = Path.Combine(product.InstDir, file);
 						if (File.Exists(old))
 						{
-							File.Copy(old, Path.Combine(backup, Path.GetFileName(file)));
-							list.WriteLine(Path.GetFileName(file));
+							string copy = Path.Combine(backup, file);
+							Directory.CreateDirectory(Path.GetDirectoryName(copy));
+							File.Copy(old, copy);
+							list.WriteLine(file);
 							log.WriteLine("Backed up {0}", old);
 						}
 					}
 				}
 
 				status.SetProductText("Copying " + product.Name);
-				foreach (string file in Directory.GetFiles(newFiles))
+				foreach (string file in files)
 				{
-					string target = Path.Combine(product.BinDir, Path.GetFileName(file));
-					File.Copy(file, target, true);
+					string target = Path.Combine(product.InstDir, file);
+					Directory.CreateDirectory(Path.GetDirectoryName(target));
+					File.Copy(Path.Combine(newDir, file), target, true);
 					log.WriteLine("Copied {0}", target);
 				}
 
@@ -343,9 +354,9 @@ namespace LorvoVik
 		{
 			try
 			{
-				string luu = DownloadAndUnzip(product.UpdateUrl, GetLuuPath());
+				DownloadAndUnzip(product.UpdateUrl, GetLuuPath());
 				if (startLuu)
-					System.Diagnostics.Process.Start(Path.Combine(luu, "luu.2.exe"));
+					System.Diagnostics.Process.Start(GetLuuPath() + "luu.2.exe");
 				return true;
 			}
 			catch (Exception)

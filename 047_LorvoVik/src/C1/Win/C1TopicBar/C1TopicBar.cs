@@ -185,6 +185,15 @@ namespace C1.Win.C1TopicBar
 		#region Properties
 
 		/// <summary>
+		/// The size of a new bar. A bar of no size that gets a scroll range breaks Mono's
+		/// scroll bar layout, so it starts with one.
+		/// </summary>
+		protected override Size DefaultSize
+		{
+			get { return new Size(200, 300); }
+		}
+
+		/// <summary>
 		/// Gets or sets the alignment of the text in the title.
 		/// </summary>
 		/// <remarks>
