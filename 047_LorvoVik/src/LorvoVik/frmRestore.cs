@@ -298,6 +298,9 @@ namespace LorvoVik
 
 		private void frmRestore_Resize(object sender, System.EventArgs e)
 		{
+			// Auto-scaling to the system font resizes the form before Load has made the columns.
+			if (fgRest.Cols["name"] == null)
+				return;
 			// column size adjustment
 			int fix = fgRest.Width/3;
 			fgRest.Cols["name"].Width = fix;
