@@ -128,14 +128,6 @@ namespace LorvoVik
 		public int Revision { get; private set; }
 
 		/// <summary>
-		/// The year and quarter of the release, such as "20053".
-		/// </summary>
-		public string Quarter
-		{
-			get { return Build.ToString(); }
-		}
-
-		/// <summary>
 		/// Reads "2.0.20053.123"; missing parts are 0, and text that is no build number gives None.
 		/// </summary>
 		public static C1Build Parse(string text)
@@ -214,11 +206,6 @@ namespace LorvoVik
 		public C1Product this[string prefix]
 		{
 			get { return prefix == null ? null : (C1Product)_byPrefix[prefix]; }
-		}
-
-		public int Count
-		{
-			get { return _list.Count; }
 		}
 
 		public IEnumerator GetEnumerator()
