@@ -152,11 +152,11 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeBase gauge = owner.GetOwner();
 				if (gauge != null)
 				{
-					commonBorder = gauge.y().a(name);
+					commonBorder = gauge.CommonBorders[name];
 				}
 				if (commonBorder == null)
 				{
-					commonBorder = owner.GetBehavior().l().a(name);
+					commonBorder = owner.GetBehavior().CommonBordersValue()[name];
 				}
 			}
 

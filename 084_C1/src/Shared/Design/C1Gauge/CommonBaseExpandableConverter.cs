@@ -184,7 +184,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonBordersValue();
+			return gauge.CommonBorders;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)
@@ -223,7 +223,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonFillingsValue();
+			return gauge.CommonFillings;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)
@@ -259,7 +259,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonGradientsValue();
+			return gauge.CommonGradients;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)
@@ -295,7 +295,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonImagesValue();
+			return gauge.CommonImages;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)
@@ -313,25 +313,25 @@ namespace C1.Shared.Design.C1Gauge
 	{
 		internal override IGaugeElement GetElementOwner(object obj)
 		{
-			return ((ShadowSettings)obj).Owner();
+			return ((ShadowSettings)obj).Owner;
 		}
 
 		internal override string GetCommonItemName(object obj)
 		{
-			return ((ShadowSettings)obj).ShadowName();
+			return ((ShadowSettings)obj).ShadowName;
 		}
 
 		internal override object CreateInstance(object obj, string commonItemName)
 		{
 			ShadowSettings shadow = new ShadowSettings();
 			shadow.CopyFrom((ShadowSettings)obj);
-			shadow.ShadowName(commonItemName);
+			shadow.ShadowName = commonItemName;
 			return shadow;
 		}
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonShadowsValue();
+			return gauge.CommonShadows;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)
@@ -368,7 +368,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal override CommonItemCollection GetGaugeItems(GaugeBase gauge)
 		{
-			return gauge.CommonShapesValue();
+			return gauge.CommonShapes;
 		}
 
 		internal override CommonItemCollection GetContainerItems(GaugeContainer container)

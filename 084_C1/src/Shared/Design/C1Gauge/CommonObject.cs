@@ -31,7 +31,7 @@ namespace C1.Shared.Design.C1Gauge
                 ArrayList list = InnerList;
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (string.Equals(key, ((GaugeElement3)list[i]).Name))
+                    if (string.Equals(key, ((GaugeElement3)list[i]).Name()))
                     {
                         return true;
                     }
@@ -50,7 +50,7 @@ namespace C1.Shared.Design.C1Gauge
                 ArrayList list = InnerList;
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (string.Equals(key, ((GaugeElement3)list[i]).Name))
+                    if (string.Equals(key, ((GaugeElement3)list[i]).Name()))
                     {
                         return i;
                     }
@@ -70,9 +70,9 @@ namespace C1.Shared.Design.C1Gauge
             for (int i = 0; i < list.Count; i++)
             {
                 GaugeElement3 ci = (GaugeElement3)list[i];
-                if (ci.Name.Length > 0)
+                if (ci.Name().Length > 0)
                 {
-                    destList.Add(ci.Name);
+                    destList.Add(ci.Name());
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace C1.Shared.Design.C1Gauge
         }
         internal void DetachItem(object value)
         {
-            ((GaugeElement3)value).Owner = null;
+            ((GaugeElement3)value).Owner(null);
         }
         /// <summary>
         /// Throws when the item is already owned, including by this collection, so adding the same
@@ -178,11 +178,11 @@ namespace C1.Shared.Design.C1Gauge
         internal void AttachItem(object value)
         {
             GaugeElement3 item = (GaugeElement3)value;
-            if (item.Owner != null)
+            if (item.Owner() != null)
             {
                 throw new System.ApplicationException("This CommonItem has already been added to another collection.");
             }
-            item.Owner = _Owner;
+            item.Owner(_Owner);
         }
         #endregion
     }
@@ -914,7 +914,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             foreach (ValueColorMap item in this.InnerList)
             {
-                if (item.MapId == id)
+                if (item.MapId() == id)
                 {
                     return item;
                 }

@@ -86,10 +86,10 @@ namespace C1.Shared.Design.C1Gauge
 				new ToolStripItem[] { m_resetMenuStrip, sep1, 
 					m_categoryMenuStrip, m_alphaMenuStrip, 
 					sep2, m_helpMenuStrip});
-			m_resetMenuStrip.Text = Resources.Reset;
-			m_categoryMenuStrip.Text = Resources.Category;
-			m_alphaMenuStrip.Text = Resources.Alphabetical;
-			m_helpMenuStrip.Text = Resources.Help;
+			m_resetMenuStrip.Text = GaugeDesignStrings.ResetText;
+			m_categoryMenuStrip.Text = GaugeDesignStrings.CategorizedText;
+			m_alphaMenuStrip.Text = GaugeDesignStrings.AlphabeticText;
+			m_helpMenuStrip.Text = GaugeDesignStrings.DescriptionText;
 
 			menu.Opening += new CancelEventHandler(OnContextMenuStripOpening);
 			m_resetMenuStrip.Click += new EventHandler(onClickResetMenuStrip);
@@ -182,10 +182,10 @@ namespace C1.Shared.Design.C1Gauge
 				new MenuItem[] { m_resetMenu, sep1, 
 					m_categoryMenu, m_alphaMenu, 
 					sep2, m_helpMenu });
-			m_resetMenu.Text = Resources.Reset;
-			m_categoryMenu.Text = Resources.Category;
-			m_alphaMenu.Text = Resources.Alphabetical;
-			m_helpMenu.Text = Resources.Help;
+			m_resetMenu.Text = GaugeDesignStrings.ResetText;
+			m_categoryMenu.Text = GaugeDesignStrings.CategorizedText;
+			m_alphaMenu.Text = GaugeDesignStrings.AlphabeticText;
+			m_helpMenu.Text = GaugeDesignStrings.DescriptionText;
 
 			// Both menu sets share the same click handlers, so the handlers must not depend on
 			// which menu raised the event.

@@ -612,12 +612,12 @@ namespace C1.Shared.Design.C1Gauge
 
                 if (owner != null)
                 {
-                    result = owner.GetCommonGradients().FindItem(commonGradientName);
+                    result = owner.CommonGradients[commonGradientName];
                 }
 
                 if (result == null)
                 {
-                    result = _page.GetBehavior().CommonGradientsValue().FindItem(commonGradientName);
+                    result = _page.GetBehavior().CommonGradientsValue()[commonGradientName];
                 }
             }
 
@@ -819,7 +819,7 @@ namespace C1.Shared.Design.C1Gauge
             // is a Windows Forms control. This assumes _page is not null.
             if (_page.ClipValue() != null)
             {
-                Control control = _page.GetOwnerControl() as Control;
+                Control control = _page.OwnerControl() as Control;
 
                 if (control != null)
                 {
@@ -1485,12 +1485,12 @@ namespace C1.Shared.Design.C1Gauge
                 var owner = _page.GetOwner();
                 if (owner != null)
                 {
-                    result = owner.GetCommonFillings().FindItem(commonFillingName);
+                    result = owner.CommonFillings[commonFillingName];
                 }
 
                 if (result == null)
                 {
-                    result = _page.GetBehavior().CommonFillingsValue().FindItem(commonFillingName);
+                    result = _page.GetBehavior().CommonFillingsValue()[commonFillingName];
                 }
             }
 

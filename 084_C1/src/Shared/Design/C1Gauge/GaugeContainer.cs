@@ -454,7 +454,7 @@ namespace C1.Shared.Design.C1Gauge
                 writer.WriteStartElement("gauges");
                 foreach (GaugeBase gauge in this.Gauges())
                 {
-                    gauge.f(writer);
+                    gauge.Save(writer);
                 }
                 writer.WriteEndElement();
             }
@@ -757,7 +757,7 @@ namespace C1.Shared.Design.C1Gauge
                 writer.WriteStartElement("gauges");
                 foreach (GaugeBase gauge in this.Gauges())
                 {
-                    gauge.e(writer);
+                    gauge.SaveView(writer);
                 }
                 writer.WriteEndElement();
             }
@@ -810,42 +810,42 @@ namespace C1.Shared.Design.C1Gauge
 
         void IGaugeRenderer.NotifyClick(object element)
         {
-            ((Enabler)this.control).f(element);
+            ((Enabler)this.control).RaiseElementEnter(element);
         }
 
         void IGaugeRenderer.NotifyReset(object element)
         {
-            ((Enabler)this.control).b(element);
+            ((Enabler)this.control).RaiseElementLeave(element);
         }
 
         void IGaugeRenderer.NotifyEnter(object element)
         {
-            ((Enabler)this.control).c(element);
+            ((Enabler)this.control).RaiseElementClick(element);
         }
 
         void IGaugeRenderer.NotifyLeave(object element)
         {
-            ((Enabler)this.control).g(element);
+            ((Enabler)this.control).RaiseElementDoubleClick(element);
         }
 
         void IGaugeRenderer.HandleMouseDown(object element, MouseEventArgs e)
         {
-            ((Enabler)this.control).a(element, e);
+            ((Enabler)this.control).RaiseElementMouseMove(element, e);
         }
 
         void IGaugeRenderer.HandleMouseMove(object element, MouseEventArgs e)
         {
-            ((Enabler)this.control).c(element, e);
+            ((Enabler)this.control).RaiseElementMouseDown(element, e);
         }
 
         void IGaugeRenderer.HandleMouseUp(object element, MouseEventArgs e)
         {
-            ((Enabler)this.control).b(element, e);
+            ((Enabler)this.control).RaiseElementMouseUp(element, e);
         }
 
         void IGaugeRenderer.NotifyDispose(object element)
         {
-            ((Enabler)this.control).a(element);
+            ((Enabler)this.control).RaiseElementStateChanged(element);
         }
 
         internal System.Drawing.Font FontValue()
@@ -981,9 +981,9 @@ namespace C1.Shared.Design.C1Gauge
             this.bindingContext = value;
             foreach (GaugeBase gauge in this.gauges)
             {
-                if (gauge.ac() == null)
+                if (gauge.GetOwnBindingContext() == null)
                 {
-                    gauge.ba();
+                    gauge.UpdateBindings();
                 }
             }
         }
@@ -1475,7 +1475,7 @@ namespace C1.Shared.Design.C1Gauge
                 List<ElementBinding> bindings = this.pendingBindings;
                 for (int index = 0; index < bindings.Count; index++)
                 {
-                    if (object.ReferenceEquals(bindings[index].Element(), host))
+                    if (object.ReferenceEquals(bindings[index].Element, host))
                     {
                         return;
                     }
@@ -1753,7 +1753,7 @@ namespace C1.Shared.Design.C1Gauge
                     color2 = System.Drawing.Color.FromArgb(alpha, color2);
                 }
                 System.Drawing.Brush brush = new System.Drawing.Drawing2D.HatchBrush((System.Drawing.Drawing2D.HatchStyle)hatch.GetHatchStyle(), color1, color2);
-                g.FillRegion(brush, hitRegion.Region());
+                g.FillRegion(brush, hitRegion.Region);
                 brush.Dispose();
             }
         }
@@ -1793,27 +1793,27 @@ namespace C1.Shared.Design.C1Gauge
             }
             foreach (GaugeBase gauge in this.Gauges())
             {
-                if (gauge.bw())
+                if (gauge.Visible)
                 {
-                    gauge.br().a();
-                    if (!gauge.br().c())
+                    gauge.GetGeometry().Update();
+                    if (!gauge.GetGeometry().IsEmpty())
                     {
                         visibleGauges.Add(gauge);
-                        gauge.h(false);
-                        if (!gauge.bb() && HasVisibleShapes(gauge.bk()))
+                        gauge.SetLocationOverride(false);
+                        if (!gauge.DrawFaceOnTop && HasVisibleShapes(gauge.FaceShapes))
                         {
-                            currentItems.Add(gauge.bk());
+                            currentItems.Add(gauge.FaceShapes);
                         }
                     }
                 }
             }
             foreach (GaugeBase gauge in visibleGauges)
             {
-                if (gauge.bb() && HasVisibleShapes(gauge.bk()))
+                if (gauge.DrawFaceOnTop && HasVisibleShapes(gauge.FaceShapes))
                 {
-                    currentItems.Add(gauge.bk());
+                    currentItems.Add(gauge.FaceShapes);
                 }
-                foreach (GaugeElement2 element in gauge.ak())
+                foreach (GaugeElement2 element in gauge.Decorators)
                 {
                     if (element.GetVisible2())
                     {
@@ -1821,7 +1821,7 @@ namespace C1.Shared.Design.C1Gauge
                         // map, every later element switches to the foreground list, which is
                         // painted each frame. The switch only goes one way: inBackground never
                         // becomes true again, so all items after the switch are painted live.
-                        if (inBackground && (gauge.bi() || element.IsColorMapOverridden()))
+                        if (inBackground && (gauge.DrawDecoratorsLive || element.IsColorMapOverridden()))
                         {
                             currentItems = foregroundItems;
                             split = true;
@@ -1832,7 +1832,7 @@ namespace C1.Shared.Design.C1Gauge
                         // check through ae().
                         if (split && element.IsLocationOverridden())
                         {
-                            gauge.h(true);
+                            gauge.SetLocationOverride(true);
                         }
                         currentItems.Add(element);
                     }
@@ -1867,9 +1867,9 @@ namespace C1.Shared.Design.C1Gauge
                         foregroundItems.Add(cap);
                     }
                 }
-                for (int pointerIndex = 0; pointerIndex < gauge.a1().Count; pointerIndex++)
+                for (int pointerIndex = 0; pointerIndex < gauge.MorePointers.Count; pointerIndex++)
                 {
-                    GaugePointer pointer = gauge.a1().a(pointerIndex);
+                    GaugePointer pointer = gauge.MorePointers[pointerIndex];
                     // Any pointer that is still animating sets redrawPending, so the timer
                     // repaints on its next tick. The |= keeps the flag set if an earlier pointer
                     // already set it.
@@ -1879,7 +1879,7 @@ namespace C1.Shared.Design.C1Gauge
                         foregroundItems.Add(pointer);
                     }
                 }
-                GaugePointer mainPointer = gauge.bh();
+                GaugePointer mainPointer = gauge.Pointer;
                 this.redrawPending |= mainPointer.TryAnimate(now);
                 if (mainPointer.Visible())
                 {
@@ -1889,9 +1889,9 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     foregroundItems.Add(cap);
                 }
-                if (HasVisibleShapes(gauge.GetCoverShapes()))
+                if (HasVisibleShapes(gauge.CoverShapes))
                 {
-                    foregroundItems.Add(gauge.GetCoverShapes());
+                    foregroundItems.Add(gauge.CoverShapes);
                 }
             }
             if (HasVisibleShapes(this.CoverShapesValue()))
@@ -1963,7 +1963,7 @@ namespace C1.Shared.Design.C1Gauge
                     }
                 }
                 // Without shadows, each item is painted once, with false.
-                if (!this.GetOwner().Visible())
+                if (!this.GetOwner().Visible)
                 {
                     if (useBackgroundCache)
                     {
@@ -1982,9 +1982,9 @@ namespace C1.Shared.Design.C1Gauge
                             {
                                 foreach (GaugeBase gauge in visibleGauges)
                                 {
-                                    if (gauge.ae())
+                                    if (gauge.HasLocationOverride())
                                     {
-                                        gauge.e(true);
+                                        gauge.SaveValues(true);
                                     }
                                 }
                             }
@@ -1998,9 +1998,9 @@ namespace C1.Shared.Design.C1Gauge
                         {
                             foreach (GaugeBase gauge in visibleGauges)
                             {
-                                if (gauge.ae())
+                                if (gauge.HasLocationOverride())
                                 {
-                                    gauge.k(true);
+                                    gauge.RestoreValues(true);
                                 }
                             }
                         }
@@ -2022,10 +2022,10 @@ namespace C1.Shared.Design.C1Gauge
                         if (item.IsVisible())
                         {
                             GaugeElement2 element = item as GaugeElement2;
-                            if ((element != null) && (!element.GetOwnerGauge().p() && element.IsLocationOverridden()))
+                            if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
                             {
-                                element.GetOwnerGauge().i(true);
-                                element.GetOwnerGauge().e(false);
+                                element.GetOwnerGauge().SetShadowPass(true);
+                                element.GetOwnerGauge().SaveValues(false);
                                 shadowed = true;
                             }
                             deferredItems.Add(item);
@@ -2074,10 +2074,10 @@ namespace C1.Shared.Design.C1Gauge
                             if (item.IsVisible())
                             {
                                 GaugeElement2 element = item as GaugeElement2;
-                                if ((element != null) && (!element.GetOwnerGauge().p() && element.IsLocationOverridden()))
+                                if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
                                 {
-                                    element.GetOwnerGauge().i(true);
-                                    element.GetOwnerGauge().e(false);
+                                    element.GetOwnerGauge().SetShadowPass(true);
+                                    element.GetOwnerGauge().SaveValues(false);
                                     shadowed = true;
                                 }
                                 deferredItems.Add(item);
@@ -2117,9 +2117,9 @@ namespace C1.Shared.Design.C1Gauge
                         {
                             foreach (GaugeBase gauge in visibleGauges)
                             {
-                                if (gauge.ae())
+                                if (gauge.HasLocationOverride())
                                 {
-                                    gauge.e(true);
+                                    gauge.SaveValues(true);
                                 }
                             }
                         }
@@ -2131,9 +2131,9 @@ namespace C1.Shared.Design.C1Gauge
                     {
                         foreach (GaugeBase gauge in visibleGauges)
                         {
-                            if (gauge.ae())
+                            if (gauge.HasLocationOverride())
                             {
-                                gauge.k(true);
+                                gauge.RestoreValues(true);
                             }
                         }
                     }
@@ -2143,10 +2143,10 @@ namespace C1.Shared.Design.C1Gauge
                         if (item.IsVisible())
                         {
                             GaugeElement2 element = item as GaugeElement2;
-                            if ((element != null) && (!element.GetOwnerGauge().p() && element.IsLocationOverridden()))
+                            if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
                             {
-                                element.GetOwnerGauge().i(true);
-                                element.GetOwnerGauge().e(false);
+                                element.GetOwnerGauge().SetShadowPass(true);
+                                element.GetOwnerGauge().SaveValues(false);
                                 shadowed = true;
                             }
                             deferredItems.Add(item);
@@ -2224,7 +2224,7 @@ namespace C1.Shared.Design.C1Gauge
             bool found = false;
             for (int index = 0; index < shapes.Count; index++)
             {
-                if (shapes.a(index).Visible())
+                if (shapes[index].Visible())
                 {
                     found = true;
                     break;
@@ -2237,10 +2237,10 @@ namespace C1.Shared.Design.C1Gauge
         {
             foreach (GaugeBase gauge in gauges)
             {
-                if (gauge.p())
+                if (gauge.IsShadowPass())
                 {
-                    gauge.i(false);
-                    gauge.k(false);
+                    gauge.SetShadowPass(false);
+                    gauge.RestoreValues(false);
                 }
             }
             FlushDeferred(g, items);

@@ -206,18 +206,18 @@ namespace C1.Shared.Design.C1Gauge
 			FillableShape shape;
 			for (int i = 0; i < first.Count; i++)
 			{
-				shape = first.GetShape(i) as FillableShape;
-				if (shape != null && shape.Name.Length > 0)
+				shape = first[i] as FillableShape;
+				if (shape != null && shape.Name().Length > 0)
 				{
-					names.Add(shape.Name);
+					names.Add(shape.Name());
 				}
 			}
 			for (int i = 0; i < second.Count; i++)
 			{
-				shape = second.GetShape(i) as FillableShape;
-				if (shape != null && shape.Name.Length > 0)
+				shape = second[i] as FillableShape;
+				if (shape != null && shape.Name().Length > 0)
 				{
-					names.Add(shape.Name);
+					names.Add(shape.Name());
 				}
 			}
 		}
@@ -227,16 +227,16 @@ namespace C1.Shared.Design.C1Gauge
 			FillableShape shape;
 			for (int i = 0; i < first.Count; i++)
 			{
-				shape = first.GetShape(i) as FillableShape;
-				if (shape != null && shape.Name == name)
+				shape = first[i] as FillableShape;
+				if (shape != null && shape.Name() == name)
 				{
 					return shape;
 				}
 			}
 			for (int i = 0; i < second.Count; i++)
 			{
-				shape = second.GetShape(i) as FillableShape;
-				if (shape != null && shape.Name == name)
+				shape = second[i] as FillableShape;
+				if (shape != null && shape.Name() == name)
 				{
 					return shape;
 				}

@@ -219,13 +219,13 @@ namespace C1.Shared.Design.C1Gauge
             if (item is C1GaugeBase)
                 ((C1GaugeBase)item).Save(xw);
             else if (item is C1GaugeBaseShape)
-                ((C1GaugeBaseShape)item).Save(xw);
+                ((C1GaugeBaseShape)item).WriteXml(xw);
             else if (item is C1GaugeDecorator)
-                ((C1GaugeDecorator)item).Save(xw);
+                ((C1GaugeDecorator)item).WriteElement(xw);
             else if (item is C1GaugePointer)
-                ((C1GaugePointer)item).Save(xw);
+                ((C1GaugePointer)item).WriteXml(xw);
             else if (item is C1GaugeCap)
-                ((C1GaugeCap)item).Save(xw);
+                ((C1GaugeCap)item).SaveCap(xw);
            
             // Close flushes the buffered XML into the stream. ToArray must come after it, or the
             // backup may be incomplete.
@@ -258,7 +258,7 @@ namespace C1.Shared.Design.C1Gauge
             else if (item is C1GaugeBaseShape)
             {
                 C1GaugeBaseShape shape = (C1GaugeBaseShape)item;
-                object owner = shape.Owner;
+                object owner = shape.GetOwnerTarget();
                 PropertyDescriptor descriptor = null;
                 if (owner != null)
                 {
@@ -267,9 +267,9 @@ namespace C1.Shared.Design.C1Gauge
                     if (descriptor != null)
                     {
                         // to determine if the shape is in CoverShapes or FaceShapes collection
-                        ShapeCollection sc = (ShapeCollection)descriptor.GetValue(owner);
+                        BaseShapeCollection sc = (BaseShapeCollection)descriptor.GetValue(owner);
                         // A shape that is not in CoverShapes is taken to belong to FaceShapes.
-                        if (!sc.Contains(shape))
+                        if (!sc.ContainsShape(shape))
                             descriptor = TypeDescriptor.GetProperties(owner)["FaceShapes"];
                     }
                 }
@@ -278,45 +278,45 @@ namespace C1.Shared.Design.C1Gauge
                 if (descriptor != null)
                 {
                     this._designerService.OnComponentChanging(owner, descriptor);
-                    shape.Load(xmlDoc);
+                    shape.LoadFromDocument(xmlDoc);
                     this._designerService.OnComponentChanged(owner, descriptor, null, null);
                 }
             }
             else if (item is C1GaugeDecorator)
             {
                 C1GaugeDecorator decor = (C1GaugeDecorator)item;
-                C1GaugeBase gauge = decor.Owner;
+                C1GaugeBase gauge = decor.GetOwnerGauge();
                 if (gauge != null)
                 {
                     PropertyDescriptor descriptor = TypeDescriptor.GetProperties(gauge)["Decorators"];
                     this._designerService.OnComponentChanging(gauge, descriptor);
-                    decor.Load(xmlDoc);
+                    decor.LoadFromDocument(xmlDoc);
                     this._designerService.OnComponentChanged(gauge, descriptor, null, null);
                 }
             }
             else if (item is C1GaugePointer)
             {
                 C1GaugePointer pointer = (C1GaugePointer)item;
-                C1GaugeBase gauge = pointer.Owner;
+                C1GaugeBase gauge = pointer.GetGauge();
                 if (gauge != null)
                 {
                     // The main pointer is reported against "Pointer", all others against
                     // "MorePointers".
-                    PropertyDescriptor descriptor = TypeDescriptor.GetProperties(gauge)[pointer.IsMainPointer ? "Pointer" : "MorePointers"];
+                    PropertyDescriptor descriptor = TypeDescriptor.GetProperties(gauge)[pointer.IsAttached() ? "Pointer" : "MorePointers"];
                     this._designerService.OnComponentChanging(gauge, descriptor);
-                    pointer.Load(xmlDoc);
+                    pointer.LoadXmlDocument(xmlDoc);
                     this._designerService.OnComponentChanged(gauge, descriptor, null, null);
                 }
             }
             else if (item is C1GaugeCap)
             {
                 C1GaugeCap cap = (C1GaugeCap)item;
-                C1RadialGauge gauge = cap.Owner;
+                C1RadialGauge gauge = cap.Gauge();
                 if (gauge != null)
                 {
                     PropertyDescriptor descriptor = TypeDescriptor.GetProperties(gauge)["Cap"];
                     this._designerService.OnComponentChanging(gauge, descriptor);
-                    cap.Load(xmlDoc);
+                    cap.LoadDocument(xmlDoc);
                     this._designerService.OnComponentChanged(gauge, descriptor, null, null);
                 }
             }

@@ -165,13 +165,13 @@ namespace C1.Shared.Design.C1Gauge
         /// </summary>
         internal bool TryGetRange(out double A_0, out double A_1, out double A_2, out double A_3)
         {
-            double minimum = base.GetOwnerGauge().GetMinimum();
-            double maximum = base.GetOwnerGauge().GetMaximum();
+            double minimum = base.GetOwnerGauge().Minimum;
+            double maximum = base.GetOwnerGauge().Maximum;
             // The limits are ordered first, so a gauge whose minimum is above its maximum still
             // clamps correctly below.
             if (minimum > maximum)
             {
-                GaugeHelper.Swap<double>(ref minimum, ref maximum);
+                GaugeHelper.Swap(ref minimum, ref maximum);
             }
             A_0 = this.GetFrom();
             A_1 = this.GetTo();
@@ -213,7 +213,7 @@ namespace C1.Shared.Design.C1Gauge
             // of the other end.
             if (A_0 > A_1)
             {
-                GaugeHelper.Swap<double>(ref A_0, ref A_1);
+                GaugeHelper.Swap(ref A_0, ref A_1);
             }
             if (A_0 < minimum)
             {
@@ -234,10 +234,10 @@ namespace C1.Shared.Design.C1Gauge
             }
             if (A_2 > A_3)
             {
-                GaugeHelper.Swap<double>(ref A_2, ref A_3);
+                GaugeHelper.Swap(ref A_2, ref A_3);
             }
             // On a logarithmic gauge, non-positive scale bounds are replaced by the gauge minimum.
-            if (base.GetOwnerGauge().IsLogarithmic())
+            if (base.GetOwnerGauge().IsLogarithmic)
             {
                 if (A_2 <= 0.0)
                 {

@@ -65,7 +65,7 @@ namespace C1.Shared.Design.C1Gauge
 			{
 				_loadTemplateForm = new GaugeTemplateForm();
 			}
-            _loadTemplateForm.Text = string.Format(Resources.LoadTemplateDialogText, productName);
+            _loadTemplateForm.Text = string.Format(GaugeDesignStrings.LoadFromTemplateText, productName);
 
 			_loadTemplateForm._type = type;
 			if (_loadTemplateForm.ShowDialog() == DialogResult.OK)
@@ -119,8 +119,8 @@ namespace C1.Shared.Design.C1Gauge
 			//
             
 			Enabler gaugePanel = new Enabler();
-			gaugePanel.SetAnimateGauge(false);
-			gaugePanel.SetDesignMode(false);
+			gaugePanel.UseTransitionEffect = false;
+			gaugePanel.Selectable = false;
 			gaugePanel.Dock = DockStyle.Fill;
 			// Double-clicking the preview acts like OK.
 			gaugePanel.DoubleClick += new EventHandler(OkButton_Click);
@@ -163,7 +163,7 @@ namespace C1.Shared.Design.C1Gauge
 						string category;
 						if (pos < 0)
 						{
-							category = Resources.BuiltInTemplateFolder;
+							category = GaugeDesignStrings.DefaultText;
 						}
 						else
 						{
@@ -246,7 +246,7 @@ namespace C1.Shared.Design.C1Gauge
 					// Radial and linear templates load into a single gauge added for this showing.
 					// Container templates replace the whole panel layout.
 					RadialGauge radialGauge = new RadialGauge();
-					((Enabler)_gaugePanel).GetContainer().AddGauge(radialGauge);
+					((Enabler)_gaugePanel).Gauges.Add(radialGauge);
 					_gaugeToLoadRadial = radialGauge;
 					break;
 
@@ -255,7 +255,7 @@ namespace C1.Shared.Design.C1Gauge
 					lastItemName = _lastLinearTemplateName;
 
 					LinearGauge linearGauge = new LinearGauge();
-					((Enabler)_gaugePanel).GetContainer().AddGauge(linearGauge);
+					((Enabler)_gaugePanel).Gauges.Add(linearGauge);
 					_gaugeToLoadLinear = linearGauge;
 					break;
 			}
@@ -314,9 +314,9 @@ namespace C1.Shared.Design.C1Gauge
 			Enabler gaugePanel = (Enabler)_gaugePanel;
 			// Removes the preview gauges so the next showing starts with an empty panel before
 			// adding its own gauge.
-			gaugePanel.RemoveAllGauges();
-			gaugePanel.SetAnimateGauge(false);
-			gaugePanel.SetDesignMode(false);
+			gaugePanel.Gauges.DisposeAll();
+			gaugePanel.UseTransitionEffect = false;
+			gaugePanel.Selectable = false;
 			_gaugeToLoadRadial = null;
             _gaugeToLoadLinear = null;
 
@@ -391,7 +391,7 @@ namespace C1.Shared.Design.C1Gauge
             resetButton.Enabled = !this._useBuiltInTemplates;
             if ( this._useBuiltInTemplates)
 			{
-				pathLabel.Text = Resources.UseBuiltInTemplate;
+				pathLabel.Text = GaugeDesignStrings.BuiltInGalleryText;
 				switch (_type)
 				{
 					case ElementSide.Middle:
@@ -418,7 +418,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
                     // XML files directly in the chosen folder are grouped under the default folder
                     // label. Each immediate subfolder becomes a theme named after the folder.
-                    AddSubItem(this._path, Resources.BuiltInTemplateFolder);
+                    AddSubItem(this._path, GaugeDesignStrings.DefaultText);
                     string[] subDirs = null;
 					try
 					{
@@ -642,7 +642,7 @@ namespace C1.Shared.Design.C1Gauge
 							{
 								doc.Load(desc.templatePath);
 							}
-        		            gaugePanel.LoadFromXml(doc);
+        		            gaugePanel.Load(doc);
 
 							_result = doc;
 						}
@@ -654,10 +654,10 @@ namespace C1.Shared.Design.C1Gauge
 					// showing the previous template.
 					if (_result == null)
 					{
-						gaugePanel.RemoveAllGauges();
+						gaugePanel.Gauges.DisposeAll();
 					}
-		            gaugePanel.SetAnimateGauge(false);
-					gaugePanel.SetDesignMode(false);
+		            gaugePanel.UseTransitionEffect = false;
+					gaugePanel.Selectable = false;
 
 					break;
 
@@ -678,7 +678,7 @@ namespace C1.Shared.Design.C1Gauge
 							{
 								doc.Load(desc.templatePath);
 							}
-        		            _gaugeToLoadRadial.DeserializeXml(doc);
+        		            _gaugeToLoadRadial.Load(doc);
 
 							_result = doc;
 						}
@@ -689,7 +689,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (_result == null)
 					{
         		        _gaugeToLoadRadial.ResetLayout();
-		                _gaugeToLoadRadial.SetDesignMode(false);
+		                _gaugeToLoadRadial.HitTestable = false;
 		            }
 					break;
 
@@ -710,7 +710,7 @@ namespace C1.Shared.Design.C1Gauge
 							{
 								doc.Load(desc.templatePath);
 							}
-        		            _gaugeToLoadLinear.DeserializeXml(doc);
+        		            _gaugeToLoadLinear.Load(doc);
 
 							_result = doc;
 						}
@@ -721,7 +721,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (_result == null)
 					{
         		        _gaugeToLoadLinear.ResetLayout();
-		                _gaugeToLoadLinear.SetDesignMode(false);
+		                _gaugeToLoadLinear.HitTestable = false;
 		            }
 					break;
             }

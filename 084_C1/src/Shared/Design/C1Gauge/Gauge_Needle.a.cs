@@ -735,11 +735,11 @@ namespace C1.Shared.Design.C1Gauge
 				gauge = this.owner.GetOwner();
 				if (gauge != null)
 				{
-					commonShape = gauge.CustomShapes().FindByName(name);
+					commonShape = gauge.CommonShapes[name];
 				}
 				if (commonShape == null)
 				{
-					commonShape = this.owner.GetBehavior().CommonShapesValue().FindByName(name);
+					commonShape = this.owner.GetBehavior().CommonShapesValue()[name];
 				}
 			}
 			// A named shape is looked up first among the gauge's custom shapes and then among the

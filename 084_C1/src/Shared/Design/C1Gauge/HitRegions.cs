@@ -194,7 +194,7 @@ namespace C1.Shared.Design.C1Gauge
 					IGaugeRenderer renderer = element.GetOwner();
 					if (renderer != null)
 					{
-						container.SetActiveElement(renderer, element, false);
+						container.PostNotification(renderer, element, false);
 					}
 				}
 			}
@@ -212,7 +212,7 @@ namespace C1.Shared.Design.C1Gauge
 					IGaugeRenderer renderer = element.GetOwner();
 					if (object.ReferenceEquals(renderer, gauge))
 					{
-						container.SetActiveElement(renderer, element, false);
+						container.PostNotification(renderer, element, false);
 					}
 				}
 			}

@@ -182,10 +182,10 @@ namespace C1.Shared.Design.C1Gauge
 			// Values are reset before layout, so any list fetched before Update is no longer the
 			// element's list afterwards.
 			ResetValues();
-			double pointerOriginX = Gauge.PointerOriginX;
-			double pointerOriginY = Gauge.PointerOriginY;
-			PlotLayout plot = Gauge.GetContainer().LayoutValue;
-			Gauge.GetLayout().ComputeLayout(plot, this, pointerOriginX, pointerOriginY);
+			double pointerOriginX = Gauge.PointerOriginX();
+			double pointerOriginY = Gauge.PointerOriginY();
+			PlotLayout plot = Gauge.GetContainer().LayoutValue();
+			Gauge.Viewport.ComputeLayout(plot, this, pointerOriginX, pointerOriginY);
 			double left = OriginX;
 			double top = OriginY;
 			double width = this.Width;
@@ -197,7 +197,7 @@ namespace C1.Shared.Design.C1Gauge
 			Thickness = width < height ? width : height;
 			// The radius scales the shorter side, and the box becomes a square of twice that size
 			// centred on the pointer.
-			Thickness *= Gauge.Radius;
+			Thickness *= Gauge.Radius();
 			OriginX = PointerX - Thickness;
 			OriginY = PointerY - Thickness;
 			this.Width = this.Height = Thickness + Thickness;
@@ -205,11 +205,11 @@ namespace C1.Shared.Design.C1Gauge
 			// Arrange clips against the original box saved above, not against the square that was
 			// just computed.
 			Arrange(plot, left, top, width, height);
-			StartAngle = Gauge.StartAngle;
-			SweepAngle = Gauge.SweepAngle;
+			StartAngle = Gauge.StartAngle();
+			SweepAngle = Gauge.SweepAngle();
 			// When reversed, the start moves to the far end and the sweep changes sign, so the
 			// same arc is traced backwards.
-			if (Gauge.IsReversed())
+			if (Gauge.IsReversed)
 			{
 				StartAngle += SweepAngle;
 				SweepAngle = -SweepAngle;
@@ -217,7 +217,7 @@ namespace C1.Shared.Design.C1Gauge
 			// The 270 degree offset is added after the reversal, so the reversal works on the
 			// gauge's own angles.
 			StartAngle += 270d;
-			ValueAngle = Gauge.OffAngle;
+			ValueAngle = Gauge.OffAngle();
 			// A NaN off angle stays NaN and is not offset.
 			if (!double.IsNaN(ValueAngle))
 			{
@@ -262,8 +262,8 @@ namespace C1.Shared.Design.C1Gauge
 				pointerOriginY = Gauge.BaseFactor * 0.5 + Gauge.BaseOrigin;
 				IsVertical = false;
 			}
-			PlotLayout plot = Gauge.GetContainer().LayoutValue;
-			Gauge.GetLayout().ComputeLayout(plot, this, pointerOriginX, pointerOriginY);
+			PlotLayout plot = Gauge.GetContainer().LayoutValue();
+			Gauge.Viewport.ComputeLayout(plot, this, pointerOriginX, pointerOriginY);
 			double left = OriginX;
 			double top = OriginY;
 			double width = this.Width;
@@ -294,7 +294,7 @@ namespace C1.Shared.Design.C1Gauge
 					ValuePosition = width * ValuePosition + left;
 				}
 			}
-			if (Gauge.IsReversed())
+			if (Gauge.IsReversed)
 			{
 				StartY += Extent;
 				Extent = -Extent;

@@ -171,7 +171,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			// The command is read fresh on each call, and a missing container yields null rather
 			// than an exception.
-			get { return m_container == null ? null : (Enabler)m_container.GetCommand(); }
+			get { return m_container == null ? null : (Enabler)m_container.OwnerControl(); }
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeContainer gci = m_container;
 				// Active needs the container's skip flag to be set and the very same object
 				// instance as the active element; an equal but distinct object does not count.
-				return gci != null && gci.SkipFlagValue && object.ReferenceEquals(gci.GetActiveElement(), this.m_o);
+				return gci != null && gci.SkipFlagValue() && object.ReferenceEquals(gci.PreviousHost(), this.m_o);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		public bool IsHovered
 		{
-			get { return this.m_container != null && object.ReferenceEquals(this.m_container.GetHoverElement(), this.m_o); }
+			get { return this.m_container != null && object.ReferenceEquals(this.m_container.CurrentHost(), this.m_o); }
 		}
 	}
 

@@ -523,12 +523,12 @@ namespace C1.Shared.Design.C1Gauge
 
                 if (gauge != null)
                 {
-                    commonShadow = gauge.CommonShadows.FindByName(name);
+                    commonShadow = gauge.CommonShadows[name];
                 }
 
                 if (commonShadow == null)
                 {
-                    commonShadow = owner.GetBehavior().CommonShadowsValue.FindByName(name);
+                    commonShadow = owner.GetBehavior().CommonShadowsValue()[name];
                 }
             }
 
@@ -562,14 +562,14 @@ namespace C1.Shared.Design.C1Gauge
 
             // Offsets are stored relative to thickness. For example, an offset of 1.0 with a
             // thickness of 4 gives 4.
-            computedOffsetX *= ((LayoutBounds)container.LayoutValue).Thickness;
+            computedOffsetX *= ((LayoutBounds)container.LayoutValue()).Thickness;
 
             if (double.IsNaN(computedOffsetY))
             {
                 computedOffsetY = container.GetOwner().OffsetY;
             }
 
-            computedOffsetY *= ((LayoutBounds)container.LayoutValue).Thickness;
+            computedOffsetY *= ((LayoutBounds)container.LayoutValue()).Thickness;
 
             if (computedColor.IsEmpty)
             {

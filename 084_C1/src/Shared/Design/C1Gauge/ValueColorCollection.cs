@@ -32,7 +32,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueColor color = (ValueColor)items[index];
-				if (color.Id() == id)
+				if (color.Id == id)
 				{
 					return color;
 				}
@@ -140,17 +140,17 @@ namespace C1.Shared.Design.C1Gauge
 
 		private void DetachItem(object value)
 		{
-			((ValueColor)value).Owner(null);
+			((ValueColor)value).Owner = null;
 		}
 
 		private void AttachItem(object value)
 		{
 			ValueColor color = (ValueColor)value;
-			if (color.Owner() != null)
+			if (color.Owner != null)
 			{
 				throw new System.ApplicationException("This C1GaugeValueColor has already been added to another collection.");
 			}
-			color.Owner(this.owner);
+			color.Owner = this.owner;
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueColor color = (ValueColor)items[index];
-				if (color.PointerIndex() >= 0 && double.IsNaN(color.Value()))
+				if (color.PointerIndex >= 0 && double.IsNaN(color.Value))
 				{
 					return true;
 				}
@@ -177,15 +177,15 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		int System.Collections.Generic.IComparer<ValueColor>.Compare(ValueColor x, ValueColor y)
 		{
-			if (x.LayoutOffset() < y.LayoutOffset())
+			if (x.LayoutOffset < y.LayoutOffset)
 			{
 				return -1;
 			}
-			if (x.LayoutOffset() > y.LayoutOffset())
+			if (x.LayoutOffset > y.LayoutOffset)
 			{
 				return 1;
 			}
-			return x.RenderOrder() - y.RenderOrder();
+			return x.RenderOrder - y.RenderOrder;
 		}
 
 		/// <summary>
@@ -201,18 +201,18 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueColor color = (ValueColor)items[index];
-				color.RenderOrder(index);
-				if (!double.IsNaN(color.Value()))
+				color.RenderOrder = index;
+				if (!double.IsNaN(color.Value))
 				{
-					color.LayoutOffset(color.Value());
+					color.LayoutOffset = color.Value;
 					this.sortedColors.Add(color);
 				}
 				else
 				{
-					if (color.PointerIndex() >= 0)
+					if (color.PointerIndex >= 0)
 					{
-						color.LayoutOffset(gauge.GetPointerValue(color.PointerIndex(), element.IsDecoratorView()));
-						if (!double.IsNaN(color.LayoutOffset()))
+						color.LayoutOffset = gauge.GetPointerValue(color.PointerIndex, element.IsDecoratorView());
+						if (!double.IsNaN(color.LayoutOffset))
 						{
 							this.sortedColors.Add(color);
 						}

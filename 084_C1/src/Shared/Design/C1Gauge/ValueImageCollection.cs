@@ -33,7 +33,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueImage image = (ValueImage)items[index];
-				if (image.Id() == id)
+				if (image.Id == id)
 				{
 					return image;
 				}
@@ -157,17 +157,17 @@ namespace C1.Shared.Design.C1Gauge
 
 		private void DetachItem(object value)
 		{
-			((ValueImage)value).Owner(null);
+			((ValueImage)value).Owner = null;
 		}
 
 		private void AttachItem(object value)
 		{
 			ValueImage image = (ValueImage)value;
-			if (image.Owner() != null)
+			if (image.Owner != null)
 			{
 				throw new System.ApplicationException("This C1GaugeValueImage has already been added to another collection.");
 			}
-			image.Owner(this.owner);
+			image.Owner = this.owner;
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueImage image = (ValueImage)items[index];
-				if (image.GetBehavior() >= 0 && double.IsNaN(image.Value()))
+				if (image.PointerIndex >= 0 && double.IsNaN(image.Value))
 				{
 					return true;
 				}
@@ -193,15 +193,15 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		int System.Collections.Generic.IComparer<ValueImage>.Compare(ValueImage x, ValueImage y)
 		{
-			if (x.LayoutOffset() < y.LayoutOffset())
+			if (x.LayoutOffset < y.LayoutOffset)
 			{
 				return -1;
 			}
-			if (x.LayoutOffset() > y.LayoutOffset())
+			if (x.LayoutOffset > y.LayoutOffset)
 			{
 				return 1;
 			}
-			return x.RenderOrder() - y.RenderOrder();
+			return x.RenderOrder - y.RenderOrder;
 		}
 
 		/// <summary>
@@ -217,20 +217,20 @@ namespace C1.Shared.Design.C1Gauge
 			for (int index = 0; index < items.Count; index++)
 			{
 				ValueImage image = (ValueImage)items[index];
-				CommonImage2 commonImage = gauge.FindCommonImage(image.Image().GetCommonImageName());
-				image.RenderImage(commonImage != null ? commonImage.GetBehavior() : image.Image());
-				image.RenderOrder(index);
-				if (!double.IsNaN(image.Value()))
+				CommonImage2 commonImage = gauge.FindCommonImage(image.Image.GetCommonImageName());
+				image.RenderImage = commonImage != null ? commonImage.GetBehavior() : image.Image;
+				image.RenderOrder = index;
+				if (!double.IsNaN(image.Value))
 				{
-					image.LayoutOffset(image.Value());
+					image.LayoutOffset = image.Value;
 					this.sortedImages.Add(image);
 				}
 				else
 				{
-					if (image.GetBehavior() >= 0)
+					if (image.PointerIndex >= 0)
 					{
-						image.LayoutOffset(gauge.GetPointerValue(image.GetBehavior(), element.IsDecoratorView()));
-						if (!double.IsNaN(image.LayoutOffset()))
+						image.LayoutOffset = gauge.GetPointerValue(image.PointerIndex, element.IsDecoratorView());
+						if (!double.IsNaN(image.LayoutOffset))
 						{
 							this.sortedImages.Add(image);
 						}

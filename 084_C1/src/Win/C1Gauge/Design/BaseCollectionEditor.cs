@@ -283,10 +283,10 @@ namespace C1.Win.C1Gauge.Design
                                                     this.aboveCVOrderByAlphabetical,
                                                     new ToolStripSeparator(),
                                                     this.aboveCVShowDescription});
-            aboveCVCopy.Text        /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgResetValue_LT;
-            aboveCVOrderByCategory.Text                /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgOrderByCategory_LT;
-            aboveCVOrderByAlphabetical.Text           /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgOrderByAlphabetical_LT;
-            aboveCVShowDescription.Text  /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgShowDescriptionPane_LT;
+            aboveCVCopy.Text        /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.ResetText;
+            aboveCVOrderByCategory.Text                /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.CategorizedText;
+            aboveCVOrderByAlphabetical.Text           /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.AlphabeticText;
+            aboveCVShowDescription.Text  /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.DescriptionText;
 
             // register events
             cs.Opening += new System.ComponentModel.CancelEventHandler(Above_CoreVista_ContextMenuStrip_Opening);
@@ -315,10 +315,10 @@ namespace C1.Win.C1Gauge.Design
                                                           this.underCVOrderByAlphabetical,
                                                           bottomSpacer,
                                                           this.underCVShowDescription});
-            underCVCopy.Text        /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgResetValue_LT;
-            underCVOrderByCategory.Text                /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgOrderByCategory_LT;
-            underCVOrderByAlphabetical.Text           /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgOrderByAlphabetical_LT;
-            underCVShowDescription.Text  /*loc*/ = C1.Shared.Design.C1Gauge.Strings.CCEditorPgShowDescriptionPane_LT;
+            underCVCopy.Text        /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.ResetText;
+            underCVOrderByCategory.Text                /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.CategorizedText;
+            underCVOrderByAlphabetical.Text           /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.AlphabeticText;
+            underCVShowDescription.Text  /*loc*/ = C1.Shared.Design.C1Gauge.GaugeDesignStrings.DescriptionText;
 
             // register events
             cs.Popup += new EventHandler(OnLegContextMenuPopup);

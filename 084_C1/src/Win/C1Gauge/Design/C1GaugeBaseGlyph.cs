@@ -265,13 +265,13 @@ namespace C1.Win.C1Gauge.Design
 					{
 						// finding hot unit
 						if (hotElement is C1GaugeBaseShape)
-							hotUnit = ((C1GaugeBaseShape)hotElement).Owner as C1GaugeBase;
+							hotUnit = ((C1GaugeBaseShape)hotElement).GetOwnerTarget() as C1GaugeBase;
 						else if (hotElement is C1GaugeDecorator)
-							hotUnit = ((C1GaugeDecorator)hotElement).Owner;
+							hotUnit = ((C1GaugeDecorator)hotElement).GetOwnerGauge();
 						else if (hotElement is C1GaugePointer)
-							hotUnit = ((C1GaugePointer)hotElement).Owner;
+							hotUnit = ((C1GaugePointer)hotElement).GetGauge();
 						else if (hotElement is C1GaugeCap)
-							hotUnit = ((C1GaugeCap)hotElement).Owner;
+							hotUnit = ((C1GaugeCap)hotElement).Gauge();
 
 						strStatus = hotElement.ToString();
 						cursor = Cursors.Arrow;

@@ -40,7 +40,7 @@ namespace C1.Win.C1Gauge.Design
                 C1GaugeCap cap = this.Context.Instance as C1GaugeCap;
                 if (cap != null)
                 {
-                    C1GaugeBase gauge = cap.Owner;
+                    C1GaugeBase gauge = cap.Gauge();
                     PropertyDescriptor pd = TypeDescriptor.GetProperties(gauge)["Cap"];
                     IComponentChangeService svc = null;
                     // The change service is used only when the gauge is sited in design mode.

@@ -2,9 +2,9 @@ using System;
 using System.Xml;
 using C1.Win.C1Gauge;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class LinearGauge : GaugeBase 
+	internal class C1LinearGauge : GaugeBase 
 	{
 		private C1GaugeOrientation orientation;
 		private double axisLength = 0.9;
@@ -13,7 +13,7 @@ namespace C1.Shared.Design.C1Gauge
 		private double baseFactor = 0.82;
 		private double offPosition = double.NaN;
 
-		public LinearGauge()
+		public C1LinearGauge()
 		{
 		}
 
@@ -117,7 +117,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return (int)Math.Round(((LinearPointer)BoundGauge).StartY);
+				return (int)Math.Round(((LinearPointer)GetGeometry()).StartY);
 			}
 		}
 
@@ -125,7 +125,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return (int)Math.Round(((LinearPointer)BoundGauge).Extent);
+				return (int)Math.Round(((LinearPointer)GetGeometry()).Extent);
 			}
 		}
 
@@ -133,7 +133,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return (int)Math.Round(((LinearPointer)BoundGauge).StartX);
+				return (int)Math.Round(((LinearPointer)GetGeometry()).StartX);
 			}
 		}
 
@@ -141,7 +141,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return (int)Math.Round(((LinearPointer)BoundGauge).Thickness * 100);
+				return (int)Math.Round(((LinearPointer)GetGeometry()).Thickness * 100);
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (orientation != value)
 				{
 					orientation = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -178,7 +178,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (axisStart != value && !double.IsNaN(value))
 				{
 					axisStart = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -194,7 +194,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (axisLength != value && !double.IsNaN(value))
 				{
 					axisLength = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -212,7 +212,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (offPosition != value)
 				{
 					offPosition = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -228,7 +228,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (baseOrigin != value && !double.IsNaN(value))
 				{
 					baseOrigin = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -244,7 +244,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (baseFactor != value && !double.IsNaN(value))
 				{
 					baseFactor = value;
-					UpdateDesign(true);
+					Invalidate(true);
 				}
 			}
 		}
@@ -264,7 +264,7 @@ namespace C1.Shared.Design.C1Gauge
 			{
 				double min = axisStart;
 				double width = axisLength;
-				if (IsReverse())
+				if (IsReversed)
 				{
 					min += width;
 					width = -width;
@@ -280,7 +280,7 @@ namespace C1.Shared.Design.C1Gauge
 		// convert mouse position to value of 0..1
 		internal override double PointToValue(int PosX, int PosY)
 		{
-			LinearPointer gauge = (LinearPointer)BoundGauge;
+			LinearPointer gauge = (LinearPointer)GetGeometry();
 			double result = 0;
 			if (gauge.Extent != 0)
 			{
@@ -300,7 +300,7 @@ namespace C1.Shared.Design.C1Gauge
 		// returns NaN when out of gauge and off position not within the pointer bounds
 		internal override double PointToValueClamped(int PosX, int PosY, double Angle, bool Render)
 		{
-			LinearPointer gauge = (LinearPointer)BoundGauge;
+			LinearPointer gauge = (LinearPointer)GetGeometry();
 			// The transform is applied with g.TranslateTransform and g.RotateTransform, but the
 			// hit region lives in control coordinates, so the same translate and rotate are
 			// rebuilt in a separate matrix to move the region to where the pointer was drawn.
@@ -360,13 +360,13 @@ namespace C1.Shared.Design.C1Gauge
 		// draw the pointer part
 		internal override void Draw(System.Drawing.Graphics g, GaugePointer P, bool FillOnly)
 		{
-			LinearPointer gauge = (LinearPointer)BoundGauge;
+			LinearPointer gauge = (LinearPointer)GetGeometry();
 			double width = P.GetVisible();
-			double width2 = P.Length2;
+			double width2 = P.Length2();
 			if (double.IsNaN(width2))
 				width2 = width;
-			double offset = P.Offset;
-			double offset2 = P.Offset2;
+			double offset = P.Offset();
+			double offset2 = P.Offset2();
 			if (double.IsNaN(offset2))
 				offset2 = offset;
 			double start;
@@ -375,7 +375,7 @@ namespace C1.Shared.Design.C1Gauge
 			// skipped when that is NaN too.
 			if (!double.IsNaN(P.GetDisplayedValue()))
 			{
-				len = ConvertValue(P.GetDisplayedValue());
+				len = ValueToFraction(P.GetDisplayedValue());
 				start = gauge.Extent * len + gauge.StartY;
 				// Width and offset are interpolated along the scale. Example: width 0.1, width2
 				// 0.3, len 0.5 gives 0.2.
@@ -399,7 +399,7 @@ namespace C1.Shared.Design.C1Gauge
 			double imgWidth;
 			double imgHeight;
 			GaugeImage iMap = P.GetBehavior();
-			CommonImage2 commonImage = GetCommonImage(iMap.GetCommonImageName());
+			CommonImage2 commonImage = FindCommonImage(iMap.GetCommonImageName());
 			if (commonImage != null)
 				iMap = commonImage.GetBehavior();
 			// only use image when is available
@@ -410,9 +410,9 @@ namespace C1.Shared.Design.C1Gauge
 				if (imgWidth == 0 || imgHeight == 0)
 					return;
 			}
-			OwnerControl.ApplyClip(g, this, null, P.Clippings);
+			GetContainer().ApplyClipping(g, this, null, P.Clippings());
 
-			double angle = P.ShapeAngle;
+			double angle = P.ShapeAngle();
 			// The pointer shape is rotated to point across the scale; the base angle depends on
 			// orientation and direction.
 			if (gauge.IsVertical)
@@ -428,7 +428,7 @@ namespace C1.Shared.Design.C1Gauge
 				angle += 180;
 			angle = GaugeHelper.NormalizeAngle(angle);
 
-			double shift = P.OrthogonalOffset * gauge.Length;
+			double shift = P.OrthogonalOffset() * gauge.Length;
 			// The orthogonal offset is a fraction of gauge length and flips sign on reversed
 			// gauges.
 			if (gauge.IsReversed)
@@ -443,8 +443,8 @@ namespace C1.Shared.Design.C1Gauge
 			// region.
 			if (FillOnly)
 			{
-				theX = P.Shadow.OffsetX;
-				theY = P.Shadow.OffsetY;
+				theX = P.Shadow().ComputedOffsetX;
+				theY = P.Shadow().ComputedOffsetY;
 			}
 			if (gauge.IsVertical)
 			{
@@ -478,14 +478,14 @@ namespace C1.Shared.Design.C1Gauge
 				}
 				else
 				{
-					shapeInfo.Width = P.Width * gauge.Length;
+					shapeInfo.Width = P.Width() * gauge.Length;
 				}
 				shapeInfo.Height = width;
 				// Shapes with no positive area are skipped and get no hit region.
 				if (shapeInfo.Width > 0 && shapeInfo.Height > 0)
 				{
 					shapeInfo.X = -shapeInfo.Width * 0.5;
-					switch (P.Alignment)
+					switch (P.Alignment())
 					{
 						case C1GaugeAlignment.Out:
 							shapeInfo.Y = -width;
@@ -499,7 +499,7 @@ namespace C1.Shared.Design.C1Gauge
 					}
 					if (FillOnly)
 					{
-						GaugeHelper.DrawWithOpacity(g, iMap, shapeInfo, P.Shadow.Opacity);
+						GaugeHelper.DrawWithOpacity(g, iMap, shapeInfo, P.Shadow().ComputedOpacity);
 					}
 					else
 					{
@@ -521,7 +521,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			else
 			{
-				switch (P.Alignment)
+				switch (P.Alignment())
 				{
 					case C1GaugeAlignment.Out:
 						offset = 0;
@@ -533,23 +533,23 @@ namespace C1.Shared.Design.C1Gauge
 						offset = -width;
 						break;
 				}
-				System.Drawing.Drawing2D.GraphicsPath path = P.CustomShape.GetPath(shapeInfo, offset, width, gauge.Length);
+				System.Drawing.Drawing2D.GraphicsPath path = P.CustomShape().BuildPath(shapeInfo, offset, width, gauge.Length);
 
 				if (FillOnly)
 				{
-					System.Drawing.Brush br = new System.Drawing.SolidBrush(P.Shadow.Color);
+					System.Drawing.Brush br = new System.Drawing.SolidBrush(P.Shadow().ComputedColor);
 					g.FillPath(br, path);
 					br.Dispose();
 				}
 				else
 				{
-					System.Drawing.Brush brush = P.Filling.GetBrush(shapeInfo);
+					System.Drawing.Brush brush = P.Filling().CreateBrush(shapeInfo);
 					if (brush != null)
 					{
 						g.FillPath(brush, path);
 						brush.Dispose();
 					}
-					System.Drawing.Pen pen = P.Border.GetPen(gauge.Length);
+					System.Drawing.Pen pen = P.Border().CreatePen(gauge.Length);
 					if (pen != null)
 					{
 						g.DrawPath(pen, path);
@@ -575,9 +575,9 @@ namespace C1.Shared.Design.C1Gauge
 				// The hit region is limited to the clipped area, so clicks outside the visible
 				// clip never select the pointer.
 				imgMapClip.Intersect(g.Clip);
-				OwnerControl.HitRegions.Add(imgMapClip);
+				GetContainer().BitmapCacheValue().Add(imgMapClip);
 			}
-			OwnerControl.RestoreClip(g);
+			GetContainer().RestoreClipping(g);
 		}
 	}
 }

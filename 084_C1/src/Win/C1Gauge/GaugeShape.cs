@@ -5,12 +5,12 @@ using System.ComponentModel.Design;
 using System.Xml;
 using C1.Win.C1Gauge;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	/// <summary>
 	/// Base class of the shapes shown on a gauge.
 	/// </summary>
-	internal abstract class GaugeShape : ICloneable, IDisposable, IGaugeHost, IGaugeElement
+	internal abstract class C1GaugeBaseShape : ICloneable, IDisposable, IGaugeHost, IGaugeElement
 	{
 		private IGaugeRenderer m_owner;
 		private ElementLayout m_viewport;
@@ -43,7 +43,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// <summary>
 		/// Constructs an instance of GaugeShape object.
 		/// </summary>
-		public GaugeShape()
+		public C1GaugeBaseShape()
 		{
 			m_viewport = new ElementLayout(this);
 			m_clippings = new ClippingCollection(this);
@@ -166,7 +166,7 @@ namespace C1.Shared.Design.C1Gauge
 			// GaugeContainer always does, while a GaugeBase does so only if its hit test is
 			// enabled. With no owner, this returns false.
 			return m_hitTestable && (m_owner is GaugeContainer ||
-				m_owner is GaugeBase && ((GaugeBase)m_owner).IsHitTestEnabled());
+				m_owner is GaugeBase && ((GaugeBase)m_owner).HitTestable);
 		}
 
 		IGaugeRenderer IGaugeHost.GetOwner()
@@ -194,7 +194,7 @@ namespace C1.Shared.Design.C1Gauge
 		public object GetOwnerTarget()
 		{
 			if (m_owner is GaugeContainer)
-				return ((GaugeContainer)m_owner).GetControl();
+				return ((GaugeContainer)m_owner).OwnerControl();
 			return m_owner;
 		}
 
@@ -219,12 +219,12 @@ namespace C1.Shared.Design.C1Gauge
 					// The container is told about the change only when the owner is not a
 					// GaugeBase or is an interactive one, and only when the container's control is
 					// enabled.
-					if (gauge == null || gauge.IsInteractive())
+					if (gauge == null || gauge.HitTestable)
 					{
 						GaugeContainer container = ((IGaugeElement)m_owner).GetBehavior();
-						Enabler enabler = container != null ? (Enabler)container.GetControl() : null;
+						Enabler enabler = container != null ? (Enabler)container.OwnerControl() : null;
 						if (enabler != null && enabler.Enabled)
-							container.UpdateHitTestable(m_owner, this, false);
+							container.PostNotification(m_owner, this, false);
 					}
 				}
 			}
@@ -335,18 +335,18 @@ namespace C1.Shared.Design.C1Gauge
 			if (m_owner is GaugeBase)
 			{
 				GaugeBase gauge = (GaugeBase)m_owner;
-				ownerName = gauge.GetName();
+				ownerName = gauge.Name;
 				// An index is looked up only when the owner has a name. The shape is searched in
 				// FaceShapes first and then in CoverShapes; if it is in neither, the index stays
 				// -1 and no location is shown.
 				if (ownerName.Length > 0)
 				{
-					index = gauge.GetFaceShapes().IndexOf(this);
+					index = gauge.FaceShapes.IndexOfShape(this);
 					if (index >= 0)
 						collectionName = ".FaceShapes";
 					else
 					{
-						index = gauge.GetCoverShapes().IndexOf(this);
+						index = gauge.CoverShapes.IndexOfShape(this);
 						collectionName = ".CoverShapes";
 					}
 				}
@@ -354,17 +354,17 @@ namespace C1.Shared.Design.C1Gauge
 			else if (m_owner is GaugeContainer)
 			{
 				GaugeContainer container = (GaugeContainer)m_owner;
-				IComponent component = container.GetControl() as IComponent;
+				IComponent component = container.OwnerControl() as IComponent;
 				if (component != null && component.Site != null)
 					ownerName = component.Site.Name;
 				if (ownerName.Length > 0)
 				{
-					index = container.FaceShapesValue().IndexOf(this);
+					index = container.FaceShapesValue().IndexOfShape(this);
 					if (index >= 0)
 						collectionName = ".FaceShapes";
 					else
 					{
-						index = container.CoverShapesValue().IndexOf(this);
+						index = container.CoverShapesValue().IndexOfShape(this);
 						collectionName = ".CoverShapes";
 					}
 				}
@@ -408,12 +408,12 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal void RenderWithOwner(Graphics g)
 		{
-			((IGaugeElement)m_owner).GetBehavior().RenderShape(g, m_owner, this as FillableShape, m_clippings);
+			((IGaugeElement)m_owner).GetBehavior().ApplyClipping(g, m_owner, this as FillableShape, m_clippings);
 		}
 
 		internal void PaintOwner(Graphics g)
 		{
-			((IGaugeElement)m_owner).GetBehavior().Repaint(g);
+			((IGaugeElement)m_owner).GetBehavior().RestoreClipping(g);
 		}
 
 		internal void ApplyEffects(HitRegion region)

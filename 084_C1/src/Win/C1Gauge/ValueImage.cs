@@ -4,13 +4,13 @@ using System.Drawing;
 using System.Drawing.Design;
 using C1.Util.Localization;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// Image tied to a pointer value or a pointer index. Acts as the IGaugeElement owner of its own
     /// GaugeImage, so changes to the image flow up through SetActive and then Invalidate.
     /// </summary>
-    internal class ValueImage : ICloneable, IDisposable, IGaugeElement
+    internal class C1GaugeValueImage : ICloneable, IDisposable, IGaugeElement
     {
         #region ** fields
 
@@ -27,7 +27,7 @@ namespace C1.Shared.Design.C1Gauge
 
         #region ** ctor
 
-        public ValueImage()
+        public C1GaugeValueImage()
         {
             id = GaugeHelper.NextId();
             // The image is created once, and the Image setter copies into it, so the GaugeImage

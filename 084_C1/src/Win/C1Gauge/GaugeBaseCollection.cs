@@ -1,14 +1,14 @@
 using System.Collections;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// Holds the gauges of one container; a gauge may belong to only one container, and every
     /// change invalidates the container.
     /// </summary>
-    internal sealed class GaugeBaseCollection : CollectionBase
+    internal sealed class GaugeCollection : CollectionBase
     {
-        internal GaugeBaseCollection(GaugeContainer owner)
+        internal GaugeCollection(GaugeContainer owner)
         {
             _Owner = owner;
         }
@@ -77,7 +77,7 @@ namespace C1.Shared.Design.C1Gauge
                 for (int i = 0; i < list.Count; i++)
                 {
                     GaugeBase item = (GaugeBase)list[i];
-                    if (string.Equals(key, item.Key))
+                    if (string.Equals(key, item.Name))
                     {
                         return true;
                     }
@@ -97,7 +97,7 @@ namespace C1.Shared.Design.C1Gauge
                 for (int i = 0; i < list.Count; i++)
                 {
                     GaugeBase item = (GaugeBase)list[i];
-                    if (string.Equals(key, item.Key))
+                    if (string.Equals(key, item.Name))
                     {
                         return i;
                     }
@@ -225,7 +225,7 @@ namespace C1.Shared.Design.C1Gauge
             GaugeBase item = (GaugeBase)value;
             // Checks the owner container, so a gauge that is already placed anywhere throws, even
             // in this same collection.
-            if (item.GetOwnerContainer() != null)
+            if (item.GetContainer() != null)
             {
                 throw new System.ApplicationException("The Gauge has already been added to some container.");
             }
@@ -236,7 +236,7 @@ namespace C1.Shared.Design.C1Gauge
                 System.ComponentModel.IContainer cont = _Owner.ContainerAccessor();
                 if (cont != null)
                 {
-                    cont.Add(item, GaugeHelper.CreateUniqueName(cont, item.GetTypeAsString()));
+                    cont.Add(item, GaugeHelper.CreateUniqueName(cont, item.GetOwner()));
                 }
             }
         }

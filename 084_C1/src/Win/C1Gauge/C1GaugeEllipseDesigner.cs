@@ -1,4 +1,4 @@
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	#region using
 
@@ -118,7 +118,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected void ResetBorder()
 		{
-			this.border.CommonBorderName = string.Empty;
+			this.border.CommonBorderName(string.Empty);
 		}
 
 		public GaugeBrush Filling
@@ -174,7 +174,7 @@ namespace C1.Shared.Design.C1Gauge
 		}
 	}
 
-    internal class EllipseShape : FillableShape
+    internal class C1GaugeEllipse : FillableShape
     {
         private double rotateAngle;
         /// <summary>
@@ -184,7 +184,7 @@ namespace C1.Shared.Design.C1Gauge
         private double width = -1.0;
         private double height = -1.0;
 
-        public EllipseShape()
+        public C1GaugeEllipse()
         {
         }
 

@@ -1,4 +1,4 @@
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     using System;
     using System.ComponentModel.Design;
@@ -8,7 +8,7 @@ namespace C1.Shared.Design.C1Gauge
 
     using C1.Win.C1Gauge;
 
-    internal class RadialGauge : GaugeBase
+    internal class C1RadialGauge : GaugeBase
     {
         private Cap basePointer;
 
@@ -24,7 +24,7 @@ namespace C1.Shared.Design.C1Gauge
 
         private double offAngle = double.NaN;
 
-        public RadialGauge()
+        public C1RadialGauge()
         {
             this.basePointer = new Cap(this);
         }
@@ -166,19 +166,19 @@ namespace C1.Shared.Design.C1Gauge
         {
             // Thickness is a scale factor, and it is shown here as a whole percent. For example,
             // 1.25 becomes 125.
-            return (int)Math.Round(((RadialPointer)this.PointerOriginXY).Thickness * 100d);
+            return (int)Math.Round(((RadialPointer)this.GetGeometry()).Thickness * 100d);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public int CenterX()
         {
-            return (int)Math.Round(((RadialPointer)this.PointerOriginXY).PointerX);
+            return (int)Math.Round(((RadialPointer)this.GetGeometry()).PointerX);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
         public int CenterY()
         {
-            return (int)Math.Round(((RadialPointer)this.PointerOriginXY).PointerY);
+            return (int)Math.Round(((RadialPointer)this.GetGeometry()).PointerY);
         }
 
         [System.Runtime.CompilerServices.SpecialName]
@@ -195,7 +195,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.radius != value && value >= 0)
             {
                 this.radius = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -213,7 +213,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.pointerOriginX != value && !double.IsNaN(value))
             {
                 this.pointerOriginX = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -229,7 +229,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.pointerOriginY != value && !double.IsNaN(value))
             {
                 this.pointerOriginY = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -256,7 +256,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.startAngle != value && !double.IsNaN(value))
             {
                 this.startAngle = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -272,7 +272,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.sweepAngle != value && !double.IsNaN(value))
             {
                 this.sweepAngle = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -290,7 +290,7 @@ namespace C1.Shared.Design.C1Gauge
             if (this.offAngle != value)
             {
                 this.offAngle = value;
-                this.Modify(true);
+                this.Invalidate(true);
             }
         }
 
@@ -313,7 +313,7 @@ namespace C1.Shared.Design.C1Gauge
                 // Reversing moves the start to the other end and flips the sweep's sign. Example:
                 // start -140 and sweep 280 become start 140 and sweep -280, so the far end is
                 // -140.
-                if (this.Reversed())
+                if (this.IsReversed)
                 {
                     beginOff += sweep;
                     sweep = -sweep;
@@ -339,7 +339,7 @@ namespace C1.Shared.Design.C1Gauge
         /// </summary>
         internal override double PointToValue(int xP, int yP)
         {
-            RadialPointer pointerOriginXY = (RadialPointer)this.PointerOriginXY;
+            RadialPointer pointerOriginXY = (RadialPointer)this.GetGeometry();
             double sweep = pointerOriginXY.SweepAngle;
             double valPP = 0;
 
@@ -416,7 +416,7 @@ namespace C1.Shared.Design.C1Gauge
         /// </summary>
         internal override double PointToValueClamped(int xP, int yP, double valPP, bool constrainedAngle)
         {
-            RadialPointer pointerOriginXY = (RadialPointer)this.PointerOriginXY;
+            RadialPointer pointerOriginXY = (RadialPointer)this.GetGeometry();
             double xCoord = xP - pointerOriginXY.PointerX;
             double yCoord = yP - pointerOriginXY.PointerY;
             if (Math.Abs(xCoord) < GaugeDefaults.Epsilon && Math.Abs(yCoord) < GaugeDefaults.Epsilon)
@@ -532,7 +532,7 @@ namespace C1.Shared.Design.C1Gauge
         /// </summary>
         internal override void Draw(Graphics g, GaugePointer pointer, bool previewEffect)
         {
-            RadialPointer pointerOriginXY = (RadialPointer)this.PointerOriginXY;
+            RadialPointer pointerOriginXY = (RadialPointer)this.GetGeometry();
             double length = pointer.GetVisible();
             double length2 = pointer.Length2();
             // A NaN Length2 or Offset2 means "same as the first value", so the interpolation below
@@ -554,7 +554,7 @@ namespace C1.Shared.Design.C1Gauge
 
             if (!double.IsNaN(pointer.GetDisplayedValue()))
             {
-                valIP = this.ConvertValFrom(pointer.GetDisplayedValue());
+                valIP = this.ValueToFraction(pointer.GetDisplayedValue());
 
                 angle = pointerOriginXY.SweepAngle * valIP + pointerOriginXY.StartAngle;
                 // Linear blend between the two values. Example: length 0.5, length2 1.0 and
@@ -600,7 +600,7 @@ namespace C1.Shared.Design.C1Gauge
                 }
             }
 
-            this.AreaG.SetBlurContextAndColors(g, this, null, pointer.Clippings());
+            this.GetContainer().ApplyClipping(g, this, null, pointer.Clippings());
 
             double pointeAngle = GaugeHelper.NormalizeAngle(pointer.ShapeAngle());
             // Adding 90 degrees turns the shape, which is laid out along its own axis, so that it
@@ -625,8 +625,8 @@ namespace C1.Shared.Design.C1Gauge
             double shadowY = 0;
             if (previewEffect)
             {
-                shadowX = pointer.Shadow().ComputedOffsetX();
-                shadowY = pointer.Shadow().ComputedOffsetY();
+                shadowX = pointer.Shadow().ComputedOffsetX;
+                shadowY = pointer.Shadow().ComputedOffsetY;
             }
 
             HitRegion hitRegion = null;
@@ -686,7 +686,7 @@ namespace C1.Shared.Design.C1Gauge
 
                     if (previewEffect)
                     {
-                        GaugeHelper.DrawWithOpacity(g, pointerImg, brushBound, pointer.Shadow().ComputedOpacity());
+                        GaugeHelper.DrawWithOpacity(g, pointerImg, brushBound, pointer.Shadow().ComputedOpacity);
                     }
                     else
                     {
@@ -739,14 +739,14 @@ namespace C1.Shared.Design.C1Gauge
                         break;
                 }
 
-                GraphicsPath graph = pointer.CustomShape().GetPath(brushBound, offset, length, pointerOriginXY.Thickness);
+                GraphicsPath graph = pointer.CustomShape().BuildPath(brushBound, offset, length, pointerOriginXY.Thickness);
 
                 g.TranslateTransform((float)tx, (float)ty);
                 g.RotateTransform((float)pAngle);
 
                 if (previewEffect)
                 {
-                    SolidBrush brush = new SolidBrush(pointer.Shadow().ComputedColor());
+                    SolidBrush brush = new SolidBrush(pointer.Shadow().ComputedColor);
                     g.FillPath(brush, graph);
                     brush.Dispose();
                 }
@@ -788,10 +788,10 @@ namespace C1.Shared.Design.C1Gauge
                 // Hit regions are clipped to the current clip, so parts that were never drawn
                 // cannot be hit.
                 hitRegion.Intersect(g.Clip);
-                this.AreaG.BitmapCacheValue().Add(hitRegion);
+                this.GetContainer().BitmapCacheValue().Add(hitRegion);
             }
 
-            this.AreaG.SetBlurEllipsePath(g);
+            this.GetContainer().RestoreClipping(g);
         }
 
         /// <summary>
@@ -802,7 +802,7 @@ namespace C1.Shared.Design.C1Gauge
         internal void DrawCap(Graphics g, bool previewEffect)
         {
             Cap ce = this.GetCap();
-            RadialPointer pointerOriginXY = (RadialPointer)this.PointerOriginXY;
+            RadialPointer pointerOriginXY = (RadialPointer)this.GetGeometry();
             double imageWidth;
             double imageHeight;
             GaugeImage capImg = ce.IsVisible();
@@ -821,7 +821,7 @@ namespace C1.Shared.Design.C1Gauge
                 }
             }
 
-            this.AreaG.SetBlurContextAndColors(g, this, null, ce.Clippings());
+            this.GetContainer().ApplyClipping(g, this, null, ce.Clippings());
 
             HitRegion hitRegion = null;
             double width = ce.Radius() * pointerOriginXY.Thickness * 2;
@@ -856,8 +856,8 @@ namespace C1.Shared.Design.C1Gauge
                     {
                         // The shadow is shifted with a transform that is reset straight after, so
                         // the main cap pass is drawn unshifted.
-                        g.TranslateTransform((float)ce.Shadow().ComputedOffsetX(), (float)ce.Shadow().ComputedOffsetY());
-                        GaugeHelper.DrawWithOpacity(g, capImg, brushBounds, ce.Shadow().ComputedOpacity());
+                        g.TranslateTransform((float)ce.Shadow().ComputedOffsetX, (float)ce.Shadow().ComputedOffsetY);
+                        GaugeHelper.DrawWithOpacity(g, capImg, brushBounds, ce.Shadow().ComputedOpacity);
                         g.ResetTransform();
                     }
                     else
@@ -874,10 +874,10 @@ namespace C1.Shared.Design.C1Gauge
                 DoubleRectangle r = new DoubleRectangle(pointerOriginXY.PointerX - (width * 0.5), pointerOriginXY.PointerY - (width * 0.5), width, width);
                 if (previewEffect)
                 {
-                    r.X += ce.Shadow().ComputedOffsetX();
-                    r.Y += ce.Shadow().ComputedOffsetY();
+                    r.X += ce.Shadow().ComputedOffsetX;
+                    r.Y += ce.Shadow().ComputedOffsetY;
 
-                    SolidBrush brush = new SolidBrush(ce.Shadow().ComputedColor());
+                    SolidBrush brush = new SolidBrush(ce.Shadow().ComputedColor);
                     g.FillEllipse(brush, r.ToRectangleF());
                     brush.Dispose();
                 }
@@ -912,10 +912,10 @@ namespace C1.Shared.Design.C1Gauge
             if (hitRegion != null)
             {
                 hitRegion.Intersect(g.Clip);
-                this.AreaG.BitmapCacheValue().Add(hitRegion);
+                this.GetContainer().BitmapCacheValue().Add(hitRegion);
             }
 
-            this.AreaG.SetBlurEllipsePath(g);
+            this.GetContainer().RestoreClipping(g);
         }
     }
 }

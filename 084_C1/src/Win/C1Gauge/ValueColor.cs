@@ -3,13 +3,13 @@ using System.Xml;
 using System.Drawing;
 using System.Drawing.Design;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// Color tied to either a pointer value or a marker pointer index. A NaN value and an index of
     /// -1 mean "not bound". An empty color means "use the container's color".
     /// </summary>
-    internal class ValueColor : ICloneable
+    internal class C1GaugeValueColor : ICloneable
     {
         #region ** fields
 
@@ -26,12 +26,12 @@ namespace C1.Shared.Design.C1Gauge
 
         #region ** ctor
 
-        public ValueColor()
+        public C1GaugeValueColor()
             : this(double.NaN, - 1, Color.Empty, 1.0)
         {
         }
 
-        public ValueColor(double value, Color color, double opacity)
+        public C1GaugeValueColor(double value, Color color, double opacity)
             : this(value, -1, color, opacity)
         {
         }
@@ -40,7 +40,7 @@ namespace C1.Shared.Design.C1Gauge
         /// Every new item gets a new id from GaugeHelper.NextId. Use the constructor below to keep
         /// an existing id.
         /// </summary>
-        public ValueColor(double value, int pointerIndex, Color color, double opacity)
+        public C1GaugeValueColor(double value, int pointerIndex, Color color, double opacity)
         {
             id = GaugeHelper.NextId();
 
@@ -51,7 +51,7 @@ namespace C1.Shared.Design.C1Gauge
             this.opacity = opacity;
         }
 
-        public ValueColor(double value, int pointerIndex, Color color, double opacity, long id)
+        public C1GaugeValueColor(double value, int pointerIndex, Color color, double opacity, long id)
         {
             this.id = id;
 
@@ -354,7 +354,7 @@ namespace C1.Shared.Design.C1Gauge
                 Color result = color;
                 if (result.IsEmpty)
                 {
-                    result = owner.GetBehavior().ForeColorValue;
+                    result = owner.GetBehavior().ForeColorValue();
                 }
 
                 if (opacity < 1.0)
@@ -374,7 +374,7 @@ namespace C1.Shared.Design.C1Gauge
                 Color result = color;
                 if (result.IsEmpty)
                 {
-                    result = owner.GetBehavior().BackColorValue;
+                    result = owner.GetBehavior().BackColorValue();
                 }
 
                 if (opacity < 1.0)

@@ -1,13 +1,13 @@
 using System;
 using System.Xml;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	/// <summary>
 	/// Holds the geometry of a needle-like shape; every setter ignores out-of-range input, so
 	/// loading bad XML keeps the previous value instead of throwing.
 	/// </summary>
-	internal class CommonShape2:GaugeElement3
+	internal class CommonShape:GaugeElement3
 	{
 		/// <summary>
 		/// The "end swell" accessors read and write the long pointer fields, and the "start swell"
@@ -35,7 +35,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			// Name is read as an attribute here, but WriteXml always opens a "commonShape"
 			// element; the caller must pass the node for that element.
-			Name = XmlAttributeHelper.ReadStringAttribute(node,"name",String.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node,"name",String.Empty));
 			SetScaleStartRadius(XmlAttributeHelper.ReadBoolAttribute(node,"scaleStartRadius",true));
 			SetScaleEndRadius(XmlAttributeHelper.ReadBoolAttribute(node,"scaleEndRadius",true));
 			// Angles go through the setters, so a stored value of -90, 90 or beyond leaves the
@@ -63,7 +63,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement ("commonShape");
-			XmlAttributeHelper.WriteStringAttribute( writer, "name", Name, String.Empty);
+			XmlAttributeHelper.WriteStringAttribute( writer, "name", Name(), String.Empty);
 			XmlAttributeHelper.WriteBoolAttribute( writer, "scaleStartRadius", GetScaleStartRadius(), true);
 			XmlAttributeHelper.WriteBoolAttribute( writer, "scaleEndRadius", GetScaleEndRadius(), true);
 			XmlAttributeHelper.WriteDoubleAttribute( writer, "startAngle", GetStartAngle(), 0f);

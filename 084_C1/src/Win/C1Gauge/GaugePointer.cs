@@ -4,9 +4,9 @@ using System.Drawing;
 using System.Xml;
 using C1.Util.Localization;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class GaugePointer : ICloneable, IDisposable, ICustomTypeDescriptor, IGaugeHost, IGaugeFlags, IGaugeItem, IGaugeDrawable
+	internal class C1GaugePointer : ICloneable, IDisposable, ICustomTypeDescriptor, IGaugeHost, IGaugeFlags, IGaugeItem, IGaugeDrawable
 	{
 		private GaugeBase gauge;
 		private long id;
@@ -29,7 +29,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		#region ctors
 
-		public GaugePointer()
+		public C1GaugePointer()
 		{
 			id = GaugeHelper.NextId();
 			border = new BorderSettings(this);
@@ -43,7 +43,7 @@ namespace C1.Shared.Design.C1Gauge
 			ResetLayout();
 		}
 
-		internal GaugePointer(GaugeBase parent)
+		internal C1GaugePointer(GaugeBase parent)
 			: this()
 		{
 			gauge = parent;
@@ -464,7 +464,7 @@ namespace C1.Shared.Design.C1Gauge
 		bool IGaugeHost.IsLocked()
 		{
 			// Locking only holds for a pointer that can be hit-tested and belongs to a gauge.
-			return hitTestable && gauge != null && gauge.aw();
+			return hitTestable && gauge != null && gauge.HitTestable;
 		}
 
 		IGaugeRenderer IGaugeHost.GetOwner()
@@ -545,7 +545,7 @@ namespace C1.Shared.Design.C1Gauge
 		void IGaugeDrawable.Draw(Graphics graphics, bool drawShadow)
 		{
 			// The shadow pass is skipped when the shadow is fully transparent.
-			if (!drawShadow || (shadow.ComputedOpacity() > 0))
+			if (!drawShadow || (shadow.ComputedOpacity > 0))
 				gauge.Draw(graphics, this, drawShadow);
 		}
 
@@ -567,7 +567,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			// Attached means this is the gauge's main pointer. Those pointers leave the id and
 			// name out of their XML and hide Name in the designer.
-			return gauge != null && ReferenceEquals(gauge.bh(), this);
+			return gauge != null && ReferenceEquals(gauge.Pointer, this);
 		}
 
 		public bool IsHitTestable()
@@ -584,13 +584,13 @@ namespace C1.Shared.Design.C1Gauge
 			if (hitTestable != value)
 			{
 				hitTestable = value;
-				if (gauge != null && gauge.ai())
+				if (gauge != null && gauge.HitTestable)
 				{
-					GaugeContainer graph = gauge.ap();
-					Enabler model = graph != null ? (Enabler) graph.a() : null;
+					GaugeContainer graph = gauge.GetContainer();
+					Enabler model = graph != null ? (Enabler) graph.OwnerControl() : null;
 					if (model != null && model.Enabled)
 					{
-						graph.a(gauge, this, false);
+						graph.PostNotification(gauge, this, false);
 					}
 				}
 			}
@@ -656,8 +656,8 @@ namespace C1.Shared.Design.C1Gauge
 				// set on the current thread.
 				try
 				{
-					if (parent.ap() != null)
-						host = parent.ap().a() as ISynchronizeInvoke;
+					if (parent.GetContainer() != null)
+						host = parent.GetContainer().OwnerControl() as ISynchronizeInvoke;
 				}
 				catch
 				{
@@ -680,16 +680,16 @@ namespace C1.Shared.Design.C1Gauge
 			// Nothing changes while parent.ab() holds, and nothing changes when the value is the
 			// same. Because Equals is used, NaN counts as equal to NaN, so a repeated NaN is
 			// ignored.
-			if (parent != null && !parent.ab() && !currentValue.Equals(newValue))
+			if (parent != null && !parent.IsDisposed && !currentValue.Equals(newValue))
 			{
 				currentValue = newValue;
 				// Animation is skipped, so the pointer jumps, unless painting is enabled or there
 				// is no container.
-				UpdateAnimation(parent.ap() == null || parent.ap().PaintEnabledValue());
-				parent.m(false);
-				parent.NotifyEnter(this);
+				UpdateAnimation(parent.GetContainer() == null || parent.GetContainer().PaintEnabledValue());
+				parent.Invalidate(false);
+				parent.OnPointerValueChanged(this);
 				if (IsAttached())
-					parent.bx();
+					parent.OnValueChanged();
 			}
 		}
 
@@ -706,7 +706,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (gauge != null)
 				{
 					UpdateAnimation(true);
-					gauge.m(false);
+					gauge.Invalidate(false);
 				}
 			}
 		}
@@ -724,7 +724,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (gauge != null)
 				{
 					UpdateAnimation(true);
-					gauge.m(false);
+					gauge.Invalidate(false);
 				}
 			}
 		}
@@ -1113,7 +1113,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected void ResetShadow()
 		{
-			shadow.ShadowName(string.Empty);
+			shadow.ShadowName = string.Empty;
 		}
 
 		public bool Visible()
@@ -1128,7 +1128,7 @@ namespace C1.Shared.Design.C1Gauge
 				visible = value;
 				if (gauge != null)
 				{
-					gauge.m(false);
+					gauge.Invalidate(false);
 				}
 			}
 		}
@@ -1166,7 +1166,7 @@ namespace C1.Shared.Design.C1Gauge
 					// The current value is put on the gauge's normalised scale so the clamping can
 					// compare positions. A NaN value is passed on unchanged.
 					if (!double.IsNaN(vFrom))
-						vFrom = parent.l(valueFactor * vFrom + valueOffset);
+						vFrom = parent.ValueToFraction(valueFactor * vFrom + valueOffset);
 					bool clipPositive = false;
 					// Radial only: works out where the inner end of the pointer lies. With Center
 					// alignment, half the length sits inward of the offset; with In alignment, all
@@ -1198,7 +1198,7 @@ namespace C1.Shared.Design.C1Gauge
 				}
 			}
 			if (!double.IsNaN(val))
-				val = (parent.m(val) - valueOffset) / valueFactor;
+				val = (parent.FractionToValue(val) - valueOffset) / valueFactor;
 			return val;
 		}
 
@@ -1231,10 +1231,10 @@ namespace C1.Shared.Design.C1Gauge
 
 			if (stepDivisor > 0 && !double.IsNaN(stepBase) && valueFactor != 0)
 			{
-				double minValue = parent.GetMinimum(), maxValue = parent.GetMaximum();
+				double minValue = parent.Minimum, maxValue = parent.Maximum;
 				// On a linear scale it snaps in raw-value units and clamps to the gauge range
 				// turned into raw units. A negative factor reverses that range, hence the swap.
-				if (!parent.ag())
+				if (!parent.IsLogarithmic)
 				{
 					val = RoundToStep(val, stepDivisor, stepBase);
 
@@ -1257,7 +1257,7 @@ namespace C1.Shared.Design.C1Gauge
 					val = val * valueFactor + valueOffset;
 					if (val <= 0) val = -1e33;
 
-					double logBase = Math.Log(parent.s());
+					double logBase = Math.Log(parent.LogarithmicBase);
 					val = Math.Log(val) / logBase;
 					val = RoundToStep(val, stepDivisor, stepBase);
 					val = Math.Exp(val * logBase);
@@ -1306,8 +1306,8 @@ namespace C1.Shared.Design.C1Gauge
 			if (stepCount != 0 &&
 				stepDivisor > 0 && !double.IsNaN(stepBase) && valueFactor != 0)
 			{
-				double minValue = parent.GetMinimum(), maxValue = parent.GetMaximum();
-				if (!parent.ag())
+				double minValue = parent.Minimum, maxValue = parent.Maximum;
+				if (!parent.IsLogarithmic)
 				{
 					val = AdjustStep(val, stepCount, stepDivisor, stepBase);
 
@@ -1330,7 +1330,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (val <= 0)
 						val = -1e33;
 
-					double logBase = Math.Log(parent.s());
+					double logBase = Math.Log(parent.LogarithmicBase);
 					val = Math.Log(val) / logBase;
 					val = AdjustStep(val, stepCount, stepDivisor, stepBase);
 					val = Math.Exp(val * logBase);
@@ -1357,7 +1357,7 @@ namespace C1.Shared.Design.C1Gauge
 			string tn = GetType().ToString();
 			tn = tn.Substring(tn.LastIndexOf('.') + 1);
 			string pointerName = Name();
-			string gaugeName = gauge != null ? gauge.ax() : string.Empty;
+			string gaugeName = gauge != null ? gauge.Name : string.Empty;
 			if (gaugeName.Length > 0)
 			{
 				if (IsAttached())
@@ -1366,7 +1366,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					// A pointer that is not attached is identified by its index among the gauge's
 					// extra pointers.
-					int pIndex = gauge.a1().c(this);
+					int pIndex = gauge.MorePointers.IndexOfPointer(this);
 					if (pointerName.Length > 0)
 						tn = string.Format("{0} [{1}, {2}.MorePointers({3})]", tn, pointerName, gaugeName, pIndex);
 					else tn = string.Format("{0} [{1}.MorePointers({2})]", tn, gaugeName, pIndex);
@@ -1424,7 +1424,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal void Invalidate()
 		{
 			if (gauge != null && this.Visible())
-				gauge.m(false);
+				gauge.Invalidate(false);
 		}
 
 		internal double GetDisplayedValue()
@@ -1447,7 +1447,7 @@ namespace C1.Shared.Design.C1Gauge
 				if (gauge == null)
 					animationPosition = 0;
 				else if (!double.IsNaN(Value()))
-					animationPosition = gauge.l(ScaledValue());
+					animationPosition = gauge.ValueToFraction(ScaledValue());
 				else
 					animationPosition = gauge.IsOffScale() ? 1 : 0;
 			}
@@ -1468,7 +1468,7 @@ namespace C1.Shared.Design.C1Gauge
 				else animationPosition += animationDelta;
 
 				if (!double.IsNaN(Value()))
-					animationDelta = gauge.l(ScaledValue()) - animationPosition;
+					animationDelta = gauge.ValueToFraction(ScaledValue()) - animationPosition;
 				else
 					animationDelta = (gauge.IsOffScale() ? 1 : 0) - animationPosition;
 
@@ -1499,7 +1499,7 @@ namespace C1.Shared.Design.C1Gauge
 					// instead of overshooting.
 					if (Math.Abs(animationDelta) > span)
 					{
-						displayedValue = gauge.m(Math.Sign(animationDelta) * span + animationPosition);
+						displayedValue = gauge.FractionToValue(Math.Sign(animationDelta) * span + animationPosition);
 						ok = true;
 					}
 				}

@@ -3,16 +3,16 @@ using System.Xml;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class CapCircle : ICloneable, IGaugeItem
+	internal class C1GaugeCapCircle : ICloneable, IGaugeItem
 	{
 		private double radius = 10d;
 		private Cap owner;
 		private GaugeBrush filling;
 		private GaugeGradient gradient;
 
-		public CapCircle()
+		public C1GaugeCapCircle()
 		{
 			filling = new GaugeBrush(this);
 			gradient = new GaugeGradient(this);

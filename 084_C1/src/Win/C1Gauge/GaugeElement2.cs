@@ -6,13 +6,13 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Xml;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	/// <summary>
 	/// Base for gauge elements: owns its clippings, value colors and shadow, saves and loads itself
 	/// as XML, and filters its properties in the property grid.
 	/// </summary>
-	internal abstract class GaugeElement2:ICloneable,IDisposable,ICustomTypeDescriptor,IGaugeHost,IGaugeElement,IGaugeDrawable
+	internal abstract class C1GaugeDecorator:ICloneable,IDisposable,ICustomTypeDescriptor,IGaugeHost,IGaugeElement,IGaugeDrawable
 	{
 		// visible, by default, all decorator is drawn
 		bool _visible = true;		
@@ -58,7 +58,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// Collections and shadow are created here with this element as owner, so derived code can
 		/// rely on them never being null.
 		/// </summary>
-		public GaugeElement2()
+		public C1GaugeDecorator()
 		{
 			this._key = GaugeHelper.NextId();
 			// Calls an abstract member from the constructor, so the derived override runs before
@@ -476,7 +476,7 @@ namespace C1.Shared.Design.C1Gauge
 		bool IGaugeHost.IsLocked()
 		{
 			// True only with hit testing on and an owner in design mode.
-			return this._hitTestable && _owner != null && _owner.DesignMode;
+			return this._hitTestable && _owner != null && _owner.HitTestable;
 		}
 
 		IGaugeRenderer IGaugeHost.GetOwner()
@@ -559,13 +559,13 @@ namespace C1.Shared.Design.C1Gauge
 			if( this._hitTestable != value )
 			{
 				this._hitTestable = value;
-				if(_owner!=null && _owner.IsActive)
+				if(_owner!=null && _owner.HitTestable)
 				{
-					GaugeContainer container = _owner.Container;
-					Enabler enabler = container != null ? (Enabler)container.GetEnabler() : null;
+					GaugeContainer container = _owner.GetContainer();
+					Enabler enabler = container != null ? (Enabler)container.OwnerControl() : null;
 					if(enabler != null && enabler.Enabled)
 					{
-						container.UpdateHitTest((IGaugeRenderer)_owner,(IGaugeHost)this,false);
+						container.PostNotification((IGaugeRenderer)_owner,(IGaugeHost)this,false);
 					}
 				}
 			}
@@ -846,17 +846,17 @@ namespace C1.Shared.Design.C1Gauge
 		/// Fills the list with the item names available from the gauge and its container.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void GetDecoratorItems(IList names)
+		public void FillCommonFontNames(IList names)
 		{
 			// The list is always cleared first; with no owner it stays empty.
 			names.Clear();
 			if(_owner != null)
 			{
-				((CommonItemCollection)_owner.Clippings).CopyNamesTo(names);
-				GaugeContainer container = _owner.Container;
+				((CommonItemCollection)_owner.CommonFonts).CopyNamesTo(names);
+				GaugeContainer container = _owner.GetContainer();
 				if (container != null)
 				{
-					((CommonItemCollection)container.CommonFontsValue).CopyNamesTo(names);
+					((CommonItemCollection)container.CommonFontsValue()).CopyNamesTo(names);
 				}
 			}
 		}
@@ -864,7 +864,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// Gets the color maps available to the element.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void GetClippingItems(IList names)
+		public void FillColorMapNames(IList names)
 		{
 			names.Clear();
 			if(_owner != null)
@@ -877,12 +877,12 @@ namespace C1.Shared.Design.C1Gauge
 		/// Gets the image map names available to the element.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void GetValueColorItems(IList names)
+		public void FillImageMapNames(IList names)
 		{
 			names.Clear();
 			if(_owner != null)
 			{
-				((CommonItemCollection)_owner.GetImageMaps()).CopyNamesTo(names);
+				((CommonItemCollection)_owner.ImageMaps).CopyNamesTo(names);
 			}
 		}
 
@@ -893,8 +893,8 @@ namespace C1.Shared.Design.C1Gauge
         {
             // Needs an owner, since _owner is read without a null check; a named map wins over the
             // element's own colors, and an unknown name falls back to them.
-            ValueColorMap map = _owner.ColorMaps.Find(_colorMapName);
-            ValueColorCollection vcc = map != null ? map.ValueColors : _valueColors;
+            ValueColorMap map = _owner.ColorMaps[_colorMapName];
+            ValueColorCollection vcc = map != null ? map.ValueColors() : _valueColors;
             return vcc.HasPendingValue();
         }
 		#endregion Methods-Protected
@@ -955,7 +955,7 @@ namespace C1.Shared.Design.C1Gauge
       internal bool TryAddValue(List<double> distList, double distance)
       {
          double tolerance = _owner.Tolerance;
-         if( _owner.UseLogarithmicScale)
+         if( _owner.IsLogarithmic)
          {
             if( distance <= 0 )
             {
@@ -984,11 +984,11 @@ namespace C1.Shared.Design.C1Gauge
             {
                 // A color map found by name overrides both the collection and falloff of the
                 // element; this needs an owner.
-                ValueColorMap map = _owner.ColorMaps.Find(GetColorMapName());
+                ValueColorMap map = _owner.ColorMaps[GetColorMapName()];
                 if ( map != null)
                 {
-                    vcc = map.ValueColors;
-                    return map.ValueColorFalloff;
+                    vcc = map.ValueColors();
+                    return map.ValueColorFalloff();
                 }
                 vcc = GetValueColors();
                 return this.GetValueColorFalloff();

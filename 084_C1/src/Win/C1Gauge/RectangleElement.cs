@@ -3,14 +3,14 @@ using System.Xml;
 using System.Drawing;
 using System.Drawing.Design;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	#region IMPLEMENT Rectangle
 	/// <summary>
 	/// Rectangle shape. It can have slanted left and right sides and a radius for each corner, and
 	/// it is drawn rotated about its anchor point.
 	/// </summary>
-	internal class RectangleElement : FillableShape
+	internal class C1GaugeRectangle : FillableShape
 	{
 		private double width = -1;
 		private double height = -1;
@@ -27,7 +27,7 @@ namespace C1.Shared.Design.C1Gauge
 		private double rightTop = double.NaN;
 		private double rightBottom = double.NaN;
 
-		public RectangleElement()
+		public C1GaugeRectangle()
 		{
 		}
 
@@ -263,13 +263,13 @@ namespace C1.Shared.Design.C1Gauge
 				// The fill brush is built for the centred box, so that gradients line up with the
 				// path in the rotated frame.
 				DoubleRectangle bounds = new DoubleRectangle(-shapeWidth * 0.5d, -shapeHeight * 0.5d, shapeWidth, shapeHeight);
-				System.Drawing.Brush brush = this.Filling().a(bounds);
+				System.Drawing.Brush brush = this.Filling.CreateBrush(bounds);
 				if (brush != null)
 				{
 					graphics.FillPath(brush, path);
 					brush.Dispose();
 				}
-				System.Drawing.Pen pen = this.Border().a(layout.Thickness);
+				System.Drawing.Pen pen = this.Border.CreatePen(layout.Thickness);
 				if (pen != null)
 				{
 					graphics.DrawPath(pen, path);

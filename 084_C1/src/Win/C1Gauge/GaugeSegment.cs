@@ -1,4 +1,4 @@
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	using System;
 
@@ -10,14 +10,14 @@ namespace C1.Shared.Design.C1Gauge
 
 	using System.Drawing.Drawing2D;
 
-	internal class GaugeSegment : FillableShape
+	internal class C1GaugeSegment : FillableShape
 	{
 		private double outerRadius;
 		private double innerRadius;
 		private double cornerRadius;
 		private double startAngle;
 		private double sweepAngle;
-		public GaugeSegment()
+		public C1GaugeSegment()
 		{
 			this.outerRadius = 100d;
 			this.innerRadius = 0;
@@ -173,13 +173,13 @@ namespace C1.Shared.Design.C1Gauge
 			// The brush spans the outer circle's bounding square in translated coordinates, so
 			// gradients follow the full circle rather than the path's own bounds.
 			DoubleRectangle rect = new DoubleRectangle(-outer, -outer, outer + outer, outer + outer);
-			Brush brush = this.Filling().CreateBrush(rect);
+			Brush brush = this.Filling.CreateBrush(rect);
 			if (brush != null)
 			{
 				g.FillPath(brush, path);
 				brush.Dispose();
 			}
-			Pen pen = this.Border().a(bounds.Thickness);
+			Pen pen = this.Border.CreatePen(bounds.Thickness);
 			if (pen != null)
 			{
 				g.DrawPath(pen, path);
@@ -623,6 +623,65 @@ namespace C1.Shared.Design.C1Gauge
 		Triangular = 1,
 		SigmaBell = 2
 	}
+	/// <summary>
+	/// Hatch patterns, with the values of System.Drawing.Drawing2D.HatchStyle.
+	/// </summary>
+	public enum C1GaugeHatchStyle
+	{
+		Horizontal = 0,
+		Vertical = 1,
+		ForwardDiagonal = 2,
+		BackwardDiagonal = 3,
+		Cross = 4,
+		DiagonalCross = 5,
+		Percent05 = 6,
+		Percent10 = 7,
+		Percent20 = 8,
+		Percent25 = 9,
+		Percent30 = 10,
+		Percent40 = 11,
+		Percent50 = 12,
+		Percent60 = 13,
+		Percent70 = 14,
+		Percent75 = 15,
+		Percent80 = 16,
+		Percent90 = 17,
+		LightDownwardDiagonal = 18,
+		LightUpwardDiagonal = 19,
+		DarkDownwardDiagonal = 20,
+		DarkUpwardDiagonal = 21,
+		WideDownwardDiagonal = 22,
+		WideUpwardDiagonal = 23,
+		LightVertical = 24,
+		LightHorizontal = 25,
+		NarrowVertical = 26,
+		NarrowHorizontal = 27,
+		DarkVertical = 28,
+		DarkHorizontal = 29,
+		DashedDownwardDiagonal = 30,
+		DashedUpwardDiagonal = 31,
+		DashedHorizontal = 32,
+		DashedVertical = 33,
+		SmallConfetti = 34,
+		LargeConfetti = 35,
+		ZigZag = 36,
+		Wave = 37,
+		DiagonalBrick = 38,
+		HorizontalBrick = 39,
+		Weave = 40,
+		Plaid = 41,
+		Divot = 42,
+		DottedGrid = 43,
+		DottedDiamond = 44,
+		Shingle = 45,
+		Trellis = 46,
+		Sphere = 47,
+		SmallGrid = 48,
+		SmallCheckerBoard = 49,
+		LargeCheckerBoard = 50,
+		OutlinedDiamond = 51,
+		SolidDiamond = 52
+	}
 	public enum C1GaugeImageLayout
 	{
 		None = 0,
@@ -659,6 +718,25 @@ namespace C1.Shared.Design.C1Gauge
 		None = 0,
 		LowQuality = 1,
 		HighQuality = 2
+	}
+	public enum C1GaugeRotateFlipType
+	{
+		RotateNoneFlipNone = 0,
+		Rotate90FlipNone = 1,
+		Rotate180FlipNone = 2,
+		Rotate270FlipNone = 3,
+		RotateNoneFlipX = 4,
+		Rotate90FlipX = 5,
+		Rotate180FlipX = 6,
+		Rotate270FlipX = 7,
+		RotateNoneFlipY = 8,
+		Rotate90FlipY = 9,
+		Rotate180FlipY = 10,
+		Rotate270FlipY = 11,
+		RotateNoneFlipXY = 12,
+		Rotate90FlipXY = 13,
+		Rotate180FlipXY = 14,
+		Rotate270FlipXY = 15
 	}
 	public enum C1GaugeValueColorFalloff
 	{

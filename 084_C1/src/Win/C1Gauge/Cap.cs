@@ -5,9 +5,9 @@ using System.Windows.Forms;
 using System.ComponentModel;
 using System.Drawing.Design;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class Cap : IGaugeHost, IGaugeItem, IGaugeDrawable
+	internal class C1GaugeCap : IGaugeHost, IGaugeItem, IGaugeDrawable
 	{
 		private double radius;
 
@@ -33,7 +33,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		private bool behindPointers = false;
 
-		internal Cap(RadialGauge gauge)
+		internal C1GaugeCap(RadialGauge gauge)
 		{
 			radius = 10d;
 			this.gauge = gauge;
@@ -161,7 +161,7 @@ namespace C1.Shared.Design.C1Gauge
 		// from IGaugeHost
 		bool IGaugeHost.IsLocked()
 		{
-			return hitTestable && gauge.aw();
+			return hitTestable && gauge.HitTestable;
 		}
 
 		// from IGaugeHost
@@ -191,7 +191,7 @@ namespace C1.Shared.Design.C1Gauge
 		// from IGaugeElement
 		GaugeContainer IGaugeElement.GetBehavior()
 		{
-			return gauge.ap();
+			return gauge.GetContainer();
 		}
 
 		// from IGaugeElement
@@ -203,7 +203,7 @@ namespace C1.Shared.Design.C1Gauge
 		// from IGaugeDrawable
 		void IGaugeDrawable.Draw(Graphics graphics, bool shadowPass)
 		{
-			if (!shadowPass || shadow.ComputedOpacity() > 0)
+			if (!shadowPass || shadow.ComputedOpacity > 0)
 			{
 				gauge.DrawCap(graphics, shadowPass);
 			}
@@ -236,13 +236,13 @@ namespace C1.Shared.Design.C1Gauge
 			if (hitTestable != value)
 			{
 				hitTestable = value;
-				if (gauge.ai())
+				if (gauge.HitTestable)
 				{
-					GaugeContainer container = gauge.ap();
-					Enabler enabler = (container != null) ? (Enabler)container.a() : null;
+					GaugeContainer container = gauge.GetContainer();
+					Enabler enabler = (container != null) ? (Enabler)container.OwnerControl() : null;
 					if (enabler != null && enabler.Enabled)
 					{
-						container.a(gauge, this, false);
+						container.PostNotification(gauge, this, false);
 					}
 				}
 			}
@@ -395,7 +395,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected void ResetShadow()
 		{
-			shadow.ShadowName(string.Empty);
+			shadow.ShadowName = string.Empty;
 		}
 
 		public bool BehindPointers()
@@ -422,7 +422,7 @@ namespace C1.Shared.Design.C1Gauge
 			if (visible != value)
 			{
 				visible = value;
-				gauge.m(false);
+				gauge.Invalidate(false);
 			}
 		}
 
@@ -430,7 +430,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			string text = GetType().ToString();
 			text = text.Substring(text.LastIndexOf('.') + 1);
-			string gaugeName = gauge.ax();
+			string gaugeName = gauge.Name;
 			if (gaugeName.Length > 0)
 			{
 				text = string.Format("{0} [{1}.Cap]", text, gaugeName);
@@ -446,7 +446,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal void Invalidate()
 		{
-			if (Visible()) gauge.m(false);
+			if (Visible()) gauge.Invalidate(false);
 		}
 	}
 }

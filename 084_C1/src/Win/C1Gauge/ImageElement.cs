@@ -4,14 +4,14 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Xml;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	#region IMPLEMENT ImageShape
 	/// <summary>
 	/// Image shape of a gauge. Its image settings are kept by an owned GaugeImage, or by a shared
 	/// image when a shared image name is set.
 	/// </summary>
-	internal class ImageElement : GaugeShape, ICustomTypeDescriptor
+	internal class C1GaugeImage : GaugeShape, ICustomTypeDescriptor
 	{
 		/// <summary>
 		/// A negative width or height is a share of the layout width or height; a positive one is a
@@ -22,7 +22,7 @@ namespace C1.Shared.Design.C1Gauge
 		private double rotateAngle;
 		private GaugeImage image;
 
-		public ImageElement()
+		public C1GaugeImage()
 		{
 			image = new GaugeImage((IGaugeElement) this);
 		}
@@ -380,7 +380,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// the container, and both may contribute.
 		/// </summary>
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void FillItemList(IList list)
+		public void FillCommonImageNames(IList list)
 		{
 			list.Clear();
 			if (this.GetOwnerRef() != null)
@@ -388,7 +388,7 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeBase gauge = ((IGaugeElement)this.GetOwnerRef()).GetOwner();
 				if (gauge != null)
 				{
-					((CommonItemCollection)gauge.bm()).CopyNamesTo(list);
+					((CommonItemCollection)gauge.CommonImages).CopyNamesTo(list);
 				}
 				GaugeContainer container = ((IGaugeElement)this.GetOwnerRef()).GetBehavior();
 				if (container != null)
@@ -493,12 +493,12 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeBase gauge = ((IGaugeElement)this.GetOwnerRef()).GetOwner();
 				if (gauge != null)
 				{
-					result = gauge.bm().a(name);
+					result = gauge.CommonImages[name];
 				}
 				if (result == null)
 				{
-					// GetBehavior is not null-checked here, unlike in FillItemList.
-					result = ((IGaugeElement)this.GetOwnerRef()).GetBehavior().CommonImagesValue().a(name);
+					// GetBehavior is not null-checked here, unlike in FillCommonImageNames.
+					result = ((IGaugeElement)this.GetOwnerRef()).GetBehavior().CommonImagesValue()[name];
 				}
 			}
 			return result;

@@ -5,13 +5,13 @@ using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	/// <summary>
 	/// Reusable border settings; attributes equal to their defaults are left out of the XML and
 	/// restored on read.
 	/// </summary>
-	internal class CommonBorder2 : GaugeElement3
+	internal class CommonBorder : GaugeElement3
 	{
 		internal override void ReadXml(System.Xml.XmlNode node)
 		{

@@ -8,9 +8,9 @@ using System.Xml;
 
 using C1.Win.C1Gauge;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class GaugeRange : GaugeRange2, IGaugeItem
+	internal class C1GaugeRange : GaugeRange2, IGaugeItem
 	{
 		private const int c_bmpSize = 900 / 2;
 		private const float c_eps = 0.0001f;
@@ -28,7 +28,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// stores the angle at the bin centre. Bin 0 is about 0.00111 rad and bin 449 about 0.785
 		/// rad, just under 45°. The Draw methods index it as (int)(450*dy/dx).
 		/// </summary>
-		static GaugeRange()
+		static C1GaugeRange()
 		{
 			m_at90 = new float[c_bmpSize];
 			for (int i = 0; i < c_bmpSize; i++)
@@ -64,7 +64,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		#endregion
 
-		public GaugeRange()
+		public C1GaugeRange()
 		{
 			m_border = new BorderSettings((IGaugeElement)this);
 			m_filling = new GaugeBrush((IGaugeItem)this);
@@ -307,7 +307,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected void ResetBorder()
 		{
-			m_border.CommonBorderName = string.Empty;
+			m_border.CommonBorderName(string.Empty);
 		}
 
 		public GaugeBrush GetFilling()
@@ -370,16 +370,16 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void Draw(Graphics graphics, bool isShadow)
 		{
 			GaugeContainer container = this.GetOwnerGauge().GetContainer();
-			container.BeginPaint(graphics, this.GetOwnerGauge(), null, this.GetClippings());
+			container.ApplyClipping(graphics, this.GetOwnerGauge(), null, this.GetClippings());
 
 			HitRegion region = null;
 			if (this.GetOwnerGauge() is RadialGauge)
 			{
-				this.PaintCircularRange(graphics, (RadialPointer)this.GetOwnerGauge().GetPointer(), isShadow, ref region);
+				this.PaintCircularRange(graphics, (RadialPointer)this.GetOwnerGauge().GetGeometry(), isShadow, ref region);
 			}
 			else if (this.GetOwnerGauge() is LinearGauge)
 			{
-				this.PaintLinearRange(graphics, (LinearPointer)this.GetOwnerGauge().GetPointer(), isShadow, ref region);
+				this.PaintLinearRange(graphics, (LinearPointer)this.GetOwnerGauge().GetGeometry(), isShadow, ref region);
 			}
 
 			// The hit area is clipped to the current clip, so clicks outside the visible gauge do
@@ -390,7 +390,7 @@ namespace C1.Shared.Design.C1Gauge
 				container.BitmapCacheValue().Add(region);
 			}
 
-			container.EndPaint(graphics);
+			container.RestoreClipping(graphics);
 		}
 
 		private void PaintLinearRange(Graphics graphics, LinearPointer pointer, bool isShadow, ref HitRegion region)
@@ -418,16 +418,16 @@ namespace C1.Shared.Design.C1Gauge
 			width2 *= pointer.Length;
 			// This uses the same end-ratio interpolation as the radial case. Width is scaled by
 			// pointer.Length here, not Thickness.
-			double ratio = this.GetOwnerGauge().GetRatio(endVal, minVal, maxVal);
+			double ratio = this.GetOwnerGauge().ValueToFraction(endVal, minVal, maxVal);
 			double locationDiff = to - from;
 			double widthDiff = width2 - width;
 			to = locationDiff * ratio + from;
 			width2 = widthDiff * ratio + width;
-			ratio = this.GetOwnerGauge().GetRatio(startVal, minVal, maxVal);
+			ratio = this.GetOwnerGauge().ValueToFraction(startVal, minVal, maxVal);
 			from += locationDiff * ratio;
 			width += widthDiff * ratio;
-			startVal = this.GetOwnerGauge().GetPointerFraction(startVal);
-			endVal = this.GetOwnerGauge().GetPointerFraction(endVal);
+			startVal = this.GetOwnerGauge().ValueToFraction(startVal);
+			endVal = this.GetOwnerGauge().ValueToFraction(endVal);
 			double start = pointer.StartY;
 			double extent = pointer.Extent;
 			start += extent * startVal;
@@ -511,8 +511,8 @@ namespace C1.Shared.Design.C1Gauge
 
 			if (isShadow)
 			{
-				dx += this.GetShadow().GetOffsetX();
-				dy += this.GetShadow().GetOffsetY();
+				dx += this.GetShadow().ComputedOffsetX;
+				dy += this.GetShadow().ComputedOffsetY;
 			}
 
 			GraphicsPath gp = new GraphicsPath();
@@ -523,7 +523,7 @@ namespace C1.Shared.Design.C1Gauge
 			graphics.RotateTransform((float)angle);
 			if (isShadow)
 			{
-				Brush brush = new SolidBrush(this.GetShadow().GetColor());
+				Brush brush = new SolidBrush(this.GetShadow().ComputedColor);
 				graphics.FillPath(brush, gp);
 				brush.Dispose();
 			}
@@ -639,7 +639,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int i = 0; i < colors.Count; i++)
 			{
 				ValueColor valueColor = colors[i];
-				float pos = (float)(this.GetOwnerGauge().GetValueFraction(valueColor.LayoutOffset) * valueExtent + valueStart);
+				float pos = (float)(this.GetOwnerGauge().ValueToFraction(valueColor.LayoutOffset) * valueExtent + valueStart);
 				stops[i] = new ColorInterpolator(valueColor.ResolvedColor, pos);
 			}
 
@@ -715,7 +715,7 @@ namespace C1.Shared.Design.C1Gauge
 								int argb;
 								if (falloff == C1GaugeValueColorFalloff.None || span == 0f)
 								{
-									argb = current.Argb();
+									argb = current.Argb;
 								}
 								else
 								{
@@ -776,7 +776,7 @@ namespace C1.Shared.Design.C1Gauge
 								int argb;
 								if (falloff == C1GaugeValueColorFalloff.None || span == 0f)
 								{
-									argb = current.Argb();
+									argb = current.Argb;
 								}
 								else
 								{
@@ -835,7 +835,7 @@ namespace C1.Shared.Design.C1Gauge
 							int argb;
 							if (falloff == C1GaugeValueColorFalloff.None || span == 0f)
 							{
-								argb = current.Argb();
+								argb = current.Argb;
 							}
 							else
 							{
@@ -900,7 +900,7 @@ namespace C1.Shared.Design.C1Gauge
 							int argb;
 							if (falloff == C1GaugeValueColorFalloff.None || span == 0f)
 							{
-								argb = current.Argb();
+								argb = current.Argb;
 							}
 							else
 							{
@@ -962,12 +962,12 @@ namespace C1.Shared.Design.C1Gauge
 			// The location and width are interpolated by each end value's ratio on the scale, so a
 			// tapered range keeps its slope when it covers only part of it. For example, from 0,
 			// to 10, ratios 0.2 and 0.6 give from 2 and to 6.
-			double ratio = this.GetOwnerGauge().GetRatio(endVal, minVal, maxVal);
+			double ratio = this.GetOwnerGauge().ValueToFraction(endVal, minVal, maxVal);
 			double locationDiff = to - from;
 			double widthDiff = width2 - width;
 			to = (locationDiff * ratio) + from;
 			width2 = (widthDiff * ratio) + width;
-			ratio = this.GetOwnerGauge().GetRatio(startVal, minVal, maxVal);
+			ratio = this.GetOwnerGauge().ValueToFraction(startVal, minVal, maxVal);
 			from += locationDiff * ratio;
 			width += widthDiff * ratio;
 			if (this.GetAlignment() == C1GaugeAlignment.In)
@@ -1002,8 +1002,8 @@ namespace C1.Shared.Design.C1Gauge
 					width2 = 0.0;
 				}
 			}
-			startVal = this.GetOwnerGauge().GetPointerFraction(startVal);
-			endVal = this.GetOwnerGauge().GetPointerFraction(endVal);
+			startVal = this.GetOwnerGauge().ValueToFraction(startVal);
+			endVal = this.GetOwnerGauge().ValueToFraction(endVal);
 			double startAngle = pointer.StartAngle;
 			double sweepAngle = pointer.SweepAngle;
 			startAngle += sweepAngle * startVal;
@@ -1037,8 +1037,8 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			if (isShadow)
 			{
-				Brush brush = new SolidBrush(this.GetShadow().GetColor());
-				graphics.TranslateTransform((float)this.GetShadow().GetOffsetX(), (float)this.GetShadow().GetOffsetY());
+				Brush brush = new SolidBrush(this.GetShadow().ComputedColor);
+				graphics.TranslateTransform((float)this.GetShadow().ComputedOffsetX, (float)this.GetShadow().ComputedOffsetY);
 				graphics.FillPath(brush, gp);
 				graphics.ResetTransform();
 				brush.Dispose();
@@ -1158,7 +1158,7 @@ namespace C1.Shared.Design.C1Gauge
 				ValueColor color = colors[i];
 				// Stop positions are converted to absolute radians on the pointer's scale. This
 				// lets them be compared directly with sample angles in GetFromTo.
-				float pos = (float)(this.GetOwnerGauge().GetValueFraction(color.LayoutOffset) * scaleSweep + scaleStart);
+				float pos = (float)(this.GetOwnerGauge().ValueToFraction(color.LayoutOffset) * scaleSweep + scaleStart);
 				this.m_colors[i] = new ColorInterpolator(color.ResolvedColor, pos);
 			}
 
@@ -1814,7 +1814,7 @@ namespace C1.Shared.Design.C1Gauge
 					}
 					if ((colorFalloff == C1GaugeValueColorFalloff.None) || (span == 0f))
 					{
-						sample.color = color.Argb();
+						sample.color = color.Argb;
 					}
 					else
 					{

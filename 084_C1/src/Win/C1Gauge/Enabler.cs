@@ -9,18 +9,18 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class Enabler : Control, IStyledControl, ISupportInitialize
+	internal class C1Gauge : Control, IStyledControl, ISupportInitialize
 	{
 		private GaugeContainer container;
 		private object selectedObject;
 		private bool locked;
 		private String cachedKey = String.Empty;
 
-		public event EventHandler LockedSet;
-		public event EventHandler SelectedObjectChanged;
-		public event EventHandler ContentChanged;
+		public event EventHandler StatusSuppressed;
+		public event EventHandler HotElementChanged;
+		public event EventHandler LaunchEditor;
 		public event GaugeChangedHandler PaintFocus;
 		public event GaugeStateChangedHandler ElementClick;
 		public event GaugeStateChangedHandler ElementDoubleClick;
@@ -31,7 +31,7 @@ namespace C1.Shared.Design.C1Gauge
 		public event GaugeMouseHandler ElementMouseUp;
 		public event GaugeStateChangedHandler ElementStateChanged;
 
-		public Enabler()
+		public C1Gauge()
 		{
 			this.SetStyle(ControlStyles.OptimizedDoubleBuffer, true);
 			this.SetStyle(ControlStyles.SupportsTransparentBackColor, true);
@@ -39,7 +39,7 @@ namespace C1.Shared.Design.C1Gauge
 			// Selectable is set.
 			this.SetStyle(ControlStyles.Selectable, false);
 			this.container = new GaugeContainer(this);
-			this.container.c(false);
+			this.container.SetPaintEnabled(false);
 		}
 		
 		/// <summary>
@@ -49,109 +49,109 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (disposing)
 			{
-				this.container.j();
+				this.container.DisposeResources();
 			}
 			base.Dispose(disposing);
 		}
 
-		public void LoadFromXml(String fileName)
+		public void Load(String fileName)
 		{
 			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
 			xml.Load(fileName);
-			this.LoadFromXml(xml);
+			this.Load(xml);
 		}
 
-		public void LoadFromXml(System.IO.Stream stream)
+		public void Load(System.IO.Stream stream)
 		{
 			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
 			xml.Load(stream);
-			this.LoadFromXml(xml);
+			this.Load(xml);
 		}
 
-		public void LoadFromXml(System.Xml.XmlDocument xml)
+		public void Load(System.Xml.XmlDocument xml)
 		{
-			this.container.b(xml);
+			this.container.LoadDefinition(xml);
 		}
 
-		public void SaveToXml(String fileName)
+		public void Save(String fileName)
 		{
-			// Uses UTF-8 unless an encoding is given; SaveLayout below does the same.
-			this.SaveToXml(fileName, System.Text.Encoding.UTF8);
+			// Uses UTF-8 unless an encoding is given; SaveView below does the same.
+			this.Save(fileName, System.Text.Encoding.UTF8);
 		}
 
-		public void SaveToXml(String fileName, System.Text.Encoding encoding)
+		public void Save(String fileName, System.Text.Encoding encoding)
 		{
-			this.container.b(fileName, encoding);
+			this.container.SaveDefinition(fileName, encoding);
 		}
 
-		public void SaveToXml(System.IO.Stream stream)
+		public void Save(System.IO.Stream stream)
 		{
-			this.SaveToXml(stream, System.Text.Encoding.UTF8);
+			this.Save(stream, System.Text.Encoding.UTF8);
 		}
 
-		public void SaveToXml(System.IO.Stream stream, System.Text.Encoding encoding)
+		public void Save(System.IO.Stream stream, System.Text.Encoding encoding)
 		{
-			this.container.b(stream, encoding);
+			this.container.SaveDefinition(stream, encoding);
 		}
 
-		public void SaveToXml(XmlWriter xmlWriter)
+		public void Save(XmlWriter xmlWriter)
 		{
-			this.container.f(xmlWriter);
+			this.container.WriteDefinition(xmlWriter);
 		}
 
-		public void LoadLayout(String fileName)
+		public void LoadView(String fileName)
 		{
 			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
 			xml.Load(fileName);
-			this.LoadLayout(xml);
+			this.LoadView(xml);
 		}
 
-		public void LoadLayout(System.IO.Stream stream)
+		public void LoadView(System.IO.Stream stream)
 		{
 			System.Xml.XmlDocument xml = new System.Xml.XmlDocument();
 			xml.Load(stream);
-			this.LoadLayout(xml);
+			this.LoadView(xml);
 		}
 
-		public void LoadLayout(System.Xml.XmlDocument xml)
+		public void LoadView(System.Xml.XmlDocument xml)
 		{
-			this.container.a(xml);
+			this.container.LoadView(xml);
 		}
 
-		public void SaveLayout(String fileName)
+		public void SaveView(String fileName)
 		{
-			this.SaveLayout(fileName, System.Text.Encoding.UTF8);
+			this.SaveView(fileName, System.Text.Encoding.UTF8);
 		}
 
-		public void SaveLayout(String fileName, System.Text.Encoding encoding)
+		public void SaveView(String fileName, System.Text.Encoding encoding)
 		{
-			this.container.a(fileName, encoding);
+			this.container.SaveView(fileName, encoding);
 		}
 
-		public void SaveLayout(System.IO.Stream stream)
+		public void SaveView(System.IO.Stream stream)
 		{
-			this.SaveLayout(stream, System.Text.Encoding.UTF8);
+			this.SaveView(stream, System.Text.Encoding.UTF8);
 		}
 
-		public void SaveLayout(System.IO.Stream stream, System.Text.Encoding encoding)
+		public void SaveView(System.IO.Stream stream, System.Text.Encoding encoding)
 		{
-			this.container.a(stream, encoding);
+			this.container.SaveView(stream, encoding);
 		}
 
-		public void SaveLayout(XmlWriter xmlWriter)
+		public void SaveView(XmlWriter xmlWriter)
 		{
-			this.container.e(xmlWriter);
+			this.container.WriteView(xmlWriter);
 		}
 
 		void System.ComponentModel.ISupportInitialize.BeginInit()
 		{
-			this.container.c(true);
+			this.container.SetPaintEnabled(true);
 		}
 
 		void System.ComponentModel.ISupportInitialize.EndInit()
 		{
 			// Invalidates once after initialization, not once for each property set during it.
-			this.container.c(false);
+			this.container.SetPaintEnabled(false);
 			this.container.InvalidateOwner();
 		}
 
@@ -197,7 +197,7 @@ namespace C1.Shared.Design.C1Gauge
 			return this.container.HotBrushAny();
 		}
 
-		public String CachedKey
+		public String CachedStatusText
 		{
 			get
 			{
@@ -209,30 +209,30 @@ namespace C1.Shared.Design.C1Gauge
 			}
 		}
 
-		public bool Locked
+		public bool SuppressStatus
 		{
 			get
 			{
 				return this.locked;
 			}
 			// Setting false only stores the value. Setting true also clears the active element and
-			// the selection before LockedSet is raised.
+			// the selection before StatusSuppressed is raised.
 			set
 			{
 				this.locked = value;
 				if (value)
 				{
-					this.SetActiveElement(null);
-					this.SelectedObject = null;
-					if (this.LockedSet != null)
+					this.SetHotItem(null);
+					this.HotElement = null;
+					if (this.StatusSuppressed != null)
 					{
-						this.LockedSet(this, EventArgs.Empty);
+						this.StatusSuppressed(this, EventArgs.Empty);
 					}
 				}
 			}
 		}
 
-		public object SelectedObject
+		public object HotElement
 		{
 			get
 			{
@@ -245,20 +245,20 @@ namespace C1.Shared.Design.C1Gauge
 				if (!object.ReferenceEquals(this.selectedObject, value))
 				{
 					this.selectedObject = value;
-					if (this.SelectedObjectChanged != null)
+					if (this.HotElementChanged != null)
 					{
-						this.SelectedObjectChanged(this, EventArgs.Empty);
+						this.HotElementChanged(this, EventArgs.Empty);
 					}
 				}
 			}
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void RaiseContentChanged()
+		public void OnLaunchEditor()
 		{
-			if (this.ContentChanged != null)
+			if (this.LaunchEditor != null)
 			{
-				this.ContentChanged(this, EventArgs.Empty);
+				this.LaunchEditor(this, EventArgs.Empty);
 			}
 		}
 
@@ -270,7 +270,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			set
 			{
-				this.container.a(value);
+				this.container.SetViewId(value);
 			}
 		}
 
@@ -278,7 +278,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.g();
+				return this.container.Gauges();
 			}
 		}
 
@@ -291,7 +291,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.a7();
+				return this.container.CoverShapesValue();
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.h();
+				return this.container.FaceShapesValue();
 			}
 		}
 
@@ -321,7 +321,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			set
 			{
-				this.container.a(value);
+				this.container.SetTextRenderingHint(value);
 			}
 		}
 
@@ -329,11 +329,11 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.n();
+				return this.container.CacheBackgroundValue();
 			}
 			set
 			{
-				this.container.i(value);
+				this.container.SetCacheBackground(value);
 			}
 		}
 
@@ -345,7 +345,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			set
 			{
-				this.container.j(value);
+				this.container.SetUsePixelOffset(value);
 			}
 		}
 
@@ -353,11 +353,11 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.b();
+				return this.container.UseAntiAliasing();
 			}
 			set
 			{
-				this.container.b(value);
+				this.container.SetUseAntiAliasing(value);
 			}
 		}
 
@@ -369,7 +369,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			set
 			{
-				this.container.l(value);
+				this.container.SetCacheForeground(value);
 			}
 		}
 
@@ -377,11 +377,11 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.o();
+				return this.container.FramesPerSecond();
 			}
 			set
 			{
-				this.container.b(value);
+				this.container.SetFramesPerSecond(value);
 			}
 		}
 
@@ -410,7 +410,7 @@ namespace C1.Shared.Design.C1Gauge
 			}
 			set
 			{
-				this.container.n(value);
+				this.container.SetSupportsTransitionEffect(value);
 			}
 		}
 
@@ -444,7 +444,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				return this.container.l();
+				return this.container.CommonBordersValue();
 			}
 		}
 
@@ -731,6 +731,14 @@ namespace C1.Shared.Design.C1Gauge
 			}
 		}
 
+		/// <summary>
+		/// Shows the about box of the gauge with its version and licence state.
+		/// </summary>
+		public void ShowAboutBox()
+		{
+			C1.Util.Licensing.ProviderInfo.ShowAboutBox(this);
+		}
+
 		public void BeginUpdate()
 		{
 			this.container.BeginUpdate();
@@ -738,12 +746,12 @@ namespace C1.Shared.Design.C1Gauge
 
 		public void EndUpdate()
 		{
-			this.container.m();
+			this.container.EndUpdate();
 		}
 
 		public void Advance(double value)
 		{
-			this.container.a(value);
+			this.container.EndUpdate(value);
 		}
 
 		public void InvalidateAll()
@@ -769,12 +777,12 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			Image image = new Bitmap(width, height, format);
 			Graphics graphics = Graphics.FromImage(image);
-			this.container.a(graphics, width, height, true, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
+			this.container.Draw(graphics, width, height, true, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
 			graphics.Dispose();
 			return image;
 		}
 
-		public void SaveDocument()
+		public void Reset()
 		{
 			this.container.SaveToXmlDocument();
 		}
@@ -782,20 +790,20 @@ namespace C1.Shared.Design.C1Gauge
 		/// <summary>
 		/// Creates a Graphics on every call, and both OnMouseMove and each paint call this.
 		/// </summary>
-		public object HitTest(int x, int y)
+		public object GetItemAt(int x, int y)
 		{
 			IGaugeHost element = null;
 			using (Graphics graphics = this.CreateGraphics())
 			{
-				element = this.container.BitmapCacheValue().a(x, y, graphics);
+				element = this.container.BitmapCacheValue().FindElementAt(x, y, graphics);
 			}
 			return element;
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void SetActiveElement(object element)
+		public void SetHotItem(object element)
 		{
-			this.container.b(element as IGaugeHost);
+			this.container.SetClipValue(element as IGaugeHost);
 		}
 
 		protected override Size DefaultSize
@@ -816,7 +824,7 @@ namespace C1.Shared.Design.C1Gauge
 				BindingContext context = this.BindingContext;
 				if (context != null)
 				{
-					this.container.a(context);
+					this.container.SetBindingContext(context);
 				}
 			}
 		}
@@ -837,7 +845,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					this.PaintDirect(graphics);
 				}
-				else if (!this.container.i())
+				else if (!this.container.PixelCacheValid())
 				{
 					this.PaintCached(graphics, false);
 				}
@@ -848,7 +856,7 @@ namespace C1.Shared.Design.C1Gauge
 				base.OnPaint(e);
 				if (this.container.ClipValue() != null)
 				{
-					this.container.b(graphics);
+					this.container.DrawHotElement(graphics);
 				}
 				// The design border takes the place of the focus rectangle. Focus is drawn only
 				// for a selectable, focused control with focus cues on.
@@ -885,7 +893,7 @@ namespace C1.Shared.Design.C1Gauge
 			base.OnBackgroundImageChanged(e);
 			if (!this.HasTransparentBackColor())
 			{
-				this.container.g(true);
+				this.container.Invalidate(true);
 			}
 		}
 
@@ -895,40 +903,40 @@ namespace C1.Shared.Design.C1Gauge
 			// The layout matters only when an image is set.
 			if (!this.HasTransparentBackColor() && this.BackgroundImage != null)
 			{
-				this.container.g(true);
+				this.container.Invalidate(true);
 			}
 		}
 
 		protected override void OnMove(EventArgs e)
 		{
 			base.OnMove(e);
-			this.CachedKey = String.Empty;
+			this.CachedStatusText = String.Empty;
 		}
 
 		protected override void OnResize(EventArgs e)
 		{
 			base.OnResize(e);
 			// The cached bitmap must match the control size, so a resize repaints everything.
-			this.CachedKey = String.Empty;
+			this.CachedStatusText = String.Empty;
 			this.container.InvalidateOwner();
 		}
 
 		protected override void OnFontChanged(EventArgs e)
 		{
 			base.OnFontChanged(e);
-			this.container.g(true);
+			this.container.Invalidate(true);
 		}
 
 		protected override void OnForeColorChanged(EventArgs e)
 		{
 			base.OnForeColorChanged(e);
-			this.container.g(true);
+			this.container.Invalidate(true);
 		}
 
 		protected override void OnBackColorChanged(EventArgs e)
 		{
 			base.OnBackColorChanged(e);
-			this.container.g(true);
+			this.container.Invalidate(true);
 		}
 
 		protected override void OnEnabledChanged(EventArgs e)
@@ -940,13 +948,13 @@ namespace C1.Shared.Design.C1Gauge
 				// runs on both enabling and disabling.
 				if (!this.Enabled)
 				{
-					this.container.a((IGaugeHost)null);
-					this.container.c((IGaugeHost)null);
-					this.container.o(false);
-					this.container.d(false);
-					this.container.m(false);
+					this.container.SetCurrentHost((IGaugeHost)null);
+					this.container.SetPreviousHost((IGaugeHost)null);
+					this.container.SetSkipFlag(false);
+					this.container.SetClipFlag(false);
+					this.container.SetPaintFlag(false);
 				}
-				this.container.BitmapCacheValue().b();
+				this.container.BitmapCacheValue().DeselectAll();
 			}
 		}
 
@@ -954,7 +962,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.IsDisposed)
 			{
-				IGaugeHost hovered = this.container.@as();
+				IGaugeHost hovered = this.container.@CurrentHost();
 				if (hovered != null)
 				{
 					IGaugeRenderer renderer = hovered.GetOwner();
@@ -963,15 +971,15 @@ namespace C1.Shared.Design.C1Gauge
 						renderer.NotifyEnter(hovered);
 					}
 				}
-				GaugeBaseCollection gauges = this.container.g();
+				GaugeBaseCollection gauges = this.container.Gauges();
 				// Searches from the end of the collection and stops at the first match. When
 				// gauges overlap, only the one latest in the collection gets the click.
 				for (int index = gauges.Count - 1; index >= 0; index--)
 				{
-					GaugeBase gauge = gauges.a(index);
-					if (gauge.bw() && gauge.ai() && gauge.a7().Contains(e.X, e.Y))
+					GaugeBase gauge = gauges[index];
+					if (gauge.Visible && gauge.HitTestable && gauge.Bounds.Contains(e.X, e.Y))
 					{
-						gauge.c(e);
+						gauge.OnClick(e);
 						break;
 					}
 				}
@@ -983,7 +991,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.IsDisposed)
 			{
-				IGaugeHost hovered = this.container.@as();
+				IGaugeHost hovered = this.container.@CurrentHost();
 				if (hovered != null)
 				{
 					IGaugeRenderer renderer = hovered.GetOwner();
@@ -992,13 +1000,13 @@ namespace C1.Shared.Design.C1Gauge
 						renderer.NotifyLeave(hovered);
 					}
 				}
-				GaugeBaseCollection gauges = this.container.g();
+				GaugeBaseCollection gauges = this.container.Gauges();
 				for (int index = gauges.Count - 1; index >= 0; index--)
 				{
-					GaugeBase gauge = gauges.a(index);
-					if (gauge.bw() && gauge.ai() && gauge.a7().Contains(e.X, e.Y))
+					GaugeBase gauge = gauges[index];
+					if (gauge.Visible && gauge.HitTestable && gauge.Bounds.Contains(e.X, e.Y))
 					{
-						gauge.d(e);
+						gauge.OnDoubleClick(e);
 						break;
 					}
 				}
@@ -1010,15 +1018,15 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.IsDisposed)
 			{
-				IGaugeHost hovered = this.container.@as();
+				IGaugeHost hovered = this.container.@CurrentHost();
 				if (hovered != null)
 				{
-					this.container.a((IGaugeHost)null);
+					this.container.SetCurrentHost((IGaugeHost)null);
 					IGaugeRenderer renderer = hovered.GetOwner();
 					if (renderer != null)
 					{
 						renderer.NotifyReset(hovered);
-						this.container.a(renderer, hovered, false);
+						this.container.PostNotification(renderer, hovered, false);
 					}
 				}
 			}
@@ -1031,7 +1039,7 @@ namespace C1.Shared.Design.C1Gauge
 			{
 				if ((e.Button & MouseButtons.Left) == MouseButtons.Left)
 				{
-					GaugePointer pointer = this.container.f() as GaugePointer;
+					GaugePointer pointer = this.container.PreviousHost() as GaugePointer;
 					GaugeBase gauge = pointer != null ? pointer.GetGauge() : null;
 					if (this.container.ClipFlagValue())
 					{
@@ -1041,28 +1049,28 @@ namespace C1.Shared.Design.C1Gauge
 						Size dragSize = SystemInformation.DragSize;
 						if (Math.Abs(this.container.GetBehavior() - e.X) >= dragSize.Width || Math.Abs(this.container.HitLayerValue() - e.Y) >= dragSize.Height)
 						{
-							this.container.d(false);
+							this.container.SetClipFlag(false);
 							if (gauge != null)
 							{
-								this.container.m(true);
-								gauge.c(pointer, e, pointer.Value());
+								this.container.SetPaintFlag(true);
+								gauge.OnPointerDragBegin(pointer, e, pointer.Value());
 							}
 						}
 					}
 					if (this.container.PaintFlagValue() && gauge != null)
 					{
-						gauge.d(pointer, e, pointer.GetValueAt(e.X, e.Y, true));
+						gauge.OnPointerDragMove(pointer, e, pointer.GetValueAt(e.X, e.Y, true));
 					}
 				}
 				IGaugeRenderer renderer;
-				IGaugeHost hit = (IGaugeHost)this.HitTest(e.X, e.Y);
-				IGaugeHost captured = this.container.f();
+				IGaugeHost hit = (IGaugeHost)this.GetItemAt(e.X, e.Y);
+				IGaugeHost captured = this.container.PreviousHost();
 				// While an element is captured, no other element can become the hovered one.
 				if (hit != null && captured != null && !object.ReferenceEquals(hit, captured))
 				{
 					hit = null;
 				}
-				IGaugeHost hovered = this.container.@as();
+				IGaugeHost hovered = this.container.@CurrentHost();
 				// When the element is the same as before, only the renderer call with the move
 				// event runs. The reset and click notifications run only when the hovered element
 				// changes.
@@ -1079,14 +1087,14 @@ namespace C1.Shared.Design.C1Gauge
 				}
 				else
 				{
-					this.container.a(hit);
+					this.container.SetCurrentHost(hit);
 					if (hovered != null)
 					{
 						renderer = hovered.GetOwner();
 						if (renderer != null)
 						{
 							renderer.NotifyReset(hovered);
-							this.container.a(renderer, hovered, false);
+							this.container.PostNotification(renderer, hovered, false);
 						}
 					}
 					if (hit != null)
@@ -1095,7 +1103,7 @@ namespace C1.Shared.Design.C1Gauge
 						if (renderer != null)
 						{
 							renderer.NotifyClick(hit);
-							this.container.a(renderer, hit, false);
+							this.container.PostNotification(renderer, hit, false);
 						}
 					}
 				}
@@ -1109,15 +1117,15 @@ namespace C1.Shared.Design.C1Gauge
 			{
 				bool captured = false;
 				bool leftButton = e.Button == MouseButtons.Left;
-				IGaugeHost element = this.container.f();
+				IGaugeHost element = this.container.PreviousHost();
 				// Capture is taken from the hovered element only when nothing is captured yet.
 				// captured records whether the capture was taken in this call.
 				if (element == null)
 				{
-					element = this.container.@as();
+					element = this.container.@CurrentHost();
 					if (element != null)
 					{
-						this.container.c(element);
+						this.container.SetPreviousHost(element);
 						captured = true;
 					}
 				}
@@ -1127,7 +1135,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					if (captured)
 					{
-						this.container.c((IGaugeHost)null);
+						this.container.SetPreviousHost((IGaugeHost)null);
 						base.OnMouseDown(e);
 						return;
 					}
@@ -1139,21 +1147,21 @@ namespace C1.Shared.Design.C1Gauge
 					{
 						if (leftButton)
 						{
-							this.container.o(true);
+							this.container.SetSkipFlag(true);
 							// Drag start state is recorded only for a pointer captured by this
 							// press, not for one captured earlier.
 							if (captured && element is GaugePointer)
 							{
-								this.container.d(true);
-								this.container.c(((GaugePointer)element).Value());
-								this.container.b(e.X);
-								this.container.a(e.Y);
+								this.container.SetClipFlag(true);
+								this.container.SetPendingValue(((GaugePointer)element).Value());
+								this.container.SetBehavior(e.X);
+								this.container.SetHitLayer(e.Y);
 							}
 						}
 						renderer.HandleMouseMove(element, e);
 						if (leftButton)
 						{
-							this.container.a(renderer, element, false);
+							this.container.PostNotification(renderer, element, false);
 						}
 					}
 				}
@@ -1165,31 +1173,31 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.IsDisposed)
 			{
-				IGaugeHost element = this.container.f();
+				IGaugeHost element = this.container.PreviousHost();
 				if (element != null)
 				{
 					// Control.MouseButtons is the live button state, so capture is kept while
 					// another button is still held.
 					if (Control.MouseButtons == MouseButtons.None)
 					{
-						this.container.c((IGaugeHost)null);
+						this.container.SetPreviousHost((IGaugeHost)null);
 					}
 					IGaugeRenderer renderer = element.GetOwner();
 					if (e.Button == MouseButtons.Left)
 					{
-						this.container.o(false);
+						this.container.SetSkipFlag(false);
 						if (this.container.ClipFlagValue())
 						{
-							this.container.d(false);
+							this.container.SetClipFlag(false);
 						}
 						else if (this.container.PaintFlagValue())
 						{
-							this.container.m(false);
+							this.container.SetPaintFlag(false);
 							GaugePointer pointer = element as GaugePointer;
 							GaugeBase gauge = renderer as GaugeBase;
 							if (pointer != null && gauge != null)
 							{
-								gauge.a(pointer, e, pointer.Value());
+								gauge.OnPointerDragEnd(pointer, e, pointer.Value());
 							}
 						}
 					}
@@ -1198,7 +1206,7 @@ namespace C1.Shared.Design.C1Gauge
 						renderer.HandleMouseUp(element, e);
 						if (e.Button == MouseButtons.Left)
 						{
-							this.container.a(renderer, element, false);
+							this.container.PostNotification(renderer, element, false);
 						}
 					}
 				}
@@ -1221,8 +1229,8 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.IsDisposed && this.container.PaintFlagValue() && e.KeyData == Keys.Escape)
 			{
-				this.container.m(false);
-				GaugePointer pointer = this.container.f() as GaugePointer;
+				this.container.SetPaintFlag(false);
+				GaugePointer pointer = this.container.PreviousHost() as GaugePointer;
 				GaugeBase gauge = pointer != null ? pointer.GetGauge() : null;
 				if (gauge != null)
 				{
@@ -1230,8 +1238,8 @@ namespace C1.Shared.Design.C1Gauge
 					// Builds a synthetic mouse event at the current cursor position, with the
 					// buttons currently held, one click and no wheel delta.
 					MouseEventArgs args = new MouseEventArgs(Control.MouseButtons, 1, location.X, location.Y, 0);
-					gauge.b(pointer, args, this.container.av());
-					gauge.a(pointer, args, pointer.Value());
+					gauge.OnPointerDragCancel(pointer, args, this.container.PendingValue());
+					gauge.OnPointerDragEnd(pointer, args, pointer.Value());
 				}
 				// Only Escape in this state is marked handled; other keys pass through.
 				e.Handled = true;
@@ -1267,11 +1275,11 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!this.HasTransparentBackColor())
 			{
-				this.container.a(graphics, this.Width, this.Height, false, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
+				this.container.Draw(graphics, this.Width, this.Height, false, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
 			}
 			else
 			{
-				this.container.a(graphics, this.Width, this.Height, false);
+				this.container.Draw(graphics, this.Width, this.Height, false);
 			}
 		}
 
@@ -1297,15 +1305,15 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					// Uses premultiplied ARGB, the format the transition code reads and writes.
 					cache = new Bitmap(width, height, PixelFormat.Format32bppPArgb);
-					this.container.a(cache);
+					this.container.SetCachedBitmap(cache);
 					reused = false;
 				}
-				this.container.k(true);
+				this.container.SetDirtyFlag(true);
 				Graphics cacheGraphics = Graphics.FromImage(cache);
 				if (!this.HasTransparentBackColor())
 				{
-					this.container.a(cacheGraphics, width, height, designMode, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
-					this.container.e(true);
+					this.container.Draw(cacheGraphics, width, height, designMode, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
+					this.container.SetTransitionFlag(true);
 				}
 				else
 				{
@@ -1315,8 +1323,8 @@ namespace C1.Shared.Design.C1Gauge
 					{
 						cacheGraphics.Clear(Color.Transparent);
 					}
-					this.container.a(cacheGraphics, width, height, designMode);
-					this.container.e(false);
+					this.container.Draw(cacheGraphics, width, height, designMode);
+					this.container.SetTransitionFlag(false);
 				}
 				cacheGraphics.Dispose();
 			}
@@ -1328,7 +1336,7 @@ namespace C1.Shared.Design.C1Gauge
 			int width = this.Width;
 			int height = this.Height;
 			Bitmap cache = this.container.CachedBitmapValue();
-			bool opaque = this.container.k();
+			bool opaque = this.container.UpdateFlagValue();
 			int[] fromPixels = this.container.PixelCacheAValue();
 			int[] toPixels = this.container.PixelCacheBValue();
 			// This is the fraction of the transition elapsed. With a duration of 2,000,000 ticks
@@ -1338,7 +1346,7 @@ namespace C1.Shared.Design.C1Gauge
 			// so the plain cached path paints instead.
 			if (cache == null || cache.Width != width || cache.Height != height || (progress >= 1d && toPixels == null))
 			{
-				this.container.e();
+				this.container.ResetPixelCache();
 				this.PaintCached(graphics, false);
 				return;
 			}
@@ -1346,9 +1354,9 @@ namespace C1.Shared.Design.C1Gauge
 			if (progress >= 1d)
 			{
 				WritePixels(toPixels, cache, width, height, opaque);
-				this.container.e(opaque);
-				this.container.e();
-				this.container.k(true);
+				this.container.SetTransitionFlag(opaque);
+				this.container.ResetPixelCache();
+				this.container.SetDirtyFlag(true);
 				graphics.DrawImage(cache, 0, 0);
 				return;
 			}
@@ -1358,11 +1366,11 @@ namespace C1.Shared.Design.C1Gauge
 			if (toPixels == null)
 			{
 				fromPixels = ReadPixels(cache, width, height, this.container.TransitionFlagValue());
-				this.container.a(fromPixels);
+				this.container.SetPixelCacheA(fromPixels);
 				Graphics cacheGraphics = Graphics.FromImage(cache);
 				if (!this.HasTransparentBackColor())
 				{
-					this.container.a(cacheGraphics, width, height, false, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
+					this.container.Draw(cacheGraphics, width, height, false, this.BackgroundImage, (C1GaugeImageLayout)this.BackgroundImageLayout);
 					opaque = true;
 				}
 				else
@@ -1370,13 +1378,13 @@ namespace C1.Shared.Design.C1Gauge
 					// The earlier frame has already been copied out, so the bitmap can be cleared
 					// before the new content is drawn.
 					cacheGraphics.Clear(Color.Transparent);
-					this.container.a(cacheGraphics, width, height, false);
+					this.container.Draw(cacheGraphics, width, height, false);
 					opaque = false;
 				}
 				cacheGraphics.Dispose();
-				this.container.h(opaque);
+				this.container.SetUpdateFlag(opaque);
 				toPixels = ReadPixels(cache, width, height, opaque);
-				this.container.b(toPixels);
+				this.container.SetPixelCacheB(toPixels);
 			}
 			// The opaque blend runs only when both the flag and the new frame are opaque;
 			// otherwise alpha is blended too.
@@ -1500,9 +1508,9 @@ namespace C1.Shared.Design.C1Gauge
 			bounds.Inflate(-2, -2);
 			GaugeRenderEventArgs args = new GaugeRenderEventArgs(graphics, bounds);
 			this.OnPaintFocus(args);
-			if (!args.Handled())
+			if (!args.Handled)
 			{
-				ControlPaint.DrawFocusRectangle(graphics, args.ClipRect());
+				ControlPaint.DrawFocusRectangle(graphics, args.ClipRect);
 			}
 		}
 
@@ -1535,23 +1543,23 @@ namespace C1.Shared.Design.C1Gauge
 		private void UpdateHoverElement()
 		{
 			Point location = this.PointToClient(Cursor.Position);
-			IGaugeHost hit = (IGaugeHost)this.HitTest(location.X, location.Y);
-			IGaugeHost captured = this.container.f();
+			IGaugeHost hit = (IGaugeHost)this.GetItemAt(location.X, location.Y);
+			IGaugeHost captured = this.container.PreviousHost();
 			if (hit != null && captured != null && !object.ReferenceEquals(hit, captured))
 			{
 				hit = null;
 			}
-			IGaugeHost hovered = this.container.@as();
+			IGaugeHost hovered = this.container.@CurrentHost();
 			if (!object.ReferenceEquals(hit, hovered))
 			{
-				this.container.a(hit);
+				this.container.SetCurrentHost(hit);
 				if (hovered != null)
 				{
 					IGaugeRenderer renderer = hovered.GetOwner();
 					if (renderer != null)
 					{
 						renderer.NotifyReset(hovered);
-						this.container.a(renderer, hovered, true);
+						this.container.PostNotification(renderer, hovered, true);
 					}
 				}
 				if (hit != null)
@@ -1560,7 +1568,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (renderer != null)
 					{
 						renderer.NotifyClick(hit);
-						this.container.a(renderer, hit, true);
+						this.container.PostNotification(renderer, hit, true);
 					}
 				}
 			}

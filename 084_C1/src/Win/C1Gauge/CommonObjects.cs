@@ -1,11 +1,11 @@
 using System;
 using System.Xml;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	#region CommonFilling2 sınıfı
 
-	internal class CommonFilling2 : GaugeElement3
+	internal class CommonFilling : GaugeElement3
 	{
 		/// <summary>
 		/// Every attribute is set on each read, and a missing attribute falls back to its default.
@@ -14,7 +14,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			string text = XmlAttributeHelper.ReadStringAttribute(node, "brushType", string.Empty);
 			if (text.Length > 0) {
 				SetBrushType((C1GaugeBrushType)Enum.Parse(typeof(C1GaugeBrushType), text));
@@ -63,7 +63,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("commonFilling");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			if (GetBrushType() != C1GaugeBrushType.SolidColor) {
 				writer.WriteAttributeString("brushType", GetBrushType().ToString());
 			}
@@ -275,7 +275,7 @@ namespace C1.Shared.Design.C1Gauge
 
 	#region CommonFont2 sınıfı
 
-	internal class CommonFont2 : GaugeElement3
+	internal class CommonFont : GaugeElement3
 	{
 		/// <summary>
 		/// A missing font attribute stores null, and a missing fontSize stores NaN. These are the
@@ -283,7 +283,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			string text = XmlAttributeHelper.ReadStringAttribute(node, "color", string.Empty);
 			if (text.Length > 0) {
 				SetColor(GaugeHelper.ParseColor(text));
@@ -306,7 +306,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("commonFont");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			if (HasColor()) {
 				writer.WriteAttributeString("color", GaugeHelper.ColorToString(GetColor()));
 			}
@@ -407,7 +407,7 @@ namespace C1.Shared.Design.C1Gauge
 
 	#region CommonGradient2 sınıfı
 
-	internal class CommonGradient2 : GaugeElement3
+	internal class CommonGradient : GaugeElement3
 	{
 		/// <summary>
 		/// Each numeric read goes through its setter, so an out-of-range value in the file keeps
@@ -415,7 +415,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			string text = XmlAttributeHelper.ReadStringAttribute(node, "direction", string.Empty);
 			if (text.Length > 0) {
 				SetDirection((C1GaugeGradientDirection)Enum.Parse(typeof(C1GaugeGradientDirection), text));
@@ -443,7 +443,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("commonGradient");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			if (GetDirection() != C1GaugeGradientDirection.ForwardDiagonal) {
 				writer.WriteAttributeString("direction", GetDirection().ToString());
 			}
@@ -662,11 +662,11 @@ namespace C1.Shared.Design.C1Gauge
 	/// All settings live in the GaugeImage created in the constructor, and each accessor here
 	/// forwards to it.
 	/// </summary>
-	internal class CommonImage2 : GaugeElement3, IGaugeElement
+	internal class CommonImage : GaugeElement3, IGaugeElement
 	{
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			SetWidth(XmlAttributeHelper.ReadDoubleAttribute(node, "width", double.NaN));
 			SetHeight(XmlAttributeHelper.ReadDoubleAttribute(node, "height", double.NaN));
 			// SetActive and GetKeepAspectRatio both forward to the keep-aspect-ratio setting of
@@ -691,7 +691,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("commonImage");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "width", GetWidth(), double.NaN);
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "height", GetHeight(), double.NaN);
 			XmlAttributeHelper.WriteBoolAttribute(writer, "keepAspectRatio", GetKeepAspectRatio(), true);
@@ -718,7 +718,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// The image is created with this instance, so GaugeImage can reach this object's
 		/// IGaugeElement members.
 		/// </summary>
-		public CommonImage2()
+		public CommonImage()
 		{
 			image = new GaugeImage(this);
 		}
@@ -737,18 +737,18 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		GaugeContainer IGaugeElement.GetBehavior()
 		{
-			if (Owner == null) {
+			if (Owner() == null) {
 				return null;
 			}
-			return Owner.GetBehavior();
+			return Owner().GetBehavior();
 		}
 
 		GaugeBase IGaugeElement.GetOwner()
 		{
-			if (Owner == null) {
+			if (Owner() == null) {
 				return null;
 			}
-			return Owner.GetOwner();
+			return Owner().GetOwner();
 		}
 
 		/// <summary>
@@ -902,11 +902,11 @@ namespace C1.Shared.Design.C1Gauge
 	/// Each map has a long id that is also written as the view tag. LoadViewFromXml uses the tag to
 	/// match view data back to the value images.
 	/// </summary>
-	internal class ImageMap : GaugeElement3, IGaugeElement
+	internal class CommonImageMap : GaugeElement3, IGaugeElement
 	{
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			SetId(XmlAttributeHelper.ReadViewTag(node));
 			// Existing value images are detached first, so a reread replaces the list instead of
 			// appending to it.
@@ -923,7 +923,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("imageMap");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			XmlAttributeHelper.WriteViewTag(writer, GetId());
 			// With no value images, no empty valueImages element is written. ReadXml treats a
 			// missing element as an empty list.
@@ -974,7 +974,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// <summary>
 		/// A fresh id comes from GaugeHelper.NextId. ReadXml replaces it with the stored tag.
 		/// </summary>
-		public ImageMap()
+		public CommonImageMap()
 		{
 			id = GaugeHelper.NextId();
 			valueImages = new ValueImageCollection(this);
@@ -1002,18 +1002,18 @@ namespace C1.Shared.Design.C1Gauge
 
 		GaugeContainer IGaugeElement.GetBehavior()
 		{
-			if (Owner == null) {
+			if (Owner() == null) {
 				return null;
 			}
-			return Owner.GetBehavior();
+			return Owner().GetBehavior();
 		}
 
 		GaugeBase IGaugeElement.GetOwner()
 		{
-			if (Owner == null) {
+			if (Owner() == null) {
 				return null;
 			}
-			return Owner.GetOwner();
+			return Owner().GetOwner();
 		}
 
 		void IGaugeElement.SetActive(bool value)
@@ -1061,11 +1061,11 @@ namespace C1.Shared.Design.C1Gauge
 	/// NaN in opacity and offsets means the value is not set, and NaN is also what ReadXml uses for
 	/// a missing attribute.
 	/// </summary>
-	internal class CommonShadow2 : GaugeElement3
+	internal class CommonShadow : GaugeElement3
 	{
 		internal override void ReadXml(XmlNode node)
 		{
-			Name = XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty);
+			Name(XmlAttributeHelper.ReadStringAttribute(node, "name", string.Empty));
 			SetOpacity(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", double.NaN));
 			string text = XmlAttributeHelper.ReadStringAttribute(node, "color", string.Empty);
 			if (text.Length > 0) {
@@ -1083,7 +1083,7 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void WriteXml(XmlWriter writer)
 		{
 			writer.WriteStartElement("commonShadow");
-			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name, string.Empty);
+			XmlAttributeHelper.WriteStringAttribute(writer, "name", Name(), string.Empty);
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "opacity", GetOpacity(), double.NaN);
 			if (HasColor()) {
 				writer.WriteAttributeString("color", GaugeHelper.ColorToString(GetColor()));

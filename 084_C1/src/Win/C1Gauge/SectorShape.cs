@@ -7,9 +7,9 @@ using System.Drawing.Imaging;
 using System.Resources;
 using System.Xml;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class SectorShape : FillableShape
+	internal class C1GaugeSector : FillableShape
 	{
 		/// <summary>
 		/// Factor from degrees to radians.
@@ -29,7 +29,7 @@ namespace C1.Shared.Design.C1Gauge
 		double centerRadius = 10;
 		double innerRadius = -20;
 
-		public SectorShape() : base()
+		public C1GaugeSector() : base()
 		{
 		}
 
@@ -234,14 +234,14 @@ namespace C1.Shared.Design.C1Gauge
 			// not depend on the angles.
 			DoubleRectangle rect = new DoubleRectangle(-outer, -outer, outer + outer, outer + outer);
 
-			Brush br = this.Filling().a(rect);
+			Brush br = this.Filling.CreateBrush(rect);
 			if (br != null)
 			{
 				g.FillPath(br, gp);
 				br.Dispose();
 			}
 
-			Pen pn = this.Border().a(bounds.Thickness);
+			Pen pn = this.Border.CreatePen(bounds.Thickness);
 			if (pn != null)
 			{
 				g.DrawPath(pn, gp);

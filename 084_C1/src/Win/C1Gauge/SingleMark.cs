@@ -5,13 +5,13 @@ using System.Drawing.Drawing2D;
 using System.Xml;
 using C1.Shared.Design.C1Gauge;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// A single marker placed at a fixed Angle (radial) or Position (linear), or at a Value, or
     /// following a pointer. It is drawn either as a shape or as an image chosen by value.
     /// </summary>
-    internal class SingleMark : GaugeElement2, IGaugeFlags, IGaugeItem
+    internal class C1GaugeSingleMark : GaugeElement2, IGaugeFlags, IGaugeItem
     {
         /// <summary>
         /// NaN means "not set". Angle is used only on radial gauges and Position only on linear
@@ -264,7 +264,7 @@ namespace C1.Shared.Design.C1Gauge
 
         protected void ClearBorder()
         {
-            border.CommonBorderName = string.Empty;
+            border.CommonBorderName(string.Empty);
         }
 
         public GaugeBrush Filling
@@ -366,7 +366,7 @@ namespace C1.Shared.Design.C1Gauge
         
         #endregion
 
-        public SingleMark()
+        public C1GaugeSingleMark()
         {
             border = new BorderSettings(this);
             filling = new GaugeBrush((IGaugeItem)this);
@@ -771,7 +771,7 @@ namespace C1.Shared.Design.C1Gauge
             }
             // A named image map, when it can be found, replaces the mark's own ValueImages. This
             // same choice is made when drawing.
-            ImageMap imageMap = GetOwnerGauge().GetImageMaps().a(imageMapName);
+            ImageMap imageMap = GetOwnerGauge().ImageMaps[imageMapName];
             ValueImageCollection images = (imageMap != null) ? imageMap.GetValueImages() : valueImages;
             if (images.HasPendingValue())
             {
@@ -802,37 +802,37 @@ namespace C1.Shared.Design.C1Gauge
                 // NaN.
                 if (PointerIndex >= 0 && double.IsNaN(currentValue))
                 {
-                    currentValue = GetOwnerGauge().a(PointerIndex, ImmediateUpdate);
+                    currentValue = GetOwnerGauge().GetPointerValue(PointerIndex, ImmediateUpdate);
                 }
                 if (!double.IsNaN(currentValue))
                 {
-                    a(GetOwnerGauge().br().a(SequenceNo), currentValue);
+                    TryAddValue(GetOwnerGauge().GetGeometry().GetSecondaryValues(SequenceNo), currentValue);
                 }
             }
         }
 
         internal override void Draw(Graphics graphics, bool isShadow)
         {
-            GaugeContainer uILayout = GetOwnerGauge().ap();
+            GaugeContainer uILayout = GetOwnerGauge().GetContainer();
             // Sets up the graphics for the owner gauge and its clippings. The matching call after
             // drawing undoes it.
-            uILayout.a(graphics, GetOwnerGauge(), null, GetClippings());
+            uILayout.ApplyClipping(graphics, GetOwnerGauge(), null, GetClippings());
             HitRegion hitRegion = null;
             if (GetOwnerGauge() is RadialGauge)
             {
-                DrawRadial(graphics, (RadialPointer)GetOwnerGauge().br(), isShadow, ref hitRegion);
+                DrawRadial(graphics, (RadialPointer)GetOwnerGauge().GetGeometry(), isShadow, ref hitRegion);
             }
             else if (GetOwnerGauge() is LinearGauge)
             {
-                DrawLinear(graphics, (LinearPointer)GetOwnerGauge().br(), isShadow, ref hitRegion);
+                DrawLinear(graphics, (LinearPointer)GetOwnerGauge().GetGeometry(), isShadow, ref hitRegion);
             }
             if (hitRegion != null)
             {
                 // The hit region is clipped to the visible area before it is stored in the cache.
                 hitRegion.Intersect(graphics.Clip);
-                uILayout.BitmapCacheValue().a(hitRegion);
+                uILayout.BitmapCacheValue().Add(hitRegion);
             }
-            uILayout.a(graphics);
+            uILayout.RestoreClipping(graphics);
         }
 
         private void DrawRadial(Graphics graphics, RadialPointer pointer, bool isShadow, ref HitRegion hitRegion)
@@ -840,11 +840,11 @@ namespace C1.Shared.Design.C1Gauge
             double currentValue = Value;
             if (PointerIndex >= 0 && double.IsNaN(currentValue))
             {
-                currentValue = GetOwnerGauge().a(PointerIndex, ImmediateUpdate);
+                currentValue = GetOwnerGauge().GetPointerValue(PointerIndex, ImmediateUpdate);
             }
             // A mark in a sequence draws only when the sequence check on its value passes. The
             // same check runs in OnLayoutReset.
-            if (SequenceNo >= 0 && !double.IsNaN(currentValue) && !a(GetOwnerGauge().br().a(SequenceNo), currentValue))
+            if (SequenceNo >= 0 && !double.IsNaN(currentValue) && !TryAddValue(GetOwnerGauge().GetGeometry().GetSecondaryValues(SequenceNo), currentValue))
             {
                 return;
             }
@@ -861,7 +861,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     // The value is mapped to a fraction of the scale and then spread over the
                     // sweep from StartAngle.
-                    pointerAngle = GetOwnerGauge().l(currentValue) * pointer.SweepAngle + pointer.StartAngle;
+                    pointerAngle = GetOwnerGauge().ValueToFraction(currentValue) * pointer.SweepAngle + pointer.StartAngle;
                 }
                 else
                 {
@@ -879,7 +879,7 @@ namespace C1.Shared.Design.C1Gauge
             GaugeImage image = null;
             if (!double.IsNaN(currentValue))
             {
-                ImageMap imageMap = GetOwnerGauge().GetImageMaps().a(ImageMapName);
+                ImageMap imageMap = GetOwnerGauge().ImageMaps[ImageMapName];
                 List<ValueImage> images;
                 if (imageMap != null)
                 {
@@ -914,7 +914,7 @@ namespace C1.Shared.Design.C1Gauge
             if (image == null)
             {
                 image = CustomImage;
-                CommonImage2 commonImage = GetOwnerGauge().d(image.GetCommonImageName());
+                CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
                 if (commonImage != null)
                 {
                     image = commonImage.GetBehavior();
@@ -955,8 +955,8 @@ namespace C1.Shared.Design.C1Gauge
             double centerY = pointer.PointerY;
             if (isShadow)
             {
-                centerX += GetShadow().d();
-                centerY += GetShadow().q();
+                centerX += GetShadow().ComputedOffsetX;
+                centerY += GetShadow().ComputedOffsetY;
             }
             GraphicsPath graphicsPath = null;
             DoubleRectangle bounds = new DoubleRectangle();
@@ -1143,7 +1143,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     if (isShadow)
                     {
-                        GaugeHelper.DrawWithOpacity(graphics, image, bounds, GetShadow().x());
+                        GaugeHelper.DrawWithOpacity(graphics, image, bounds, GetShadow().ComputedOpacity);
                     }
                     else
                     {
@@ -1166,7 +1166,7 @@ namespace C1.Shared.Design.C1Gauge
                     Brush brush = null;
                     if (isShadow)
                     {
-                        brush = new SolidBrush(GetShadow().f());
+                        brush = new SolidBrush(GetShadow().ComputedColor);
                         graphics.FillPath(brush, graphicsPath);
                         brush.Dispose();
                     }
@@ -1187,7 +1187,7 @@ namespace C1.Shared.Design.C1Gauge
                                     int colorIndex = 0;
                                     color = colorList[0];
                                     ValueColor nextColor = color;
-                                    ColorInterpolator blend = new ColorInterpolator(color.ResolvedColor(), 0f);
+                                    ColorInterpolator blend = new ColorInterpolator(color.ResolvedColor, 0f);
                                     ColorInterpolator nextBlend = blend;
                                     double factor = 0d;
                                     // Below the first colour's offset the first colour is used
@@ -1209,7 +1209,7 @@ namespace C1.Shared.Design.C1Gauge
                                                 break;
                                             }
                                             nextColor = colorList[colorIndex];
-                                            nextBlend = new ColorInterpolator(nextColor.ResolvedColor(), 0f);
+                                            nextBlend = new ColorInterpolator(nextColor.ResolvedColor, 0f);
                                         }
                                         while (currentValue >= nextColor.LayoutOffset);
                                         // The blend fraction is (value - color.LayoutOffset) /
@@ -1228,7 +1228,7 @@ namespace C1.Shared.Design.C1Gauge
                                     // colour of the lower stop as is.
                                     if (falloff == C1GaugeValueColorFalloff.None || factor == 0d)
                                     {
-                                        argb = color.ResolvedColor().ToArgb();
+                                        argb = color.ResolvedColor.ToArgb();
                                     }
                                     else
                                     {
@@ -1281,9 +1281,9 @@ namespace C1.Shared.Design.C1Gauge
             double currentValue = Value;
             if (PointerIndex >= 0 && double.IsNaN(currentValue))
             {
-                currentValue = GetOwnerGauge().a(PointerIndex, ImmediateUpdate);
+                currentValue = GetOwnerGauge().GetPointerValue(PointerIndex, ImmediateUpdate);
             }
-            if (SequenceNo >= 0 && !double.IsNaN(currentValue) && !a(GetOwnerGauge().br().a(SequenceNo), currentValue))
+            if (SequenceNo >= 0 && !double.IsNaN(currentValue) && !TryAddValue(GetOwnerGauge().GetGeometry().GetSecondaryValues(SequenceNo), currentValue))
             {
                 return;
             }
@@ -1297,7 +1297,7 @@ namespace C1.Shared.Design.C1Gauge
             {
                 if (!double.IsNaN(currentValue))
                 {
-                    axisPosition = GetOwnerGauge().l(currentValue) * pointer.Extent + pointer.StartY;
+                    axisPosition = GetOwnerGauge().ValueToFraction(currentValue) * pointer.Extent + pointer.StartY;
                 }
                 else
                 {
@@ -1315,7 +1315,7 @@ namespace C1.Shared.Design.C1Gauge
             GaugeImage image = null;
             if (!double.IsNaN(currentValue))
             {
-                ImageMap imageMap = GetOwnerGauge().GetImageMaps().a(ImageMapName);
+                ImageMap imageMap = GetOwnerGauge().ImageMaps[ImageMapName];
                 List<ValueImage> images;
                 if (imageMap != null)
                 {
@@ -1346,7 +1346,7 @@ namespace C1.Shared.Design.C1Gauge
             if (image == null)
             {
                 image = CustomImage;
-                CommonImage2 commonImage = GetOwnerGauge().d(image.GetCommonImageName());
+                CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
                 if (commonImage != null)
                 {
                     image = commonImage.GetBehavior();
@@ -1428,8 +1428,8 @@ namespace C1.Shared.Design.C1Gauge
             }
             if (isShadow)
             {
-                pointX += GetShadow().d();
-                pointY += GetShadow().q();
+                pointX += GetShadow().ComputedOffsetX;
+                pointY += GetShadow().ComputedOffsetY;
             }
             GraphicsPath graphicsPath = null;
             if (hasImage)
@@ -1607,7 +1607,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     if (isShadow)
                     {
-                        GaugeHelper.DrawWithOpacity(graphics, image, bounds, GetShadow().x());
+                        GaugeHelper.DrawWithOpacity(graphics, image, bounds, GetShadow().ComputedOpacity);
                     }
                     else
                     {
@@ -1628,7 +1628,7 @@ namespace C1.Shared.Design.C1Gauge
                     Brush brush = null;
                     if (isShadow)
                     {
-                        brush = new SolidBrush(GetShadow().f());
+                        brush = new SolidBrush(GetShadow().ComputedColor);
                         graphics.FillPath(brush, graphicsPath);
                         brush.Dispose();
                     }
@@ -1649,7 +1649,7 @@ namespace C1.Shared.Design.C1Gauge
                                     int colorIndex = 0;
                                     color = colorList[0];
                                     ValueColor nextColor = color;
-                                    ColorInterpolator blend = new ColorInterpolator(color.ResolvedColor(), 0f);
+                                    ColorInterpolator blend = new ColorInterpolator(color.ResolvedColor, 0f);
                                     ColorInterpolator nextBlend = blend;
                                     double factor = 0d;
                                     if (currentValue >= nextColor.LayoutOffset)
@@ -1664,7 +1664,7 @@ namespace C1.Shared.Design.C1Gauge
                                                 break;
                                             }
                                             nextColor = colorList[colorIndex];
-                                            nextBlend = new ColorInterpolator(nextColor.ResolvedColor(), 0f);
+                                            nextBlend = new ColorInterpolator(nextColor.ResolvedColor, 0f);
                                         }
                                         while (currentValue >= nextColor.LayoutOffset);
                                         factor = nextColor.LayoutOffset - color.LayoutOffset;
@@ -1676,7 +1676,7 @@ namespace C1.Shared.Design.C1Gauge
                                     int argb;
                                     if (falloff == C1GaugeValueColorFalloff.None || factor == 0d)
                                     {
-                                        argb = color.ResolvedColor().ToArgb();
+                                        argb = color.ResolvedColor.ToArgb();
                                     }
                                     else
                                     {

@@ -1,4 +1,4 @@
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	#region using
 
@@ -16,7 +16,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// and rotated by RotateAngle. A named common font, when found, overrides Color, FontSize and
 	/// Font.
 	/// </summary>
-	internal class CaptionShape : GaugeShape, ICustomTypeDescriptor
+	internal class C1GaugeCaption : GaugeShape, ICustomTypeDescriptor
 	{
 		#region Fields (12)
 
@@ -46,7 +46,7 @@ namespace C1.Shared.Design.C1Gauge
 		#region Constructors (1)
 
 		// 构造函数
-		public CaptionShape()
+		public C1GaugeCaption()
 		{
 			// The flag bits hold the NoClip, NoWrap, DirectionRightToLeft and DirectionVertical
 			// settings. NoClip starts on to match its XML default of true.
@@ -637,7 +637,7 @@ namespace C1.Shared.Design.C1Gauge
 		#region Public methods (1)
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void PopulateList(IList list)
+		public void FillCommonFontNames(IList list)
 		{
 			// Names from the gauge's common fonts come first, then the container's. A name present
 			// in both appears twice.
@@ -647,7 +647,7 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeBase gauge = (this.GetOwnerRef() as IGaugeElement).GetOwner();
 				if (gauge != null)
 				{
-					(gauge.CommonFonts() as CommonItemCollection).CopyNamesTo(list);
+					(gauge.CommonFonts as CommonItemCollection).CopyNamesTo(list);
 				}
 				GaugeContainer container = (this.GetOwnerRef() as IGaugeElement).GetBehavior();
 				if (container != null)
@@ -828,11 +828,11 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					// Gauge-level common fonts take precedence. The container's list is searched
 					// only when the gauge has none by that name.
-					commonFont = gauge.CommonFonts().Find(name);
+					commonFont = gauge.CommonFonts[name];
 				}
 				if (commonFont == null)
 				{
-					commonFont = (this.GetOwnerRef() as IGaugeElement).GetBehavior().CommonFontsValue().Find(name);
+					commonFont = (this.GetOwnerRef() as IGaugeElement).GetBehavior().CommonFontsValue()[name];
 				}
 			}
 			return commonFont;

@@ -6,16 +6,16 @@ using System.Drawing.Drawing2D;
 using System.Xml.Serialization;
 
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// Named set of value colors; acts as the owner of its colors and passes their change
     /// notifications on to its own owner.
     /// </summary>
-    internal class ValueColorMap : GaugeElement3, IGaugeElement
+    internal class CommonColorMap : GaugeElement3, IGaugeElement
     {
         // 構築
-        public ValueColorMap()
+        public CommonColorMap()
         {
             // Each map gets a fresh id here; ReadXml then replaces it with the stored view tag so
             // views can find the map again.

@@ -1,4 +1,4 @@
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
     using System;
     using System.Collections.Generic;
@@ -8,7 +8,7 @@ namespace C1.Shared.Design.C1Gauge
     using System.Runtime.CompilerServices;
     using System.Xml;
 
-    internal class SingleLabelPointer : GaugeElement2
+    internal class C1GaugeSingleLabel : GaugeElement2
     {
         private double angle = double.NaN;
         private double position = double.NaN;
@@ -30,7 +30,7 @@ namespace C1.Shared.Design.C1Gauge
         private bool allowFlip;
         private string labelFormat = string.Empty;
 
-        public SingleLabelPointer()
+        public C1GaugeSingleLabel()
         {
         }
 
@@ -716,7 +716,7 @@ namespace C1.Shared.Design.C1Gauge
             GaugeContainer container = GetOwnerGauge().GetContainer();
             // BeginDraw and EndDraw bracket both drawing paths. A gauge that is neither radial nor
             // linear draws nothing but still gets a balanced begin/end pair.
-            container.BeginDraw(g, GetOwnerGauge(), (FillableShape)null, this.GetClippings());
+            container.ApplyClipping(g, GetOwnerGauge(), (FillableShape)null, this.GetClippings());
             HitRegion hitRegion = null;
 
             if (this.GetOwnerGauge() is RadialGauge)
@@ -736,7 +736,7 @@ namespace C1.Shared.Design.C1Gauge
                 container.BitmapCacheValue().Add(hitRegion);
             }
 
-            container.EndDraw(g);
+            container.RestoreClipping(g);
         }
 
         internal override bool IsColorMapOverridden()
@@ -921,7 +921,7 @@ namespace C1.Shared.Design.C1Gauge
 
             if (shadow)
             {
-                brush = new SolidBrush(GetShadow().GetColor());
+                brush = new SolidBrush(GetShadow().ComputedColor);
             }
             else
             {
@@ -1033,8 +1033,8 @@ namespace C1.Shared.Design.C1Gauge
 
             if (shadow)
             {
-                centerX += GetShadow().GetOffsetX();
-                centerY += GetShadow().GetOffsetY();
+                centerX += GetShadow().ComputedOffsetX;
+                centerY += GetShadow().ComputedOffsetY;
             }
 
             SizeF size = g.MeasureString(text, font);
@@ -1496,7 +1496,7 @@ namespace C1.Shared.Design.C1Gauge
 
             if (shadow)
             {
-                brush = new SolidBrush(GetShadow().GetColor());
+                brush = new SolidBrush(GetShadow().ComputedColor);
             }
             else
             {
@@ -1597,8 +1597,8 @@ namespace C1.Shared.Design.C1Gauge
 
             if (shadow)
             {
-                shadowX = GetShadow().GetOffsetX();
-                shadowY = GetShadow().GetOffsetY();
+                shadowX = GetShadow().ComputedOffsetX;
+                shadowY = GetShadow().ComputedOffsetY;
             }
 
             double x;
@@ -1830,11 +1830,11 @@ namespace C1.Shared.Design.C1Gauge
                 // A name is looked up first in the gauge's own common fonts and then in the
                 // container's. An unknown name gives null, and the label's own colour and font are
                 // used.
-                commonFont = GetOwnerGauge().GetCommonFonts().Find(name);
+                commonFont = GetOwnerGauge().CommonFonts[name];
 
                 if (commonFont == null)
                 {
-                    commonFont = GetOwnerGauge().GetContainer().CommonFontsValue().Find(name);
+                    commonFont = GetOwnerGauge().GetContainer().CommonFontsValue()[name];
                 }
             }
 

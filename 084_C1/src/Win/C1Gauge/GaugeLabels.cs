@@ -11,8 +11,8 @@ using C1.Win.C1Gauge;
 using C1.Shared.Design.C1Gauge;
 using System.Drawing.Drawing2D;
 
-namespace C1.Shared.Design.C1Gauge {
-	internal class GaugeLabels : GaugeTickSettings {
+namespace C1.Win.C1Gauge {
+	internal class C1GaugeLabels : GaugeTickSettings {
 		
     /// <summary>
     /// Gets component element name.
@@ -372,30 +372,30 @@ namespace C1.Shared.Design.C1Gauge {
     #region Methods
     #region overrides
 
-    internal override double IsVisible {
-			get { return 65d; }
+    internal override double IsVisible() {
+			return 65d;
 		}
 
 		internal override void Draw(Graphics g, bool hot) {
 			// initialize properties
 			GaugeContainer container = GetOwnerGauge().GetContainer();
-			container.BeginDraw(g, (IGaugeRenderer)GetOwnerGauge(), (FillableShape)null, GetClippings());
+			container.ApplyClipping(g, (IGaugeRenderer)GetOwnerGauge(), (FillableShape)null, GetClippings());
 
 			// draw labels
 			HitRegion hitObj = null;
 			if (GetOwnerGauge() is RadialGauge)
-				DrawLabelsForRadialGauge(g, (RadialPointer)GetOwnerGauge().GetPointer(), hot, ref hitObj);
+				DrawLabelsForRadialGauge(g, (RadialPointer)GetOwnerGauge().GetGeometry(), hot, ref hitObj);
 			else if (GetOwnerGauge() is LinearGauge)
-				DrawLabelsForLinearGauge(g, (LinearPointer)GetOwnerGauge().GetPointer(), hot, ref hitObj);
+				DrawLabelsForLinearGauge(g, (LinearPointer)GetOwnerGauge().GetGeometry(), hot, ref hitObj);
 
 			if (hitObj != null) {
 				// The hit area is clipped to the current clip before caching so hidden text cannot
 				// be clicked.
 				hitObj.Intersect(g.Clip);
-				container.BitmapCacheValue.Add(hitObj);
+				container.BitmapCacheValue().Add(hitObj);
 			}
 
-			container.EndDraw(g);
+			container.RestoreClipping(g);
 		}
 
 		/// <summary>
@@ -412,8 +412,8 @@ namespace C1.Shared.Design.C1Gauge {
 				bool hasInterval = !Double.IsNaN(GetInterval());
 				if (hasInterval || (GetShowIrregularFrom() || GetShowIrregularTo()) && Double.IsNaN(GetIntervalWidth())) {
 					double minValueAngle, maxValueAngle, minValue, maxValue;
-					if (GetValueData(out minValueAngle, out maxValueAngle, out minValue, out maxValue)) {
-						List<double> valueList = GetOwnerGauge().GetPointer().GetPrimaryValues(GetSequenceNo());
+					if (TryGetRange(out minValueAngle, out maxValueAngle, out minValue, out maxValue)) {
+						List<double> valueList = GetOwnerGauge().GetGeometry().GetPrimaryValues(GetSequenceNo());
 						List<double> values = new List<double>();
 						if (hasInterval) {
 							// The generated ticks go into a local list that is then dropped, so
@@ -438,14 +438,14 @@ namespace C1.Shared.Design.C1Gauge {
 		void DrawLabelsForRadialGauge(Graphics g, RadialPointer pointer, bool hot, ref HitRegion hitObj) {
 			// obtain parameters of the rotation direction
 			double minValueAngle, maxValueAngle, minValue, maxValue;
-			if (!GetValueData(out minValueAngle, out maxValueAngle, out minValue, out maxValue))
+			if (!TryGetRange(out minValueAngle, out maxValueAngle, out minValue, out maxValue))
 				return;
 
 			// obtain parameters of the scale inner width
 			double startAngle = pointer.StartAngle;
 			double sweepAngle = pointer.SweepAngle;
 			double orthogPivot, lenPivot;
-			GetOrthogonalParams(out orthogPivot, out lenPivot, pointer.Thickness);
+			GetScaledPointer(out orthogPivot, out lenPivot, pointer.Thickness);
 			orthogPivot += GetAlignmentOffset();
 			lenPivot += GetAlignmentOffset();
 
@@ -478,7 +478,7 @@ namespace C1.Shared.Design.C1Gauge {
 			// Font falls back to the container font when neither a common font nor LabelFont is
 			// set.
 			if(fnt == null)
-				fnt = GetOwnerGauge().GetContainer().FontValue;
+				fnt = GetOwnerGauge().GetContainer().FontValue();
 			Font cfnt = null;
 			bool rescaleFont = false;
 			bool disposeFont = false;
@@ -509,7 +509,7 @@ namespace C1.Shared.Design.C1Gauge {
 			SolidBrush basicBrush = null;
 			// The hot pass draws the shadow in one colour and skips value-range colouring.
 			if(hot) {
-				basicBrush = new SolidBrush(GetShadow().GetColor());
+				basicBrush = new SolidBrush(GetShadow().ComputedColor);
 			} else {
 				range = colorFinder.GetSortedColors(this);
 				if (range.Count > 0) {
@@ -521,7 +521,7 @@ namespace C1.Shared.Design.C1Gauge {
 					// Empty colour with no value-colour ranges falls back to the container fore
 					// colour.
 					if (cl.IsEmpty)
-						cl = GetOwnerGauge().GetContainer().ForeColorValue;
+						cl = GetOwnerGauge().GetContainer().ForeColorValue();
 					basicBrush = new SolidBrush(cl);
 				}
 			}
@@ -550,8 +550,8 @@ namespace C1.Shared.Design.C1Gauge {
 			double valLeft = pointer.PointerX;
 			double valTop = pointer.PointerY;
 			if (hot) {
-				valLeft += GetShadow().GetOffsetX();
-				valTop += GetShadow().GetOffsetY();
+				valLeft += GetShadow().ComputedOffsetX;
+				valTop += GetShadow().ComputedOffsetY;
 			}
 
 			// draw each label
@@ -563,16 +563,16 @@ namespace C1.Shared.Design.C1Gauge {
 				double finalVal = val * ValueFactor + ValueOffset;
 				string str = finalVal.ToString(labFmt, numFmt);
 				formatter.SetValues(val, finalVal, str);
-				GetOwnerGauge().FormatLabel(formatter);
+				GetOwnerGauge().OnFormatLabel(formatter);
 				str = formatter.Label;
 				if (str.Length == 0)
 					continue;
 				
 				// The value position sets the angle along the sweep, while the range factor
 				// interpolates the radius between the two pivots.
-				double pointAngle = GetOwnerGauge().GetValuePosition(val);
+				double pointAngle = GetOwnerGauge().ValueToFraction(val);
 				double finalAngle = sweepAngle * pointAngle + startAngle;
-				pointAngle = GetOwnerGauge().GetRangeFactor(val, minValue, maxValue);
+				pointAngle = GetOwnerGauge().ValueToFraction(val, minValue, maxValue);
 				double finalLen = (lenPivot - orthogPivot) * pointAngle + orthogPivot;
 				if (rescaleFont) {
 					if (cfnt != null) {
@@ -854,7 +854,7 @@ namespace C1.Shared.Design.C1Gauge {
 		void DrawLabelsForLinearGauge(Graphics g, LinearPointer pointer, bool hot, ref HitRegion hitObj) {
 			// obtain parameters of the rotation direction
 			double minValueAngle, maxValueAngle, minValue, maxValue;
-			if (!GetValueData(out minValueAngle, out maxValueAngle, out minValue, out maxValue))
+			if (!TryGetRange(out minValueAngle, out maxValueAngle, out minValue, out maxValue))
 				return;
 
 			// initialize position along the scale
@@ -871,7 +871,7 @@ namespace C1.Shared.Design.C1Gauge {
 
 			// obtain parameters of the scale inner width
 			double orthogContPivot, lenContPivot;
-			GetOrthogonalParams(out orthogContPivot, out lenContPivot, pointer.Thickness);
+			GetScaledPointer(out orthogContPivot, out lenContPivot, pointer.Thickness);
 
 			// initialize orthogonal tilt
 			bool isTiltInv = false;
@@ -910,7 +910,7 @@ namespace C1.Shared.Design.C1Gauge {
 				fnt = LabelFont;
 			}
 			if(fnt == null)
-				fnt = GetOwnerGauge().GetContainer().FontValue;
+				fnt = GetOwnerGauge().GetContainer().FontValue();
 			Font cfnt = null;
 			bool rescaleFont = false;
 			bool disposeFont = false;
@@ -936,7 +936,7 @@ namespace C1.Shared.Design.C1Gauge {
 			List<ValueColor> range = null;
 			SolidBrush basicBrush = null;
 			if(hot) {
-				basicBrush = new SolidBrush(GetShadow().GetColor());
+				basicBrush = new SolidBrush(GetShadow().ComputedColor);
 			} else {
 				range = colorFinder.GetSortedColors(this);
 				if (range.Count > 0) {
@@ -946,7 +946,7 @@ namespace C1.Shared.Design.C1Gauge {
 					cri2 = cri1;
 				} else {
 					if(cl.IsEmpty)
-						cl = GetOwnerGauge().GetContainer().ForeColorValue;
+						cl = GetOwnerGauge().GetContainer().ForeColorValue();
 					basicBrush = new SolidBrush(cl);
 				}
 			}
@@ -965,8 +965,8 @@ namespace C1.Shared.Design.C1Gauge {
 			double zeroShift1 = 0;
 			double zeroShift2 = 0;
 			if (hot) {
-				zeroShift1 = GetShadow().GetOffsetX();
-				zeroShift2 = GetShadow().GetOffsetY();
+				zeroShift1 = GetShadow().ComputedOffsetX;
+				zeroShift2 = GetShadow().ComputedOffsetY;
 			}
 
 			// draw labels
@@ -975,14 +975,14 @@ namespace C1.Shared.Design.C1Gauge {
 				double finalVal = val * ValueFactor + ValueOffset;
 				string str = finalVal.ToString(labFmt, numFmt);
 				formatter.SetValues(val, finalVal, str);
-				GetOwnerGauge().FormatLabel(formatter);
+				GetOwnerGauge().OnFormatLabel(formatter);
 				str = formatter.Label;
 				if (str.Length == 0)
 					continue;
 
-				double pointPos = GetOwnerGauge().GetValuePosition(val);
+				double pointPos = GetOwnerGauge().ValueToFraction(val);
 				double alongPos = extent * pointPos + zoomedIncl;
-				pointPos = GetOwnerGauge().GetRangeFactor(val, minValue, maxValue);
+				pointPos = GetOwnerGauge().ValueToFraction(val, minValue, maxValue);
 				double acrossPos = (lenContPivot - orthogContPivot) * pointPos + orthogContPivot;
 				if (rescaleFont) {
 					if (cfnt != null) {
@@ -1171,7 +1171,7 @@ namespace C1.Shared.Design.C1Gauge {
 			if (cat.Length > 0) {
 				// The gauge's common fonts are searched before the container's; null means the
 				// label's own settings apply.
-				format = GetOwnerGauge().GetCommonFonts().Find(cat) ?? GetOwnerGauge().GetContainer().CommonFontsValue.Find(cat);
+				format = GetOwnerGauge().CommonFonts[cat] ?? GetOwnerGauge().GetContainer().CommonFontsValue()[cat];
 			}
 			return format;
 		}

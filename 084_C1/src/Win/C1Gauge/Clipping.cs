@@ -5,9 +5,9 @@ using System.ComponentModel;
 using C1.Util.Localization;
 using System.Drawing.Drawing2D;
 
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
-	internal class Clipping : ICloneable
+	internal class C1GaugeClipping : ICloneable
 	{
 		private IGaugeElement owner;
 
@@ -17,11 +17,11 @@ namespace C1.Shared.Design.C1Gauge
 
 		private double scaleFactor = 1.0;
 
-		public Clipping()
+		public C1GaugeClipping()
 		{
 		}
 
-		public Clipping(string shapeName, C1GaugeClipOperation operation, double scaleFactor)
+		public C1GaugeClipping(string shapeName, C1GaugeClipOperation operation, double scaleFactor)
 		{
 			if (shapeName != null) this.shapeName = shapeName;
 			this.operation = operation;
@@ -103,7 +103,7 @@ namespace C1.Shared.Design.C1Gauge
 		}
 
 		[EditorBrowsable(EditorBrowsableState.Never)]
-		public void ApplyToList(System.Collections.IList list)
+		public void FillShapeNames(System.Collections.IList list)
 		{
 			list.Clear();
 
@@ -112,12 +112,12 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeBase gauge = owner.GetOwner();
 				if (gauge != null)
 				{
-					GaugeHelper.CollectNames(list, gauge.bk(), gauge.GetCoverShapes());
+					GaugeHelper.CollectNames(list, gauge.FaceShapes, gauge.CoverShapes);
 				}
 				GaugeContainer container = owner.GetBehavior();
 				if (container != null)
 				{
-					GaugeHelper.CollectNames(list, container.FaceShapesValue(), container.h());
+					GaugeHelper.CollectNames(list, container.FaceShapesValue(), container.CoverShapesValue());
 				}
 			}
 		}

@@ -4,13 +4,13 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using C1.Win.C1Gauge;
-namespace C1.Shared.Design.C1Gauge
+namespace C1.Win.C1Gauge
 {
 	/// <summary>
 	/// Encapsulates a mark. Objects of this type are hosted
 	/// by radial and linear gauges.
 	/// </summary>
-	internal class GaugeMark : GaugeTickSettings, IGaugeFlags, IGaugeItem
+	internal class C1GaugeMarks : GaugeTickSettings, IGaugeFlags, IGaugeItem
 	{
 		private const double DegreesToRadians = Math.PI / 180;
 		private const double RadiansToDegrees = 180 / Math.PI;
@@ -31,7 +31,7 @@ namespace C1.Shared.Design.C1Gauge
 		private C1GaugeMarkShape _shape = C1GaugeMarkShape.Rectangle;
 		private bool _isRotated = true;
 
-		public GaugeMark()
+		public C1GaugeMarks()
 		{
 			_border = new BorderSettings((IGaugeElement)this);
 			_filling = new GaugeBrush((IGaugeItem)this);
@@ -352,6 +352,18 @@ namespace C1.Shared.Design.C1Gauge
 			return GetFlipShape();
 		}
 		#endregion	// IGaugeFlags interface
+
+		// IGaugeFlags re-lists IGaugeElement; its members mean the owner gauge and its container,
+		// as in the base class, not the element name and rotation flag of the marks.
+		GaugeBase IGaugeElement.GetOwner()
+		{
+			return GetOwnerGauge();
+		}
+
+		GaugeContainer IGaugeElement.GetBehavior()
+		{
+			return GetOwnerGauge() != null ? GetOwnerGauge().GetContainer() : null;
+		}
 
 		#region IGaugeItem interface
 		GaugeBrush IGaugeItem.IsVisible()
@@ -687,12 +699,12 @@ namespace C1.Shared.Design.C1Gauge
 		internal override void Draw(Graphics g, bool shadowMode)
 		{
 			GaugeContainer container = GetOwnerGauge().GetContainer();
-			container.BeginDraw(g, GetOwnerGauge(), null, GetClippings());
+			container.ApplyClipping(g, GetOwnerGauge(), null, GetClippings());
 			HitRegion hitRegion = null;
 			if (GetOwnerGauge() is RadialGauge)
-				DrawMarks(g, (RadialPointer)GetOwnerGauge().GetPointer(), shadowMode, ref hitRegion);
+				DrawMarks(g, (RadialPointer)GetOwnerGauge().GetGeometry(), shadowMode, ref hitRegion);
 			else if (GetOwnerGauge() is LinearGauge)
-				DrawMarks(g, (LinearPointer)GetOwnerGauge().GetPointer(), shadowMode, ref hitRegion);
+				DrawMarks(g, (LinearPointer)GetOwnerGauge().GetGeometry(), shadowMode, ref hitRegion);
 			// The hit region is clipped to the visible area before it is cached, so hidden parts
 			// of marks cannot be hit.
 			if (hitRegion != null)
@@ -700,7 +712,7 @@ namespace C1.Shared.Design.C1Gauge
 				hitRegion.Intersect(g.Clip);
 				container.BitmapCacheValue().Add(hitRegion);
 			}
-			container.EndDraw(g);
+			container.RestoreClipping(g);
 		}
 
 		/// <summary>
@@ -709,7 +721,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		internal override bool IsColorMapOverridden()
 		{
-			ImageMap imageMap = GetOwnerGauge().GetImageMaps().FindByName(_imageMapName);
+			ImageMap imageMap = GetOwnerGauge().ImageMaps[_imageMapName];
 			ValueImageCollection images = imageMap != null ? imageMap.GetValueImages() : _valueImages;
 			if (images.HasPendingValue())
 				return true;
@@ -745,7 +757,7 @@ namespace C1.Shared.Design.C1Gauge
 
 			// The generated values go into a local list and are not used after this method
 			// returns.
-			List<double> values = GetOwnerGauge().GetPointer().GetTickValues(GetSequenceNo());
+			List<double> values = GetOwnerGauge().GetGeometry().GetSecondaryValues(GetSequenceNo());
 			List<double> markValues = new List<double>();
 			if (hasInterval)
 			{
@@ -783,11 +795,11 @@ namespace C1.Shared.Design.C1Gauge
 			// Ticks come from the interval first, then from the interval width measured along the
 			// arc, and otherwise from irregular from/to positions.
 			if (!double.IsNaN(GetInterval()))
-				GenerateTicks(pointer.GetTickValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
+				GenerateTicks(pointer.GetSecondaryValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
 			else if (!double.IsNaN(GetIntervalWidth()))
 				AddTicksInRange(markValues, vMin, vMax, vRangeMin, vRangeMax, from, to, GetIntervalWidth() * pointer.Thickness, sweepAngle);
 			else
-				AddIrregularTicks(pointer.GetTickValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
+				AddIrregularTicks(pointer.GetSecondaryValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
 
 			if (markValues.Count == 0)
 				return;
@@ -796,7 +808,7 @@ namespace C1.Shared.Design.C1Gauge
 			GaugeImage image;
 			int imgIndex = 1;
 			ValueImage img = null;
-			ImageMap imageMap = GetOwnerGauge().GetImageMaps().FindByName(GetImageMapName());
+			ImageMap imageMap = GetOwnerGauge().ImageMaps[GetImageMapName()];
 			List<ValueImage> images;
 			if (imageMap != null)
 				images = imageMap.GetValueImages().GetSortedImages(this);
@@ -806,7 +818,7 @@ namespace C1.Shared.Design.C1Gauge
 			if (images.Count > 0)
 			{
 				img = images[0];
-				image = img.RenderImage();
+				image = img.RenderImage;
 				fixsz = image.TryGetSize(pointer.Thickness, out szX, out szY);
 				if (images.Count > 1)
 					img = images[1];
@@ -837,7 +849,7 @@ namespace C1.Shared.Design.C1Gauge
 			Brush markBrush = null;
 			Pen markPen = null;
 			if (shadowMode)
-				markBrush = new SolidBrush(GetShadow().GetColor());
+				markBrush = new SolidBrush(GetShadow().ComputedColor);
 			else
 			{
 				if ((brushType == C1GaugeBrushType.SolidColor) || (brushType == C1GaugeBrushType.Gradient) || (brushType == C1GaugeBrushType.Hatch))
@@ -846,7 +858,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					color = colors[0];
 					nextColor = color;
-					interpolator = new ColorInterpolator(color.ResolvedColor(), 0f);
+					interpolator = new ColorInterpolator(color.ResolvedColor, 0f);
 					nextInterpolator = interpolator;
 				}
 				else if (brushType != C1GaugeBrushType.Gradient)
@@ -888,8 +900,8 @@ namespace C1.Shared.Design.C1Gauge
 			// the shadow colour only.
 			if (shadowMode)
 			{
-				originX += GetShadow().GetOffsetX();
-				originY += GetShadow().GetOffsetY();
+				originX += GetShadow().ComputedOffsetX;
+				originY += GetShadow().ComputedOffsetY;
 			}
 			for (int i = 0; i < markValues.Count; ++i)
 			{
@@ -899,16 +911,16 @@ namespace C1.Shared.Design.C1Gauge
 					// Value images are sorted by offset. This advances past every image whose
 					// offset is at or below the current value, so the last such image is the one
 					// drawn. imgIndex starts at 1 because images[0] is already rendered.
-					if ((imgIndex < images.Count) && (curValue >= img.LayoutOffset()))
+					if ((imgIndex < images.Count) && (curValue >= img.LayoutOffset))
 					{
 						do
 						{
 							imgIndex++;
-							image = img.RenderImage();
+							image = img.RenderImage;
 							if (imgIndex >= images.Count)
 								break;
 							img = images[imgIndex];
-						} while (curValue >= img.LayoutOffset());
+						} while (curValue >= img.LayoutOffset);
 						fixsz = image.TryGetSize(pointer.Thickness, out szX, out szY);
 					}
 
@@ -917,7 +929,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (fixsz && ((szX == 0) || (szY == 0)))
 						continue;
 				}
-				double ratio = GetOwnerGauge().GetValuePosition(curValue);
+				double ratio = GetOwnerGauge().ValueToFraction(curValue);
 				// The value's fraction of the scale maps onto the arc. For example, start -225,
 				// sweep 270 and ratio 0.5 give alpha = -90 degrees.
 				double alpha = sweepAngle * ratio + startAngle;
@@ -926,7 +938,7 @@ namespace C1.Shared.Design.C1Gauge
 				alpha *= DegreesToRadians;
 				if (positionChanges)
 				{
-					ratio = GetOwnerGauge().GetRangePosition(curValue, vRangeMin, vRangeMax);
+					ratio = GetOwnerGauge().ValueToFraction(curValue, vRangeMin, vRangeMax);
 					distance = (to - from) * ratio + from;
 					length = (scaleLength2 - scaleLength) * ratio + scaleLength;
 				}
@@ -1059,7 +1071,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (fixsz)
 					{
 						if (shadowMode)
-							GaugeHelper.DrawWithOpacity(g, image, bounds, GetShadow().GetOpacity());
+							GaugeHelper.DrawWithOpacity(g, image, bounds, GetShadow().ComputedOpacity);
 						else
 						{
 							g.DrawImage(image.GetRenderedImage(), bounds.ToRectangleF());
@@ -1085,7 +1097,7 @@ namespace C1.Shared.Design.C1Gauge
 							// Value colours are walked in step with the sorted mark values, so
 							// markValues must be ascending for each colour to apply from its own
 							// offset onward.
-							if ((clrIndex < colors.Count) && (curValue >= nextColor.LayoutOffset()))
+							if ((clrIndex < colors.Count) && (curValue >= nextColor.LayoutOffset))
 							{
 								do
 								{
@@ -1095,21 +1107,21 @@ namespace C1.Shared.Design.C1Gauge
 									if (clrIndex >= colors.Count)
 										break;
 									nextColor = colors[clrIndex];
-									nextInterpolator = new ColorInterpolator(nextColor.ResolvedColor(), 0f);
-								} while (curValue >= nextColor.LayoutOffset());
+									nextInterpolator = new ColorInterpolator(nextColor.ResolvedColor, 0f);
+								} while (curValue >= nextColor.LayoutOffset);
 								// delta holds the reciprocal of the span between the current and
 								// next colour offsets. For offsets 0 and 50 and a value of 20, the
 								// blend fraction is 20 × (1/50) = 0.4.
-								delta = nextColor.LayoutOffset() - color.LayoutOffset();
+								delta = nextColor.LayoutOffset - color.LayoutOffset;
 								if (delta != 0)
 									delta = 1 / delta;
 							}
 							// With no falloff, or two colours at the same offset (delta 0), the
 							// current colour is used flat and no division by zero happens.
 							if ((falloff == C1GaugeValueColorFalloff.None) || (delta == 0))
-								argb = color.ResolvedColor().ToArgb();
+								argb = color.ResolvedColor.ToArgb();
 							else
-								argb = interpolator.BlendPremultiplied((float)((curValue - color.LayoutOffset()) * delta), nextInterpolator, falloff);
+								argb = interpolator.BlendPremultiplied((float)((curValue - color.LayoutOffset) * delta), nextInterpolator, falloff);
 							// The brush is recreated only when the colour changes, or for a
 							// gradient whose bounds change. Otherwise one brush serves consecutive
 							// marks of the same colour.
@@ -1206,11 +1218,11 @@ namespace C1.Shared.Design.C1Gauge
 
 			List<double> markValues = new List<double>();
 			if (!double.IsNaN(GetInterval()))
-				GenerateTicks(pointer.GetTickValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
+				GenerateTicks(pointer.GetSecondaryValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
 			else if (!double.IsNaN(GetIntervalWidth()))
 				AddLinearTicksInRange(markValues, vMin, vMax, vRangeMin, vRangeMax, from, to, GetIntervalWidth() * pointer.Length, extent);
 			else
-				AddIrregularTicks(pointer.GetTickValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
+				AddIrregularTicks(pointer.GetSecondaryValues(GetSequenceNo()), markValues, vMin, vMax, vRangeMin, vRangeMax);
 
 			if (markValues.Count == 0)
 				return;
@@ -1219,7 +1231,7 @@ namespace C1.Shared.Design.C1Gauge
 			GaugeImage image;
 			int imgIndex = 1;
 			ValueImage img = null;
-			ImageMap imageMap = GetOwnerGauge().GetImageMaps().FindByName(GetImageMapName());
+			ImageMap imageMap = GetOwnerGauge().ImageMaps[GetImageMapName()];
 			List<ValueImage> images;
 			if (imageMap != null)
 				images = imageMap.GetValueImages().GetSortedImages(this);
@@ -1229,7 +1241,7 @@ namespace C1.Shared.Design.C1Gauge
 			if (images.Count > 0)
 			{
 				img = images[0];
-				image = img.RenderImage();
+				image = img.RenderImage;
 				fixsz = image.TryGetSize(pointer.Length, out szX, out szY);
 				if (images.Count > 1)
 					img = images[1];
@@ -1258,7 +1270,7 @@ namespace C1.Shared.Design.C1Gauge
 			Brush markBrush = null;
 			Pen markPen = null;
 			if (shadowMode)
-				markBrush = new SolidBrush(GetShadow().GetColor());
+				markBrush = new SolidBrush(GetShadow().ComputedColor);
 			else
 			{
 				if ((brushType == C1GaugeBrushType.SolidColor) || (brushType == C1GaugeBrushType.Gradient) || (brushType == C1GaugeBrushType.Hatch))
@@ -1267,7 +1279,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					color = colors[0];
 					nextColor = color;
-					interpolator = new ColorInterpolator(color.ResolvedColor(), 0f);
+					interpolator = new ColorInterpolator(color.ResolvedColor, 0f);
 					nextInterpolator = interpolator;
 				}
 				else if (brushType != C1GaugeBrushType.Gradient)
@@ -1305,8 +1317,8 @@ namespace C1.Shared.Design.C1Gauge
 			double originY = 0;
 			if (shadowMode)
 			{
-				originX = GetShadow().GetOffsetX();
-				originY = GetShadow().GetOffsetY();
+				originX = GetShadow().ComputedOffsetX;
+				originY = GetShadow().ComputedOffsetY;
 			}
 
 			for (int i = 0; i < markValues.Count; ++i)
@@ -1314,28 +1326,28 @@ namespace C1.Shared.Design.C1Gauge
 				double curValue = markValues[i];
 				if (img != null)
 				{
-					if ((imgIndex < images.Count) && (curValue >= img.LayoutOffset()))
+					if ((imgIndex < images.Count) && (curValue >= img.LayoutOffset))
 					{
 						do
 						{
 							imgIndex++;
-							image = img.RenderImage();
+							image = img.RenderImage;
 							if (imgIndex >= images.Count)
 								break;
 							img = images[imgIndex];
-						} while (curValue >= img.LayoutOffset());
+						} while (curValue >= img.LayoutOffset);
 						fixsz = image.TryGetSize(pointer.Length, out szX, out szY);
 					}
 					if (fixsz && ((szX == 0) || (szY == 0)))
 						continue;
 				}
-				double d = GetOwnerGauge().GetValuePosition(curValue);
+				double d = GetOwnerGauge().ValueToFraction(curValue);
 				// along runs with the scale direction. position runs across it and only varies
 				// when the from/to values or the length differ.
 				double along = extent * d + offset;
 				if (positionChanges)
 				{
-					d = GetOwnerGauge().GetRangePosition(curValue, vRangeMin, vRangeMax);
+					d = GetOwnerGauge().ValueToFraction(curValue, vRangeMin, vRangeMax);
 					position = (to - from) * d + from;
 					length = (scaleLength2 - scaleLength) * d + scaleLength;
 				}
@@ -1466,7 +1478,7 @@ namespace C1.Shared.Design.C1Gauge
 					if (fixsz)
 					{
 						if (shadowMode)
-							GaugeHelper.DrawWithOpacity(g, image, bounds, GetShadow().GetOpacity());
+							GaugeHelper.DrawWithOpacity(g, image, bounds, GetShadow().ComputedOpacity);
 						else
 						{
 							g.DrawImage(image.GetRenderedImage(), bounds.ToRectangleF());
@@ -1489,7 +1501,7 @@ namespace C1.Shared.Design.C1Gauge
 						int argb;
 						if (color != null)
 						{
-							if ((clrIndex < colors.Count) && (curValue >= nextColor.LayoutOffset()))
+							if ((clrIndex < colors.Count) && (curValue >= nextColor.LayoutOffset))
 							{
 								do
 								{
@@ -1499,16 +1511,16 @@ namespace C1.Shared.Design.C1Gauge
 									if (clrIndex >= colors.Count)
 										break;
 									nextColor = colors[clrIndex];
-									nextInterpolator = new ColorInterpolator(nextColor.ResolvedColor(), 0f);
-								} while (curValue >= nextColor.LayoutOffset());
-								delta = nextColor.LayoutOffset() - color.LayoutOffset();
+									nextInterpolator = new ColorInterpolator(nextColor.ResolvedColor, 0f);
+								} while (curValue >= nextColor.LayoutOffset);
+								delta = nextColor.LayoutOffset - color.LayoutOffset;
 								if (delta != 0)
 									delta = 1 / delta;
 							}
 							if ((falloff == C1GaugeValueColorFalloff.None) || (delta == 0))
-								argb = color.ResolvedColor().ToArgb();
+								argb = color.ResolvedColor.ToArgb();
 							else
-								argb = interpolator.BlendPremultiplied((float)((curValue - color.LayoutOffset()) * delta), nextInterpolator, falloff);
+								argb = interpolator.BlendPremultiplied((float)((curValue - color.LayoutOffset) * delta), nextInterpolator, falloff);
 							if ((argb != lastArgb) || (markBrush == null) || ((brushType == C1GaugeBrushType.Gradient) && lengthChanges))
 							{
 								if (markBrush != null)

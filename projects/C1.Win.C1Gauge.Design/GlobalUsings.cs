@@ -1,0 +1,37 @@
+// The gauge runtime types (namespace C1.Win.C1Gauge) are the classes of part 084's shared gauge engine under
+// the names that the designers use; the engine's own code still calls them by their engine names.
+global using C1.Shared.Design.C1Gauge;
+global using C1.Win.C1Gauge;
+global using Enabler = C1.Win.C1Gauge.C1Gauge;
+global using GaugeBase = C1.Win.C1Gauge.C1GaugeBase;
+global using RadialGauge = C1.Win.C1Gauge.C1RadialGauge;
+global using LinearGauge = C1.Win.C1Gauge.C1LinearGauge;
+global using GaugeBaseCollection = C1.Win.C1Gauge.GaugeCollection;
+global using GaugePointer = C1.Win.C1Gauge.C1GaugePointer;
+global using GaugeElement2 = C1.Win.C1Gauge.C1GaugeDecorator;
+global using GaugeMark = C1.Win.C1Gauge.C1GaugeMarks;
+global using GaugeLabels = C1.Win.C1Gauge.C1GaugeLabels;
+global using SingleMark = C1.Win.C1Gauge.C1GaugeSingleMark;
+global using SingleLabelPointer = C1.Win.C1Gauge.C1GaugeSingleLabel;
+global using GaugeRange = C1.Win.C1Gauge.C1GaugeRange;
+global using GaugeShape = C1.Win.C1Gauge.C1GaugeBaseShape;
+global using CaptionShape = C1.Win.C1Gauge.C1GaugeCaption;
+global using EllipseShape = C1.Win.C1Gauge.C1GaugeEllipse;
+global using ImageElement = C1.Win.C1Gauge.C1GaugeImage;
+global using RectangleElement = C1.Win.C1Gauge.C1GaugeRectangle;
+global using SectorShape = C1.Win.C1Gauge.C1GaugeSector;
+global using GaugeSegment = C1.Win.C1Gauge.C1GaugeSegment;
+global using Clipping = C1.Win.C1Gauge.C1GaugeClipping;
+global using Cap = C1.Win.C1Gauge.C1GaugeCap;
+global using CapCircle = C1.Win.C1Gauge.C1GaugeCapCircle;
+global using ValueColor = C1.Win.C1Gauge.C1GaugeValueColor;
+global using ValueImage = C1.Win.C1Gauge.C1GaugeValueImage;
+global using CommonBorder2 = C1.Win.C1Gauge.CommonBorder;
+global using CommonFilling2 = C1.Win.C1Gauge.CommonFilling;
+global using CommonFont2 = C1.Win.C1Gauge.CommonFont;
+global using CommonGradient2 = C1.Win.C1Gauge.CommonGradient;
+global using CommonImage2 = C1.Win.C1Gauge.CommonImage;
+global using CommonShadow2 = C1.Win.C1Gauge.CommonShadow;
+global using CommonShape2 = C1.Win.C1Gauge.CommonShape;
+global using ValueColorMap = C1.Win.C1Gauge.CommonColorMap;
+global using ImageMap = C1.Win.C1Gauge.CommonImageMap;
