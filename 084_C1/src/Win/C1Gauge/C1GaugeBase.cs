@@ -17,7 +17,7 @@ namespace C1.Win.C1Gauge
 	/// the face and cover shapes, and the named common items the elements refer to.
 	/// </summary>
 	[ToolboxItem(false), DesignTimeVisible(false)]
-	internal abstract class C1GaugeBase : Component, ICloneable, IBindableComponent, IGaugeRenderer
+	public abstract class C1GaugeBase : Component, ICloneable, IBindableComponent, IGaugeRenderer
 	{
 		private GaugeContainer container;
 		private long id = GaugeHelper.NextId();

@@ -15,7 +15,7 @@ namespace C1.Win.C1Gauge
 	/// Base for shapes with a border, a brush filling and a gradient. Subclasses supply BuildRegion
 	/// for their outline.
 	/// </summary>
-	internal abstract class FillableShape : GaugeShape, IGaugeItem
+	public abstract class FillableShape : GaugeShape, IGaugeItem
 	{
 		// fields (3)
 		private BorderSettings border;
@@ -174,7 +174,7 @@ namespace C1.Win.C1Gauge
 		}
 	}
 
-    internal class C1GaugeEllipse : FillableShape
+    public class C1GaugeEllipse : FillableShape
     {
         private double rotateAngle;
         /// <summary>

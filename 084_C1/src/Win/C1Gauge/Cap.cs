@@ -7,7 +7,7 @@ using System.Drawing.Design;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugeCap : IGaugeHost, IGaugeItem, IGaugeDrawable
+	public class C1GaugeCap : IGaugeHost, IGaugeItem, IGaugeDrawable
 	{
 		private double radius;
 

@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugeCapCircle : ICloneable, IGaugeItem
+	public class C1GaugeCapCircle : ICloneable, IGaugeItem
 	{
 		private double radius = 10d;
 		private Cap owner;

@@ -16,7 +16,7 @@ namespace C1.Win.C1Gauge
 	/// and rotated by RotateAngle. A named common font, when found, overrides Color, FontSize and
 	/// Font.
 	/// </summary>
-	internal class C1GaugeCaption : GaugeShape, ICustomTypeDescriptor
+	public class C1GaugeCaption : GaugeShape, ICustomTypeDescriptor
 	{
 		#region Fields (12)
 

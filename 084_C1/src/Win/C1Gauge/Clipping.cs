@@ -7,7 +7,7 @@ using System.Drawing.Drawing2D;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugeClipping : ICloneable
+	public class C1GaugeClipping : ICloneable
 	{
 		private IGaugeElement owner;
 

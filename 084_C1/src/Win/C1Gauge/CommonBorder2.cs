@@ -11,7 +11,7 @@ namespace C1.Win.C1Gauge
 	/// Reusable border settings; attributes equal to their defaults are left out of the XML and
 	/// restored on read.
 	/// </summary>
-	internal class CommonBorder : GaugeElement3
+	public class CommonBorder : GaugeElement3
 	{
 		internal override void ReadXml(System.Xml.XmlNode node)
 		{

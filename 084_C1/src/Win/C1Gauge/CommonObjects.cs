@@ -5,7 +5,7 @@ namespace C1.Win.C1Gauge
 {
 	#region CommonFilling2 sınıfı
 
-	internal class CommonFilling : GaugeElement3
+	public class CommonFilling : GaugeElement3
 	{
 		/// <summary>
 		/// Every attribute is set on each read, and a missing attribute falls back to its default.
@@ -275,7 +275,7 @@ namespace C1.Win.C1Gauge
 
 	#region CommonFont2 sınıfı
 
-	internal class CommonFont : GaugeElement3
+	public class CommonFont : GaugeElement3
 	{
 		/// <summary>
 		/// A missing font attribute stores null, and a missing fontSize stores NaN. These are the
@@ -407,7 +407,7 @@ namespace C1.Win.C1Gauge
 
 	#region CommonGradient2 sınıfı
 
-	internal class CommonGradient : GaugeElement3
+	public class CommonGradient : GaugeElement3
 	{
 		/// <summary>
 		/// Each numeric read goes through its setter, so an out-of-range value in the file keeps
@@ -662,7 +662,7 @@ namespace C1.Win.C1Gauge
 	/// All settings live in the GaugeImage created in the constructor, and each accessor here
 	/// forwards to it.
 	/// </summary>
-	internal class CommonImage : GaugeElement3, IGaugeElement
+	public class CommonImage : GaugeElement3, IGaugeElement
 	{
 		internal override void ReadXml(XmlNode node)
 		{
@@ -902,7 +902,7 @@ namespace C1.Win.C1Gauge
 	/// Each map has a long id that is also written as the view tag. LoadViewFromXml uses the tag to
 	/// match view data back to the value images.
 	/// </summary>
-	internal class CommonImageMap : GaugeElement3, IGaugeElement
+	public class CommonImageMap : GaugeElement3, IGaugeElement
 	{
 		internal override void ReadXml(XmlNode node)
 		{
@@ -1061,7 +1061,7 @@ namespace C1.Win.C1Gauge
 	/// NaN in opacity and offsets means the value is not set, and NaN is also what ReadXml uses for
 	/// a missing attribute.
 	/// </summary>
-	internal class CommonShadow : GaugeElement3
+	public class CommonShadow : GaugeElement3
 	{
 		internal override void ReadXml(XmlNode node)
 		{

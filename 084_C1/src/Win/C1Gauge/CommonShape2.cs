@@ -7,7 +7,7 @@ namespace C1.Win.C1Gauge
 	/// Holds the geometry of a needle-like shape; every setter ignores out-of-range input, so
 	/// loading bad XML keeps the previous value instead of throwing.
 	/// </summary>
-	internal class CommonShape:GaugeElement3
+	public class CommonShape:GaugeElement3
 	{
 		/// <summary>
 		/// The "end swell" accessors read and write the long pointer fields, and the "start swell"

@@ -11,7 +11,7 @@ using System.Windows.Forms;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1Gauge : Control, IStyledControl, ISupportInitialize
+	public class C1Gauge : Control, IStyledControl, ISupportInitialize
 	{
 		private GaugeContainer container;
 		private object selectedObject;

@@ -6,7 +6,7 @@ namespace C1.Win.C1Gauge
     /// Holds the gauges of one container; a gauge may belong to only one container, and every
     /// change invalidates the container.
     /// </summary>
-    internal sealed class GaugeCollection : CollectionBase
+    public sealed class GaugeCollection : CollectionBase
     {
         internal GaugeCollection(GaugeContainer owner)
         {

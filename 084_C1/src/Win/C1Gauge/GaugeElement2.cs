@@ -12,7 +12,7 @@ namespace C1.Win.C1Gauge
 	/// Base for gauge elements: owns its clippings, value colors and shadow, saves and loads itself
 	/// as XML, and filters its properties in the property grid.
 	/// </summary>
-	internal abstract class C1GaugeDecorator:ICloneable,IDisposable,ICustomTypeDescriptor,IGaugeHost,IGaugeElement,IGaugeDrawable
+	public abstract class C1GaugeDecorator:ICloneable,IDisposable,ICustomTypeDescriptor,IGaugeHost,IGaugeElement,IGaugeDrawable
 	{
 		// visible, by default, all decorator is drawn
 		bool _visible = true;		

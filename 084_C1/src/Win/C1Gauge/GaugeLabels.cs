@@ -12,7 +12,7 @@ using C1.Shared.Design.C1Gauge;
 using System.Drawing.Drawing2D;
 
 namespace C1.Win.C1Gauge {
-	internal class C1GaugeLabels : GaugeTickSettings {
+	public class C1GaugeLabels : GaugeTickSettings {
 		
     /// <summary>
     /// Gets component element name.

@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
 	/// Encapsulates a mark. Objects of this type are hosted
 	/// by radial and linear gauges.
 	/// </summary>
-	internal class C1GaugeMarks : GaugeTickSettings, IGaugeFlags, IGaugeItem
+	public class C1GaugeMarks : GaugeTickSettings, IGaugeFlags, IGaugeItem
 	{
 		private const double DegreesToRadians = Math.PI / 180;
 		private const double RadiansToDegrees = 180 / Math.PI;

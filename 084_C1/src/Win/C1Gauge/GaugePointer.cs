@@ -6,7 +6,7 @@ using C1.Util.Localization;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugePointer : ICloneable, IDisposable, ICustomTypeDescriptor, IGaugeHost, IGaugeFlags, IGaugeItem, IGaugeDrawable
+	public class C1GaugePointer : ICloneable, IDisposable, ICustomTypeDescriptor, IGaugeHost, IGaugeFlags, IGaugeItem, IGaugeDrawable
 	{
 		private GaugeBase gauge;
 		private long id;

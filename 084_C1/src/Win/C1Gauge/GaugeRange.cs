@@ -10,7 +10,7 @@ using C1.Win.C1Gauge;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugeRange : GaugeRange2, IGaugeItem
+	public class C1GaugeRange : GaugeRange2, IGaugeItem
 	{
 		private const int c_bmpSize = 900 / 2;
 		private const float c_eps = 0.0001f;

@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
 
 	using System.Drawing.Drawing2D;
 
-	internal class C1GaugeSegment : FillableShape
+	public class C1GaugeSegment : FillableShape
 	{
 		private double outerRadius;
 		private double innerRadius;
@@ -745,13 +745,13 @@ namespace C1.Win.C1Gauge
 		Smooth = 2,
 		Sharp = 3
 	}
-	internal delegate void GaugeChangedHandler(object sender, GaugeRenderEventArgs e);
+	public delegate void GaugeChangedHandler(object sender, GaugeRenderEventArgs e);
 	internal interface IGaugeItem : IGaugeElement
 	{
 		GaugeBrush IsVisible();
 		GaugeGradient IsLocked();
 	}
-	internal delegate void GaugeStateChangedHandler(object sender, ElementHitEventArgs e);
+	public delegate void GaugeStateChangedHandler(object sender, ElementHitEventArgs e);
 	internal interface IGaugeRenderer : IGaugeElement
 	{
 		void Render(System.Drawing.Graphics g, BaseShapeCollection shapes);
@@ -778,8 +778,8 @@ namespace C1.Win.C1Gauge
 		void Draw(System.Drawing.Graphics g, bool selected);
 		bool IsVisible();
 	}
-	internal delegate void GaugeSelectedHandler(object sender, HitElementEventArgs e);
-	internal delegate void GaugeMouseHandler(object sender, ElementMouseEventArgs e);
+	public delegate void GaugeSelectedHandler(object sender, HitElementEventArgs e);
+	public delegate void GaugeMouseHandler(object sender, ElementMouseEventArgs e);
 	internal interface IGaugeElement
 	{
 		GaugeBase GetOwner();
@@ -792,7 +792,7 @@ namespace C1.Win.C1Gauge
 		void SetEnabled(bool value);
 		bool GetVisible();
 	}
-	internal delegate void GaugeValueHandler(object sender, GaugeValueEventArgs e);
+	public delegate void GaugeValueHandler(object sender, GaugeValueEventArgs e);
 	internal interface IGaugeHost
 	{
 		bool IsVisible();
@@ -816,7 +816,7 @@ namespace C1.Win.C1Gauge
 		}
 		void Invalidate();
 	}
-	internal delegate void GaugeHoverHandler(object sender, RangeMouseEventArgs e);
+	public delegate void GaugeHoverHandler(object sender, RangeMouseEventArgs e);
 	internal enum ElementMode
 	{
 		Low = 0,

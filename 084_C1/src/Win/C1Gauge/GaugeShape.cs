@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
 	/// <summary>
 	/// Base class of the shapes shown on a gauge.
 	/// </summary>
-	internal abstract class C1GaugeBaseShape : ICloneable, IDisposable, IGaugeHost, IGaugeElement
+	public abstract class C1GaugeBaseShape : ICloneable, IDisposable, IGaugeHost, IGaugeElement
 	{
 		private IGaugeRenderer m_owner;
 		private ElementLayout m_viewport;

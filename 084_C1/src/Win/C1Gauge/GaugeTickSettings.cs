@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
 	/// irregular ends. Decorators that share a sequence number skip the values an earlier one of the
 	/// sequence already took.
 	/// </summary>
-	internal abstract class GaugeTickSettings : GaugeRange2
+	public abstract class GaugeTickSettings : GaugeRange2
 	{
 		private double interval = double.NaN;
 		private double intervalWidth = double.NaN;

@@ -11,7 +11,7 @@ namespace C1.Win.C1Gauge
 	/// Image shape of a gauge. Its image settings are kept by an owned GaugeImage, or by a shared
 	/// image when a shared image name is set.
 	/// </summary>
-	internal class C1GaugeImage : GaugeShape, ICustomTypeDescriptor
+	public class C1GaugeImage : GaugeShape, ICustomTypeDescriptor
 	{
 		/// <summary>
 		/// A negative width or height is a share of the layout width or height; a positive one is a

@@ -4,7 +4,7 @@ using C1.Win.C1Gauge;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1LinearGauge : GaugeBase 
+	public class C1LinearGauge : GaugeBase 
 	{
 		private C1GaugeOrientation orientation;
 		private double axisLength = 0.9;

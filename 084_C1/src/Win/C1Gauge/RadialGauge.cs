@@ -8,7 +8,7 @@ namespace C1.Win.C1Gauge
 
     using C1.Win.C1Gauge;
 
-    internal class C1RadialGauge : GaugeBase
+    public class C1RadialGauge : GaugeBase
     {
         private Cap basePointer;
 

@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
 	/// Rectangle shape. It can have slanted left and right sides and a radius for each corner, and
 	/// it is drawn rotated about its anchor point.
 	/// </summary>
-	internal class C1GaugeRectangle : FillableShape
+	public class C1GaugeRectangle : FillableShape
 	{
 		private double width = -1;
 		private double height = -1;

@@ -9,7 +9,7 @@ using System.Xml;
 
 namespace C1.Win.C1Gauge
 {
-	internal class C1GaugeSector : FillableShape
+	public class C1GaugeSector : FillableShape
 	{
 		/// <summary>
 		/// Factor from degrees to radians.

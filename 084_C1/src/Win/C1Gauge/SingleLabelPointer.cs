@@ -8,7 +8,7 @@ namespace C1.Win.C1Gauge
     using System.Runtime.CompilerServices;
     using System.Xml;
 
-    internal class C1GaugeSingleLabel : GaugeElement2
+    public class C1GaugeSingleLabel : GaugeElement2
     {
         private double angle = double.NaN;
         private double position = double.NaN;

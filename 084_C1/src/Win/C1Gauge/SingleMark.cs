@@ -11,7 +11,7 @@ namespace C1.Win.C1Gauge
     /// A single marker placed at a fixed Angle (radial) or Position (linear), or at a Value, or
     /// following a pointer. It is drawn either as a shape or as an image chosen by value.
     /// </summary>
-    internal class C1GaugeSingleMark : GaugeElement2, IGaugeFlags, IGaugeItem
+    public class C1GaugeSingleMark : GaugeElement2, IGaugeFlags, IGaugeItem
     {
         /// <summary>
         /// NaN means "not set". Angle is used only on radial gauges and Position only on linear

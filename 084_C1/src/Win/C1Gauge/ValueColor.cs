@@ -9,7 +9,7 @@ namespace C1.Win.C1Gauge
     /// Color tied to either a pointer value or a marker pointer index. A NaN value and an index of
     /// -1 mean "not bound". An empty color means "use the container's color".
     /// </summary>
-    internal class C1GaugeValueColor : ICloneable
+    public class C1GaugeValueColor : ICloneable
     {
         #region ** fields
 

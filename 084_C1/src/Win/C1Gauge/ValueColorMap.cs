@@ -12,7 +12,7 @@ namespace C1.Win.C1Gauge
     /// Named set of value colors; acts as the owner of its colors and passes their change
     /// notifications on to its own owner.
     /// </summary>
-    internal class CommonColorMap : GaugeElement3, IGaugeElement
+    public class CommonColorMap : GaugeElement3, IGaugeElement
     {
         // 構築
         public CommonColorMap()

@@ -10,7 +10,7 @@ namespace C1.Win.C1Gauge
     /// Image tied to a pointer value or a pointer index. Acts as the IGaugeElement owner of its own
     /// GaugeImage, so changes to the image flow up through SetActive and then Invalidate.
     /// </summary>
-    internal class C1GaugeValueImage : ICloneable, IDisposable, IGaugeElement
+    public class C1GaugeValueImage : ICloneable, IDisposable, IGaugeElement
     {
         #region ** fields
 

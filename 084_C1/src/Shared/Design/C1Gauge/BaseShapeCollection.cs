@@ -9,7 +9,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// Shapes drawn through one renderer; the renderer is also each shape's owner reference and is
 	/// activated on every change.
 	/// </summary>
-	internal class BaseShapeCollection : System.Collections.CollectionBase, IGaugeDrawable
+	public class BaseShapeCollection : System.Collections.CollectionBase, IGaugeDrawable
 	{
 		internal BaseShapeCollection(IGaugeRenderer renderer)
 		{

@@ -9,7 +9,7 @@ using System.Windows.Forms;
 
 namespace C1.Shared.Design.C1Gauge
 {
-	internal class BorderSettings
+	public class BorderSettings
 	{
 		private IGaugeElement owner;
 

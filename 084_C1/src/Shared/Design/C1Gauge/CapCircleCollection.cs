@@ -6,7 +6,7 @@ namespace C1.Shared.Design.C1Gauge
     /// List of circles for one Cap. A circle may belong to only one collection at a time;
     /// membership is recorded through SetOwner.
     /// </summary>
-    internal class CapCircleCollection : System.Collections.CollectionBase
+    public class CapCircleCollection : System.Collections.CollectionBase
     {
         #region ** fields
 

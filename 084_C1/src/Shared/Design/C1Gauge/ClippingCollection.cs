@@ -6,7 +6,7 @@ namespace C1.Shared.Design.C1Gauge
     /// Holds the clipping shapes of one gauge element; each clipping may belong to only one
     /// collection at a time, and every change asks the owner to redraw.
     /// </summary>
-    internal sealed class ClippingCollection : CollectionBase
+    public sealed class ClippingCollection : CollectionBase
     {
         internal ClippingCollection(IGaugeElement owner)
         {

@@ -6,7 +6,7 @@ namespace C1.Shared.Design.C1Gauge
     /// Base for the named, shared styling lists; items are GaugeElement3, are looked up by Name
     /// with an ordinal, case-sensitive match, and each may sit in only one collection.
     /// </summary>
-    internal class CommonItemCollection : CollectionBase
+    public class CommonItemCollection : CollectionBase
     {
         private IGaugeElement _Owner;
 
@@ -187,7 +187,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonBorderCollection : CommonItemCollection
+    public sealed class CommonBorderCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -281,7 +281,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonFillingCollection : CommonItemCollection
+    public sealed class CommonFillingCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -372,7 +372,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonFontCollection : CommonItemCollection
+    public sealed class CommonFontCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -462,7 +462,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonGradientCollection : CommonItemCollection
+    public sealed class CommonGradientCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -552,7 +552,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonImageCollection : CommonItemCollection
+    public sealed class CommonImageCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -641,7 +641,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonShadowCollection : CommonItemCollection
+    public sealed class CommonShadowCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -730,7 +730,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonShapeCollection : CommonItemCollection
+    public sealed class CommonShapeCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -819,7 +819,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonColorMapCollection : CommonItemCollection
+    public sealed class CommonColorMapCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -925,7 +925,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonImageMapCollection : CommonItemCollection
+    public sealed class CommonImageMapCollection : CommonItemCollection
     {
         #region Constructor
 

@@ -9,7 +9,7 @@ namespace C1.Shared.Design.C1Gauge
     /// Placement rules for a gauge element inside its parent area. Every setter calls
     /// owner.SetActive, so owner must not be null.
     /// </summary>
-    internal class ElementLayout
+    public class ElementLayout
     {
         #region ** fields
 

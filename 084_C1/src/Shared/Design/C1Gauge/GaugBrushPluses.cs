@@ -10,7 +10,7 @@ namespace C1.Shared.Design.C1Gauge
     /// <summary>
     /// Represents the gradient settings used in filling an element's background.
     /// </summary>
-    internal class GaugeGradient
+    public class GaugeGradient
     {
         #region ** fields
 
@@ -630,7 +630,7 @@ namespace C1.Shared.Design.C1Gauge
     /// <summary>
     /// Represents the hatch settings of an element.
     /// </summary>
-    internal class GaugeHatch
+    public class GaugeHatch
     {
         #region ** fields
 
@@ -834,7 +834,7 @@ namespace C1.Shared.Design.C1Gauge
     /// <summary>
     /// Represents a brush used in filling an element's background.
     /// </summary>
-    internal class GaugeBrush
+    public class GaugeBrush
     {
         #region ** fields
 

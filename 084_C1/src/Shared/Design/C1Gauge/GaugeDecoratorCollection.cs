@@ -6,7 +6,7 @@ namespace C1.Shared.Design.C1Gauge
     /// Holds the decorators of one gauge; each decorator can be used by only one gauge, and every
     /// change invalidates that gauge.
     /// </summary>
-    internal sealed class GaugeDecoratorCollection : CollectionBase
+    public sealed class GaugeDecoratorCollection : CollectionBase
     {
         internal GaugeDecoratorCollection(GaugeBase owner)
         {

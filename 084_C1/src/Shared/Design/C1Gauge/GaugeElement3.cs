@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// Base for gauge design elements that serialize to XML; Clone builds a fresh instance through
 	/// CreateInstance and then copies state with CopyFrom.
 	/// </summary>
-	internal abstract class GaugeElement3 : ICloneable, IDisposable
+	public abstract class GaugeElement3 : ICloneable, IDisposable
 	{
 		protected GaugeElement3()
 		{

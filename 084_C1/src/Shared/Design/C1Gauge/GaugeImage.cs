@@ -18,7 +18,7 @@ namespace C1.Shared.Design.C1Gauge
     /// the source picture, which is rebuilt lazily when GetRenderedImage is called and a setting
     /// has changed.
     /// </summary>
-    internal class GaugeImage
+    public class GaugeImage
     {
         private const float OneThird = 1f / 3f; // 1/3
         private const float OneSixth = 1f / 6f; // 1/6

@@ -2,7 +2,7 @@ using System;
 using System.Xml;
 namespace C1.Shared.Design.C1Gauge
 {
-	internal abstract class GaugeRange2 : GaugeElement2
+	public abstract class GaugeRange2 : GaugeElement2
 	{
         internal override void ReadAttributes(XmlNode A_0)
         {

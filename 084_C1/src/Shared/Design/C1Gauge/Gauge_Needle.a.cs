@@ -13,7 +13,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// units, angles are in degrees, and the start is the end at offset and the other end lies at
 	/// offset plus length.
 	/// </summary>
-	internal class PointerSettings
+	public class PointerSettings
 	{
 		private IGaugeFlags owner;
 		private double startAngle;

@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data describing a value range of a gauge element.
 	/// </summary>
-	internal class GaugeValueEventArgs : EventArgs
+	public class GaugeValueEventArgs : EventArgs
 	{
 		private GaugeElement2 m_current;
 		private double m_innerRadiusNew, m_outerRadiusNew;
@@ -79,7 +79,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing the gauge pointer that was hit.
 	/// </summary>
-	internal class HitElementEventArgs : EventArgs
+	public class HitElementEventArgs : EventArgs
 	{
 		private GaugePointer m_hitElement;
 
@@ -100,7 +100,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data for custom rendering of a gauge element.
 	/// </summary>
-	internal class GaugeRenderEventArgs : EventArgs
+	public class GaugeRenderEventArgs : EventArgs
 	{
 		private Graphics m_graphics;
 		private Rectangle m_clipRect;
@@ -143,7 +143,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing information about the gauge element that was hit.
 	/// </summary>
-	internal class ElementHitEventArgs : EventArgs
+	public class ElementHitEventArgs : EventArgs
 	{
 		private object m_o;
 		private GaugeContainer m_container;
@@ -230,7 +230,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing information about mouse events on gauge elements.
 	/// </summary>
-	internal class ElementMouseEventArgs : ElementHitEventArgs
+	public class ElementMouseEventArgs : ElementHitEventArgs
 	{
 		private MouseEventArgs m_mouseEventArgs;
 
@@ -285,7 +285,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing information about mouse events on gauge pointers.
 	/// </summary>
-	internal class RangeMouseEventArgs : ElementMouseEventArgs
+	public class RangeMouseEventArgs : ElementMouseEventArgs
 	{
 		private double m_areaValue;
 

@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// Pointers of one gauge; every insert, set and remove updates the pointer's gauge link and
 	/// notifies the gauge.
 	/// </summary>
-	internal class PointerCollection : System.Collections.CollectionBase
+	public class PointerCollection : System.Collections.CollectionBase
 	{
 		internal PointerCollection(GaugeBase gauge)
 		{

@@ -12,7 +12,7 @@ namespace C1.Shared.Design.C1Gauge
     /// defaults uses NaN and Color.Empty as "unset", and ResolveAppearance then takes those values
     /// from the containing gauge.
     /// </summary>
-    internal class ShadowSettings
+    public class ShadowSettings
     {
         #region ** fields
 

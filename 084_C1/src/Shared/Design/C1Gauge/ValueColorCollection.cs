@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Value colors of one owner; also the comparer that orders colors by resolved position.
 	/// </summary>
-	internal class ValueColorCollection : System.Collections.CollectionBase, System.Collections.Generic.IComparer<ValueColor>
+	public class ValueColorCollection : System.Collections.CollectionBase, System.Collections.Generic.IComparer<ValueColor>
 	{
 		internal ValueColorCollection(IGaugeElement owner)
 		{

@@ -8,7 +8,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Value images of one owner; also the comparer that orders images by resolved position.
 	/// </summary>
-	internal class ValueImageCollection : System.Collections.CollectionBase, System.Collections.Generic.IComparer<ValueImage>
+	public class ValueImageCollection : System.Collections.CollectionBase, System.Collections.Generic.IComparer<ValueImage>
 	{
 		internal ValueImageCollection(IGaugeElement owner)
 		{
