@@ -11,6 +11,7 @@ using System.Windows.Forms;
 
 namespace C1.Win.C1Gauge
 {
+	[Designer(typeof(Design.C1GaugeDesigner))]
 	public class C1Gauge : Control, IStyledControl, ISupportInitialize
 	{
 		private GaugeContainer container;
@@ -274,6 +275,7 @@ namespace C1.Win.C1Gauge
 			}
 		}
 
+		[Editor(typeof(Design.GaugeCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public GaugeBaseCollection Gauges
 		{
 			get
@@ -287,6 +289,7 @@ namespace C1.Win.C1Gauge
 			return this.container.GaugesAny();
 		}
 
+		[Editor(typeof(Design.ShapeCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public BaseShapeCollection CoverShapes
 		{
 			get
@@ -300,6 +303,7 @@ namespace C1.Win.C1Gauge
 			return this.container.CoverShapesAny();
 		}
 
+		[Editor(typeof(Design.ShapeCollectionEditor), typeof(System.Drawing.Design.UITypeEditor))]
 		public BaseShapeCollection FaceShapes
 		{
 			get

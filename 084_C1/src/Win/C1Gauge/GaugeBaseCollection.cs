@@ -106,7 +106,7 @@ namespace C1.Win.C1Gauge
             return -1;
         }
 
-        internal int Add(GaugeBase item)
+        public int Add(GaugeBase item)
         {
             return this.List.Add(item);
         }

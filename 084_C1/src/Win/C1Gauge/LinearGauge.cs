@@ -4,6 +4,7 @@ using C1.Win.C1Gauge;
 
 namespace C1.Win.C1Gauge
 {
+	[System.ComponentModel.Designer(typeof(Design.LinearGaugeDesigner))]
 	public class C1LinearGauge : GaugeBase 
 	{
 		private C1GaugeOrientation orientation;

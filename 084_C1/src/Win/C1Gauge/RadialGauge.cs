@@ -8,6 +8,7 @@ namespace C1.Win.C1Gauge
 
     using C1.Win.C1Gauge;
 
+    [System.ComponentModel.Designer(typeof(Design.RadialGaugeDesigner))]
     public class C1RadialGauge : GaugeBase
     {
         private Cap basePointer;

@@ -106,7 +106,7 @@ namespace C1.Shared.Design.C1Gauge
             return -1;
         }
 
-        internal int Add(GaugeElement2 item)
+        public int Add(GaugeElement2 item)
         {
             return this.List.Add(item);
         }
