@@ -6,7 +6,7 @@ namespace C1.Shared.Design.C1Gauge
     /// Base for the named, shared styling lists; items are GaugeElement3, are looked up by Name
     /// with an ordinal, case-sensitive match, and each may sit in only one collection.
     /// </summary>
-    internal class CommonItemCollection : CollectionBase
+    public class CommonItemCollection : CollectionBase
     {
         private IGaugeElement _Owner;
 
@@ -31,7 +31,7 @@ namespace C1.Shared.Design.C1Gauge
                 ArrayList list = InnerList;
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (string.Equals(key, ((GaugeElement3)list[i]).Name))
+                    if (string.Equals(key, ((GaugeElement3)list[i]).Name()))
                     {
                         return true;
                     }
@@ -50,7 +50,7 @@ namespace C1.Shared.Design.C1Gauge
                 ArrayList list = InnerList;
                 for (int i = 0; i < list.Count; i++)
                 {
-                    if (string.Equals(key, ((GaugeElement3)list[i]).Name))
+                    if (string.Equals(key, ((GaugeElement3)list[i]).Name()))
                     {
                         return i;
                     }
@@ -70,9 +70,9 @@ namespace C1.Shared.Design.C1Gauge
             for (int i = 0; i < list.Count; i++)
             {
                 GaugeElement3 ci = (GaugeElement3)list[i];
-                if (ci.Name.Length > 0)
+                if (ci.Name().Length > 0)
                 {
-                    destList.Add(ci.Name);
+                    destList.Add(ci.Name());
                 }
             }
         }
@@ -169,7 +169,7 @@ namespace C1.Shared.Design.C1Gauge
         }
         internal void DetachItem(object value)
         {
-            ((GaugeElement3)value).Owner = null;
+            ((GaugeElement3)value).Owner(null);
         }
         /// <summary>
         /// Throws when the item is already owned, including by this collection, so adding the same
@@ -178,16 +178,16 @@ namespace C1.Shared.Design.C1Gauge
         internal void AttachItem(object value)
         {
             GaugeElement3 item = (GaugeElement3)value;
-            if (item.Owner != null)
+            if (item.Owner() != null)
             {
                 throw new System.ApplicationException("This CommonItem has already been added to another collection.");
             }
-            item.Owner = _Owner;
+            item.Owner(_Owner);
         }
         #endregion
     }
 
-    internal sealed class CommonBorderCollection : CommonItemCollection
+    public sealed class CommonBorderCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -281,7 +281,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonFillingCollection : CommonItemCollection
+    public sealed class CommonFillingCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -372,7 +372,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonFontCollection : CommonItemCollection
+    public sealed class CommonFontCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -462,7 +462,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonGradientCollection : CommonItemCollection
+    public sealed class CommonGradientCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -552,7 +552,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonImageCollection : CommonItemCollection
+    public sealed class CommonImageCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -641,7 +641,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonShadowCollection : CommonItemCollection
+    public sealed class CommonShadowCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -730,7 +730,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonShapeCollection : CommonItemCollection
+    public sealed class CommonShapeCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -819,7 +819,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonColorMapCollection : CommonItemCollection
+    public sealed class CommonColorMapCollection : CommonItemCollection
     {
         #region Constructor
 
@@ -914,7 +914,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             foreach (ValueColorMap item in this.InnerList)
             {
-                if (item.MapId == id)
+                if (item.MapId() == id)
                 {
                     return item;
                 }
@@ -925,7 +925,7 @@ namespace C1.Shared.Design.C1Gauge
         #endregion
     }
 
-    internal sealed class CommonImageMapCollection : CommonItemCollection
+    public sealed class CommonImageMapCollection : CommonItemCollection
     {
         #region Constructor
 
