@@ -280,7 +280,7 @@ internal class CalendarRenderer
 					writer.AddStyleAttribute("display", "none");
 				}
 				writer.RenderBeginTag("span");
-				writer.Write(this.calendar.a(true, this.calendar.DisplayDate));
+				writer.Write(this.calendar.GetCalendarTitle(true, this.calendar.DisplayDate));
 				writer.RenderEndTag();
 				if (this.calendar.ShowMonthNavigator)
 				{
@@ -341,7 +341,7 @@ internal class CalendarRenderer
 			{
 				content = "&#160;";
 			}
-			string cssClass = this.calendar.a(dayFlags, date);
+			string cssClass = this.calendar.GetDayClassAttribute((DayState)dayFlags, date);
 			if (isFirstInRow)
 			{
 				cssClass += " C1FirstInRow";

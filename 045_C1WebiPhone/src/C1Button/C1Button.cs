@@ -841,7 +841,7 @@ namespace C1.Web.iPhone.C1Button
 		/// <returns></returns>
 		protected virtual string ResolveClientUrlInternal(string relativeUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 		#endregion Render
 
@@ -913,7 +913,7 @@ namespace C1.Web.iPhone.C1Button
 		static public List<ScriptReference> GetControlScriptReferences()
 		{
 			List<ScriptReference> scriptReferences = new List<ScriptReference>();
-			scriptReferences.AddRange(FrameworkStringConstants.GetFrameworkScriptReferences());
+			scriptReferences.AddRange(FrameworkStringConstants.GetPSReferences());
 			ScriptReference reference = new ScriptReference("C1.Web.iPhone.C1Button.Resources.C1ButtonClient.js", "C1.Web.iPhone.3");
 			reference.NotifyScriptLoaded = true;
 			scriptReferences.Add(reference);

@@ -22,7 +22,7 @@ namespace C1.Web.iPhone.C1LaunchPad
 	[ToolboxData("<{0}:C1LaunchPad runat=server></{0}:C1LaunchPad>")]
 	[ToolboxBitmap(typeof(C1LaunchPad), "C1LaunchPad.png")]
 	[Designer(typeof(C1.Web.iPhone.Design.C1LaunchPadDesigner))]
-	[LicenseProvider(typeof(C1.Util.Licensing.ProviderInfo))]
+	[LicenseProvider(typeof(ProductLicenseProvider))]
 	public class C1LaunchPad : C1ThemeableControl, INamingContainer, IC1Serializable, IWebApplicationMasterControl, IPostBackDataHandler, IPostBackEventHandler
 	{
 		/// <summary>
@@ -246,7 +246,7 @@ namespace C1.Web.iPhone.C1LaunchPad
 			if (!IsDesignMode)
 			{
 				ThemeHelper.RegisterRunTimeVisualStyle();
-				Common.RegisterWebApplicationControl(this, this.Page);
+				Common.RenderSpecialIPhoneMetas(this, Page);
 
 				CurrentScriptManager.RegisterScriptControl(this);
 				if (this.Page != null)
@@ -537,7 +537,7 @@ namespace C1.Web.iPhone.C1LaunchPad
 		{
 			List<ScriptReference> scriptReferences = new List<ScriptReference>();
 
-			scriptReferences.AddRange(FrameworkStringConstants.GetScriptReferences());
+			scriptReferences.AddRange(FrameworkStringConstants.GetPSReferences());
 			// The framework scripts are added first so the control script's dependencies are
 			// already loaded.
 			string scriptRef = @"C1.Web.iPhone.C1LaunchPad.Resources.C1LaunchPadClient.js";
@@ -719,7 +719,7 @@ namespace C1.Web.iPhone.C1LaunchPad
 
         internal string Resolve(string url)
         {
-            return Common.ResolveClientUrl(this, this.Page, url);
+            return Common.GetPlatformResourceUrl(this, this.Page, url);
         }
 
 		#endregion

@@ -980,7 +980,7 @@ namespace C1.Web.iPhone.C1MultiView
 		public static List<ScriptReference> GetControlScriptReferences()
 		{
 			List<ScriptReference> references = new List<ScriptReference>();
-			references.AddRange(FrameworkStringConstants.GetScriptReferences());
+			references.AddRange(FrameworkStringConstants.GetPSReferences());
 			// NotifyScriptLoaded tells the script loader when this file has finished loading.
 			ScriptReference reference = new ScriptReference("C1.Web.iPhone.C1MultiView.Resources.C1MultiViewClient.js", "C1.Web.iPhone.3");
 			reference.NotifyScriptLoaded = true;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Web.UI;
-using C1.Web.iPhone.Json;
 
 namespace C1.Web.iPhone.C1MultiView
 {

@@ -14,7 +14,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web.UI.Design;
-using LicenseProviderAttribute = C1.Web.iPhone.Licensing.C1LicenseProviderAttribute;
+using LicenseProviderAttribute = C1.Web.iPhone.ProductLicenseProvider;
 
 namespace C1.Web.iPhone.C1NavigationList
 {
@@ -1696,7 +1696,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			// request can queue response markers.
 			EnsureChildControls();
 
-			Common.RegisterMasterStyleSheet(this, Page);
+			Common.RenderSpecialIPhoneMetas(this, Page);
 
 			base.OnPreRender(e);
 
@@ -1795,7 +1795,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			this.CssClass = "C1Control C1NavigationList " + cssClassPostfix;
 
 			// render begin tag (with css and style attributes)
-            Common.RenderStandardBeginTag(writer, IsDesignMode);
+            ClientScriptHelper.WriteVersionComment(writer, IsDesignMode);
 			RenderBeginTag(writer);
 
 			RenderContents(writer);
@@ -2117,7 +2117,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		{
 			List<ScriptReference> refs = new List<ScriptReference>();
 
-			refs.AddRange(FrameworkStringConstants.GetFrameworkScriptReferences());
+			refs.AddRange(FrameworkStringConstants.GetPSReferences());
 			string url = "C1.Web.iPhone.C1NavigationList.Resources.C1NavigationListClient.js";
 			ScriptReference refw = new ScriptReference(url, "C1.Web.iPhone.3");
 			refw.NotifyScriptLoaded = true;
@@ -2310,28 +2310,28 @@ namespace C1.Web.iPhone.C1NavigationList
 					switch (propertyName)
 					{
 						case "ActiveUpdatePanelIndex":
-							this.ActiveUpdatePanelIndex = ToInt32(value);
+							this.ActiveUpdatePanelIndex = C1ThemeableControl.IntFromArray(value);
 							break;
 						case "ExpandedItemPath":
-							this.ExpandedItemPath = ToString(value);
+							this.ExpandedItemPath = C1ThemeableControl.TextFromArray(value);
 							break;
 						case "AllowEdit":
-							this.AllowEdit = ToBoolean(value);
+							this.AllowEdit = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "Enabled":
-							this.Enabled = ToBoolean(value);
+							this.Enabled = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "DisplayVisible":
-							DisplayVisible = ToBoolean(value);
+							DisplayVisible = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "LoadOnDemand":
-							LoadOnDemand = ToBoolean(value);
+							LoadOnDemand = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "NavigationListType":
-							NavigationListType = (C1NavigationListType)ToInt32(value);
+							NavigationListType = (C1NavigationListType)C1ThemeableControl.IntFromArray(value);
 							break;
 						case "Text":
-							Text = ToString(value);
+							Text = C1ThemeableControl.TextFromArray(value);
 							break;
 						// Entries whose path no longer resolves to an item are ignored.
 						case "TrackedItemsState":
@@ -2558,7 +2558,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 		internal string ResolveClientUrlInternal(string url)
 		{
-			return Common.ResolveClientUrl(this, this.Page, url);
+			return Common.GetPlatformResourceUrl(this, this.Page, url);
 		}
 
 		#region ** master control support
@@ -2836,7 +2836,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			IC1NavigationListItemCollectionOwner firstParent = this;
 			for (int i = 0; i < s.Length; i++)
 			{
-				int currentStepIdx = ToInt32(s[i]);
+				int currentStepIdx = C1ThemeableControl.IntFromArray(s[i]);
 				if (firstParent.Items.Count >= 0 && currentStepIdx < firstParent.Items.Count)
 					firstParent = firstParent.Items[currentStepIdx];
 				else

@@ -17,7 +17,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		ToolboxItem(false)
 	]
 	public class C1NavigationListItem : IPhoneElement, IC1NavigationListItemCollectionOwner, INamingContainer,
-		IUrlResolutionService, IStateManager, IComponentAccessor
+		IUrlResolutionService, IStateManager, C1ITypedOwner
 	{
 		private C1NavigationListItemTemplateContainer _templateContainer;
 		private C1NavigationListItemCollection m_items;
@@ -2530,7 +2530,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		/// <summary>
 		/// Designer services see the owning list as the component, not the item itself.
 		/// </summary>
-		IComponent IComponentAccessor.GetComponent()
+		IComponent C1ITypedOwner.GetOwner()
 		{
 			return NavigationList;
 		}

@@ -15,7 +15,7 @@ namespace C1.Web.iPhone.C1PickerView
     /// Represents C1Picker component which is used as set of buttons.
     /// </summary>
     [ToolboxItem(false)]
-    public class C1Picker : IPhoneElement, IOwnerComponentProvider
+    public class C1Picker : IPhoneElement, C1ITypedOwner
     {
         #region Fields
 
@@ -702,7 +702,7 @@ namespace C1.Web.iPhone.C1PickerView
         /// <summary>
         /// Gets the owner component.
         /// </summary>
-        System.ComponentModel.IComponent IOwnerComponentProvider.GetOwnerComponent()
+        System.ComponentModel.IComponent C1ITypedOwner.GetOwner()
         {
             return Owner;
         }

@@ -17,7 +17,7 @@ namespace C1.Web.iPhone.C1PickerView
     /// </remarks>
     [ToolboxItem(false)]
     [DefaultProperty("Text")]
-    public class C1PickerItem : IPhoneElement, IOwnerComponentProvider
+    public class C1PickerItem : IPhoneElement, C1ITypedOwner
     {
         #region fields
 
@@ -467,7 +467,7 @@ namespace C1.Web.iPhone.C1PickerView
         /// <summary>
         /// Gets the owner component.
         /// </summary>
-        System.ComponentModel.IComponent IOwnerComponentProvider.GetOwnerComponent()
+        System.ComponentModel.IComponent C1ITypedOwner.GetOwner()
         {
             // Returns null for an item not yet placed in a picker, and otherwise the owning
             // picker's view, which can itself be null.

@@ -979,7 +979,7 @@ namespace C1.Web.iPhone.C1Slider
         {
             List<ScriptReference> scripts = new List<ScriptReference>();
 
-            scripts.AddRange(FrameworkStringConstants.GetScriptReferences());
+            scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
             const string filePath = "C1.Web.iPhone.C1Slider.Resources.C1SliderClient.js";
             ScriptReference widgetScript;

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using C1.Web.iPhone;
-using C1.Web.iPhone.Json;
 
 namespace C1.Web.iPhone.C1SwitchButton
 {
@@ -18,7 +17,7 @@ namespace C1.Web.iPhone.C1SwitchButton
     [ParseChildren(true)]
     [PersistChildren(false)]
     [ToolboxBitmap(typeof(C1SwitchButton), "C1SwitchButton.png")]
-    [LicenseProvider(typeof(C1ControlLicenseProvider))]
+    [LicenseProvider(typeof(ProductLicenseProvider))]
     [Designer(typeof(Design.C1SwitchButtonDesigner))]
     [DefaultEvent("CheckedChanged")]
     public class C1SwitchButton : C1ThemeableControl, IPostBackEventHandler, IPostBackDataHandler
@@ -341,7 +340,7 @@ namespace C1.Web.iPhone.C1SwitchButton
         public static List<ScriptReference> GetControlScriptReferences()
         {
             List<ScriptReference> scripts = new List<ScriptReference>();
-            scripts.AddRange(FrameworkStringConstants.GetControlBaseScriptReferences());
+            scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
             string jsPath = "C1.Web.iPhone.C1SwitchButton.Resources.C1SwitchButtonClient.js";
             var reference = new ScriptReference(jsPath, "C1.Web.iPhone.3");

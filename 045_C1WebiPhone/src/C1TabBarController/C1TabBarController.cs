@@ -7,7 +7,6 @@ using System.ComponentModel;
 using System.Web.UI.WebControls;
 using System.Drawing;
 using System.ComponentModel.Design;
-using C1.Web.iPhone.Json;
 
 namespace C1.Web.iPhone.C1TabBarController
 {
@@ -19,7 +18,7 @@ namespace C1.Web.iPhone.C1TabBarController
     /// </summary>
     [ParseChildren(true)]
     [ToolboxBitmap(typeof(C1TabBarController), "C1TabBarController.png")]
-    [LicenseProvider(typeof(C1ControlLicenseProvider))]
+    [LicenseProvider(typeof(ProductLicenseProvider))]
     [PersistChildren(false)]
     [ToolboxData("<{0}:C1TabBarController runat=server></{0}:C1TabBarController>")]
     [Designer(typeof(Design.C1TabBarControllerDesigner))]
@@ -134,10 +133,10 @@ namespace C1.Web.iPhone.C1TabBarController
         {
             List<ScriptReference> scripts = new List<ScriptReference>();
 
-            scripts.AddRange(FrameworkStringConstants.GetControlBaseScriptReferences());
+            scripts.AddRange(FrameworkStringConstants.GetPSReferences());
             scripts.AddRange(C1.Web.iPhone.C1Button.C1Button.GetControlScriptReferences());
 
-            scripts.AddRange(C1TabBarControllerBase.GetControlBaseScriptReferences());
+            scripts.AddRange(C1TabBarControllerBase.GetTabBarCtlFrameworkScripts());
 
             return scripts;
         }
@@ -153,7 +152,7 @@ namespace C1.Web.iPhone.C1TabBarController
 
         internal string ResolveClientUrlInternal(string relativeUrl)
         {
-            return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+            return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
         }
 
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Web.UI;
 using System.Drawing.Design;
 //
-using C1.Web.iPhone.Json;
 
 namespace C1.Web.iPhone.C1TabBarController
 {

@@ -36,7 +36,7 @@ namespace C1.Web.iPhone.C1ViewPort
 		internal override void VerifyLicense()
         {
             // Treated as licensed because it lives inside the view port.
-            this.licensed = true;
+            this.LicenseVerified = true;
         }
 
 		/// <summary>

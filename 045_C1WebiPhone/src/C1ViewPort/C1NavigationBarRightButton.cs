@@ -34,7 +34,7 @@ namespace C1.Web.iPhone.C1ViewPort
 
 		internal override void VerifyLicense()
         {
-            this.licensed = true;
+            this.LicenseVerified = true;
         }
 
 		/// <summary>

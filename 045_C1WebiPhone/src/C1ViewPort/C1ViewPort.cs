@@ -7,9 +7,7 @@ using System.Web.UI;
 using System.Web.UI.Design;
 using System.Web.UI.WebControls;
 using System.Drawing.Design;
-using C1.Web.iPhone.Base;
 using C1.Web.iPhone.Design;
-using C1.Web.iPhone.Resources;
 
 namespace C1.Web.iPhone.C1ViewPort
 {
@@ -23,7 +21,7 @@ namespace C1.Web.iPhone.C1ViewPort
 	[LicenseProvider(typeof(ProductLicenseProvider))]
     [Designer(typeof(C1ViewPortControlDesigner))]
     [PersistChildren(false)]
-    public class C1ViewPort : C1Button.C1ThemeableControl, INamingContainer, ICompositeControlDesignerAccessor, IPostBackEventHandler, IPostBackDataHandler, IWebApplicationMasterControl
+    public class C1ViewPort : C1ThemeableControl, INamingContainer, ICompositeControlDesignerAccessor, IPostBackEventHandler, IPostBackDataHandler, IWebApplicationMasterControl
     {
         private C1NavigationBarLeftButton _leftButton;
         private C1NavigationBarRightButton _rightButton;
@@ -706,7 +704,7 @@ namespace C1.Web.iPhone.C1ViewPort
             if (!IsDesignMode)
             {
                 ThemeHelper.RegisterRunTimeVisualStyle();
-                Common.RegisterMasterStyle(this, Page);
+                Common.RenderSpecialIPhoneMetas(this, Page);
                 // The design-mode test repeats the outer one, so in effect only Page is checked
                 // here.
                 if (!IsDesignMode && Page != null)
@@ -953,7 +951,7 @@ namespace C1.Web.iPhone.C1ViewPort
             List<ScriptReference> scriptRefColl = new List<ScriptReference>();
 
             // framewor javascript
-            scriptRefColl.AddRange(FrameworkStringConstants.GetFrameworkScriptReference());
+            scriptRefColl.AddRange(FrameworkStringConstants.GetPSReferences());
 
             // control javascript
             string soureName = "C1.Web.iPhone.C1ViewPort.Resources.C1ViewPortClient.js";
@@ -1005,19 +1003,19 @@ namespace C1.Web.iPhone.C1ViewPort
                 switch (propertyName)
                 {
                     case "NavigationBarType":
-                        this.NavigationBarType = (C1NavigationBarType)LoadDataFromClient( value );
+                        this.NavigationBarType = (C1NavigationBarType)IntFromArray(value);
                         break;
                     case "Text":
-                        this.Text = LoadSTRDataFromClient(value);
+                        this.Text = TextFromArray(value);
                         break;
                     case "UrlBarVisible":
-                        this.UrlBarVisible = LoadBOOLDataFromClient(value);
+                        this.UrlBarVisible = ToBoolean(value);
                         break;
                     case "NavigationBarVisible":
-                        this.NavigationBarVisible = LoadBOOLDataFromClient(value);
+                        this.NavigationBarVisible = ToBoolean(value);
                         break;
                     case "ToolBarVisible":
-                        this.ToolBarVisible = LoadBOOLDataFromClient(value);
+                        this.ToolBarVisible = ToBoolean(value);
                         break;
                 }
             }
@@ -1032,7 +1030,7 @@ namespace C1.Web.iPhone.C1ViewPort
 
         internal string ResolveClientUrlInternal(string relativeUrl)
         {
-            return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+            return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
         }
 
 #endregion ** JsonSerializableHelper

@@ -9,9 +9,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.Design;
 using System.Web.UI.WebControls;
-using Resources;
 using System.Web.UI.HtmlControls;
-using ComponentModel;
 
 namespace C1.Web.iPhone.C1Button
 {
@@ -898,7 +896,7 @@ namespace C1.Web.iPhone.C1Button
     /// <returns>Url or null if image was not found.</returns>
     protected virtual string ResolveClientUrlInternal(string relativeUrl)
     {
-      return Common.AssemblyResourceManager_EnsureUrl(this, this.Page, relativeUrl);
+      return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
     }
 
     #endregion
@@ -945,7 +943,7 @@ namespace C1.Web.iPhone.C1Button
     public static List<ScriptReference> GetControlScriptReferences()
     {
       List<ScriptReference> scriptReferences = new List<ScriptReference>();
-      scriptReferences.AddRange(FrameworkStringConstants.GetFrameworkScripts());
+      scriptReferences.AddRange(FrameworkStringConstants.GetPSReferences());
       ScriptReference reference = new ScriptReference("C1.Web.iPhone.C1Button.Resources.C1ButtonClient.js", "C1.Web.iPhone.4");
       scriptReferences.Add(reference);
       return scriptReferences;

@@ -164,7 +164,7 @@ namespace C1.Web.iPhone.C1Calendar
 				template.Content.InstantiateIn(container);
 				container.ID = this.TemplateID;
 				container.DataBind();
-				return Calendar.GetRenderString(container);
+				return Calendar.GetControlContent(container);
 			}
 		}
 		#endregion

@@ -37,7 +37,7 @@ namespace C1.Web.iPhone.C1Calendar
 			C1CalendarDay day = value as C1CalendarDay;
 			if(day != null)
 			{
-				day._days = this;
+				day.cz = this;
 			}
 		}
 		/// <summary>

@@ -924,7 +924,7 @@ namespace C1.Web.iPhone.C1Calendar
         public static List<ScriptReference> GetControlScriptReferences()
         {
             List<ScriptReference> scriptReferences = new List<ScriptReference>();
-            scriptReferences.AddRange(FrameworkStringConstants.GetControlScriptReferences());
+            scriptReferences.AddRange(FrameworkStringConstants.GetPSReferences());
             ScriptReference scriptReference = new ScriptReference("C1.Web.iPhone.C1Calendar.Resources.C1CalendarClient.js", "C1.Web.iPhone.4");
             scriptReferences.Add(scriptReference);
             return scriptReferences;
@@ -998,12 +998,12 @@ namespace C1.Web.iPhone.C1Calendar
 		/// </summary>
 		protected override void OnPreRender(EventArgs e)
 		{
-			ControlHelper.CleanupPreviousVersions(LicenseInfo, Page, this);
+			ClientScriptHelper.RegisterClientEvalAlert(LicenseVerified, Page, this);
 
 			base.OnPreRender(e);
 			if (!IsDesignMode)
 			{
-				Common.RegisterControl(this, Page);
+				Common.RenderSpecialIPhoneMetas(this, Page);
                 ThemeHelper.RegisterRunTimeVisualStyle();
                 CurrentScriptManager.RegisterScriptControl(this);
 				if (Page != null)
@@ -1039,7 +1039,7 @@ namespace C1.Web.iPhone.C1Calendar
 		protected override void RenderContents(HtmlTextWriter writer)
 		{
 			CalendarRenderer renderer = new CalendarRenderer(this);
-			renderer.RenderCalendar(writer);
+			renderer.RenderCalendarArea(writer);
 			if (IsDesignMode)
 				ThemeHelper.RenderDesignTimeVisualStyle(writer);
 		}
@@ -1053,7 +1053,7 @@ namespace C1.Web.iPhone.C1Calendar
 			if (!DesignMode && !Visible) return;
 			if (Page != null)
 				Page.VerifyRenderingInServerForm(this);
-			ControlHelper.RenderHelperScripts(writer, IsDesignMode);
+			ClientScriptHelper.WriteVersionComment(writer, IsDesignMode);
 			EnsureChildControls();
 			string savedCssClass = CssClass;
 			CssClass = GetControlCssClass();
@@ -1138,6 +1138,14 @@ namespace C1.Web.iPhone.C1Calendar
 			{
 				throw new FormatException("TitleFormat is invalid.");
 			}
+		}
+
+		/// <summary>
+		/// Gets the script expression of the client object, for inline handlers.
+		/// </summary>
+		internal string ClientObjectID
+		{
+			get { return "$find('" + ClientID + "')"; }
 		}
 
 		internal string GetChildControlContent(string id)

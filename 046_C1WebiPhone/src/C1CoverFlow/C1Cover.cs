@@ -14,7 +14,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 	/// Represents a C1Cover object.
 	/// </summary>
 	[ToolboxItem(false)]
-	public class C1Cover : IPhoneElement, IC1SerializableChild
+	public class C1Cover : IPhoneElement, C1ITypedOwner
 	{
 		/// <summary>
 		/// Parent C1CoverFlow control.
@@ -398,7 +398,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			_parent = owner;
 		}
 
-		IComponent IC1SerializableChild.GetParent()
+		IComponent C1ITypedOwner.GetOwner()
 		{
 			return _parent;
 		}

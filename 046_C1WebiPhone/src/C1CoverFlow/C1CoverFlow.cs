@@ -21,7 +21,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 	[Localizable(true), 
 	ParseChildren(true), 
 	ToolboxBitmap(typeof(C1CoverFlow), "C1CoverFlow.png"), ToolboxData("<{0}:C1CoverFlow runat=\"server\"></{0}:C1CoverFlow>"), 
-	Designer(typeof(C1.Web.iPhone.Design.C1CoverFlowDesigner)), LicenseProvider(typeof(C1LicenseProvider))]
+	Designer(typeof(C1.Web.iPhone.Design.C1CoverFlowDesigner)), LicenseProvider(typeof(ProductLicenseProvider))]
 	public class C1CoverFlow : C1ThemeableControl, IPostBackDataHandler, IPostBackEventHandler, IUrlResolutionService, IC1Serializable
 	{
 		/// <summary>
@@ -357,7 +357,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			// design mode skips them all.
 			if (!IsDesignMode)
 			{
-				Common.DetectGlobalizationScript(this, this.Page);
+				Common.RenderSpecialIPhoneMetas(this, Page);
 				RegisterRunTimeVisualStyleInternal();
 				CurrentScriptManager.RegisterScriptControl<C1CoverFlow>(this);
 
@@ -499,7 +499,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 		/// <returns>URL.</returns>
 		protected virtual string ResolveClientUrlInternal(string relativeUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			List<ScriptReference> references = new List<ScriptReference>();
 			// Framework scripts are added first so they load before the control script that
 			// depends on them.
-			references.AddRange(FrameworkStringConstants.GetFrameworkScriptReferences());
+			references.AddRange(FrameworkStringConstants.GetPSReferences());
 			string scriptName = "C1.Web.iPhone.C1CoverFlow.Resources.C1CoverFlowClient.js";
 			// The second argument names the assembly that holds the embedded script resource.
 			ScriptReference reference = new ScriptReference(scriptName, "C1.Web.iPhone.4");

@@ -17,7 +17,7 @@ namespace C1.Web.iPhone.C1Dialog
 	/// Represents a control that displays semi-modal, actionable content to the end user in a layer above the current review content in an HTML page. 
 	/// </summary>
 	[Designer(typeof(C1.Web.iPhone.Design.C1DialogDesigner))]
-	[LicenseProvider(typeof(C1LicenseProvider))]
+	[LicenseProvider(typeof(ProductLicenseProvider))]
 	[ToolboxBitmap(typeof(C1Dialog), "C1Dialog.png")]
 	[ToolboxData("<{0}:C1Dialog runat=\"server\"></{0}:C1Dialog>")]
 	[ParseChildren(true)]
@@ -305,7 +305,7 @@ namespace C1.Web.iPhone.C1Dialog
 			// The control registers for both postback data and postback events on every request.
 			if (!IsDesignMode)
 			{
-				Common.DetermineDeviceOrientation(this, Page);
+				Common.RenderSpecialIPhoneMetas(this, Page);
 				RegisterRunTimeVisualStyleInternal();
 				CurrentScriptManager.RegisterScriptControl(this);
 				
@@ -478,7 +478,7 @@ namespace C1.Web.iPhone.C1Dialog
 
 		internal string ResolveClientUrl(string relativeUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		#endregion
@@ -526,7 +526,7 @@ namespace C1.Web.iPhone.C1Dialog
 			List<ScriptReference> ret = new List<ScriptReference>();
 
 			//add common javascript
-			ret.AddRange(FrameworkStringConstants.GetScriptReferences());
+			ret.AddRange(FrameworkStringConstants.GetPSReferences());
 
 			//add control specific scripts
 			string script = "C1.Web.iPhone.C1Dialog.Resources.C1DialogClient.js";

@@ -481,7 +481,7 @@ namespace C1.Web.iPhone.C1LaunchPad {
     public static List<ScriptReference> GetControlScriptReferences() {
       List<ScriptReference> result = new List<ScriptReference>();
 
-      result.AddRange(FrameworkStringConstants.GetScriptReferences());
+      result.AddRange(FrameworkStringConstants.GetPSReferences());
 
       string script = "C1.Web.iPhone.C1LaunchPad.Resources.C1LaunchPadClient.js";
 

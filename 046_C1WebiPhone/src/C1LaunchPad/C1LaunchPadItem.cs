@@ -32,7 +32,7 @@ namespace C1.Web.iPhone.C1LaunchPad {
   /// </code>
   /// </example>
   [DefaultProperty("Text"), ToolboxItem(false)/* disable toolbox support */]
-  public class C1LaunchPadItem : IPhoneElement, INamingContainer, IUrlResolutionService, ITransformableItem {
+  public class C1LaunchPadItem : IPhoneElement, INamingContainer, IUrlResolutionService, C1ITypedOwner {
     /// <summary>
     /// Stays null until SetParent runs, which happens when the item is added through
     /// C1LaunchPadItemCollection; items put straight into a page's plain Items collection resolve
@@ -288,7 +288,7 @@ namespace C1.Web.iPhone.C1LaunchPad {
       this._parent = parent;
     }
     #region ** Iservicesprovider members
-    IComponent ITransformableItem.GetOwner() {
+    IComponent C1ITypedOwner.GetOwner() {
       return this._parent;
     }
     #endregion

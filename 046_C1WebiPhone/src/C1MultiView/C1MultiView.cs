@@ -499,7 +499,7 @@ namespace C1.Web.iPhone.C1MultiView
 				Page.RegisterRequiresPostBack(this);
 			}
 
-			Common.SetMasterMode(this, Page);
+			Common.RenderSpecialIPhoneMetas(this, Page);
 
 			// The request parameter is named after ID, e.g. "MultiView1_SelectedPageIndex",
 			// matching the indicator links rendered when JavaScript is disabled.
@@ -649,7 +649,7 @@ namespace C1.Web.iPhone.C1MultiView
 
 			// With a NewParent set, the master script is left for the new parent to write.
 			if (NewParent == null)
-				MasterScriptHelper.RenderMasterJavaScript(writer.writer, IsDesignMode);
+				ClientScriptHelper.WriteVersionComment(writer.writer, IsDesignMode);
 
 			CheckControlTreeEnabled();
 			// CssClass is swapped for the composed class while rendering and restored afterwards,
@@ -662,10 +662,10 @@ namespace C1.Web.iPhone.C1MultiView
 			#region BlackBerry
 			if (Common.IsBlackBerryMode)
 			{
-				writer.Attributes[HtmlTextWriterAttribute.Class] = CssClass;
+				writer.AddAttribute(HtmlTextWriterAttribute.Class, CssClass);
 				if (IsCustomViewHeight)
 				{
-					writer.Style[HtmlTextWriterStyle.Height] = ViewHeight.ToString() + "px";
+					writer.AddStyleAttribute(HtmlTextWriterStyle.Height, ViewHeight.ToString() + "px");
 				}
 			}
 			#endregion
@@ -673,18 +673,18 @@ namespace C1.Web.iPhone.C1MultiView
 
 			if (IsCustomViewWidth)
 			{
-				writer.Style[HtmlTextWriterStyle.Width] = Unit.Pixel(ViewWidth).ToString();
-				writer.Style[HtmlTextWriterStyle.Overflow] = "hidden";
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Width, Unit.Pixel(ViewWidth).ToString());
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Overflow, "hidden");
 			}
 
-			writer.Attributes[HtmlTextWriterAttribute.Class] = "C1PageContainer";
+			writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1PageContainer");
 
 			if (IsCustomViewHeight)
 			{
 				// The page container is 12 pixels shorter than the control. Example: a 416 px view
 				// height gives a 404 px container.
 				Unit height = Unit.Pixel(ViewHeight - 12);
-				writer.Style[HtmlTextWriterStyle.Height] = height.ToString();
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Height, height.ToString());
 			}
 
 			writer.RenderBeginTag(HtmlTextWriterTag.Div);
@@ -694,17 +694,17 @@ namespace C1.Web.iPhone.C1MultiView
 				if (IsCustomViewHeight)
 				{
 					Unit height = Unit.Pixel(ViewHeight - 12);
-					writer.Style[HtmlTextWriterStyle.Height] = height.ToString();
+					writer.AddStyleAttribute(HtmlTextWriterStyle.Height, height.ToString());
 				}
 			}
 
-			writer.Attributes[HtmlTextWriterAttribute.Class] = "C1Pages";
+			writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1Pages");
 
 			if (!Common.IsJavascriptDisabled)
 			{
 				// When scripts run, all views sit side by side in one strip. Example: 3 views at
 				// 320 px give a 960 px wide strip.
-				writer.Style[HtmlTextWriterStyle.Width] = string.Concat((ViewWidth * this.Views.Count).ToString(), "px");
+				writer.AddStyleAttribute(HtmlTextWriterStyle.Width, string.Concat((ViewWidth * this.Views.Count).ToString(), "px"));
 			}
 			writer.RenderBeginTag(HtmlTextWriterTag.Div);
 
@@ -783,12 +783,12 @@ namespace C1.Web.iPhone.C1MultiView
 
 			if (!IsPageIndicatorVisible)
 			{
-				writerw.Style[HtmlTextWriterStyle.Display] = "none";
+				writerw.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
 			}
-			writerw.Attributes[HtmlTextWriterAttribute.Class] = "C1ViewIndicators";
+			writerw.AddAttribute(HtmlTextWriterAttribute.Class, "C1ViewIndicators");
 			// Each indicator dot takes 10 pixels. Example: 4 views give a 40 px wide indicator
 			// bar.
-			writerw.Style[HtmlTextWriterStyle.Width] = string.Concat((Views.Count * 10).ToString(), "px");
+			writerw.AddStyleAttribute(HtmlTextWriterStyle.Width, string.Concat((Views.Count * 10).ToString(), "px"));
 			writerw.RenderBeginTag(HtmlTextWriterTag.Div);
 			for (int i = 0; i < Views.Count; i++)
 			{
@@ -803,16 +803,16 @@ namespace C1.Web.iPhone.C1MultiView
 				// is hidden.
 				if ((Views.Count < 2) || !view.DisplayVisible)
 				{
-					writerw.Style[HtmlTextWriterStyle.Display] = "none";
+					writerw.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
 				}
 
-				writerw.Attributes[HtmlTextWriterAttribute.Class] = cssClass;
+				writerw.AddAttribute(HtmlTextWriterAttribute.Class, cssClass);
 
 				if (Common.IsJavascriptDisabled)
 				{
 					// Without JavaScript each dot is a link carrying the view's Index in the query
 					// string, which OnPreRender reads back on the next request.
-					writerw.Attributes[HtmlTextWriterAttribute.Href] = string.Concat("?", this.ID, "_SelectedPageIndex=", view.Index);
+					writerw.AddAttribute(HtmlTextWriterAttribute.Href, string.Concat("?", this.ID, "_SelectedPageIndex=", view.Index));
 					writerw.RenderBeginTag(HtmlTextWriterTag.A);
 				}
 				else
@@ -968,7 +968,7 @@ namespace C1.Web.iPhone.C1MultiView
 		public static List<ScriptReference> GetControlScriptReferences()
 		{
 			List<ScriptReference> refs = new List<ScriptReference>();
-			refs.AddRange(FrameworkStringConstants.GetLazyBasedScriptReferencesToRegister());
+			refs.AddRange(FrameworkStringConstants.GetPSReferences());
 			string path = "C1.Web.iPhone.C1MultiView.Resources.C1MultiViewClient.js";
 			// The script is loaded as an embedded resource from the named assembly.
 			ScriptReference reference = new ScriptReference(path, "C1.Web.iPhone.4");

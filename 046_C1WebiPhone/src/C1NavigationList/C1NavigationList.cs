@@ -1787,7 +1787,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		{
 			List<ScriptReference> referenceList = new List<ScriptReference>();
 
-			referenceList.AddRange(FrameworkStringConstants.GetFrameworkScriptReferences());
+			referenceList.AddRange(FrameworkStringConstants.GetPSReferences());
 			const string resourceUrl = "C1.Web.iPhone.C1NavigationList.Resources.C1NavigationListClient.js";
 			ScriptReference reference = new ScriptReference(resourceUrl, "C1.Web.iPhone.4");
 			referenceList.Add(reference);

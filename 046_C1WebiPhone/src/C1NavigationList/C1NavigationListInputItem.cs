@@ -6,7 +6,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using C1.Web.iPhone.C1ViewPort;
-using PC = C1.Web.iPhone.PropertyCategoryAttribute;
+using PC = C1.Util.Localization.C1CategoryAttribute;
 
 namespace C1.Web.iPhone.C1NavigationList
 {

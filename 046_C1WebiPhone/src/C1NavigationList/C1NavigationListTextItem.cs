@@ -1,8 +1,6 @@
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
-using C1.Web.Wijmo.Controls;
-using C1.Wijmo.Controls.iPhone;
 using System.ComponentModel;
 using System.Drawing.Design;
 

@@ -25,7 +25,7 @@ namespace C1.Web.iPhone.C1PickerView
 	[Designer(typeof(C1.Web.iPhone.Design.C1PickerViewDesigner))]
 	[ParseChildren(true)]
 	[Localizable(true)]
-	[LicenseProvider(typeof(C1.Web.iPhone.C1ProductLicenseProvider))]
+	[LicenseProvider(typeof(ProductLicenseProvider))]
 	public class C1PickerView : C1ThemeableControl, IPostBackDataHandler, IPostBackEventHandler, IUrlResolutionService, IC1Serializable
 	{
 		#region Fields
@@ -622,7 +622,7 @@ namespace C1.Web.iPhone.C1PickerView
 		public static List<ScriptReference> GetControlScriptReferences()
 		{
 			List<ScriptReference> reference = new List<ScriptReference>();
-			reference.AddRange(FrameworkStringConstants.GetScripts());
+			reference.AddRange(FrameworkStringConstants.GetPSReferences());
 
 			string script = "C1.Web.iPhone.C1PickerView.Resources.C1PickerViewClient.js";
 			// The script is loaded from the embedded resources of the named assembly, so the
@@ -685,7 +685,7 @@ namespace C1.Web.iPhone.C1PickerView
 				switch (propertyName)
 				{
 					case "SelectedIndexes":
-						string strValue = GetPostBackValueAsString(value);
+						string strValue = TextFromArray(value);
 						string[] indexes = strValue.Split(',');
 						for (int i = 0; i < indexes.Length; i++)
 						{

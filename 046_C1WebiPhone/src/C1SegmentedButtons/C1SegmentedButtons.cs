@@ -21,7 +21,7 @@ namespace C1.Web.iPhone.C1SegmentedButtons
 	ParseChildren(true),
 	PersistChildren(false),
 	ToolboxData("<{0}:C1SegmentedButtons runat=server></{0}:C1SegmentedButtons>"),
-	LicenseProvider(typeof(C1.Web.iPhone.C1TabBarController.C1ControlLicenseProvider))
+	LicenseProvider(typeof(ProductLicenseProvider))
 	]
 	[
 	Designer(typeof(C1.Web.iPhone.Design.C1TabBarControllerDesigner))
@@ -132,7 +132,7 @@ namespace C1.Web.iPhone.C1SegmentedButtons
 		{
 			List<ScriptReference> scripts = new List<ScriptReference>();
 
-			scripts.AddRange(FrameworkStringConstants.GetFrameworkRefScripts());
+			scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 			scripts.AddRange(C1.Web.iPhone.C1Button.C1Button.GetControlScriptReferences());
 			scripts.AddRange(C1TabBarControllerBase.GetTabBarCtlFrameworkScripts());
 			ScriptReference item = new ScriptReference("C1.Web.iPhone.C1SegmentedButtons.Resources.C1SegmentedButtonsClient.js", "C1.Web.iPhone.4");
@@ -152,7 +152,7 @@ namespace C1.Web.iPhone.C1SegmentedButtons
 
 		internal string GetDesignTimeResourceUrl(string relativeUrl)
 		{
-			return Common.GetDesignTimeResourceUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		#endregion

@@ -20,7 +20,7 @@ namespace C1.Web.iPhone.C1Slider
     /// </summary>
     [ToolboxData("<{0}:C1Slider runat=server ></{0}:C1Slider>")]
     [ToolboxBitmap(typeof(C1Slider), "C1Slider.png")]
-    [LicenseProvider(typeof(GrapeCityLicenseProvider))]
+    [LicenseProvider(typeof(ProductLicenseProvider))]
     [Designer(typeof(C1.Web.iPhone.Design.C1SliderDesigner))]
     public partial class C1Slider : C1ThemeableControl, INamingContainer, IC1Serializable, IPostBackEventHandler, IPostBackDataHandler
     {
@@ -1071,7 +1071,7 @@ namespace C1.Web.iPhone.C1Slider
                 Page.RegisterRequiresPostBack(this);
             }
 
-            C1.Web.iPhone.CurrentScriptManager.RegisterScriptControl(this);
+            CurrentScriptManager.RegisterScriptControl(this);
             // Render emits the client initialization script only after PreRender has run and set
             // this flag.
             this._initialized = true;
@@ -1181,7 +1181,7 @@ namespace C1.Web.iPhone.C1Slider
         {
             List<ScriptReference> scripts = new List<ScriptReference>();
             // framework
-            scripts.AddRange(FrameworkStringConstants.FrameWorkScripts());
+            scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
             string resourcePath = "C1.Web.iPhone.C1Slider.Resources.C1SliderClient.js";
 

@@ -14,7 +14,7 @@ namespace C1.Web.iPhone.C1TabBarController
 	/// the item.
 	/// </summary>
 	[ToolboxItem(false)]
-	public abstract class C1TabBarItemBase : C1Button.C1Button, IProvideComponent
+	public abstract class C1TabBarItemBase : C1Button.C1Button, C1ITypedOwner
 	{
 		private C1TabBarControllerBase _owner;		
 
@@ -358,7 +358,7 @@ namespace C1.Web.iPhone.C1TabBarController
 		/// <summary>
 		/// Returns the owning controller. This is null until the item is added to a collection.
 		/// </summary>
-		System.ComponentModel.IComponent IProvideComponent.GetComponent()
+		System.ComponentModel.IComponent C1ITypedOwner.GetOwner()
 		{
 			return _owner;
 		}
@@ -371,7 +371,7 @@ namespace C1.Web.iPhone.C1TabBarController
 
 		internal override void VerifyLicense()
 		{
-			_validLicense = true;
+			LicenseVerified = true;
 		}
 
 		#endregion

@@ -8,7 +8,7 @@ namespace C1.Web.iPhone.C1ViewPort
 	/// style, script settings and parent all come from that viewport.
 	/// </summary>
 	[ToolboxItem(false)]
-	public class C1NavigationBarSegmentedButtons : C1.Web.iPhone.C1SegmentedButtons.C1SegmentedButtons, IParent
+	public class C1NavigationBarSegmentedButtons : C1.Web.iPhone.C1SegmentedButtons.C1SegmentedButtons, C1ITypedOwner
 	{
 		private C1ViewPort _viewPort;
 		public C1NavigationBarSegmentedButtons(C1ViewPort viewPort)
@@ -87,7 +87,7 @@ namespace C1.Web.iPhone.C1ViewPort
 		/// <summary>
 		/// Reports the viewport, not this control, as the parent component.
 		/// </summary>
-		IComponent IParent.GetComponent()
+		IComponent C1ITypedOwner.GetOwner()
 		{
 			return this._viewPort;
 		}

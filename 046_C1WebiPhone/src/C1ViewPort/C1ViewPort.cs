@@ -998,7 +998,7 @@ namespace C1.Web.iPhone.C1ViewPort
 
 		internal string ResolveClientUrl(string clientUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, clientUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, clientUrl);
 		}
         
         #region Web Application

@@ -14,7 +14,7 @@ namespace C1.Web.iPhone.C1ViewScroller
     /// is bound to its scroller through SetScroller.
     /// </summary>
     [ToolboxItem(false), DefaultProperty("Text")]
-    public class C1ScrollerItem : IPhoneElement, IComponentProvider
+    public class C1ScrollerItem : IPhoneElement, C1ITypedOwner
     {
         #region ** fileds
 
@@ -330,7 +330,7 @@ namespace C1.Web.iPhone.C1ViewScroller
         /// <summary>
         /// Returns null until the item is attached to a scroller.
         /// </summary>
-        IComponent IComponentProvider.GetComponent()
+        IComponent C1ITypedOwner.GetOwner()
         {
             return _owner;
         }

@@ -31,7 +31,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 	[Designer(typeof(C1ViewScrollerDesigner))]
 	[ToolboxBitmapAttribute(typeof(C1ViewScroller), "C1ViewScroller.png")]
 	[Localizable(true)]
-	[LicenseProvider(typeof(C1LicenseProvider))]
+	[LicenseProvider(typeof(ProductLicenseProvider))]
 	public class C1ViewScroller : C1ThemeableControl, IPostBackDataHandler, IPostBackEventHandler, IUrlResolutionService, IC1Serializable
 	{
 		#region ** fields
@@ -540,7 +540,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 			List<ScriptReference> scripts = new List<ScriptReference>();
 			// The framework references are added first, so they come before the control's own
 			// script in the list.
-			scripts.AddRange(FrameworkStringConstants.GetScriptReferences());
+			scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
 			ScriptReference scriptRef = new ScriptReference("C1.Web.iPhone.C1ViewScroller.Resources.C1ViewScrollerClient.js",
 				"C1.Web.iPhone.4");
@@ -566,7 +566,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 		/// <returns>Url converted to virtual url.</returns>
 		internal string ResolveClientUrl(string relativeUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		#endregion ** ResolveClientUrl
@@ -704,7 +704,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 		/// If two controls share an ID in different naming containers, the one that appears earlier
 		/// in the tree is used.
 		/// </summary>
-		internal Control FindControl(ControlCollection controls, string id)
+		internal System.Web.UI.Control FindControl(ControlCollection controls, string id)
 		{
 			if (controls != null)
 			{

@@ -76,11 +76,11 @@ namespace C1.Web.iPhone.Design.UITypeEditors
 			System.ComponentModel.IComponent comp = (System.ComponentModel.IComponent)context.Instance;
 			var designer = (System.Web.UI.Design.ControlDesigner)host.GetDesigner(comp);
 			// If the instance has no designer of its own, retry with the component it exposes
-			// through IComponentProvider.
+			// through C1ITypedOwner.
 			if (designer == null)
 			{
-				if (comp is IComponentProvider)
-					comp = ((IComponentProvider)comp).GetComponent();
+				if (comp is C1ITypedOwner)
+					comp = ((C1ITypedOwner)comp).GetOwner();
 
 				designer = (System.Web.UI.Design.ControlDesigner)host.GetDesigner(comp);
 			}
