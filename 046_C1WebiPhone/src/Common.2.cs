@@ -341,7 +341,7 @@ internal class CalendarRenderer
 			{
 				content = "&#160;";
 			}
-			string cssClass = this.calendar.GetDayClassAttribute((DayState)dayFlags, date);
+			string cssClass = this.calendar.GetDayClassAttribute((C1.Web.iPhone.C1Calendar.DayState)dayFlags, date);
 			if (isFirstInRow)
 			{
 				cssClass += " C1FirstInRow";

@@ -1590,7 +1590,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		{
 			C1NavigationListItem item = null;
 			PropertyDescriptorCollection pdc = TypeDescriptor.GetProperties(hierarchyData);
-			string itemType = C1NavigationListItem.GetValueFromItemOrDataItem(hierarchyData, pdc, binding, "ItemType");
+			string itemType = C1NavigationListItem.BindByProperty(hierarchyData, pdc, binding, "ItemType");
 			if (!string.IsNullOrEmpty(itemType))
 			{
 				itemType = itemType.ToLower();
@@ -1630,7 +1630,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 			if (item == null)
 			{
-				string navigateUrl = C1NavigationListItem.GetValueFromItemOrDataItem(hierarchyData, pdc, binding, "NavigateUrl");
+				string navigateUrl = C1NavigationListItem.BindByProperty(hierarchyData, pdc, binding, "NavigateUrl");
 				if (!string.IsNullOrEmpty(navigateUrl) || (hierarchyData is INavigateUIData) && !string.IsNullOrEmpty(((INavigateUIData)hierarchyData).NavigateUrl))
 				{
 					item = new C1NavigationListLinkItem();
@@ -1655,7 +1655,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		internal virtual C1NavigationListItemBinding GetBinding(string dataMember, int depth)
 		{
 			if (_dataBindings != null)
-				return _dataBindings.Find(dataMember, depth);
+				return _dataBindings.GetBinding(dataMember, depth);
 			return null;
 		}
 
@@ -1704,7 +1704,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			{
 				ThemeHelper.RegisterRunTimeVisualStyle();
 
-				C1.Web.iPhone.C1Slider.C1Slider.RegisterSliderScripts(ThemeHelper, this, Page);
+				C1.Web.iPhone.C1Slider.C1Slider.RegisterStyles(ThemeHelper, this, Page);
 
 				// register client script
 				this.CurrentScriptManager.RegisterScriptControl<C1NavigationList>(this);
@@ -2457,7 +2457,7 @@ namespace C1.Web.iPhone.C1NavigationList
 						_click(this, new C1NavigationListBaseEventArgs(item));
 					}
 
-					item.RaisePostDataChangedEvent(this);
+					item.CallClickHandler(this);
 
 					// A click on a non-group item with children asks the client to expand it.
 					if (item.Items.Count > 0 && !(item is C1NavigationListGroupItem))
@@ -2481,11 +2481,11 @@ namespace C1.Web.iPhone.C1NavigationList
 
 					if (item is C1NavigationListOptionItem)
 					{
-						((C1NavigationListOptionItem)item).AfterItemClick(this);
+						((C1NavigationListOptionItem)item).RaiseChekedChangeEvent(this);
 					}
 					else if (item is C1NavigationListSwitchItem)
 					{
-						((C1NavigationListSwitchItem)item).AfterItemClick(this);
+						((C1NavigationListSwitchItem)item).RaiseChekedChangeEvent(this);
 					}
 				}
 			}

@@ -1799,7 +1799,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			imagePosition = (imagePosition == ImagePosition.Auto) ? ImagePosition.Left : imagePosition;
 			string resolvedImageUrl = ((IUrlResolutionService)this).ResolveClientUrl(imageUrl);
 			writer.AddAttribute(HtmlTextWriterAttribute.Src, resolvedImageUrl);
-			writer.AddAttribute(HtmlTextWriterAttribute.Class, C1NavigationList.GetClassNameForImagePosition(imagePosition, imageUrl));
+			writer.AddAttribute(HtmlTextWriterAttribute.Class, C1NavigationList.GetImageCssClass(imagePosition, imageUrl));
 			writer.AddAttribute(HtmlTextWriterAttribute.Alt, "IMG");
 			writer.AddAttribute(HtmlTextWriterAttribute.Align, "middle");
 
@@ -2201,7 +2201,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			this.   ViewState.   SetDirty               (            true);
 			if (this.Items.Count > 0)
 			{
-				this.Items.ReloadStateFromViewItemAfterCallback();
+				this.Items.ClearState();
 			}
 		}
 
@@ -2244,7 +2244,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			C1NavigationList navigationList = NavigationList;
 		    if (navigationList != null)
 		    {
-		        navigationList.InvalidateItemCount();
+		        navigationList.SetForPreview();
 		    }
 		}
 
@@ -2465,7 +2465,7 @@ namespace C1.Web.iPhone.C1NavigationList
 				string type = hdata.Type;
 				C1NavigationListItemBinding binding = NavigationList.GetBinding(type, depth);
 
-				C1NavigationListItem newListItem = NavigationList.CreateItem(hdata, binding);
+				C1NavigationListItem newListItem = NavigationList.CreateItemFromDataItem(hdata, binding);
 
 				BeforeItemDataBindEventArgs args = new BeforeItemDataBindEventArgs(newListItem, hdata);
 				NavigationList.RaiseBeforeItemDataBind(args);
@@ -2474,7 +2474,7 @@ namespace C1.Web.iPhone.C1NavigationList
 				{
 					newListItem = args.Item;
 					this.Items.Add(newListItem);
-					newListItem.DataBind(binding, enumerable, data, hdata, depth, NavigationList.IsAutoPopulate());
+					newListItem.DataBind(binding, enumerable, data, hdata, depth, NavigationList.IsBindingsEmpty());
 
 					if (hdata.HasChildren)
 					{

@@ -387,7 +387,7 @@ namespace C1.Web.iPhone.C1PickerView
             if (!string.IsNullOrEmpty(this.ImageUrl))
             {
                 string url = this.ImageUrl;
-                string applicationPath = _owner.Owner.GetAppPath(url);
+                string applicationPath = ((IUrlResolutionService)_owner.Owner).ResolveClientUrl(url);
 
                 writer.AddAttribute(HtmlTextWriterAttribute.Src, applicationPath);
                 writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1Image " + GetImageCssClass(ImagePosition, url));

@@ -306,7 +306,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			int left = (width) * Index;
 			// Browsers with WebKit transforms get a translate plus a Y rotation by FlowAngle;
 			// others get only a plain left offset.
-			if (C1.Web.iPhone.C1CoverFlow.Common.IsWebKitTransformsSupported)
+			if (C1.Web.iPhone.Common.IsWebKitTransformsSupported)
 				writer.AddStyleAttribute("-webkit-transform", string.Format("translateX({0}px) rotateY({1}deg)", left, _parent.FlowAngle));
 			else
 				writer.AddStyleAttribute(HtmlTextWriterStyle.Left, left + "px");
@@ -349,7 +349,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1Canvas");
 			// WebKit gets a canvas, presumably for a reflection drawn on the client; other
 			// browsers get a flipped, half-transparent copy of the image through an IE filter.
-			if (C1.Web.iPhone.C1CoverFlow.Common.IsWebKitEnabled)
+			if (C1.Web.iPhone.Common.IsWebKitEnabled)
 				writer.RenderBeginTag("canvas");
 			else
 			{
@@ -364,7 +364,7 @@ namespace C1.Web.iPhone.C1CoverFlow
 			writer.RenderEndTag();
 
 			// Without WebKit the back face starts hidden.
-			if (!C1.Web.iPhone.C1CoverFlow.Common.IsWebKitEnabled)
+			if (!C1.Web.iPhone.Common.IsWebKitEnabled)
 				writer.AddStyleAttribute(HtmlTextWriterStyle.Display, "none");
 
 			writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1Back");

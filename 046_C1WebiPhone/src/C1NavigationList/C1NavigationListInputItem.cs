@@ -730,7 +730,7 @@ namespace C1.Web.iPhone.C1NavigationList
             // The flag is turned off before the posted values are applied through the Value and
             // WaterMarkText setters, and turned back on at the end. Any new property copied from
             // client data belongs between these two lines.
-            this._requiringRender = false;
+            this.allowJsonTracking = false;
             string value = jsonData["Value"] == null ? "" : (string)jsonData["Value"];
             // "OnInput_Value" wins over "Value" when the client sends both. A missing or null
             // "Value" with no "OnInput_Value" leaves the item with an empty string, not with its
@@ -750,7 +750,7 @@ namespace C1.Web.iPhone.C1NavigationList
             if (WaterMarkText != value)
                 this.WaterMarkText = value;
 
-            this._requiringRender = true;
+            this.allowJsonTracking = true;
         }
         #endregion
     }

@@ -224,7 +224,7 @@ namespace C1.Web.iPhone.C1NavigationList
 						switch (actionType)
 						{
 							case LogActionType.Add:
-								this.AddAt(index, C1NavigationList.CreateItem(ss[2]));
+								this.AddAt(index, C1NavigationList.GetItemInstanceByTypeString(ss[2]));
 								break;
 							case LogActionType.Remove:
 								this.RemoveAt(index);
@@ -276,7 +276,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			}
 			for (int i = 0; i < Count; i++)
 			{
-				this[i].ClearState();
+				this[i].ReloadStateFromViewItemAfterCallback();
 			}
 		}
 
@@ -306,7 +306,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			if (_trackingViewState)
 			{
 				((IStateManager)item).TrackViewState();
-				item.ClearState();
+				item.ReloadStateFromViewItemAfterCallback();
 			}
 			_Logs.Add(new LogEntry(LogActionType.Add,
 									Common.GetC1WebiPhoneControlType(item).Name,

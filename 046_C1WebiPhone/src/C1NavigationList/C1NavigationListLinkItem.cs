@@ -179,7 +179,7 @@ namespace C1.Web.iPhone.C1NavigationList
 				// keeps the same structure but cannot be followed.
 				if (!string.IsNullOrEmpty(NavigateUrl) && this.Enabled)
 				{
-					writer.AddAttribute(HtmlTextWriterAttribute.Href, this.ResolveItemUrl(this.NavigateUrl));
+					writer.AddAttribute(HtmlTextWriterAttribute.Href, this.ResolveClientUrl(this.NavigateUrl));
 				}
 				writer.RenderBeginTag(HtmlTextWriterTag.A);
 				base.RenderTextContainer(writer);

@@ -253,9 +253,9 @@ namespace C1.Web.iPhone.C1NavigationList
 		internal override void LoadPropertiesFromClientData(Hashtable jsonData)
 		{
 			base.LoadPropertiesFromClientData(jsonData);
-			// Change notifications are switched on only around applying the posted Checked value
-			// and are off again afterwards.
-			this.IgnoreItemPropertyChanged = false;
+			// Change tracking is off while the posted Checked value is applied and on again
+			// afterwards.
+			this.allowJsonTracking = false;
 
 			// A missing "Checked" key in the posted data counts as unchecked.
 			bool itemIsChecked = jsonData["Checked"] != null && (bool)jsonData["Checked"];
@@ -265,7 +265,7 @@ namespace C1.Web.iPhone.C1NavigationList
 				// and raise the property-changed notification.
 				this.Checked = itemIsChecked;
 			}
-			this.IgnoreItemPropertyChanged = true;
+			this.allowJsonTracking = true;
 		}
 
 		/// <summary>

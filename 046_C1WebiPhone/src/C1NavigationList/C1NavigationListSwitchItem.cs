@@ -314,15 +314,15 @@ namespace C1.Web.iPhone.C1NavigationList
 		internal override void LoadPropertiesFromClientData(Hashtable jsonData)
 		{
 			base.LoadPropertiesFromClientData(jsonData);
-			// Change notifications are switched on only while the posted Checked value is applied
-			// and are off again afterwards.
-			this.IgnoreItemPropertyChanged = false;
+			// Change tracking is off while the posted Checked value is applied and on again
+			// afterwards.
+			this.allowJsonTracking = false;
 			// A missing "Checked" key in the posted data counts as off.
 			bool itemIsChecked = jsonData["Checked"] != null && (bool)jsonData["Checked"];
 			// Assigned directly with no comparison; the setter itself raises the notification only
 			// when the value actually changes.
 			this.Checked = itemIsChecked;
-			this.IgnoreItemPropertyChanged = true;
+			this.allowJsonTracking = true;
 		}
 
 		internal override void LoadItemViewStateSkipChilds(object itemState)

@@ -41,11 +41,11 @@ namespace C1.Web.iPhone.C1NavigationList
 			// appropriate property("Stub" or "LevelContainer"). 
 			if (itemsOwner is C1NavigationList)
 			{
-				((C1NavigationList)itemsOwner).LevelContainer = this;
+				((C1NavigationList)itemsOwner)._subList = this;
 			}
 			else
 			{
-				((C1NavigationListItem)itemsOwner).Stub = this;
+				((C1NavigationListItem)itemsOwner).subList = this;
 			}
 			// The constructor registers this list on the owner first. Any owner that is not a
 			// C1NavigationList is cast to C1NavigationListItem and throws if it is something else.

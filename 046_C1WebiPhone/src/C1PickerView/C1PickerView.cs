@@ -349,7 +349,7 @@ namespace C1.Web.iPhone.C1PickerView
 
 			if (!(this.IsDesignMode))
 			{
-				C1.Web.iPhone.C1PickerView.Common.OnControlPreRender(this, this.Page);
+				Common.RenderSpecialIPhoneMetas(this, Page);
 				this.RegisterRunTimeVisualStyleInternal();
 				this.CurrentScriptManager.RegisterScriptControl<C1PickerView>(this);
 
@@ -576,7 +576,7 @@ namespace C1.Web.iPhone.C1PickerView
 		/// <returns>relative URL.</returns>
 		internal string ResolveRelativeUrl(string relativeUrl)
 		{
-			return Web.iPhone.C1PickerView.Common.ResolveUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		#endregion

@@ -109,7 +109,7 @@ namespace C1.Web.iPhone.C1TabBarController
             // same way for every tab.
             if (_ownerPanel != null)
             {
-                return _ownerPanel.ResolveClientUrlForItem(relativeUrl);
+                return _ownerPanel.ResolveClientUrlInternal(relativeUrl);
             }
             else
             {

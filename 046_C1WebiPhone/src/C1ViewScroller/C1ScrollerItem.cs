@@ -204,7 +204,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 
                 // The search starts from the page's top-level controls on each call, so every read
                 // of ScrollToId repeats it.
-                Control cntrl = _owner.findControl(_owner.Page.Controls, _owner.ScrollTargetId);
+                Control cntrl = _owner.FindControl(_owner.Page.Controls, _owner.ScrollTargetId);
                 if (cntrl != null && ((Object)cntrl is C1NavigationList))
                 {
                     // A miss in the list returns the raw id, and the page is not searched.
@@ -217,7 +217,7 @@ namespace C1.Web.iPhone.C1ViewScroller
                 }
                 else
                 {
-                    cntrl = _owner.findControl(_owner.Page.Controls, id);
+                    cntrl = _owner.FindControl(_owner.Page.Controls, id);
                     if (cntrl != null)
                     {
 
@@ -298,7 +298,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 				writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1ImageNode");
 				writer.RenderBeginTag(HtmlTextWriterTag.Div);
 				
-				string imgSrc = _owner.GetImagePath(id);
+				string imgSrc = _owner.ResolveClientUrl(id);
 				writer.AddAttribute(HtmlTextWriterAttribute.Src, imgSrc);
 				writer.AddAttribute(HtmlTextWriterAttribute.Class, "C1Image");
 				writer.AddAttribute(HtmlTextWriterAttribute.Alt, "IMG");

@@ -14,7 +14,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.Design;
 using System.Web.Security;
-using System.Windows.Forms;
 using System.Xml;
 
 using C1.Web.iPhone;
@@ -704,7 +703,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 		/// If two controls share an ID in different naming containers, the one that appears earlier
 		/// in the tree is used.
 		/// </summary>
-		internal System.Web.UI.Control FindControl(ControlCollection controls, string id)
+		internal Control FindControl(ControlCollection controls, string id)
 		{
 			if (controls != null)
 			{
