@@ -91,7 +91,7 @@ namespace C1.Web.iPhone.Design
 		/// </summary>
 		protected virtual void About()
 		{
-			AboutBox.Show(_designer.Component);
+			C1.Util.Licensing.ProviderInfo.ShowAboutBox(_designer.Component);
 		}
 		#endregion
 
@@ -122,7 +122,7 @@ namespace C1.Web.iPhone.Design
 			// Adds the About entry, which calls the About method by name through reflection.
 			items.Add(new DesignerActionMethodItem(this,
 				"About",
-				Res.GetString("C1ThemeableControl.SmartTag.About"),
+				C1Localizer.GetString("C1ThemeableControl.SmartTag.About"),
 				"About"));
 		}
 		#endregion

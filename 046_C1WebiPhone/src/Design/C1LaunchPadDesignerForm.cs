@@ -678,7 +678,7 @@ namespace C1.Web.iPhone.Design
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(492, 516);
 			this.Name = "C1LaunchPad Designer Form";
-			this.Text = StringRes.GetString("C1LaunchPad.DesignerForm.Text");
+			this.Text = C1Localizer.GetString("C1LaunchPad.DesignerForm.Text");
 			this.ResumeLayout(false);
 			this.PerformLayout();
 

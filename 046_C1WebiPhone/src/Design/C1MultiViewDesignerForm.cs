@@ -470,7 +470,7 @@ namespace C1.Web.iPhone.Design
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(492, 516);
             this.Name = "C1MultiView Designer Form";
-            this.Text = Localizer.GetString("C1MultiView.DesignerForm.Text");
+            this.Text = C1Localizer.GetString("C1MultiView.DesignerForm.Text");
             this.ResumeLayout(false);
             this.PerformLayout();
 

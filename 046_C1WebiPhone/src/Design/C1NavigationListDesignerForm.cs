@@ -994,7 +994,7 @@ namespace C1.Web.iPhone.Design
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(492, 516);
             this.Name = "NavigationListDesignerForm";
-            this.Text = Strings.C1NavigationList.DesignerForm_Text;
+            this.Text = C1Localizer.GetString("C1NavigationList.DesignerForm.Text");
             this.ResumeLayout(false);
             this.PerformLayout();
 

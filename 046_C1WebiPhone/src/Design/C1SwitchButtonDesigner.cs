@@ -42,7 +42,7 @@ namespace C1.Web.iPhone.Design
                 {
                     _actions = new DesignerActionItemCollection();
 
-                    _actions.Add(new DesignerActionPropertyItem("Checked", Localizer.GetString("C1SwitchButton.SmartTag.Checked")));
+                    _actions.Add(new DesignerActionPropertyItem("Checked", C1Localizer.GetString("C1SwitchButton.SmartTag.Checked")));
 
                     AddBaseSortedActionItems(_actions);
                 }

@@ -209,7 +209,7 @@ namespace C1.Web.iPhone.Design
 		/// </returns>
 		protected override string GetErrorDesignTimeHtml(Exception e)
 		{
-			return CreatePlaceHolderDesignTimeHtml(Res.GetString("Base.Exception.ErrorDesignTimeHtml"));
+			return CreatePlaceHolderDesignTimeHtml(C1Localizer.GetString("Base.Exception.ErrorDesignTimeHtml"));
 		}
 
 		/// <summary>

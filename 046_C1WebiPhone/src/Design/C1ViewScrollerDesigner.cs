@@ -194,7 +194,7 @@ namespace C1.Web.iPhone.Design
                 _actions = new DesignerActionItemCollection();
                 // The final true argument makes the item also appear as a designer verb, as well
                 // as in the smart tag panel.
-                _actions.Add(new DesignerActionMethodItem(this, "OpenBuilder", CompanyLocalizer.GetString("C1ViewScroller.SmartTag.OpenBuilder"), "", CompanyLocalizer.GetString("C1ViewScroller.SmartTag.OpenBuilderDescription"), true));
+                _actions.Add(new DesignerActionMethodItem(this, "OpenBuilder", C1Localizer.GetString("C1ViewScroller.SmartTag.OpenBuilder"), "", C1Localizer.GetString("C1ViewScroller.SmartTag.OpenBuilderDescription"), true));
                 AddBaseSortedActionItems(_actions);
             }
 

@@ -511,7 +511,7 @@ namespace C1.Web.iPhone.Design
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(492, 516);
             this.Name = "C1ViewScroller Designer Form";
-            this.Text = CompanyLocalizer.GetString("C1ViewScroller.DesignerForm.Text");
+            this.Text = C1Localizer.GetString("C1ViewScroller.DesignerForm.Text");
             this.ResumeLayout(false);
             this.PerformLayout();
 
