@@ -27,7 +27,8 @@ namespace C1.Web.iPhone
 
 	/// <summary>
 	/// Reads JSON: objects become Hashtables, arrays ArrayLists, numbers ints (or doubles),
-	/// and true, false, null and strings what they are.
+	/// strings in JsonWriter's date form DateTimes, and true, false, null and other strings
+	/// what they are.
 	/// </summary>
 	public class JsonObjectDeserializer
 	{
@@ -62,7 +63,9 @@ namespace C1.Web.iPhone
 					return ReadArray();
 				case '"':
 				case '\'':
-					return ReadString();
+					string text = ReadString();
+					DateTime date;
+					return DateTime.TryParseExact(text, "yyyy-MM-dd'T'HH:mm:ss:fff'Z'", CultureInfo.InvariantCulture, DateTimeStyles.None, out date) ? (object)date : text;
 				case -1:
 					throw Fail("Unexpected end of the JSON text.");
 			}
