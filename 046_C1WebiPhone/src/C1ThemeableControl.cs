@@ -87,11 +87,11 @@ namespace C1.Web.iPhone
 
 		/// <summary>
 		/// Tells a designer that a property changed; returns whether the change is a run-time one
-		/// whose events should be raised.
+		/// whose events should be raised (one made after the declared values were applied).
 		/// </summary>
 		protected bool OnPropertyChanged(string propertyName)
 		{
-			return ControlBaseHelper.OnPropertyChanged(this, propertyName);
+			return ControlBaseHelper.OnPropertyChanged(this, propertyName, IsTrackingViewState);
 		}
 
 		#endregion
@@ -353,7 +353,7 @@ namespace C1.Web.iPhone
 
 		protected bool OnPropertyChanged(string propertyName)
 		{
-			return ControlBaseHelper.OnPropertyChanged(this, propertyName);
+			return ControlBaseHelper.OnPropertyChanged(this, propertyName, IsTrackingViewState);
 		}
 
 		[Browsable(false)]
@@ -513,7 +513,7 @@ namespace C1.Web.iPhone
 			return sm;
 		}
 
-		internal static bool OnPropertyChanged(Control control, string propertyName)
+		internal static bool OnPropertyChanged(Control control, string propertyName, bool tracking)
 		{
 			ISite site = control.Site;
 			if (site != null && site.DesignMode)
@@ -525,7 +525,7 @@ namespace C1.Web.iPhone
 				}
 				return false;
 			}
-			return true;
+			return tracking;
 		}
 
 		// The client caches the control's markup and images; the descriptor of the client object

@@ -542,7 +542,7 @@ namespace C1.Web.iPhone.C1LaunchPad
 			// already loaded.
 			string scriptRef = @"C1.Web.iPhone.C1LaunchPad.Resources.C1LaunchPadClient.js";
 			// The script is loaded as an embedded resource from the named assembly.
-			ScriptReference script = new ScriptReference(scriptRef, "C1.Web.iPhone.3");
+			ScriptReference script = new ScriptReference(scriptRef, FrameworkStringConstants.FRAMEWORK_ASSEMBLY_NAME);
 			// The script signals when it has loaded, which the AJAX script loader needs for
 			// scripts fetched in sequence.
 			script.NotifyScriptLoaded = true;

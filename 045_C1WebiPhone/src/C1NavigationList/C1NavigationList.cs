@@ -2119,7 +2119,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 			refs.AddRange(FrameworkStringConstants.GetPSReferences());
 			string url = "C1.Web.iPhone.C1NavigationList.Resources.C1NavigationListClient.js";
-			ScriptReference refw = new ScriptReference(url, "C1.Web.iPhone.3");
+			ScriptReference refw = new ScriptReference(url, FrameworkStringConstants.FRAMEWORK_ASSEMBLY_NAME);
 			refw.NotifyScriptLoaded = true;
 
 			refs.Add(refw);

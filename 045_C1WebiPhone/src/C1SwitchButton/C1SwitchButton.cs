@@ -343,7 +343,7 @@ namespace C1.Web.iPhone.C1SwitchButton
             scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
             string jsPath = "C1.Web.iPhone.C1SwitchButton.Resources.C1SwitchButtonClient.js";
-            var reference = new ScriptReference(jsPath, "C1.Web.iPhone.3");
+            var reference = new ScriptReference(jsPath, FrameworkStringConstants.FRAMEWORK_ASSEMBLY_NAME);
             reference.NotifyScriptLoaded = true;
             scripts.Add(reference);
 

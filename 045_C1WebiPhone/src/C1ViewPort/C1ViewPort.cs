@@ -956,7 +956,7 @@ namespace C1.Web.iPhone.C1ViewPort
             // control javascript
             string soureName = "C1.Web.iPhone.C1ViewPort.Resources.C1ViewPortClient.js";
             // The script is read from the embedded resource of the named assembly.
-            ScriptReference clientjS = new ScriptReference(soureName, "C1.Web.iPhone.3");
+            ScriptReference clientjS = new ScriptReference(soureName, FrameworkStringConstants.FRAMEWORK_ASSEMBLY_NAME);
             clientjS.NotifyScriptLoaded = true;
 
             // dependent controls
