@@ -683,6 +683,8 @@ namespace C1.Web.iPhone
 			if (reader.IsEmptyElement)
 				return ReadEmptyElement(reader, valueType);
 
+			// Steps into the element, so the loop reads its children (or its text).
+			reader.Read();
 			while (true)
 			{
 				switch (reader.NodeType)
