@@ -171,7 +171,7 @@ namespace FennoRa.Excel
 				book.NamedRanges.ColumnCorrect(_sheet, index, +1);
 
 				// update cell ranges
-				foreach (var rng in _sheet.MergedCells)
+				foreach (XLCellRange rng in _sheet.MergedCells)
 				{
 					rng.ColumnCorrect(_sheet, index, +1);
 				}
@@ -220,7 +220,7 @@ namespace FennoRa.Excel
 			}
 
 			var remove = new List<XLCellRange>();
-			foreach (var rng in _sheet.MergedCells)
+			foreach (XLCellRange rng in _sheet.MergedCells)
 			{
 				// A merge that lies only in the removed column on this one sheet has nothing left
 				// to cover, so it is dropped; all others are shifted or shrunk by ColumnCorrect.

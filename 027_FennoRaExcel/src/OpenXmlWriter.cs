@@ -1652,7 +1652,7 @@ namespace FennoRa.Excel
 				writer.WriteElementString("i", "");
 			}
 
-			if (xlf.Underline != XLUnderlineEnum.None)
+			if (xlf.Underline != XLUnderlineStyle.None)
 			{
 				writer.WriteElementString("u", "");
 			}
@@ -1780,7 +1780,7 @@ namespace FennoRa.Excel
 							writer.WriteAttributeString("localSheetId", (name.TabSheet - 1).ToString());
 						}
 
-						if ((name.Options & XLNameEnum.Hidden) != 0)
+						if ((name.Options & NamedRangeFlags.Hidden) != 0)
 						{
 							writer.WriteAttributeString("hidden", "1");
 						}

@@ -724,7 +724,7 @@ namespace FennoRa.Excel
 					default:
 						return 0;
 				}
-				if (_book.CompatibilityMode == XLCompatibilityMode.Default)
+				if (_book.CompatibilityMode == CompatibilityMode.Excel2003)
 					return Math.Min(15, (int)_indent);
 				return _indent;
 			}

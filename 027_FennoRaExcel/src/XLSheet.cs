@@ -5,7 +5,6 @@ using System.Text;
 using System.IO;
 using System.Windows.Media;
 using System.Xml.Linq;
-using FennoRa.Zip;
 
 namespace FennoRa.Excel
 {

@@ -7,7 +7,11 @@ namespace FennoRa.Excel
     {
         OpenXml,
         OpenXmlTemplate,
-        Csv
+        Csv,
+        // the names the reader (XLSX, XLTX) and the grid's exporter (Xlsx) use
+        XLSX = OpenXml,
+        XLTX = OpenXmlTemplate,
+        Xlsx = OpenXml
     }
     /// <summary>
     /// The low two bits are left unused; All combines the six attribute groups, 0xFC.
@@ -60,6 +64,7 @@ namespace FennoRa.Excel
         RecalcAlways = 0x0001,
         CalcOnOpen = 0x0002,
         PartShared = 0x0008,
+        Shared = PartShared,
         Array = 0x0020,
         ArrayShared = 0x2000,
         DTR = 0x40000,
@@ -87,7 +92,11 @@ namespace FennoRa.Excel
         Macro = 0x0008,
         Complex = 0x0010,
         BuiltIn = 0x0020,
-        BinaryData = 0x1000
+        BinaryData = 0x1000,
+        // the names the reader and XLNamedRange use; nothing sets Animated, a bit of its own
+        Hidden = HiddenName,
+        BuiltInName = BuiltIn,
+        Animated = 0x0040
     }
     /// <summary>
     /// Stream type values stored in the BOF record.
@@ -114,7 +123,8 @@ namespace FennoRa.Excel
         Right = +3,
         Fill = +4,
         Justify = +5,
-        Selection = +6
+        Selection = +6,
+        Distributed = +7
     }
     public enum XLAlignVertEnum
     {
@@ -141,6 +151,7 @@ namespace FennoRa.Excel
     public enum XLFontScript : byte
     {
         None,
+        Normal = None,
         Superscript,
         Subscript
     }

@@ -449,6 +449,7 @@ namespace FennoRa.Excel.Tokens
         OptimizedIf = 0x02,
         OptimizedChoose = 0x04,
         Goto = 0x08,
+        Skip = OptimizedChoose,
         Sum = 0x10,
         Baxcel = 0x20,
         Space = 0x40
