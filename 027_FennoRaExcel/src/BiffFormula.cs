@@ -1587,13 +1587,20 @@ namespace FennoRa.Excel
 					bool flag = false;
 					foreach (char ch in ends)
 					{
-						if (Char == ch && ch != NextChar)
+						if (Char == ch)
 						{
-							if (sb.Length == 0 || ch != PreviousChar)
+							// a doubled end character is kept whole, so "a""" ends after its
+							// third quote
+							if (ch == NextChar)
+							{
+								sb.Append(Char);
+								Next();
+							}
+							else
 							{
 								flag = true;
-								break;
 							}
+							break;
 						}
 					}
 					if (flag)

@@ -14,14 +14,19 @@ namespace FennoRa.Excel.Tokens
     internal class ReferenceToken : Token
     {
         #region ** ctor
+        /// <summary>
+        /// A reference starts in the value class; the parser moves it to the reference or array
+        /// class where its function or formula wants one.
+        /// </summary>
         public ReferenceToken(C1XLBook book)
             : base(book)
         {
+            ParamClass = ParamClassType.Value;
             RowRef = XLReferenceType.Relative;
             ColumnRef = XLReferenceType.Relative;
         }
         public ReferenceToken(C1XLBook book, string cellRef)
-            : base(book)
+            : this(book)
         {
             var cr = new CellReference(cellRef);
             Row = cr.Row;
@@ -150,7 +155,7 @@ namespace FennoRa.Excel.Tokens
             ColumnLastRef = XLReferenceType.Relative;
         }
         public AreaToken(C1XLBook book, string areaRef)
-            : base(book)
+            : this(book)
         {
             var refs = new AreaReference(areaRef).CellReferences;
             var last = refs[refs.Length - 1];
@@ -386,12 +391,13 @@ namespace FennoRa.Excel.Tokens
         public Reference3DToken(C1XLBook book)
             : base(book)
         {
+            ParamClass = ParamClassType.Value;
             SheetIndex = -1;
             RowRef = XLReferenceType.Relative;
             ColumnRef = XLReferenceType.Relative;
         }
         public Reference3DToken(C1XLBook book, string sheetName, string cellRef)
-            : base(book)
+            : this(book)
         {
             SheetIndex = book.Sheets.IndexOf(sheetName);
             var cr = new CellReference(cellRef);
