@@ -1,6 +1,10 @@
 using System.Diagnostics;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     /// <summary>
     /// Record type codes of the BIFF8 binary workbook format; each code is written as the 16-bit

@@ -3,9 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+#if PHONE
+using C1.Phone.Excel.Tokens;
+#else
 using FennoRa.Excel.Tokens;
+#endif
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	internal class BiffFormula
 	{

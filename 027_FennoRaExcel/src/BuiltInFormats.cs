@@ -3,7 +3,12 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Globalization;
 
-namespace FennoRa.Excel {
+#if PHONE
+namespace C1.Phone.Excel
+#else
+namespace FennoRa.Excel
+#endif
+{
     // give access to the list of built-in formats and to the JP date formatting methods
     internal class BuiltInFormats {
 

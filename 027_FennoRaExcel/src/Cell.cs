@@ -6,7 +6,11 @@ using System.Collections.Generic;
 using System.Text;
 using System.Globalization;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     /// <summary>
     /// A rectangular block of cells spanning one or more sheets, with a relative or absolute flag

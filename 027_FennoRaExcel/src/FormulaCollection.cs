@@ -2,7 +2,11 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     internal class FormulaCollection : Collection<BiffFormula>
     {

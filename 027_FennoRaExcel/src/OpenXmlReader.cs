@@ -7,9 +7,17 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml;
 using C1.C1Zip;
+#if PHONE
+using C1.Phone.Excel.Tokens;
+#else
 using FennoRa.Excel.Tokens;
+#endif
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     /// <summary>
     /// Provides the ability to read all information contained in a XLSX file.

@@ -9,7 +9,11 @@ using C1.C1Zip;
 using System.Reflection;
 using System.Windows.Media.Imaging;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	internal class OpenXmlWriter	{
 

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
   /// <summary>
   /// This keeps distinct strings in insertion order with an index lookup. _total counts every Add,

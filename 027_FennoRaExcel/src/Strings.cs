@@ -1,6 +1,10 @@
 using System.Resources;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	/// <summary>
 	/// These are the user-facing exception messages. Sheet name validation and sheet construction

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     internal class TableFormulaCollection : Collection<BiffFormula>
     {

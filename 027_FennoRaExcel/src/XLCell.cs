@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     #region ** XLCell
 

@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     /// <summary>
     /// A single defined name with one or more cell ranges. Built-in names store a code in place of
@@ -389,7 +393,7 @@ namespace FennoRa.Excel
             List<int> _params = new List<int>();
             // Tokens are visited from the top of the stack down, and each range is inserted at the
             // front, which restores formula order.
-            foreach (FennoRa.Excel.Tokens.Token t in definition.ToArray())
+            foreach (Tokens.Token t in definition.ToArray())
             {
                 if (t is Tokens.StringToken)
                 {

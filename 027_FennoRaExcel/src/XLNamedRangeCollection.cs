@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Collections;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     /// <summary>
     /// Ordered list of a workbook's defined names. Position matters: formula name tokens refer to a
@@ -294,13 +298,13 @@ namespace FennoRa.Excel
                             var list2 = isParentShared ? cell._formula.SharedTokens : cell._formula.Tokens;
                             foreach (Tokens.Token token in list2)
                             {
-                                if (!(token is FennoRa.Excel.Tokens.NameToken))
+                                if (!(token is Tokens.NameToken))
                                 {
                                     continue;
                                 }
                                 // NameToken indices are 1-based, so they are converted to list
                                 // positions for comparison.
-                                int index = ((FennoRa.Excel.Tokens.NameToken)token).Index - 1;
+                                int index = ((Tokens.NameToken)token).Index - 1;
                                 if (begin <= index && end >= index)
                                 {
                                     if (isParentShared)
@@ -315,7 +319,7 @@ namespace FennoRa.Excel
                                 }
                                 else if (index > end)
                                 {
-                                    ((FennoRa.Excel.Tokens.NameToken)token).Index -= (end - begin + 1);
+                                    ((Tokens.NameToken)token).Index -= (end - begin + 1);
                                     // Clearing the cached binary forces the formula to be
                                     // re-encoded with the renumbered index.
                                     cell._formula.Data = cell._formula.SharedData = null;

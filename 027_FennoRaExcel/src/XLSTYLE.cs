@@ -5,7 +5,11 @@ using System.Windows;
 using System;
 using System.Text;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	/// <summary>
 	/// Encapsulates style attributes, including font, alignment, pattern and border.

@@ -6,7 +6,11 @@ using System.IO;
 using System.Windows.Media;
 using System.Xml.Linq;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	/// <summary>
 	/// Represents a single worksheet in an <see cref="C1XLBook"/>.

@@ -1,6 +1,10 @@
 using System;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     #region ** Enums
     public enum FileFormat

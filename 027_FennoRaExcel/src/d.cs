@@ -1,6 +1,10 @@
 using System;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
     #region ** enums
     public enum XLRangeType : byte
@@ -29,7 +33,11 @@ namespace FennoRa.Excel
     #endregion
 }
 
+#if PHONE
+namespace C1.Phone.Excel.Tokens
+#else
 namespace FennoRa.Excel.Tokens
+#endif
 {
     #region ** enums
     /// <summary>

@@ -53,3 +53,4 @@ namespace System.Windows.Controls { }
 namespace System.Windows.Documents { }
 namespace System.Windows.Ink { }
 namespace System.Windows.Media.Animation { }
+namespace System.Windows.Resources { }

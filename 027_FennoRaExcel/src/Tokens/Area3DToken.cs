@@ -2,7 +2,11 @@ using System;
 using System.IO;
 using System.Text;
 
+#if PHONE
+namespace C1.Phone.Excel.Tokens
+#else
 namespace FennoRa.Excel.Tokens
+#endif
 {
     /// <summary>
     /// Token for a reference to a rectangular area that spans one sheet or a range of sheets, such

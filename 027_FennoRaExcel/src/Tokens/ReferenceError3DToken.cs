@@ -1,4 +1,8 @@
+#if PHONE
+namespace C1.Phone.Excel.Tokens
+#else
 namespace FennoRa.Excel.Tokens
+#endif
 {
     /// <summary>
     /// Token for a 3-D single-cell reference that has become invalid; it keeps the base layout but

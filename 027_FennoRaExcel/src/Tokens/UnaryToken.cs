@@ -1,6 +1,10 @@
 using System.Text;
 
+#if PHONE
+namespace C1.Phone.Excel.Tokens
+#else
 namespace FennoRa.Excel.Tokens
+#endif
 {
     /// <summary>
     /// Base class for operators with one operand; by default the operator text is written in front
