@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     struct DoubleSumAggregator : IAggregator<double>
     {

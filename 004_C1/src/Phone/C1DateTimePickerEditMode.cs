@@ -1,5 +1,9 @@
 using System;
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Specifies the edit mode of the <see cref="C1.Phone.C1DateTimePicker"/>.

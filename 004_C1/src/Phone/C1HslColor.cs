@@ -2,7 +2,11 @@ using System;
 
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Represents a color using the HSL (Hue, Saturation, Luminance) 

@@ -3,7 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     [StyleTypedProperty(Property = "ItemStyle", StyleTargetType = typeof(ContentControl))]
     public class C1ItemsControl : ItemsControl

@@ -1,7 +1,11 @@
 using System.Windows.Input;
 using System.Windows;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	internal class C1KeyEventArgs
 	{

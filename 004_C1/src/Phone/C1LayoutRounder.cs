@@ -3,7 +3,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Provides a pixel-rounding behavior for elements. 

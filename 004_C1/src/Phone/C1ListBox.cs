@@ -8,7 +8,11 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
   /// <summary>
   /// The <see cref="C1ListBox" /> control represents a selectable collection of items.

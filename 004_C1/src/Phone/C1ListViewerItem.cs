@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Represents a selectable item in a <see cref="C1ListViewer"/>.

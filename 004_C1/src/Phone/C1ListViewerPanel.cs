@@ -8,7 +8,11 @@ using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using System.ComponentModel;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     public partial class C1ListViewerPanel : VirtualizingPanel, INotifyPropertyChanged
     {

@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.ComponentModel;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Holds the ranges and area from the last MeasureOverride. Refresh sets the indices to -1 and

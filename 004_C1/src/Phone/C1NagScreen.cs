@@ -1,4 +1,8 @@
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	using System.Windows;
 	using C1.Util.Licensing;

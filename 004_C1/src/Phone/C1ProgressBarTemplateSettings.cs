@@ -3,7 +3,11 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Exposes width-based sizes to the template. Every value is computed on read from the bar, and

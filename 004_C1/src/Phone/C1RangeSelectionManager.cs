@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Used to manage selected items in the C1ListBox.

@@ -1,6 +1,10 @@
 using System.Windows;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Route event arguments

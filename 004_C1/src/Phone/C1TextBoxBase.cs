@@ -9,7 +9,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// The base class for <see cref="C1MaskedTextBox"/> and <see cref="C1TextBox"/>.

@@ -3,7 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Markup;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
   /// <summary>
   /// Lays items out in a uniform tile grid. In Vertical orientation items fill rows left to right

@@ -3,7 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Collections.Generic;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     public class C1UniformGrid : Panel
     {

@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Globalization;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     [TemplateVisualState(Name = "Valid", GroupName = "ValidationStatesStates")]
     [TemplateVisualState(Name = "InvalidFocused", GroupName = "ValidationStatesStates")]

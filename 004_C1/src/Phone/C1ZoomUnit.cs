@@ -3,7 +3,11 @@ using System.Windows;
 using System.ComponentModel;
 using System.Globalization;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Specifies a size for an item at a specified zoom level.

@@ -3,7 +3,11 @@ using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// Provides a type converter to convert a <see cref="char"/> to and from common data types.

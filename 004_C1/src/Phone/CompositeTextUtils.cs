@@ -4,7 +4,11 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     // DevNote: Cultural symbols with variable length are not supported
 

@@ -2,7 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 
     /// <summary>

@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Specifies where a line break is placed.
@@ -65,7 +69,7 @@ namespace C1.Phone
     /// <summary>
     /// Specifies the behavior of a drag helper.
     /// </summary>
-    public enum C1DragHelperMode : byte
+    public enum C1DragHelperMode
     {
         /// <summary>
         /// Translate along the X axis.
@@ -96,6 +100,38 @@ namespace C1.Phone
         /// Translate on a rail along the Y axis.
         /// </summary>
         TranslateRailY = 16,
+
+        /// <summary>
+        /// Drag with the mouse (with a button pressed).
+        /// </summary>
+        MouseWithButtonPressed = 32,
+
+        /// <summary>
+        /// Drag with a finger.
+        /// </summary>
+        Touch = 64,
+
+        /// <summary>
+        /// Drag with a pen.
+        /// </summary>
+        Stylus = 128,
+
+        /// <summary>
+        /// Drag with touch manipulations.
+        /// </summary>
+        Manipulation = 256,
+
+        /// <summary>
+        /// Drag with a finger or the mouse.
+        /// </summary>
+        TouchOrMouse = Touch | MouseWithButtonPressed,
+
+        // the names that earlier versions gave to the translation modes
+        Both = TranslateXY,
+        UIElement = TranslateXY,
+        DragHorizontal = TranslateX,
+        DragLeftRightEvents = TranslateX,
+        DragUpDownEvents = TranslateY,
     }
 
     /// <summary>
@@ -133,6 +169,11 @@ namespace C1.Phone
         /// Pen device.
         /// </summary>
         Pen = 2,
+
+        /// <summary>
+        /// The name that an earlier version gave to the mouse.
+        /// </summary>
+        Normal = Mouse,
     }
 
     /// <summary>
@@ -206,6 +247,11 @@ namespace C1.Phone
         /// Exclude prompt and literal characters.
         /// </summary>
         ExcludePromptAndLiterals = 3,
+
+        /// <summary>
+        /// The prompts without the literals (the name that the mask reads).
+        /// </summary>
+        ExcludeLiterals = IncludePrompt,
     }
 
     /// <summary>

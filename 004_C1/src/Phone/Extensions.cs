@@ -14,9 +14,15 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
+#if !FENNORA
 using Microsoft.Phone.Tasks;
+#endif
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
   /// <summary>
   /// Static helpers for the grid controls: visual-tree walking, clipping, scrolling, hit testing,
@@ -34,7 +40,7 @@ namespace C1.Phone
       Action tryRoot = null;
       tryRoot = () =>
         {
-          if (Application.Current.RootVisual != null)
+          if (PlatformIndependent.C1GetRootVisual(null) != null)
           {
             a();
           }
@@ -911,7 +917,7 @@ namespace C1.Phone
     {
       try
       {
-        return VisualTreeHelper.FindElementsInHostCoordinates(intersectingPoint, element);
+        return PlatformIndependent.FindElementsInHostCoordinates(intersectingPoint, element);
       }
       catch (Exception)
       {
@@ -922,7 +928,7 @@ namespace C1.Phone
     {      
       try
       {
-        return VisualTreeHelper.FindElementsInHostCoordinates(intersectingRect, element);
+        return PlatformIndependent.FindElementsInHostCoordinates(intersectingRect, element);
       }
       catch (Exception)
       {

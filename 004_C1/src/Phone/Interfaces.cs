@@ -3,7 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Provides arithmetic operations over a value type.
@@ -35,6 +39,7 @@ namespace C1.Phone
         int Length { get; }
     }
 
+#if !FENNORA
     /// <summary>
     /// Owner of a group of looping lists.
     /// </summary>
@@ -45,6 +50,7 @@ namespace C1.Phone
         /// </summary>
         IList<C1LoopingList> Group { get; }
     }
+#endif
 
     /// <summary>
     /// Represents an ordered set.

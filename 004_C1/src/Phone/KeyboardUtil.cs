@@ -2,7 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// Helper methods that assist with the translation of platform specific codes in to controlled 

@@ -2,7 +2,11 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
   /// <summary>
   /// Iterates through the values of a <see cref="C1OrderedSet" />.

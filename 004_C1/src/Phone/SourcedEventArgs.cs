@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// Extension of the <see cref="EventArgs"/> class to include a Source object.

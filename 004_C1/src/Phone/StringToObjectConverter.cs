@@ -1,6 +1,10 @@
 using System.ComponentModel;
 using System.Globalization;
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// 字符串与对象之间的转换实现

@@ -1,7 +1,11 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// 字符串与其他类型之间转换的抽象基类

@@ -1,7 +1,11 @@
 using System;
 using System.Windows.Input;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Arguments for a text edited event.

@@ -4,7 +4,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// Provides methods for finding objects in the visual tree.

@@ -6,7 +6,11 @@ using System.Linq;
 using System.Globalization;
 
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     internal static class VisualStateHelper
 	{

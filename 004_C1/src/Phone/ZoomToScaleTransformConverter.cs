@@ -4,7 +4,11 @@ using System.Windows;
 using System.Globalization;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
 	/// <summary>
 	/// Converts between zoom and scale transform.

@@ -1,7 +1,9 @@
 using System.Windows;
 using System.Windows.Controls;
 
-#if WPF
+#if FENNORA
+namespace FennoRa
+#elif WPF
 namespace System.Windows
 #else
 namespace C1.Phone
@@ -10,7 +12,7 @@ namespace C1.Phone
 	/// <summary>
 	/// Selects <see cref="Style"/>s based on item and UI element type.
 	/// </summary>
-#if !WPF
+#if !WPF || FENNORA
 	public class C1StyleSelector
 #else
 	public class StyleSelector
@@ -30,7 +32,7 @@ namespace C1.Phone
 		/// <summary>
 		/// Gets or sets the resources.
 		/// </summary>
-#if !WPF
+#if !WPF || FENNORA
 		public virtual ResourceDictionary Resources { get; set; }
 #else
 		public ResourceDictionary Resources { get; set; }

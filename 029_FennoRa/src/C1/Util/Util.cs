@@ -169,7 +169,7 @@ namespace C1.Util
         /// <returns></returns>
         public static bool ContainsFocus(FrameworkElement e)
         {
-            var fe = FocusManager.GetFocusedElement() as FrameworkElement;
+            var fe = Keyboard.FocusedElement as FrameworkElement;
             // Walks up the visual tree from the focused element. Focus inside any popup counts as
             // contained, because popup content is not a visual descendant of the owner.
             while (fe != null && fe != e)

@@ -6,7 +6,9 @@ using System.Windows.Data;
 using System.Linq;
 using System.Windows.Controls;
 
-#if WPF || METRO
+#if FENNORA
+namespace FennoRa
+#elif WPF || METRO
 namespace System.Windows.Data
 #else
 namespace C1.Phone
