@@ -22,5 +22,10 @@ namespace C1.Phone
         /// Lets user edit both date and time values.
         /// </summary>
         DateTime,
+
+        /// <summary>
+        /// The name that the date filters give to editing the date and the time.
+        /// </summary>
+        DateAndTime = DateTime,
     };
 }

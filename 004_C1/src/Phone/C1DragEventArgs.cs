@@ -29,6 +29,21 @@ namespace C1.Phone
         public C1PointerDeviceType PointerDeviceType { get; private set; }
 
         /// <summary>
+        /// Gets or sets whether the pointer event behind this event is handled.
+        /// </summary>
+        public bool Handled
+        {
+            get { return OriginalEventArgs != null && OriginalEventArgs.Handled; }
+            set
+            {
+                if (OriginalEventArgs != null)
+                {
+                    OriginalEventArgs.Handled = value;
+                }
+            }
+        }
+
+        /// <summary>
         /// Gets the position of the pointer relative to an element.
         /// </summary>
         public Point GetPosition(UIElement relativeTo)

@@ -10,6 +10,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Data;
 
 #if FENNORA
+using GestureEventArgs = FennoRa.C1TappedEventArgs;
+#endif
+#if FENNORA
 namespace FennoRa
 #else
 namespace C1.Phone
@@ -318,10 +321,17 @@ namespace C1.Phone
         {
             // Manipulation routing optimisation is turned off on the panel before the tap and zoom
             // helpers are attached.
+#if !FENNORA
             Panel.UseOptimizedManipulationRouting = false;
+#endif
             UpdateViewport();
             var tapHelper = new C1TapHelper(Panel, false);
             tapHelper.Tapped += OnItemTapped;
+#if FENNORA
+            tapHelper.Tapped += (s, e) => OnTap(e);
+            tapHelper.DoubleTapped += (s, e) => OnDoubleTap(e);
+            tapHelper.Holding += (s, e) => OnHold(e);
+#endif
             Panel.Zoom = Zoom;
             // In design mode the zoom helper is not attached and the orientation update is
             // skipped.
@@ -915,13 +925,17 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
+#if FENNORA
+        private void OnTap(GestureEventArgs e)
+#else
         protected override void OnTap(GestureEventArgs e)
+#endif
         {
             if (Panel != null)
             {
                 // This looks for C1ListBoxItem elements under the tap. ItemTap is raised only when
                 // one is found, with that element as sender.
-                var item = System.Windows.Media.VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = PlatformIndependent.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemTap(item, e);
@@ -933,11 +947,15 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when an element is held.
         /// </summary>
         /// <param name="e">The event arguments</param>
+#if FENNORA
+        private void OnHold(GestureEventArgs e)
+#else
         protected override void OnHold(GestureEventArgs e)
+#endif
         {
             if (Panel != null)
             {
-                var item = System.Windows.Media.VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = PlatformIndependent.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemHold(item, e);
@@ -971,7 +989,11 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a double-tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
+#if FENNORA
+        private void OnDoubleTap(GestureEventArgs e)
+#else
         protected override void OnDoubleTap(GestureEventArgs e)
+#endif
         {
             if (ZoomMode == ZoomMode.Enabled)
             {

@@ -174,6 +174,11 @@ namespace C1.Phone
         /// The name that an earlier version gave to the mouse.
         /// </summary>
         Normal = Mouse,
+
+        /// <summary>
+        /// The name that the find and replace dialog gives to any pointer but touch.
+        /// </summary>
+        MouseOrOther = Mouse,
     }
 
     /// <summary>
@@ -221,6 +226,11 @@ namespace C1.Phone
         /// One item per unit.
         /// </summary>
         OneItem = 2,
+
+        /// <summary>
+        /// The name that the zoom editor gives to a fixed zoom in pixels.
+        /// </summary>
+        Pixel = Fixed,
     }
 
     /// <summary>
@@ -273,6 +283,11 @@ namespace C1.Phone
         /// Validate on lost focus.
         /// </summary>
         OnLostFocus = 2,
+
+        /// <summary>
+        /// The name that the color picker gives to validating each keystroke.
+        /// </summary>
+        PatternMask = Always,
     }
 
     /// <summary>
@@ -294,6 +309,11 @@ namespace C1.Phone
         /// Select on default selection.
         /// </summary>
         OnDefaultSelection = 2,
+
+        /// <summary>
+        /// The name that the hex color box gives to selecting on a default selection.
+        /// </summary>
+        WhenFocusedProgrammatically = OnDefaultSelection,
     }
 
     /// <summary>

@@ -750,6 +750,14 @@ namespace C1.Phone
     }
 
     /// <summary>
+    /// Whether the char is the first of a surrogate pair.
+    /// </summary>
+    public static bool IsHighSurrogate(this char c)
+    {
+      return char.IsHighSurrogate(c);
+    }
+
+    /// <summary>
     /// Example: int? gives int. A non-nullable type is returned as is.
     /// </summary>
     public static Type GetNonNullableType(this Type type)

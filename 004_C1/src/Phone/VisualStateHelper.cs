@@ -14,6 +14,11 @@ namespace C1.Phone
 {
     internal static class VisualStateHelper
 	{
+        internal const string StateGroupCommon = "CommonStates";
+        internal const string StateNormal = "Normal";
+        internal const string StateMouseOver = "MouseOver";
+        internal const string StateDisabled = "Disabled";
+
         /// <summary>
         /// Any exception from the state change is rethrown as InvalidOperationException naming the
         /// state and control type, with the original as the inner exception.

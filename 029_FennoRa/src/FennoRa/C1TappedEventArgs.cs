@@ -5,7 +5,7 @@ namespace FennoRa
     /// <summary>
     /// Carries the original routed args, plus a flag that tells right taps apart from left taps.
     /// </summary>
-    internal class C1TappedEventArgs : C1InputEventArgs
+    public class C1TappedEventArgs : C1InputEventArgs
     {
         public C1TappedEventArgs(RoutedEventArgs originalArgs, bool isRightTapped = false)
             : base(originalArgs)
