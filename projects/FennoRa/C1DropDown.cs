@@ -9,9 +9,13 @@ namespace FennoRa
     /// A header that opens a drop-down showing the content.
     /// </summary>
     [TemplatePart(Name = PopupElementName, Type = typeof(Popup))]
+    [TemplatePart(Name = HeaderPresenterElementName, Type = typeof(FrameworkElement))]
     public class C1DropDown : HeaderedContentControl
     {
         internal const string PopupElementName = "DropDownPopup";
+        internal const string HeaderPresenterElementName = "HeaderPresenter";
+
+        public static readonly DependencyProperty HeaderForegroundProperty = DependencyProperty.Register("HeaderForeground", typeof(System.Windows.Media.Brush), typeof(C1DropDown), new PropertyMetadata(null));
 
         public static readonly DependencyProperty IsDropDownOpenProperty = DependencyProperty.Register("IsDropDownOpen", typeof(bool), typeof(C1DropDown),
             new FrameworkPropertyMetadata(false, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (s, e) => ((C1DropDown)s).OnIsDropDownOpenChanged((bool)e.OldValue)));
@@ -26,6 +30,7 @@ namespace FennoRa
         public static readonly DependencyProperty MaxDropDownHeightProperty = DependencyProperty.Register("MaxDropDownHeight", typeof(double), typeof(C1DropDown), new PropertyMetadata(double.PositiveInfinity));
 
         private Popup _popup;
+        internal FrameworkElement _elementHeaderPresenter;
 
         public C1DropDown()
         {
@@ -38,6 +43,15 @@ namespace FennoRa
         public event EventHandler<PropertyChangedEventArgs<bool>> IsDropDownOpenChanged;
 
         #region properties
+
+        /// <summary>
+        /// Gets or sets the brush of the header's text.
+        /// </summary>
+        public System.Windows.Media.Brush HeaderForeground
+        {
+            get { return (System.Windows.Media.Brush)GetValue(HeaderForegroundProperty); }
+            set { SetValue(HeaderForegroundProperty, value); }
+        }
 
         public bool IsDropDownOpen
         {
@@ -111,6 +125,7 @@ namespace FennoRa
         {
             base.OnApplyTemplate();
             _popup = GetTemplateChild(PopupElementName) as Popup;
+            _elementHeaderPresenter = GetTemplateChild(HeaderPresenterElementName) as FrameworkElement;
             if (_popup != null)
             {
                 _popup.Closed += (s, e) => IsDropDownOpen = false;

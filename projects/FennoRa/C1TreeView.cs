@@ -198,3 +198,14 @@ namespace FennoRa
         }
     }
 }
+
+namespace FennoRa
+{
+    /// <summary>
+    /// A list of menu items that stands as the content of a drop-down, as a context menu would
+    /// show them.
+    /// </summary>
+    public class C1MenuList : C1HierarchicalPresenter
+    {
+    }
+}

@@ -8,6 +8,8 @@ namespace FennoRa
 namespace C1.Phone
 #endif
 {
+#if !FENNORA
+    // the presentation framework's Dock stands for it in the FennoRa build
 
     /// <summary>
     /// Defines the docking behavior at the screen.
@@ -35,6 +37,7 @@ namespace C1.Phone
         /// </summary>
         Bottom,
     }
+#endif
 
     /// <summary>
     /// Provides extension methods for the <see cref="C1.Phone.Dock"/> enumeration.

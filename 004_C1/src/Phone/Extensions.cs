@@ -384,6 +384,12 @@ namespace C1.Phone
       return binding;
     }
 
+    internal static Binding From<T>(this Binding binding, T source, Expression<Func<T, object>> expr, IValueConverter converter)
+    {
+      binding.Converter = converter;
+      return binding.From(source, expr);
+    }
+
     internal static Binding From<T>(this Binding binding, Expression<Func<T, object>> expr) 
     {
       binding.Path = new PropertyPath(GetPropertyPath<T>(expr));
@@ -969,6 +975,14 @@ namespace C1.Phone
       {
         var res = string.Format("{0} ({1})", name, element.GetType().Name);
       }
+    }
+
+    /// <summary>
+    /// Gets the kind of device that raised an input event.
+    /// </summary>
+    public static C1PointerDeviceType GetPointerType(this RoutedEventArgs e)
+    {
+      return C1InputEventArgs.GetPointerType(e);
     }
 
     internal static bool TryCaptureMouse(this UIElement element)
