@@ -3,7 +3,6 @@ namespace FennoRa.Data
     using System;
     using System.ComponentModel;
     using System.Reflection;
-    using Collections;
 
     /// <summary>
     /// Manages the view state of a <see cref="DataRow"/>.

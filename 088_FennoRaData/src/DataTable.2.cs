@@ -4,7 +4,6 @@ namespace FennoRa.Data
     using System.Collections.Generic;
     using System.ComponentModel;
     using System.Globalization;
-    using Collections;
 
     /// <summary>
     /// Represents one table of in-memory data.

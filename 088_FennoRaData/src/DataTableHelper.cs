@@ -4,7 +4,6 @@ namespace FennoRa.Data
     using System.Reflection;
     using System.Reflection.Emit;
     using System.ComponentModel.DataAnnotations;
-    using Collections;
 
     /// <summary>
     /// Builds at runtime a public subclass of DataRowView with one typed property per column, so

@@ -55,7 +55,7 @@ namespace System.ComponentModel
 namespace System.Windows.Data
 {
 	/// <summary>A list view that can show its (sorted, filtered) items a page of <see cref="PageSize"/> at a time.</summary>
-	public class PagedCollectionView : ListCollectionView, IPagedCollectionView
+	public class PagedCollectionView : ListCollectionView, IPagedCollectionView, IEnumerable
 	{
 		private int _pageSize;
 		private int _pageIndex;
@@ -71,6 +71,12 @@ namespace System.Windows.Data
 		{
 			add { base.PropertyChanged += value; }
 			remove { base.PropertyChanged -= value; }
+		}
+
+		public new event NotifyCollectionChangedEventHandler CollectionChanged
+		{
+			add { base.CollectionChanged += value; }
+			remove { base.CollectionChanged -= value; }
 		}
 
 		public event EventHandler<EventArgs> PageChanged;
@@ -152,11 +158,22 @@ namespace System.Windows.Data
 			return index >= 0 && index < Count ? index : -1;
 		}
 
-		protected override IEnumerator GetEnumerator()
+		public object this[int index]
+		{
+			get { return GetItemAt(index); }
+		}
+
+		/// <summary>The items of the current page.</summary>
+		public new IEnumerator GetEnumerator()
 		{
 			if (_pageSize == 0)
 				return base.GetEnumerator();
 			return Enumerable.Range(Offset, Count).Select(InternalItemAt).GetEnumerator();
+		}
+
+		IEnumerator IEnumerable.GetEnumerator()
+		{
+			return GetEnumerator();
 		}
 
 		public bool MoveToFirstPage()
