@@ -935,7 +935,7 @@ namespace C1.Phone
             {
                 // This looks for C1ListBoxItem elements under the tap. ItemTap is raised only when
                 // one is found, with that element as sender.
-                var item = PlatformIndependent.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = System.Windows.Media.VisualTreeHelperExtensions.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemTap(item, e);
@@ -955,7 +955,7 @@ namespace C1.Phone
         {
             if (Panel != null)
             {
-                var item = PlatformIndependent.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = System.Windows.Media.VisualTreeHelperExtensions.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemHold(item, e);

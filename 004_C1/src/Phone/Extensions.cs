@@ -40,7 +40,7 @@ namespace C1.Phone
       Action tryRoot = null;
       tryRoot = () =>
         {
-          if (PlatformIndependent.C1GetRootVisual(null) != null)
+          if (Application.Current.RootVisual() != null)
           {
             a();
           }
@@ -931,7 +931,7 @@ namespace C1.Phone
     {
       try
       {
-        return PlatformIndependent.FindElementsInHostCoordinates(intersectingPoint, element);
+        return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingPoint, element);
       }
       catch (Exception)
       {
@@ -942,7 +942,7 @@ namespace C1.Phone
     {      
       try
       {
-        return PlatformIndependent.FindElementsInHostCoordinates(intersectingRect, element);
+        return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingRect, element);
       }
       catch (Exception)
       {

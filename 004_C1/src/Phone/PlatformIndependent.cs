@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Input;
@@ -48,65 +47,11 @@ namespace C1.Phone
         public static FrameworkElement C1GetRootVisual(DependencyObject element)
         {
             Window window = element != null ? Window.GetWindow(element) : null;
-            if (window == null && Application.Current != null)
+            if (window != null)
             {
-                window = Application.Current.MainWindow;
+                return window.Content as FrameworkElement ?? window;
             }
-            if (window == null)
-            {
-                return null;
-            }
-            return window.Content as FrameworkElement ?? window;
-        }
-
-        /// <summary>
-        /// Gets the elements of a subtree (of the whole root visual when null) under a point given
-        /// in the coordinates of the root visual, top-most first, each followed by its parents.
-        /// </summary>
-        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Point intersectingPoint, UIElement subtree)
-        {
-            subtree = subtree ?? C1GetRootVisual(null);
-            return FindElements(subtree, new PointHitTestParameters(ToSubtree(subtree).Transform(intersectingPoint)));
-        }
-
-        /// <summary>
-        /// Gets the elements of a subtree that a rectangle, given in the coordinates of the root
-        /// visual, touches, top-most first, each followed by its parents.
-        /// </summary>
-        public static IEnumerable<UIElement> FindElementsInHostCoordinates(Rect intersectingRect, UIElement subtree)
-        {
-            subtree = subtree ?? C1GetRootVisual(null);
-            var rect = ToSubtree(subtree).TransformBounds(intersectingRect);
-            return FindElements(subtree, new GeometryHitTestParameters(new RectangleGeometry(rect)));
-        }
-
-        static GeneralTransform ToSubtree(UIElement subtree)
-        {
-            var root = subtree == null ? null : subtree.GetTopMostParent();
-            return root == null ? Transform.Identity : root.C1TransformToVisual(subtree);
-        }
-
-        static IEnumerable<UIElement> FindElements(UIElement subtree, HitTestParameters parameters)
-        {
-            var found = new List<UIElement>();
-            if (subtree == null)
-            {
-                return found;
-            }
-            VisualTreeHelper.HitTest(subtree, null, result =>
-            {
-                for (var element = result.VisualHit; element != null && element != subtree; element = VisualTreeHelper.GetParent(element))
-                {
-                    var uie = element as UIElement;
-                    if (uie != null && !found.Contains(uie))
-                    {
-                        found.Add(uie);
-                    }
-                }
-                return HitTestResultBehavior.Continue;
-            }, parameters);
-            found.Add(subtree);
-            return found;
+            return Application.Current == null ? null : Application.Current.RootVisual() as FrameworkElement;
         }
 
         /// <summary>
