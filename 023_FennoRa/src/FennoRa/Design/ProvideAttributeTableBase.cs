@@ -6,7 +6,6 @@ namespace FennoRa.Design
 	using System.Linq.Expressions;
 	using System.Windows;
 	using System.Windows.Controls;
-	using FennoRa.Localization;
 	using Microsoft.Windows.Design;
 	using Microsoft.Windows.Design.Context;
 	using Microsoft.Windows.Design.Features;
