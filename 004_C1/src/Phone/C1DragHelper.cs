@@ -16,24 +16,6 @@ namespace C1.Phone
     /// </summary>
     public class C1DragHelper
     {
-        /// <summary>
-        /// A move counts as horizontal (or vertical) when it is at least this many times longer
-        /// along that axis than along the other.
-        /// </summary>
-        internal const double RailRatio = 2;
-        /// <summary>
-        /// Seconds in which an inertial move slows down to about a third of its speed.
-        /// </summary>
-        internal const double InertiaTimeConstant = 0.325;
-        /// <summary>
-        /// Speed (pixels per second) below which a release or an inertial move stops.
-        /// </summary>
-        internal const double MinInertiaVelocity = 20;
-        /// <summary>
-        /// A pointer that rested for longer than this (seconds) before the release has no speed.
-        /// </summary>
-        internal const double MaxRestBeforeRelease = 0.1;
-        const C1DragHelperMode Sources = C1DragHelperMode.MouseWithButtonPressed | C1DragHelperMode.Touch | C1DragHelperMode.Stylus | C1DragHelperMode.Manipulation;
 
         private UIElement _element;
         private UIElement _root;
@@ -129,7 +111,7 @@ namespace C1.Phone
                 Complete();
             }
             var pointerType = C1InputEventArgs.GetPointerType(e);
-            if (!AcceptsDevice(_mode, pointerType))
+            if (!C1GestureArithmetic.AcceptsDevice(_mode, pointerType))
             {
                 return;
             }
@@ -184,12 +166,12 @@ namespace C1.Phone
             if (!_started)
             {
                 var offset = position - _origin;
-                if (!IsBeyondThreshold(offset, _initialThreshold))
+                if (!C1GestureArithmetic.IsBeyondThreshold(offset, _initialThreshold))
                 {
                     return;
                 }
                 _started = true;
-                _direction = GetDirection(offset);
+                _direction = C1GestureArithmetic.GetDirection(offset);
                 Capture();
                 if (DragStarted != null)
                 {
@@ -202,8 +184,8 @@ namespace C1.Phone
                 }
                 _last = _origin;
             }
-            var delta = Constrain(_dragMode, _direction, position - _last);
-            _velocity = UpdateVelocity(_velocity, delta, (e.Timestamp - _lastTime) / 1000.0);
+            var delta = C1GestureArithmetic.Constrain(_dragMode, _direction, position - _last);
+            _velocity = C1GestureArithmetic.UpdateVelocity(_velocity, delta, (e.Timestamp - _lastTime) / 1000.0);
             _last = position;
             _lastTime = e.Timestamp;
             _cumulative += delta;
@@ -231,11 +213,11 @@ namespace C1.Phone
             {
                 e.Handled = true;
             }
-            if ((e.Timestamp - _lastTime) / 1000.0 > MaxRestBeforeRelease)
+            if ((e.Timestamp - _lastTime) / 1000.0 > C1GestureArithmetic.MaxRestBeforeRelease)
             {
                 _velocity = new Vector();
             }
-            if ((_dragMode & C1DragHelperMode.Inertia) != 0 && _velocity.Length >= MinInertiaVelocity)
+            if ((_dragMode & C1DragHelperMode.Inertia) != 0 && _velocity.Length >= C1GestureArithmetic.MinInertiaVelocity)
             {
                 if (DragInertiaStarted != null)
                 {
@@ -277,12 +259,12 @@ namespace C1.Phone
         {
             var now = DateTime.Now;
             Vector translation;
-            _velocity = InertiaStep(_velocity, (now - _lastTick).TotalSeconds, out translation);
+            _velocity = C1GestureArithmetic.InertiaStep(_velocity, (now - _lastTick).TotalSeconds, out translation);
             _lastTick = now;
-            var delta = Constrain(_dragMode, _direction, translation);
+            var delta = C1GestureArithmetic.Constrain(_dragMode, _direction, translation);
             _cumulative += delta;
             RaiseDelta(_lastArgs, delta, true);
-            if (_started && _velocity.Length < MinInertiaVelocity)
+            if (_started && _velocity.Length < C1GestureArithmetic.MinInertiaVelocity)
             {
                 Finish(_lastArgs);
             }
@@ -335,8 +317,32 @@ namespace C1.Phone
                 _element.ReleaseMouseCapture();
             }
         }
+    }
 
-        #region gesture arithmetic
+    /// <summary>
+    /// The arithmetic of the drag and zoom gestures: when a drag starts, which way it goes, how its
+    /// moves are limited, how it slows down after the release, and how far a zoom scales.
+    /// </summary>
+    internal static class C1GestureArithmetic
+    {
+        /// <summary>
+        /// A move counts as horizontal (or vertical) when it is at least this many times longer
+        /// along that axis than along the other.
+        /// </summary>
+        internal const double RailRatio = 2;
+        /// <summary>
+        /// Seconds in which an inertial move slows down to about a third of its speed.
+        /// </summary>
+        internal const double InertiaTimeConstant = 0.325;
+        /// <summary>
+        /// Speed (pixels per second) below which a release or an inertial move stops.
+        /// </summary>
+        internal const double MinInertiaVelocity = 20;
+        /// <summary>
+        /// A pointer that rested for longer than this (seconds) before the release has no speed.
+        /// </summary>
+        internal const double MaxRestBeforeRelease = 0.1;
+        const C1DragHelperMode Sources = C1DragHelperMode.MouseWithButtonPressed | C1DragHelperMode.Touch | C1DragHelperMode.Stylus | C1DragHelperMode.Manipulation;
 
         /// <summary>
         /// Whether a drag with the given mode may start from the given device: when the mode
@@ -435,6 +441,25 @@ namespace C1.Phone
             return next;
         }
 
-        #endregion
+        /// <summary>
+        /// Scale of one notch of the mouse wheel.
+        /// </summary>
+        internal const double WheelNotchScale = 1.1;
+
+        /// <summary>
+        /// The scale of a turn of the mouse wheel (120 units a notch, zooming in when positive).
+        /// </summary>
+        internal static double GetWheelScale(int delta)
+        {
+            return Math.Pow(WheelNotchScale, delta / 120.0);
+        }
+
+        /// <summary>
+        /// One scale for both axes: their geometric mean.
+        /// </summary>
+        internal static double GetUniformScale(Vector scale)
+        {
+            return Math.Sqrt(Math.Abs(scale.X * scale.Y));
+        }
     }
 }

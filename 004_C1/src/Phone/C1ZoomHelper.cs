@@ -14,11 +14,6 @@ namespace C1.Phone
     /// </summary>
     public class C1ZoomHelper
     {
-        /// <summary>
-        /// Scale of one notch of the mouse wheel.
-        /// </summary>
-        internal const double WheelNotchScale = 1.1;
-
         private UIElement _element;
 
         /// <param name="element">Element whose input is watched.</param>
@@ -54,7 +49,7 @@ namespace C1.Phone
             e.Handled = true;
             var origin = e.GetPosition(_element);
             Raise(ZoomStarted, new C1ZoomStartedEventArgs(_element, origin));
-            Raise(ZoomDelta, new C1ZoomDeltaEventArgs(_element, origin, GetWheelScale(e.Delta), new Point()));
+            Raise(ZoomDelta, new C1ZoomDeltaEventArgs(_element, origin, C1GestureArithmetic.GetWheelScale(e.Delta), new Point()));
             Raise(ZoomCompleted, new C1ZoomCompletedEventArgs(_element, origin));
         }
 
@@ -67,7 +62,7 @@ namespace C1.Phone
         {
             var cumulative = e.CumulativeManipulation;
             Raise(ZoomDelta, new C1ZoomDeltaEventArgs(_element, Origin(e.ManipulationContainer, e.ManipulationOrigin),
-                GetUniformScale(cumulative.Scale), new Point(cumulative.Translation.X, cumulative.Translation.Y)));
+                C1GestureArithmetic.GetUniformScale(cumulative.Scale), new Point(cumulative.Translation.X, cumulative.Translation.Y)));
         }
 
         private void OnManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
@@ -87,22 +82,6 @@ namespace C1.Phone
             {
                 handler(_element, args);
             }
-        }
-
-        /// <summary>
-        /// The scale of a turn of the mouse wheel (120 units a notch, zooming in when positive).
-        /// </summary>
-        internal static double GetWheelScale(int delta)
-        {
-            return Math.Pow(WheelNotchScale, delta / 120.0);
-        }
-
-        /// <summary>
-        /// One scale for both axes: their geometric mean.
-        /// </summary>
-        internal static double GetUniformScale(Vector scale)
-        {
-            return Math.Sqrt(Math.Abs(scale.X * scale.Y));
         }
     }
 
