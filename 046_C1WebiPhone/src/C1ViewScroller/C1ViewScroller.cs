@@ -14,7 +14,6 @@ using System.Web.UI.WebControls;
 using System.Web.UI.HtmlControls;
 using System.Web.UI.Design;
 using System.Web.Security;
-using System.Windows.Forms;
 using System.Xml;
 
 using C1.Web.iPhone;
@@ -31,7 +30,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 	[Designer(typeof(C1ViewScrollerDesigner))]
 	[ToolboxBitmapAttribute(typeof(C1ViewScroller), "C1ViewScroller.png")]
 	[Localizable(true)]
-	[LicenseProvider(typeof(C1LicenseProvider))]
+	[LicenseProvider(typeof(ProductLicenseProvider))]
 	public class C1ViewScroller : C1ThemeableControl, IPostBackDataHandler, IPostBackEventHandler, IUrlResolutionService, IC1Serializable
 	{
 		#region ** fields
@@ -540,7 +539,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 			List<ScriptReference> scripts = new List<ScriptReference>();
 			// The framework references are added first, so they come before the control's own
 			// script in the list.
-			scripts.AddRange(FrameworkStringConstants.GetScriptReferences());
+			scripts.AddRange(FrameworkStringConstants.GetPSReferences());
 
 			ScriptReference scriptRef = new ScriptReference("C1.Web.iPhone.C1ViewScroller.Resources.C1ViewScrollerClient.js",
 				"C1.Web.iPhone.4");
@@ -566,7 +565,7 @@ namespace C1.Web.iPhone.C1ViewScroller
 		/// <returns>Url converted to virtual url.</returns>
 		internal string ResolveClientUrl(string relativeUrl)
 		{
-			return Common.ResolveClientUrl(this, this.Page, relativeUrl);
+			return Common.GetPlatformResourceUrl(this, this.Page, relativeUrl);
 		}
 
 		#endregion ** ResolveClientUrl

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using C1.Util.Styles;
 using C1.Util.Styles.Borders;
 using C1.Win.C1ChartBase;
+using BorderStyleEnum = C1.Win.C1ChartBase.BorderStyleEnum;
 
 namespace C1.Win.C1Chart
 {
@@ -87,9 +88,9 @@ namespace C1.Win.C1Chart
 		/// </summary>
 		internal  string buildBorder(object val )
 		{
-			Border b=null;
-			if (val is Border)
-				b = (Border)val;
+			C1.Util.Styles.Borders.Border b=null;
+			if (val is C1.Util.Styles.Borders.Border)
+				b = (C1.Util.Styles.Borders.Border)val;
 
 			string s = String.Empty;
 			if(b!=null)
@@ -208,7 +209,7 @@ namespace C1.Win.C1Chart
 					strR=strR+","+cs[cc];
 			Color cr = (Color)fromString(strR, typeof(Color));
 			int bt = (int)fromString(cs[cs.Length-1], typeof(int));
-			Border b = AnyBorder.Create((C1.Util.Styles.Borders.BorderStyleEnum)bs, cr, bt );
+			C1.Util.Styles.Borders.Border b = AnyBorder.Create((C1.Util.Styles.Borders.BorderStyleEnum)bs, cr, bt );
 			return(b);
 		}
 		/// <summary>

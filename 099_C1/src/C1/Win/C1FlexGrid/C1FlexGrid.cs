@@ -9,13 +9,13 @@ namespace C1.Win.C1FlexGrid
     using System.Resources;
     using System.Windows.Forms;
     using System.Runtime.Serialization.Formatters.Binary;
-    using C1.Win.C1FlexGrid.Util.DataSources;
     using C1.Win.C1FlexGrid.Util.Styles;
 
   /// <summary>
     /// A grid suitable for Microsoft .NET applications.
     /// Supports merging and lookup list functionality.
   /// </summary>
+    [Designer("C1.Win.C1FlexGrid.Design.Designer, C1.Win.C1FlexGrid.2.Design")]
 	public class C1FlexGrid
     : C1FlexGridBase
   {
