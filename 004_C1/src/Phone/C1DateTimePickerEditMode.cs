@@ -1,5 +1,9 @@
 using System;
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Specifies the edit mode of the <see cref="C1.Phone.C1DateTimePicker"/>.
@@ -18,5 +22,10 @@ namespace C1.Phone
         /// Lets user edit both date and time values.
         /// </summary>
         DateTime,
+
+        /// <summary>
+        /// The name that the date filters give to editing the date and the time.
+        /// </summary>
+        DateAndTime = DateTime,
     };
 }
