@@ -19,9 +19,9 @@ namespace C1.Win.C1Ribbon.Design
 			menu = applicationMenu;
 		}
 
-		internal override ViewElement IsVisible()
+		internal override ViewElement IsVisible
 		{
-			return menu.GetViewElement();
+			get { return menu.GetViewElement(); }
 		}
 
 		protected override bool Opacity()

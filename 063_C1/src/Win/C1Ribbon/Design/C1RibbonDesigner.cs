@@ -30,7 +30,7 @@ namespace C1.Win.C1Ribbon.Design
 		private MainFloatie _mainFloatie;
 		
 		private EditCommand _floatieForm;
-		private InplaceEditForm _inplaceForm;
+		private InplaceTextForm _inplaceForm;
 
 		#endregion [Fields]
 
@@ -187,7 +187,7 @@ namespace C1.Win.C1Ribbon.Design
 			_inplaceFormVisible = value;
 		}
 
-		InplaceEditForm IRibbonDesignHost.IsVisible()
+		InplaceTextForm IRibbonDesignHost.IsVisible()
 		{
 			return _inplaceForm;
 		}
@@ -324,7 +324,7 @@ namespace C1.Win.C1Ribbon.Design
 			if(_floatieOwners != null)
 				foreach (RibbonActionsFloatie fo in _floatieOwners)
 				{
-					if ((object)fo.IsVisible() == (object)element)
+					if ((object)fo.IsVisible == (object)element)
 						return fo;
 				}
 			return null;
@@ -414,7 +414,7 @@ namespace C1.Win.C1Ribbon.Design
 					// Owners are matched by reference to the config element they were attached
 					// for; the loop runs backwards so RemoveAt does not skip the next entry, and
 					// every match is disposed before removal.
-					if (object.ReferenceEquals(_floatieOwners[i].IsVisible(), element))
+					if (object.ReferenceEquals(_floatieOwners[i].IsVisible, element))
 					{
 						_floatieOwners[i].Dispose();
 						_floatieOwners.RemoveAt(i);
@@ -453,7 +453,7 @@ namespace C1.Win.C1Ribbon.Design
 
 				_sh.GetSelectionService().SelectionChanged += new EventHandler(SelectionService_SelectionChanged);
 
-				_inplaceForm = new InplaceEditForm(_sh);
+				_inplaceForm = new InplaceTextForm(_sh);
 
 				Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Load Ribbon Template..."), new EventHandler(LoadRibbonTemplate)));
 				Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Save Ribbon Template..."), new EventHandler(SaveRibbonTemplate)));
@@ -885,7 +885,7 @@ namespace C1.Win.C1Ribbon.Design
 			return _ribbon.FindForm();
 		}
 
-		IDesignerEventService IFloatieHost.GetEventService()
+		IDesignerEventService IFloatieHost.DesignerEventService()
 		{
 			if (_sh != null)
 				return _sh.GetDesignerEventService();

@@ -27,7 +27,7 @@ namespace C1.Win.C1Ribbon.Design {
         private C1StatusBar _statusBar;
         private List<RibbonActionsFloatie> _floatieOwners;
         private EditCommand _floatieForm;
-        private InplaceEditForm _inplaceForm;
+        private InplaceTextForm _inplaceForm;
 
         private MenuCommand _paste;
         private MenuCommand _delete;
@@ -44,78 +44,76 @@ namespace C1.Win.C1Ribbon.Design {
 
         #region  IDesignerContext members
         
-        bool IDesignerContext.Initialized {
-            get { return _initialized; }
+        bool IDesignerContext.Initialized() {
+            return _initialized;
         }
         
-        bool IDesignerContext.Reverting {
-            get {
+        bool IDesignerContext.IsUndoing() {
                 UndoEngine undo = (UndoEngine)_sh.GetDesignerHost().GetService(typeof(UndoEngine));
                 return undo != null && undo.UndoInProgress;
-            }
         }
 
-        IComponentChangeService IDesignerContext.ComponentChangeService {
-            get { return _sh.GetComponentChangeService(); }
+        IComponentChangeService IDesignerContext.ChangeService() {
+            return _sh.GetComponentChangeService();
         }
 
-        IDesignerHost IDesignerContext.DesignerHost {
-            get { return _sh.GetDesignerHost(); }
+        IDesignerHost IDesignerContext.DesignerHost() {
+            return _sh.GetDesignerHost();
         }
 
-        ISelectionService IDesignerContext.SelectionService {
-            get { return _sh.GetSelectionService(); }
+        ISelectionService IDesignerContext.SelectionService() {
+            return _sh.GetSelectionService();
         }
 
-        bool IDesignerContext.TryPerformPropertyChange(Component component, PropertyDescriptor pd) {
+        bool IDesignerContext.ChangePropertyValue(Component component, PropertyDescriptor pd) {
             return _sh.TryPerformPropertyChange(component, pd);
         }
 
-        void IDesignerContext.PerformPropertyChange(Component component, PropertyDescriptor pd) {
+        void IDesignerContext.CommitPropertyValue(Component component, PropertyDescriptor pd) {
             _sh.PerformPropertyChange(component, pd);
         }
 
-        void IDesignerContext.UpdateSelection() {
+        void IDesignerContext.CommitChanges() {
             _sh.ResetGroupIfNeeded();
         }
 
-        void IDesignerContext.RequeryControls(object item) {
+        void IDesignerContext.CreateItemRectangleForm(object item) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonGroup group) {
+        void IDesignerContext.CreateFloatieForm(RibbonGroup group) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonTab tab) {
+        void IDesignerContext.CreateFloatieForm(RibbonTab tab) {
         }
 
-        void IDesignerContext.ClearContent() {
+        void IDesignerContext.ClearFloatieOwners() {
             ClearFloatieOwners();
         }
 
-        void IDesignerContext.RequeryControls(RibbonQat qat) {
+        void IDesignerContext.CreateFloatieOwner(RibbonQat qat) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonConfigToolBar configToolBar) {
+        void IDesignerContext.CreateFloatieOwner(RibbonConfigToolBar configToolBar) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonApplicationMenu appMenu) {
+        void IDesignerContext.CreateFloatieOwner(RibbonApplicationMenu appMenu) {
         }
 
-        void IDesignerContext.RequeryControls(bool isRightPane) {
+        void IDesignerContext.InvertGroupFlags(bool isRightPane) {
             AddStatusBarPaneFloatieOwner(isRightPane);
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonTab tab) {
+        void IDesignerContext.AddTabFloatieOwner(RibbonTab tab) {
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonGroup group) {
+        void IDesignerContext.AddGroupFloatieOwner(RibbonGroup group) {
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonItem item) {
+        void IDesignerContext.AddItemFloatieOwner(RibbonItem item) {
             AddItemFloatieOwner(item);
         }
 
-        void IDesignerContext.UpdateFloaties(object element) {
+        void IDesignerContext.RemoveFloatieOwner(object element) {
             RemoveFloatieOwner((ViewElement)element);
         }
 
@@ -147,7 +145,7 @@ namespace C1.Win.C1Ribbon.Design {
             _inplaceFormVisible = value;
         }
         
-        InplaceEditForm IRibbonDesignHost.IsVisible() {
+        InplaceTextForm IRibbonDesignHost.IsVisible() {
             return _inplaceForm;
         }
         
@@ -279,7 +277,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal RibbonActionsFloatie GetFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 foreach (RibbonActionsFloatie fo in _floatieOwners) {
-                    if ((object)fo.IsVisible() == (object)element) {
+                    if ((object)fo.IsVisible == (object)element) {
                         return fo;
                     }
                 }
@@ -342,7 +340,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal void RemoveFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
-                    if (ReferenceEquals(_floatieOwners[i].IsVisible(), element)) {
+                    if (ReferenceEquals(_floatieOwners[i].IsVisible, element)) {
                         _floatieOwners[i].Dispose();
                         _floatieOwners.RemoveAt(i);
                         return;
@@ -381,13 +379,13 @@ namespace C1.Win.C1Ribbon.Design {
                     _sh.GetBehaviorService().Adorners.Add(_adorner);
                     _adorner.Glyphs.Add(new ToggleGroupGlyph(_sh));
                     _adorner.Glyphs.Add(new ToolBarGlyph(_sh));
-                    _adorner.Glyphs.Add(new ItemGlyph(_sh));
+                    _adorner.Glyphs.Add(new DropIndicatorGlyph(_sh));
                     _adorner.Glyphs.Add(new RibbonDesignGlyph(_sh));
                     _adorner.Glyphs.Add(new RibbonTextGlyph(_sh));
 
                     _sh.GetSelectionService().SelectionChanged += new EventHandler(SelectionService_SelectionChanged);
 
-                    _inplaceForm = new InplaceEditForm(_sh);
+                    _inplaceForm = new InplaceTextForm(_sh);
                     Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Load StatusBar Template..."), new EventHandler(LoadStatusBarTemplate)));
                     Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Save StatusBar Template..."), new EventHandler(SaveStatusBarTemplate)));
                     

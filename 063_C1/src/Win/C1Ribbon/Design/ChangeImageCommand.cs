@@ -94,13 +94,13 @@ namespace C1.Win.C1Ribbon.Design {
 		/// </summary>
 		public bool OnComponentChanging()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanging(_item, _descriptor);
+			host.GetComponentChangeService().OnComponentChanging(_item, _descriptor);
 			return true;
 		}
 
 		public void OnComponentChanged()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanged(_item, _descriptor, null, null);
+			host.GetComponentChangeService().OnComponentChanged(_item, _descriptor, null, null);
 		}
 
 		IContainer ITypeDescriptorContext.Container
@@ -142,7 +142,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 		#region protected members
 
-		protected override void LoadItemImages()
+		protected override void LoadValues()
 		{
 			// Keeps the SelectedIndexChanged handlers quiet while the lists are refilled and
 			// reset. Without it, the reset to index 0 would write that entry's image back to the
@@ -220,7 +220,7 @@ namespace C1.Win.C1Ribbon.Design {
 			// A preset whose ImageIndex() is 0 clears the image.
 			Image newImage = item.ImageIndex() == 0 ? null : item.GetImage();
 
-			PropertyDescriptor largeImagePropertyDescriptor = DesignHelper.GetProperty(_item, "LargeImage");
+			PropertyDescriptor largeImagePropertyDescriptor = host.GetProperty(_item, "LargeImage");
 
 			// The preview changes only when the property write reports success.
 			if (!SetPropAndOther(_item, largeImagePropertyDescriptor, newImage))
@@ -238,7 +238,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 			Image newImage = item.ImageIndex() == 0 ? null : item.GetImage();
 
-			PropertyDescriptor smallImagePropertyDescriptor = DesignHelper.GetProperty(_item, "SmallImage");
+			PropertyDescriptor smallImagePropertyDescriptor = host.GetProperty(_item, "SmallImage");
 
 			if (!SetPropAndOther(_item, smallImagePropertyDescriptor, newImage))
 				return;
@@ -255,7 +255,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 			if (editor != null)
 			{
-				DesignHelper.SetEditingImage(null);
+				host.SetEditingImage(null);
 
 				Image old = this._item.LargeImage;
 
@@ -277,7 +277,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 			if (editor != null)
 			{
-				DesignHelper.SetEditingImage(null);
+				host.SetEditingImage(null);
 
 				Image old = this._item.SmallImage;
 

@@ -46,7 +46,7 @@ namespace C1.Win.C1Ribbon.Design {
 		#endregion
 
 		#region private members
-		internal override void BindProperties(RibbonDesignContext service)
+		internal override void Attach(RibbonDesignContext service)
 		{
 			_pDescriptorWidth = service.GetProperty(this.comboItem, "TextAreaWidth");
 			_pDescriptorAlignment = service.GetProperty(this.comboItem, "TextAlign");
@@ -61,10 +61,10 @@ namespace C1.Win.C1Ribbon.Design {
 
 			_pDescriptorEnabled = service.GetProperty(this.comboItem, "Enabled");
 			
-			base.BindProperties(service);
+			base.Attach(service);
 		}
 
-		protected override void LoadMiscSettings()
+		protected override void LoadValues()
 		{
 			// Stops the change handlers from writing each loaded value straight back to the item.
 			this._inUpdate = true;

@@ -56,14 +56,14 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				// Written through the descriptor so the designer records it. An
 				// InvalidOperationException is reported, while other exceptions propagate.
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Enabled");
+				PropertyDescriptor pd = host.GetProperty(_component, "Enabled");
 				try
 				{
 					pd.SetValue(_component, _enabledCheck.Checked);
 				}
 				catch (InvalidOperationException exp)
 				{
-					DesignHelper.GetErrorHandler().ReportException(exp);
+					host.GetErrorHandler().ReportException(exp);
 				}
 			}
 		}

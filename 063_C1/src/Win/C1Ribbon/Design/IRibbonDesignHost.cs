@@ -40,7 +40,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Returns the in-place edit form, despite the name.
 		/// </summary>
 		[SpecialName]
-		InplaceEditForm IsVisible();
+		InplaceTextForm IsVisible();
 
 		void Location();
 

@@ -98,13 +98,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		public bool OnComponentChanging()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanging(_component, _propertyDescriptor);
+			host.GetComponentChangeService().OnComponentChanging(_component, _propertyDescriptor);
 			return true;
 		}
 
 		public void OnComponentChanged()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanged(_component, _propertyDescriptor, null, null);
+			host.GetComponentChangeService().OnComponentChanged(_component, _propertyDescriptor, null, null);
 		}
 		#endregion
 
@@ -161,17 +161,17 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (_component is RibbonItem)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "SmallImage");
+				PropertyDescriptor pd = host.GetProperty(_component, "SmallImage");
 				pd.SetValue(_component, image);
 			}
 			else if (_component is RibbonGroup)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Image");
+				PropertyDescriptor pd = host.GetProperty(_component, "Image");
 				pd.SetValue(_component, image);
 			}
 			else if (_component is RibbonTab)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Image");
+				PropertyDescriptor pd = host.GetProperty(_component, "Image");
 				pd.SetValue(_component, image);
 			}
 		}
@@ -245,7 +245,7 @@ namespace C1.Win.C1Ribbon.Design
 			UITypeEditor editor = TypeDescriptor.GetEditor(typeof(Image), typeof(UITypeEditor)) as UITypeEditor;
 			if (editor != null)
 			{
-				DesignHelper.SuspendUndo(null);
+				host.SuspendUndo(null);
 				Image newImage = editor.EditValue(
 					(ITypeDescriptorContext)this,
 					(IServiceProvider)this,

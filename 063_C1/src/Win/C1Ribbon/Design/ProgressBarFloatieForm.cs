@@ -74,7 +74,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_ignoreEvent)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Enabled");
+				PropertyDescriptor pd = host.GetProperty(_component, "Enabled");
 				pd.SetValue(_component, _enabledCheck.Checked);
 			}
 		}
@@ -120,20 +120,20 @@ namespace C1.Win.C1Ribbon.Design
 				val = max;
 			try
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Minimum");
+				PropertyDescriptor pd = host.GetProperty(_component, "Minimum");
 				pd.SetValue(_component, min);
-				pd = DesignHelper.GetProperty(_component, "Maximum");
+				pd = host.GetProperty(_component, "Maximum");
 				pd.SetValue(_component, max);
-				pd = DesignHelper.GetProperty(_component, "Value");
+				pd = host.GetProperty(_component, "Value");
 				pd.SetValue(_component, val);
-				pd = DesignHelper.GetProperty(_component, "Width");
+				pd = host.GetProperty(_component, "Width");
 				pd.SetValue(_component, (int)_widthUpDown.Value);
-				pd = DesignHelper.GetProperty(_component, "Height");
+				pd = host.GetProperty(_component, "Height");
 				pd.SetValue(_component, (int)_heightUpDown.Value);
 			}
 			catch (Exception exp)
 			{
-				DesignHelper.GetErrorHandler().ReportException(exp);
+				host.GetErrorHandler().ReportException(exp);
 			}
 			// Reloads so the boxes show the clamped values. The guard in LoadValues keeps this
 			// from re-marking the form dirty.

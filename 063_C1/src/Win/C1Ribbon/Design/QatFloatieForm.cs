@@ -49,14 +49,14 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				// Setting through the descriptor rather than the property lets the designer see
 				// and record the change.
-				PropertyDescriptor pd = DesignHelper.GetProperty(_qat, "BelowRibbon");
+				PropertyDescriptor pd = host.GetProperty(_qat, "BelowRibbon");
 				try
 				{
 					pd.SetValue(_qat, this.chkShowBelowRibbon.Checked);
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					DesignHelper.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetDesignTool().ShowExceptionDialog(ex);
 				}
 			}
 		}
@@ -65,14 +65,14 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_updatingProperties)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_qat, "Enabled");
+				PropertyDescriptor pd = host.GetProperty(_qat, "Enabled");
 				try
 				{
 					pd.SetValue(_qat, this.chkEnabled.Checked);
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					DesignHelper.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetDesignTool().ShowExceptionDialog(ex);
 				}
 			}
 		}

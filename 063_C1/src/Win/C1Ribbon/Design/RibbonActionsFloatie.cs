@@ -31,7 +31,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Subclasses supply the element, the visibility test, the screen location and popup
 		/// creation.
 		/// </summary>
-		internal abstract ViewElement IsVisible();
+		internal abstract ViewElement IsVisible { get; }
 		internal abstract bool CanShow();
 		internal abstract Point HostForm();
 		internal abstract void IsActive();
@@ -378,7 +378,7 @@ namespace C1.Win.C1Ribbon.Design
 				!designer.IsHoverActive()
 			)
 			{
-				RibbonItemContext item = this.IsVisible() as RibbonItemContext;
+				RibbonItemContext item = this.IsVisible as RibbonItemContext;
 				if (item != null && item.GetOwnerControl() != null)
 				{
 					flag = item.GetOwnerControl().Visible;
@@ -396,7 +396,7 @@ namespace C1.Win.C1Ribbon.Design
 			return designer.GetRootControl().FindForm();
 		}
 
-		IDesignerEventService IFloatieHost.GetDesignerEventService()
+		IDesignerEventService IFloatieHost.DesignerEventService()
 		{
 			return designer.GetDesignerEventService();
 		}

@@ -69,16 +69,16 @@ namespace C1.Win.C1Ribbon.Design
       // unlocked, that glyph currently points at this same toolbar, the toolbar is visible, and
       // the glyph is active. The reference check stops a floatie for one toolbar from appearing
       // while another toolbar is current.
-      ConfigToolBarGlyph glyph = DesignHelper.GetConfigToolBarGlyph();
-      return glyph != null && !configToolBar.IsLocked && object.ReferenceEquals(glyph.GetCurrentToolBar(), configToolBar) && DesignHelper.IsElementVisible(configToolBar) && DesignHelper.IsGlyphActive(glyph);
+      ConfigToolBarGlyph glyph = designer.GetConfigToolBarGlyph();
+      return glyph != null && !configToolBar.IsLocked && object.ReferenceEquals(glyph.GetCurrentToolBar(), configToolBar) && designer.IsElementVisible(configToolBar) && designer.IsGlyphActive(glyph);
     }
 
     internal override Point HostForm()
     {
       // The floatie is anchored in screen coordinates at the bottom-left corner of the toolbar
       // bounds.
-      Rectangle r = DesignHelper.GetToolBarBounds(configToolBar, false);
-      return DesignHelper.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
+      Rectangle r = designer.GetToolBarBounds(configToolBar, false);
+      return designer.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
     internal override void IsActive()
@@ -133,7 +133,7 @@ namespace C1.Win.C1Ribbon.Design
       base.Attach(context);
       // Items is looked up once here and reused by AddItem. AddItem therefore depends on Attach
       // having run first.
-      itemsProperty = DesignHelper.GetProperty(configToolBar, "Items");
+      itemsProperty = designer.GetProperty(configToolBar, "Items");
     }
 
     /// <summary>
@@ -143,11 +143,11 @@ namespace C1.Win.C1Ribbon.Design
     {
       // The transaction groups the initialisation, the collection change and the add into one undo
       // step. Every exit path must either commit or cancel it.
-      DesignerTransaction t = DesignHelper.GetDesignerHost().CreateTransaction();
+      DesignerTransaction t = designer.GetDesignerHost().CreateTransaction();
       // ogni elemento della ribbon deve essere inizializzato
       ri.InitializeNew(configToolBar.Items);
       // abilito il cambio delle collection, cosi' che possa salvare lo stato del controllo
-      if (!DesignHelper.BeginComponentChange(configToolBar, itemsProperty))
+      if (!designer.BeginComponentChange(configToolBar, itemsProperty))
       {
         // The change was refused, for example because the file is read-only or a check-out failed.
         // The new item is disposed and the transaction is cancelled, so nothing stays half-added.
@@ -159,11 +159,11 @@ namespace C1.Win.C1Ribbon.Design
       // records the Items collection before and after the change. Moving the add outside that pair
       // would break undo.
       configToolBar.Items.Add(ri);
-      DesignHelper.EndComponentChange(configToolBar, itemsProperty);
+      designer.EndComponentChange(configToolBar, itemsProperty);
       t.Commit();
       // The active control is refreshed only after the commit, so the surface redraws with the
       // committed item.
-      DesignHelper.RefreshActiveControl();
+      designer.RefreshActiveControl();
     }
 
 #region Event handlers 
@@ -310,7 +310,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void AddHandler(object sender, EventArgs args)
     {
-      ControlHostTypeDialog pd = new ControlHostTypeDialog(DesignHelper.GetDesignerHost(), true);
+      ControlHostTypeDialog pd = new ControlHostTypeDialog(designer.GetDesignerHost(), true);
       RibbonItem ri = null;
       // An item is created only when the dialog returns OK. The selected constructor is called
       // with no arguments and its result is cast to RibbonItem.
@@ -331,7 +331,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void MiscSettingsHandler(object sender, EventArgs e)
     {
-      DesignHelper.GetFloatieService().ShowContent(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
+      designer.GetFloatieService().ShowContent(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
     }
 
     #endregion //Event handlers 

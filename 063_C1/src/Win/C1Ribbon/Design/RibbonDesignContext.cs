@@ -37,7 +37,7 @@ namespace C1.Win.C1Ribbon.Design
 		private ToggleGroupGlyph toggleGroupGlyph;
 		private QatGlyph qatGlyph;
 		private ConfigToolBarGlyph configToolBarGlyph;
-		private ItemGlyph itemGlyph;
+		private DropIndicatorGlyph itemGlyph;
 		private RibbonTextGlyph textGlyph;
 		private RibbonHost ribbonHost;
 		private IRibbonDesignHost designHost;
@@ -49,8 +49,8 @@ namespace C1.Win.C1Ribbon.Design
 		private long lastActivityTicks;
 		private bool activityPending;
 		private bool timerStopped;
-		private C1.Win.C1Ribbon.ay hoverElement;
-		private C1.Win.C1Ribbon.ay previousHoverElement;
+		private RibbonHoverElement hoverElement;
+		private RibbonHoverElement previousHoverElement;
 		private bool hoverChanged;
 		private bool suppressed;
 		private bool hoverActive;
@@ -201,7 +201,7 @@ namespace C1.Win.C1Ribbon.Design
 		internal void ShowInplaceEditor(string text, Rectangle absoluteRectangle, Font font)
 		{
 			designHost.Opacity();
-			InplaceEditForm editForm = designHost.IsVisible();
+			InplaceTextForm editForm = designHost.IsVisible();
 			Rectangle rect = hostView.RectangleToScreen(absoluteRectangle);
 			editForm.a((Component)ResolveQatItem(currentGroup), text, rect, font);
 			Application.DoEvents();
@@ -336,12 +336,12 @@ namespace C1.Win.C1Ribbon.Design
 			configToolBarGlyph = value;
 		}
 
-		internal ItemGlyph GetOverlayE2()
+		internal DropIndicatorGlyph GetOverlayE2()
 		{
 			return itemGlyph;
 		}
 
-		internal void SetOverlayE2(ItemGlyph value)
+		internal void SetOverlayE2(DropIndicatorGlyph value)
 		{
 			itemGlyph = value;
 		}
@@ -507,7 +507,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Records the new hover target without painting it; UpdateHoverState does the painting on
 		/// the idle tick. The old element is kept for un-highlighting only when bw() holds for it.
 		/// </summary>
-		internal void SetHoverElement(C1.Win.C1Ribbon.ay element)
+		internal void SetHoverElement(RibbonHoverElement element)
 		{
 			if (element != hoverElement)
 			{
@@ -649,7 +649,7 @@ namespace C1.Win.C1Ribbon.Design
 			return false;
 		}
 
-		internal bool IsCursorOverOwner(C1.Win.C1Ribbon.ay element)
+		internal bool IsCursorOverOwner(RibbonHoverElement element)
 		{
 			if (element == null || element.av())
 				return false;
@@ -674,7 +674,7 @@ namespace C1.Win.C1Ribbon.Design
 			return false;
 		}
 
-		internal bool IsCursorOverTarget(C1.Win.C1Ribbon.y element)
+		internal bool IsCursorOverTarget(RibbonItemContext element)
 		{
 			if (((ViewElement)element).d8())
 			{
@@ -906,7 +906,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal ViewElement GetHostElement(ViewElement element)
 		{
-			if (element is C1.Win.C1Ribbon.y && (object)element.et() is DesignerSkipAttribute)
+			if (element is RibbonItemContext && (object)element.et() is DesignerSkipAttribute)
 			{
 				PopupHost host = ((DesignerSkipAttribute)(object)element.et()).o() as PopupHost;
 				if (host != null)

@@ -125,6 +125,29 @@ namespace C1.Win.C1Ribbon.Design
         #region GlyphImplementation Override
 
         /// <summary>
+        /// Frames the element under the cursor and puts handles around each selected element; nothing
+        /// is drawn while an element is being dragged.
+        /// </summary>
+        public override void Paint(PaintEventArgs pe)
+        {
+            if (_behBehavior.IsAdornerDirty())
+                return;
+            Point offset = _behBehavior.GetAdornerOffset();
+            if (_behBehavior.GetCurrentGroup() != null && !(_behBehavior.GetCurrentGroup() is C1StatusBar))
+                DrawItemFrame(pe.Graphics, _behBehavior.GetCurrentGroup(), offset.X, offset.Y);
+            foreach (RibbonElement item in _behBehavior.GetGroups())
+            {
+                ViewElement xobject = _behBehavior.GetViewElement(item.GetContainer());
+                if (xobject.IsVisible())
+                {
+                    Rectangle r = _behBehavior.GetRootControl().GetElementBounds(xobject);
+                    r.Offset(offset);
+                    DrawBadge(pe.Graphics, r);
+                }
+            }
+        }
+
+        /// <summary>
         /// Returns null when the point is not claimed, and the behavior service then passes the
         /// mouse on. Otherwise it returns the cursor to show. Every call also updates the hover
         /// element, the hover kind and the status text held by the context.

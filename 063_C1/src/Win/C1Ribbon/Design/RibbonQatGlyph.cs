@@ -57,10 +57,10 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			QatGlyph glyph = DesignHelper.GetQatGlyph();
+			QatGlyph glyph = designer.GetQatGlyph();
 			// ReferenceEquals is used so that an equal but separate bar never counts as the
 			// current one.
-			return glyph != null && !this.m_qat.IsDesignTimeClone && ReferenceEquals(glyph.GetCurrentQat(), this.m_qat) && DesignHelper.IsControlDecorationEnabled(this.m_qat) && DesignHelper.IsWithinDesignedControl(glyph);
+			return glyph != null && !this.m_qat.IsDesignTimeClone && ReferenceEquals(glyph.GetCurrentQat(), this.m_qat) && designer.IsControlDecorationEnabled(this.m_qat) && designer.IsWithinDesignedControl(glyph);
 		}
 		
 		/// <summary>
@@ -69,10 +69,10 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override Point HostForm()
 		{
-			Rectangle bounds = DesignHelper.GetElementScreenBounds(this.m_qat, false);
+			Rectangle bounds = designer.GetElementScreenBounds(this.m_qat, false);
 			// Adding the height puts the top of the toolbar on the bar's bottom edge, e.g. bounds
 			// (10, 20, 200, 24) give client point (10, 44).
-			return ((Control)DesignHelper.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
+			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
 		}
 
 		/// <summary>
@@ -178,13 +178,13 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// No change notification is raised here, unlike the pane version; a failure between
 			// creation and Commit leaves the transaction open.
-			DesignerTransaction transaction = DesignHelper.GetDesignerHost().CreateTransaction();
+			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
 			item.InitializeNew(this.m_qat.Items);
 			((RibbonItemCollectionBase)this.m_qat.Items).Add(item);
 			transaction.Commit();
 			// Refreshes the design-time behavior once the transaction is committed, so the new
 			// item gets its own glyph.
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 		}
 
 		private void OnClickButton(object sender, EventArgs e)
@@ -252,7 +252,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnSettings(object sender, EventArgs e)
 		{
-			DesignHelper.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
+			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
 		}
 
 		private RibbonQat m_qat;
@@ -278,7 +278,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected new void AddToQatClick(object sender, EventArgs e)
 		{
-			((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.Items.Add(this.m_group);
+			((C1Ribbon)(object)designer.GetRootControl()).Qat.Items.Add(this.m_group);
 			this.UpdateQatButtons();
 		}
 
@@ -289,13 +289,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected new void RemoveFromQatClick(object sender, EventArgs e)
 		{
-			RibbonQatItemCollection items = ((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.Items;
+			RibbonQatItemCollection items = ((C1Ribbon)(object)designer.GetRootControl()).Qat.Items;
 			int testIndex = items.IndexOf(this.m_group);
 			RibbonItem groupInQat = null;
 			if (testIndex >= 0)
 			{
 				groupInQat = items[testIndex];
-				DesignHelper.CloseFloatie(groupInQat);
+				designer.CloseFloatie(groupInQat);
 				groupInQat.OnRemovedFromCollection();
 				items.RemoveAt(testIndex);
 				groupInQat.Dispose();
@@ -310,7 +310,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		private void AddToHotItemsClick(object sender, EventArgs e)
 		{
-			((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.MenuItems.Add(this.m_group);
+			((C1Ribbon)(object)designer.GetRootControl()).Qat.MenuItems.Add(this.m_group);
 			this.UpdateMenuButtons();
 		}
 
@@ -320,7 +320,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void RemoveFromHotItemsClick(object sender, EventArgs e)
 		{
-			RibbonQatItemCollection items = ((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.MenuItems;
+			RibbonQatItemCollection items = ((C1Ribbon)(object)designer.GetRootControl()).Qat.MenuItems;
 			int testIndex = items.IndexOf(this.m_group);
 			if (testIndex >= 0)
 			{
@@ -338,7 +338,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override void UpdateQatButtons()
 		{
-			if (((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.Items.Contains(this.m_group))
+			if (((C1Ribbon)(object)designer.GetRootControl()).Qat.Items.Contains(this.m_group))
 			{
 				this.addToQatButton.Visible = false;
 				this.removeFromQatButton.Visible = true;
@@ -355,7 +355,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override void UpdateMenuButtons()
 		{
-			if (((C1Ribbon)(object)DesignHelper.GetRootControl()).Qat.MenuItems.Contains(this.m_group))
+			if (((C1Ribbon)(object)designer.GetRootControl()).Qat.MenuItems.Contains(this.m_group))
 			{
 				this.addToHotItemsButton.Visible = false;
 				this.removeFromHotItemsButton.Visible = true;
@@ -417,10 +417,10 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal override Point HostForm()
 		{
-			Rectangle bounds = DesignHelper.GetRootControl().GetBounds(this.item.GetView());
+			Rectangle bounds = designer.GetRootControl().GetBounds(this.item.GetView());
 			// Lifts the toolbar 7 pixels above the separator's bottom edge, e.g. bounds Y 20 and
 			// height 24 give client Y 37.
-			return ((Control)DesignHelper.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height - 7));
+			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height - 7));
 		}
 
 		internal override void IsActive()

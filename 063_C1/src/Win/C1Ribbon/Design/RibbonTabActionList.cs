@@ -38,15 +38,15 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			return DesignHelper.IsWithinDesignedControl(this.m_tab.GetView()) && 
-					DesignHelper.IsControlDecorationEnabled(this.m_tab) &&
-					!DesignHelper.IsInAnotherMode();
+			return designer.IsWithinDesignedControl(this.m_tab.GetView()) && 
+					designer.IsControlDecorationEnabled(this.m_tab) &&
+					!designer.IsInAnotherMode();
 		}
 		
 		internal override Point HostForm()
 		{
-			Rectangle bounds = DesignHelper.GetRootControl().GetBounds(this.m_tab.GetView());
-			return ((Control)DesignHelper.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
+			Rectangle bounds = designer.GetRootControl().GetBounds(this.m_tab.GetView());
+			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
 		}
 
 		protected override void WriteItemXml(XmlTextWriter writer)
@@ -62,13 +62,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected override RibbonTab CreateTab(XmlNode node)
 		{
-			DesignerTransaction transaction = DesignHelper.GetDesignerHost().CreateTransaction();
+			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
 			RibbonTab newTab = base.CreateTab(node);
 
-			C1Ribbon ribbon = (C1Ribbon)(object)DesignHelper.GetRootControl();
+			C1Ribbon ribbon = (C1Ribbon)(object)designer.GetRootControl();
 			RibbonTabCollection tabs = ribbon.Tabs;
 
-			if (!DesignHelper.InvokeChangingProperty("Tabs"))
+			if (!designer.InvokeChangingProperty("Tabs"))
 			{
 				newTab.Dispose();
 				transaction.Cancel();
@@ -76,7 +76,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 
 			tabs.Insert(tabs.IndexOf(this.m_tab), newTab);
-			DesignHelper.InvokeChangedProperty("Tabs");
+			designer.InvokeChangedProperty("Tabs");
 			// Content is imported only after insertion and the changed notice, inside the same
 			// transaction.
 			newTab.ImportFrom(node);
@@ -84,27 +84,27 @@ namespace C1.Win.C1Ribbon.Design
 			// Selecting the new tab happens after Commit so the selection change is not part of
 			// the undo unit.
 			ribbon.SelectedTab = newTab;
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 			return newTab;
 		}
 
 		protected override RibbonGroup CreateGroup(XmlNode node)
 		{
-			DesignerTransaction transaction = DesignHelper.GetDesignerHost().CreateTransaction();
+			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
 			RibbonGroup newGroup = base.CreateGroup(node);
 			// The group is added to this tab; a refused change disposes it and returns null.
 			PropertyDescriptor prop = TypeDescriptor.GetProperties(this.m_tab).Find("Groups", false);
-			if (!DesignHelper.InvokeChangingProperty(this.m_tab, prop))
+			if (!designer.InvokeChangingProperty(this.m_tab, prop))
 			{
 				newGroup.Dispose();
 				transaction.Cancel();
 				return null;
 			}
 			this.m_tab.Groups.Add(newGroup);
-			DesignHelper.InvokeChangedProperty(this.m_tab, prop);
+			designer.InvokeChangedProperty(this.m_tab, prop);
 			newGroup.ImportFrom(node);
 			transaction.Commit();
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 			return newGroup;
 		}
 
@@ -122,11 +122,11 @@ namespace C1.Win.C1Ribbon.Design
 		protected override void Hide()
 		{
 			DesignerTransaction transaction;
-			DesignHelper.GetSelectionService().SetSelectedComponents(new IComponent[] { }, SelectionTypes.Replace);
-			C1Ribbon ribbon = (C1Ribbon)(object)DesignHelper.GetRootControl();
+			designer.GetSelectionService().SetSelectedComponents(new IComponent[] { }, SelectionTypes.Replace);
+			C1Ribbon ribbon = (C1Ribbon)(object)designer.GetRootControl();
 			ribbon.RemovingTab(this.m_tab);			
-			transaction = DesignHelper.GetDesignerHost().CreateTransaction();
-			if (!DesignHelper.InvokeChangingProperty("Tabs"))
+			transaction = designer.GetDesignerHost().CreateTransaction();
+			if (!designer.InvokeChangingProperty("Tabs"))
 			{
 				transaction.Cancel();
 				return;
@@ -136,8 +136,8 @@ namespace C1.Win.C1Ribbon.Design
 			try
 			{
 				ribbon.Tabs.Remove(this.m_tab);
-				DesignHelper.InvokeChangedProperty("Tabs");
-				DesignHelper.SelectOrphan(this.m_tab);
+				designer.InvokeChangedProperty("Tabs");
+				designer.SelectOrphan(this.m_tab);
 				this.m_tab.Dispose();
 				transaction.Commit();
 			}
@@ -145,7 +145,7 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				transaction.Cancel();
 			}
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 		}
 
 		internal override void IsActive()
@@ -187,13 +187,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected override void ShowActions()
 		{
-			DesignHelper.GetFloatieManager().HideWindows();
+			designer.GetFloatieManager().HideWindows();
 			this.pasteItem.Enabled = false;
 			if (Clipboard.ContainsData(RibbonActionsFloatie.ClipboardFormat))
 			{
 				this.pasteItem.Enabled = true;
 			}
-			DesignHelper.GetFloatieManager().ShowActionBar(true);
+			designer.GetFloatieManager().ShowActionBar(true);
 		}
 
 		/// <summary>
@@ -202,7 +202,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnClickNewGroup(object sender, EventArgs e)
 		{
-			C1Ribbon ribbon = (C1Ribbon)(object)DesignHelper.GetRootControl();
+			C1Ribbon ribbon = (C1Ribbon)(object)designer.GetRootControl();
 			ribbon.SelectedTab = this.m_tab;
 			RibbonTab newTab = ribbon.SelectedTab;
 			if (newTab == null)
@@ -210,8 +210,8 @@ namespace C1.Win.C1Ribbon.Design
 				return;
 			}
 			PropertyDescriptor prop = TypeDescriptor.GetProperties(newTab).Find("Groups", false);
-			DesignerTransaction transaction = DesignHelper.GetDesignerHost().CreateTransaction();
-			if (!DesignHelper.InvokeChangingProperty(newTab, prop))
+			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
+			if (!designer.InvokeChangingProperty(newTab, prop))
 			{				
 				transaction.Cancel();
 				return;
@@ -219,27 +219,27 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonGroup group = new RibbonGroup();
 			group.InitializeNew();
 			newTab.Groups.Add(group);
-			DesignHelper.InvokeChangedProperty(newTab, prop);
+			designer.InvokeChangedProperty(newTab, prop);
 			transaction.Commit();
 			// The ribbon's design mode is refreshed after Commit so the new group is drawn.
 			ribbon.RefreshDesignMode();
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 		}
 
 		private void OnClickImageSetting(object sender, EventArgs e)
 		{
 			EditCommand image = new ImageFloatie(this.m_tab);
-			DesignHelper.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, image);
+			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, image);
 		}
 
 		private void OnClickText(object sender, EventArgs e)
 		{
-			DesignHelper.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
+			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
 		}
 
 		private void OnClickTabSetting(object sender, EventArgs e)
 		{
-			DesignHelper.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
+			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
 		}
 
 		private RibbonTab m_tab;

@@ -64,10 +64,10 @@ namespace C1.Win.C1Ribbon.Design
 		internal override bool CanShow()
 		{
 			bool flag = false;
-			ItemGlyph glyph = DesignHelper.GetPaneGlyph();
-			if (glyph != null && !this.m_component.IsDisposed && glyph.IsControlDecorationEnabled() && glyph.IsRightPane() == this.m_isRight && DesignHelper.IsWithinDesignedControl(glyph))
+			DropIndicatorGlyph glyph = designer.GetPaneGlyph();
+			if (glyph != null && !this.m_component.IsDisposed && glyph.IsControlDecorationEnabled() && glyph.IsRightPane() == this.m_isRight && designer.IsWithinDesignedControl(glyph))
 			{
-				foreach (IComponent component in DesignHelper.GetSelectionService().GetSelectedComponents())
+				foreach (IComponent component in designer.GetSelectionService().GetSelectedComponents())
 				{
 					if (ReferenceEquals(component, this.m_component))
 					{
@@ -83,8 +83,8 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// The side flag is passed as the element argument here, unlike the other toolbars
 			// which pass an element.
-			Rectangle screenBounds = DesignHelper.GetElementScreenBounds(this.m_isRight, false);
-			return ((Control)DesignHelper.GetRootControl()).PointToScreen(new Point(screenBounds.X, screenBounds.Y + screenBounds.Height));
+			Rectangle screenBounds = designer.GetElementScreenBounds(this.m_isRight, false);
+			return ((Control)designer.GetRootControl()).PointToScreen(new Point(screenBounds.X, screenBounds.Y + screenBounds.Height));
 		}
 
 		internal override void IsActive()
@@ -203,7 +203,7 @@ namespace C1.Win.C1Ribbon.Design
 			base.Attach(context);
 			// The property to notify is chosen by side, and it is looked up on attach because
 			// AddQatItem needs it for the change calls.
-			this.m_itemsProperty = DesignHelper.GetPropertyDescriptor(this.m_component, !this.m_isRight ? "LeftPaneItems" : "RightPaneItems");
+			this.m_itemsProperty = designer.GetPropertyDescriptor(this.m_component, !this.m_isRight ? "LeftPaneItems" : "RightPaneItems");
 		}
 
 		/// <summary>
@@ -213,10 +213,10 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void AddQatItem(RibbonItem item)
 		{
-			DesignerTransaction transaction = DesignHelper.GetDesignerHost().CreateTransaction();
+			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
 			RibbonItemCollection items = !this.m_isRight ? this.m_component.LeftPaneItems : this.m_component.RightPaneItems;
 			item.InitializeNew(items);
-			if (!DesignHelper.InvokeChangingProperty(this.m_component, this.m_itemsProperty))
+			if (!designer.InvokeChangingProperty(this.m_component, this.m_itemsProperty))
 			{
 				item.Dispose();
 				transaction.Cancel();
@@ -224,9 +224,9 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			((RibbonItemCollectionBase)items).Add(item);
 			// The changed notice follows the Add, so the serializer sees the final list.
-			DesignHelper.InvokeChangedProperty(this.m_component, this.m_itemsProperty);
+			designer.InvokeChangedProperty(this.m_component, this.m_itemsProperty);
 			transaction.Commit();
-			DesignHelper.InvokeGetBehavior();
+			designer.InvokeGetBehavior();
 		}
 
 		private void OnClickButton(object sender, EventArgs e)
@@ -315,7 +315,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnClickChosen(object sender, EventArgs e)
 		{
-			ControlHostTypeDialog cmdForm = new ControlHostTypeDialog(DesignHelper.GetDesignerHost(), true);
+			ControlHostTypeDialog cmdForm = new ControlHostTypeDialog(designer.GetDesignerHost(), true);
 			RibbonItem result = null;
 			
 			if (cmdForm.ShowDialog() == DialogResult.OK)

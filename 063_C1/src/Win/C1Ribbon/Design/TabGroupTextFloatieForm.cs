@@ -107,10 +107,10 @@ namespace C1.Win.C1Ribbon.Design
 			_updatingProperties = false;
             
 			// Both Text and ToolTip are always written together, whichever box changed.
-			PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Text");
+			PropertyDescriptor pd = host.GetProperty(_component, "Text");
 			pd.SetValue(_component, txtItemText.Text);
 
-			pd = DesignHelper.GetProperty(_component, "ToolTip");
+			pd = host.GetProperty(_component, "ToolTip");
 			pd.SetValue(_component, txtItemToolTip.Text);
 		}
 

@@ -38,7 +38,7 @@ namespace C1.Win.C1Ribbon.Design {
 		#endregion
 
 		#region protected members
-		protected override void LoadItemText()
+		protected override void LoadValues()
 		{
 			// Label and Text are read per concrete type. For any other item type, both boxes keep
 			// their current content.
@@ -125,7 +125,7 @@ namespace C1.Win.C1Ribbon.Design {
 			// not commit again.
 			_modified = false;
 
-			PropertyDescriptor pDescriptor = DesignHelper.GetProperty(_item, "Label");
+			PropertyDescriptor pDescriptor = host.GetProperty(_item, "Label");
 
 			try
 			{
@@ -135,14 +135,14 @@ namespace C1.Win.C1Ribbon.Design {
 			{
 				// A rejected Label stops the commit, and Text and ToolTip are not written. The
 				// flag is already cleared, so those edits are not retried.
-				DesignHelper.GetReporter().ShowMessage(ex);
+				host.GetReporter().ShowMessage(ex);
 				return;
 			}
 
-			pDescriptor = DesignHelper.GetProperty(_item, "Text");
+			pDescriptor = host.GetProperty(_item, "Text");
 			pDescriptor.SetValue(_item, txtItemText.Text);
 
-            pDescriptor = DesignHelper.GetProperty(_item, "ToolTip");
+            pDescriptor = host.GetProperty(_item, "ToolTip");
 			pDescriptor.SetValue(_item, txtItemToolTip.Text);
 		}
 		#endregion

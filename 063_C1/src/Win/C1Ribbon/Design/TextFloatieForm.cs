@@ -43,7 +43,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// Not every item exposes Text, so a null descriptor leaves the box empty here and
 			// skips the write in UpdatePropertyValues.
-			PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonItem, "Text");
+			PropertyDescriptor pd = host.GetProperty(_ribbonItem, "Text");
 			if (pd != null)
 				this.txtItemText.Text = (string)pd.GetValue(_ribbonItem);
 			this.txtItemDesciption.Text = _ribbonItem.Description;
@@ -91,23 +91,23 @@ namespace C1.Win.C1Ribbon.Design
 			// commit.
 			_updatingProperties = false;
             
-			PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonItem, "Description");
+			PropertyDescriptor pd = host.GetProperty(_ribbonItem, "Description");
 			try
 			{
 				pd.SetValue(_ribbonItem, this.txtItemDesciption.Text);
 			}
 			catch (InvalidOperationException ex)
 			{
-				DesignHelper.GetDesignTool().ShowExceptionDialog(ex);
+				host.GetDesignTool().ShowExceptionDialog(ex);
 				return;
 			}
             
-			pd = DesignHelper.GetProperty(_ribbonItem, "Text");
+			pd = host.GetProperty(_ribbonItem, "Text");
 			if (pd != null)
 			{
 				pd.SetValue(_ribbonItem, txtItemText.Text);
 			}
-			pd = DesignHelper.GetProperty(_ribbonItem, "ToolTip");
+			pd = host.GetProperty(_ribbonItem, "ToolTip");
 			pd.SetValue(_ribbonItem, txtItemToolTip.Text);
 		}
 

@@ -80,7 +80,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_updatingProperties)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonToggleButton, "CanDepress");
+				PropertyDescriptor pd = host.GetProperty(_ribbonToggleButton, "CanDepress");
 				// Unlike the QAT form, exceptions from SetValue here are not caught.
 				pd.SetValue(_ribbonToggleButton, this.chkCanDepress.Checked);
 			}
@@ -90,7 +90,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_updatingProperties)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonToggleButton, "Pressed");
+				PropertyDescriptor pd = host.GetProperty(_ribbonToggleButton, "Pressed");
 				pd.SetValue(_ribbonToggleButton, this.chkPressed.Checked);
 			}
 		}
@@ -99,7 +99,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_updatingProperties)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonToggleButton, "Enabled");
+				PropertyDescriptor pd = host.GetProperty(_ribbonToggleButton, "Enabled");
 				pd.SetValue(_ribbonToggleButton, this.chkEnabled.Checked);
 			}
 		}
@@ -133,7 +133,7 @@ namespace C1.Win.C1Ribbon.Design
 			// Cleared first so Validated after Enter does not write the name a second time.
 			_updateButton = false;
             
-			PropertyDescriptor pd = DesignHelper.GetProperty(_ribbonToggleButton, "ToggleGroupName");
+			PropertyDescriptor pd = host.GetProperty(_ribbonToggleButton, "ToggleGroupName");
 			pd.SetValue(_ribbonToggleButton, this.txtToggleGroupName.Text);
 
 		}

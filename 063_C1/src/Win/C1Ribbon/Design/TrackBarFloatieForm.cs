@@ -23,7 +23,7 @@ namespace C1.Win.C1Ribbon.Design
 			this.tb = tb;
 		}
 
-		protected override void LoadControls()
+		protected override void LoadValues()
 		{
 			// The flag stops the change handlers from treating this reload as a user edit and
 			// writing it straight back.
@@ -54,7 +54,7 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				// Enabled is written at once. The numeric fields wait for Enter, validation or
 				// deactivation.
-				PropertyDescriptor pd = DesignHelper.GetProperty( this.tb, "Enabled" );
+				PropertyDescriptor pd = host.GetProperty( this.tb, "Enabled" );
 				pd.SetValue( this.tb, this.chkEnabled.Checked );
 			}
 		}
@@ -106,26 +106,26 @@ namespace C1.Win.C1Ribbon.Design
 
 			try
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty( this.tb, "Minimum" );
+				PropertyDescriptor pd = host.GetProperty( this.tb, "Minimum" );
 				pd.SetValue( this.tb, minimum );
-				pd = DesignHelper.GetProperty( this.tb, "Maximum" );
+				pd = host.GetProperty( this.tb, "Maximum" );
 				pd.SetValue( this.tb, maximum );
-				pd = DesignHelper.GetProperty( this.tb, "Value" );
+				pd = host.GetProperty( this.tb, "Value" );
 				pd.SetValue( this.tb, value );
-				pd = DesignHelper.GetProperty( this.tb, "StepFrequency" );
+				pd = host.GetProperty( this.tb, "StepFrequency" );
 				pd.SetValue( this.tb, ( int )this.stepUpDown.Value );
-				pd = DesignHelper.GetProperty( this.tb, "TickFrequency" );
+				pd = host.GetProperty( this.tb, "TickFrequency" );
 				pd.SetValue( this.tb, ( int )this.tickUpDown.Value );
-				pd = DesignHelper.GetProperty( this.tb, "Width" );
+				pd = host.GetProperty( this.tb, "Width" );
 				pd.SetValue( this.tb, ( int )this.widthUpDown.Value );
-				pd = DesignHelper.GetProperty( this.tb, "ButtonPressDelay" );
+				pd = host.GetProperty( this.tb, "ButtonPressDelay" );
 				pd.SetValue( this.tb, ( int )this.delayUpDown.Value );
-				pd = DesignHelper.GetProperty( this.tb, "ButtonPressInterval" );
+				pd = host.GetProperty( this.tb, "ButtonPressInterval" );
 				pd.SetValue( this.tb, ( int )this.intervalUpDown.Value );
 			}
 			catch ( Exception ex )
 			{
-				DesignHelper.GetErrorReporter().ReportException( ex );
+				host.GetErrorReporter().ReportException( ex );
 			}
 			// Reloading shows the clamped values and whatever the track bar actually kept, even
 			// after a reported error.

@@ -78,7 +78,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = _images.Images.Add(tab.Image, Color.Transparent);
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(DesignHelper.SelectedElement, tab))
+			if (object.ReferenceEquals(host.SelectedElement, tab))
 				_selected = tn;
 			foreach (RibbonGroup grp in tab.Groups)
 				CreateNode(tn.Nodes, grp);
@@ -94,7 +94,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = _images.Images.Add(grp.Image, Color.Transparent);
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(DesignHelper.SelectedElement, grp))
+			if (object.ReferenceEquals(host.SelectedElement, grp))
 				_selected = tn;
 			foreach (RibbonItem item in grp.Items)
 				CreateNode(tn.Nodes, item);
@@ -150,7 +150,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = 19;
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(DesignHelper.SelectedElement, item))
+			if (object.ReferenceEquals(host.SelectedElement, item))
 				_selected = tn;
 			// Color and date pickers show no children in the tree.
 			if (!(item is RibbonColorPicker || item is RibbonDatePicker))
@@ -198,7 +198,7 @@ namespace C1.Win.C1Ribbon.Design
 				UpdateTree(child, disable);
 		}
 
-		protected override void RefreshTree()
+		protected override void LoadValues()
 		{
 			TreeNodeCollection nodes = _tree.Nodes;
 
@@ -238,7 +238,7 @@ namespace C1.Win.C1Ribbon.Design
 				return;
 
 			Component comp = (Component)e.Node.Tag;
-			PropertyDescriptor pd = DesignHelper.GetProperty(comp, "Visible");
+			PropertyDescriptor pd = host.GetProperty(comp, "Visible");
 
 			try
 			{
@@ -246,7 +246,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (InvalidOperationException ex)
 			{
-				DesignHelper.GetMLI().ReportError(ex);
+				host.GetMLI().ReportError(ex);
 				return;
 			}
 
@@ -275,7 +275,7 @@ namespace C1.Win.C1Ribbon.Design
 				return;
 
 			RibbonSelectionTarget config = null;
-			DesignHelper.SelectedElement = null;
+			host.SelectedElement = null;
 
 			if (tag is RibbonItem)
 			{
@@ -290,27 +290,27 @@ namespace C1.Win.C1Ribbon.Design
 						break;
 					ri = subItem.PopupHolder;
 				}
-				DesignHelper.SelectedElement = ((IHitElement)ri).Holder;
+				host.SelectedElement = ((IHitElement)ri).Holder;
 				config = ri.Config;
 			}
 			else if (tag is RibbonGroup)
 			{
 				RibbonGroup rb = (RibbonGroup)tag;
 				config = rb.Holder.Config;
-				DesignHelper.SelectedElement = rb;
+				host.SelectedElement = rb;
 			}
 			else if (tag is RibbonTab)
 			{
 				RibbonTab rt = (RibbonTab)tag;
 				config = rt.Config;
-				DesignHelper.SelectedElement = rt;
+				host.SelectedElement = rt;
 			}
 			if (config != null && config.IsDesignTime)
 				_ribbon.Designer.ShowContextMenu(config, _ribbon.Designer.MenuID);
 			// Elements whose owner is not in design mode are never left selected.
-			if (DesignHelper.SelectedElement != null && !DesignHelper.SelectedElement.Owner.IsDesignMode)
-				DesignHelper.SelectedElement = null;
-			DesignHelper.RibbonControl.Invalidate();
+			if (host.SelectedElement != null && !host.SelectedElement.Owner.IsDesignMode)
+				host.SelectedElement = null;
+			host.RibbonControl.Invalidate();
 		}
 
 		private void _tree_ItemDrag(object sender, ItemDragEventArgs e)
@@ -465,10 +465,10 @@ namespace C1.Win.C1Ribbon.Design
 					int oldIndex = _ribbon.Tabs.IndexOf(tab);
 					if (oldIndex != _treeDragIndex)
 					{
-						owner = DesignHelper.GetProperty(_ribbon, "Tabs");
+						owner = host.GetProperty(_ribbon, "Tabs");
 						// InvokeEditor must succeed before the collection is changed; if it fails
 						// the drag ends with the tree reordered but the components unchanged.
-						if (!DesignHelper.InvokeEditor(_ribbon, owner))
+						if (!host.InvokeEditor(_ribbon, owner))
 							return;
 						_ribbon.Tabs.RemoveAt(oldIndex);
 						// The tree's root collection holds the application menu and the config
@@ -476,7 +476,7 @@ namespace C1.Win.C1Ribbon.Design
 						// index to get the index in Tabs; any change to the roots added before the
 						// tabs in RefreshTree must change this offset.
 						_ribbon.Tabs.Insert(_treeDragIndex - 3, tab);
-						DesignHelper.UpdateFromEditor(_ribbon, owner);
+						host.UpdateFromEditor(_ribbon, owner);
 					}
 				}
 				else if (node != null)
@@ -493,15 +493,15 @@ namespace C1.Win.C1Ribbon.Design
 						// no undo entry.
 						if (!object.ReferenceEquals(tab1, tab2) || oldIndex != _treeDragIndex)
 						{
-							owner = DesignHelper.GetProperty(tab1, "Groups");
-							if (!DesignHelper.InvokeEditor(tab1, owner))
+							owner = host.GetProperty(tab1, "Groups");
+							if (!host.InvokeEditor(tab1, owner))
 								return;
 							// When the group changes tab, both tabs' Groups properties go through
 							// the editor, so the change notifies both owners.
 							if (!object.ReferenceEquals(tab1, tab2))
 							{
-								otherOwner = DesignHelper.GetProperty(tab2, "Groups");
-								if (!DesignHelper.InvokeEditor(tab2, otherOwner))
+								otherOwner = host.GetProperty(tab2, "Groups");
+								if (!host.InvokeEditor(tab2, otherOwner))
 									return;
 							}
 							// Remove first, then insert at the tree index; in a same-tab move the
@@ -509,9 +509,9 @@ namespace C1.Win.C1Ribbon.Design
 							tab1.Groups.RemoveAt(oldIndex);
 							tab2.Groups.Insert(_treeDragIndex, grp);
 
-							DesignHelper.UpdateFromEditor(tab1, owner);
+							host.UpdateFromEditor(tab1, owner);
 							if (!object.ReferenceEquals(tab1, tab2))
-								DesignHelper.UpdateFromEditor(tab2, otherOwner);
+								host.UpdateFromEditor(tab2, otherOwner);
 						}
 					}
 					else if (tag is RibbonItem)
@@ -546,21 +546,21 @@ namespace C1.Win.C1Ribbon.Design
 							int oldIndex = parentItems.IndexOf(item);
 							if (!object.ReferenceEquals(items, parentItems) || oldIndex != _treeDragIndex)
 							{
-								owner = DesignHelper.GetProperty(parent, "Items");
-								if (!DesignHelper.InvokeEditor(parent, owner))
+								owner = host.GetProperty(parent, "Items");
+								if (!host.InvokeEditor(parent, owner))
 									return;
 								if (!object.ReferenceEquals(items, parentItems))
 								{
-									otherOwner = DesignHelper.GetProperty((Component)node.Tag, "Items");
-									if (!DesignHelper.InvokeEditor((Component)node.Tag, otherOwner))
+									otherOwner = host.GetProperty((Component)node.Tag, "Items");
+									if (!host.InvokeEditor((Component)node.Tag, otherOwner))
 										return;
 								}
 								parentItems.RemoveAt(oldIndex);
 								items.Insert(_treeDragIndex, item);
 
-								DesignHelper.UpdateFromEditor(parent, owner);
+								host.UpdateFromEditor(parent, owner);
 								if (!object.ReferenceEquals(items, parentItems))
-									DesignHelper.UpdateFromEditor((Component)node.Tag, otherOwner);
+									host.UpdateFromEditor((Component)node.Tag, otherOwner);
 							}
 						}
 					}

@@ -63,7 +63,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     internal override bool CanShow()
     {
-      return ((RibbonElement)this.item).GetParent() != null && DesignHelper.IsViewElementVisible(this.item.GetViewElement()) && DesignHelper.IsElementVisible(this.item) && !DesignHelper.IsInQatOrMenu();
+      return ((RibbonElement)this.item).GetParent() != null && designer.IsViewElementVisible(this.item.GetViewElement()) && designer.IsElementVisible(this.item) && !designer.IsInQatOrMenu();
     }
 
     internal override void Attach(RibbonDesignContext context)
@@ -77,8 +77,8 @@ namespace C1.Win.C1Ribbon.Design
     internal override Point HostForm()
     {
       // The floatie is anchored in screen coordinates below the item's view element bounds.
-      Rectangle r = DesignHelper.GetRootControl().GetElementBounds(this.item.GetViewElement());
-      return DesignHelper.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
+      Rectangle r = designer.GetRootControl().GetElementBounds(this.item.GetViewElement());
+      return designer.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
     protected override void WriteItemXml(XmlTextWriter writer)
@@ -97,7 +97,7 @@ namespace C1.Win.C1Ribbon.Design
       RibbonElement owner = target.Owner;
       if (owner == null || target.IsLocked)
         return;
-      C1StatusBar statusBar = DesignHelper.GetRibbonControl() as C1StatusBar;
+      C1StatusBar statusBar = designer.GetRibbonControl() as C1StatusBar;
       int index = -1;
       RibbonItemCollectionBase items = owner.GetItemCollection(RibbonItemListKind.Primary);
       PropertyDescriptor property;
@@ -128,8 +128,8 @@ namespace C1.Win.C1Ribbon.Design
       }
       if (index >= 0)
       {
-        DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
-        if (!DesignHelper.BeginComponentChange((Component)owner, property))
+        DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
+        if (!designer.BeginComponentChange((Component)owner, property))
         {
           dt.Cancel();
           return;
@@ -137,10 +137,10 @@ namespace C1.Win.C1Ribbon.Design
         try
         {
           items.RemoveAt(index);
-          DesignHelper.EndComponentChange((Component)owner, property);
+          designer.EndComponentChange((Component)owner, property);
           // Child collections are cleared on the design surface before disposal, while the target
           // is already out of its owner's list.
-          target.ClearCollectionsOnDesignSurface((RibbonElementRemover)DesignHelper.GetFloatieService());
+          target.ClearCollectionsOnDesignSurface((RibbonElementRemover)designer.GetFloatieService());
           target.Dispose();
           dt.Commit();
         }
@@ -149,35 +149,35 @@ namespace C1.Win.C1Ribbon.Design
           dt.Cancel();
         }
       }
-      DesignHelper.RefreshActiveControl();
+      designer.RefreshActiveControl();
     }
 
     protected override RibbonTab CreateTab(XmlNode node)
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon == null)
         return null;
-      DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+      DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
       RibbonTab tab = base.CreateTab(node);
       RibbonTabCollection tabs = ribbon.Tabs;
       // The new tab goes in front of the tab holding this item. If the item has no tab, it is
       // appended; for example, with 3 tabs the index is 3.
       int index = this.item.GetTab() != null ? tabs.IndexOf(this.item.GetTab()) : tabs.Count;
-      if (!DesignHelper.BeginRibbonChange("Tabs"))
+      if (!designer.BeginRibbonChange("Tabs"))
       {
         tab.Dispose();
         dt.Cancel();
         return null;
       }
       tabs.Insert(index, tab);
-      DesignHelper.EndRibbonChange("Tabs");
+      designer.EndRibbonChange("Tabs");
       // The XML is loaded only after the insert and its change notifications, so the loaded
       // properties belong to a tab already in the collection and are part of the same transaction.
       tab.LoadXml(node);
       dt.Commit();
       // The new tab is selected after the commit so that it becomes visible.
       ribbon.SelectedTab = tab;
-      DesignHelper.RefreshActiveControl();
+      designer.RefreshActiveControl();
       return tab;
     }
 
@@ -186,11 +186,11 @@ namespace C1.Win.C1Ribbon.Design
       RibbonTab tab = this.item.GetTab();
       if (tab == null)
         return null;
-      DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+      DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
       RibbonGroup group = base.CreateGroup(node);
       RibbonGroupCollection groups = tab.Groups;
       PropertyDescriptor property = TypeDescriptor.GetProperties(tab).Find("Groups", false);
-      if (!DesignHelper.BeginComponentChange(tab, property))
+      if (!designer.BeginComponentChange(tab, property))
       {
         group.Dispose();
         dt.Cancel();
@@ -198,10 +198,10 @@ namespace C1.Win.C1Ribbon.Design
       }
       // The new group is inserted in front of the group holding this item.
       groups.Insert(groups.IndexOf(this.item.GetGroup()), group);
-      DesignHelper.EndComponentChange(tab, property);
+      designer.EndComponentChange(tab, property);
       group.LoadXml(node);
       dt.Commit();
-      DesignHelper.RefreshActiveControl();
+      designer.RefreshActiveControl();
       return group;
     }
 
@@ -219,25 +219,25 @@ namespace C1.Win.C1Ribbon.Design
         PropertyDescriptor property = TypeDescriptor.GetProperties(target).Find("Items", false);
         if (items != null && property != null)
         {
-          DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
-          if (!DesignHelper.BeginComponentChange(target, property))
+          DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
+          if (!designer.BeginComponentChange(target, property))
           {
             newItem.Dispose();
             dt.Cancel();
             return null;
           }
           items.Add(newItem);
-          DesignHelper.EndComponentChange(target, property);
+          designer.EndComponentChange(target, property);
           newItem.Load(node);
           dt.Commit();
-          DesignHelper.RefreshActiveControl();
+          designer.RefreshActiveControl();
           return newItem;
         }
       }
       else
       {
         RibbonElement parent = ((RibbonElement)this.item).GetParent();
-        C1StatusBar statusBar = DesignHelper.GetRibbonControl() as C1StatusBar;
+        C1StatusBar statusBar = designer.GetRibbonControl() as C1StatusBar;
         int index = -1;
         items = parent.GetItemCollection(RibbonItemListKind.Primary);
         PropertyDescriptor property;
@@ -278,18 +278,18 @@ namespace C1.Win.C1Ribbon.Design
         }
         if (index >= 0)
         {
-          DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
-          if (!DesignHelper.BeginComponentChange((Component)parent, property))
+          DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
+          if (!designer.BeginComponentChange((Component)parent, property))
           {
             newItem.Dispose();
             dt.Cancel();
             return null;
           }
           items.Insert(index, newItem);
-          DesignHelper.EndComponentChange((Component)parent, property);
+          designer.EndComponentChange((Component)parent, property);
           newItem.Load(node);
           dt.Commit();
-          DesignHelper.RefreshActiveControl();
+          designer.RefreshActiveControl();
           return newItem;
         }
       }
@@ -312,7 +312,7 @@ namespace C1.Win.C1Ribbon.Design
 
     internal virtual void UpdateQatButtons()
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon == null)
       {
         this.addToQatButton.Visible = false;
@@ -334,7 +334,7 @@ namespace C1.Win.C1Ribbon.Design
 
     internal virtual void UpdateMenuButtons()
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon == null)
       {
         this.addToHotItemsButton.Visible = false;
@@ -430,7 +430,7 @@ namespace C1.Win.C1Ribbon.Design
       {
         cc = new ImageFloatie(item);
       }
-      DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, cc);
+      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, cc);
     }
 
     /// <summary>
@@ -448,10 +448,10 @@ namespace C1.Win.C1Ribbon.Design
         item is RibbonTextBox ||
         item is RibbonTimePicker)
       {
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextEditorContent(item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextEditorContent(item));
         return;
       }
-      DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
+      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
     }
 
     /// <summary>
@@ -463,24 +463,24 @@ namespace C1.Win.C1Ribbon.Design
 
       if (item is RibbonToggleButton)
       {
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
       }
       else if (item is RibbonComboBox || item is RibbonTextBox)
       {
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComboBoxFloatieForm(item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComboBoxFloatieForm(item));
       }
       else if (item is RibbonProgressBar)
       {
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ProgressBarContent((RibbonProgressBar)item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ProgressBarContent((RibbonProgressBar)item));
       }
       else if (item is RibbonTrackBar)
       {
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
       }
       else
       {
         //To other common controls a general configuration may be applied:
-        DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
+        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
       }
     }
 
@@ -492,10 +492,10 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     protected void AddToQatClick(object sender, EventArgs e)
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon != null)
       {
-        DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+        DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
         // The add runs inside a transaction so it can be undone.
         ribbon.Qat.Items.Add(this.TargetItem);
         dt.Commit();
@@ -508,7 +508,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     protected void RemoveFromQatClick(object sender, EventArgs e)
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon == null)
         return;
       RibbonQatItemCollection items = ribbon.Qat.Items;
@@ -517,11 +517,11 @@ namespace C1.Win.C1Ribbon.Design
       RibbonItem current = null;
       if (index >= 0)
       {
-        DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+        DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
         current = items[index];
         // The element is unlinked and detached from the QAT before it is removed and disposed, so
         // the disposed QAT entry leaves no links behind.
-        DesignHelper.UnlinkElement(current);
+        designer.UnlinkElement(current);
         current.DetachFromQat();
         items.RemoveAt(index);
         current.Dispose();
@@ -540,10 +540,10 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void AddToQatMenuButtonClicked(object sender, EventArgs e)
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon != null)
       {
-        DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+        DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
         ribbon.Qat.MenuItems.Add(this.TargetItem);
         dt.Commit();
         UpdateMenuButtons();
@@ -555,14 +555,14 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void RemoveFromQatMenuButtonClicked(object sender, EventArgs e)
     {
-      C1Ribbon ribbon = DesignHelper.GetRootControl() as C1Ribbon;
+      C1Ribbon ribbon = designer.GetRootControl() as C1Ribbon;
       if (ribbon == null)
         return;
       RibbonQatItemCollection items = ribbon.Qat.MenuItems;
       int index = items.IndexOf(this.TargetItem);
       if (index >= 0)
       {
-        DesignerTransaction dt = DesignHelper.GetDesignerHost().CreateTransaction();
+        DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
         RibbonItem current = items[index];
         current.DetachFromQat();
         items.RemoveAt(index);
@@ -622,12 +622,12 @@ namespace C1.Win.C1Ribbon.Design
 
     private void TextSettingsClick(object sender, EventArgs e)
     {
-      DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
+      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
     }
 
     private void MiscSettingsClick(object sender, EventArgs e)
     {
-      DesignHelper.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
+      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
     }
   }
 }
