@@ -30,7 +30,7 @@ namespace C1.Win.C1Ribbon
 			_qat._parent = this;
 			_applicationMenu._parent = this;
 			_configToolBar._parent = this;
-			_applicationMenu.Text = "File";
+			_applicationMenu.Text = Strings.ApplicationMenu;
 			Dock = DockStyle.Top;
 			Height = RibbonMetrics.QatHeight + RibbonMetrics.TabStripHeight + RibbonMetrics.GroupsPanelHeight;
 		}

@@ -262,5 +262,33 @@ namespace C1.Win.C1Ribbon
 		{
 			get { return OwnerElement; }
 		}
+
+		/// <summary>
+		/// Gets the title of the collection editor: the list's owner and name.
+		/// </summary>
+		public string GetCollectionName()
+		{
+			C1StatusBar bar = OwnerElement as C1StatusBar;
+			string list = bar == null ? "Items" : ReferenceEquals(bar.LeftPaneItems, this) ? "LeftPaneItems" : "RightPaneItems";
+			return string.Format("{0}.{1}", OwnerElement, list);
+		}
+
+		/// <summary>
+		/// Gets the kinds of items the list's owner can hold.
+		/// </summary>
+		public Type[] GetItemTypes()
+		{
+			System.Collections.Generic.List<Type> types = new System.Collections.Generic.List<Type>();
+			foreach (Type t in typeof(RibbonItem).Assembly.GetTypes())
+			{
+				if (!t.IsSubclassOf(typeof(RibbonItem)) || t.IsAbstract && t != typeof(RibbonControlHost) || t.GetConstructor(Type.EmptyTypes) == null && t != typeof(RibbonControlHost) || t == typeof(RibbonQat) || t == typeof(RibbonApplicationMenu) || t == typeof(RibbonConfigToolBar) || t == typeof(RibbonQatGroupButton))
+					continue;
+				RibbonItem owner = OwnerElement as RibbonItem;
+				if (owner != null && !owner.GetItemKind().CanHost(new RibbonItemKind(t)))
+					continue;
+				types.Add(t);
+			}
+			return types.ToArray();
+		}
 	}
 }

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Drawing;
 using C1.Framework;
@@ -83,7 +84,7 @@ namespace C1.Win.C1Ribbon
 
 		public RibbonItemKind GetItemKind()
 		{
-			return new RibbonItemKind(this);
+			return new RibbonItemKind(GetType());
 		}
 
 		public RibbonGroup GetGroup()
@@ -124,6 +125,25 @@ namespace C1.Win.C1Ribbon
 			copy.LargeImage = LargeImage;
 			copy._qatSource = this;
 			return copy;
+		}
+
+		/// <summary>
+		/// Gets whether the item is a Quick Access Toolbar entry that stands for another item.
+		/// </summary>
+		[Browsable(false)]
+		public bool IsDesignTimeClone
+		{
+			get { return _qatSource != null; }
+		}
+
+		/// <summary>
+		/// Gets the elements that show the item: its own, and that of the item it stands for.
+		/// </summary>
+		public RibbonItemContext[] GetLinkedContexts()
+		{
+			if (_qatSource == null)
+				return new RibbonItemContext[] { GetViewElement() };
+			return new RibbonItemContext[] { _qatSource.GetViewElement(), GetViewElement() };
 		}
 
 		/// <summary>
@@ -181,11 +201,16 @@ namespace C1.Win.C1Ribbon
 	/// </summary>
 	public sealed class RibbonItemKind
 	{
-		private readonly RibbonItem _item;
+		private readonly Type _type;
 
-		internal RibbonItemKind(RibbonItem item)
+		internal RibbonItemKind(Type type)
 		{
-			_item = item;
+			_type = type;
+		}
+
+		private bool Is<T>()
+		{
+			return typeof(T).IsAssignableFrom(_type);
 		}
 
 		/// <summary>
@@ -193,7 +218,7 @@ namespace C1.Win.C1Ribbon
 		/// </summary>
 		public bool IsMovable()
 		{
-			return !(_item is RibbonQat || _item is RibbonConfigToolBar || _item is RibbonApplicationMenu || _item is RibbonQatGroupButton);
+			return !(Is<RibbonQat>() || Is<RibbonConfigToolBar>() || Is<RibbonApplicationMenu>() || Is<RibbonQatGroupButton>());
 		}
 
 		/// <summary>
@@ -202,15 +227,14 @@ namespace C1.Win.C1Ribbon
 		/// </summary>
 		public bool CanHost(RibbonItemKind kind)
 		{
-			RibbonItem child = kind._item;
-			if (child is RibbonItemContainer || !kind.IsMovable())
+			if (kind.Is<RibbonItemContainer>() || !kind.IsMovable())
 				return false;
-			if (_item is RibbonToggleGroup)
-				return child is RibbonToggleButton;
-			if (_item is RibbonToolBar)
-				return !(child is RibbonGallery || child is RibbonProgressBar || child is RibbonTrackBar || child is RibbonControlHost);
-			if (_item is RibbonDropDownBase && !(_item is RibbonComboBox))
-				return child is RibbonButton || child is RibbonSeparator || child is RibbonCheckBox || child is RibbonLabel;
+			if (Is<RibbonToggleGroup>())
+				return kind.Is<RibbonToggleButton>();
+			if (Is<RibbonToolBar>())
+				return !(kind.Is<RibbonGallery>() || kind.Is<RibbonProgressBar>() || kind.Is<RibbonTrackBar>() || kind.Is<RibbonControlHost>());
+			if (Is<RibbonDropDownBase>() && !Is<RibbonComboBox>())
+				return kind.Is<RibbonButton>() || kind.Is<RibbonSeparator>() || kind.Is<RibbonCheckBox>() || kind.Is<RibbonLabel>();
 			return false;
 		}
 	}

@@ -54,7 +54,7 @@ namespace C1.Win.C1Ribbon
 
 		protected override string DefaultText
 		{
-			get { return "Tab"; }
+			get { return Strings.NewTab; }
 		}
 	}
 
@@ -126,7 +126,7 @@ namespace C1.Win.C1Ribbon
 
 		protected override string DefaultText
 		{
-			get { return "Group"; }
+			get { return Strings.NewGroup; }
 		}
 	}
 }

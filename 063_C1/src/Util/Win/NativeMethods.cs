@@ -135,6 +135,8 @@ namespace C1.Util.Win {
 		public static extern int SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
 		[DllImport("USER32.DLL", CharSet=CharSet.Auto)]
 		public static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+		[DllImport("user32.dll", CharSet=CharSet.Auto)]
+		public static extern IntPtr SendMessage(IntPtr hWnd, int msg, IntPtr wParam, string lParam);
 		[DllImport("USER32.DLL", CharSet=CharSet.Auto)]
 		public static extern IntPtr SendMessage(IntPtr hWnd, uint msg, IntPtr wParam, ref MessagePayload lParam);
 		[DllImport("USER32.DLL", CharSet=CharSet.Auto)]

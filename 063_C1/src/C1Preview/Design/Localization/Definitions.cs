@@ -6,6 +6,7 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
+using C1.C1Preview.Localization;
 
 namespace C1.C1Preview.Design.Localization
 {
@@ -62,10 +63,10 @@ namespace C1.C1Preview.Design.Localization
 		{
 			if (obj != null)
 			{
-				// When an instance is given, the decision is made entirely by t and the type rules
+				// When an instance is given, the decision is made entirely by the metadata and the type rules
 				// below are not consulted.
-				if (t.c(obj)) return null;
-				return t.a(obj);
+				if (MetaDataAttribute.IsLocalizationNotDiscovered(obj)) return null;
+				return MetaDataAttribute.GetProperties(obj);
 			}
 
 			List<string> properties = new List<string>();
@@ -947,7 +948,7 @@ namespace C1.C1Preview.Design.Localization
 		public bool IsMatchingResourceName(string fileName, out CultureInfo ci)
 		{
 			string name;
-			if (!t.a(fileName, out name, out ci)) return false;
+			if (!MetaDataAttribute.TryParseResourceFileName(fileName, out name, out ci)) return false;
 			// Assembly names are compared ignoring case, because project item names may differ in
 			// case from the assembly name.
 			return name.ToLower() == this.GetAssemblyName().ToLower();
@@ -985,7 +986,7 @@ namespace C1.C1Preview.Design.Localization
 
 		public Image GetImage()
 		{
-			return t.c().Images[7];
+			return MetaDataAttribute.GetImageList().Images[7];
 		}
 	}
 
@@ -1009,9 +1010,9 @@ namespace C1.C1Preview.Design.Localization
 		{
 			ar = null;
 			string name;
-			// A file name that t cannot split into a name and culture is treated as not a
+			// A file name that cannot be split into a name and culture is treated as not a
 			// satellite file, and ar stays null.
-			if (!t.a(satelliteAssemblyFilename, out name, out art)) return false;
+			if (!MetaDataAttribute.TryParseResourceFileName(satelliteAssemblyFilename, out name, out art)) return false;
 			name = name.ToLower();
 			foreach (ReferenceResourceInfo ai in this)
 				if (ai.GetAssemblyName().ToLower() == name)
@@ -1152,7 +1153,7 @@ namespace C1.C1Preview.Design.Localization
 			// GetProjectKindId returns only 3 to 6, so this check never passes; the id is also the
 			// image index.
 			if (idx == -1) return null;
-			return t.c().Images[GetProjectKindId()];
+			return MetaDataAttribute.GetImageList().Images[GetProjectKindId()];
 		}
 
 		public ReferenceResourceList GetResources()

@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 namespace C1.C1Preview.Design.Localization
 {
 	/// <summary>
-	/// Bit flags, so an entry may carry Primary and Secondary together (value 3); None is zero and
+	/// Bit flags, so an entry may carry Primary and Changed together (value 3); None is zero and
 	/// means neither.
 	/// </summary>
 	[Flags]
@@ -12,6 +12,6 @@ internal enum LocalizationFlags
 	{
 		None = 0,
 		Primary = 1,
-		Secondary = 2
+		Changed = 2
 	}
 }

@@ -309,7 +309,7 @@ namespace C1.Util.Design.Floaties
                 }
 				if (_owner.Control.IsHandleCreated)
 				{
-					return Win.NativeMethods.GetAncestor(_owner.Control.Handle, (uint)Win.NativeMethods.GetWindowBits.GARoot);
+					return Win.NativeMethods.GetAncestor(_owner.Control.Handle, 2u /* GA_ROOT */);
 				}
 				return IntPtr.Zero;
             }
@@ -543,9 +543,9 @@ namespace C1.Util.Design.Floaties
 		    // above the designer.
 		    if (value && Owner == null)
 			{
-				C1.Util.Win.NativeMethods.SetWindowPos(Handle, C1.Util.Win.NativeMethods.HWND_TOPMOST,
+				C1.Util.Win.NativeMethods.SetWindowPos(Handle, C1.Util.Win.NativeMethods.WindowInsertAfter.TopMost,
 					0, 0, 0, 0,
-					C1.Util.Win.NativeMethods.SWP_NOSIZE | C1.Util.Win.NativeMethods.SWP_NOMOVE | C1.Util.Win.NativeMethods.SWP_NOACTIVATE);
+					0x13u /* SWP_NOSIZE | SWP_NOMOVE | SWP_NOACTIVATE */);
 			}
 		}
 		protected override void WndProc(ref Message m)
@@ -577,7 +577,7 @@ namespace C1.Util.Design.Floaties
 						IntPtr h = GetRootWindow();
 						if (h != IntPtr.Zero)
 						{
-							Win.NativeMethods.SendMessage(h, Win.NativeMethods.WM_NCACTIVATE, (IntPtr)1, IntPtr.Zero);
+							Win.NativeMethods.SendMessage(h, (uint)Win.NativeMethods.WindowMessages.NcActivate, (IntPtr)1, IntPtr.Zero);
 						}
 					}
 					base.WndProc(ref m);
@@ -743,21 +743,21 @@ namespace C1.Util.Design.Floaties
 			IntPtr hOldBitmap = C1.Util.Win.NativeMethods.SelectObject(hMemoryDC, hBitmap);
 
 			C1.Util.Win.NativeMethods.PointOffset size;
-			size.cx = bmp.Width;
-			size.cy = bmp.Height;
+			size.x = bmp.Width;
+			size.y = bmp.Height;
 			C1.Util.Win.NativeMethods.PointL topPos;
 			topPos.x = _rect.Left;
 			topPos.y = _rect.Top;
 			C1.Util.Win.NativeMethods.PointL zeroPoint;
 			zeroPoint.x = 0;
 			zeroPoint.y = 0;
-			C1.Util.Win.NativeMethods.BLENDFUNCTION blend = new C1.Util.Win.NativeMethods.BLENDFUNCTION();
+			C1.Util.Win.NativeMethods.BlendFunction blend = new C1.Util.Win.NativeMethods.BlendFunction();
 			blend.BlendOp = 0;  //_AC_SRC_OVER
 			blend.BlendFlags = 0;
 			blend.SourceConstantAlpha = 255;
 			blend.AlphaFormat = 1; //AC_SRC_ALPHA 
 			C1.Util.Win.NativeMethods.UpdateLayeredWindow(Handle, hScreenDC, ref topPos, ref size, hMemoryDC, ref zeroPoint,
-				0, ref blend, C1.Util.Win.NativeMethods.ULW_ALPHA);
+				0, ref blend, 2 /* ULW_ALPHA */);
 			// The old bitmap is selected back into the DC before the GDI bitmap and DC are
 			// deleted.
 			C1.Util.Win.NativeMethods.SelectObject(hMemoryDC, hOldBitmap);
@@ -788,9 +788,9 @@ namespace C1.Util.Design.Floaties
     {
         protected override void WndProc(ref Message m)
         {
-            if (m.Msg == C1.Util.Win.NativeMethods.WM_MOUSEACTIVATE)
+            if (m.Msg == C1.Util.Win.NativeMethods.WindowMessages.MouseActivate)
             {
-                m.Result = (IntPtr)C1.Util.Win.NativeMethods.MA_NOACTIVATE;
+                m.Result = (IntPtr)3 /* MA_NOACTIVATE */;
             }
             else
             {

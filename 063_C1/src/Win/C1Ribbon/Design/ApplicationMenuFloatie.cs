@@ -45,7 +45,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			return designer.IsViewElementVisible(menu.GetViewElement()) && designer.IsSelected(menu) && !designer.IsCursorOverAnyAdorner();
+			return designer.IsCursorOverElement(menu.GetViewElement()) && designer.ContainsGroup(menu) && !designer.IsCursorOverAnyAdorner();
 		}
 
 		/// <summary>

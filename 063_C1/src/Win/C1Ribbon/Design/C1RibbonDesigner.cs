@@ -66,12 +66,12 @@ namespace C1.Win.C1Ribbon.Design
 
 		bool IDesignerContext.ChangePropertyValue(Component component, PropertyDescriptor pd)
 		{
-			return _sh.ChangePropertyValue(component, pd);
+			return _sh.NotifyComponentChanging(component, pd);
 		}
 
 		void IDesignerContext.CommitPropertyValue(Component component, PropertyDescriptor pd)
 		{
-			_sh.CommitPropertyValue(component, pd);
+			_sh.NotifyComponentChanged(component, pd);
 		}
 
 		void IDesignerContext.CommitChanges()
@@ -81,17 +81,17 @@ namespace C1.Win.C1Ribbon.Design
 
 		void IDesignerContext.CreateItemRectangleForm(object item)
 		{
-			_sh.CreateItemRectangleEditor((RibbonElement)item);
+			_sh.RestoreItem((RibbonElement)item);
 		}
 
 		void IDesignerContext.CreateFloatieForm(RibbonGroup group)
 		{
-			_sh.CreateFloatieForm(group);
+			_sh.ClearGroup(group);
 		}
 
 		void IDesignerContext.CreateFloatieForm(RibbonTab tab)
 		{
-			_sh.CreateFloatieForm(tab);
+			_sh.ClearTab(tab);
 		}
 
 		void IDesignerContext.ClearFloatieOwners()
@@ -102,7 +102,7 @@ namespace C1.Win.C1Ribbon.Design
 		void IDesignerContext.CreateFloatieOwner(RibbonQat qat)
 		{
 			if(_sh != null){
-				RemoveFloatieOwner(((RibbonItem)qat).ConfigData);
+				RemoveFloatieOwner(((RibbonItem)qat).GetViewElement());
 				RibbonActionsFloatie fo = new QatActionList(qat);
 				AddFloatieOwner(fo);
 				fo.Attach(_sh);
@@ -112,7 +112,7 @@ namespace C1.Win.C1Ribbon.Design
 		void IDesignerContext.CreateFloatieOwner(RibbonConfigToolBar configToolBar)
 		{
 			if(_sh != null){
-				RemoveFloatieOwner(((RibbonItem)configToolBar).ConfigData);
+				RemoveFloatieOwner(((RibbonItem)configToolBar).GetViewElement());
 				RibbonActionsFloatie fo = new RibbonConfigToolBarBehavior(configToolBar);
 				AddFloatieOwner(fo);
 				fo.Attach(_sh);
@@ -122,7 +122,7 @@ namespace C1.Win.C1Ribbon.Design
 		void IDesignerContext.CreateFloatieOwner(RibbonApplicationMenu appMenu)
 		{
 			if(_sh != null){
-				RemoveFloatieOwner(((RibbonItem)appMenu).ConfigData);
+				RemoveFloatieOwner(((RibbonItem)appMenu).GetViewElement());
 				RibbonActionsFloatie fo = new ApplicationMenuFloatie(appMenu);
 				AddFloatieOwner(fo);
 				fo.Attach(_sh);
@@ -234,7 +234,7 @@ namespace C1.Win.C1Ribbon.Design
 			_floatieForm = form;
 			_floatieForm.FormClosed += FloatieFormClosed;
 			_floatieForm.Location = loc;
-			_floatieForm.Initialize(_sh);
+			_floatieForm.Attach(_sh);
 			(this as IRibbonDesignHost).Hide();
 			_floatieForm.Show();
 		}
@@ -335,7 +335,7 @@ namespace C1.Win.C1Ribbon.Design
 			// Any owner already attached to this tab's config element is removed first, so
 			// reselecting a tab never leaves two owners drawing for the same element.
 			if(_sh != null){
-				RemoveFloatieOwner(tab.ConfigData);
+				RemoveFloatieOwner(tab.GetViewElement());
 				RibbonActionsFloatie fo =
 					new RibbonTabActionList(tab);
 				AddFloatieOwner(fo);
@@ -349,7 +349,7 @@ namespace C1.Win.C1Ribbon.Design
 				// A group gets two owners, a popup adder and a cursor adder, both keyed to the
 				// same config element, so the single RemoveFloatieOwner call above clears both on
 				// the next rebuild.
-				RemoveFloatieOwner(group.ConfigData);
+				RemoveFloatieOwner(group.GetViewElement());
 				RibbonActionsFloatie fo = new GroupPopupAdder(group);
 				AddFloatieOwner(fo);
 				fo.Attach(_sh);
@@ -365,7 +365,7 @@ namespace C1.Win.C1Ribbon.Design
 				// The type tests run in order and the first match wins, so a more derived item
 				// type must be tested before any base type it shares; anything unmatched falls
 				// back to the generic item behavior.
-				RemoveFloatieOwner(item.ConfigData);
+				RemoveFloatieOwner(item.GetViewElement());
 				RibbonActionsFloatie fo;
 				if(item is RibbonQat){
 					fo = new QatActionList((RibbonQat)item);
@@ -434,7 +434,7 @@ namespace C1.Win.C1Ribbon.Design
 			if ( InheritanceAttribute == InheritanceAttribute.InheritedReadOnly )
 				return;
 
-			_sh = RibbonDesignContext.CreateGlobalDesigningService(_ribbon, this);
+			_sh = RibbonDesignContext.Create(_ribbon, this);
 
 			if (_sh != null)
 			{
@@ -695,7 +695,7 @@ namespace C1.Win.C1Ribbon.Design
 						// An owner is created only when none is attached yet for this element's
 						// config data, so repeated selection changes reuse existing owners instead
 						// of rebuilding them.
-						RibbonActionsFloatie floatieOwner = GetFloatieOwner(cd.ConfigData);
+						RibbonActionsFloatie floatieOwner = GetFloatieOwner(cd.GetViewElement());
 						if(floatieOwner == null)
 						{
 							if(cd is RibbonTab)
@@ -782,7 +782,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (_sh != null)
 			{
-				_sh.HelpVisibleChanged(((MainFloatie)sender).HelpVisible);
+				_sh.SetSuppressed(((MainFloatie)sender).HelpVisible);
 				if (_sh.IsSuppressed())
 				{
 					_sh.SetGroupNameChanged(_ribbon.ToString());
@@ -826,9 +826,9 @@ namespace C1.Win.C1Ribbon.Design
 			PropertyDescriptor prop = props.Find("Groups", false);
 			// The Groups change is framed by ChangePropertyValue and CommitPropertyValue so the
 			// change service records adding the group.
-			_sh.ChangePropertyValue(tab, prop);
+			_sh.NotifyComponentChanging(tab, prop);
 			tab.Groups.Add(group);
-			_sh.CommitPropertyValue(tab, prop);
+			_sh.NotifyComponentChanged(tab, prop);
 
 			t.Commit();
 			// The tab is selected only after the commit, so the selection change is not recorded
@@ -843,7 +843,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		private void OnColorButtonClick(object sender, EventArgs e)
 		{
-			(this as IRibbonDesignHost).AttachFloatie(_mainFloatie, sender as ToolStripItem, new ColorSchemeForm(_ribbon));
+			(this as IRibbonDesignHost).AttachFloatie(_mainFloatie, sender as ToolStripItem, new ColorsFloatieForm(_ribbon));
 		}
 
 		private void OnLocalizeButtonClick(object sender, EventArgs e)
@@ -979,7 +979,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		protected override bool GetHitTest(Point point)
 		{
-			ViewElement element = _ribbon.HitElements(_ribbon.PointToClient(point));
+			ViewElement element = _ribbon.HitTest(_ribbon.PointToClient(point));
 			// Clicks on selection targets are passed to the ribbon at design time; all other
 			// points use the default hit test.
 			if (element is RibbonSelectionTarget)
@@ -1013,9 +1013,9 @@ namespace C1.Win.C1Ribbon.Design
 				if(_ribbon.LargeImageList != null)
 					associatedComponents.Add(_ribbon.LargeImageList);
 
-				associatedComponents.Add(_ribbon.QatHolder);
-				associatedComponents.Add(_ribbon.ApplicationMenuHolder);
-				associatedComponents.Add(_ribbon.ConfigToolBarHolder);
+				associatedComponents.Add(_ribbon.Qat);
+				associatedComponents.Add(_ribbon.ApplicationMenu);
+				associatedComponents.Add(_ribbon.ConfigToolBar);
 
 				foreach (RibbonTab tab in _ribbon.Tabs) {
 					// Only sited tabs and QAT items are listed, so the designer only works with
@@ -1024,7 +1024,7 @@ namespace C1.Win.C1Ribbon.Design
 						associatedComponents.Add(tab);
 					}
 				}
-				foreach (RibbonItem item in _ribbon.QatItemsHolder) {
+				foreach (RibbonItem item in _ribbon.Qat.Items) {
 					if (item.Site != null) {
 						associatedComponents.Add(item);
 					}

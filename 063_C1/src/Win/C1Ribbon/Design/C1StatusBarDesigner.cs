@@ -13,9 +13,6 @@ namespace C1.Win.C1Ribbon.Design {
     using C1.Framework;
     using C1.Util.Design.Floaties;
     using C1.Util.Win;
-    using C1.Win.C1Command.Design;
-    using C1.Win.C1Command;
-    using C1.Win.C1Ribbon.Design.PropertyPages;
     using C1.Util.Localization;
     using C1.Util.Licensing;
 
@@ -66,11 +63,11 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         bool IDesignerContext.ChangePropertyValue(Component component, PropertyDescriptor pd) {
-            return _sh.TryPerformPropertyChange(component, pd);
+            return _sh.NotifyComponentChanging(component, pd);
         }
 
         void IDesignerContext.CommitPropertyValue(Component component, PropertyDescriptor pd) {
-            _sh.PerformPropertyChange(component, pd);
+            _sh.NotifyComponentChanged(component, pd);
         }
 
         void IDesignerContext.CommitChanges() {
@@ -185,7 +182,7 @@ namespace C1.Win.C1Ribbon.Design {
             _floatieForm = form;
             _floatieForm.FormClosed += new FormClosedEventHandler(FloatieFormClosed);
             _floatieForm.Location = loc;
-            _floatieForm.InitFormDesigner(_sh);
+            _floatieForm.Attach(_sh);
             ((IRibbonDesignHost)this).Hide();
             _floatieForm.Show();
         }
@@ -253,7 +250,7 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         internal void CreatePopupFloaties(RibbonDesignContext sh) {
-            _statusBar.RefreshPanes();
+            _statusBar.UpdateLayout();
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
                     _floatieOwners[i].Attach(sh);
@@ -291,7 +288,7 @@ namespace C1.Win.C1Ribbon.Design {
         /// </summary>
         internal void AddItemFloatieOwner(RibbonItem item) {
             if (_sh != null) {
-                RemoveFloatieOwner(item.InternalComponent);
+                RemoveFloatieOwner(item.GetViewElement());
 
                 RibbonActionsFloatie fo;
 
@@ -319,7 +316,7 @@ namespace C1.Win.C1Ribbon.Design {
             if (_sh != null) {
                 // Same one-owner-per-element rule as for items, keyed on the left or right pane
                 // element.
-                RemoveFloatieOwner(isRightPane ? _statusBar.StatusBarElement.RightPane : _statusBar.StatusBarElement.LeftPane);
+                RemoveFloatieOwner(isRightPane ? _statusBar.GetPanes().GetRightPane() : _statusBar.GetPanes().GetLeftPane());
                 RibbonActionsFloatie fo = new StatusBarPaneActionList(_statusBar, isRightPane);
                 AddFloatieOwner(fo);
                 fo.Attach(_sh);
@@ -359,7 +356,7 @@ namespace C1.Win.C1Ribbon.Design {
             base.InitializeNewComponent(defaultValues);
             AddStatusBarPaneFloatieOwner(false);
             AddStatusBarPaneFloatieOwner(true);
-            _statusBar.RefreshPanes();
+            _statusBar.UpdateLayout();
         }
 
         /// <summary>
@@ -373,7 +370,7 @@ namespace C1.Win.C1Ribbon.Design {
             // Inherited read-only status bars get no smart designer, so _sh stays null and every
             // _sh-guarded path falls back to default behavior.
             if (InheritanceAttribute != InheritanceAttribute.InheritedReadOnly) {
-                _sh = RibbonDesignContext.EnsureSmartDesignerHost(_statusBar, this);
+                _sh = RibbonDesignContext.Create(_statusBar, this);
                 if (_sh != null) {
                     _adorner = new Adorner();
                     _sh.GetBehaviorService().Adorners.Add(_adorner);
@@ -536,10 +533,10 @@ namespace C1.Win.C1Ribbon.Design {
                 _sh.GetGroups().Clear();
                 foreach (IComponent c in _sh.GetSelectionService().GetSelectedComponents()) {
                     RibbonElement xc = c as RibbonElement;
-                    if (xc != null && ReferenceEquals(xc.XView, _statusBar) && !ReferenceEquals(xc, _statusBar)) {
+                    if (xc != null && ReferenceEquals(xc.Owner, _statusBar) && !ReferenceEquals(xc, _statusBar)) {
                         _sh.GetGroupsBackup().Add(xc);
                         _sh.GetGroups().Add(xc);
-                        RibbonActionsFloatie fo = GetFloatieOwner(xc.InternalComponent);
+                        RibbonActionsFloatie fo = GetFloatieOwner(xc.GetViewElement());
                         // Items selected for the first time get a floatie owner on demand.
                         if (fo == null && xc is RibbonItem) {
                             AddItemFloatieOwner((RibbonItem)xc);
@@ -547,11 +544,11 @@ namespace C1.Win.C1Ribbon.Design {
                     }
                     // Selecting the bar itself recreates any pane owner that has gone missing.
                     if (ReferenceEquals(c, _statusBar)) {
-                        RibbonActionsFloatie fo = GetFloatieOwner(_statusBar.StatusBarElement.LeftPane);
+                        RibbonActionsFloatie fo = GetFloatieOwner(_statusBar.GetPanes().GetLeftPane());
                         if (fo == null) {
                             AddStatusBarPaneFloatieOwner(false);
                         }
-                        fo = GetFloatieOwner(_statusBar.StatusBarElement.RightPane);
+                        fo = GetFloatieOwner(_statusBar.GetPanes().GetRightPane());
                         if (fo == null) {
                             AddStatusBarPaneFloatieOwner(true);
                         }
@@ -593,7 +590,7 @@ namespace C1.Win.C1Ribbon.Design {
             base.PreFilterProperties(props);
             if (_sh != null) {
                 props["EnableSmartDesigner"] = TypeDescriptor.CreateProperty(this.GetType(), "EnableSmartDesigner", typeof(bool),
-                    CategoryAttribute.Design, DesignOnlyAttribute.Yes, new DefaultValueAttribute(true), new LocDescriptionAttribute("C1StatusBar.EnableSmartDesigner", "Specifies whether the smart designer behavior is enabled."),
+                    CategoryAttribute.Design, DesignOnlyAttribute.Yes, new DefaultValueAttribute(true), new DesignResAttribute("C1StatusBar.EnableSmartDesigner", "Specifies whether the smart designer behavior is enabled."),
                     new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden));
             }
         }
@@ -714,7 +711,7 @@ namespace C1.Win.C1Ribbon.Design {
             }
 
             public void ShowAboutBox() {
-                C1AboutBox.ShowAboutBox(Component);
+                About.ShowAboutForm(Component);
             }
         }
 

@@ -9,6 +9,7 @@ namespace C1.Win.C1Ribbon.Design {
 	using System.ComponentModel.Design;
 	using C1.Win.C1Ribbon;
 	using C1.Util.Localization;
+	using C1.Util.Win;
 
 	/// <summary>
 	/// Floatie for an item's LargeImage and SmallImage. It serves as its own ITypeDescriptorContext
@@ -31,7 +32,7 @@ namespace C1.Win.C1Ribbon.Design {
 		public ChangeImageCommand()
 			: base() {
 			InitializeComponent();
-			this.lbTitle.Text = LocalizedStrings.GetString("Change Image");
+			this.captionLabel.Text = LocalizedStrings.GetString("Change Image");
 			this.label3.Text = LocalizedStrings.GetString("Select Image:");
 			this.label1.Text = LocalizedStrings.GetString("Preview");
 			this.groupBox1.Text = LocalizedStrings.GetString("Large Image (32x32)");
@@ -130,7 +131,7 @@ namespace C1.Win.C1Ribbon.Design {
 			// 100 and right 1100 with a dialog width of 400 gives x = (1200 - 400) / 2 = 400. If
 			// GetWindowRect fails, the dialog keeps its own start position.
 			IntPtr parentHandle = System.Diagnostics.Process.GetCurrentProcess().MainWindowHandle;
-			NativeMethods.WindowRect r = new NativeMethods.WindowRect();
+			NativeMethods.RectL r = new NativeMethods.RectL();
 			if (NativeMethods.GetWindowRect(parentHandle, ref r))
 			{
 				dialog.StartPosition = FormStartPosition.Manual;
@@ -218,12 +219,12 @@ namespace C1.Win.C1Ribbon.Design {
 			PresetImageItem item = (PresetImageItem)largePresetImageCombo.SelectedItem;
 
 			// A preset whose ImageIndex() is 0 clears the image.
-			Image newImage = item.ImageIndex() == 0 ? null : item.GetImage();
+			Image newImage = item.ImageIndex == 0 ? null : item.GetImage();
 
 			PropertyDescriptor largeImagePropertyDescriptor = host.GetProperty(_item, "LargeImage");
 
 			// The preview changes only when the property write reports success.
-			if (!SetPropAndOther(_item, largeImagePropertyDescriptor, newImage))
+			if (!TrySetValue(_item, largeImagePropertyDescriptor, newImage))
 				return;
 
 			pictureBox1.Image = newImage;
@@ -236,11 +237,11 @@ namespace C1.Win.C1Ribbon.Design {
 
 			PresetImageItem item = (PresetImageItem)smallPresetImageCombo.SelectedItem;
 
-			Image newImage = item.ImageIndex() == 0 ? null : item.GetImage();
+			Image newImage = item.ImageIndex == 0 ? null : item.GetImage();
 
 			PropertyDescriptor smallImagePropertyDescriptor = host.GetProperty(_item, "SmallImage");
 
-			if (!SetPropAndOther(_item, smallImagePropertyDescriptor, newImage))
+			if (!TrySetValue(_item, smallImagePropertyDescriptor, newImage))
 				return;
 
 			pictureBox2.Image = newImage;
@@ -255,7 +256,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 			if (editor != null)
 			{
-				host.SetEditingImage(null);
+				host.SetHoverElement(null);
 
 				Image old = this._item.LargeImage;
 
@@ -265,7 +266,7 @@ namespace C1.Win.C1Ribbon.Design {
 				// nothing.
 				if (old != newImage)
 				{
-					SetPropAndOther(this._item, _descriptor, newImage);
+					TrySetValue(this._item, _descriptor, newImage);
 				}
 			}
 		}
@@ -277,7 +278,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 			if (editor != null)
 			{
-				host.SetEditingImage(null);
+				host.SetHoverElement(null);
 
 				Image old = this._item.SmallImage;
 
@@ -285,7 +286,7 @@ namespace C1.Win.C1Ribbon.Design {
 
 				if (old != newImage)
 				{
-					SetPropAndOther(this._item, _descriptor, newImage);
+					TrySetValue(this._item, _descriptor, newImage);
 				}
 			}
 		}
@@ -304,8 +305,8 @@ namespace C1.Win.C1Ribbon.Design {
 			this.groupBox2 = new System.Windows.Forms.GroupBox();
 			this.btnSmall = new System.Windows.Forms.Button();
 			this.pictureBox2 = new System.Windows.Forms.PictureBox();
-			this.group.SuspendLayout();
-			this.editPanel.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
 			this.groupBox2.SuspendLayout();
@@ -314,25 +315,25 @@ namespace C1.Win.C1Ribbon.Design {
 			// 
 			// group
 			// 
-			this.group.Size = new System.Drawing.Size(400, 19);
+			this.captionPanel.Size = new System.Drawing.Size(400, 19);
 			// 
 			// editPanel
 			// 
-			this.editPanel.Controls.Add(this.groupBox2);
-			this.editPanel.Controls.Add(this.groupBox1);
-			this.editPanel.Size = new System.Drawing.Size(400, 183);
-			this.editPanel.Controls.SetChildIndex(this.groupBox1, 0);
-			this.editPanel.Controls.SetChildIndex(this.groupBox2, 0);
-			this.editPanel.Controls.SetChildIndex(this.lineSplit, 0);
+			this.contentPanel.Controls.Add(this.groupBox2);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(400, 183);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox2, 0);
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
 			// 
 			// lineSplit
 			// 
-			this.lineSplit.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// lbTitle
 			// 
-			this.lbTitle.Size = new System.Drawing.Size(382, 15);
-			this.lbTitle.TabIndex = 0;
+			this.captionLabel.Size = new System.Drawing.Size(382, 15);
+			this.captionLabel.TabIndex = 0;
 			// 
 			// smallPresetImageCombo
 			// 
@@ -449,9 +450,9 @@ namespace C1.Win.C1Ribbon.Design {
 			this.ClientSize = new System.Drawing.Size(400, 202);
 			this.Name = "ButtonImageFloatieForm";
 			this.Text = "HostPaddingFloatieForm";
-			this.group.ResumeLayout(false);
-			this.editPanel.ResumeLayout(false);
-			this.editPanel.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).EndInit();

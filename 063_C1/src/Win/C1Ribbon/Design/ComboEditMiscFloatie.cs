@@ -29,7 +29,7 @@ namespace C1.Win.C1Ribbon.Design {
 			: base()
 		{
 			InitializeComponent();
-			this.lbTitle.Text = LocalizedStrings.GetString("Miscellaneous");
+			this.captionLabel.Text = LocalizedStrings.GetString("Miscellaneous");
 			this.groupBox1.Text = LocalizedStrings.GetString("Properties");
 			this.labelTextAreaWidth.Text = LocalizedStrings.GetString("Text Area Width");
 			this.labelAlignment.Text = LocalizedStrings.GetString("Horizontal Alignment");
@@ -173,8 +173,8 @@ namespace C1.Win.C1Ribbon.Design {
 			this.numMaxLength = new System.Windows.Forms.NumericUpDown();
 			this.chkEditable = new System.Windows.Forms.CheckBox();
 			this.chkEnabled = new System.Windows.Forms.CheckBox();
-			this.group.SuspendLayout();
-			this.editPanel.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.numTextAreaWidth)).BeginInit();
 			((System.ComponentModel.ISupportInitialize)(this.numMaxLength)).BeginInit();
@@ -182,24 +182,24 @@ namespace C1.Win.C1Ribbon.Design {
 			// 
 			// group
 			// 
-			this.group.Size = new System.Drawing.Size(310, 19);
+			this.captionPanel.Size = new System.Drawing.Size(310, 19);
 			// 
 			// editPanel
 			// 
-			this.editPanel.Controls.Add(this.groupBox1);
-			this.editPanel.Size = new System.Drawing.Size(310, 144);
-			this.editPanel.TabIndex = 0;
-			this.editPanel.Controls.SetChildIndex(this.lineSplit, 0);
-			this.editPanel.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(310, 144);
+			this.contentPanel.TabIndex = 0;
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// lineSplit
 			// 
-			this.lineSplit.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// lbTitle
 			// 
-			this.lbTitle.Size = new System.Drawing.Size(292, 15);
-			this.lbTitle.TabIndex = 0;
+			this.captionLabel.Size = new System.Drawing.Size(292, 15);
+			this.captionLabel.TabIndex = 0;
 			// 
 			// groupBox1
 			// 
@@ -324,9 +324,9 @@ namespace C1.Win.C1Ribbon.Design {
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(310, 163);
 			this.Name = "ComboEditMiscFloatieForm";
-			this.group.ResumeLayout(false);
-			this.editPanel.ResumeLayout(false);
-			this.editPanel.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			((System.ComponentModel.ISupportInitialize)(this.numTextAreaWidth)).EndInit();

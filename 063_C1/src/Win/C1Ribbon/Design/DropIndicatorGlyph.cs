@@ -29,7 +29,7 @@ namespace C1.Win.C1Ribbon.Design
         public DropIndicatorGlyph(RibbonDesignContext EC) : base(null)
         {
             m_EC = EC;
-            m_EC.SetDropIndicator(this);
+            m_EC.SetOverlayE2(this);
         }
         internal bool IsVisible()
         {
@@ -81,12 +81,12 @@ namespace C1.Win.C1Ribbon.Design
                 if (gParent != null)
                 {
                     C1StatusBar status = (C1StatusBar)gParent;
-                    if (status.LeftPaneItems.FindIndex((RibbonItem)parent) >= 0)
+                    if (status.LeftPaneItems.IndexOf((RibbonItem)parent) >= 0)
                     {
                         dragAv = true;
                         dragAvR = false;
                     }
-                    else if (status.RightPaneItems.FindIndex((RibbonItem)parent) >= 0)
+                    else if (status.RightPaneItems.IndexOf((RibbonItem)parent) >= 0)
                     {
                         dragAv = true;
                         dragAvR = true;
@@ -121,7 +121,7 @@ namespace C1.Win.C1Ribbon.Design
                 }
                 else
                 {
-                    m_rectDragAvilable = m_EC.GetPaneIndicatorBounds(m_DrawDragAvilableRight, true);
+                    m_rectDragAvilable = m_EC.GetStatusBarGlyphBounds(m_DrawDragAvilableRight, true);
                     m_EC.InvalidateRectangle(m_rectDragAvilable);
                 }
             }

@@ -308,8 +308,8 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					ow.InOwnerDropDown = false;
 				}
-				host.GetErrorHandler().EndDesignerSession();
-				host.GetErrorHandler().EditSelectionChanged();
+				host.GetErrorHandler().Location();
+				host.GetErrorHandler().Show();
 			}
 			base.OnDeactivate(e);
 		}

@@ -28,13 +28,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		/// <returns></returns>
 		internal override bool CanShow() {
-			C1.Win.C1Ribbon.Tab tab = this.OwnerGroup.Parent;
+			ViewElement tab = this.OwnerGroup.GetViewElement();
 			// This adder only applies to the current group on a tab shown directly, not one inside
 			// a popup host, which GroupPopupAdder handles instead.
-			if (!object.ReferenceEquals(designer.GetCurrentGroup(), this.OwnerGroup) || !designer.CanRemove(this.OwnerGroup) || designer.IsCursorOverAnyAdorner() || designer.ObjectCalSize(tab) is PopupHost) {
+			if (!object.ReferenceEquals(designer.GetCurrentGroup(), this.OwnerGroup) || !designer.ContainsGroup(this.OwnerGroup) || designer.IsCursorOverAnyAdorner() || designer.GetHostElement(tab) is PopupHost) {
 				return false;
 			}
-			return designer.IsBelongToCurrentContainer((ViewElement)tab.ObjectLayout);
+			return designer.IsCursorOverElement(tab);
 		}
 
 		/// <summary>
@@ -58,7 +58,7 @@ namespace C1.Win.C1Ribbon.Design
 
 			// The point is converted into coordinates relative to the group. For example, a click
 			// at client (130, 40) on a group at (100, 20) gives x 30 and y 20.
-			Rectangle groupRect = ((ViewElement)this.OwnerGroup.Parent.ObjectLayout).GetRect(this.designer.GetRootControl().RootObject);
+			Rectangle groupRect = ((ViewElement)this.OwnerGroup.GetViewElement()).GetRect(this.designer.GetRootControl().RootObject);
 			int x = clientPoint.X - groupRect.X;
 			int y = clientPoint.Y - groupRect.Y;
 
@@ -69,7 +69,7 @@ namespace C1.Win.C1Ribbon.Design
 			// above y. For example, items spanning 0–20 and 20–40 with x = 30 give index 0, so the
 			// new item goes in at index 1.
 			for (int i = 0 ; i < items.Count ; i++) {
-				Rectangle itemRect = ((ViewElement)items[i].ObjectLayout).LogicalBounds;
+				Rectangle itemRect = ((ViewElement)items[i].GetViewElement()).LogicalBounds;
 				if ((itemRect.X <= x)) {
 					if (itemRect.Right < x || itemRect.Bottom < y) {
 						insertPosition= i;
@@ -87,16 +87,16 @@ namespace C1.Win.C1Ribbon.Design
 		/// <param name="insertingItem">Inserting item</param>
 		/// <returns>bool</returns>
 		private bool AddItem(int insertAt, RibbonItem insertingItem) {
-			insertingItem.InitializeNew(this.OwnerGroup.Items);
+			insertingItem.Init();
 
 			// notify
-			if (!designer.OnComponentChanging(this.OwnerGroup, this.ItemsDescriptor)) {
+			if (!designer.NotifyComponentChanging(this.OwnerGroup, this.ItemsDescriptor)) {
 				return false;
 			}
 			
 			// embed to item
 			this.OwnerGroup.Items.Insert(insertAt, insertingItem);
-			designer.OnComponentChanged(this.OwnerGroup, this.ItemsDescriptor);
+			designer.NotifyComponentChanged(this.OwnerGroup, this.ItemsDescriptor);
 
 			return true;
 		}

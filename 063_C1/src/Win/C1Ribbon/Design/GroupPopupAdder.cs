@@ -25,15 +25,15 @@ namespace C1.Win.C1Ribbon.Design
 		internal override bool CanShow() {
 			// The bar is hidden when the group cannot be removed or when the cursor is over an
 			// adorner.
-			if (!designer.CanRemove(this.OwnerGroup) || designer.IsCursorOverAnyAdorner())
+			if (!designer.ContainsGroup(this.OwnerGroup) || designer.IsCursorOverAnyAdorner())
 				return false;
 			
-			C1.Win.C1Ribbon.Tab tab = this.OwnerGroup.Parent;
-			PopupHost calcObject = designer.ObjectCalSize(tab) as PopupHost;
+			ViewElement tab = this.OwnerGroup.GetViewElement();
+			PopupHost calcObject = designer.GetHostElement(tab) as PopupHost;
 			// When the tab is measured inside a popup host, the popup is the container. Otherwise
 			// the ribbon that holds the tab is.
-			ViewElement parent = calcObject == null ? tab.Parent : calcObject;
-			return designer.IsBelongToCurrentContainer(parent);
+			ViewElement parent = calcObject == null ? tab.GetParent() : calcObject;
+			return designer.IsCursorOverElement(parent);
 		}
 		
 		/// <summary>
@@ -41,13 +41,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		/// <returns></returns>
 		internal override System.Drawing.Point HostForm() {
-			C1.Win.C1Ribbon.Tab tab = this.OwnerGroup.Parent;
-			PopupHost calcObject = designer.ObjectCalSize(tab) as PopupHost;
+			ViewElement tab = this.OwnerGroup.GetViewElement();
+			PopupHost calcObject = designer.GetHostElement(tab) as PopupHost;
 			
-			ViewElement parent = calcObject == null ? tab.Parent : calcObject;
+			ViewElement parent = calcObject == null ? tab.GetParent() : calcObject;
 			XView xview = designer.GetRootControl();
 
-			Rectangle rect = xview.GetRect(parent);
+			Rectangle rect = xview.GetElementBounds(parent);
 			// The bar is anchored at the bottom-left corner of that container, in screen
 			// coordinates.
 			return xview.PointToScreen(new System.Drawing.Point(rect.X, rect.Bottom));
@@ -61,16 +61,16 @@ namespace C1.Win.C1Ribbon.Design
 		internal override bool TryInsertItem(RibbonItem insertingItem) {
 			// The item is initialised against the group's items before the change is announced. If
 			// the designer then refuses the change, the caller disposes the item.
-			insertingItem.InitializeNew(this.OwnerGroup.Items);
+			insertingItem.Init();
 
 			// notify
-			if (!designer.OnComponentChanging(this.OwnerGroup, this.ItemsDescriptor)) {
+			if (!designer.NotifyComponentChanging(this.OwnerGroup, this.ItemsDescriptor)) {
 				return false;
 			}
 			
 			// embed to item
 			this.OwnerGroup.Items.Add(insertingItem);
-			designer.OnComponentChanged(this.OwnerGroup, this.ItemsDescriptor);
+			designer.NotifyComponentChanged(this.OwnerGroup, this.ItemsDescriptor);
 
 			return true;
 		}

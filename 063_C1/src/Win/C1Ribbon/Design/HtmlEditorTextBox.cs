@@ -2,6 +2,7 @@ using System;
 using System.Windows.Forms;
 using System.Globalization;
 using System.Drawing;
+using C1.Util.Win;
 
 namespace C1.Win.C1Ribbon.Design
 {

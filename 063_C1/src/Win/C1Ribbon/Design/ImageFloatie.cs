@@ -9,6 +9,7 @@ using System.Windows.Forms.Design;
 using System.Diagnostics;
 using System.Drawing.Design;
 using C1.Util.Localization;
+using C1.Util.Win;
 
 namespace C1.Win.C1Ribbon.Design
 {
@@ -126,13 +127,13 @@ namespace C1.Win.C1Ribbon.Design
 		DialogResult IWindowsFormsEditorService.ShowDialog(Form dialog)
 		{
 			IntPtr hwndOwner = Process.GetCurrentProcess().MainWindowHandle;
-			NativeMethods.WindowRect rectOwner = new NativeMethods.WindowRect();
+			NativeMethods.RectL rectOwner = new NativeMethods.RectL();
 			if (NativeMethods.GetWindowRect(hwndOwner, ref rectOwner))
 			{
 				dialog.StartPosition = FormStartPosition.Manual;
 				dialog.Location = new Point(
-					(rectOwner.Width() - dialog.Width) / 2 + rectOwner.Left,
-					(rectOwner.Height() - dialog.Height) / 2 + rectOwner.Top);
+					(rectOwner.Width - dialog.Width) / 2 + rectOwner.left,
+					(rectOwner.Height - dialog.Height) / 2 + rectOwner.top);
 			}
 			return dialog.ShowDialog();
 		}
@@ -245,7 +246,7 @@ namespace C1.Win.C1Ribbon.Design
 			UITypeEditor editor = TypeDescriptor.GetEditor(typeof(Image), typeof(UITypeEditor)) as UITypeEditor;
 			if (editor != null)
 			{
-				host.SuspendUndo(null);
+				host.SetHoverElement(null);
 				Image newImage = editor.EditValue(
 					(ITypeDescriptorContext)this,
 					(IServiceProvider)this,

@@ -44,7 +44,7 @@ namespace C1.Win.C1Ribbon.Design
 			this._textbox.Size = bounds.Size;
 			this._textbox.Font = font;
 			_cancelEdit = false;
-			_helper.GetErrorHandler().DisableFloatiePosition(true);
+			_helper.GetErrorHandler().ShowGuides(true);
 			this.Show();
 			this.BringToFront();
 			this._textbox.SelectionStart = 0;
@@ -89,13 +89,13 @@ namespace C1.Win.C1Ribbon.Design
 					// When value does not change, ComponentChanged would not be called by System.ComponentModel.Design.
 					// Therefore, image position is not computed. Call FloatieForm explicitly.
 					if (_component is RibbonButton)
-						((RibbonButton)_component).Container.PositionFloaties();
+						((RibbonButton)_component).GetViewElement().PositionFloaties();
 					else if (_component is RibbonMenu)
-						((RibbonMenu)_component).Menu.PositionFloaties();
+						((RibbonMenu)_component).GetViewElement().PositionFloaties();
 					else if (_component is RibbonGallery)
-						((RibbonGallery)_component).Gallery.PositionFloaties();
+						((RibbonGallery)_component).GetViewElement().PositionFloaties();
 					else if (_component is RibbonSplitButton)
-						((RibbonSplitButton)_component).Menu.PositionFloaties();
+						((RibbonSplitButton)_component).GetViewElement().PositionFloaties();
 				}
 				_helper.GetBehaviorService().Invalidate();
 			}
@@ -105,7 +105,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// Losing focus commits the edit, because _cancelEdit is still false here.
 			this.Hide();
-			_helper.GetErrorHandler().DisableFloatiePosition(false);
+			_helper.GetErrorHandler().ShowGuides(false);
 			base.OnDeactivate(e);
 		}
 
@@ -120,7 +120,7 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					_cancelEdit = (e.KeyCode == Keys.Escape); // escape key cancels edit
 					this.Hide();
-					_helper.GetErrorHandler().DisableFloatiePosition(false);
+					_helper.GetErrorHandler().ShowGuides(false);
 					e.SuppressKeyPress = true;
 				}
 			}

@@ -217,7 +217,7 @@ namespace C1.Win.C1Ribbon.Design
 
     private string FormatHorizontalLineHtml()
     {
-      ToolTipSettings tts = _source.Jump.ToolTip;
+      ToolTipSettings tts = _source.Host.ToolTip;
       // With no border the line falls back to black. An exact black becomes "darker" and an exact
       // white becomes "lighter". For example, a border color of 255,0,0 gives "#ff0000".
       Color c = tts.Border ? tts.BorderColor : Color.Black;

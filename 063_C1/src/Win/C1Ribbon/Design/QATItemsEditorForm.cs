@@ -134,7 +134,7 @@ namespace C1.Win.C1Ribbon.Design
         RibbonGroup grp = lbi.GetTag() as RibbonGroup;
         if (grp != null)
 				{
-					objs.Add(grp.GetInnerGroup());
+					objs.Add(grp);
         }
       }
       return objs;
@@ -149,7 +149,7 @@ namespace C1.Win.C1Ribbon.Design
     private void FillNode(TreeNodeCollection nodes, RibbonTab tab)
     {
       TreeNode node = new TreeNode();
-      node.Text = RibbonQatHelper.GetTabText(tab);
+      node.Text = RibbonQatHelper.GetElementName(tab);
 			node.Tag = tab;
 			int imgIndex = 0;
 			if (tab.Image != null)
@@ -174,7 +174,7 @@ namespace C1.Win.C1Ribbon.Design
     private void FillNode(TreeNodeCollection nodes, RibbonGroup group)
     {
       TreeNode node = new TreeNode();
-      node.Text = RibbonQatHelper.GetTabText(group);
+      node.Text = RibbonQatHelper.GetElementName(group);
       node.Tag = group;
 			int imgIndex = 1;
 			if (group.Image != null)
@@ -195,7 +195,7 @@ namespace C1.Win.C1Ribbon.Design
     private void FillNode(TreeNodeCollection nodes, RibbonItem item)
     {
       TreeNode node = new TreeNode();
-      node.Text = RibbonQatHelper.GetTabText(item);
+      node.Text = RibbonQatHelper.GetElementName(item);
 			node.Tag = item;
 			// Image 15 is the fallback when no type test below matches.
 			int imgIndex = 15;
@@ -290,7 +290,7 @@ namespace C1.Win.C1Ribbon.Design
       nodes.Add(node);
 
       // do not check QAT items
-			if (!item.QatVisible.IsDefault || (item is RibbonSeparator && _isQatMenuItems))
+			if (!item.CanBeAddedToQat || (item is RibbonSeparator && _isQatMenuItems))
       {
         // Grey marks a node as not addable. In menu mode this includes every separator.
         node.ForeColor = SystemColors.GrayText;
@@ -306,7 +306,7 @@ namespace C1.Win.C1Ribbon.Design
 				if (!(item is RibbonComboBox))
 				{
 					// right panel
-					ricb = rci.GetContainerItems(RibbonItemListKind.RightPanel);
+					ricb = rci.GetItems(RibbonItemListKind.RightPaneItems);
 					if (ricb != null)
 					{
 						foreach (RibbonItem child in ricb)
@@ -318,7 +318,7 @@ namespace C1.Win.C1Ribbon.Design
 				if (item is RibbonApplicationMenu)
 				{
 					// left panel
-					ricb = rci.GetContainerItems(RibbonItemListKind.LeftPanel);
+					ricb = rci.GetItems(RibbonItemListKind.LeftPaneItems);
 					if (ricb != null)
 					{
 						foreach (RibbonItem child in ricb)
@@ -328,7 +328,7 @@ namespace C1.Win.C1Ribbon.Design
 					}
 				}
 				// main
-				ricb = rci.GetContainerItems(RibbonItemListKind.Main);
+				ricb = rci.GetItems(RibbonItemListKind.Items);
 				if (ricb != null)
 				{
 					foreach (RibbonItem child in ricb)
@@ -423,7 +423,7 @@ namespace C1.Win.C1Ribbon.Design
       {
         this.FillNode(nodes, tab);
 			}
-			foreach (RibbonItem item in ribbon.QatItemsHolder)
+			foreach (RibbonItem item in ribbon.Qat.Items)
 			{
 				this.FillNode(nodes, item);
 			}

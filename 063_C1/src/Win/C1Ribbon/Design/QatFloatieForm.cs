@@ -23,7 +23,7 @@ namespace C1.Win.C1Ribbon.Design
 		public QatFloatieForm()
 		{
 			InitializeComponent();
-			gbCaptionText.Text = LocalizedStrings.GetString("Miscellaneous");
+			captionLabel.Text = LocalizedStrings.GetString("Miscellaneous");
 			this.groupBox1.Text = LocalizedStrings.GetString("Properties");
 			this.chkShowBelowRibbon.Text = LocalizedStrings.GetString("Show Below The Ribbon");
 		}
@@ -56,7 +56,7 @@ namespace C1.Win.C1Ribbon.Design
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					host.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetErrorHandler().ReportError(ex);
 				}
 			}
 		}
@@ -72,7 +72,7 @@ namespace C1.Win.C1Ribbon.Design
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					host.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetErrorHandler().ReportError(ex);
 				}
 			}
 		}
@@ -102,29 +102,29 @@ namespace C1.Win.C1Ribbon.Design
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.chkShowBelowRibbon = new System.Windows.Forms.CheckBox();
 			this.chkEnabled = new System.Windows.Forms.CheckBox();
-			this.gbCaption.SuspendLayout();
-			this.gbDropDown.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// gbCaption
 			// 
-			this.gbCaption.Size = new System.Drawing.Size(204, 19);
+			this.captionPanel.Size = new System.Drawing.Size(204, 19);
 			// 
 			// gbDropDown
 			// 
-			this.gbDropDown.Controls.Add(this.groupBox1);
-			this.gbDropDown.Size = new System.Drawing.Size(204, 103);
-			this.gbDropDown.Controls.SetChildIndex(this.miscFloatieForm, 0);
-			this.gbDropDown.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(204, 103);
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// miscFloatieForm
 			// 
-			this.miscFloatieForm.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// gbCaptionText
 			// 
-			this.gbCaptionText.Size = new System.Drawing.Size(186, 15);
+			this.captionLabel.Size = new System.Drawing.Size(186, 15);
 			// 
 			// groupBox1
 			// 
@@ -169,9 +169,9 @@ namespace C1.Win.C1Ribbon.Design
 			// 
 			this.ClientSize = new System.Drawing.Size(204, 122);
 			this.Name = "QatFloatieForm";
-			this.gbCaption.ResumeLayout(false);
-			this.gbDropDown.ResumeLayout(false);
-			this.gbDropDown.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);

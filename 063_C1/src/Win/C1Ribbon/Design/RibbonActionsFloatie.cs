@@ -59,7 +59,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal void OnHelpVisibleChanged(object sender, EventArgs args)
 		{
-			designer.SetHelpVisible(((PopupFloatie)sender).HelpVisible);
+			designer.SetSuppressed(((PopupFloatie)sender).HelpVisible);
 			// While suppressed, the help text names the current group. For a status bar it names
 			// the left or right pane instead.
 			if (designer.IsSuppressed())

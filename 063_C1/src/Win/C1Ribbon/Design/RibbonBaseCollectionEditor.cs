@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using C1.Framework;
-using C1.Win.C1Command.Design;
 using C1.Util.Localization;
 
 namespace C1.Win.C1Ribbon.Design
@@ -35,7 +34,7 @@ namespace C1.Win.C1Ribbon.Design
         protected override object SetItems(object editValue, object[] value) {
             RibbonItemCollectionBase ric = editValue as RibbonItemCollectionBase;
             if (ric != null && !ric.CalledFromTemplateLoading) {
-                foreach (RibbonItem item in ric.InternalItems) {
+                foreach (RibbonItem item in ric.GetReferences()) {
                     bool found = false;
                     for (int i = 0; i < value.Length; i++) {
                         if (ReferenceEquals(value[i], item)) {
@@ -47,10 +46,10 @@ namespace C1.Win.C1Ribbon.Design
                     // item is equal to it.
                     if(!found) ric.RemoveItemFromQat(item);
                 }
-                ric.LoadingItems(true);
+                ric.SetUpdating(true);
                 object retValue = base.SetItems(editValue, value);
                 // LoadingItems(false) is not reached if base.SetItems throws.
-                ric.LoadingItems(false);
+                ric.SetUpdating(false);
                 return retValue;
 			}
             return base.SetItems(editValue, value);
@@ -62,8 +61,8 @@ namespace C1.Win.C1Ribbon.Design
         /// </summary>
         protected override void DestroyInstance(object instance) {
             RibbonItem ri = instance as RibbonItem;
-            if (ri != null && ri.XView != null) {
-                IDesignerContext sh = ri.XView.DesignerHost;
+            if (ri != null && ri.Owner != null) {
+                IDesignerContext sh = ri.Owner.GetDesigner();
                 if (sh != null) {
                     ri.ClearCollectionsOnDesignSurface(sh);
                 }

@@ -69,15 +69,15 @@ namespace C1.Win.C1Ribbon.Design
       // unlocked, that glyph currently points at this same toolbar, the toolbar is visible, and
       // the glyph is active. The reference check stops a floatie for one toolbar from appearing
       // while another toolbar is current.
-      ConfigToolBarGlyph glyph = designer.GetConfigToolBarGlyph();
-      return glyph != null && !configToolBar.IsLocked && object.ReferenceEquals(glyph.GetCurrentToolBar(), configToolBar) && designer.IsElementVisible(configToolBar) && designer.IsGlyphActive(glyph);
+      ConfigToolBarGlyph glyph = designer.GetOverlayD();
+      return glyph != null && !configToolBar.IsLocked && object.ReferenceEquals(glyph.GetCurrentToolBar(), configToolBar) && designer.ContainsGroup(configToolBar) && designer.IsCursorOverGlyph(glyph);
     }
 
     internal override Point HostForm()
     {
       // The floatie is anchored in screen coordinates at the bottom-left corner of the toolbar
       // bounds.
-      Rectangle r = designer.GetToolBarBounds(configToolBar, false);
+      Rectangle r = designer.GetLabelGlyphBounds(configToolBar, false);
       return designer.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
@@ -145,9 +145,9 @@ namespace C1.Win.C1Ribbon.Design
       // step. Every exit path must either commit or cancel it.
       DesignerTransaction t = designer.GetDesignerHost().CreateTransaction();
       // ogni elemento della ribbon deve essere inizializzato
-      ri.InitializeNew(configToolBar.Items);
+      ri.Init();
       // abilito il cambio delle collection, cosi' che possa salvare lo stato del controllo
-      if (!designer.BeginComponentChange(configToolBar, itemsProperty))
+      if (!designer.NotifyComponentChanging(configToolBar, itemsProperty))
       {
         // The change was refused, for example because the file is read-only or a check-out failed.
         // The new item is disposed and the transaction is cancelled, so nothing stays half-added.
@@ -159,11 +159,11 @@ namespace C1.Win.C1Ribbon.Design
       // records the Items collection before and after the change. Moving the add outside that pair
       // would break undo.
       configToolBar.Items.Add(ri);
-      designer.EndComponentChange(configToolBar, itemsProperty);
+      designer.NotifyComponentChanged(configToolBar, itemsProperty);
       t.Commit();
       // The active control is refreshed only after the commit, so the surface redraws with the
       // committed item.
-      designer.RefreshActiveControl();
+      designer.ResetGroup();
     }
 
 #region Event handlers 
@@ -331,7 +331,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void MiscSettingsHandler(object sender, EventArgs e)
     {
-      designer.GetFloatieService().ShowContent(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
+      designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
     }
 
     #endregion //Event handlers 

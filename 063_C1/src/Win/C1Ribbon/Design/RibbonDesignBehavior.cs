@@ -86,12 +86,12 @@ namespace C1.Win.C1Ribbon.Design
                         // The pending element and component are set only around the selection call
                         // below and cleared right after it, so no later selection change sees
                         // them.
-                        m_EC.SetPendingElement(hitControl);
-                        m_EC.SetPendingComponent(m_EC.GetComponentElement(hitControl));
+                        m_EC.SetHoveredItem(hitControl);
+                        m_EC.SetSelectedItem(m_EC.ResolveQatItem(hitControl));
 
                         m_EC.GetSelectionService().SetSelectedComponents(new IComponent[] { (IComponent)m_EC.GetSelectedItem() }, SelectionTypes.Replace);
-                        m_EC.SetPendingElement(null);
-                        m_EC.SetPendingComponent(null);
+                        m_EC.SetHoveredItem(null);
+                        m_EC.SetSelectedItem(null);
 
                         ((RibbonDesignGlyph)g).SetTargetItem(hitControl);
                     }
@@ -110,7 +110,7 @@ namespace C1.Win.C1Ribbon.Design
                     // only when their kind is movable and they are not owned by a RibbonQat. The
                     // same test gates the drag start in OnMouseMove, and the two must stay in
                     // agreement.
-                    if (item != null && !(item.ParentElement is RibbonQat) && item.GetItemKind().IsMovable() || (hitControl is RibbonTab || hitControl is RibbonGroup))
+                    if (item != null && !(item.GetParent() is RibbonQat) && item.GetItemKind().IsMovable() || (hitControl is RibbonTab || hitControl is RibbonGroup))
                     {
                         // This is the start point for the drag threshold test in OnMouseMove.
                         m_ptMouseDown = mouseLoc;
@@ -132,7 +132,7 @@ namespace C1.Win.C1Ribbon.Design
             if ((button & MouseButtons.Left) == MouseButtons.Left)
             {
                 // Elements without a Component behind them are ignored.
-                Component component = m_EC.GetComponentElement(m_EC.GetCurrentGroup()) as Component;
+                Component component = m_EC.ResolveQatItem(m_EC.GetCurrentGroup()) as Component;
                 if (component != null)
                 {
                     // Only a component with a default event runs its designer's default action.
@@ -196,29 +196,29 @@ namespace C1.Win.C1Ribbon.Design
                             {
                                 ViewElement par = m_EC.GetCurrentGroup().GetViewElement();
                                 // Elements inside a PopupHost are not edited in place.
-                                if (!(m_EC.GetEditableElement(par) is PopupHost))
+                                if (!(m_EC.GetHostElement(par) is PopupHost))
                                 {
                                     if (par is RibbonSelectionTarget)
                                     {
                                         RibbonSelectionTarget btn = (RibbonSelectionTarget)par;
-                                        if (m_EC.CanEditText(btn))
+                                        if (m_EC.IsCursorOverSelectionTarget(btn))
                                         {
                                             // The text editor opens only while the text element is
                                             // visible.
                                             if (btn.GetTextElement().IsVisible())
                                             {
-                                                Rectangle rect = m_EC.GetRootControl().GetBounds(btn.GetTextElement());
-                                                m_EC.ShowInPlaceEditor("Text", rect, RibbonQatHelper.GetText(btn.GetOwnerItem()));
+                                                Rectangle rect = m_EC.GetRootControl().GetElementBounds(btn.GetTextElement());
+                                                m_EC.ShowInplaceEditor("Text", rect, RibbonQatHelper.GetText(btn.GetOwnerItem()));
                                             }
                                         }
                                     }
                                     else if (par is RibbonCaptionElement)
                                     {
                                         RibbonCaptionElement btn = (RibbonCaptionElement)par;
-                                        if (m_EC.CanEditText(btn))
+                                        if (m_EC.IsCursorOverElement(btn.GetCaptionElement()))
                                         {
-                                            Rectangle rect = m_EC.GetRootControl().GetBounds(btn.GetCaptionElement());
-                                            m_EC.ShowInPlaceEditor("Text", rect, RibbonQatHelper.GetText(btn.GetOwnerItem()));
+                                            Rectangle rect = m_EC.GetRootControl().GetElementBounds(btn.GetCaptionElement());
+                                            m_EC.ShowInplaceEditor("Text", rect, RibbonQatHelper.GetText(btn.GetOwnerItem()));
                                         }
                                     }
                                     else if (par is RibbonItemContext)
@@ -226,7 +226,7 @@ namespace C1.Win.C1Ribbon.Design
                                         RibbonItemContext obj = (RibbonItemContext)par;
                                         // Text editing takes precedence over label editing, which
                                         // takes precedence over toggling the check.
-                                        if (m_EC.CanEditItemText(obj))
+                                        if (m_EC.IsCursorOverItem(obj))
                                         {
                                             if (obj is TextItemContext)
                                             {
@@ -249,14 +249,14 @@ namespace C1.Win.C1Ribbon.Design
                                             // changed.
                                             Application.DoEvents();
                                             Rectangle rect = obj.GetTextBounds(m_EC.GetRootControl());
-                                            m_EC.ShowInPlaceEditor("Text", rect, obj.GetText());
+                                            m_EC.ShowInplaceEditor("Text", rect, obj.GetText());
                                         }
-                                        else if (m_EC.CanEditItemLabel(obj))
+                                        else if (m_EC.IsCursorOverItemArea(obj))
                                         {
                                             Rectangle rect = obj.GetLabelBounds(m_EC.GetRootControl());
-                                            m_EC.ShowInPlaceEditor("Label", rect, obj.GetLabel());
+                                            m_EC.ShowInplaceEditor("Label", rect, obj.GetLabel());
                                         }
-                                        else if (m_EC.CanToggleCheck(obj))
+                                        else if (m_EC.IsCursorOverTarget(obj))
                                         {
                                             // CanToggleCheck must accept only a RibbonCheckBox,
                                             // because this cast throws otherwise.
@@ -303,13 +303,13 @@ namespace C1.Win.C1Ribbon.Design
             {
                 return base.OnMouseMove(g, button, mouseLoc);
             }
-            ViewElement picked = m_EC.GetEditableElement(ctrl.GetViewElement());
+            ViewElement picked = m_EC.GetHostElement(ctrl.GetViewElement());
             // left button not pressed: update the hover border
             if ((button & MouseButtons.Left) != MouseButtons.Left)
             {
                 RibbonHoverElement hover = picked as RibbonHoverElement;
                 // An element the context does not accept as hoverable clears the border.
-                if (!(m_EC.IsHoverable(hover)))
+                if (!(m_EC.IsCursorOverOwner(hover)))
                 {
                     hover = null;
                 }
@@ -334,7 +334,7 @@ namespace C1.Win.C1Ribbon.Design
                     // from and sets the flag. Every later move repositions the element live.
                     if (!m_EC.IsAdornerDirty())
                     {
-                        if (item != null && !(item.ParentElement is RibbonQat) && item.GetItemKind().IsMovable() || (ctrl is RibbonTab || ctrl is RibbonGroup))
+                        if (item != null && !(item.GetParent() is RibbonQat) && item.GetItemKind().IsMovable() || (ctrl is RibbonTab || ctrl is RibbonGroup))
                         {
                             Size dragSize = SystemInformation.DragSize;
                             // The drag starts once either axis reaches the system drag size. With
@@ -342,7 +342,7 @@ namespace C1.Win.C1Ribbon.Design
                             // moving to (14,10) starts the drag.
                             if (Math.Abs(mouseLoc.X - m_ptMouseDown.X) >= dragSize.Width || Math.Abs(mouseLoc.Y - m_ptMouseDown.Y) >= dragSize.Height)
                             {
-                                m_EC.GetErrorHandler().Clear();
+                                m_EC.GetErrorHandler().Show();
                                 IMenuCommandService menuCommands = m_EC.GetMenuCommandService();
                                 // A menu command service holds one command per ID. The current
                                 // Escape (KeyCancel) command is therefore removed and kept in
@@ -371,22 +371,22 @@ namespace C1.Win.C1Ribbon.Design
                                     RibbonGroup group = (RibbonGroup)ctrl;
                                     RibbonTab tab = group.GetTab();
                                     m_oldOwner = tab;
-                                    m_oldIndex = tab.Groups.FindIndex(group);
+                                    m_oldIndex = tab.Groups.IndexOf(group);
                                 }
                                 else if (ctrl is RibbonItem)
                                 {
-                                    m_oldOwner = ((RibbonItem)ctrl).ParentElement;
+                                    m_oldOwner = ((RibbonItem)ctrl).GetParent();
                                     // A status bar item may live in RightPaneItems instead, which
                                     // is checked when Items gives -1. If neither list holds the
                                     // item, m_oldIndex stays -1.
                                     m_oldCollectionType = RibbonItemListKind.Items;
                                     RibbonItemCollection ic = (RibbonItemCollection)m_oldOwner.GetItems(RibbonItemListKind.Items);
-                                    m_oldIndex = ic.FindIndex(item);
+                                    m_oldIndex = ic.IndexOf(item);
                                     if (m_oldIndex < 0 && m_oldOwner is C1StatusBar)
                                     {
                                         m_oldCollectionType = RibbonItemListKind.RightPaneItems;
                                         ic = (RibbonItemCollection)m_oldOwner.GetItems(RibbonItemListKind.RightPaneItems);
-                                        m_oldIndex = ic.FindIndex(item);
+                                        m_oldIndex = ic.IndexOf(item);
                                     }
                                 }
                                 m_EC.SetAdornerDirty(true);
@@ -403,12 +403,12 @@ namespace C1.Win.C1Ribbon.Design
                         ViewElement picktemp = view.HitTest(mousePos);
                         while (!(picktemp is IHitElement) && picktemp != null)
                         {
-                            picktemp = picktemp.GetParentElement();
+                            picktemp = picktemp.GetParent();
                         }
                         RibbonElement hitControl = null;
                         if (picktemp != null)
                         {
-                            hitControl = ((IHitElement)picktemp).GetElement();
+                            hitControl = ((IHitElement)picktemp).GetTarget();
                         }
 
                         C1StatusBar statusBar = m_EC.GetRibbonControl() as C1StatusBar;
@@ -421,17 +421,17 @@ namespace C1.Win.C1Ribbon.Design
                             // unless it already belongs to that pane.
                             if (hitControl == null || hitControl.GetParent() == null)
                             {
-                                if (((XView)statusBar).GetBounds(statusBar.GetPanes().GetLeftPane()).Contains(mousePos))
+                                if (((XView)statusBar).GetElementBounds(statusBar.GetPanes().GetLeftPane()).Contains(mousePos))
                                 {
-                                    if (statusBar.LeftPaneItems.FindIndex(item) < 0)
+                                    if (statusBar.LeftPaneItems.IndexOf(item) < 0)
                                     {
                                         targetOwner = statusBar;
                                         newIndex = ((System.Collections.CollectionBase)statusBar.LeftPaneItems).Count;
                                     }
                                 }
-                                else if (((XView)statusBar).GetBounds(statusBar.GetPanes().GetRightPane()).Contains(mousePos))
+                                else if (((XView)statusBar).GetElementBounds(statusBar.GetPanes().GetRightPane()).Contains(mousePos))
                                 {
-                                    if (statusBar.RightPaneItems.FindIndex(item) < 0)
+                                    if (statusBar.RightPaneItems.IndexOf(item) < 0)
                                     {
                                         targetOwner = statusBar;
                                         targettcollectionType = RibbonItemListKind.RightPaneItems;
@@ -445,7 +445,7 @@ namespace C1.Win.C1Ribbon.Design
                                 targetOwner = hitControl.GetParent();
 
                                 RibbonItemCollectionBase ic = targetOwner.GetItems(RibbonItemListKind.Items);
-                                int index = ic.FindIndex(hitItem);
+                                int index = ic.IndexOf(hitItem);
                                 if (index >= 0)
                                 {
                                     newIndex = index;
@@ -453,7 +453,7 @@ namespace C1.Win.C1Ribbon.Design
                                 else
                                 {
                                     ic = targetOwner.GetItems(RibbonItemListKind.RightPaneItems);
-                                    index = ic.FindIndex(hitItem);
+                                    index = ic.IndexOf(hitItem);
                                     if (index >= 0)
                                     {
                                         targettcollectionType = RibbonItemListKind.RightPaneItems;
@@ -469,17 +469,17 @@ namespace C1.Win.C1Ribbon.Design
                             // whose kind can host the dragged item's kind.
                             if (targetOwner is C1StatusBar || targetOwner is RibbonItem && ((RibbonItem)targetOwner).GetItemKind().CanHost(item.GetItemKind()))
                             {
-                                RibbonElement sourceOwner = item.ParentElement;
+                                RibbonElement sourceOwner = item.GetParent();
                                 RibbonItemListKind sourceCollectionType = RibbonItemListKind.Items;
                                 int oldIndex = 0;
                                 RibbonItemCollectionBase ic = sourceOwner.GetItems(RibbonItemListKind.Items);
-                                oldIndex = ic.FindIndex(item);
+                                oldIndex = ic.IndexOf(item);
                                 // An item in neither list leaves oldIndex at -1, which blocks the
                                 // move below.
                                 if (oldIndex < 0)
                                 {
                                     ic = sourceOwner.GetItems(RibbonItemListKind.RightPaneItems);
-                                    oldIndex = ic.FindIndex(item);
+                                    oldIndex = ic.IndexOf(item);
                                     if (oldIndex >= 0)
                                     {
                                         sourceCollectionType = RibbonItemListKind.RightPaneItems;
@@ -513,7 +513,7 @@ namespace C1.Win.C1Ribbon.Design
                                     {
                                         // When the change is refused, the move is dropped and the
                                         // event is reported as handled.
-                                        if (!m_EC.RaiseComponentChanging((Component)sourceOwner, propertyToSet))
+                                        if (!m_EC.NotifyComponentChanging((Component)sourceOwner, propertyToSet))
                                         {
                                             return true;
                                         }
@@ -527,8 +527,8 @@ namespace C1.Win.C1Ribbon.Design
                                         // opens, and ic switches to the target list.
                                         if (!object.ReferenceEquals(sourceOwner, targetOwner) || sourceCollectionType != targettcollectionType)
                                         {
-                                            m_EC.RaiseComponentChanged((Component)sourceOwner, propertyToSet);
-                                            m_EC.RaiseComponentChanging((Component)targetOwner, propertyToGet);
+                                            m_EC.NotifyComponentChanged((Component)sourceOwner, propertyToSet);
+                                            m_EC.NotifyComponentChanging((Component)targetOwner, propertyToGet);
                                             ic = targetOwner.GetItems(targettcollectionType);
                                         }
 
@@ -540,7 +540,7 @@ namespace C1.Win.C1Ribbon.Design
                                         // which the removal does not shift.
                                         ic.Insert(newIndex, item);
 
-                                        m_EC.RaiseComponentChanged((Component)targetOwner, propertyToGet);
+                                        m_EC.NotifyComponentChanged((Component)targetOwner, propertyToGet);
                                     }
                                 }
                             }
@@ -586,20 +586,20 @@ namespace C1.Win.C1Ribbon.Design
                                         propertyToGet = m_EC.GetProperty(tab, "Groups");
                                         if (propertyToSet != null && propertyToGet != null)
                                         {
-                                            if (!m_EC.RaiseComponentChanging(sourceTab, propertyToSet))
+                                            if (!m_EC.NotifyComponentChanging(sourceTab, propertyToSet))
                                             {
                                                 return true;
                                             }
                                             sourceTab.Groups.SetSuspended(true);
-                                            sourceTab.Groups.RemoveItem(group);
+                                            sourceTab.Groups.Remove(group);
 
                                             sourceTab.Groups.SetSuspended(false);
 
-                                            m_EC.RaiseComponentChanged(sourceTab, propertyToSet);
-                                            m_EC.RaiseComponentChanging(tab, propertyToGet);
+                                            m_EC.NotifyComponentChanged(sourceTab, propertyToSet);
+                                            m_EC.NotifyComponentChanging(tab, propertyToGet);
                                             tab.Groups.Add(group);
 
-                                            m_EC.RaiseComponentChanged(tab, propertyToGet);
+                                            m_EC.NotifyComponentChanged(tab, propertyToGet);
                                         }
                                     }
                                 }
@@ -610,7 +610,7 @@ namespace C1.Win.C1Ribbon.Design
                             // Hovering an item inside a group counts as hovering that group.
                             while (hitControl is RibbonItem)
                             {
-                                hitControl = ((RibbonItem)hitControl).ParentElement;
+                                hitControl = ((RibbonItem)hitControl).GetParent();
                             }
 
                             RibbonGroup group = hitControl as RibbonGroup;
@@ -620,14 +620,14 @@ namespace C1.Win.C1Ribbon.Design
                                 // the destination. newTab is the dragged group's current tab. The
                                 // dragged group takes the hovered group's index.
                                 RibbonTab oldTab = group.GetTab();
-                                curIndex = oldTab.Groups.FindIndex(group);
+                                curIndex = oldTab.Groups.IndexOf(group);
                                 group = (RibbonGroup)ctrl;
                                 RibbonTab newTab = group.GetTab();
                                 propertyToSet = m_EC.GetProperty(newTab, "Groups");
                                 propertyToGet = m_EC.GetProperty(oldTab, "Groups");
                                 if (propertyToSet != null && propertyToGet != null)
                                 {
-                                    if (!m_EC.RaiseComponentChanging(newTab, propertyToSet))
+                                    if (!m_EC.NotifyComponentChanging(newTab, propertyToSet))
                                     {
                                         return true;
                                     }
@@ -636,19 +636,19 @@ namespace C1.Win.C1Ribbon.Design
                                     // two nested pairs.
                                     if (!object.ReferenceEquals(oldTab, newTab))
                                     {
-                                        m_EC.RaiseComponentChanging(oldTab, propertyToGet);
+                                        m_EC.NotifyComponentChanging(oldTab, propertyToGet);
                                     }
                                     newTab.Groups.SetSuspended(true);
-                                    newTab.Groups.RemoveItem(group);
+                                    newTab.Groups.Remove(group);
 
                                     newTab.Groups.SetSuspended(false);
 
                                     oldTab.Groups.Insert(curIndex, group);
 
-                                    m_EC.RaiseComponentChanged(newTab, propertyToSet);
+                                    m_EC.NotifyComponentChanged(newTab, propertyToSet);
                                     if (!object.ReferenceEquals(oldTab, newTab))
                                     {
-                                        m_EC.RaiseComponentChanged(oldTab, propertyToGet);
+                                        m_EC.NotifyComponentChanged(oldTab, propertyToGet);
                                     }
                                 }
                             }
@@ -656,7 +656,7 @@ namespace C1.Win.C1Ribbon.Design
                         else if (item != null && hitControl is RibbonItem && !object.ReferenceEquals(hitControl, ctrl))
                         {
                             RibbonItem hitItem = (RibbonItem)hitControl;
-                            RibbonElement sourceOwner = hitItem.ParentElement;
+                            RibbonElement sourceOwner = hitItem.GetParent();
                             // A dragged toolbar climbs past every item owner, so it is placed
                             // among the direct items of the first non-item container and never
                             // inside another item.
@@ -665,7 +665,7 @@ namespace C1.Win.C1Ribbon.Design
                                 while (sourceOwner is RibbonItem)
                                 {
                                     hitItem = (RibbonItem)sourceOwner;
-                                    sourceOwner = hitItem.ParentElement;
+                                    sourceOwner = hitItem.GetParent();
                                 }
                             }
                             // The drop goes into a group, or into an item whose kind can host the
@@ -677,31 +677,31 @@ namespace C1.Win.C1Ribbon.Design
                                 // owner. The index is the hovered item's position, read before the
                                 // removal.
                                 RibbonItemCollection ic = (RibbonItemCollection)sourceOwner.GetItems(RibbonItemListKind.Items);
-                                int index = ic.FindIndex(hitItem);
+                                int index = ic.IndexOf(hitItem);
 
-                                RibbonElement targetOwner = item.ParentElement;
+                                RibbonElement targetOwner = item.GetParent();
                                 propertyToSet = m_EC.GetProperty((Component)targetOwner, "Items");
                                 propertyToGet = m_EC.GetProperty((Component)sourceOwner, "Items");
                                 if (propertyToSet != null && propertyToGet != null)
                                 {
-                                    if (!m_EC.RaiseComponentChanging((Component)targetOwner, propertyToSet))
+                                    if (!m_EC.NotifyComponentChanging((Component)targetOwner, propertyToSet))
                                     {
                                         return true;
                                     }
                                     ic = (RibbonItemCollection)targetOwner.GetItems(RibbonItemListKind.Items);
                                     ic.SetSuspended(true);
-                                    ic.RemoveItem(item);
+                                    ic.Remove(item);
                                     ic.SetSuspended(false);
                                     if (!object.ReferenceEquals(targetOwner, sourceOwner))
                                     {
-                                        m_EC.RaiseComponentChanged((Component)targetOwner, propertyToSet);
-                                        m_EC.RaiseComponentChanging((Component)sourceOwner, propertyToGet);
+                                        m_EC.NotifyComponentChanged((Component)targetOwner, propertyToSet);
+                                        m_EC.NotifyComponentChanging((Component)sourceOwner, propertyToGet);
                                         ic = (RibbonItemCollection)sourceOwner.GetItems(RibbonItemListKind.Items);
                                     }
 
                                     ic.Insert(index, item);
 
-                                    m_EC.RaiseComponentChanged((Component)sourceOwner, propertyToGet);
+                                    m_EC.NotifyComponentChanged((Component)sourceOwner, propertyToGet);
                                 }
                             }
                         }
@@ -712,24 +712,24 @@ namespace C1.Win.C1Ribbon.Design
                             // Otherwise it is placed by hovering the group's items.
                             if (group.Items.Count == 0)
                             {
-                                RibbonElement oldOwner = item.ParentElement;
+                                RibbonElement oldOwner = item.GetParent();
                                 propertyToSet = m_EC.GetProperty((Component)oldOwner, "Items");
                                 propertyToGet = m_EC.GetProperty(group, "Items");
                                 if (propertyToSet != null && propertyToGet != null)
                                 {
-                                    if (!m_EC.RaiseComponentChanging((Component)oldOwner, propertyToSet))
+                                    if (!m_EC.NotifyComponentChanging((Component)oldOwner, propertyToSet))
                                     {
                                         return true;
                                     }
                                     RibbonItemCollection oldItems = (RibbonItemCollection)oldOwner.GetItems(RibbonItemListKind.Items);
                                     oldItems.SetSuspended(true);
-                                    oldItems.RemoveItem(item);
+                                    oldItems.Remove(item);
                                     oldItems.SetSuspended(false);
 
-                                    m_EC.RaiseComponentChanged((Component)oldOwner, propertyToSet);
-                                    m_EC.RaiseComponentChanging(group, propertyToGet);
+                                    m_EC.NotifyComponentChanged((Component)oldOwner, propertyToSet);
+                                    m_EC.NotifyComponentChanging(group, propertyToGet);
                                     group.Items.Add(item);
-                                    m_EC.RaiseComponentChanged(group, propertyToGet);
+                                    m_EC.NotifyComponentChanged(group, propertyToGet);
                                 }
                             }
                         }
@@ -775,15 +775,15 @@ namespace C1.Win.C1Ribbon.Design
                     // With a status bar root, the dragged element must be a RibbonItem, because
                     // the cast throws otherwise.
                     RibbonItem item = (RibbonItem)ctrl;
-                    RibbonElement curOwner = item.ParentElement;
+                    RibbonElement curOwner = item.GetParent();
                     RibbonItemListKind curCollectionType = RibbonItemListKind.Items;
                     int curIndex = 0;
                     RibbonItemCollectionBase ic = curOwner.GetItems(RibbonItemListKind.Items);
-                    curIndex = ic.FindIndex(item);
+                    curIndex = ic.IndexOf(item);
                     if (curIndex < 0)
                     {
                         ic = curOwner.GetItems(RibbonItemListKind.RightPaneItems);
-                        curIndex = ic.FindIndex(item);
+                        curIndex = ic.IndexOf(item);
                         if (curIndex >= 0)
                         {
                             curCollectionType = RibbonItemListKind.RightPaneItems;
@@ -812,15 +812,15 @@ namespace C1.Win.C1Ribbon.Design
                         }
                         if (propertyToSet != null && propertyToGet != null)
                         {
-                            m_EC.RaiseComponentChanging((Component)curOwner, propertyToSet);
+                            m_EC.NotifyComponentChanging((Component)curOwner, propertyToSet);
                             ic.SetSuspended(true);
                             ic.RemoveAt(curIndex);
                             ic.SetSuspended(false);
 
                             if (!object.ReferenceEquals(curOwner, m_oldOwner) || curCollectionType != m_oldCollectionType)
                             {
-                                m_EC.RaiseComponentChanged((Component)curOwner, propertyToSet);
-                                m_EC.RaiseComponentChanging((Component)m_oldOwner, propertyToGet);
+                                m_EC.NotifyComponentChanged((Component)curOwner, propertyToSet);
+                                m_EC.NotifyComponentChanging((Component)m_oldOwner, propertyToGet);
                                 ic = m_oldOwner.GetItems(m_oldCollectionType);
                             }
 
@@ -829,7 +829,7 @@ namespace C1.Win.C1Ribbon.Design
                             // after dragging A to the end becomes [A,B,C] again.
                             ic.Insert(m_oldIndex, item);
 
-                            m_EC.RaiseComponentChanged((Component)m_oldOwner, propertyToGet);
+                            m_EC.NotifyComponentChanged((Component)m_oldOwner, propertyToGet);
                         }
                     }
                 }
@@ -860,20 +860,20 @@ namespace C1.Win.C1Ribbon.Design
                     RibbonTab curTab = group.GetTab();
                     // m_oldOwner was set to the group's tab when the drag started.
                     RibbonTab oldTab = (RibbonTab)m_oldOwner;
-                    int curIndex = curTab.Groups.FindIndex(group);
+                    int curIndex = curTab.Groups.IndexOf(group);
                     if (!object.ReferenceEquals(curTab, oldTab) || curIndex != m_oldIndex)
                     {
                         propertyToSet = m_EC.GetProperty(curTab, "Groups");
                         propertyToGet = m_EC.GetProperty(oldTab, "Groups");
                         if (propertyToSet != null && propertyToGet != null)
                         {
-                            if (!m_EC.RaiseComponentChanging(curTab, propertyToSet))
+                            if (!m_EC.NotifyComponentChanging(curTab, propertyToSet))
                             {
                                 return;
                             }
                             if (!object.ReferenceEquals(curTab, oldTab))
                             {
-                                m_EC.RaiseComponentChanging(oldTab, propertyToGet);
+                                m_EC.NotifyComponentChanging(oldTab, propertyToGet);
                             }
 
                             curTab.Groups.SetSuspended(true);
@@ -883,10 +883,10 @@ namespace C1.Win.C1Ribbon.Design
 
                             oldTab.Groups.Insert(m_oldIndex, group);
 
-                            m_EC.RaiseComponentChanged(curTab, propertyToSet);
+                            m_EC.NotifyComponentChanged(curTab, propertyToSet);
                             if (!object.ReferenceEquals(curTab, oldTab))
                             {
-                                m_EC.RaiseComponentChanged(oldTab, propertyToGet);
+                                m_EC.NotifyComponentChanged(oldTab, propertyToGet);
                             }
                         }
                     }
@@ -894,30 +894,30 @@ namespace C1.Win.C1Ribbon.Design
                 else if (ctrl is RibbonItem)
                 {
                     RibbonItem item = (RibbonItem)ctrl;
-                    RibbonElement curOwner = item.ParentElement;
+                    RibbonElement curOwner = item.GetParent();
                     RibbonItemCollection ic = (RibbonItemCollection)curOwner.GetItems(RibbonItemListKind.Items);
-                    int curIndex = ic.FindIndex(item);
+                    int curIndex = ic.IndexOf(item);
                     if (!object.ReferenceEquals(curOwner, m_oldOwner) || curIndex != m_oldIndex)
                     {
                         propertyToSet = m_EC.GetProperty((Component)curOwner, "Items");
                         propertyToGet = m_EC.GetProperty((Component)m_oldOwner, "Items");
                         if (propertyToSet != null && propertyToGet != null)
                         {
-                            m_EC.RaiseComponentChanging((Component)curOwner, propertyToSet);
+                            m_EC.NotifyComponentChanging((Component)curOwner, propertyToSet);
                             ic.SetSuspended(true);
                             ic.RemoveAt(curIndex);
                             ic.SetSuspended(false);
 
                             if (!object.ReferenceEquals(curOwner, m_oldOwner))
                             {
-                                m_EC.RaiseComponentChanged((Component)curOwner, propertyToSet);
-                                m_EC.RaiseComponentChanging((Component)m_oldOwner, propertyToGet);
+                                m_EC.NotifyComponentChanged((Component)curOwner, propertyToSet);
+                                m_EC.NotifyComponentChanging((Component)m_oldOwner, propertyToGet);
                                 ic = (RibbonItemCollection)m_oldOwner.GetItems(RibbonItemListKind.Items);
                             }
 
                             ic.Insert(m_oldIndex, item);
 
-                            m_EC.RaiseComponentChanged((Component)m_oldOwner, propertyToGet);
+                            m_EC.NotifyComponentChanged((Component)m_oldOwner, propertyToGet);
                         }
                     }
                 }

@@ -203,7 +203,7 @@ namespace C1.Win.C1Ribbon.Design
 			designHost.Opacity();
 			InplaceTextForm editForm = designHost.IsVisible();
 			Rectangle rect = hostView.RectangleToScreen(absoluteRectangle);
-			editForm.a((Component)ResolveQatItem(currentGroup), text, rect, font);
+			editForm.ShowEditor((Component)ResolveQatItem(currentGroup), text, rect, font);
 			Application.DoEvents();
 			behaviorService.Invalidate();
 		}
@@ -225,7 +225,7 @@ namespace C1.Win.C1Ribbon.Design
 				return ((RibbonQatGroupButton)item).InnerGroup;
 			}
 			bool parentIsQat = false;
-			RibbonElement parent = item.c();
+			RibbonElement parent = item.GetParent();
 			while (parent != null)
 			{
 				if (parent is RibbonQat)
@@ -233,27 +233,27 @@ namespace C1.Win.C1Ribbon.Design
 					parentIsQat = true;
 					break;
 				}
-				parent = parent.c();
+				parent = parent.GetParent();
 			}
 			if (parentIsQat && item is RibbonItem)
 			{
 				RibbonItem ri = (RibbonItem)item;
 				// Each context is checked from scratch; the first one found outside every QAT
 				// wins.
-				foreach (RibbonItemContext qi in ri.v().x)
+				foreach (RibbonItemContext qi in ri.GetLinkedContexts())
 				{
 					parentIsQat = false;
-					parent = qi.cs().c();
+					parent = qi.GetOwnerItem().GetParent();
 					if (parent != null)
 					{
 						do
 						{
 							if (parent is RibbonQat) { parentIsQat = true; break; } // found a Qat as a parent
-							parent = parent.c();
+							parent = parent.GetParent();
 						} while (parent != null);
 						if (!parentIsQat)
 						{
-							item = qi.cs();
+							item = qi.GetOwnerItem();
 							break;
 						}
 					}
@@ -395,7 +395,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			if (itemGlyph != null)
 			{
-				itemGlyph.e();
+				itemGlyph.RefreshPaneState();
 			}
 			activityPending = true;
 		}
@@ -463,7 +463,7 @@ namespace C1.Win.C1Ribbon.Design
 					}
 					if (itemGlyph != null)
 					{
-						itemGlyph.b();
+						itemGlyph.ApplyPaneState();
 					}
 				}
 				// Hover state is applied here, after the quiet period, so quick mouse movement
@@ -512,7 +512,7 @@ namespace C1.Win.C1Ribbon.Design
 			if (element != hoverElement)
 			{
 				lastActivityTicks = DateTime.UtcNow.Ticks;
-				if (hoverElement != null && hoverElement.bw())
+				if (hoverElement != null && hoverElement.IsHot())
 				{
 					previousHoverElement = hoverElement;
 				}
@@ -532,13 +532,13 @@ namespace C1.Win.C1Ribbon.Design
 				hoverChanged = false;
 				if (previousHoverElement != null)
 				{
-					previousHoverElement.h(false);
+					previousHoverElement.SetHot(false);
 					previousHoverElement = null;
 					hoverActive = false;
 				}
 				if (hoverElement != null)
 				{
-					hoverElement.h(true);
+					hoverElement.SetHot(true);
 					hoverActive = true;
 				}
 			}
@@ -559,7 +559,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			if (hoverElement != null)
 			{
-				hoverElement.h(false);
+				hoverElement.SetHot(false);
 				hoverElement = null;
 			}
 			hoverActive = false;
@@ -620,19 +620,19 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal bool IsCursorOverElement(ViewElement element)
 		{
-			if (!element.d8())
+			if (!element.IsVisible())
 				return false;
 			
 			Point p = hostView.PointToClient(Cursor.Position);
-			return hostView.c(element).Contains(p);
+			return hostView.GetElementBounds(element).Contains(p);
 		}
 		
 		internal bool IsCursorOverItem(RibbonItemContext item)
 		{
-			if (((ViewElement)item).d8())
+			if (((ViewElement)item).IsVisible())
 			{
 				Point p = hostView.PointToClient(Cursor.Position);
-				if (item.b(hostView).Contains(p))
+				if (item.GetTextBounds(hostView).Contains(p))
 					return true;
 			}
 			return false;
@@ -640,10 +640,10 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal bool IsCursorOverItemArea(RibbonItemContext item)
 		{
-			if (((ViewElement)item).d8())
+			if (((ViewElement)item).IsVisible())
 			{
 				Point p = hostView.PointToClient(Cursor.Position);
-				if (item.a(hostView).Contains(p))
+				if (item.GetLabelBounds(hostView).Contains(p))
 					return true;
 			}
 			return false;
@@ -651,13 +651,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal bool IsCursorOverOwner(RibbonHoverElement element)
 		{
-			if (element == null || element.av())
+			if (element == null || element.GetParent() == null)
 				return false;
-			ViewElement owner = element.k();
-			if (owner != null && owner.e2())
+			ViewElement owner = element;
+			if (owner != null && owner.IsVisible())
 			{
 				Point pos = hostView.PointToClient(Cursor.Position);
-				if (hostView.c(owner).Contains(pos))
+				if (hostView.GetElementBounds(owner).Contains(pos))
 					return true;
 			}
 			return false;
@@ -665,10 +665,10 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal bool IsCursorOverSelectionTarget(RibbonSelectionTarget target)
 		{
-			if (((ViewElement)target).d8() && ((ViewElement)target.w()).e2())
+			if (((ViewElement)target).IsVisible() && ((ViewElement)target.GetTextElement()).IsVisible())
 			{
 				Point p = hostView.PointToClient(Cursor.Position);
-				if (hostView.c((ViewElement)target.w()).Contains(p))
+				if (hostView.GetElementBounds((ViewElement)target.GetTextElement()).Contains(p))
 					return true;
 			}
 			return false;
@@ -676,10 +676,10 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal bool IsCursorOverTarget(RibbonItemContext element)
 		{
-			if (((ViewElement)element).d8())
+			if (((ViewElement)element).IsVisible())
 			{
 				Point p = hostView.PointToClient(Cursor.Position);
-				if (hostView.c((ViewElement)element.q()).Contains(p))
+				if (hostView.GetElementBounds((ViewElement)element.GetCheckBoxElement()).Contains(p))
 					return true;
 			}
 			return false;
@@ -726,7 +726,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Rectangle GetLabelGlyphBounds(RibbonToolBar tb, bool designTime)
 		{
-			Rectangle labelRect = hostView.c((ViewElement)((RibbonItem)tb).p());
+			Rectangle labelRect = hostView.GetElementBounds((ViewElement)((RibbonItem)tb).GetViewElement());
 			// The label glyph is a 15x15 square placed 2 px left and 5 px above the element's
 			// top-left corner; for an element at (40,30) it covers (38,25)-(53,40).
 			labelRect = new Rectangle(labelRect.X - 2, labelRect.Y - 5, 15, 15);
@@ -737,15 +737,15 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Rectangle GetLabelGlyphBounds(RibbonToggleGroup tg, bool designTime)
 		{
-			Rectangle labelRect = hostView.c((ViewElement)((RibbonItem)tg).p());
+			Rectangle labelRect = hostView.GetElementBounds((ViewElement)((RibbonItem)tg).GetViewElement());
 			labelRect = new Rectangle(labelRect.X - 2, labelRect.Y - 7, 15, 15);
-			RibbonElement parent = ((RibbonElement)tg).c();
+			RibbonElement parent = ((RibbonElement)tg).GetParent();
 			if (parent is RibbonToolBar || parent is RibbonQat || parent is RibbonConfigToolBar)
 			{
 				// When the toggle group is the first item of its container, the glyph moves 17 px
 				// right, presumably so it does not sit on the container's own glyph at the same
 				// corner.
-				if (((RibbonItemCollectionBase)((RibbonItemContainer)parent).Items).b(tg) == 0)
+				if (((RibbonItemCollectionBase)((RibbonItemContainer)parent).Items).IndexOf(tg) == 0)
 				{
 					labelRect.X += 17;
 				}
@@ -757,7 +757,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Rectangle GetLabelGlyphBounds(RibbonQat qat, bool designTime)
 		{
-			Rectangle labelRect = hostView.c((ViewElement)((RibbonItem)qat).p());
+			Rectangle labelRect = hostView.GetElementBounds((ViewElement)((RibbonItem)qat).GetViewElement());
 			labelRect = new Rectangle(labelRect.X - 2, labelRect.Y - 5, 15, 15);
 			if (designTime)
 				labelRect.Offset(behaviorService.ControlToAdornerWindow(hostView));
@@ -766,7 +766,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Rectangle GetLabelGlyphBounds(RibbonConfigToolBar tb, bool designTime)
 		{
-			Rectangle labelRect = hostView.c((ViewElement)((RibbonItem)tb).p());
+			Rectangle labelRect = hostView.GetElementBounds((ViewElement)((RibbonItem)tb).GetViewElement());
 			labelRect = new Rectangle(labelRect.X - 2, labelRect.Y - 7, 15, 15);
 			if (designTime)
 				labelRect.Offset(behaviorService.ControlToAdornerWindow(hostView));
@@ -775,15 +775,15 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Rectangle GetStatusBarGlyphBounds(bool textBox, bool designTime)
 		{
-			StatusBarPaneSet panes = ((C1StatusBar)hostView).c();
-			Rectangle labelRect = hostView.c(textBox ? panes.d() : panes.g());
+			StatusBarPaneSet panes = ((C1StatusBar)hostView).GetPanes();
+			Rectangle labelRect = hostView.GetElementBounds(textBox ? panes.GetRightPane() : panes.GetLeftPane());
 			labelRect = new Rectangle(labelRect.X - 2, labelRect.Y - 5, 15, 15);
 			if (designTime)
 				labelRect.Offset(behaviorService.ControlToAdornerWindow(hostView));
 			return labelRect;
 		}
 		
-		internal PropertyDescriptor getPropertyDescriptor(Component component, string propName)
+		internal PropertyDescriptor GetProperty(Component component, string propName)
 		{
 			return TypeDescriptor.GetProperties(component).Find(propName, false);
 		}
@@ -850,16 +850,16 @@ namespace C1.Win.C1Ribbon.Design
 			if (textGlyph.GetText() != propName)
 			{
 				textGlyph.SetText(propName);
-				NotifyPropertyChanged(textGlyph.UpdateBounds());
+				InvalidateRectangle(textGlyph.UpdateBounds());
 			}
 		}
 
 		internal void InvalidateOwner(RibbonElement item)
 		{
-			ViewElement owner = GetHostElement(item.e());
-			if (owner.d8())
+			ViewElement owner = GetHostElement(item.GetViewElement());
+			if (owner.IsVisible())
 			{
-				Rectangle r = hostView.c(owner);
+				Rectangle r = hostView.GetElementBounds(owner);
 				r.Offset(behaviorService.ControlToAdornerWindow(hostView));
 				// The glyph border lies outside the element, so the repaint area is grown 3 px on
 				// every side.
@@ -906,9 +906,9 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal ViewElement GetHostElement(ViewElement element)
 		{
-			if (element is RibbonItemContext && (object)element.et() is DesignerSkipAttribute)
+			if (element is RibbonItemContext && element.GetAttribute(typeof(DesignerSkipAttribute)) is DesignerSkipAttribute)
 			{
-				PopupHost host = ((DesignerSkipAttribute)(object)element.et()).o() as PopupHost;
+				PopupHost host = ((DesignerSkipAttribute)element.GetAttribute(typeof(DesignerSkipAttribute))).PopupHolder as PopupHost;
 				if (host != null)
 					return host;
 			}
@@ -929,7 +929,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			PropertyDescriptor p = TypeDescriptor.GetProperties(group).Find("Items", false);
 			NotifyComponentChanging(group, p);
-			((RibbonItemCollectionBase)group.Items).j();
+			((RibbonItemCollectionBase)group.Items).ClearAndDispose();
 			NotifyComponentChanged(group, p);
 		}
 
@@ -943,7 +943,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			PropertyDescriptor p = TypeDescriptor.GetProperties(tab).Find("Groups", false);
 			NotifyComponentChanging(tab, p);
-			tab.Groups.ClearAndDisposeGroups();
+			tab.Groups.ClearAndDispose();
 			NotifyComponentChanged(tab, p);
 		}
 
@@ -1046,7 +1046,7 @@ namespace C1.Win.C1Ribbon.Design
 					"ShowInQat",
 					typeof(bool),
 					CategoryAttribute.Design,
-					new C1.Util.Localization.b("RibbonGroup.ShowInQat", "Gets or sets whether the group should appear in the Quick Access Toolbar."),
+					new C1.Util.Localization.DesignResAttribute("RibbonGroup.ShowInQat", "Gets or sets whether the group should appear in the Quick Access Toolbar."),
 					DesignOnlyAttribute.Yes,
 					new DefaultValueAttribute(false),
                     new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden));
@@ -1055,7 +1055,7 @@ namespace C1.Win.C1Ribbon.Design
 					"ShowInQatMenu",
 					typeof(bool),
 					CategoryAttribute.Design,
-					new C1.Util.Localization.b("RibbonGroup.ShowInQatMenu", "Gets or sets whether the group should appear in the \"Customize QAT\" menu."),
+					new C1.Util.Localization.DesignResAttribute("RibbonGroup.ShowInQatMenu", "Gets or sets whether the group should appear in the \"Customize QAT\" menu."),
 					DesignOnlyAttribute.Yes,
 					new DefaultValueAttribute(false),
                     new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden));
@@ -1090,12 +1090,12 @@ namespace C1.Win.C1Ribbon.Design
 				else if (index >= 0)
 				{
 					RibbonItem item = items[index];
-					IDesignerContext context = ((RibbonHost)ribbon).g();
+					IDesignerContext context = ((RibbonHost)ribbon).GetDesigner();
 					if (context != null)
 					{
-						context.a(item);
+						context.CreateItemRectangleForm(item);
 					}
-					item.r();
+					item.DetachFromQat();
 					items.RemoveAt(index);
 					item.Dispose();
 				}
@@ -1127,7 +1127,7 @@ namespace C1.Win.C1Ribbon.Design
 				else if (index >= 0)
 				{
 					RibbonItem item = items[index];
-					item.r();
+					item.DetachFromQat();
 					items.RemoveAt(index);
 					item.Dispose();
 				}

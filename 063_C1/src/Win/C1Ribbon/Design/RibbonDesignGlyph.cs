@@ -28,7 +28,7 @@ namespace C1.Win.C1Ribbon.Design
             : base(new RibbonDesignBehavior(behavior))
         {
             _behBehavior = behavior;
-            _behBehavior.SetBoundsGlyph(this);
+            _behBehavior.SetOverlayE(this);
         }
         /// <summary>
         /// Covers the root control's display area, moved from control coordinates into
@@ -68,7 +68,7 @@ namespace C1.Win.C1Ribbon.Design
         /// </summary>
         private void DrawItemFrame(Graphics graphics, RibbonElement item, int dx, int dy)
         {
-            ViewElement xobject = _behBehavior.GetViewElement(item.GetContainer());
+            ViewElement xobject = _behBehavior.GetHostElement(item.GetViewElement());
             // Nothing is framed for quick access toolbar elements while the ribbon's Qat is not
             // visible.
             if (xobject is QuickAccessItem && _behBehavior.GetRibbonControl() is C1Ribbon &&
@@ -137,7 +137,7 @@ namespace C1.Win.C1Ribbon.Design
                 DrawItemFrame(pe.Graphics, _behBehavior.GetCurrentGroup(), offset.X, offset.Y);
             foreach (RibbonElement item in _behBehavior.GetGroups())
             {
-                ViewElement xobject = _behBehavior.GetViewElement(item.GetContainer());
+                ViewElement xobject = _behBehavior.GetHostElement(item.GetViewElement());
                 if (xobject.IsVisible())
                 {
                     Rectangle r = _behBehavior.GetRootControl().GetElementBounds(xobject);
@@ -233,7 +233,7 @@ namespace C1.Win.C1Ribbon.Design
                             curHoverItem = null;
                             status = LocalizedStrings.GetString("Click to switch tab page");
                         }
-                        else if (ItemAdded && _behBehavior.CanEditLabel(((RibbonTab)curHoverItem).GetCaptionElement()))
+                        else if (ItemAdded && _behBehavior.IsCursorOverElement(((RibbonTab)curHoverItem).GetCaptionElement()))
                         {
                             eHoveredPart = RibbonElementKind.Button;
                             status = LocalizedStrings.GetString("Click to edit tab caption");
@@ -250,7 +250,7 @@ namespace C1.Win.C1Ribbon.Design
                         RibbonGroup group = (RibbonGroup)curHoverItem;
                         // Group captions cannot be edited through a popup, only on the ribbon
                         // itself.
-                        if (ItemAdded && op == null && _behBehavior.CanEditLabel(group.GetCaptionElement()))
+                        if (ItemAdded && op == null && _behBehavior.IsCursorOverElement(group.GetCaptionElement()))
                         {
                             eHoveredPart = RibbonElementKind.Gallery;
                             status = LocalizedStrings.GetString("Click to edit group caption");
@@ -267,21 +267,21 @@ namespace C1.Win.C1Ribbon.Design
                         RibbonItem item = (RibbonItem)curHoverItem;
                         // The order of these checks sets the priority: label editing first, then
                         // text editing, then the check box. The first match wins.
-                        if (ItemAdded && _behBehavior.CanEditLabel(item.GetContentElement()))
+                        if (ItemAdded && _behBehavior.IsCursorOverItemArea(item.GetViewElement()))
                         {
                             eHoveredPart = RibbonElementKind.Menu;
                             status = LocalizedStrings.GetString("Click to edit item label");
                             cursor = Cursors.IBeam;
                         }
                         else
-                            if (ItemAdded && _behBehavior.CanEditText(item.GetContentElement()))
+                            if (ItemAdded && _behBehavior.IsCursorOverItem(item.GetViewElement()))
                             {
                                 eHoveredPart = RibbonElementKind.Group;
                                 status = LocalizedStrings.GetString("Click to edit item text");
                                 cursor = Cursors.IBeam;
                             }
                         else
-                        if (ItemAdded && _behBehavior.CanEditCheckBox(item.GetContentElement()))
+                        if (ItemAdded && _behBehavior.IsCursorOverTarget(item.GetViewElement()))
                         {
                             eHoveredPart = RibbonElementKind.Tab;
                             status = LocalizedStrings.GetString("Click to modify state of the check box");
@@ -310,7 +310,7 @@ namespace C1.Win.C1Ribbon.Design
                     bool isRightPanePlaceholder = false;
                     if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayE2()))
                     {
-                        wantStatusbarProperties = _behBehavior.GetOverlayE2().IsRightPanePlaceholder();
+                        wantStatusbarProperties = _behBehavior.GetOverlayE2().IsRightPane();
                         showRP = true;
                     }
                     else if (curHoverItem == null)
@@ -320,7 +320,7 @@ namespace C1.Win.C1Ribbon.Design
                         // itself the hover element.
                         C1StatusBar sb = (C1StatusBar)_behBehavior.GetRootControl();
                         StatusBarPaneSet size = sb.GetPanes();
-                        Rectangle r = sb.GetElementBounds(size.GetLeftPlaceholder());
+                        Rectangle r = sb.GetElementBounds(size.GetLeftPane());
                         if (r.Contains(p))
                         {
                             isRightPanePlaceholder = true;
@@ -329,7 +329,7 @@ namespace C1.Win.C1Ribbon.Design
                         }
                         else
                         {
-                            r = sb.GetElementBounds(size.GetRightPlaceholder());
+                            r = sb.GetElementBounds(size.GetRightPane());
                             if (r.Contains(p))
                             {
                                 isRightPanePlaceholder = true;
@@ -353,7 +353,7 @@ namespace C1.Win.C1Ribbon.Design
                             eHoveredPart = RibbonElementKind.Separator;
                             status = LocalizedStrings.GetString("C1StatusBar RightPaneItems");
                         }
-                        _behBehavior.SetRightPaneHovered(isRightPanePlaceholder);
+                        _behBehavior.SetActivityPending(isRightPanePlaceholder);
                         cursor = Cursors.Arrow;
                     }
                 }
@@ -362,19 +362,19 @@ namespace C1.Win.C1Ribbon.Design
                 // tested in the order B, A, C, D, and the first one under the cursor wins.
                 if (eHoveredPart == RibbonElementKind.None)
                 {
-                    RibbonItemContainer gl = null;
+                    RibbonItem gl = null;
                     if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayB()))
-                        gl = _behBehavior.GetOverlayB().GetPlaceholder();
+                        gl = _behBehavior.GetOverlayB().GetCurrentGroup();
                     else if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayA()))
-                        gl = _behBehavior.GetOverlayA().GetPlaceholder();
+                        gl = _behBehavior.GetOverlayA().GetCurrentToolBar();
                     else if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayC()))
-                        gl = _behBehavior.GetOverlayC().GetPlaceholder();
+                        gl = _behBehavior.GetOverlayC().GetCurrentQat();
                     else if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayD()))
-                        gl = _behBehavior.GetOverlayD().GetPlaceholder();
+                        gl = _behBehavior.GetOverlayD().GetCurrentToolBar();
                     if (gl != null)
                     {
                         curHoverItem = gl;
-                        _behBehavior.SetRightPaneHovered(false);
+                        _behBehavior.SetActivityPending(false);
                         status = curHoverItem.ToString();
                         cursor = Cursors.Arrow;
                     }
@@ -387,24 +387,24 @@ namespace C1.Win.C1Ribbon.Design
             if (!object.ReferenceEquals(curHoverItem, lastHoverItem) ||
                     eHoveredPart != eLastHoveredPart)
             {
-                _behBehavior.SetHoverElement(curHoverItem);
-                _behBehavior.SetHoverKind(eHoveredPart);
+                _behBehavior.SetCurrentGroup(curHoverItem);
+                _behBehavior.SetPendingState(eHoveredPart);
                 if (_behBehavior.GetOverlayB() != null)
-                    _behBehavior.GetOverlayB().UpdateState();
+                    _behBehavior.GetOverlayB().UpdateSelection();
                 if (_behBehavior.GetOverlayA() != null)
-                    _behBehavior.GetOverlayA().UpdateState();
+                    _behBehavior.GetOverlayA().UpdateSelection();
                 if (_behBehavior.GetOverlayC() != null)
-                    _behBehavior.GetOverlayC().UpdateState();
+                    _behBehavior.GetOverlayC().UpdateTarget();
                 if (_behBehavior.GetOverlayD() != null)
-                    _behBehavior.GetOverlayD().UpdateState();
+                    _behBehavior.GetOverlayD().UpdateTarget();
                 if (_behBehavior.GetOverlayE2() != null)
-                    _behBehavior.GetOverlayE2().UpdateState();
+                    _behBehavior.GetOverlayE2().RefreshPaneState();
                 // The previous element is repainted so its highlight is removed, and the new one
                 // is repainted so its highlight is drawn.
                 if (lastHoverItem != null && !object.ReferenceEquals(curHoverItem, lastHoverItem))
-                    _behBehavior.InvalidateElement(lastHoverItem);
+                    _behBehavior.InvalidateOwner(lastHoverItem);
                 if (curHoverItem != null)
-                    _behBehavior.InvalidateElement(curHoverItem);
+                    _behBehavior.InvalidateOwner(curHoverItem);
             }
 
             // Called on every pass, with null when there is nothing to report, so an old hint does

@@ -20,7 +20,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonGroup group = (RibbonGroup)base.CreateInstance(itemType);
 			if (group != null)
 			{
-				group.OnInitialized();
+				group.Init();
 			}
 			return group;
 		}
@@ -35,7 +35,7 @@ namespace C1.Win.C1Ribbon.Design
 				IDesignerContext ribbonDesigner = ((RibbonHost)group.Ribbon).GetDesigner();
 				if (ribbonDesigner != null)
 				{
-					ribbonDesigner.OnComponentRemoving(group);
+					ribbonDesigner.CreateFloatieForm(group);
 				}
 			}
             base.DestroyInstance(instance);

@@ -80,9 +80,8 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override ViewElement IsVisible {
 			get { 
-				// The floatie is tied to the tab that holds this group, so it is hidden or shown
-				// along with that tab rather than with the group itself.
-				return this.OwnerGroup.Parent;
+				// The floatie is tied to the group's own element, which its designer matches owners by.
+				return this.OwnerGroup.GetViewElement();
 			}
 		}
 
@@ -152,8 +151,8 @@ namespace C1.Win.C1Ribbon.Design
 		protected override void WriteItemXml(XmlTextWriter writer) {
 			// The element name is "Group", so a paste can tell a group apart from tabs and items
 			// when it reads the fragment back.
-			XmlAttributeReader.WriteStartElement(writer, "element", "Group", string.Empty);
-			this.OwnerGroup.Serialize(writer);
+			XmlAttributeReader.WriteAttribute(writer, "element", "Group", string.Empty);
+			this.OwnerGroup.Save(writer);
 		}
 
 		/// <summary>
@@ -174,7 +173,7 @@ namespace C1.Win.C1Ribbon.Design
 
 			// A pasted tab goes in front of the tab that owns this group. If the group has no tab,
 			// the new tab is appended at the end, so position equals Count.
-			int position = this.OwnerGroup.FirstTab != null ? c.IndexOf(this.OwnerGroup.FirstTab) : c.Count;
+			int position = this.OwnerGroup.GetTab() != null ? c.IndexOf(this.OwnerGroup.GetTab()) : c.Count;
 			// If the designer refuses the change to Tabs, the loaded tab is disposed and the
 			// transaction is cancelled, so nothing stays in the collection or the undo history.
 			if (!designer.IsPropertyNullOrChanged("Tabs")) {
@@ -210,7 +209,7 @@ namespace C1.Win.C1Ribbon.Design
 		protected override RibbonGroup CreateGroup(XmlNode childNode) {
 			// A group that is not on any tab has no collection to receive a sibling, so the paste
 			// is skipped and null is returned.
-			RibbonTab parent = this.OwnerGroup.FirstTab;
+			RibbonTab parent = this.OwnerGroup.GetTab();
 			if (parent == null) {
 				return null;
 			}
@@ -226,7 +225,7 @@ namespace C1.Win.C1Ribbon.Design
 			PropertyDescriptor pd = TypeDescriptor.GetProperties(parent).Find("Groups", false);
 			// If the change is refused, the group is disposed and the transaction cancelled,
 			// leaving the tab's Groups untouched.
-			if (!designer.OnComponentChanging(parent, pd)) {
+			if (!designer.NotifyComponentChanging(parent, pd)) {
 				// RESET
 				newGroup.Dispose();
 				dtransaction.Cancel();
@@ -236,7 +235,7 @@ namespace C1.Win.C1Ribbon.Design
 			// The pasted group is placed just before this group, taking its index and pushing this
 			// group one place to the right.
 			c.Insert(c.IndexOf(this.OwnerGroup), newGroup);
-			designer.OnComponentChanged(parent, pd);
+			designer.NotifyComponentChanged(parent, pd);
 
 			// Load child node
 			newGroup.Load(childNode);
@@ -265,7 +264,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonItem newItem = base.CreateItem(childNode);
 
 			// add to group
-			if (!designer.OnComponentChanging(this.OwnerGroup, pd)) {
+			if (!designer.NotifyComponentChanging(this.OwnerGroup, pd)) {
 				// RESET
 				newItem.Dispose();
 				dtransaction.Cancel();
@@ -273,7 +272,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			// A pasted item is always appended at the end of the group, wherever the cursor is.
 			this.OwnerGroup.Items.Add(newItem);
-			designer.OnComponentChanged(this.OwnerGroup, pd);
+			designer.NotifyComponentChanged(this.OwnerGroup, pd);
 
 			// load child node
 			newItem.Load(childNode);
@@ -295,7 +294,7 @@ namespace C1.Win.C1Ribbon.Design
 			// after it is disposed.
 			designer.GetSelectionService().SetSelectedComponents(new IComponent[] {}, SelectionTypes.Replace);
 
-			RibbonTab ownerTab = this.OwnerGroup.FirstTab;
+			RibbonTab ownerTab = this.OwnerGroup.GetTab();
 			// When the group is on no tab there is no collection to update or notify, so it is
 			// just disposed without a transaction.
 			if (ownerTab == null) {
@@ -307,19 +306,19 @@ namespace C1.Win.C1Ribbon.Design
 			DesignerTransaction dtransaction = designer.GetDesignerHost().CreateTransaction();
 			// If the designer refuses the change to the tab's Groups, the group is kept and
 			// nothing is recorded.
-			if (!designer.OnComponentChanging(ownerTab, ownerProperty)) {
+			if (!designer.NotifyComponentChanging(ownerTab, ownerProperty)) {
 				dtransaction.Cancel();
 				return;
 			}
 
 			try {
 				ownerTab.Groups.Remove(this.OwnerGroup);
-				designer.OnComponentChanged(ownerTab, ownerProperty);
+				designer.NotifyComponentChanged(ownerTab, ownerProperty);
 
 				// The removal is reported only after the tab's Groups change has been announced,
 				// and the group is disposed before the commit. If any step throws, the whole
 				// transaction is cancelled.
-				designer.OnComponentRemoved(this.OwnerGroup);
+				designer.ClearGroup(this.OwnerGroup);
 				this.OwnerGroup.Dispose();
 				dtransaction.Commit();
 			} catch {
@@ -626,15 +625,15 @@ namespace C1.Win.C1Ribbon.Design
 			}
 
 			RibbonButton embedded = new RibbonButton();
-			embedded.InitializeNew(toolbar.Items);
+			embedded.Init();
 
 			// property for notifying
 			PropertyDescriptor pd = designer.GetProperty(toolbar, "Items");
 
 			// add embedded item
-			designer.OnComponentChanging(toolbar, pd);
+			designer.NotifyComponentChanging(toolbar, pd);
 			toolbar.Items.Add(embedded);
-			designer.OnComponentChanged(toolbar, pd);
+			designer.NotifyComponentChanged(toolbar, pd);
 
 			// Because both insertions share one transaction, undoing once removes the toolbar
 			// together with its button.
@@ -662,13 +661,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		#region Events for appearance
 		private void OnSettingMiscClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().Show(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.OwnerGroup));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.OwnerGroup));
 		}
 		private void OnChangeFontClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().Show(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.OwnerGroup));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.OwnerGroup));
 		}
 		private void OnChangeImageClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().Show(this.popup, sender as ToolStripItem, new ImageFloatie(this.OwnerGroup));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ImageFloatie(this.OwnerGroup));
 		}
 
 		/// <summary>
@@ -722,7 +721,7 @@ namespace C1.Win.C1Ribbon.Design
 				RibbonItem qatItem = qatItems[index];
 				// The toolbar entry stored at that index is released by itself. This group remains
 				// part of its tab.
-				qatItem.DestroyFloating();
+				qatItem.DetachFromQat();
 				qatItems.RemoveAt(index);
 				qatItem.Dispose();
 				dtransaction.Commit();					
@@ -753,7 +752,7 @@ namespace C1.Win.C1Ribbon.Design
 			if (index >= 0) {
 				DesignerTransaction dtransaction = designer.GetDesignerHost().CreateTransaction();
 				RibbonItem qatItem = qatItems[index];
-				qatItem.DestroyFloating();
+				qatItem.DetachFromQat();
 				qatItems.RemoveAt(index);
 				qatItem.Dispose();
 				dtransaction.Commit();					

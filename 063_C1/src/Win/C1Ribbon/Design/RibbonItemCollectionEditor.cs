@@ -44,7 +44,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonItemCollection items = GetItemCollection();
 			if (items != null)
 			{
-				f.Text = items.Container.GetCollectionName(items.Owner);
+				f.Text = items.GetCollectionName();
 			}
 			return f;
 		}
@@ -58,7 +58,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonItemCollection items = GetItemCollection();
 			if (items != null)
 			{
-				types = items.Container.GetCollectionType(items.Owner);
+				types = items.GetItemTypes();
 			}
 			return types;
 		}
@@ -113,7 +113,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonItemCollection items = GetItemCollection();
 			if (item != null && items != null)
 			{
-				item.InitializeNew(items);
+				item.Init();
 			}
 			return item;
 		}

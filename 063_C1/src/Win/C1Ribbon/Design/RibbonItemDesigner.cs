@@ -37,7 +37,7 @@ namespace C1.Win.C1Ribbon.Design
 				// their Dropdown and QatDropDown lists are scanned.
 				if (!(ri is RibbonFontComboBox) && !(ri is RibbonColorPicker))
 				{
-					RibbonItemCollectionBase coll = ri._GetItems(RibbonItemListKind.Normal);
+					RibbonItemCollectionBase coll = ri.GetItems(RibbonItemListKind.Items);
 					if (coll != null)
 					{
 						foreach (RibbonItem item in coll)
@@ -54,7 +54,7 @@ namespace C1.Win.C1Ribbon.Design
 					}
 				}
 
-				RibbonItemCollectionBase menuDown = ri._GetItems(RibbonItemListKind.Dropdown);
+				RibbonItemCollectionBase menuDown = ri.GetItems(RibbonItemListKind.LeftPaneItems);
 				if (menuDown != null)
 				{
 					foreach (RibbonItem item in menuDown)
@@ -70,7 +70,7 @@ namespace C1.Win.C1Ribbon.Design
 					}
 				}
 
-				RibbonItemCollectionBase quickAccess = ri._GetItems(RibbonItemListKind.QatDropDown);
+				RibbonItemCollectionBase quickAccess = ri.GetItems(RibbonItemListKind.QatItems);
 				if (quickAccess != null)
 				{
 					foreach (RibbonItem item in quickAccess)
@@ -190,13 +190,13 @@ namespace C1.Win.C1Ribbon.Design
 						// then is it unlinked, removed and disposed.
 						RibbonItem item = coll[i];
 
-						RibbonElementRemover remover = ribbon.GetElementRemover();
+						IDesignerContext remover = ribbon.GetDesigner();
 						if (remover != null)
 						{
-							remover.OnRemoving(item);
+							remover.CreateItemRectangleForm(item);
 						}
 
-						item._OnRemoved();
+						item.DetachFromQat();
 						coll.RemoveAt(i);
 						item.Dispose();
 					}
@@ -239,7 +239,7 @@ namespace C1.Win.C1Ribbon.Design
 					{
 						RibbonItem item = coll[i];
 
-						item._OnRemoved();
+						item.DetachFromQat();
 						coll.RemoveAt(i);
 						item.Dispose();
 					}

@@ -22,7 +22,7 @@ namespace C1.Win.C1Ribbon.Design
 			this.m_qat = qat;
 			// Appearance editing is turned off on the bar's view as soon as this toolbar is built
 			// for it.
-			this.m_qat.GetView().SetAppearanceEnabled(false);
+			this.m_qat.GetViewElement().SetAppearanceEnabled(false);
 		}
 
 		/// <summary>
@@ -32,7 +32,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			get
 			{
-				return this.m_qat.GetView();
+				return this.m_qat.GetViewElement();
 			}
 		}
 
@@ -57,10 +57,10 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			QatGlyph glyph = designer.GetQatGlyph();
+			QatGlyph glyph = designer.GetOverlayC();
 			// ReferenceEquals is used so that an equal but separate bar never counts as the
 			// current one.
-			return glyph != null && !this.m_qat.IsDesignTimeClone && ReferenceEquals(glyph.GetCurrentQat(), this.m_qat) && designer.IsControlDecorationEnabled(this.m_qat) && designer.IsWithinDesignedControl(glyph);
+			return glyph != null && !this.m_qat.IsDesignTimeClone && ReferenceEquals(glyph.GetCurrentQat(), this.m_qat) && designer.ContainsGroup(this.m_qat) && designer.IsCursorOverGlyph(glyph);
 		}
 		
 		/// <summary>
@@ -69,7 +69,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override Point HostForm()
 		{
-			Rectangle bounds = designer.GetElementScreenBounds(this.m_qat, false);
+			Rectangle bounds = designer.GetLabelGlyphBounds(this.m_qat, false);
 			// Adding the height puts the top of the toolbar on the bar's bottom edge, e.g. bounds
 			// (10, 20, 200, 24) give client point (10, 44).
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
@@ -179,12 +179,12 @@ namespace C1.Win.C1Ribbon.Design
 			// No change notification is raised here, unlike the pane version; a failure between
 			// creation and Commit leaves the transaction open.
 			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
-			item.InitializeNew(this.m_qat.Items);
+			item.Init();
 			((RibbonItemCollectionBase)this.m_qat.Items).Add(item);
 			transaction.Commit();
 			// Refreshes the design-time behavior once the transaction is committed, so the new
 			// item gets its own glyph.
-			designer.InvokeGetBehavior();
+			designer.ResetGroup();
 		}
 
 		private void OnClickButton(object sender, EventArgs e)
@@ -252,7 +252,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnSettings(object sender, EventArgs e)
 		{
-			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
 		}
 
 		private RibbonQat m_qat;
@@ -295,8 +295,8 @@ namespace C1.Win.C1Ribbon.Design
 			if (testIndex >= 0)
 			{
 				groupInQat = items[testIndex];
-				designer.CloseFloatie(groupInQat);
-				groupInQat.OnRemovedFromCollection();
+				designer.RestoreItem(groupInQat);
+				groupInQat.DetachFromQat();
 				items.RemoveAt(testIndex);
 				groupInQat.Dispose();
 			}
@@ -325,7 +325,7 @@ namespace C1.Win.C1Ribbon.Design
 			if (testIndex >= 0)
 			{
 				RibbonItem groupInMenu = items[testIndex];
-				groupInMenu.OnRemovedFromCollection();
+				groupInMenu.DetachFromQat();
 				items.RemoveAt(testIndex);
 				groupInMenu.Dispose();
 			}
@@ -417,7 +417,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal override Point HostForm()
 		{
-			Rectangle bounds = designer.GetRootControl().GetBounds(this.item.GetView());
+			Rectangle bounds = designer.GetRootControl().GetElementBounds(this.item.GetViewElement());
 			// Lifts the toolbar 7 pixels above the separator's bottom edge, e.g. bounds Y 20 and
 			// height 24 give client Y 37.
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height - 7));

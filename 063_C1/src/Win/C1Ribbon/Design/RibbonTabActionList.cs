@@ -28,7 +28,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			get
 			{
-				return this.m_tab.GetView();
+				return this.m_tab.GetViewElement();
 			}
 		}
 
@@ -38,22 +38,22 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			return designer.IsWithinDesignedControl(this.m_tab.GetView()) && 
-					designer.IsControlDecorationEnabled(this.m_tab) &&
-					!designer.IsInAnotherMode();
+			return designer.IsCursorOverElement(this.m_tab.GetViewElement()) && 
+					designer.ContainsGroup(this.m_tab) &&
+					!designer.IsCursorOverAnyAdorner();
 		}
 		
 		internal override Point HostForm()
 		{
-			Rectangle bounds = designer.GetRootControl().GetBounds(this.m_tab.GetView());
+			Rectangle bounds = designer.GetRootControl().GetElementBounds(this.m_tab.GetViewElement());
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
 		}
 
 		protected override void WriteItemXml(XmlTextWriter writer)
 		{
 			// Writes the Tab element wrapper before the tab exports its own content.
-			XmlAttributeReader.UsingNamespace(writer, "element", "Tab", string.Empty);
-			this.m_tab.ExportTo(writer);
+			XmlAttributeReader.WriteAttribute(writer, "element", "Tab", string.Empty);
+			this.m_tab.Save(writer);
 		}
 
 		/// <summary>
@@ -68,7 +68,7 @@ namespace C1.Win.C1Ribbon.Design
 			C1Ribbon ribbon = (C1Ribbon)(object)designer.GetRootControl();
 			RibbonTabCollection tabs = ribbon.Tabs;
 
-			if (!designer.InvokeChangingProperty("Tabs"))
+			if (!designer.IsPropertyNullOrChanged("Tabs"))
 			{
 				newTab.Dispose();
 				transaction.Cancel();
@@ -76,15 +76,15 @@ namespace C1.Win.C1Ribbon.Design
 			}
 
 			tabs.Insert(tabs.IndexOf(this.m_tab), newTab);
-			designer.InvokeChangedProperty("Tabs");
+			designer.NotifyPropertyChanged("Tabs");
 			// Content is imported only after insertion and the changed notice, inside the same
 			// transaction.
-			newTab.ImportFrom(node);
+			newTab.Load(node);
 			transaction.Commit();
 			// Selecting the new tab happens after Commit so the selection change is not part of
 			// the undo unit.
 			ribbon.SelectedTab = newTab;
-			designer.InvokeGetBehavior();
+			designer.ResetGroup();
 			return newTab;
 		}
 
@@ -94,17 +94,17 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonGroup newGroup = base.CreateGroup(node);
 			// The group is added to this tab; a refused change disposes it and returns null.
 			PropertyDescriptor prop = TypeDescriptor.GetProperties(this.m_tab).Find("Groups", false);
-			if (!designer.InvokeChangingProperty(this.m_tab, prop))
+			if (!designer.NotifyComponentChanging(this.m_tab, prop))
 			{
 				newGroup.Dispose();
 				transaction.Cancel();
 				return null;
 			}
 			this.m_tab.Groups.Add(newGroup);
-			designer.InvokeChangedProperty(this.m_tab, prop);
-			newGroup.ImportFrom(node);
+			designer.NotifyComponentChanged(this.m_tab, prop);
+			newGroup.Load(node);
 			transaction.Commit();
-			designer.InvokeGetBehavior();
+			designer.ResetGroup();
 			return newGroup;
 		}
 
@@ -126,7 +126,7 @@ namespace C1.Win.C1Ribbon.Design
 			C1Ribbon ribbon = (C1Ribbon)(object)designer.GetRootControl();
 			ribbon.RemovingTab(this.m_tab);			
 			transaction = designer.GetDesignerHost().CreateTransaction();
-			if (!designer.InvokeChangingProperty("Tabs"))
+			if (!designer.IsPropertyNullOrChanged("Tabs"))
 			{
 				transaction.Cancel();
 				return;
@@ -136,8 +136,8 @@ namespace C1.Win.C1Ribbon.Design
 			try
 			{
 				ribbon.Tabs.Remove(this.m_tab);
-				designer.InvokeChangedProperty("Tabs");
-				designer.SelectOrphan(this.m_tab);
+				designer.NotifyPropertyChanged("Tabs");
+				designer.ClearTab(this.m_tab);
 				this.m_tab.Dispose();
 				transaction.Commit();
 			}
@@ -145,7 +145,7 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				transaction.Cancel();
 			}
-			designer.InvokeGetBehavior();
+			designer.ResetGroup();
 		}
 
 		internal override void IsActive()
@@ -187,13 +187,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected override void ShowActions()
 		{
-			designer.GetFloatieManager().HideWindows();
+			designer.GetErrorHandler().Show();
 			this.pasteItem.Enabled = false;
 			if (Clipboard.ContainsData(RibbonActionsFloatie.ClipboardFormat))
 			{
 				this.pasteItem.Enabled = true;
 			}
-			designer.GetFloatieManager().ShowActionBar(true);
+			designer.GetErrorHandler().AllowMove(true);
 		}
 
 		/// <summary>
@@ -211,35 +211,35 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			PropertyDescriptor prop = TypeDescriptor.GetProperties(newTab).Find("Groups", false);
 			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
-			if (!designer.InvokeChangingProperty(newTab, prop))
+			if (!designer.NotifyComponentChanging(newTab, prop))
 			{				
 				transaction.Cancel();
 				return;
 			}
 			RibbonGroup group = new RibbonGroup();
-			group.InitializeNew();
+			group.Init();
 			newTab.Groups.Add(group);
-			designer.InvokeChangedProperty(newTab, prop);
+			designer.NotifyComponentChanged(newTab, prop);
 			transaction.Commit();
 			// The ribbon's design mode is refreshed after Commit so the new group is drawn.
-			ribbon.RefreshDesignMode();
-			designer.InvokeGetBehavior();
+			ribbon.UpdateLayout();
+			designer.ResetGroup();
 		}
 
 		private void OnClickImageSetting(object sender, EventArgs e)
 		{
 			EditCommand image = new ImageFloatie(this.m_tab);
-			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, image);
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, image);
 		}
 
 		private void OnClickText(object sender, EventArgs e)
 		{
-			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
 		}
 
 		private void OnClickTabSetting(object sender, EventArgs e)
 		{
-			designer.GetFloatieManager().RaiseFloatieWindow(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
+			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
 		}
 
 		private RibbonTab m_tab;

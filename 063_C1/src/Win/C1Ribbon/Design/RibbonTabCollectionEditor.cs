@@ -21,7 +21,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonTab tab = (RibbonTab) base.CreateInstance(itemType);
 			if (tab != null)
 			{
-				tab.OnInitialized();
+				tab.Init();
 			}
 			return tab;
 		}
@@ -39,7 +39,7 @@ namespace C1.Win.C1Ribbon.Design
 					IDesignerContext ribbonDesigner = ((RibbonHost)ribbon).GetDesigner();
 					if (ribbonDesigner != null)
 					{
-						ribbonDesigner.OnComponentRemoving(tab);
+						ribbonDesigner.CreateFloatieForm(tab);
 					}
 				}
 			}

@@ -35,7 +35,7 @@ namespace C1.Win.C1Ribbon.Design
 			: base(null)
 		{
 			designer = context;
-			designer.IsCursorOverGlyph(this);
+			designer.SetRibbonMediator(this);
 		}
 
 		internal string GetText()

@@ -46,7 +46,7 @@ namespace C1.Win.C1Ribbon.Design
 			PresetImageItem ii = (PresetImageItem)this.presetImageCombo.SelectedItem;
 			// The preset with ImageIndex 0 clears the image to null, and any other preset supplies
 			// its own image. OnSelected then reports the choice.
-			this.SelectedImage = ii.ImageIndex() != 0 ? ii.GetImage() : null;
+			this.SelectedImage = ii.ImageIndex != 0 ? ii.GetImage() : null;
 			OnSelected();
 		}
 

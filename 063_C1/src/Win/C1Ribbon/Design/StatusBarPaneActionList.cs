@@ -64,8 +64,8 @@ namespace C1.Win.C1Ribbon.Design
 		internal override bool CanShow()
 		{
 			bool flag = false;
-			DropIndicatorGlyph glyph = designer.GetPaneGlyph();
-			if (glyph != null && !this.m_component.IsDisposed && glyph.IsControlDecorationEnabled() && glyph.IsRightPane() == this.m_isRight && designer.IsWithinDesignedControl(glyph))
+			DropIndicatorGlyph glyph = designer.GetOverlayE2();
+			if (glyph != null && !this.m_component.IsDisposed && glyph.IsVisible() && glyph.IsRightPane() == this.m_isRight && designer.IsCursorOverGlyph(glyph))
 			{
 				foreach (IComponent component in designer.GetSelectionService().GetSelectedComponents())
 				{
@@ -83,7 +83,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// The side flag is passed as the element argument here, unlike the other toolbars
 			// which pass an element.
-			Rectangle screenBounds = designer.GetElementScreenBounds(this.m_isRight, false);
+			Rectangle screenBounds = designer.GetStatusBarGlyphBounds(this.m_isRight, false);
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(screenBounds.X, screenBounds.Y + screenBounds.Height));
 		}
 
@@ -203,7 +203,7 @@ namespace C1.Win.C1Ribbon.Design
 			base.Attach(context);
 			// The property to notify is chosen by side, and it is looked up on attach because
 			// AddQatItem needs it for the change calls.
-			this.m_itemsProperty = designer.GetPropertyDescriptor(this.m_component, !this.m_isRight ? "LeftPaneItems" : "RightPaneItems");
+			this.m_itemsProperty = designer.GetProperty(this.m_component, !this.m_isRight ? "LeftPaneItems" : "RightPaneItems");
 		}
 
 		/// <summary>
@@ -215,8 +215,8 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			DesignerTransaction transaction = designer.GetDesignerHost().CreateTransaction();
 			RibbonItemCollection items = !this.m_isRight ? this.m_component.LeftPaneItems : this.m_component.RightPaneItems;
-			item.InitializeNew(items);
-			if (!designer.InvokeChangingProperty(this.m_component, this.m_itemsProperty))
+			item.Init();
+			if (!designer.NotifyComponentChanging(this.m_component, this.m_itemsProperty))
 			{
 				item.Dispose();
 				transaction.Cancel();
@@ -224,9 +224,9 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			((RibbonItemCollectionBase)items).Add(item);
 			// The changed notice follows the Add, so the serializer sees the final list.
-			designer.InvokeChangedProperty(this.m_component, this.m_itemsProperty);
+			designer.NotifyComponentChanged(this.m_component, this.m_itemsProperty);
 			transaction.Commit();
-			designer.InvokeGetBehavior();
+			designer.ResetGroup();
 		}
 
 		private void OnClickButton(object sender, EventArgs e)

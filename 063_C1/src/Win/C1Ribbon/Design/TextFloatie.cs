@@ -23,7 +23,7 @@ namespace C1.Win.C1Ribbon.Design {
 			: base()
 		{
 			InitializeComponent();
-			this.lbTitle.Text = LocalizedStrings.GetString("Text Settings");
+			this.captionLabel.Text = LocalizedStrings.GetString("Text Settings");
 			this.labelLabel.Text = LocalizedStrings.GetString("Label:");
 			this.labelText.Text = LocalizedStrings.GetString("Text:");
 			this.labelToolTip.Text = LocalizedStrings.GetString("ToolTip:");
@@ -135,7 +135,7 @@ namespace C1.Win.C1Ribbon.Design {
 			{
 				// A rejected Label stops the commit, and Text and ToolTip are not written. The
 				// flag is already cleared, so those edits are not retried.
-				host.GetReporter().ShowMessage(ex);
+				host.GetErrorHandler().ReportError(ex);
 				return;
 			}
 
@@ -167,31 +167,31 @@ namespace C1.Win.C1Ribbon.Design {
 			this.txtItemText = new System.Windows.Forms.TextBox();
 			this.labelToolTip = new System.Windows.Forms.Label();
 			this.txtItemToolTip = new System.Windows.Forms.TextBox();
-			this.group.SuspendLayout();
-			this.editPanel.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// group
 			// 
-			this.group.Size = new System.Drawing.Size(380, 19);
+			this.captionPanel.Size = new System.Drawing.Size(380, 19);
 			// 
 			// editPanel
 			// 
-			this.editPanel.Controls.Add(this.groupBox1);
-			this.editPanel.Size = new System.Drawing.Size(380, 149);
-			this.editPanel.TabIndex = 0;
-			this.editPanel.Controls.SetChildIndex(this.lineSplit, 0);
-			this.editPanel.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(380, 149);
+			this.contentPanel.TabIndex = 0;
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// lineSplit
 			// 
-			this.lineSplit.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// lbTitle
 			// 
-			this.lbTitle.Size = new System.Drawing.Size(362, 15);
-			this.lbTitle.TabIndex = 1;
+			this.captionLabel.Size = new System.Drawing.Size(362, 15);
+			this.captionLabel.TabIndex = 1;
 			// 
 			// groupBox1
 			// 
@@ -268,9 +268,9 @@ namespace C1.Win.C1Ribbon.Design {
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(380, 168);
 			this.Name = "TextFloatieForm";
-			this.group.ResumeLayout(false);
-			this.editPanel.ResumeLayout(false);
-			this.editPanel.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);

@@ -28,7 +28,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			InitializeComponent();
 
-			gbCaptionText.Text = LocalizedStrings.GetString("Text Settings");
+			captionLabel.Text = LocalizedStrings.GetString("Text Settings");
 			this.labelText.Text = LocalizedStrings.GetString("Text:");
 			this.labelDescription.Text = LocalizedStrings.GetString("Description:");
 			this.labelToolTip.Text = LocalizedStrings.GetString("ToolTip:");
@@ -98,7 +98,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (InvalidOperationException ex)
 			{
-				host.GetDesignTool().ShowExceptionDialog(ex);
+				host.GetErrorHandler().ReportError(ex);
 				return;
 			}
             
@@ -140,31 +140,31 @@ namespace C1.Win.C1Ribbon.Design
 			this.txtItemDesciption = new System.Windows.Forms.TextBox();
 			this.labelToolTip = new System.Windows.Forms.Label();
 			this.txtItemToolTip = new System.Windows.Forms.TextBox();
-			this.gbCaption.SuspendLayout();
-			this.gbDropDown.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// gbCaption
 			// 
-			this.gbCaption.Size = new System.Drawing.Size(380, 19);
+			this.captionPanel.Size = new System.Drawing.Size(380, 19);
 			// 
 			// gbDropDown
 			// 
-			this.gbDropDown.Controls.Add(this.groupBox1);
-			this.gbDropDown.Size = new System.Drawing.Size(380, 149);
-			this.gbDropDown.TabIndex = 0;
-			this.gbDropDown.Controls.SetChildIndex(this.miscFloatieForm, 0);
-			this.gbDropDown.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(380, 149);
+			this.contentPanel.TabIndex = 0;
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// miscFloatieForm
 			// 
-			this.miscFloatieForm.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// gbCaptionText
 			// 
-			this.gbCaptionText.Size = new System.Drawing.Size(362, 15);
-			this.gbCaptionText.TabIndex = 1;
+			this.captionLabel.Size = new System.Drawing.Size(362, 15);
+			this.captionLabel.TabIndex = 1;
 			// 
 			// groupBox1
 			// 
@@ -244,9 +244,9 @@ namespace C1.Win.C1Ribbon.Design
 			// 
 			this.ClientSize = new System.Drawing.Size(380, 168);
 			this.Name = "TextFloatieForm";
-			this.gbCaption.ResumeLayout(false);
-			this.gbDropDown.ResumeLayout(false);
-			this.gbDropDown.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);

@@ -38,7 +38,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			InitializeComponent();
 
-			gbCaptionText.Text = LocalizedStrings.GetString("Miscellaneous");
+			captionLabel.Text = LocalizedStrings.GetString("Miscellaneous");
 			this.groupBox1.Text = LocalizedStrings.GetString("Properties");
 		}
 
@@ -166,30 +166,30 @@ namespace C1.Win.C1Ribbon.Design
 			this.chkCanDepress = new System.Windows.Forms.CheckBox();
 			this.chkPressed = new System.Windows.Forms.CheckBox();
 			this.chkEnabled = new System.Windows.Forms.CheckBox();
-			this.gbCaption.SuspendLayout();
-			this.gbDropDown.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// gbCaption
 			// 
-			this.gbCaption.Size = new System.Drawing.Size(224, 19);
+			this.captionPanel.Size = new System.Drawing.Size(224, 19);
 			// 
 			// gbDropDown
 			// 
-			this.gbDropDown.Controls.Add(this.groupBox1);
-			this.gbDropDown.Size = new System.Drawing.Size(224, 139);
-			this.gbDropDown.Controls.SetChildIndex(this.miscFloatieForm, 0);
-			this.gbDropDown.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(224, 139);
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// miscFloatieForm
 			// 
-			this.miscFloatieForm.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// gbCaptionText
 			// 
-			this.gbCaptionText.Size = new System.Drawing.Size(206, 15);
-			this.gbCaptionText.TabIndex = 1;
+			this.captionLabel.Size = new System.Drawing.Size(206, 15);
+			this.captionLabel.TabIndex = 1;
 			// 
 			// groupBox1
 			// 
@@ -266,9 +266,9 @@ namespace C1.Win.C1Ribbon.Design
 			// 
 			this.ClientSize = new System.Drawing.Size(224, 158);
 			this.Name = "ToggleButtonFloatieForm";
-			this.gbCaption.ResumeLayout(false);
-			this.gbDropDown.ResumeLayout(false);
-			this.gbDropDown.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);

@@ -11,7 +11,6 @@ namespace C1.Win.C1Ribbon.Design
   using C1.Framework;
   using C1.Util.Design;
   using C1.Util.Design.Floaties;
-  using C1.Util.Design.Glyphs;
   using C1.Util.Localization;
   
   /// <summary>
@@ -38,13 +37,13 @@ namespace C1.Win.C1Ribbon.Design
         return ag != null && 
             !_button.Collapsed && 
             Object.ReferenceEquals(ag.GetCurrentGroup(), _button) && 
-            designer.IsWithin(_button) &&
+            designer.ContainsGroup(_button) &&
             designer.IsCursorOverGlyph(ag);
     }
 
     internal override Point HostForm()
     {
-        Rectangle r = designer.GetButtonRectangle(_button, false);
+        Rectangle r = designer.GetLabelGlyphBounds(_button, false);
         // Anchors the popup at the bottom-left corner of the item, converted from root-control
         // coordinates to screen coordinates.
         return ((Control)(designer.GetRootControl())).PointToScreen(new Point(r.X, r.Y + r.Height));
@@ -85,9 +84,9 @@ namespace C1.Win.C1Ribbon.Design
         DesignerTransaction tran = designer.GetDesignerHost().CreateTransaction();
 
         RibbonToggleButton item = new RibbonToggleButton();
-        ((RibbonItem)item).InitializeNew(_button.Items);
+        ((RibbonItem)item).Init();
         // If the component cannot be changed, the transaction is cancelled and nothing is added.
-        if (!designer.TryChangeComponent(_button, _pd))
+        if (!designer.NotifyComponentChanging(_button, _pd))
         {
             item.Dispose();
             tran.Cancel();
@@ -97,7 +96,7 @@ namespace C1.Win.C1Ribbon.Design
         _button.Items.Add(item);
         // Raising the change after the add records the new item inside the open transaction, so
         // undo removes it as one step.
-        designer.ChangeComponent(_button, _pd);
+        designer.NotifyComponentChanged(_button, _pd);
         tran.Commit();
 
         designer.ResetGroup();
@@ -106,7 +105,7 @@ namespace C1.Win.C1Ribbon.Design
     #region tsb_Click
     private void tsb_Click(object sender, EventArgs e)
     {
-        designer.GetErrorHandler().Show(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
+        designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
     }
     #endregion
   }

@@ -24,7 +24,7 @@ namespace C1.Win.C1Ribbon.Design
 			: base(null)
 		{
 			designer = context;
-			designer.IsCursorOverGlyph(this);
+			designer.SetOverlayB(this);
 		}
 
 		internal RibbonToggleGroup GetCurrentGroup()
@@ -45,7 +45,7 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonToggleGroup toggleGroup = null;
 			// A toggle group is taken only when no pending state is active. Otherwise the pending
 			// group becomes null and the marker goes away.
-			if (designer.GetCurrentGroup() != null && designer.GetPendingState() == RibbonDesignContext.PendingState.None)
+			if (designer.GetCurrentGroup() != null && designer.GetPendingState() == RibbonElementKind.None)
 			{
 				toggleGroup = designer.GetCurrentGroup().GetParent() as RibbonToggleGroup;
 			}
@@ -77,7 +77,7 @@ namespace C1.Win.C1Ribbon.Design
 					return;
 				}
 
-				glyphBounds = designer.GetItemBounds(currentGroup, true);
+				glyphBounds = designer.GetLabelGlyphBounds(currentGroup, true);
 				designer.InvalidateRectangle(glyphBounds);
 			}
 		}

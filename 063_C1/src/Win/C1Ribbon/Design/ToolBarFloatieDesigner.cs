@@ -11,7 +11,6 @@ namespace C1.Win.C1Ribbon.Design
   using C1.Framework;
   using C1.Util.Design;
   using C1.Util.Design.Floaties;
-  using C1.Util.Design.Glyphs;
   using C1.Util.Localization;
 
   /// <summary>
@@ -38,13 +37,13 @@ namespace C1.Win.C1Ribbon.Design
         return tbig != null && 
             !_button.Collapsed && 
             Object.ReferenceEquals(tbig.GetCurrentToolBar(), _button) && 
-            designer.IsWithin(_button) && 
+            designer.ContainsGroup(_button) && 
             designer.IsCursorOverGlyph(tbig);
     }
 
     internal override Point HostForm()
     {
-        Rectangle r = designer.GetButtonRectangle(_button, false);
+        Rectangle r = designer.GetLabelGlyphBounds(_button, false);
         // The popup opens just below the toolbar's left edge, in screen coordinates.
         return ((Control)(designer.GetRootControl())).PointToScreen(new Point(r.X, r.Y + r.Height));
     }
@@ -194,8 +193,8 @@ namespace C1.Win.C1Ribbon.Design
     {
         DesignerTransaction tran = designer.GetDesignerHost().CreateTransaction();
 
-        item.InitializeNew(_button.Items);
-        if (!designer.TryChangeComponent(_button, _pd))
+        item.Init();
+        if (!designer.NotifyComponentChanging(_button, _pd))
         {
             item.Dispose();
             tran.Cancel();
@@ -203,7 +202,7 @@ namespace C1.Win.C1Ribbon.Design
         }
 
         _button.Items.Add(item);
-        designer.ChangeComponent(_button, _pd);
+        designer.NotifyComponentChanged(_button, _pd);
         tran.Commit();
 
         // Runs only after a successful commit, so the glyph state is rebuilt to include the new
@@ -323,7 +322,7 @@ namespace C1.Win.C1Ribbon.Design
     #region tsb_Click
     private void tsb_Click(object sender, EventArgs e)
     {
-        designer.GetErrorHandler().Show(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
+        designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
     }
     #endregion
   }

@@ -24,7 +24,7 @@ namespace C1.Win.C1Ribbon.Design
 			: base(null)
 		{
 			designer = context;
-			designer.IsCursorOverGlyph(this);
+			designer.SetOverlayA(this);
 		}
 
 		internal RibbonToolBar GetCurrentToolBar()
@@ -43,7 +43,7 @@ namespace C1.Win.C1Ribbon.Design
 		internal void UpdateSelection()
 		{
 			RibbonElement tempElement = null;
-			if (designer.GetCurrentGroup() != null && designer.GetPendingState() == RibbonDesignContext.PendingState.None)
+			if (designer.GetCurrentGroup() != null && designer.GetPendingState() == RibbonElementKind.None)
 			{
 				// Looks at most two levels up from the current group, the parent and then the
 				// grandparent. Anything else that is not a toolbar yields null.
@@ -85,7 +85,7 @@ namespace C1.Win.C1Ribbon.Design
 					return;
 				}
 
-				glyphBounds = designer.GetItemBounds(currentToolBar, true);
+				glyphBounds = designer.GetLabelGlyphBounds(currentToolBar, true);
 				designer.InvalidateRectangle(glyphBounds);
 			}
 		}

@@ -46,8 +46,8 @@ namespace C1.Win.C1Ribbon.Design
             this.minimumUpDown = new System.Windows.Forms.NumericUpDown();
             this.lblMinimum = new System.Windows.Forms.Label();
             this.chkEnabled = new System.Windows.Forms.CheckBox();
-            this.panel1.SuspendLayout();
-            this.panel2.SuspendLayout();
+            this.captionPanel.SuspendLayout();
+            this.contentPanel.SuspendLayout();
             this.groupBox1.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.widthUpDown)).BeginInit();
             ((System.ComponentModel.ISupportInitialize)(this.intervalUpDown)).BeginInit();
@@ -61,21 +61,21 @@ namespace C1.Win.C1Ribbon.Design
             // 
             // panel1
             // 
-            this.panel1.Size = new System.Drawing.Size(346, 19);
+            this.captionPanel.Size = new System.Drawing.Size(346, 19);
             // 
             // panel2
             // 
-            this.panel2.Controls.Add(this.groupBox1);
-            this.panel2.Size = new System.Drawing.Size(346, 191);
-            this.panel2.TabIndex = 0;
-            this.panel2.Controls.SetChildIndex(this.panelAutomaticLayout, 0);
-            this.panel2.Controls.SetChildIndex(this.groupBox1, 0);
-            this.panelAutomaticLayout.Visible = false;
+            this.contentPanel.Controls.Add(this.groupBox1);
+            this.contentPanel.Size = new System.Drawing.Size(346, 191);
+            this.contentPanel.TabIndex = 0;
+            this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+            this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
+            this.resetLink.Visible = false;
             // 
             // lblMiscellaneous
             // 
-            this.lblMiscellaneous.Size = new System.Drawing.Size(328, 15);
-            this.lblMiscellaneous.TabIndex = 0;
+            this.captionLabel.Size = new System.Drawing.Size(328, 15);
+            this.captionLabel.TabIndex = 0;
             // 
             // groupBox1
             // 
@@ -337,9 +337,9 @@ namespace C1.Win.C1Ribbon.Design
             this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             this.ClientSize = new System.Drawing.Size(346, 210);
             this.Name = "TrackBarFloatieForm";
-            this.panel1.ResumeLayout(false);
-            this.panel2.ResumeLayout(false);
-            this.panel2.PerformLayout();
+            this.captionPanel.ResumeLayout(false);
+            this.contentPanel.ResumeLayout(false);
+            this.contentPanel.PerformLayout();
             this.groupBox1.ResumeLayout(false);
             this.groupBox1.PerformLayout();
             ((System.ComponentModel.ISupportInitialize)(this.widthUpDown)).EndInit();

@@ -14,7 +14,7 @@ namespace C1.Win.C1Ribbon.Design
 		public TrackBarFloatieForm()
 		{
 			InitializeComponent();
-			lblMiscellaneous.Text = C1.Util.Localization.LocalizedStrings.GetString("Miscellaneous");
+			captionLabel.Text = C1.Util.Localization.LocalizedStrings.GetString("Miscellaneous");
 		}
 
 		public TrackBarFloatieForm( RibbonTrackBar tb )
@@ -125,11 +125,11 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch ( Exception ex )
 			{
-				host.GetErrorReporter().ReportException( ex );
+				host.GetErrorHandler().ReportError( ex );
 			}
 			// Reloading shows the clamped values and whatever the track bar actually kept, even
 			// after a reported error.
-			LoadControls();
+			LoadValues();
 		}
 	}
 }

@@ -34,13 +34,13 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			InitializeComponent();
 
-			_resetButton.Text = LocalizedStrings.GetString("Hide/Show Ribbon Items");
+			captionLabel.Text = LocalizedStrings.GetString("Hide/Show Ribbon Items");
 		}
 
 		public TreeDesignerFloatie(C1Ribbon control)
 			: this()
 		{
-			Control = control;
+			component = control;
 
 			_ribbon = control;
 
@@ -78,7 +78,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = _images.Images.Add(tab.Image, Color.Transparent);
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(host.SelectedElement, tab))
+			if (object.ReferenceEquals(host.GetSelectedItem(), tab))
 				_selected = tn;
 			foreach (RibbonGroup grp in tab.Groups)
 				CreateNode(tn.Nodes, grp);
@@ -94,7 +94,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = _images.Images.Add(grp.Image, Color.Transparent);
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(host.SelectedElement, grp))
+			if (object.ReferenceEquals(host.GetSelectedItem(), grp))
 				_selected = tn;
 			foreach (RibbonItem item in grp.Items)
 				CreateNode(tn.Nodes, item);
@@ -150,7 +150,7 @@ namespace C1.Win.C1Ribbon.Design
 				imageIndex = 19;
 			tn.ImageIndex = tn.SelectedImageIndex = imageIndex;
 			c.Add(tn);
-			if (object.ReferenceEquals(host.SelectedElement, item))
+			if (object.ReferenceEquals(host.GetSelectedItem(), item))
 				_selected = tn;
 			// Color and date pickers show no children in the tree.
 			if (!(item is RibbonColorPicker || item is RibbonDatePicker))
@@ -159,14 +159,14 @@ namespace C1.Win.C1Ribbon.Design
 				// Combo boxes show no Items collection in the tree.
 				if (!(item is RibbonComboBox))
 				{
-					RibbonItemCollectionBase items = item_.GetItems(RibbonItemListKind.Collection); // Items
+					RibbonItemCollectionBase items = item_.GetItems(RibbonItemListKind.Items); // Items
 					if (items != null)
 						foreach (RibbonItem child in items)
 							CreateNode(tn.Nodes, child);
 				}
 				if (item is RibbonApplicationMenu)
 				{
-					RibbonItemCollectionBase items = item_.GetItems(RibbonItemListKind.ApplicationMenuLeftItems);
+					RibbonItemCollectionBase items = item_.GetItems(RibbonItemListKind.LeftPaneItems);
 					if (items != null)
 						foreach (RibbonItem child in items)
 							CreateNode(tn.Nodes, child);
@@ -214,7 +214,7 @@ namespace C1.Win.C1Ribbon.Design
 				CreateNode(nodes, _ribbon.ConfigToolBar);
 				foreach (RibbonTab tab in _ribbon.Tabs)
 					CreateNode(nodes, tab);
-				foreach (RibbonItem item in _ribbon.QatItemsHolder)
+				foreach (RibbonItem item in _ribbon.Qat.Items)
 					CreateNode(nodes, item);
 				_tree.EndUpdate();
 
@@ -246,11 +246,11 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (InvalidOperationException ex)
 			{
-				host.GetMLI().ReportError(ex);
+				host.GetErrorHandler().ReportError(ex);
 				return;
 			}
 
-			OnVisibleChanged();
+			RefreshState();
 
 			if (_tree.SelectedNode != e.Node)
 			{
@@ -274,43 +274,43 @@ namespace C1.Win.C1Ribbon.Design
 			if (!_initiallyLoaded || _treeDragNode != null)
 				return;
 
-			RibbonSelectionTarget config = null;
-			host.SelectedElement = null;
+			RibbonElement config = null;
+			host.SetSelectedItem(null);
 
 			if (tag is RibbonItem)
 			{
-				RibbonItemContext ri = ((RibbonItem)tag).ParentItem;
+				RibbonItemContext ri = ((RibbonItem)tag).GetViewElement();
 				// Walk up through popup holders while the context has a DesignerSkipAttribute
 				// child, so the element selected is the one that owns the popup rather than an
 				// item inside it.
 				while (true)
 				{
-					DesignerSkipAttribute subItem = ri.FindChild(typeof(DesignerSkipAttribute)) as DesignerSkipAttribute;
+					DesignerSkipAttribute subItem = ri.GetAttribute(typeof(DesignerSkipAttribute)) as DesignerSkipAttribute;
 					if (subItem == null)
 						break;
 					ri = subItem.PopupHolder;
 				}
-				host.SelectedElement = ((IHitElement)ri).Holder;
-				config = ri.Config;
+				host.SetSelectedItem(((IHitElement)ri).GetTarget());
+				config = ((IHitElement)ri).GetTarget();
 			}
 			else if (tag is RibbonGroup)
 			{
 				RibbonGroup rb = (RibbonGroup)tag;
-				config = rb.Holder.Config;
-				host.SelectedElement = rb;
+				config = rb;
+				host.SetSelectedItem(rb);
 			}
 			else if (tag is RibbonTab)
 			{
 				RibbonTab rt = (RibbonTab)tag;
-				config = rt.Config;
-				host.SelectedElement = rt;
+				config = rt;
+				host.SetSelectedItem(rt);
 			}
-			if (config != null && config.IsDesignTime)
-				_ribbon.Designer.ShowContextMenu(config, _ribbon.Designer.MenuID);
+			if (config != null && _ribbon.Site != null)
+				host.GetSelectionService().SetSelectedComponents(new IComponent[] { (IComponent)config }, SelectionTypes.Replace);
 			// Elements whose owner is not in design mode are never left selected.
-			if (host.SelectedElement != null && !host.SelectedElement.Owner.IsDesignMode)
-				host.SelectedElement = null;
-			host.RibbonControl.Invalidate();
+			if (host.GetSelectedItem() != null && host.GetSelectedItem().Owner.Site == null)
+				host.SetSelectedItem(null);
+			host.GetRootControl().Invalidate();
 		}
 
 		private void _tree_ItemDrag(object sender, ItemDragEventArgs e)
@@ -345,7 +345,7 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				RibbonItem item = _treeDragNode.Tag as RibbonItem;
 				if (item != null && !(item is RibbonToolBar))
-					return item.ParentItem.IsRibbonBar;
+					return item.GetViewElement().IsRibbonBar;
 				return false;
 			}
 			// Reject the dragged node itself and any of its descendants, since moving a node under
@@ -369,14 +369,14 @@ namespace C1.Win.C1Ribbon.Design
 			if (node.Tag is RibbonGroup)
 			{
 				RibbonItem item = _treeDragNode.Tag as RibbonItem;
-				return item != null && item.ParentItem.IsRibbonBar;
+				return item != null && item.GetViewElement().IsRibbonBar;
 			}
 			// These items show no child items in the tree, so nothing may be dropped into them.
 			if (node.Tag is RibbonFontComboBox || node.Tag is RibbonColorPicker)
 				return false;
 			RibbonItem item1 = node.Tag as RibbonItem;
 			RibbonItem item2 = _treeDragNode.Tag as RibbonItem;
-			return item1 != null && item2 != null && item1.ParentItem.CanHold(item2.ParentItem);
+			return item1 != null && item2 != null && item1.GetViewElement().CanContain(item2.GetViewElement());
 		}
 
 		private void _tree_MouseMove(object sender, MouseEventArgs e)
@@ -468,7 +468,7 @@ namespace C1.Win.C1Ribbon.Design
 						owner = host.GetProperty(_ribbon, "Tabs");
 						// InvokeEditor must succeed before the collection is changed; if it fails
 						// the drag ends with the tree reordered but the components unchanged.
-						if (!host.InvokeEditor(_ribbon, owner))
+						if (!host.NotifyComponentChanging(_ribbon, owner))
 							return;
 						_ribbon.Tabs.RemoveAt(oldIndex);
 						// The tree's root collection holds the application menu and the config
@@ -476,7 +476,7 @@ namespace C1.Win.C1Ribbon.Design
 						// index to get the index in Tabs; any change to the roots added before the
 						// tabs in RefreshTree must change this offset.
 						_ribbon.Tabs.Insert(_treeDragIndex - 3, tab);
-						host.UpdateFromEditor(_ribbon, owner);
+						host.NotifyComponentChanged(_ribbon, owner);
 					}
 				}
 				else if (node != null)
@@ -485,7 +485,7 @@ namespace C1.Win.C1Ribbon.Design
 					{
 						// handle move group to another tab
 						RibbonGroup grp = (RibbonGroup)tag;
-						RibbonTab tab1 = grp.Tab;
+						RibbonTab tab1 = grp.GetTab();
 						RibbonTab tab2 = (RibbonTab)node.Tag;
 
 						int oldIndex = tab1.Groups.IndexOf(grp);
@@ -494,14 +494,14 @@ namespace C1.Win.C1Ribbon.Design
 						if (!object.ReferenceEquals(tab1, tab2) || oldIndex != _treeDragIndex)
 						{
 							owner = host.GetProperty(tab1, "Groups");
-							if (!host.InvokeEditor(tab1, owner))
+							if (!host.NotifyComponentChanging(tab1, owner))
 								return;
 							// When the group changes tab, both tabs' Groups properties go through
 							// the editor, so the change notifies both owners.
 							if (!object.ReferenceEquals(tab1, tab2))
 							{
 								otherOwner = host.GetProperty(tab2, "Groups");
-								if (!host.InvokeEditor(tab2, otherOwner))
+								if (!host.NotifyComponentChanging(tab2, otherOwner))
 									return;
 							}
 							// Remove first, then insert at the tree index; in a same-tab move the
@@ -509,15 +509,15 @@ namespace C1.Win.C1Ribbon.Design
 							tab1.Groups.RemoveAt(oldIndex);
 							tab2.Groups.Insert(_treeDragIndex, grp);
 
-							host.UpdateFromEditor(tab1, owner);
+							host.NotifyComponentChanged(tab1, owner);
 							if (!object.ReferenceEquals(tab1, tab2))
-								host.UpdateFromEditor(tab2, otherOwner);
+								host.NotifyComponentChanged(tab2, otherOwner);
 						}
 					}
 					else if (tag is RibbonItem)
 					{
 						RibbonItem item = (RibbonItem)tag;
-						RibbonElement parent = item.Parent;
+						RibbonElement parent = item.GetParent();
 						RibbonItemCollectionBase parentItems = null; // shifting from
 						RibbonItemCollectionBase items = null; // shifting to
 
@@ -546,21 +546,21 @@ namespace C1.Win.C1Ribbon.Design
 							int oldIndex = parentItems.IndexOf(item);
 							if (!object.ReferenceEquals(items, parentItems) || oldIndex != _treeDragIndex)
 							{
-								owner = host.GetProperty(parent, "Items");
-								if (!host.InvokeEditor(parent, owner))
+								owner = host.GetProperty((Component)parent, "Items");
+								if (!host.NotifyComponentChanging((Component)parent, owner))
 									return;
 								if (!object.ReferenceEquals(items, parentItems))
 								{
 									otherOwner = host.GetProperty((Component)node.Tag, "Items");
-									if (!host.InvokeEditor((Component)node.Tag, otherOwner))
+									if (!host.NotifyComponentChanging((Component)node.Tag, otherOwner))
 										return;
 								}
 								parentItems.RemoveAt(oldIndex);
 								items.Insert(_treeDragIndex, item);
 
-								host.UpdateFromEditor(parent, owner);
+								host.NotifyComponentChanged((Component)parent, owner);
 								if (!object.ReferenceEquals(items, parentItems))
-									host.UpdateFromEditor((Component)node.Tag, otherOwner);
+									host.NotifyComponentChanged((Component)node.Tag, otherOwner);
 							}
 						}
 					}
@@ -576,7 +576,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		private Rectangle _sizingRect()
 		{
-			Rectangle r = _textBox.ClientRectangle;
+			Rectangle r = contentPanel.ClientRectangle;
 			// Grip is a 14 by 14 square inset from the bottom-right corner; e.g. a 306 by 243
 			// client area gives a rectangle at (290, 227).
 			return new Rectangle(r.Right - 16, r.Bottom - 16, 13 + 1, 14 + 1);
@@ -586,7 +586,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			Rectangle r = _sizingRect();
 			if (e.ClipRectangle.IntersectsWith(r))
-				ControlPaint.DrawSizeGrip(e.Graphics, _textBox.BackColor, r);
+				ControlPaint.DrawSizeGrip(e.Graphics, contentPanel.BackColor, r);
 		}
 
 		private void _textBox_MouseMove(object sender, MouseEventArgs e)
@@ -620,8 +620,8 @@ namespace C1.Win.C1Ribbon.Design
 					Size = new Size(e.Location.X + _sizingOrigin.X, e.Location.Y + _sizingOrigin.Y);
 					// Invalidate both the old and new grip areas so no stale grip is left behind
 					// after resizing.
-					_textBox.Invalidate(r);
-					_textBox.Invalidate(_sizingRect());
+					contentPanel.Invalidate(r);
+					contentPanel.Invalidate(_sizingRect());
 				}
 			}
 		}
@@ -660,34 +660,34 @@ namespace C1.Win.C1Ribbon.Design
 			this.components = new System.ComponentModel.Container();
 			this._tree = new System.Windows.Forms.TreeView();
 			this._images = new System.Windows.Forms.ImageList(this.components);
-			this._header.SuspendLayout();
-			this._textBox.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// _header
 			// 
-			this._header.Size = new System.Drawing.Size(306, 19);
+			this.captionPanel.Size = new System.Drawing.Size(306, 19);
 			// 
 			// _textBox
 			// 
-			this._textBox.Controls.Add(this._tree);
-			this._textBox.Size = new System.Drawing.Size(306, 243);
-			this._textBox.MouseDown += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseDown);
-			this._textBox.MouseMove += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseMove);
-			this._textBox.Paint += new System.Windows.Forms.PaintEventHandler(this._textBox_Paint);
-			this._textBox.MouseUp += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseUp);
-			this._textBox.Controls.SetChildIndex(this._label, 0);
-			this._textBox.Controls.SetChildIndex(this._tree, 0);
+			this.contentPanel.Controls.Add(this._tree);
+			this.contentPanel.Size = new System.Drawing.Size(306, 243);
+			this.contentPanel.MouseDown += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseDown);
+			this.contentPanel.MouseMove += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseMove);
+			this.contentPanel.Paint += new System.Windows.Forms.PaintEventHandler(this._textBox_Paint);
+			this.contentPanel.MouseUp += new System.Windows.Forms.MouseEventHandler(this._textBox_MouseUp);
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this._tree, 0);
 			// 
 			// _label
 			// 
-			this._label.Location = new System.Drawing.Point(3, 155);
-			this._label.TabIndex = 1;
-			this._label.Visible = false;
+			this.resetLink.Location = new System.Drawing.Point(3, 155);
+			this.resetLink.TabIndex = 1;
+			this.resetLink.Visible = false;
 			// 
 			// _resetButton
 			// 
-			this._resetButton.Size = new System.Drawing.Size(288, 15);
+			this.captionLabel.Size = new System.Drawing.Size(288, 15);
 			// 
 			// _tree
 			// 
@@ -720,9 +720,9 @@ namespace C1.Win.C1Ribbon.Design
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.ClientSize = new System.Drawing.Size(366, 262);
 			this.Name = "TreeDesignerFloatieForm";
-			this._header.ResumeLayout(false);
-			this._textBox.ResumeLayout(false);
-			this._textBox.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.ResumeLayout(false);
 
 		}
@@ -744,7 +744,7 @@ namespace C1.Win.C1Ribbon.Design
 			: base(null)
 		{
 			_behavior = behavior;
-			_behavior.IsCursorOverGlyph(this);
+			_behavior.SetOverlayD(this);
 		}
 
 		internal RibbonConfigToolBar GetCurrentToolBar() { return _selectedCfgToolBar; }
@@ -756,12 +756,12 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonElement ri = null;
 			// A toolbar is targeted only when the current group's parent, or its grandparent, is a
 			// config toolbar and no pending action is in progress.
-			if (_behavior.GetCurrentGroup() != null && _behavior.GetPendingState() == RibbonDesignContext.PartHints.Normal)
+			if (_behavior.GetCurrentGroup() != null && _behavior.GetPendingState() == RibbonElementKind.None)
 			{
-				ri = _behavior.GetCurrentGroup().Parent;
+				ri = _behavior.GetCurrentGroup().GetParent();
 				if (ri != null && !(ri is RibbonConfigToolBar))
 				{
-					ri = ri.Parent;
+					ri = ri.GetParent();
 					if (!(ri is RibbonConfigToolBar))
 						ri = null;
 				}
@@ -790,7 +790,7 @@ namespace C1.Win.C1Ribbon.Design
 					_bounds = Rectangle.Empty;
 					return;
 				}
-				_bounds = _behavior.GetTextBoxRect(_selectedCfgToolBar, true);
+				_bounds = _behavior.GetLabelGlyphBounds(_selectedCfgToolBar, true);
 				_behavior.InvalidateRectangle(_bounds);
 			}
 		}
@@ -826,7 +826,7 @@ namespace C1.Win.C1Ribbon.Design
 			: base(null)
 		{
 			_behavior = behavior;
-			_behavior.IsCursorOverGlyph(this);
+			_behavior.SetOverlayC(this);
 		}
 
 		internal RibbonQat GetCurrentQat() { return _selectedQat; }
@@ -838,12 +838,12 @@ namespace C1.Win.C1Ribbon.Design
 			RibbonElement ri = null;
 			// Same rule as for the config toolbar: a QAT is targeted only when the current group's
 			// parent or grandparent is one.
-			if (_behavior.GetCurrentGroup() != null && _behavior.GetPendingState() == RibbonDesignContext.PartHints.Normal)
+			if (_behavior.GetCurrentGroup() != null && _behavior.GetPendingState() == RibbonElementKind.None)
 			{
-				ri = _behavior.GetCurrentGroup().Parent;
+				ri = _behavior.GetCurrentGroup().GetParent();
 				if (ri != null && !(ri is RibbonQat))
 				{
-					ri = ri.Parent;
+					ri = ri.GetParent();
 					if (!(ri is RibbonQat))
 						ri = null;
 				}
@@ -868,7 +868,7 @@ namespace C1.Win.C1Ribbon.Design
 					_bounds = Rectangle.Empty;
 					return;
 				}
-				_bounds = _behavior.GetTextBoxRect(_selectedQat, true);
+				_bounds = _behavior.GetLabelGlyphBounds(_selectedQat, true);
 				_behavior.InvalidateRectangle(_bounds);
 			}
 		}

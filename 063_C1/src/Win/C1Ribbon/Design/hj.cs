@@ -63,7 +63,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     internal override bool CanShow()
     {
-      return ((RibbonElement)this.item).GetParent() != null && designer.IsViewElementVisible(this.item.GetViewElement()) && designer.IsElementVisible(this.item) && !designer.IsInQatOrMenu();
+      return ((RibbonElement)this.item).GetParent() != null && designer.IsCursorOverElement(this.item.GetViewElement()) && designer.ContainsGroup(this.item) && !designer.IsCursorOverAnyAdorner();
     }
 
     internal override void Attach(RibbonDesignContext context)
@@ -71,7 +71,7 @@ namespace C1.Win.C1Ribbon.Design
       base.Attach(context);
       // The host item is resolved through the context on every attach. When it is null, TargetItem
       // falls back to the item itself.
-      this.parentItem = context.GetHostItem(this.item) as RibbonItem;
+      this.parentItem = context.ResolveQatItem(this.item) as RibbonItem;
     }
 
     internal override Point HostForm()
@@ -94,28 +94,28 @@ namespace C1.Win.C1Ribbon.Design
     protected override void Hide()
     {
       RibbonItem target = this.TargetItem;
-      RibbonElement owner = target.Owner;
+      RibbonElement owner = target.GetParent();
       if (owner == null || target.IsLocked)
         return;
       C1StatusBar statusBar = designer.GetRibbonControl() as C1StatusBar;
       int index = -1;
-      RibbonItemCollectionBase items = owner.GetItemCollection(RibbonItemListKind.Primary);
+      RibbonItemCollectionBase items = owner.GetItems(RibbonItemListKind.Items);
       PropertyDescriptor property;
       // A status bar keeps items in two panes. The target is looked for first in the primary list
       // (LeftPaneItems), then in the secondary list (RightPaneItems). The property descriptor must
       // match the list actually changed, or undo records the wrong property.
       if (statusBar != null)
       {
-        index = items.FindIndex(target);
+        index = items.IndexOf(target);
         if (index >= 0)
         {
           property = TypeDescriptor.GetProperties(owner).Find("LeftPaneItems", false);
         }
         else
         {
-          items = owner.GetItemCollection(RibbonItemListKind.Secondary);
+          items = owner.GetItems(RibbonItemListKind.RightPaneItems);
           property = TypeDescriptor.GetProperties(owner).Find("RightPaneItems", false);
-          index = items.FindIndex(target);
+          index = items.IndexOf(target);
         }
       }
       else
@@ -124,12 +124,12 @@ namespace C1.Win.C1Ribbon.Design
         // For other controls, a missing list or a missing Items property leaves index at -1, so
         // nothing is removed. The active control is still refreshed.
         if (items != null && property != null)
-          index = items.FindIndex(target);
+          index = items.IndexOf(target);
       }
       if (index >= 0)
       {
         DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
-        if (!designer.BeginComponentChange((Component)owner, property))
+        if (!designer.NotifyComponentChanging((Component)owner, property))
         {
           dt.Cancel();
           return;
@@ -137,10 +137,10 @@ namespace C1.Win.C1Ribbon.Design
         try
         {
           items.RemoveAt(index);
-          designer.EndComponentChange((Component)owner, property);
+          designer.NotifyComponentChanged((Component)owner, property);
           // Child collections are cleared on the design surface before disposal, while the target
           // is already out of its owner's list.
-          target.ClearCollectionsOnDesignSurface((RibbonElementRemover)designer.GetFloatieService());
+          target.ClearCollectionsOnDesignSurface((IDesignerContext)designer.GetErrorHandler());
           target.Dispose();
           dt.Commit();
         }
@@ -149,7 +149,7 @@ namespace C1.Win.C1Ribbon.Design
           dt.Cancel();
         }
       }
-      designer.RefreshActiveControl();
+      designer.ResetGroup();
     }
 
     protected override RibbonTab CreateTab(XmlNode node)
@@ -163,21 +163,21 @@ namespace C1.Win.C1Ribbon.Design
       // The new tab goes in front of the tab holding this item. If the item has no tab, it is
       // appended; for example, with 3 tabs the index is 3.
       int index = this.item.GetTab() != null ? tabs.IndexOf(this.item.GetTab()) : tabs.Count;
-      if (!designer.BeginRibbonChange("Tabs"))
+      if (!designer.IsPropertyNullOrChanged("Tabs"))
       {
         tab.Dispose();
         dt.Cancel();
         return null;
       }
       tabs.Insert(index, tab);
-      designer.EndRibbonChange("Tabs");
+      designer.NotifyPropertyChanged("Tabs");
       // The XML is loaded only after the insert and its change notifications, so the loaded
       // properties belong to a tab already in the collection and are part of the same transaction.
-      tab.LoadXml(node);
+      tab.Load(node);
       dt.Commit();
       // The new tab is selected after the commit so that it becomes visible.
       ribbon.SelectedTab = tab;
-      designer.RefreshActiveControl();
+      designer.ResetGroup();
       return tab;
     }
 
@@ -190,7 +190,7 @@ namespace C1.Win.C1Ribbon.Design
       RibbonGroup group = base.CreateGroup(node);
       RibbonGroupCollection groups = tab.Groups;
       PropertyDescriptor property = TypeDescriptor.GetProperties(tab).Find("Groups", false);
-      if (!designer.BeginComponentChange(tab, property))
+      if (!designer.NotifyComponentChanging(tab, property))
       {
         group.Dispose();
         dt.Cancel();
@@ -198,10 +198,10 @@ namespace C1.Win.C1Ribbon.Design
       }
       // The new group is inserted in front of the group holding this item.
       groups.Insert(groups.IndexOf(this.item.GetGroup()), group);
-      designer.EndComponentChange(tab, property);
-      group.LoadXml(node);
+      designer.NotifyComponentChanged(tab, property);
+      group.Load(node);
       dt.Commit();
-      designer.RefreshActiveControl();
+      designer.ResetGroup();
       return group;
     }
 
@@ -215,22 +215,22 @@ namespace C1.Win.C1Ribbon.Design
       if (this.item.GetViewElement().CanContain(newItem.GetViewElement()))
       {
         RibbonItem target = this.TargetItem;
-        items = target.GetItems(RibbonItemListKind.Primary);
+        items = target.GetItems(RibbonItemListKind.Items);
         PropertyDescriptor property = TypeDescriptor.GetProperties(target).Find("Items", false);
         if (items != null && property != null)
         {
           DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
-          if (!designer.BeginComponentChange(target, property))
+          if (!designer.NotifyComponentChanging(target, property))
           {
             newItem.Dispose();
             dt.Cancel();
             return null;
           }
           items.Add(newItem);
-          designer.EndComponentChange(target, property);
+          designer.NotifyComponentChanged(target, property);
           newItem.Load(node);
           dt.Commit();
-          designer.RefreshActiveControl();
+          designer.ResetGroup();
           return newItem;
         }
       }
@@ -239,20 +239,20 @@ namespace C1.Win.C1Ribbon.Design
         RibbonElement parent = ((RibbonElement)this.item).GetParent();
         C1StatusBar statusBar = designer.GetRibbonControl() as C1StatusBar;
         int index = -1;
-        items = parent.GetItemCollection(RibbonItemListKind.Primary);
+        items = parent.GetItems(RibbonItemListKind.Items);
         PropertyDescriptor property;
         if (statusBar != null)
         {
-          index = items.FindIndex(this.item);
+          index = items.IndexOf(this.item);
           if (index >= 0)
           {
             property = TypeDescriptor.GetProperties(parent).Find("LeftPaneItems", false);
           }
           else
           {
-            items = parent.GetItemCollection(RibbonItemListKind.Secondary);
+            items = parent.GetItems(RibbonItemListKind.RightPaneItems);
             property = TypeDescriptor.GetProperties(parent).Find("RightPaneItems", false);
-            index = items.FindIndex(this.item);
+            index = items.IndexOf(this.item);
           }
         }
         else
@@ -274,22 +274,22 @@ namespace C1.Win.C1Ribbon.Design
           }
           property = TypeDescriptor.GetProperties(parent).Find("Items", false);
           if (items != null && property != null)
-            index = items.FindIndex(this.item);
+            index = items.IndexOf(this.item);
         }
         if (index >= 0)
         {
           DesignerTransaction dt = designer.GetDesignerHost().CreateTransaction();
-          if (!designer.BeginComponentChange((Component)parent, property))
+          if (!designer.NotifyComponentChanging((Component)parent, property))
           {
             newItem.Dispose();
             dt.Cancel();
             return null;
           }
           items.Insert(index, newItem);
-          designer.EndComponentChange((Component)parent, property);
+          designer.NotifyComponentChanged((Component)parent, property);
           newItem.Load(node);
           dt.Commit();
-          designer.RefreshActiveControl();
+          designer.ResetGroup();
           return newItem;
         }
       }
@@ -357,7 +357,7 @@ namespace C1.Win.C1Ribbon.Design
       this.popup = new PopupFloatie(this);
       this.popup.HelpVisibleChanged += new EventHandler(this.OnHelpVisibleChanged);
       // Items that are owned by the QAT get no add-control menu.
-      if (!(this.item.Owner is RibbonQat))
+      if (!(this.item.GetParent() is RibbonQat))
       {
         BuildMenuItems(this.item is RibbonControlHost);
       }
@@ -430,7 +430,7 @@ namespace C1.Win.C1Ribbon.Design
       {
         cc = new ImageFloatie(item);
       }
-      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, cc);
+      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, cc);
     }
 
     /// <summary>
@@ -448,10 +448,10 @@ namespace C1.Win.C1Ribbon.Design
         item is RibbonTextBox ||
         item is RibbonTimePicker)
       {
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextEditorContent(item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatie(item));
         return;
       }
-      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
+      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
     }
 
     /// <summary>
@@ -463,24 +463,24 @@ namespace C1.Win.C1Ribbon.Design
 
       if (item is RibbonToggleButton)
       {
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
       }
       else if (item is RibbonComboBox || item is RibbonTextBox)
       {
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComboBoxFloatieForm(item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComboEditMiscFloatie(item));
       }
       else if (item is RibbonProgressBar)
       {
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ProgressBarContent((RibbonProgressBar)item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ProgressBarFloatieForm((RibbonProgressBar)item));
       }
       else if (item is RibbonTrackBar)
       {
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
       }
       else
       {
         //To other common controls a general configuration may be applied:
-        designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
+        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
       }
     }
 
@@ -521,7 +521,7 @@ namespace C1.Win.C1Ribbon.Design
         current = items[index];
         // The element is unlinked and detached from the QAT before it is removed and disposed, so
         // the disposed QAT entry leaves no links behind.
-        designer.UnlinkElement(current);
+        designer.RestoreItem(current);
         current.DetachFromQat();
         items.RemoveAt(index);
         current.Dispose();
@@ -622,12 +622,12 @@ namespace C1.Win.C1Ribbon.Design
 
     private void TextSettingsClick(object sender, EventArgs e)
     {
-      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
+      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
     }
 
     private void MiscSettingsClick(object sender, EventArgs e)
     {
-      designer.GetFloatieService().ShowContent(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
+      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
     }
   }
 }
