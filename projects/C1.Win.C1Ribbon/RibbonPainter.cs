@@ -105,7 +105,13 @@ namespace C1.Win.C1Ribbon
 					g.DrawRectangle(p, bar);
 				return;
 			}
-			Image image = large ? item.LargeImage : item.SmallImage;
+			Image image = large ? item.LargeImage : item.SmallImage ?? item.LargeImage;
+			if (image == null && !large && text.Width <= 0 && !string.IsNullOrEmpty(item.Text))
+			{
+				// an entry too narrow for its text, such as on the Quick Access Toolbar, shows its initial
+				DrawText(g, item.Text.Substring(0, 1), bounds, StringAlignment.Center, item.Enabled);
+				return;
+			}
 			if (image != null)
 			{
 				if (large)

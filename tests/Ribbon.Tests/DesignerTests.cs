@@ -1,0 +1,243 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.ComponentModel.Design;
+using System.ComponentModel.Design.Serialization;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using System.Windows.Forms.Design.Behavior;
+using C1.C1Preview.Design;
+using C1.C1Preview.Design.Localization;
+using C1.Util.Design.Floaties;
+using C1.Win.C1Ribbon;
+using C1.Win.C1Ribbon.Design;
+using Xunit;
+
+namespace C1.Tests
+{
+	// the Visual Studio services a design surface does not offer on its own; Mono's System.Design
+	// leaves BehaviorService, DesignerActionService and DesignerActionUIService unimplemented, so
+	// those are bare objects of its own, which the actions tested here do not call
+	internal class HostServices : IEventBindingService, IDesignerSerializationService, IMenuCommandService
+	{
+		public static void AddTo(DesignSurface surface)
+		{
+			IServiceContainer services = (IServiceContainer)surface.GetService(typeof(IServiceContainer));
+			HostServices host = new HostServices();
+			services.AddService(typeof(IEventBindingService), host);
+			services.AddService(typeof(IDesignerSerializationService), host);
+			services.AddService(typeof(IMenuCommandService), host);
+			services.AddService(typeof(DesignerActionService), System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DesignerActionService)));
+			services.AddService(typeof(IDesignerEventService), new DesignSurfaceManager().GetService(typeof(IDesignerEventService)));
+			services.AddService(typeof(BehaviorService), Activator.CreateInstance(typeof(BehaviorService), true));
+			services.AddService(typeof(DesignerActionUIService), Activator.CreateInstance(typeof(DesignerActionUIService), true));
+		}
+
+		// the bare objects are taken back before the surface disposes its services
+		public static void RemoveFrom(DesignSurface surface)
+		{
+			IServiceContainer services = (IServiceContainer)surface.GetService(typeof(IServiceContainer));
+			services.RemoveService(typeof(BehaviorService));
+			services.RemoveService(typeof(DesignerActionUIService));
+			services.RemoveService(typeof(DesignerActionService));
+		}
+
+		public string CreateUniqueMethodName(IComponent component, EventDescriptor e) { return component.Site.Name + "_" + e.Name; }
+		public ICollection GetCompatibleMethods(EventDescriptor e) { return new string[0]; }
+		public EventDescriptor GetEvent(PropertyDescriptor property) { return null; }
+		public PropertyDescriptorCollection GetEventProperties(EventDescriptorCollection events) { return PropertyDescriptorCollection.Empty; }
+		public PropertyDescriptor GetEventProperty(EventDescriptor e) { return null; }
+		public bool ShowCode() { return false; }
+		public bool ShowCode(int lineNumber) { return false; }
+		public bool ShowCode(IComponent component, EventDescriptor e) { return false; }
+		public ICollection Deserialize(object serializationData) { return new object[0]; }
+		public object Serialize(ICollection objects) { return new ArrayList(objects); }
+		private readonly List<MenuCommand> _commands = new List<MenuCommand>();
+		public DesignerVerbCollection Verbs { get { return new DesignerVerbCollection(); } }
+		public void AddCommand(MenuCommand command) { _commands.Add(command); }
+		public void AddVerb(DesignerVerb verb) { }
+		public MenuCommand FindCommand(CommandID commandID) { return _commands.FirstOrDefault(c => c.CommandID.Equals(commandID)); }
+		public bool GlobalInvoke(CommandID commandID) { MenuCommand c = FindCommand(commandID); if (c != null) c.Invoke(); return c != null; }
+		public void RemoveCommand(MenuCommand command) { _commands.Remove(command); }
+		public void RemoveVerb(DesignerVerb verb) { }
+		public void ShowContextMenu(CommandID menuID, int x, int y) { }
+	}
+
+	// Mono's ControlDesigner leaves InheritanceAttribute unimplemented; a designed control here is
+	// never inherited
+	internal class MonoRibbonDesigner : C1RibbonDesigner
+	{
+		protected override InheritanceAttribute InheritanceAttribute
+		{
+			get { return InheritanceAttribute.NotInherited; }
+		}
+
+		public void StartMainFloatie()
+		{
+			CreateMainFloatie();
+		}
+	}
+
+	internal class MonoStatusBarDesigner : C1StatusBarDesigner
+	{
+		protected override InheritanceAttribute InheritanceAttribute
+		{
+			get { return InheritanceAttribute.NotInherited; }
+		}
+	}
+
+	public class DesignerTests
+	{
+		static DesignerTests()
+		{
+			TypeDescriptor.AddAttributes(typeof(C1Ribbon), new DesignerAttribute(typeof(MonoRibbonDesigner)));
+			TypeDescriptor.AddAttributes(typeof(C1StatusBar), new DesignerAttribute(typeof(MonoStatusBarDesigner)));
+		}
+
+		// a form being designed, with a ribbon and a status bar the designer host created
+		private sealed class Designed : IDisposable
+		{
+			public readonly DesignSurface Surface = new DesignSurface(typeof(Form));
+			public readonly IDesignerHost Host;
+			public C1Ribbon Ribbon;
+			public C1StatusBar StatusBar;
+			public readonly Form View;
+
+			public Designed()
+			{
+				Host = (IDesignerHost)Surface.GetService(typeof(IDesignerHost));
+				Modal.Close(delegate
+				{
+					Ribbon = (C1Ribbon)Host.CreateComponent(typeof(C1Ribbon));
+					StatusBar = (C1StatusBar)Host.CreateComponent(typeof(C1StatusBar));
+				});
+				((Control)Host.RootComponent).Controls.Add(Ribbon);
+				((Control)Host.RootComponent).Controls.Add(StatusBar);
+				View = new Form { ClientSize = new Size(700, 400), StartPosition = FormStartPosition.Manual, Location = new Point(0, 0) };
+				Control view = (Control)Surface.View;
+				view.Dock = DockStyle.Fill;
+				View.Controls.Add(view);
+				View.Show();
+				Application.DoEvents();
+			}
+
+			public MonoRibbonDesigner Designer
+			{
+				get { return (MonoRibbonDesigner)Host.GetDesigner(Ribbon); }
+			}
+
+			public MonoStatusBarDesigner StatusBarDesigner
+			{
+				get { return (MonoStatusBarDesigner)Host.GetDesigner(StatusBar); }
+			}
+
+			// gives both designers the design context they get inside Visual Studio
+			public RibbonDesignContext SmartDesigners()
+			{
+				HostServices.AddTo(Surface);
+				RibbonDesignContext bar = RibbonDesignContext.Create(StatusBar, StatusBarDesigner);
+				typeof(C1StatusBarDesigner).GetField("_sh", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(StatusBarDesigner, bar);
+				bar.StartIdleTimer();
+				RibbonDesignContext context = RibbonDesignContext.Create(Ribbon, Designer);
+				typeof(C1RibbonDesigner).GetField("_sh", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Designer, context);
+				context.StartIdleTimer();
+				return context;
+			}
+
+			// lets the designers go back to the plain mode they started in, since their disposal
+			// would otherwise reach Mono's unimplemented BehaviorService
+			public void Dispose()
+			{
+				foreach (object designer in new object[] { Designer, StatusBarDesigner })
+				{
+					FieldInfo sh = designer.GetType().BaseType.GetField("_sh", BindingFlags.Instance | BindingFlags.NonPublic);
+					RibbonDesignContext context = (RibbonDesignContext)sh.GetValue(designer);
+					if (context != null)
+					{
+						((IDesignerContext)designer).ClearFloatieOwners();
+						context.StopIdleTimer();
+						sh.SetValue(designer, null);
+					}
+				}
+				FieldInfo main = typeof(C1RibbonDesigner).GetField("_mainFloatie", BindingFlags.Instance | BindingFlags.NonPublic);
+				if (main.GetValue(Designer) != null)
+					((IDisposable)main.GetValue(Designer)).Dispose();
+				HostServices.RemoveFrom(Surface);
+				View.Dispose();
+				Surface.Dispose();
+			}
+		}
+
+		private static RibbonActionsFloatie Owner(C1RibbonDesigner designer, C1.Framework.ViewElement element)
+		{
+			return designer.GetFloatieOwner(element);
+		}
+
+		private static ToolStripItem Find(ToolStripItemCollection items, string text)
+		{
+			foreach (ToolStripItem item in items)
+			{
+				if (item.Text == text || item.ToolTipText == text)
+					return item;
+				ToolStripDropDownItem dropDown = item as ToolStripDropDownItem;
+				ToolStripItem found = dropDown == null ? null : Find(dropDown.DropDown.Items, text);
+				if (found != null)
+					return found;
+			}
+			return null;
+		}
+
+		private static PopupFloatie Popup(RibbonActionsFloatie owner)
+		{
+			return (PopupFloatie)typeof(RibbonActionsFloatie).GetField("popup", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		[Fact]
+		public void SmartDesignerActionsAddATabAGroupAndItemsToTheDesignedRibbonAndStatusBar()
+		{
+			using (Designed d = new Designed())
+			{
+				Assert.IsType<MonoRibbonDesigner>(d.Host.GetDesigner(d.Ribbon));
+				d.SmartDesigners();
+
+				// the main floatie's "Add Tab" adds a tab with a first group and selects it
+				d.Designer.StartMainFloatie();
+				MainFloatie main = (MainFloatie)typeof(C1RibbonDesigner).GetField("_mainFloatie", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(d.Designer);
+				Find(main.Items, "Add Tab").PerformClick();
+				RibbonTab tab = Assert.Single(d.Ribbon.Tabs.Cast<RibbonTab>());
+				RibbonGroup first = Assert.Single(tab.Groups.Cast<RibbonGroup>());
+				Assert.Same(tab, d.Ribbon.SelectedTab);
+				Assert.Contains(tab, d.Host.Container.Components.Cast<IComponent>());
+				Assert.Contains(first, d.Host.Container.Components.Cast<IComponent>());
+
+				// the tab's floatie adds a group, the group's floatie an item
+				((IDesignerContext)d.Designer).AddTabFloatieOwner(tab);
+				Find(Popup(Owner(d.Designer, tab.GetViewElement())).Items, "Add Group").PerformClick();
+				Assert.Equal(2, tab.Groups.Count);
+				RibbonGroup group = tab.Groups[1];
+				((IDesignerContext)d.Designer).AddGroupFloatieOwner(group);
+				Find(Popup(Owner(d.Designer, group.GetViewElement())).Items, "Add Button").PerformClick();
+				RibbonButton button = Assert.IsType<RibbonButton>(Assert.Single(group.Items.Cast<RibbonItem>()));
+				Assert.Contains(button, d.Host.Container.Components.Cast<IComponent>());
+				Assert.False(d.Host.InTransaction);
+
+				// the smart tag sets the visual style and puts the toolbar below the ribbon
+				C1RibbonDesigner.RibbonActionList actions = new C1RibbonDesigner.RibbonActionList(d.Designer, RibbonDesignContext.Create(d.Ribbon, d.Designer));
+				Assert.Contains(actions.GetSortedActionItems().Cast<DesignerActionItem>(), i => i.DisplayName == "Load Ribbon Template...");
+				actions.VisualStyle = VisualStyle.Office2007Black;
+				actions.QatLocationProp = C1RibbonDesigner.RibbonActionList.QatLocation.BelowRibbon;
+				Assert.Equal(VisualStyle.Office2007Black, d.Ribbon.VisualStyle);
+				Assert.True(d.Ribbon.Qat.BelowRibbon);
+
+				// the status bar's left pane floatie adds an item to that pane
+				((IDesignerContext)d.StatusBarDesigner).InvertGroupFlags(false);
+				RibbonActionsFloatie pane = d.StatusBarDesigner.GetFloatieOwner(d.StatusBar.GetPanes().GetLeftPane());
+				Find(Popup(pane).Items, "Add Button").PerformClick();
+				Assert.IsType<RibbonButton>(Assert.Single(d.StatusBar.LeftPaneItems.Cast<RibbonItem>()));
+			}
+		}
+	}
+}

@@ -1,0 +1,126 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using C1.Framework;
+using C1.Win.C1Ribbon;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace C1.Tests
+{
+	// a ribbon whose mouse clicks a test can make
+	public class ClickableRibbon : C1Ribbon
+	{
+		public void Click(Point p)
+		{
+			OnMouseDown(new MouseEventArgs(MouseButtons.Left, 1, p.X, p.Y, 0));
+		}
+	}
+
+	public static class Modal
+	{
+		// runs an action and closes the modal forms (message boxes, dialogs) it opens, returning
+		// their types and captions; inspect sees each form before it is closed
+		public static List<string> Close(Action action, Action<Form> inspect = null)
+		{
+			List<string> forms = new List<string>();
+			using (Timer timer = new Timer { Interval = 200 })
+			{
+				timer.Tick += delegate
+				{
+					foreach (Form f in Application.OpenForms.Cast<Form>().ToArray())
+					{
+						if (f.Modal)
+						{
+							forms.Add(f.GetType().Name + ": " + f.Text);
+							if (inspect != null)
+								inspect(f);
+							f.Close();
+						}
+					}
+				};
+				timer.Start();
+				action();
+			}
+			return forms;
+		}
+	}
+
+	public class RibbonTests
+	{
+		[Fact]
+		public void RibbonBuiltInCodeLaysOutItsTabsGroupsAndItemsAndSwitchesTabsOnClick()
+		{
+			ClickableRibbon ribbon = null;
+			Modal.Close(() => ribbon = new ClickableRibbon());
+
+			RibbonTab home = new RibbonTab { Text = "Home" };
+			RibbonTab insert = new RibbonTab { Text = "Insert" };
+			ribbon.Tabs.Add(home);
+			ribbon.Tabs.Add(insert);
+			RibbonGroup clipboard = new RibbonGroup { Text = "Clipboard" };
+			home.Groups.Add(clipboard);
+			RibbonButton paste = new RibbonButton { Text = "Paste", LargeImage = new Bitmap(32, 32) };
+			RibbonButton cut = new RibbonButton { Text = "Cut" };
+			clipboard.Items.Add(paste);
+			clipboard.Items.Add(cut);
+			RibbonGroup font = new RibbonGroup { Text = "Font" };
+			home.Groups.Add(font);
+			RibbonTextBox size = new RibbonTextBox { Label = "Size:", Text = "11" };
+			font.Items.Add(size);
+			ribbon.Qat.Items.Add(paste);
+
+			using (Form form = new Form { ClientSize = new Size(600, 300) })
+			{
+				form.Controls.Add(ribbon);
+				form.Show();
+				Application.DoEvents();
+
+				// the first tab is shown; its groups sit side by side, a large item beside a column
+				// of small ones, and each element is found under its own bounds
+				Assert.Same(home, ribbon.SelectedTab);
+				Rectangle g1 = ribbon.GetElementBounds(clipboard.GetViewElement());
+				Rectangle g2 = ribbon.GetElementBounds(font.GetViewElement());
+				Assert.True(g1.Right <= g2.Left && g1.Top == g2.Top && g1.Width > 0);
+				Rectangle rPaste = ribbon.GetElementBounds(paste.GetViewElement());
+				Rectangle rCut = ribbon.GetElementBounds(cut.GetViewElement());
+				Assert.True(g1.Contains(rPaste) && g1.Contains(rCut) && rPaste.Right <= rCut.Left);
+				Assert.Same(cut.GetViewElement(), HitItem(ribbon, Center(rCut)));
+				Assert.True(size.GetViewElement().GetLabelBounds(ribbon).Right <= size.GetViewElement().GetTextBounds(ribbon).Left);
+
+				// the Quick Access Toolbar shows an entry that stands for the item
+				Assert.Equal(0, ribbon.Qat.Items.IndexOf(paste));
+				Assert.NotSame(paste, ribbon.Qat.Items[0]);
+				Rectangle rEntry = ribbon.GetElementBounds(ribbon.Qat.Items[0].GetViewElement());
+				Assert.True(rEntry.Width > 0 && rEntry.Bottom <= ribbon.GetElementBounds(home.GetViewElement()).Top);
+
+				// a click on the other tab's header selects it and shows its (empty) page
+				ribbon.Click(Center(ribbon.GetElementBounds(insert.GetViewElement())));
+				Assert.Same(insert, ribbon.SelectedTab);
+				ribbon.HitTest(Point.Empty);
+				Assert.Null(clipboard.GetViewElement().GetParent());
+
+				using (Bitmap bmp = new Bitmap(ribbon.Width, ribbon.Height))
+				{
+					ribbon.DrawToBitmap(bmp, ribbon.ClientRectangle);
+				}
+			}
+		}
+
+		private static Point Center(Rectangle r)
+		{
+			return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
+		}
+
+		private static ViewElement HitItem(XView view, Point p)
+		{
+			ViewElement e = view.HitTest(p);
+			while (e != null && !(e is IHitElement))
+				e = e.GetParent();
+			return e;
+		}
+	}
+}
