@@ -239,5 +239,70 @@ namespace C1.Tests
 				Assert.IsType<RibbonButton>(Assert.Single(d.StatusBar.LeftPaneItems.Cast<RibbonItem>()));
 			}
 		}
+
+		[Fact]
+		public void TheFloatieOfASelectedItemIsBuiltForItAndShowsUnderItWhileThePointerIsOnIt()
+		{
+			using (Designed d = new Designed())
+			{
+				RibbonDesignContext context = d.SmartDesigners();
+				RibbonTab tab = new RibbonTab { Text = "Home" };
+				d.Ribbon.Tabs.Add(tab);
+				RibbonGroup group = new RibbonGroup { Text = "Clipboard" };
+				tab.Groups.Add(group);
+				RibbonButton paste = new RibbonButton { Text = "Paste" };
+				group.Items.Add(paste);
+				Application.DoEvents();
+
+				// what the designer does when the item is selected: it joins the selection and gets
+				// its floatie, with the item's actions
+				context.GetGroups().Add(paste);
+				((IDesignerContext)d.Designer).AddItemFloatieOwner(paste);
+				RibbonActionsFloatie owner = Owner(d.Designer, paste.GetViewElement());
+				Assert.IsType<RibbonItemBehavior>(owner);
+				PopupFloatie popup = Popup(owner);
+				foreach (string action in new[] { "Cut", "Delete", "Change Image", "Text Settings", "Miscellaneous Settings", "Add to Quick Access Toolbar" })
+					Assert.NotNull(Find(popup.Items, action));
+
+				// with the pointer on the item the floatie may show, at the item's lower left corner
+				Rectangle r = d.Ribbon.GetElementBounds(paste.GetViewElement());
+				IFloatieHost host = owner;
+				Cursor.Position = d.Ribbon.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+				Assert.True(host.IsVisible());
+				Assert.Equal(d.Ribbon.PointToScreen(new Point(r.X, r.Bottom)), host.Location());
+				popup.Show();
+				Assert.True(popup.Visible);
+				Assert.Equal(host.Location(), popup.Location);
+				popup.Hide();
+
+				// not once the pointer has left it, nor for an item that is not selected
+				Cursor.Position = d.Ribbon.PointToScreen(new Point(r.Right + 40, r.Bottom + 40));
+				Assert.False(host.IsVisible());
+				context.GetGroups().Clear();
+				Cursor.Position = d.Ribbon.PointToScreen(new Point(r.X + r.Width / 2, r.Y + r.Height / 2));
+				Assert.False(host.IsVisible());
+			}
+		}
+
+		[Fact]
+		public void TheLocalizeSmartTagActionListsTheRibbonStringsWithTheirDefaultValues()
+		{
+			using (Designed d = new Designed())
+			{
+				LocalizeActionList localize = d.Designer.ActionLists.OfType<LocalizeActionList>().Single();
+				DesignerActionMethodItem action = localize.GetSortedActionItems().OfType<DesignerActionMethodItem>().Single();
+				Assert.Equal("Localize...", action.DisplayName);
+				List<string> rows = new List<string>();
+				// the smart-tag panel calls the action's method by its name (Mono does not implement
+				// DesignerActionMethodItem.Invoke)
+				List<string> dialogs = Modal.Close(() => localize.GetType().GetMethod(action.MemberName, Type.EmptyTypes).Invoke(localize, null), form =>
+				{
+					foreach (DataGridViewRow row in ((StringsDesigner)form).Grid.Rows)
+						rows.Add(row.Cells[0].Value + "=" + row.Cells[1].Value);
+				});
+				Assert.Equal(new[] { "StringsDesigner: Localize Strings - C1.Win.C1Ribbon" }, dialogs);
+				Assert.Equal(new[] { "ApplicationMenu=File", "NewGroup=Group", "NewTab=Tab" }, rows.OrderBy(r => r));
+			}
+		}
 	}
 }
