@@ -505,7 +505,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		/// <summary>
 		/// Records the new hover target without painting it; UpdateHoverState does the painting on
-		/// the idle tick. The old element is kept for un-highlighting only when bw() holds for it.
+		/// the idle tick. The old element is kept for un-highlighting only while it is lit (IsHot).
 		/// </summary>
 		internal void SetHoverElement(RibbonHoverElement element)
 		{
@@ -842,8 +842,8 @@ namespace C1.Win.C1Ribbon.Design
 		}
 
 		/// <summary>
-		/// Notifies only on a real text change; the property name used for the change notification
-		/// is whatever UpdateBounds returns.
+		/// Acts only on a real text change: the hint glyph takes the text and the area it now covers
+		/// is repainted.
 		/// </summary>
 		internal void SetGroupNameChanged(string propName)
 		{
