@@ -304,5 +304,35 @@ namespace C1.Tests
 				Assert.Equal(new[] { "ApplicationMenu=File", "NewGroup=Group", "NewTab=Tab" }, rows.OrderBy(r => r));
 			}
 		}
+
+		[Fact]
+		public void DeletingAGroupThroughItsFloatieTakesItAndItsItemsOffTheDesignedForm()
+		{
+			using (Designed d = new Designed())
+			{
+				d.SmartDesigners();
+				RibbonTab tab = new RibbonTab { Text = "Home" };
+				d.Ribbon.Tabs.Add(tab);
+				RibbonGroup keep = new RibbonGroup { Text = "Keep" };
+				RibbonGroup group = new RibbonGroup { Text = "Font" };
+				tab.Groups.Add(keep);
+				tab.Groups.Add(group);
+				RibbonToolBar bar = new RibbonToolBar();
+				group.Items.Add(bar);
+				RibbonButton bold = new RibbonButton { Text = "B" };
+				bar.Items.Add(bold);
+				Assert.Contains(bold, d.Host.Container.Components.Cast<IComponent>());
+
+				((IDesignerContext)d.Designer).AddGroupFloatieOwner(group);
+				Find(Popup(Owner(d.Designer, group.GetViewElement())).Items, "Delete").PerformClick();
+
+				Assert.Equal(new[] { keep }, tab.Groups.Cast<RibbonGroup>());
+				IComponent[] components = d.Host.Container.Components.Cast<IComponent>().ToArray();
+				Assert.DoesNotContain(group, components);
+				Assert.DoesNotContain(bar, components);
+				Assert.DoesNotContain(bold, components);
+				Assert.Contains(keep, components);
+			}
+		}
 	}
 }

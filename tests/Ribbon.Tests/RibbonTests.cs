@@ -110,6 +110,48 @@ namespace C1.Tests
 			}
 		}
 
+		[Fact]
+		public void ATemplateSavedFromARibbonLoadsTheSameTabsGroupsAndItemsAndOtherXmlIsRefused()
+		{
+			ClickableRibbon ribbon = null, copy = null;
+			Modal.Close(() => { ribbon = new ClickableRibbon(); copy = new ClickableRibbon(); });
+			RibbonTab tab = new RibbonTab { Text = "Home", ToolTip = "Start" };
+			ribbon.Tabs.Add(tab);
+			RibbonGroup group = new RibbonGroup { Text = "Find" };
+			tab.Groups.Add(group);
+			group.Items.Add(new RibbonTextBox { Label = "Find:", Text = "word" });
+			RibbonToolBar bar = new RibbonToolBar();
+			group.Items.Add(bar);
+			bar.Items.Add(new RibbonToggleButton { Text = "Aa", Visible = false });
+			string file = System.IO.Path.GetTempFileName();
+			try
+			{
+				ribbon.Save(file);
+				copy.Tabs.Add(new RibbonTab { Text = "Old" });
+				Assert.True(copy.Load(file));
+				RibbonTab t = Assert.Single(copy.Tabs.Cast<RibbonTab>());
+				Assert.Equal("Home", t.Text);
+				Assert.Equal("Start", t.ToolTip);
+				RibbonGroup g = Assert.Single(t.Groups.Cast<RibbonGroup>());
+				Assert.Equal("Find", g.Text);
+				RibbonTextBox box = Assert.IsType<RibbonTextBox>(g.Items[0]);
+				Assert.Equal("Find:|word", box.Label + "|" + box.Text);
+				RibbonToggleButton toggle = Assert.IsType<RibbonToggleButton>(Assert.Single(Assert.IsType<RibbonToolBar>(g.Items[1]).Items.Cast<RibbonItem>()));
+				Assert.Equal("Aa", toggle.Text);
+				Assert.False(toggle.Visible);
+
+				System.IO.File.WriteAllText(file, "<statusbar />");
+				Assert.False(copy.Load(file));
+				System.IO.File.WriteAllText(file, "not xml");
+				Assert.False(copy.Load(file));
+				Assert.Single(copy.Tabs.Cast<RibbonTab>());
+			}
+			finally
+			{
+				System.IO.File.Delete(file);
+			}
+		}
+
 		private static Point Center(Rectangle r)
 		{
 			return new Point(r.X + r.Width / 2, r.Y + r.Height / 2);
