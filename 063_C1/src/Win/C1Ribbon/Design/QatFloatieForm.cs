@@ -23,7 +23,7 @@ namespace C1.Win.C1Ribbon.Design
 		public QatFloatieForm()
 		{
 			InitializeComponent();
-			gbCaptionText.Text = LocalizedStrings.GetString("Miscellaneous");
+			captionLabel.Text = LocalizedStrings.GetString("Miscellaneous");
 			this.groupBox1.Text = LocalizedStrings.GetString("Properties");
 			this.chkShowBelowRibbon.Text = LocalizedStrings.GetString("Show Below The Ribbon");
 		}
@@ -49,14 +49,14 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				// Setting through the descriptor rather than the property lets the designer see
 				// and record the change.
-				PropertyDescriptor pd = DesignHelper.GetProperty(_qat, "BelowRibbon");
+				PropertyDescriptor pd = host.GetProperty(_qat, "BelowRibbon");
 				try
 				{
 					pd.SetValue(_qat, this.chkShowBelowRibbon.Checked);
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					DesignHelper.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetErrorHandler().ReportError(ex);
 				}
 			}
 		}
@@ -65,14 +65,14 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (!_updatingProperties)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_qat, "Enabled");
+				PropertyDescriptor pd = host.GetProperty(_qat, "Enabled");
 				try
 				{
 					pd.SetValue(_qat, this.chkEnabled.Checked);
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					DesignHelper.GetDesignTool().ShowExceptionDialog(ex);
+					host.GetErrorHandler().ReportError(ex);
 				}
 			}
 		}
@@ -102,29 +102,29 @@ namespace C1.Win.C1Ribbon.Design
 			this.groupBox1 = new System.Windows.Forms.GroupBox();
 			this.chkShowBelowRibbon = new System.Windows.Forms.CheckBox();
 			this.chkEnabled = new System.Windows.Forms.CheckBox();
-			this.gbCaption.SuspendLayout();
-			this.gbDropDown.SuspendLayout();
+			this.captionPanel.SuspendLayout();
+			this.contentPanel.SuspendLayout();
 			this.groupBox1.SuspendLayout();
 			this.SuspendLayout();
 			// 
 			// gbCaption
 			// 
-			this.gbCaption.Size = new System.Drawing.Size(204, 19);
+			this.captionPanel.Size = new System.Drawing.Size(204, 19);
 			// 
 			// gbDropDown
 			// 
-			this.gbDropDown.Controls.Add(this.groupBox1);
-			this.gbDropDown.Size = new System.Drawing.Size(204, 103);
-			this.gbDropDown.Controls.SetChildIndex(this.miscFloatieForm, 0);
-			this.gbDropDown.Controls.SetChildIndex(this.groupBox1, 0);
+			this.contentPanel.Controls.Add(this.groupBox1);
+			this.contentPanel.Size = new System.Drawing.Size(204, 103);
+			this.contentPanel.Controls.SetChildIndex(this.resetLink, 0);
+			this.contentPanel.Controls.SetChildIndex(this.groupBox1, 0);
 			// 
 			// miscFloatieForm
 			// 
-			this.miscFloatieForm.Visible = false;
+			this.resetLink.Visible = false;
 			// 
 			// gbCaptionText
 			// 
-			this.gbCaptionText.Size = new System.Drawing.Size(186, 15);
+			this.captionLabel.Size = new System.Drawing.Size(186, 15);
 			// 
 			// groupBox1
 			// 
@@ -169,9 +169,9 @@ namespace C1.Win.C1Ribbon.Design
 			// 
 			this.ClientSize = new System.Drawing.Size(204, 122);
 			this.Name = "QatFloatieForm";
-			this.gbCaption.ResumeLayout(false);
-			this.gbDropDown.ResumeLayout(false);
-			this.gbDropDown.PerformLayout();
+			this.captionPanel.ResumeLayout(false);
+			this.contentPanel.ResumeLayout(false);
+			this.contentPanel.PerformLayout();
 			this.groupBox1.ResumeLayout(false);
 			this.groupBox1.PerformLayout();
 			this.ResumeLayout(false);
