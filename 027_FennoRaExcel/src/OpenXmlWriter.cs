@@ -9,7 +9,11 @@ using C1.C1Zip;
 using System.Reflection;
 using System.Windows.Media.Imaging;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	internal class OpenXmlWriter	{
 
@@ -1652,7 +1656,7 @@ namespace FennoRa.Excel
 				writer.WriteElementString("i", "");
 			}
 
-			if (xlf.Underline != XLUnderlineEnum.None)
+			if (xlf.Underline != XLUnderlineStyle.None)
 			{
 				writer.WriteElementString("u", "");
 			}
@@ -1780,7 +1784,7 @@ namespace FennoRa.Excel
 							writer.WriteAttributeString("localSheetId", (name.TabSheet - 1).ToString());
 						}
 
-						if ((name.Options & XLNameEnum.Hidden) != 0)
+						if ((name.Options & NamedRangeFlags.Hidden) != 0)
 						{
 							writer.WriteAttributeString("hidden", "1");
 						}

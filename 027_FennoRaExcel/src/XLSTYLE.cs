@@ -5,7 +5,11 @@ using System.Windows;
 using System;
 using System.Text;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	/// <summary>
 	/// Encapsulates style attributes, including font, alignment, pattern and border.
@@ -724,7 +728,7 @@ namespace FennoRa.Excel
 					default:
 						return 0;
 				}
-				if (_book.CompatibilityMode == XLCompatibilityMode.Default)
+				if (_book.CompatibilityMode == CompatibilityMode.Excel2003)
 					return Math.Min(15, (int)_indent);
 				return _indent;
 			}

@@ -19,9 +19,9 @@ namespace C1.Win.C1Ribbon.Design
 			menu = applicationMenu;
 		}
 
-		internal override ViewElement IsVisible()
+		internal override ViewElement IsVisible
 		{
-			return menu.GetViewElement();
+			get { return menu.GetViewElement(); }
 		}
 
 		protected override bool Opacity()
@@ -45,7 +45,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			return designer.IsViewElementVisible(menu.GetViewElement()) && designer.IsSelected(menu) && !designer.IsCursorOverAnyAdorner();
+			return designer.IsCursorOverElement(menu.GetViewElement()) && designer.ContainsGroup(menu) && !designer.IsCursorOverAnyAdorner();
 		}
 
 		/// <summary>

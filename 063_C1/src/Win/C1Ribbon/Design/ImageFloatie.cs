@@ -9,6 +9,7 @@ using System.Windows.Forms.Design;
 using System.Diagnostics;
 using System.Drawing.Design;
 using C1.Util.Localization;
+using C1.Util.Win;
 
 namespace C1.Win.C1Ribbon.Design
 {
@@ -98,13 +99,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		public bool OnComponentChanging()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanging(_component, _propertyDescriptor);
+			host.GetComponentChangeService().OnComponentChanging(_component, _propertyDescriptor);
 			return true;
 		}
 
 		public void OnComponentChanged()
 		{
-			DesignHelper.GetComponentChangeService().OnComponentChanged(_component, _propertyDescriptor, null, null);
+			host.GetComponentChangeService().OnComponentChanged(_component, _propertyDescriptor, null, null);
 		}
 		#endregion
 
@@ -126,13 +127,13 @@ namespace C1.Win.C1Ribbon.Design
 		DialogResult IWindowsFormsEditorService.ShowDialog(Form dialog)
 		{
 			IntPtr hwndOwner = Process.GetCurrentProcess().MainWindowHandle;
-			NativeMethods.WindowRect rectOwner = new NativeMethods.WindowRect();
+			NativeMethods.RectL rectOwner = new NativeMethods.RectL();
 			if (NativeMethods.GetWindowRect(hwndOwner, ref rectOwner))
 			{
 				dialog.StartPosition = FormStartPosition.Manual;
 				dialog.Location = new Point(
-					(rectOwner.Width() - dialog.Width) / 2 + rectOwner.Left,
-					(rectOwner.Height() - dialog.Height) / 2 + rectOwner.Top);
+					(rectOwner.Width - dialog.Width) / 2 + rectOwner.left,
+					(rectOwner.Height - dialog.Height) / 2 + rectOwner.top);
 			}
 			return dialog.ShowDialog();
 		}
@@ -161,17 +162,17 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			if (_component is RibbonItem)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "SmallImage");
+				PropertyDescriptor pd = host.GetProperty(_component, "SmallImage");
 				pd.SetValue(_component, image);
 			}
 			else if (_component is RibbonGroup)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Image");
+				PropertyDescriptor pd = host.GetProperty(_component, "Image");
 				pd.SetValue(_component, image);
 			}
 			else if (_component is RibbonTab)
 			{
-				PropertyDescriptor pd = DesignHelper.GetProperty(_component, "Image");
+				PropertyDescriptor pd = host.GetProperty(_component, "Image");
 				pd.SetValue(_component, image);
 			}
 		}
@@ -245,7 +246,7 @@ namespace C1.Win.C1Ribbon.Design
 			UITypeEditor editor = TypeDescriptor.GetEditor(typeof(Image), typeof(UITypeEditor)) as UITypeEditor;
 			if (editor != null)
 			{
-				DesignHelper.SuspendUndo(null);
+				host.SetHoverElement(null);
 				Image newImage = editor.EditValue(
 					(ITypeDescriptorContext)this,
 					(IServiceProvider)this,
