@@ -16,7 +16,7 @@ namespace C1.Win.C1FlexGrid
     /// <summary>
     /// Common base class for C1FlexGrid and Subgrid classes
     /// </summary>
-    public abstract class C1FlexGridBase : Util.BaseControls.ScrollableControl, System.ComponentModel.ISupportInitialize
+    public abstract class C1FlexGridBase : Util.BaseControls.ScrollableControl
     {
         //--------------------------------------------------------------------------------
         #region ** static stuff
@@ -2147,19 +2147,6 @@ namespace C1.Win.C1FlexGrid
             {
                 if (_grid != null) _grid.Redraw = value;
             }
-        }
-
-        // Designer code brackets its settings with BeginInit/EndInit; the grid is not drawn
-        // in between.
-        private bool _redrawBeforeInit = true;
-        void System.ComponentModel.ISupportInitialize.BeginInit()
-        {
-            _redrawBeforeInit = Redraw;
-            Redraw = false;
-        }
-        void System.ComponentModel.ISupportInitialize.EndInit()
-        {
-            Redraw = _redrawBeforeInit;
         }
 
         /// <summary>
