@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using FennoRa.Data;
+using Xunit;
+
+namespace FennoRaData.Tests
+{
+	// The in-memory data engine (part 088): expression columns, Compute, Select and XML.
+	public class DataTableTests
+	{
+		private static DataTable Orders()
+		{
+			var table = new DataTable("Orders");
+			table.Columns.Add("A", typeof(int));
+			table.Columns.Add("B", typeof(double));
+			table.Columns.Add("C", typeof(string));
+			table.Rows.Add(2, 1.5, "red");
+			table.Rows.Add(3, 4.0, "green");
+			table.Rows.Add(5, 0.5, "red");
+			return table;
+		}
+
+		[Fact]
+		public void ExpressionColumnComputesEachRow()
+		{
+			DataTable table = Orders();
+			table.Columns.Add("Total", typeof(double), "A*B+1");
+
+			Assert.Equal(new[] { 4.0, 13.0, 3.5 }, table.Rows.Select(r => (double)r["Total"]).ToArray());
+			// the expression follows later changes of its operands
+			table.Rows[0]["A"] = 10;
+			Assert.Equal(16.0, table.Rows[0]["Total"]);
+		}
+
+		[Fact]
+		public void ComputeEvaluatesAFilterAgainstOneRow()
+		{
+			DataTable table = Orders();
+
+			Assert.Equal(true, table.Compute("C = 'red' And A*B > 2", table.Rows[0]));
+			Assert.Equal(false, table.Compute("C = 'red' And A*B > 2", table.Rows[1]));
+			Assert.Equal(5.0, table.Compute("Iif(Len(C) > 3, A + 2, 0)", table.Rows[1]));
+			Assert.Equal(0.0, table.Compute("Iif(Len(C) > 3, A + 2, 0)", table.Rows[2]));
+		}
+
+		[Fact]
+		public void ComputeHasNoAggregates()
+		{
+			// the engine knows no aggregate functions: Sum is an unknown name, as any other
+			var error = Assert.Throws<ArgumentException>(() => Orders().Compute("Sum(A)"));
+			Assert.Equal("Syntax Error.", error.Message);
+		}
+
+		[Fact]
+		public void SelectReturnsTheMatchingRows()
+		{
+			DataTable table = Orders();
+
+			Assert.Equal(new[] { 2, 5 }, table.Select("C Like 'r*' And B < 2").Select(r => (int)r["A"]).ToArray());
+			Assert.Equal(new[] { 3 }, table.Select("C Not In ('red')").Select(r => (int)r["A"]).ToArray());
+			Assert.Equal(3, table.Select().Length);
+			Assert.Throws<ArgumentException>(() => table.Select("A > (1"));
+		}
+
+		[Fact]
+		public void XmlRoundTripKeepsSchemaAndRows()
+		{
+			var set = new DataSet("Shop");
+			set.Tables.Add(Orders());
+			set.Tables["Orders"].Rows[1]["C"] = "a <b> & 'c'";
+			var stream = new MemoryStream();
+			set.WriteXml(stream);
+
+			var copy = new DataSet();
+			copy.ReadXml(new MemoryStream(stream.ToArray()));
+
+			DataTable table = copy.Tables["Orders"];
+			Assert.Equal(new[] { typeof(int), typeof(double), typeof(string) }, table.Columns.Select(c => c.DataType).ToArray());
+			Assert.Equal(new object[] { 3, 4.0, "a <b> & 'c'" }, new[] { table.Rows[1]["A"], table.Rows[1]["B"], table.Rows[1]["C"] });
+			Assert.Equal(3, table.Rows.Count);
+			Assert.Equal(DataRowState.Unchanged, table.Rows[0].RowState);
+		}
+	}
+}
