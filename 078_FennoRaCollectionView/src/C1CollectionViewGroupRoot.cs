@@ -163,7 +163,7 @@ namespace FennoRa.CollectionView
                     PropertyGroupDescription pgd = (PropertyGroupDescription)gd;
                     string path = pgd.PropertyName;
 
-                    int pathComplexity = MiscHelpers.GetBindingPathComplexity(path);
+                    var pathComplexity = MiscHelpers.GetBindingPathComplexity(path);
 
                     ValueAccessorBase v = null;
 
