@@ -90,7 +90,7 @@ namespace FennoRa.Theming
 				_xamlCopy = ResourceParser.ParseXaml(themeResourceStream1, true);
 
 				// and load the stuff...
-				var rd = System.Windows.Markup.XamlReader.Load(_xamlCopy) as ResourceDictionary;
+				var rd = System.Windows.Markup.XamlReader.Parse(_xamlCopy) as ResourceDictionary;
 				Resources.MergedDictionaries.Add(rd);
 			}
 		}
@@ -124,7 +124,7 @@ namespace FennoRa.Theming
 				return new ResourceDictionary();
 			// Each call parses the stored text again, so changes to the result never reach this
 			// theme's own resources.
-			return System.Windows.Markup.XamlReader.Load(_xamlCopy) as ResourceDictionary;
+			return System.Windows.Markup.XamlReader.Parse(_xamlCopy) as ResourceDictionary;
 		}
 	}
 

@@ -89,7 +89,7 @@ namespace FennoRa.Theming.Primitives {
             }
         }
 
-        public static XDocument Load(Stream stream) {
+        public static XDocument Load(this Stream stream) {
             return XDocument.Load(stream);
         }
 
@@ -185,7 +185,7 @@ namespace FennoRa.Theming.Primitives {
             return @namespace;
         }
 
-        public static bool IsTypeLoaded(string targetType, XDocument doc) {
+        public static bool IsTypeLoaded(this string targetType, XDocument doc) {
             XName name = doc.GetName(targetType);
             string namespaceName = name.NamespaceName;
 
@@ -205,7 +205,7 @@ namespace FennoRa.Theming.Primitives {
         /// <summary>
         /// Tries to load a type by name...
         /// </summary>
-        public static bool TryLoadType(XName name, out Type type) {
+        public static bool TryLoadType(this XName name, out Type type) {
             type = null;
             // Only namespaces not yet cached, or cached as loaded, are tried again; a namespace
             // whose first attempt failed is skipped from then on and yields false.
@@ -230,7 +230,7 @@ namespace FennoRa.Theming.Primitives {
         /// The key is the string from x:Key or x:Name when present, else the loaded TargetType as a
         /// Type; false when neither can be found.
         /// </summary>
-        public static bool TryGetUniqueKey(XDocument motherDocument, XElement element, out Object key) {
+        public static bool TryGetUniqueKey(this XDocument motherDocument, XElement element, out Object key) {
             if (element.HasKey()) {
                 key = element.Key();
                 return true;
