@@ -2,8 +2,14 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
+#if !FENNORA
+    // the presentation framework's Dock stands for it in the FennoRa build
 
     /// <summary>
     /// Defines the docking behavior at the screen.
@@ -31,6 +37,7 @@ namespace C1.Phone
         /// </summary>
         Bottom,
     }
+#endif
 
     /// <summary>
     /// Provides extension methods for the <see cref="C1.Phone.Dock"/> enumeration.
