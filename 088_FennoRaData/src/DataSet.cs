@@ -1279,7 +1279,7 @@ namespace FennoRa.Data
 
             // dataset node
             xw.WriteStartElement("element", XS);
-            xw.WriteAttributeString("name", "NewDataSet");
+            xw.WriteAttributeString("name", GetEncodedName());
             xw.WriteAttributeString("IsDataSet", MSDATA, "true");
             if (!string.IsNullOrEmpty(_mainDataTable))
             {

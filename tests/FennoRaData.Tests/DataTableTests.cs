@@ -75,6 +75,7 @@ namespace FennoRaData.Tests
 			var copy = new DataSet();
 			copy.ReadXml(new MemoryStream(stream.ToArray()));
 
+			Assert.Equal("Shop", copy.DataSetName);
 			DataTable table = copy.Tables["Orders"];
 			Assert.Equal(new[] { typeof(int), typeof(double), typeof(string) }, table.Columns.Select(c => c.DataType).ToArray());
 			Assert.Equal(new object[] { 3, 4.0, "a <b> & 'c'" }, new[] { table.Rows[1]["A"], table.Rows[1]["B"], table.Rows[1]["C"] });
