@@ -1,7 +1,7 @@
 // Stand-in for members of the browser plug-in's types that WPF's types of the same name lack, as
 // extension methods (and static helpers where the plug-in's member is static). Where the plug-in
 // member is a property, the call site reads it as a method: bitmap.Pixels(), e.PlatformKeyCode(),
-// Application.Current.Host(), Application.Current.RootVisual().
+// Application.Current.Host(), Application.Current.RootVisual(), Application.Current.IsRunningOutOfBrowser().
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
@@ -145,7 +145,7 @@ namespace System.Windows.Input
 
 namespace System.Windows
 {
-	/// <summary>The plug-in's Application.RootVisual and Application.Host.</summary>
+	/// <summary>The plug-in's Application.RootVisual, Host, IsRunningOutOfBrowser and HasElevatedPermissions.</summary>
 	public static class ApplicationExtensions
 	{
 		private static readonly ConditionalWeakTable<Application, SilverlightHost> Hosts = new ConditionalWeakTable<Application, SilverlightHost>();
@@ -155,6 +155,18 @@ namespace System.Windows
 		{
 			Window window = application.MainWindow;
 			return window == null ? null : window.Content as UIElement ?? window;
+		}
+
+		/// <summary>Whether the application runs outside a browser: a WPF application always does.</summary>
+		public static bool IsRunningOutOfBrowser(this Application application)
+		{
+			return true;
+		}
+
+		/// <summary>Whether the application may use the machine beyond the plug-in's sandbox: a WPF application runs with the user's rights.</summary>
+		public static bool HasElevatedPermissions(this Application application)
+		{
+			return true;
 		}
 
 		/// <summary>The host of the application's user interface: its main window.</summary>

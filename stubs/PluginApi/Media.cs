@@ -1,9 +1,17 @@
-// Stand-in for browser plug-in media and font types that WPF lacks: the media marker event
-// (System.Windows.Media) and a font given as a stream (System.Windows.Documents).
+// Stand-in for browser plug-in media and font types that WPF lacks: the media element's states and
+// marker event (System.Windows.Media) and a font given as a stream (System.Windows.Documents).
 using System.IO;
 
 namespace System.Windows.Media
 {
+	/// <summary>The states of a media element (those that the parts ask about).</summary>
+	public enum MediaElementState
+	{
+		Playing,
+		Paused,
+		Stopped,
+	}
+
 	/// <summary>The reaching of a named point in time of a media file.</summary>
 	public class TimelineMarkerRoutedEventArgs : RoutedEventArgs
 	{
