@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Specifies where a line break is placed.
@@ -65,7 +69,7 @@ namespace C1.Phone
     /// <summary>
     /// Specifies the behavior of a drag helper.
     /// </summary>
-    public enum C1DragHelperMode : byte
+    public enum C1DragHelperMode
     {
         /// <summary>
         /// Translate along the X axis.
@@ -96,6 +100,38 @@ namespace C1.Phone
         /// Translate on a rail along the Y axis.
         /// </summary>
         TranslateRailY = 16,
+
+        /// <summary>
+        /// Drag with the mouse (with a button pressed).
+        /// </summary>
+        MouseWithButtonPressed = 32,
+
+        /// <summary>
+        /// Drag with a finger.
+        /// </summary>
+        Touch = 64,
+
+        /// <summary>
+        /// Drag with a pen.
+        /// </summary>
+        Stylus = 128,
+
+        /// <summary>
+        /// Drag with touch manipulations.
+        /// </summary>
+        Manipulation = 256,
+
+        /// <summary>
+        /// Drag with a finger or the mouse.
+        /// </summary>
+        TouchOrMouse = Touch | MouseWithButtonPressed,
+
+        // the names that earlier versions gave to the translation modes
+        Both = TranslateXY,
+        UIElement = TranslateXY,
+        DragHorizontal = TranslateX,
+        DragLeftRightEvents = TranslateX,
+        DragUpDownEvents = TranslateY,
     }
 
     /// <summary>
@@ -133,6 +169,16 @@ namespace C1.Phone
         /// Pen device.
         /// </summary>
         Pen = 2,
+
+        /// <summary>
+        /// The name that an earlier version gave to the mouse.
+        /// </summary>
+        Normal = Mouse,
+
+        /// <summary>
+        /// The name that the find and replace dialog gives to any pointer but touch.
+        /// </summary>
+        MouseOrOther = Mouse,
     }
 
     /// <summary>
@@ -180,6 +226,11 @@ namespace C1.Phone
         /// One item per unit.
         /// </summary>
         OneItem = 2,
+
+        /// <summary>
+        /// The name that the zoom editor gives to a fixed zoom in pixels.
+        /// </summary>
+        Pixel = Fixed,
     }
 
     /// <summary>
@@ -206,6 +257,11 @@ namespace C1.Phone
         /// Exclude prompt and literal characters.
         /// </summary>
         ExcludePromptAndLiterals = 3,
+
+        /// <summary>
+        /// The prompts without the literals (the name that the mask reads).
+        /// </summary>
+        ExcludeLiterals = IncludePrompt,
     }
 
     /// <summary>
@@ -227,6 +283,11 @@ namespace C1.Phone
         /// Validate on lost focus.
         /// </summary>
         OnLostFocus = 2,
+
+        /// <summary>
+        /// The name that the color picker gives to validating each keystroke.
+        /// </summary>
+        PatternMask = Always,
     }
 
     /// <summary>
@@ -248,6 +309,11 @@ namespace C1.Phone
         /// Select on default selection.
         /// </summary>
         OnDefaultSelection = 2,
+
+        /// <summary>
+        /// The name that the hex color box gives to selecting on a default selection.
+        /// </summary>
+        WhenFocusedProgrammatically = OnDefaultSelection,
     }
 
     /// <summary>

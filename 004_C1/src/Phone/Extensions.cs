@@ -14,9 +14,15 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
+#if !FENNORA
 using Microsoft.Phone.Tasks;
+#endif
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
   /// <summary>
   /// Static helpers for the grid controls: visual-tree walking, clipping, scrolling, hit testing,
@@ -34,7 +40,7 @@ namespace C1.Phone
       Action tryRoot = null;
       tryRoot = () =>
         {
-          if (Application.Current.RootVisual != null)
+          if (Application.Current.RootVisual() != null)
           {
             a();
           }
@@ -376,6 +382,12 @@ namespace C1.Phone
       binding.Source = source;
       binding.Path = new PropertyPath(GetPropertyPath<T>(expr)); 
       return binding;
+    }
+
+    internal static Binding From<T>(this Binding binding, T source, Expression<Func<T, object>> expr, IValueConverter converter)
+    {
+      binding.Converter = converter;
+      return binding.From(source, expr);
     }
 
     internal static Binding From<T>(this Binding binding, Expression<Func<T, object>> expr) 
@@ -744,6 +756,14 @@ namespace C1.Phone
     }
 
     /// <summary>
+    /// Whether the char is the first of a surrogate pair.
+    /// </summary>
+    public static bool IsHighSurrogate(this char c)
+    {
+      return char.IsHighSurrogate(c);
+    }
+
+    /// <summary>
     /// Example: int? gives int. A non-nullable type is returned as is.
     /// </summary>
     public static Type GetNonNullableType(this Type type)
@@ -911,7 +931,7 @@ namespace C1.Phone
     {
       try
       {
-        return VisualTreeHelper.FindElementsInHostCoordinates(intersectingPoint, element);
+        return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingPoint, element);
       }
       catch (Exception)
       {
@@ -922,7 +942,7 @@ namespace C1.Phone
     {      
       try
       {
-        return VisualTreeHelper.FindElementsInHostCoordinates(intersectingRect, element);
+        return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingRect, element);
       }
       catch (Exception)
       {
@@ -955,6 +975,14 @@ namespace C1.Phone
       {
         var res = string.Format("{0} ({1})", name, element.GetType().Name);
       }
+    }
+
+    /// <summary>
+    /// Gets the kind of device that raised an input event.
+    /// </summary>
+    public static C1PointerDeviceType GetPointerType(this RoutedEventArgs e)
+    {
+      return C1InputEventArgs.GetPointerType(e);
     }
 
     internal static bool TryCaptureMouse(this UIElement element)
