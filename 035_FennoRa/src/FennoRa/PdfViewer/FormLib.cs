@@ -5,7 +5,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Globalization;
-using FennoRa.Zip;
+using C1.C1Zip;
 
 namespace FennoRa.PdfViewer
 {

@@ -870,6 +870,12 @@ namespace FennoRa.PdfViewer
             canvasRoot.Height = Height = height;
         }
 
+        // WPF's bitmap sources are freezables, which copy themselves through this
+        protected override Freezable CreateInstanceCore()
+        {
+            return new ImageComposition(Width, Height);
+        }
+
         public void StartCompose()
         {
             Compose(Width, Height, canvasRoot);
