@@ -12,6 +12,7 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
+using Microsoft.Win32;
 // C1 usings
 using FennoRa;
 
@@ -506,7 +507,7 @@ namespace FennoRa.PdfViewer
 
                 if (openDlg.ShowDialog() == true)
                 {
-                    using (var file = openDlg.File.OpenRead())
+                    using (var file = openDlg.OpenFile())
                         LoadDocument(file);
                 }
             }

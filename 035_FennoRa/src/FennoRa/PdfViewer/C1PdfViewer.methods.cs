@@ -246,7 +246,7 @@ namespace FennoRa.PdfViewer
 
             double value;
             // Walks the values downward: 1.1 becomes 1. If no value is lower, Zoom becomes 0.25.
-            foreach (double fixedZoom in FixedZooms.Reverse())
+            foreach (double fixedZoom in FixedZooms.AsEnumerable().Reverse())
             {
                 value = fixedZoom;
                 if (value < Zoom)

@@ -1330,7 +1330,7 @@ namespace FennoRa.PdfViewer
                 case Key.Insert:
                     // Ctrl covers Windows and Apple covers the Command key on a Mac. Ctrl+C and
                     // Ctrl+Insert both copy.
-                    if ((Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Apple)) != 0)
+                    if ((Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Windows)) != 0)
                         ClipboardCopy();
                     break;
             }

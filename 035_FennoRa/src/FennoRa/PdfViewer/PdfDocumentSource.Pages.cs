@@ -133,5 +133,25 @@ namespace FennoRa.PdfViewer
             }
 
         } // ~PdfPageElementWrapper
+
+        /// <summary>
+        /// The part of page <paramref name="index"/> that the view shows, in the page's own
+        /// coordinates; Rect.Empty when none of it is in view.
+        /// </summary>
+        private Rect GetClip(int index)
+        {
+            var wrapper = _pagesWrappers[index];
+            if (!PlatformIndependent.IsInVisualTree(wrapper))
+            {
+                return Rect.Empty;
+            }
+            var view = new Rect(0, 0, ScrollPresenter.ActualWidth, ScrollPresenter.ActualHeight);
+            view.Intersect(wrapper.C1TransformToVisual(ScrollPresenter).TransformBounds(new Rect(0, 0, wrapper.ActualWidth, wrapper.ActualHeight)));
+            if (view.IsEmpty || view.Width <= 0 || view.Height <= 0)
+            {
+                return Rect.Empty;
+            }
+            return ScrollPresenter.C1TransformToVisual(wrapper).TransformBounds(view);
+        }
     }
 }

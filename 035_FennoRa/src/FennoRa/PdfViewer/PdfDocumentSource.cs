@@ -11,6 +11,7 @@ using System.Text;
 using System.Windows.Threading;
 using System.Windows.Input;
 using System.Windows.Printing;
+using FennoRa.ReportViewer;
 
 namespace FennoRa.PdfViewer
 {
@@ -98,7 +99,7 @@ namespace FennoRa.PdfViewer
                         Height = size.Height,
                         Loader = _loader,
                         IsFullyLoaded = false,
-                        RemoveFromVisualTree = Application.Current.Host.Settings.EnableGPUAcceleration
+                        RemoveFromVisualTree = Application.Current.Host().Settings.EnableGPUAcceleration
                     };
                 wrapper.PreparedPage += OnPreparedPage;
                 _pagesWrappers.Add(wrapper);

@@ -321,6 +321,89 @@ namespace FennoRa.PdfViewer
             _lgtMap.Add("zeta", '\u03B6');
         }
 
+        /// <summary>
+        /// The encoding of a font: its base font name, its named encoding or base encoding with
+        /// /Differences, and its /ToUnicode map (ported from the phone viewer's twin).
+        /// </summary>
+        public PdfEncoding(PdfObject fontObject)
+        {
+            _baseFont = string.Empty;
+            if (fontObject == null || fontObject.Dictionary == null)
+            {
+                return;
+            }
+
+            var bf = fontObject.GetValue("/BaseFont") as string;
+            if (bf != null)
+            {
+                _baseFont = bf.Substring(1);
+                int i;
+                // a generated name such as F12 stands for the descendant font's
+                if (_baseFont.StartsWith("F") && int.TryParse(_baseFont.Substring(1), out i))
+                {
+                    var fonts = PdfObject.AsList(fontObject.GetValue("/DescendantFonts"));
+                    if (fonts != null)
+                    {
+                        foreach (var f in fonts)
+                        {
+                            var descendant = f as PdfObject;
+                            bf = descendant != null ? descendant.GetValue("/BaseFont") as string : null;
+                            if (bf != null)
+                            {
+                                _baseFont = bf.Substring(1);
+                            }
+                        }
+                    }
+                }
+            }
+
+            var encoding = fontObject.GetValue("/Encoding");
+            if (encoding is string)
+            {
+                _fontEncoding = (string)encoding;
+                SetEncoding(_fontEncoding);
+            }
+            else if (encoding != null)
+            {
+                var dict = PdfObject.AsDict(encoding);
+                if (dict != null)
+                {
+                    object value;
+                    if (dict.TryGetValue("/BaseEncoding", out value) && value is string)
+                    {
+                        _fontEncoding = (string)value;
+                        SetEncoding(_fontEncoding);
+                    }
+                    var diff = dict.TryGetValue("/Differences", out value) ? PdfObject.AsList(value) : null;
+                    if (diff != null && diff.Count > 0)
+                    {
+                        // a number gives the code of the next name; each name takes the next code
+                        int code = 0;
+                        _differences = new Dictionary<int, string>();
+                        foreach (var o in diff)
+                        {
+                            var item = o.ToString();
+                            if (item.Length > 1 && item[0] == '/')
+                            {
+                                _differences[code++] = item.Substring(1);
+                            }
+                            else
+                            {
+                                int.TryParse(item, out code);
+                            }
+                        }
+                    }
+                }
+            }
+
+            var toUnicode = fontObject.GetValue("/ToUnicode") as PdfObject;
+            if (toUnicode != null)
+            {
+                _toUnicodes = new List<ToUnicode>();
+                InitUnicodeMap(new System.IO.MemoryStream(toUnicode.GetStreamData()));
+            }
+        }
+
         //toUnicodes: tables of characters from external file
         private List<ToUnicode> _toUnicodes;
         //differences: differences from the encoding font, mapping from char im document to internal names

@@ -789,7 +789,7 @@ namespace FennoRa.PdfViewer
 
         internal static WriteableBitmap CreateBitmap(int width, int height)
         {
-            return new WriteableBitmap(width, height);
+            return new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
         }
 
         private static bool HasPixelData(long length, int width, int height, int bitsPerPixel)
@@ -807,11 +807,12 @@ namespace FennoRa.PdfViewer
         internal static void SetPixel(WriteableBitmap bmp, int x, int y, Color color)
         {
             // Pixels is a row-major array, so the index is y times the width plus x.
-            bmp.Pixels[y * bmp.PixelWidth + x] = GetColor(color.A, color.R, color.G, color.B);
+            bmp.Pixels()[y * bmp.PixelWidth + x] = GetColor(color.A, color.R, color.G, color.B);
         }
 
         internal static ImageSource GetImageSource(WriteableBitmap bmp)
         {
+            bmp.Invalidate();
             return bmp;
         }
     }
@@ -943,7 +944,7 @@ namespace FennoRa.PdfViewer
                     // created.
                     int tw = ((j + 1) * TileSize <= width) ? TileSize : rows;
                     int th = ((i + 1) * TileSize <= height) ? TileSize : remains;
-                    WriteableBitmap bmp = new WriteableBitmap(tw, th);
+                    WriteableBitmap bmp = new WriteableBitmap(tw, th, 96, 96, PixelFormats.Pbgra32, null);
                     bmps[i][j] = bmp;
                     var image = new Image();
                     image.Source = bmp;

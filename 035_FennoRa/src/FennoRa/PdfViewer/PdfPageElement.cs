@@ -1502,7 +1502,7 @@ namespace FennoRa.PdfViewer
                     }
                     catch (Exception ex)
                     {
-                        _textBlock.FontSource = null;
+                        _textBlock.SetFontSource(null);
                         _tState.Offset += _textBlock.ActualWidth / 1000;
                         if (_page != null && _page.Parser != null && _page.Parser.ParsingErrorAction != null)
                         {
@@ -1517,7 +1517,7 @@ namespace FennoRa.PdfViewer
 
             // Some Calibri glyph pairs in this list are drawn as one ligature. This changes the
             // measured width, so any text that contains one is drawn one character per block.
-            if (text.Length > 1 && _textBlock.FontSource != null && _tState.FontObject != null && _tState.FontObject.GetString("/BaseFont") != null && _tState.FontObject.GetString("/BaseFont").Contains("Calibri"))
+            if (text.Length > 1 && _textBlock.FontSource() != null && _tState.FontObject != null && _tState.FontObject.GetString("/BaseFont") != null && _tState.FontObject.GetString("/BaseFont").Contains("Calibri"))
             {
                 foreach (var ligature in _ligatures)
                 {
@@ -3125,6 +3125,26 @@ namespace FennoRa.PdfViewer
             }
             control = _dicFormFieldControl[annot] as PasswordBox;
             return control;
+        }
+
+        /// <summary>
+        /// The button, check box or radio button of a widget, made once like the other field
+        /// controls; <paramref name="align"/> then fits it to its glyph.
+        /// </summary>
+        private T ShowFormButton<T>(Dictionary<string, object> annot, Action<Control> align = null) where T : Control, new()
+        {
+            if (_dicFormFieldControl[annot] == null)
+            {
+                var control = new T();
+                SetElementSize(control, annot);
+                InitElementTransform(annot, control);
+                if (align != null)
+                {
+                    align(control);
+                }
+                _dicFormFieldControl[annot] = control;
+            }
+            return _dicFormFieldControl[annot] as T;
         }
 
         private bool IsReadOnly(uint Ff)

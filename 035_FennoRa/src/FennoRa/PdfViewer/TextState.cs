@@ -122,7 +122,7 @@ namespace FennoRa.PdfViewer
                     }
                     catch (Exception e)
                     {
-                        textBlock.FontSource = null;
+                        textBlock.SetFontSource(null);
                         if (this.FontObject != null && this.FontObject.Parser != null && this.FontObject.Parser.ParsingErrorAction != null)
                         {
                             this.FontObject.Parser.ParsingErrorAction(this, new ParsingErrorEventArgs(e));
@@ -586,7 +586,7 @@ namespace FennoRa.PdfViewer
                         return;
                     }
                 }
-                tb.FontSource = _fontSource;
+                tb.SetFontSource(_fontSource);
             }
         }
 

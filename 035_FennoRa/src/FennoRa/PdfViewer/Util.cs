@@ -105,7 +105,7 @@ namespace FennoRa.PdfViewer
             _textblock.FontStretch = srcTextBlock.FontStretch;
             _textblock.LineHeight = srcTextBlock.LineHeight;
             _textblock.LineStackingStrategy = srcTextBlock.LineStackingStrategy;
-            _textblock.FontSource = srcTextBlock.FontSource;
+            _textblock.SetFontSource(srcTextBlock.FontSource());
 
             // With one inline, copying Text is enough. Otherwise the runs are resized to the same
             // count and each run's text and size are copied.
