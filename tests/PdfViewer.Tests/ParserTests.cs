@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using Xunit;
+
+namespace FennoRa.PdfViewer.Tests
+{
+    public class ParserTests
+    {
+        static PdfParser Parse(byte[] pdf, string password = null)
+        {
+            var parser = new PdfParser(password);
+            parser.Parse(new MemoryStream(pdf));
+            return parser;
+        }
+
+        [Fact]
+        public void PagesAndTheirTextAreReadThroughAFlateStream()
+        {
+            var parser = Parse(PdfFile.Write(new[] { "Hello Flate", "Second page" }));
+
+            Assert.Equal(2, parser.Pages.Count);
+            Assert.Equal("Hello Flate", parser.Pages[0].PageText);
+            Assert.Equal("Second page", parser.Pages[1].PageText);
+        }
+
+        [Fact]
+        public void EncryptedDocumentOpensOnlyWithItsUserPassword()
+        {
+            var pdf = PdfFile.Write(new[] { "Secret text", "More secrets" }, "user");
+
+            var parser = Parse(pdf, "user");
+            Assert.Equal("Secret text", parser.Pages[0].PageText);
+            Assert.Equal("More secrets", parser.Pages[1].PageText);
+
+            Assert.Throws<PdfPasswordException>(() => Parse(pdf));
+            Assert.Throws<PdfPasswordException>(() => Parse(pdf, "wrong"));
+        }
+
+        [Fact]
+        public void FileWithoutHeaderIsRejected()
+        {
+            Assert.Throws<PdfParserException>(() => Parse(Encoding.ASCII.GetBytes("not a pdf file at all")));
+        }
+    }
+
+    public class DecoderTests
+    {
+        [Fact]
+        public void LzwDecodesTheReferenceExample()
+        {
+            // the LZWDecode example of the PDF reference: codes 256 45 258 258 65 259 66 257
+            var data = new byte[] { 0x80, 0x0B, 0x60, 0x50, 0x22, 0x0C, 0x0C, 0x85, 0x01 };
+            var output = new MemoryStream();
+            new LZWDecoder(null).Decode(data, output);
+            Assert.Equal("-----A---B", Encoding.ASCII.GetString(output.ToArray()));
+        }
+
+        [Fact]
+        public void LzwReportsACodeNotYetDefined()
+        {
+            // 9-bit codes 65 then 300, which the table does not hold yet
+            var data = new byte[] { 0x20, 0xCB, 0x00 };
+            var errors = new List<ParsingErrorEventArgs>();
+            var output = new MemoryStream();
+            new LZWDecoder((s, e) => errors.Add(e)).Decode(data, output);
+            Assert.Equal("A", Encoding.ASCII.GetString(output.ToArray()));
+            Assert.Single(errors);
+        }
+    }
+}
