@@ -1,4 +1,3 @@
-using C1.Phone.PdfViewer.Rendering;
 using System;
 
 namespace C1.Phone.PdfViewer

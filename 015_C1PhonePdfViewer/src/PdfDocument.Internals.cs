@@ -7,7 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using C1.Phone.Zip;
+using C1.C1Zip;
 
 namespace C1.Phone.PdfViewer
 {

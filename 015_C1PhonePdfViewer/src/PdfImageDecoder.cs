@@ -139,7 +139,7 @@ namespace C1.Phone.PdfViewer
         {
           BitmapSource img = Util.CreateImageSource(stream) as BitmapSource;
           WriteableBitmap bmp = new WriteableBitmap(img);
-          int[] bmpPixels = bmp.Pixels;
+          int[] bmpPixels = bmp.Pixels();
 
           for (int i = 0; i < height; i++)
           {
@@ -755,13 +755,13 @@ namespace C1.Phone.PdfViewer
 
     static WriteableBitmap CreateBitmap(int width, int height)
     {
-      return new WriteableBitmap(width, height);
+      return new WriteableBitmap(width, height, 96, 96, PixelFormats.Pbgra32, null);
     }
 
     static void SetPixel(
         WriteableBitmap bmp, int x, int y, Color color)
     {
-      bmp.Pixels[x + y * bmp.PixelWidth] = GetColor(
+      bmp.Pixels()[x + y * bmp.PixelWidth] = GetColor(
           color.A, color.R, color.G, color.B);
     }
 
@@ -769,6 +769,7 @@ namespace C1.Phone.PdfViewer
     static ImageSource GetImageSource(
         WriteableBitmap bmp)
     {
+      bmp.Invalidate();
       return bmp;
     }
   }

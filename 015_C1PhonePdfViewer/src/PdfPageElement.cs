@@ -276,7 +276,7 @@ namespace C1.Phone.PdfViewer
             r.Cursor = Cursors.Hand;
             r.Tag = annot;
 
-            r.Tap += r_Tap;
+            r.MouseLeftButtonUp += (s, e) => r_Tap(s, new GestureEventArgs());
 
             this.Children.Add(r);
         }
@@ -1103,7 +1103,7 @@ namespace C1.Phone.PdfViewer
                     }
                     catch (Exception e)
                     {
-                        _textBlock.FontSource = null;
+                        _textBlock.SetFontSource(null);
                         _tState.Offset += this._textBlock.ActualWidth / 1000.0;
 
                         if (_page != null && _page.Parser != null && _page.Parser.ParsingErrorAction != null)

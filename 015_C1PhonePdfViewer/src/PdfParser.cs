@@ -28,6 +28,8 @@ namespace C1.Phone.PdfViewer
         private bool _fastMode; // improves performance, but may not render some things
         internal Action<object, ParsingErrorEventArgs> ParsingErrorAction;
         private Dictionary<object, PdfEncoding> _eMap = new Dictionary<object, PdfEncoding>();
+        internal Dictionary<int, TextState.EmbeddedFont> _embeddedFonts = new Dictionary<int, TextState.EmbeddedFont>(); // embedded fonts by object number (text state)
+        internal Dictionary<PdfObject, FontWidths> FontWidths = new Dictionary<PdfObject, FontWidths>(); // glyph widths by font (text state)
         private HashSet<int> _xrefOffsets = new HashSet<int>(); // xref sections already read
         private HashSet<PdfObject> _pageNodes = new HashSet<PdfObject>(); // page tree nodes already indexed
         #endregion

@@ -1,9 +1,11 @@
 // Test helper, not a stand-in (see ../PresentationCore/Types.cs): the parser's Util keeps a
-// TextBlock and a pool of Runs in static fields for the page renderer; these empty types of the
-// same names let Mono load Util for the number parsing that the parser calls.
+// TextBlock and a pool of Runs in static fields for the page renderer, and the phone parser keeps
+// the text boxes of form fields; these empty types of the same names let Mono load those classes.
 namespace System.Windows.Controls
 {
     public class TextBlock { }
+
+    public class TextBox { }
 }
 
 namespace System.Windows.Documents

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     internal class FontWidths
     {

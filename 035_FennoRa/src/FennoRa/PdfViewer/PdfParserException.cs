@@ -1,7 +1,11 @@
 using System;
 
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
 	/// <summary>
 	/// This represents general errors in the PDF parsing mechanism

@@ -1,7 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
 	internal class CodeRange
 	{

@@ -9,7 +9,11 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Text;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     /// <summary>
     /// Text state for one run, holding the current character, word, scale, leading, size, render

@@ -9,7 +9,11 @@ using System.Windows.Media.Imaging;
 using System.Linq;
 using System.Windows.Documents;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     internal static class Util
     {
