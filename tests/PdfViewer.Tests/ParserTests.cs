@@ -68,5 +68,20 @@ namespace FennoRa.PdfViewer.Tests
             Assert.Equal("A", Encoding.ASCII.GetString(output.ToArray()));
             Assert.Single(errors);
         }
+
+        [Fact]
+        public void FaxRowsDecodeOneAndTwoDimensionally()
+        {
+            // one row of 8 pixels, 2 white, 4 black, 2 white: runs 0111 011 0111 (Group 3, 1-D)
+            var row = new byte[1];
+            new CCITTFaxDecoder(1, 8, 1).decodeT41D(row, new byte[] { 0x76, 0xE0 }, 0, 1);
+            Assert.Equal(0x3C, row[0]);
+
+            // the same row twice in Group 4: horizontal mode against the white line above, then
+            // three vertical V0 codes against the first row
+            var rows = new byte[2];
+            new CCITTFaxDecoder(1, 8, 2).decodeT6(rows, new byte[] { 0x2E, 0xFC }, 0, 2);
+            Assert.Equal(new byte[] { 0x3C, 0x3C }, rows);
+        }
     }
 }
