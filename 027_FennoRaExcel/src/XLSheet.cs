@@ -5,9 +5,12 @@ using System.Text;
 using System.IO;
 using System.Windows.Media;
 using System.Xml.Linq;
-using FennoRa.Zip;
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	/// <summary>
 	/// Represents a single worksheet in an <see cref="C1XLBook"/>.
