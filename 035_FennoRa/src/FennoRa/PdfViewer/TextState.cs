@@ -9,7 +9,11 @@ using System.Windows.Documents;
 using System.Windows.Ink;
 using System.Text;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     /// <summary>
     /// Text state for one run, holding the current character, word, scale, leading, size, render
@@ -122,7 +126,7 @@ namespace FennoRa.PdfViewer
                     }
                     catch (Exception e)
                     {
-                        textBlock.FontSource = null;
+                        textBlock.SetFontSource(null);
                         if (this.FontObject != null && this.FontObject.Parser != null && this.FontObject.Parser.ParsingErrorAction != null)
                         {
                             this.FontObject.Parser.ParsingErrorAction(this, new ParsingErrorEventArgs(e));
@@ -586,7 +590,7 @@ namespace FennoRa.PdfViewer
                         return;
                     }
                 }
-                tb.FontSource = _fontSource;
+                tb.SetFontSource(_fontSource);
             }
         }
 
