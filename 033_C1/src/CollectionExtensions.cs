@@ -204,7 +204,7 @@ namespace C1
 		/// Throws when the array has fewer than actualCount free slots after arrayIndex. An index
 		/// equal to Length is accepted only when nothing is copied.
 		/// </summary>
-		internal static void CheckCopyToArgs(Array array, int arrayIndex, int actualCount)
+		internal static void CheckCopyToArgs(this Array array, int arrayIndex, int actualCount)
 		{
 			Argument.NotNull(array, "array");
 			Argument.NotLess(arrayIndex, 0, "arrayIndex");
@@ -220,7 +220,7 @@ namespace C1
 			}
 		}
 
-		internal static void CopyToArray<T>(ICollection<T> collection, Array array, int arrayIndex)
+		internal static void CopyToArray<T>(this ICollection<T> collection, Array array, int arrayIndex)
 		{
 			CheckCopyToArgs(array, arrayIndex, collection.Count);
 
@@ -606,7 +606,7 @@ namespace C1
 		{
 			// Each item gets one subscription per named property, combined into a single
 			// disposable. Any collection change also calls changeHandler.
-			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => BindingObserver.Subscribe(x, p, changeHandler)).Aggregate(Disposable.Concat), _ => changeHandler());
+			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => BindingObserver.Subscribe(x, p, changeHandler)).Aggregate<IDisposable>(Disposable.Concat), _ => changeHandler());
 		}
 	}
 }

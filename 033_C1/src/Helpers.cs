@@ -1,4 +1,5 @@
 using System;
+using C1.LiveLinq;
 using System.Linq.Expressions;
 
 namespace C1

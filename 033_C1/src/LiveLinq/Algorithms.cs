@@ -1,3 +1,4 @@
+using SmartAssembly.Attributes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -5,10 +6,10 @@ using System.Diagnostics.CodeAnalysis;
 using C1.LiveLinq.Tracking;
 using C1.LiveLinq.Tracking.Expressions;
 using C1.LiveLinq.Utils;
-using Microsoft.Linq.Expressions;
+using System.Linq.Expressions;
 using C1.LiveLinq.Tracking.Linq;
 using System.Linq;
-using Expression = Microsoft.Linq.Expressions.Expression;
+using Expression = System.Linq.Expressions.Expression;
 
 
 namespace C1.LiveLinq

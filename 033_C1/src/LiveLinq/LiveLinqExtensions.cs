@@ -48,7 +48,7 @@ namespace C1.LiveLinq
 
 
 
-		internal static bool HasSameSourceAs(object left, object right)
+		internal static bool HasSameSourceAs(this object left, object right)
 		{
 			if (object.Equals(left, right))
 				return true;

@@ -184,7 +184,7 @@ namespace C1.LiveLinq
             // when no such view exists, so repeated calls share one live aggregate.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                new AggregationKey(AggregationKind.Aggregate, funcAdd, funcRemove, funcRemoveDefined),
+                new AggregationKey(AggregationKind.AggregateNoSeed, funcAdd, funcRemove, funcRemoveDefined),
                 () => new AggregationViewSimple<TSource>(
                         source.ToArg(),
                         funcAdd.ToFunc(),
@@ -257,7 +257,7 @@ namespace C1.LiveLinq
             // different key. Elements pass through unchanged by way of the identity selector.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                new AggregationKey(AggregationKind.AggregateWithSeed, funcAdd, funcRemove, funcRemoveDefined, resultSelector),
+                new AggregationKey(AggregationKind.AggregateSeed, funcAdd, funcRemove, funcRemoveDefined, resultSelector),
                 () => new AggregationViewWithSeed<TSource, TSource, TAccumulate, TResult>(source.ToArg(), seed, funcAdd.ToFunc(), funcRemove.ToFunc(), funcRemoveDefined.ToFunc(), IdentityFunction<TSource>.Function, resultSelector.ToFunc()));
         }
 

@@ -73,7 +73,7 @@ namespace C1.LiveLinq
 
     public static bool HasOrder<T>(this IEnumerable<T> sequence, IComparer<T> comparer, Order order)
     {
-      if (order == Order.None)
+      if (order == Order.Unordered)
         return true;
 
       using (var e = sequence.GetEnumerator())
@@ -105,16 +105,16 @@ namespace C1.LiveLinq
     internal static bool HasOrder<T, TKey1, TKey2>(this IEnumerable<T> sequence, Func<T, TKey1> keySelector1, Order order1, Func<T, TKey2> keySelector2, Order order2)
     {
       IComparer<T> comparer;
-      if (order1 == Order.None)
+      if (order1 == Order.Unordered)
       {
-        if (order2 == Order.None)
+        if (order2 == Order.Unordered)
           return true;
         comparer = keySelector2.CreateItemComparer(order2 == Order.Ascending, CultureInfo.CurrentCulture);
       }
       else
       {
         comparer = keySelector1.CreateItemComparer(order1 == Order.Ascending, CultureInfo.CurrentCulture);
-        if (order2 != Order.None)
+        if (order2 != Order.Unordered)
           comparer = comparer.Add(keySelector2.CreateItemComparer(order2 == Order.Ascending, CultureInfo.CurrentCulture));
       }
       return sequence.IsAscending(comparer);

@@ -8,6 +8,18 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// Reset means the whole source changed, so no single item applies.
 		/// </summary>
-		Reset
+		Reset,
+		/// <summary>
+		/// A virtual source started to fetch its items; the items it holds are being replaced.
+		/// </summary>
+		FetchingStarted,
+
+		// The names that the client data code uses for the same three changes.
+		ItemAdded = Add,
+		Added = Add,
+		ItemChanged = Modify,
+		Replaced = Modify,
+		ItemRemoved = Remove,
+		Removed = Remove
 	}
 }

@@ -19,7 +19,7 @@ namespace C1.LiveLinq.Listeners
             {
                 // One listener per distinct type for the life of this object; cache entries are
                 // never removed.
-                listener = PropertyChangeListener.CreateDefault(itemType, baseOnly: false);
+                listener = PropertyChangeListener.CreateDefault(itemType, allowDynamic: false);
                 _listeners[itemType]= listener;
 
                 // Hooked once, when the listener is created, so events are not forwarded twice.

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using C1.LiveLinq.LiveViews.Transformation;
 using C1.LiveLinq.Metadata;
 

@@ -113,7 +113,7 @@ namespace C1.LiveLinq.LiveViews
 
 		public override IEnumerator<ViewRow<T>> GetEnumerator()
 		{
-			foreach (var row in _view.AsRowSequence())
+			foreach (ViewRow<T> row in _view.AsRowSequence())
 			{
 				yield return row;
 			}
@@ -162,7 +162,7 @@ namespace C1.LiveLinq.LiveViews
 		public override IEnumerator<T> GetEnumerator()
 		{
 			// Rows are walked but only their items are yielded, so row info is dropped.
-			foreach (var row in _view.AsRowSequence())
+			foreach (ViewRow<T> row in _view.AsRowSequence())
 			{
 				yield return row.Item;
 			}

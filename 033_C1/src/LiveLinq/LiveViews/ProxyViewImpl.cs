@@ -9,6 +9,7 @@ namespace C1.LiveLinq.LiveViews
 	using C1.LiveLinq.Utils;
 	using C1.LiveLinq.Optimization;
 	using SmartAssembly.Attributes;
+	using PropertyDescriptorCollection = C1.LiveLinq.PropertyDescriptorCollection;
 
 	[DoNotPrune, DoNotObfuscate]
 	internal class ProxyViewImpl<T> : ViewImpl<T>

@@ -411,13 +411,13 @@ namespace C1.LiveLinq.LiveViews {
 		[Conditional("DEBUG")]
 		void ValidateChange(RowChange<T> change, bool afterChange) {
 			Action assertContains = () => 
-				Assert.IsTrue(_provideItemOrdinals);
+				Assert.That(_provideItemOrdinals);
 			Action<bool> expectContains = shouldContain => {
 				if (_provideItemOrdinals) {
 				}
 			};
 			Action assertNotContains = () =>
-				Assert.IsTrue(_provideItemOrdinals);
+				Assert.That(_provideItemOrdinals);
 			switch (change.Type) {
 				case RowChangeType.Add:
 					if (afterChange) assertContains();

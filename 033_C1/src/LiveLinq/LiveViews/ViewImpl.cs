@@ -842,7 +842,7 @@ namespace C1.LiveLinq.LiveViews
 		{
 			// Combines the transactions set anywhere along the update-target chain, from this view
 			// downward.
-			return AllUpdateTargets().Where(v => v._transaction != null).Select(v => v._transaction).CombineScope();
+			return TransactionUtil.CombineScope(AllUpdateTargets().Where(v => v._transaction != null).Select(v => v._transaction));
 		}
 	}
 }

@@ -42,7 +42,7 @@ namespace C1.LiveLinq.LiveViews {
 
 		public void Maintain(RowChange<T> change) {
 			// A change with no row yields default(T); Add and Remove skip null items.
-			T item = change.Row == null ? default(T) : change.Row.GetValueWithoutMaintenance();
+			T item = change.Row == null ? default(T) : (T)change.Row.GetValueWithoutMaintenance();
 			switch (change.Type) {
 				case RowChangeType.Add:
 					if (item == null) break;

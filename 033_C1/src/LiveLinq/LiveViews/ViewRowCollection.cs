@@ -1,3 +1,4 @@
+using SmartAssembly.Attributes;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -9,7 +10,7 @@ using C1.LiveLinq.Utils.DataBinding;
 using System.Collections.ObjectModel;
 using C1.LiveLinq.Tracking.MetaData;
 using C1.LiveLinq.Linq.Implementation;
-using Microsoft.Linq.Expressions;
+using System.Linq.Expressions;
 using C1.LiveLinq.Tracking.Expressions;
 using C1.LiveLinq.Utils;
 using System.Globalization;

@@ -14,6 +14,8 @@ namespace C1.LiveLinq.LiveViews
     {
         PropertyDescriptor ItemProperty { get; }
         UpdaterProperty UpdaterProperty { get; }
+        bool IsReadOnly { get; }
+        bool ImmediateUpdate { get; set; }
         /// <summary>
         /// Position of the column in its owning collection. It is set by
         /// ViewRowPropertyDescriptorCollection and is not part of equality.
@@ -63,6 +65,20 @@ namespace C1.LiveLinq.LiveViews
             var viewRow = component as ViewRow;
             if (viewRow != null)
                 viewRow[this] = value;
+        }
+
+        public override bool CanResetValue(object component)
+        {
+            return false;
+        }
+
+        public override void ResetValue(object component)
+        {
+        }
+
+        public override bool ShouldSerializeValue(object component)
+        {
+            return false;
         }
 
         PropertyDescriptor IViewRowProperty.ItemProperty

@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System;
 using System.Linq.Expressions;
 using System.Threading;

@@ -10,6 +10,7 @@ using C1.LiveLinq.Listeners;
 using C1.LiveLinq;
 using C1.LiveLinq.LiveViews;
 using System.Linq.Expressions;
+using Expression = System.Linq.Expressions.Expression;
 using SmartAssembly.Attributes;
 
 namespace C1.LiveLinq.Metadata
@@ -336,7 +337,7 @@ namespace C1.LiveLinq.Metadata
       return baseCollection.Cast<PropertyDescriptor>().Where(pd => pd.IsPublic());
     }
 
-    public static PropertyDescriptor CreateIndexer(PropertyInfo property, LambdaExpression getter, LambdaExpression setter)
+    public static PropertyDescriptor CreateIndexer(this PropertyInfo property, LambdaExpression getter, LambdaExpression setter)
     {
       return new ClrProperty(property, getter, setter);
     }

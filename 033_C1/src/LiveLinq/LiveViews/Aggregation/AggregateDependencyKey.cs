@@ -4,19 +4,6 @@ using C1.LiveLinq.Expressions;
 namespace C1.LiveLinq.LiveViews.Aggregation
 {
     /// <summary>
-    /// Part of the sharing key, so that different aggregate kinds over the same expressions never
-    /// share a view.
-    /// </summary>
-    enum AggregationKind
-    {
-        Max,
-        Min,
-        Sum,
-        Avg,
-        Count,
-    }
-
-    /// <summary>
     /// Equal keys over the same root let identical aggregations reuse one maintained view.
     /// </summary>
     internal class AggregationKey
@@ -35,7 +22,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
             _kind = kind;
         }
 
-        internal AggregationKey(AggregationKind kind, LambdaExpression[] expressions)
+        internal AggregationKey(AggregationKind kind, params LambdaExpression[] expressions)
         {
             _kind = kind;
             _expressions = expressions;

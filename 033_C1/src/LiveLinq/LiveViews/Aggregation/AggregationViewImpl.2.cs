@@ -224,7 +224,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
         {
             if (sourceItem == null && !CanProcessNulls)
                 return a;
-            var x = _selector(sourceItem);
+            var x = _selector.Invoke(sourceItem);
             return FuncAdd(a, x, ref empty);
         }
 
@@ -232,7 +232,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
         {
             if (sourceItem == null && !CanProcessNulls)
                 return a;
-            var x = _selector(sourceItem);
+            var x = _selector.Invoke(sourceItem);
             return FuncRemove(a, x);
         }
 
@@ -240,7 +240,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
         {
             if (sourceItem == null && !CanProcessNulls)
                 return true;
-            var x = _selector(sourceItem);
+            var x = _selector.Invoke(sourceItem);
             return FuncRemoveDefined(a, x);
         }
 
@@ -251,26 +251,26 @@ namespace C1.LiveLinq.LiveViews.Aggregation
                 return a;
             
             empty = false;
-            return _funcAdd(a, x);
+            return _funcAdd.Invoke(a, x);
         }
 
         protected virtual TAccumulate FuncRemove(TAccumulate a, TSourceImage x)
         {
             if (x == null && !CanProcessNulls)
                 return a;
-            return _funcRemove(a, x);
+            return _funcRemove.Invoke(a, x);
         }
 
         protected virtual bool FuncRemoveDefined(TAccumulate a, TSourceImage x)
         {
             if (x == null && !CanProcessNulls)
                 return true;
-            return _funcRemoveDefined(a, x);
+            return _funcRemoveDefined.Invoke(a, x);
         }
 
         protected virtual TResult ResultSelector(TAccumulate a)
         {
-            return _resultSelector(a);
+            return _resultSelector.Invoke(a);
         }
 
         protected override void ProcessLog(SourceChanges<TSource> changes)
@@ -334,7 +334,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
 
         protected virtual void AddAccumulatedRow(ViewRow<TSource> row)
         {
-            var clone = _selector(row.Item);
+            var clone = _selector.Invoke(row.Item);
             // Reference-type images of the row itself are cloned, so later edits to the row cannot
             // change the stored old value used on removal.
             if (typeof(TSourceImage) == typeof(TSource) && !typeof(TSource).IsValueType)

@@ -51,7 +51,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
             // even for nulls and restarts at 1 while empty.
             var res = new AverageAccumulator<TResult>
             {
-                Sum = x == null ? a.Sum : (empty ? x : _funcAdd(a.Sum, x)),
+                Sum = x == null ? a.Sum : (empty ? x : _funcAdd.Invoke(a.Sum, x)),
                 Count = empty ? 1 : a.Count + 1
             };
             if (x != null)
@@ -63,7 +63,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
         {
             return new AverageAccumulator<TResult>
             {
-                Sum = x == null ? a.Sum : _funcRemove(a.Sum, x),
+                Sum = x == null ? a.Sum : _funcRemove.Invoke(a.Sum, x),
                 Count = a.Count - 1
             };
         }
@@ -79,7 +79,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
 
         protected override TAvgResult ResultSelector(AverageAccumulator<TResult> a)
         {
-            return _division(a.Sum, a.Count);
+            return _division.Invoke(a.Sum, a.Count);
         }
 
         protected override bool IsEmptyAllowed

@@ -172,7 +172,7 @@ namespace C1.LiveLinq.LiveViews.Grouping
 
 		internal void ProcessKeyChange(ViewRow<TSource> row, GroupRow<TSource, TKey, TElement> group, int groupOrdinal)
 		{
-			Debug.Assert(!row.IsDeleted);
+			Debug.Assert(row.RowStateInternal != ViewRowState.Detached);
 			// Pinned rows and groups keep their membership, so a key change is ignored for them.
 			if (row.IsPinned || group.IsPinned) // pinned groups: disallow moving pinned items out (could be viewed as bug)
 				return;

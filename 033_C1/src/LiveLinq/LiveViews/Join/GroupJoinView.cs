@@ -112,7 +112,7 @@ namespace C1.LiveLinq.LiveViews.Join {
       // Ordinals are needed only when this view is the argument. The rows are then walked in
       // order, which is linear in the row count; otherwise the key index supplies the rows with
       // ordinal -1.
-      if (_provideItemOrdinals && Type == ViewArgumentType.This) {
+      if (_provideItemOrdinals && Type == ViewType.List) {
         var ordinal = 0;
         foreach (var row in Rows) {
           if (row.KeyIs(key)) {

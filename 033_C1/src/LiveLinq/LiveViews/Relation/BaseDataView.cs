@@ -2,6 +2,7 @@ namespace C1.LiveLinq.LiveViews.Relation {
 	using System;
 	using System.Collections.Generic;
 	using System.Diagnostics;
+	using Trace = C1.LiveLinq.Trace;
 	using System.Linq.Expressions;
 	using System.ComponentModel;
 	using C1.LiveLinq.Optimization.LogicalOperators;
@@ -10,6 +11,7 @@ namespace C1.LiveLinq.LiveViews.Relation {
 	using C1.LiveLinq.LiveViews.SelectMany;
 	using C1.LiveLinq.Optimization;
 	using SmartAssembly.Attributes;
+	using PropertyDescriptorCollection = C1.LiveLinq.PropertyDescriptorCollection;
 
 	/// <summary>
 	/// Base for views over a raw observable source; rows are kept ordered in a list when an order

@@ -116,7 +116,7 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 		protected Entry CreateEntry(ViewRow<TSource> outer, IObservableSource<TCollection> inners)
 		{
 			var transformation = new UnaryTransformation<TCollection, TResult>(SubstituteParameter(outer), this.Source.View.ResultInfo,
-				hasStableResult: true);
+				enhanceTypes: false);
 			return new Entry
 			{
 				Item = outer.Item,
@@ -155,7 +155,7 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 		{
 			try
 			{
-				return CollectionSelector(item);
+				return CollectionSelector.Invoke(item);
 			}
 			catch (Exception ex)
 			{
@@ -334,7 +334,7 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 			_maintaining++;
 			try
 			{
-				var changes = this.Source.GetChanges(preserveOrder: this.Order == ViewOrder.Preserved);
+				var changes = this.Source.GetChanges(preserveItemOrder: this.Order == ViewOrder.Preserved);
 				if (changes == null) // Does not produce log - ignoring
 				{
 					if (!isRootEntry)
@@ -547,7 +547,7 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 			/// </summary>
 			static Expression<Func<TCollection, TResult>> SubstituteParameter(Function<TSource, TCollection, TResult> original, ViewRow<TSource> arg)
 			{
-				var bodyExpression = original.Expression.ExtractBody(Expression.Property(Expression.Constant(arg), ViewRow<TSource>.ItemPropertyInfo), original.Parameter2);
+				var bodyExpression = original.Expression.ExtractBody(System.Linq.Expressions.Expression.Property(System.Linq.Expressions.Expression.Constant(arg), ViewRow<TSource>.ItemPropertyInfo), original.Parameter2);
 				return Lambda.Function<TCollection, TResult>(bodyExpression, original.Parameter2);
 			}
 

@@ -5,6 +5,7 @@ namespace C1.LiveLinq.LiveViews.Selection
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
+    using Trace = C1.LiveLinq.Trace;
     using System.Diagnostics.CodeAnalysis;
 
     /// <remarks>

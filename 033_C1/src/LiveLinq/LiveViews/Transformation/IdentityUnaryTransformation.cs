@@ -8,6 +8,6 @@ namespace C1.LiveLinq.LiveViews.Transformation
     /// </summary>
     internal static class IdentityUnaryTransformation<T>
     {
-        public static readonly UnaryTransformation<T, T> Instance = new UnaryTransformation<T, T>(IdentityFunction<T>.Function, null, isIdentity: true);
+        public static readonly UnaryTransformation<T, T> Instance = new UnaryTransformation<T, T>(IdentityFunction<T>.Function, null);
     }
 }

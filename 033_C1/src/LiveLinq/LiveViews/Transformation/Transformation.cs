@@ -6,6 +6,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using C1.LiveLinq.Expressions;
 using System.Reflection;
+using System.ComponentModel;
 
 namespace C1.LiveLinq.LiveViews.Transformation
 {

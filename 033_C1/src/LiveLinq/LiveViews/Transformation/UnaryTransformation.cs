@@ -143,7 +143,7 @@ namespace C1.LiveLinq.LiveViews.Transformation
 			{
 				// Computed once and cached for parameter 0, the only parameter.
 				if (_isResultPreservesArgRef == null)
-					_isResultPreservesArgRef = DoesResultPreserveArgRef(paramOrdinal: 0);
+					_isResultPreservesArgRef = DoesResultPreserveArgRef(argOrdinal: 0);
 				return _isResultPreservesArgRef.Value;
 			}
 		}

@@ -68,7 +68,7 @@ namespace C1.LiveLinq.LiveViews.Union
 			// the arguments are unchanged.
 			if (!inner.HasRowsOf(args.Outer.View))
 				return args;
-			if (inner.OpType == OperatorType.SequenceQuery)
+			if (inner.OpType == Optimization.LogicalOperators.OperatorType.Relation)
 				args.Inner = inner.Clone().ToArg();
 			else
 			{

@@ -1,3 +1,4 @@
+using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
 using C1.LiveLinq.LiveViews.Relation;
@@ -59,6 +60,56 @@ namespace C1.LiveLinq.LiveViews.Xml
 
 		#region Implementation of INodeChangeListener<TParent>
 
+		/// <summary>
+		/// Default for operators that select direct children of the source node: a child added,
+		/// removed or renamed adds or drops its row, and a change inside a result node is reported
+		/// as a modification of that result, relative to it.
+		/// </summary>
+		public virtual void OnSourceNodeChanged(ViewRow<TSource> sourceRow, NodeChange change)
+		{
+			int ancestorCount = change.Ancestors.Length;
+			if (ancestorCount == 0)
+				return;
+
+			if (ancestorCount > 1)
+			{
+				var resultNode = change.Ancestors[ancestorCount - 2] as TResult;
+				if (resultNode != null && ValidateResult(resultNode))
+					RaiseModification(sourceRow, resultNode, change);
+				return;
+			}
+
+			var node = change.ChangedNode as TResult;
+			if (node == null)
+				return;
+
+			switch (change.Type)
+			{
+				case NodeChangeType.Add:
+					if (ValidateResult(node))
+						Owner.AddNode(sourceRow, node);
+					break;
+				case NodeChangeType.Remove:
+					RemoveNode(sourceRow, node);
+					break;
+				case NodeChangeType.Name:
+					var nameChange = (NameChange)change;
+					bool was = ValidateResult(node, nameChange.OldName);
+					bool isNow = ValidateResult(node, nameChange.NewName);
+					if (was && !isNow)
+						RemoveNode(sourceRow, node);
+					else if (!was && isNow)
+						Owner.AddNode(sourceRow, node);
+					else if (isNow)
+						RaiseModification(sourceRow, node, change);
+					break;
+				case NodeChangeType.Value:
+					if (ValidateResult(node))
+						RaiseModification(sourceRow, node, change);
+					break;
+			}
+		}
+
 		internal virtual XmlOperator<TSource, TResult> Clone()
 		{
 			// A memberwise copy shares the name; the owner is cleared so the clone can be attached
@@ -69,6 +120,18 @@ namespace C1.LiveLinq.LiveViews.Xml
 		}
 
 		public virtual bool CanAdd { get { return true; } }
+
+		/// <summary>
+		/// A new result node with the operator's name: an element or an empty attribute.
+		/// </summary>
+		internal virtual TResult CreateNew()
+		{
+			if (typeof(TResult).IsAssignableFrom(typeof(XElement)))
+				return (TResult)(XObject)new XElement(Name);
+			if (typeof(TResult) == typeof(XAttribute))
+				return (TResult)(XObject)new XAttribute(Name, string.Empty);
+			throw new NotSupportedException();
+		}
 		
 	    public virtual void RemoveNodes(TSource parent)
 		{
