@@ -309,7 +309,33 @@ namespace C1.LiveLinq
 		/// <summary>
 		/// Read once, when the class is first initialized.
 		/// </summary>
-		static readonly XDocument _tracingSettings = (XDocument)Application.Current.Resources["TracingSettings"];
+		static readonly XDocument _tracingSettings = ReadTracingSettings();
+
+		/// <summary>
+		/// The settings come from the resources of the running XAML application. Without one, or
+		/// where the XAML framework is not installed (Mono), there are none and nothing is traced.
+		/// </summary>
+		private static XDocument ReadTracingSettings()
+		{
+			try
+			{
+				return ApplicationTracingSettings();
+			}
+			catch (IOException)
+			{
+				return null;
+			}
+			catch (TypeLoadException)
+			{
+				return null;
+			}
+		}
+
+		[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+		private static XDocument ApplicationTracingSettings()
+		{
+			return Application.Current == null ? null : (XDocument)Application.Current.Resources["TracingSettings"];
+		}
 	}
 
 	[DoNotObfuscateType]

@@ -58,6 +58,10 @@ namespace C1.LiveLinq.LiveViews
             return row;
         }
 
+        /// <summary>
+        /// Brings a view whose maintenance is deferred up to date; the reading members call it
+        /// first, so a view without listeners is updated when it is read.
+        /// </summary>
         internal void Maintain() { RootOp.Maintain(); }
 
         public bool AllowNew { get { return RootOp.CanAddNew; } }
@@ -70,15 +74,15 @@ namespace C1.LiveLinq.LiveViews
 
         #region IList<ViewRow>
 
-        public int Count { get { return _rows.Count; } }
+        public int Count { get { Maintain(); return _rows.Count; } }
 
-        public ViewRow this[int index] { get { return _rows[index]; } }
+        public ViewRow this[int index] { get { Maintain(); return _rows[index]; } }
 
-        ViewRow IList<ViewRow>.this[int index] { get { return _rows[index]; } set { ((IList<ViewRow>)_rows)[index] = value; } }
+        ViewRow IList<ViewRow>.this[int index] { get { return this[index]; } set { ((IList<ViewRow>)_rows)[index] = value; } }
 
-        public int IndexOf(ViewRow row) { return _rows.IndexOf(row); }
+        public int IndexOf(ViewRow row) { Maintain(); return _rows.IndexOf(row); }
 
-        public bool Contains(ViewRow row) { return _rows.Contains(row); }
+        public bool Contains(ViewRow row) { Maintain(); return _rows.Contains(row); }
 
         public bool Remove(ViewRow row) { return _rows.Remove(row); }
 
@@ -86,7 +90,7 @@ namespace C1.LiveLinq.LiveViews
 
         public void Clear() { _rows.Clear(); }
 
-        public void CopyTo(ViewRow[] array, int arrayIndex) { _rows.CopyTo(array, arrayIndex); }
+        public void CopyTo(ViewRow[] array, int arrayIndex) { Maintain(); _rows.CopyTo(array, arrayIndex); }
 
         public bool IsReadOnly { get { return _rows.IsReadOnly; } }
 
@@ -94,7 +98,7 @@ namespace C1.LiveLinq.LiveViews
 
         void ICollection<ViewRow>.Add(ViewRow item) { ((ICollection<ViewRow>)_rows).Add(item); }
 
-        public IEnumerator<ViewRow> GetEnumerator() { return _rows.GetEnumerator(); }
+        public IEnumerator<ViewRow> GetEnumerator() { Maintain(); return _rows.GetEnumerator(); }
 
         IEnumerator IEnumerable.GetEnumerator() { return GetEnumerator(); }
 
@@ -102,13 +106,13 @@ namespace C1.LiveLinq.LiveViews
 
         #region IList
 
-        object IList.this[int index] { get { return _rows[index]; } set { ((IList)_rows)[index] = value; } }
+        object IList.this[int index] { get { return this[index]; } set { ((IList)_rows)[index] = value; } }
 
         int IList.Add(object value) { return ((IList)_rows).Add(value); }
 
-        bool IList.Contains(object value) { return ((IList)_rows).Contains(value); }
+        bool IList.Contains(object value) { Maintain(); return ((IList)_rows).Contains(value); }
 
-        int IList.IndexOf(object value) { return ((IList)_rows).IndexOf(value); }
+        int IList.IndexOf(object value) { Maintain(); return ((IList)_rows).IndexOf(value); }
 
         void IList.Insert(int index, object value) { ((IList)_rows).Insert(index, value); }
 
@@ -116,7 +120,7 @@ namespace C1.LiveLinq.LiveViews
 
         bool IList.IsFixedSize { get { return ((IList)_rows).IsFixedSize; } }
 
-        void ICollection.CopyTo(Array array, int index) { ((ICollection)_rows).CopyTo(array, index); }
+        void ICollection.CopyTo(Array array, int index) { Maintain(); ((ICollection)_rows).CopyTo(array, index); }
 
         object ICollection.SyncRoot { get { return ((ICollection)_rows).SyncRoot; } }
 

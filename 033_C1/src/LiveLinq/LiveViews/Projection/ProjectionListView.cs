@@ -46,6 +46,12 @@ namespace C1.LiveLinq.LiveViews.Projection
 		}
 
 		#region Logic
+		protected override void Initialize()
+		{
+			_rows = new RowListWithEvents<UnaryRow<TSource, TResult>, TResult>(OnChanged, Source.View.Count);
+			base.Initialize();
+		}
+
 		protected override UnaryView<TSource, TResult> Clone(UnaryViewArguments<TSource> args)
 		{
 			return new ProjectionListView<TSource, TResult>(args, _transformation.Clone(), _order);

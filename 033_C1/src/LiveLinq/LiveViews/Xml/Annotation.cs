@@ -82,9 +82,9 @@ namespace C1.LiveLinq.LiveViews.Xml
 			else
 			{
 				change = new NodeChange(node, e.ObjectChange.ToNodeChangeType());
-				// An added node has no parent yet at Changing time, so its ancestors are taken
-				// here; for other changes they are taken after the edit.
-				if (e.ObjectChange == XObjectChange.Add) change.Ancestors = ObtainAncestors(node);
+				// A node being removed still has its parent at Changing time, so its ancestors are
+				// taken here; for other changes they are taken after the edit.
+				if (e.ObjectChange == XObjectChange.Remove) change.Ancestors = ObtainAncestors(node);
 			}
 			_upcomingChanges.Push(node, change);
 		}
@@ -101,9 +101,9 @@ namespace C1.LiveLinq.LiveViews.Xml
 				// A rename to the same name raises no event.
 				if (nameChange.OldName == nameChange.NewName) return;
 			}
-			// A removed node is detached once Changed runs, so its ancestors come from where the
-			// sender now sits relative to this node.
-			if (e.ObjectChange != XObjectChange.Add) change.Ancestors = ObtainAncestors(node);
+			// An added node has its parent only once Changed runs, so its ancestors come from where
+			// the sender now sits relative to this node.
+			if (e.ObjectChange != XObjectChange.Remove) change.Ancestors = ObtainAncestors(node);
 			ChangeEvents.Trigger(change);
 		}
 
