@@ -8,7 +8,7 @@ namespace C1
     /// </summary>
     internal static class Argument
     {
-        public static void NotNull(object value, string paramName)
+        public static void NotNull<T>(T value, string paramName)
         {
             if (value == null)
                 throw new ArgumentNullException(paramName);

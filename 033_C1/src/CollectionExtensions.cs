@@ -263,7 +263,7 @@ namespace C1
 		/// Makes dest hold the same set of items as src, ignoring order. Src is snapshotted into a
 		/// set first, so it is enumerated only once.
 		/// </summary>
-		internal static void SyncOnce<T>(ICollection<T> dest, IEnumerable<T> src)
+		internal static void SyncOnce<T>(this ICollection<T> dest, IEnumerable<T> src)
 		{
 			var srcSet = src as ISet<T> ?? new HashSet<T>(src);
 			// Runs the edit through the current trampoline so that change notifications raised by
@@ -322,7 +322,7 @@ namespace C1
 		/// Keeps target in step with source until the returned object is disposed. The scheduler
 		/// defaults to a synchronous call. With syncAsSet, duplicates are never inserted.
 		/// </summary>
-		internal static IDisposable SyncOneWay<T>(INotifyCollectionChanged source, IList<T> target, Action<Action> scheduler = null, bool syncAsSet = true)
+		internal static IDisposable SyncOneWay<T>(this INotifyCollectionChanged source, IList<T> target, Action<Action> scheduler = null, bool syncAsSet = true)
 		{
 			if (scheduler == null)
 			{
@@ -602,7 +602,7 @@ namespace C1
 				}
 			};
 		}
-		internal static void ListenChanges(INotifyCollectionChanged collection, Action changeHandler, params string[] dependencyProperties)
+		internal static void ListenChanges(this INotifyCollectionChanged collection, Action changeHandler, params string[] dependencyProperties)
 		{
 			// Each item gets one subscription per named property, combined into a single
 			// disposable. Any collection change also calls changeHandler.

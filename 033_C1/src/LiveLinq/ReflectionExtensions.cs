@@ -6,8 +6,9 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using C1.LiveLinq;
 
-namespace C1.LiveLinq
+namespace C1
 {
     /// <summary>
     /// Reflection helpers that the views use to inspect item types and to build accessors.

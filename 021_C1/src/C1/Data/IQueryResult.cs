@@ -25,7 +25,10 @@ namespace C1.Data
 		/// <summary>
 		/// The query was canceled.
 		/// </summary>
-		Canceled
+		Canceled,
+		// The names that the cache tables use for a result that has not finished.
+		Waiting = Executing,
+		Active = Executing
 	}
 
 	/// <summary>

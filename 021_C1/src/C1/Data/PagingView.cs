@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Windows.Controls;
 using System.Linq;
 using System.Linq.Expressions;
@@ -34,7 +35,7 @@ namespace C1.Data
 			_deferLevel++;
 
 			var handle = base.DeferRefresh();
-			return Utils.Disposable.Create(() =>
+			return C1.LiveLinq.Utils.Disposable.Create(() =>
 			{
 				handle.Dispose();
 				_deferLevel--;

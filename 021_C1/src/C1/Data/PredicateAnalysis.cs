@@ -1,11 +1,10 @@
-extern alias ExpressionsAlias;
-
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using System.Linq;
-using ExpressionsAlias::C1.LiveLinq.Expressions;
+using C1.LiveLinq;
+using C1.LiveLinq.Expressions;
 
 namespace C1.Data
 {
@@ -44,15 +43,15 @@ namespace C1.Data
             // Both sides are compared as sets, so the order of filters and repeated filters do not
             // matter. Parameter names are ignored, so x => x.A > 1 matches y => y.A > 1.
             var set1 = new HashSet<Expression>(
-                              lhs.Select(f => f.Expression), new ExpressionEqualityComparer(ExpressionComparisonOptions.DiscardFormalArgumentNames));
+                              lhs.Select(f => f.Expression), new ExpressionEqualityComparer(ExpressionComparisonOptions.ParametersByIndex));
             var set2 = new HashSet<Expression>((
-                              rhs.Select(f => f.Expression)), new ExpressionEqualityComparer(ExpressionComparisonOptions.DiscardFormalArgumentNames));
+                              rhs.Select(f => f.Expression)), new ExpressionEqualityComparer(ExpressionComparisonOptions.ParametersByIndex));
             return set1.SetEquals(set2);
         }
 
         private class PredicateIncludes : ExpressionVisitor<Boolean>
         {
-            ExpressionEqualityComparer _equalityComparer = new ExpressionEqualityComparer(ExpressionComparisonOptions.DiscardFormalArgumentNames);
+            ExpressionEqualityComparer _equalityComparer = new ExpressionEqualityComparer(ExpressionComparisonOptions.ParametersByIndex);
             Dictionary<ParameterExpression, Int32> _predicateParameterMap;
             Dictionary<ParameterExpression, Int32> _subPredicateParameterMap;
             Stack<Expression> _currentSubPredicateExpression = new Stack<Expression>();

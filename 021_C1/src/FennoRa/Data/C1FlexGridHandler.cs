@@ -7,6 +7,7 @@ using C1.LiveLinq;
 using FennoRa.Data;
 using System.Windows.Controls.Primitives;
 using SmartAssembly.Attributes;
+using C1;
 
 namespace FennoRa.Data
 {

@@ -30,6 +30,22 @@ namespace C1.LiveLinq.Expressions
             return AreEqual(x, y, new Dictionary<ParameterExpression, ParameterExpression>());
         }
 
+        /// <summary>
+        /// Compares two expressions whose free parameters match when the maps give them the same
+        /// position.
+        /// </summary>
+        public bool Equals(Expression x, Dictionary<ParameterExpression, int> xParameters, Expression y, Dictionary<ParameterExpression, int> yParameters)
+        {
+            var parameters = new Dictionary<ParameterExpression, ParameterExpression>();
+            foreach (var px in xParameters)
+            {
+                var py = yParameters.FirstOrDefault(p => p.Value == px.Value).Key;
+                if (py != null)
+                    parameters[px.Key] = py;
+            }
+            return AreEqual(x, y, parameters);
+        }
+
         public int GetHashCode(Expression obj)
         {
             return Hash(obj, new List<ParameterExpression>());

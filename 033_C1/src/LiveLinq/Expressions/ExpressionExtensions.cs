@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using C1.LiveLinq;
 
-namespace C1.LiveLinq
+namespace C1
 {
     /// <summary>
     /// Helpers that inspect and rewrite the expression trees of the queries.

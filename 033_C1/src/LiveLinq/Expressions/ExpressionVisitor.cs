@@ -21,7 +21,8 @@ namespace C1.LiveLinq.Expressions
                 case ExpressionType.MemberInit:
                     return VisitMemberInit((MemberInitExpression)exp);
                 default:
-                    return DefaultVisit(exp);
+                    var binary = exp as BinaryExpression;
+                    return binary != null ? VisitBinary(binary) : DefaultVisit(exp);
             }
         }
 
@@ -36,6 +37,11 @@ namespace C1.LiveLinq.Expressions
         }
 
         protected virtual TResult VisitMemberInit(MemberInitExpression exp)
+        {
+            return DefaultVisit(exp);
+        }
+
+        protected virtual TResult VisitBinary(BinaryExpression exp)
         {
             return DefaultVisit(exp);
         }

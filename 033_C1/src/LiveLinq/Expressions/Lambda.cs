@@ -43,6 +43,17 @@ namespace C1.LiveLinq
             return Expression.Lambda<Func<T2, TResult1>>(body, func2.Parameters[0]);
         }
 
+        /// <summary>
+        /// The position of each parameter of the lambda.
+        /// </summary>
+        public static System.Collections.Generic.Dictionary<ParameterExpression, int> GetParametersMap(LambdaExpression lambda)
+        {
+            var map = new System.Collections.Generic.Dictionary<ParameterExpression, int>();
+            for (int i = 0; i < lambda.Parameters.Count; i++)
+                map[lambda.Parameters[i]] = i;
+            return map;
+        }
+
         public static Function<T, TResult> ToFunc<T, TResult>(this Expression<Func<T, TResult>> expression)
         {
             return expression == null ? null : new Function<T, TResult>(expression);

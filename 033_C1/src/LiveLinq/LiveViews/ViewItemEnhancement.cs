@@ -10,7 +10,7 @@ namespace C1.LiveLinq.LiveViews
 	using C1.LiveLinq.Expressions;
 	using C1.LiveLinq.Metadata;
 
-	using ReflectionExtensions = C1.LiveLinq.ReflectionExtensions;
+	using ReflectionExtensions = C1.ReflectionExtensions;
 	using C1.LiveLinq.Client.LiveViews;
 
 	/// <summary>

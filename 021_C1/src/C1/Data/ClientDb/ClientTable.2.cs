@@ -16,7 +16,7 @@ namespace C1.Data.ClientDb {
     using C1.LiveLinq.Expressions;
     using C1.LiveLinq.LiveViews;
     using C1.LiveLinq.LiveViews.Relation;
-    using C1.LiveLinq.LiveViews.ViewImpl;
+    using static C1.LiveLinq.LiveViews.ViewImpl;
     using C1.LiveLinq.Threading;
     internal abstract class ClientTable<T> : ClientTable, IRepairable, IEnumerable<T>, IEnumerable {
         public BaseQuery<T> BaseQuery {

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Linq.Expressions;
+using Expression = System.Linq.Expressions.Expression;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;

@@ -33,6 +33,18 @@ namespace C1.Data.ClientViews
 			: base(source, baseOp)
 		{
 			Predicate = predicate;
+			_itemFilter = ItemFilter.Create(predicate);
+		}
+
+		/// <summary>
+		/// The items of the source for which the predicate is true, as a live selection over the
+		/// source's items; the cache query gets the predicate as a filter.
+		/// </summary>
+		internal static PredicateDbView<T> Create(ClientViewOperator<T> source, System.Linq.Expressions.Expression<Func<T, bool>> predicate)
+		{
+			var function = new Function<T, bool>(predicate);
+			var selection = new C1.LiveLinq.LiveViews.Selection.SelectionSetView<T>(source.BaseOp.MakeUnaryViewArgs(), function);
+			return new PredicateDbView<T>(source, selection, function);
 		}
 
 		#region ClientViewOperator Members

@@ -3,6 +3,7 @@ using System.ServiceModel.DomainServices.Client;
 using C1.Data;
 using C1.Data.DataSource;
 using System.Linq;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -3,7 +3,7 @@ using System.Linq;
 using System.ServiceModel.DomainServices.Client;
 using C1.LiveLinq.LiveViews;
 using C1.LiveLinq.LiveViews.Relation;
-using C1.LiveLinq.LiveViews.ViewImpl;
+using static C1.LiveLinq.LiveViews.ViewImpl;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -4,6 +4,7 @@ using C1.Data;
 using System.ServiceModel.DomainServices.Client;
 using C1.Data.ClientDb;
 using C1.LiveLinq;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -5,6 +5,7 @@ using C1.Data;
 using C1.Data.ClientDb;
 using C1.Data.Transactions;
 using C1.LiveLinq.Utils;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -6,6 +6,7 @@ using System.ServiceModel.DomainServices.Client;
 using C1.Data;
 using C1.Data.ClientViews;
 using C1.LiveLinq.LiveViews;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -9,6 +9,7 @@ using C1.LiveLinq.Threading;
 using C1.LiveLinq.Utils;
 using SmartAssembly.Attributes;
 using EntityState = System.ServiceModel.DomainServices.Client.EntityState;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

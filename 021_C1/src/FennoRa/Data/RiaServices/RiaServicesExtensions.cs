@@ -12,6 +12,7 @@ using C1.LiveLinq;
 using C1.LiveLinq.LiveViews;
 using C1.LiveLinq.LiveViews.Relation;
 using C1.Data.RiaServices;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

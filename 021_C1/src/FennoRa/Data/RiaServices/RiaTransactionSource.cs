@@ -10,6 +10,7 @@ using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization;
 using System.Linq.Expressions;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

@@ -9,6 +9,7 @@ using C1.Data.DataSource;
 using C1.LiveLinq;
 using C1.LiveLinq.LiveViews;
 using C1.LiveLinq.Metadata;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {

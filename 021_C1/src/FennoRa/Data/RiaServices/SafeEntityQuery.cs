@@ -5,6 +5,7 @@ using System.Linq.Expressions;
 using System.ServiceModel.DomainServices.Client;
 using C1.Data;
 using C1.Data.RiaServices;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {
