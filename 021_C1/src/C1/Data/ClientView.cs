@@ -80,14 +80,6 @@ namespace C1.Data
 		}
 
 		/// <summary>
-		/// Loading on the first read is what AutoLoad switches off.
-		/// </summary>
-		internal override void EnsureMaterialized(bool ensureLoaded)
-		{
-			base.EnsureMaterialized(ensureLoaded && AutoLoad);
-		}
-
-		/// <summary>
 		/// The entities of this view for which the predicate is true; the cache loads only those.
 		/// </summary>
 		public ClientView<T> AsFiltered(Expression<Func<T, bool>> predicate)

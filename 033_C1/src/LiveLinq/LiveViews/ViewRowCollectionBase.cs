@@ -59,10 +59,11 @@ namespace C1.LiveLinq.LiveViews
         }
 
         /// <summary>
-        /// Brings a view whose maintenance is deferred up to date; the reading members call it
-        /// first, so a view without listeners is updated when it is read.
+        /// Brings a view whose maintenance is deferred up to date, as View.Maintain does; the
+        /// reading members call it first, so a view without listeners is updated (and a view that
+        /// loads its data is loaded) when it is read.
         /// </summary>
-        internal void Maintain() { RootOp.Maintain(); }
+        internal void Maintain() { ItemView.Maintain(); }
 
         public bool AllowNew { get { return RootOp.CanAddNew; } }
 

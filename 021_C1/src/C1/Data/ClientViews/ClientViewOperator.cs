@@ -119,6 +119,15 @@ namespace C1.Data.ClientViews
 			return new ClientView<T>(this);
 		}
 
+		/// <summary>
+		/// A view that is read loads itself unless its AutoLoad is off.
+		/// </summary>
+		public override void OnExpectedToBeLoaded()
+		{
+			if (Wrapper.AutoLoad)
+				base.OnExpectedToBeLoaded();
+		}
+
 		public bool IsLoading
 		{
 			get { return _isLoading; }
