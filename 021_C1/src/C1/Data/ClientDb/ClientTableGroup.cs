@@ -32,9 +32,14 @@ namespace C1.Data.ClientDb
             get { return _tables; }
         }
 
+        /// <summary>
+        /// Adds the table to the group and registers it in the database under its base query, so
+        /// that asking the database for the same query again finds this table.
+        /// </summary>
         internal virtual void AddTable(ClientTable table)
         {
             _tables.Add(table);
+            Database._tables[table.BaseQuery] = table;
         }
 
         /// <summary>

@@ -120,12 +120,13 @@ namespace C1.Data.ClientViews
 		}
 
 		/// <summary>
-		/// A view that is read loads itself unless its AutoLoad is off.
+		/// A view that is read loads itself unless its AutoLoad is off. The proxy base only
+		/// forwards to the inner view, so the load of this operator is started here.
 		/// </summary>
 		public override void OnExpectedToBeLoaded()
 		{
 			if (Wrapper.AutoLoad)
-				base.OnExpectedToBeLoaded();
+				EnsureLoaded();
 		}
 
 		public bool IsLoading
