@@ -15,6 +15,7 @@ namespace C1.Win.C1Chart
 	/// <summary>
 	/// C1Chart class
 	/// </summary>
+	[Designer(typeof(C1.Win.C1Chart.Designer.ChartDesigner))]
 	public class C1Chart : baseChart
 	{
 		private System.ComponentModel.Container components = null;
@@ -69,6 +70,9 @@ namespace C1.Win.C1Chart
 		private Assembly m_callingAssembly = Assembly.GetCallingAssembly();
 
 		private int m_unique;
+
+		// the wizard form open on this chart, while the designer runs it
+		internal C1.Win.C1Chart.Designer.ChartWizardForm m_wizForm;
 
 		private Style l_style;
 		private Title l_header;

@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data describing a value range of a gauge element.
 	/// </summary>
-	internal class GaugeValueEventArgs : EventArgs
+	public class GaugeValueEventArgs : EventArgs
 	{
 		private GaugeElement2 m_current;
 		private double m_innerRadiusNew, m_outerRadiusNew;
@@ -79,7 +79,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing the gauge pointer that was hit.
 	/// </summary>
-	internal class HitElementEventArgs : EventArgs
+	public class HitElementEventArgs : EventArgs
 	{
 		private GaugePointer m_hitElement;
 
@@ -100,7 +100,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data for custom rendering of a gauge element.
 	/// </summary>
-	internal class GaugeRenderEventArgs : EventArgs
+	public class GaugeRenderEventArgs : EventArgs
 	{
 		private Graphics m_graphics;
 		private Rectangle m_clipRect;
@@ -143,7 +143,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing information about the gauge element that was hit.
 	/// </summary>
-	internal class ElementHitEventArgs : EventArgs
+	public class ElementHitEventArgs : EventArgs
 	{
 		private object m_o;
 		private GaugeContainer m_container;
@@ -171,7 +171,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			// The command is read fresh on each call, and a missing container yields null rather
 			// than an exception.
-			get { return m_container == null ? null : (Enabler)m_container.GetCommand(); }
+			get { return m_container == null ? null : (Enabler)m_container.OwnerControl(); }
 		}
 
 		/// <summary>
@@ -214,7 +214,7 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeContainer gci = m_container;
 				// Active needs the container's skip flag to be set and the very same object
 				// instance as the active element; an equal but distinct object does not count.
-				return gci != null && gci.SkipFlagValue && object.ReferenceEquals(gci.GetActiveElement(), this.m_o);
+				return gci != null && gci.SkipFlagValue() && object.ReferenceEquals(gci.PreviousHost(), this.m_o);
 			}
 		}
 
@@ -223,14 +223,14 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		public bool IsHovered
 		{
-			get { return this.m_container != null && object.ReferenceEquals(this.m_container.GetHoverElement(), this.m_o); }
+			get { return this.m_container != null && object.ReferenceEquals(this.m_container.CurrentHost(), this.m_o); }
 		}
 	}
 
 	/// <summary>
 	/// Contains event data providing information about mouse events on gauge elements.
 	/// </summary>
-	internal class ElementMouseEventArgs : ElementHitEventArgs
+	public class ElementMouseEventArgs : ElementHitEventArgs
 	{
 		private MouseEventArgs m_mouseEventArgs;
 
@@ -285,7 +285,7 @@ namespace C1.Shared.Design.C1Gauge
 	/// <summary>
 	/// Contains event data providing information about mouse events on gauge pointers.
 	/// </summary>
-	internal class RangeMouseEventArgs : ElementMouseEventArgs
+	public class RangeMouseEventArgs : ElementMouseEventArgs
 	{
 		private double m_areaValue;
 
