@@ -58,7 +58,7 @@ namespace FennoRa.Data.RiaServices
 
 		int IC1DataSource.BeginInitDepth
 		{
-			get { return ((IC1DataSource)_dsScope).BeginInitDepth; }
+			get { return _dsScope.BeginInitDepth; }
 		}
 
 		System.Collections.IEnumerable IC1DataSource.ViewSources

@@ -127,7 +127,7 @@ namespace FennoRa.Data.RiaServices
 		internal View GetItems(EntityQuery query)
 		{
 			CheckDisposed();
-			var method = GetType().GetMethod(GetEntitiesLateBoundGenericMethodName, BindingFlags.Public | BindingFlags.Instance)
+			var method = GetType().GetMethod(GetEntitiesLateBoundGenericMethodName, BindingFlags.NonPublic | BindingFlags.Instance)
 				.MakeGenericMethod(query.EntityType);
 			return (View)method.Invoke(this, new object[] { query });
 		}
