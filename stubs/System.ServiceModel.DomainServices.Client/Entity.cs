@@ -24,7 +24,7 @@ namespace System.ServiceModel.DomainServices.Client
     /// property reported through RaisePropertyChanged marks an unmodified entity modified and keeps
     /// its original values.
     /// </summary>
-    public abstract class Entity : INotifyPropertyChanged
+    public abstract class Entity : INotifyPropertyChanged, IRevertibleChangeTracking
     {
         private Dictionary<PropertyInfo, object> _original;
 
@@ -91,6 +91,21 @@ namespace System.ServiceModel.DomainServices.Client
                 }
             }
             EntityState = EntityState.Unmodified;
+        }
+
+        bool IChangeTracking.IsChanged
+        {
+            get { return EntityState == EntityState.Modified || EntityState == EntityState.New || EntityState == EntityState.Deleted; }
+        }
+
+        void IChangeTracking.AcceptChanges()
+        {
+            AcceptChanges();
+        }
+
+        void IRevertibleChangeTracking.RejectChanges()
+        {
+            RejectChanges();
         }
 
         /// <summary>
