@@ -6,6 +6,7 @@ using System.ServiceModel.DomainServices.Client;
 using C1.Data;
 using C1.Data.ClientViews;
 using C1.LiveLinq.LiveViews;
+using C1;
 
 namespace FennoRa.Data.RiaServices
 {
@@ -126,7 +127,7 @@ namespace FennoRa.Data.RiaServices
 		internal View GetItems(EntityQuery query)
 		{
 			CheckDisposed();
-			var method = GetType().GetMethod(GetEntitiesLateBoundGenericMethodName, BindingFlags.Public | BindingFlags.Instance)
+			var method = GetType().GetMethod(GetEntitiesLateBoundGenericMethodName, BindingFlags.NonPublic | BindingFlags.Instance)
 				.MakeGenericMethod(query.EntityType);
 			return (View)method.Invoke(this, new object[] { query });
 		}
