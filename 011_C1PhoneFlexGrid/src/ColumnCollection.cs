@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
 
+#if FENNORA
+namespace FennoRa.FlexGrid
+#else
 namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a collection of <see cref="Column"/> objects in a <see cref="C1FlexGrid"/> control.

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 
+#if FENNORA
+namespace FennoRa.FlexGrid
+#else
 namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents the base class for <see cref="RowCollection"/> and <see cref="ColumnCollection"/> classes. 

@@ -19,7 +19,16 @@ namespace FennoRa
         /// </summary>
         public static AutomationPeer CreateAutomationPeer(FrameworkElement owner, Type type)
         {
-            Type peerType = Type.GetType(string.Format("{0}.{1}AutomationPeer, {0}", AutomationAssemblyName, type.Name), false);
+            return CreateAutomationPeer(owner, type, type.Name);
+        }
+
+        /// <summary>
+        /// Creates the peer of <paramref name="owner"/> named after <paramref name="name"/> (for
+        /// parts whose peer is not named after their type), or returns null when there is none.
+        /// </summary>
+        public static AutomationPeer CreateAutomationPeer(FrameworkElement owner, Type type, string name)
+        {
+            Type peerType = Type.GetType(string.Format("{0}.{1}AutomationPeer, {0}", AutomationAssemblyName, name), false);
             if (peerType == null || !typeof(AutomationPeer).IsAssignableFrom(peerType))
             {
                 return null;

@@ -9,7 +9,11 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using C1.Util;
 
+#if FENNORA
+namespace FennoRa.FlexGrid
+#else
 namespace C1.Phone.FlexGrid
+#endif
 {
 	/// <summary>
 	/// Implements selection in the <see cref="C1FlexGrid"/> control.

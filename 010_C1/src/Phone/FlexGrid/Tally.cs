@@ -1,7 +1,11 @@
 using System;
 using System.Xml.Serialization;
 
+#if FENNORA
+namespace FennoRa.FlexGrid
+#else
 namespace C1.Phone.FlexGrid
+#endif
 {
 	static class Tally
 	{

@@ -121,7 +121,7 @@ namespace C1.Util
         /// <typeparam name="T">The type of element to return.</typeparam>
         /// <param name="e">The parent element.</param>
         /// <returns>The descendant element.</returns>
-        public static T GetFirstChildOfType<T>(FrameworkElement e) where T : DependencyObject
+        public static T GetFirstChildOfType<T>(this FrameworkElement e) where T : DependencyObject
         {
             // The element itself is tested first, then its descendants in depth-first order.
             var t = e as T;
@@ -167,7 +167,7 @@ namespace C1.Util
         /// </summary>
         /// <param name="e">The element.</param>
         /// <returns></returns>
-        public static bool ContainsFocus(FrameworkElement e)
+        public static bool ContainsFocus(this FrameworkElement e)
         {
             var fe = Keyboard.FocusedElement as FrameworkElement;
             // Walks up the visual tree from the focused element. Focus inside any popup counts as
@@ -298,7 +298,7 @@ namespace C1.Util
         /// </remarks>
         /// <param name="e">The element whose binding will be updated.</param>
         /// <returns>An update indicator value.</returns>
-        public static bool UpdateBindingSource(FrameworkElement e)
+        public static bool UpdateBindingSource(this FrameworkElement e)
         {
             FrameworkElement child;
             DependencyProperty dp;
@@ -317,7 +317,7 @@ namespace C1.Util
         /// </summary>
         /// <param name="e">The given element.</param>
         /// <returns>Any value from binding, if available, or null.</returns>
-        public static object GetValueFromBindings(FrameworkElement e)
+        public static object GetValueFromBindings(this FrameworkElement e)
         {
             FrameworkElement child;
             DependencyProperty dp;
@@ -330,7 +330,7 @@ namespace C1.Util
         /// Cancels all binding expressions in the visual tree for a given element.
         /// </summary>
         /// <param name="e">The given element.</param>
-        public static void CancelBindings(FrameworkElement e)
+        public static void CancelBindings(this FrameworkElement e)
         {
             foreach (FrameworkElement c in Util.GetChildrenOfType<FrameworkElement>(e))
             {
@@ -389,7 +389,9 @@ namespace C1.Util
                     }
                 }
             }
-            // position control
+            // position control (the offsets are in root coordinates)
+            popup.PlacementTarget = root;
+            popup.Placement = PlacementMode.Relative;
             popup.HorizontalOffset = ptPopup.X;
             popup.VerticalOffset = ptPopup.Y;
         }
@@ -419,7 +421,7 @@ namespace C1.Util
         /// </summary>
         /// <param name="ctl">The control receiving focus.</param>
         /// <returns>Focus indicator.</returns>
-        public static bool SetFocus(Control ctl)
+        public static bool SetFocus(this Control ctl)
         {
             return ctl.Focus();
         }

@@ -51,6 +51,9 @@ namespace FennoRa.FlexGrid
         /// </summary>
         public C1FlexComboBox()
         {
+            // the template with the "Border" part (Themes/generic.xaml)
+            DefaultStyleKey = typeof(C1FlexComboBox);
+
             // no background, please
             Background = null;
             // An empty border thickness, together with the null background, lets the editor blend

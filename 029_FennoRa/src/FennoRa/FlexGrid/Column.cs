@@ -230,7 +230,7 @@ namespace FennoRa.FlexGrid
                         {
 
                             // could not do it, binding is 'sealed', clone it
-                            Binding binding = Util.Util.CloneBinding(Binding);
+                            Binding binding = C1.Util.Util.CloneBinding(Binding);
                             binding.StringFormat = value;
                             _format = null;
                             _binding = binding;
@@ -264,7 +264,7 @@ namespace FennoRa.FlexGrid
                     catch
                     {
                         // could not set the converter, binding is 'sealed', clone it
-                        Binding binding = Util.Util.CloneBinding(Binding);
+                        Binding binding = C1.Util.Util.CloneBinding(Binding);
                         binding.Converter = value;
                         _binding = binding;
                     }

@@ -41,7 +41,7 @@ namespace FennoRa.FlexGrid
             // Typed text that arrives through the composition pipeline sets EnterKeyHandled, so
             // the next Enter key-up does not also commit the edit; _grid_KeyUp clears the flag
             // again.
-            _grid.AddHandler(UIElement.TextInputUpdateEvent, new TextCompositionEventHandler((s, e) => { _grid.EnterKeyHandled = true;}), true);
+            _grid.AddHandler(TextCompositionManager.TextInputUpdateEvent, new TextCompositionEventHandler((s, e) => { _grid.EnterKeyHandled = true;}), true);
             _grid.ScrollPositionChanging += (s, e) =>
             {
                 // An open drop-down would stay where it was while the cells scroll, so any combo
@@ -711,7 +711,7 @@ namespace FennoRa.FlexGrid
             }
 
             // extended keys: will cover ()-.,/' in US
-            switch (e.PlatformKeyCode)
+            switch (e.PlatformKeyCode())
             {
                 // Punctuation keys are matched by platform key code, because on some layouts e.Key
                 // reports a different key for them.

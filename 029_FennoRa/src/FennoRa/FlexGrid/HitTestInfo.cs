@@ -136,13 +136,13 @@ namespace FennoRa.FlexGrid
 			{
                 // FindElementsInHostCoordinates needs root coordinates; if the transform fails the
                 // local point is used as is.
-                panelPt = grid.TransformToVisual(Application.Current.RootVisual).Transform(pt);
+                panelPt = grid.TransformToVisual(Application.Current.RootVisual()).Transform(pt);
 			}
 			catch
 			{
                 // keep the untransformed point
 			}
-			var hitTestList = VisualTreeHelper.FindElementsInHostCoordinates(panelPt, grid);
+			var hitTestList = VisualTreeHelperExtensions.FindElementsInHostCoordinates(panelPt, grid);
 			foreach (UIElement element in hitTestList)
 			{
 				panel = element as GridPanel;

@@ -41,9 +41,9 @@ namespace FennoRa.FlexGrid
                 switch (e.Key)
                 {
                     // ignored keys
-                    case Key.Shift:
-                    case Key.Ctrl:
-                    case Key.Alt:
+                    case Key.LeftShift: case Key.RightShift:
+                    case Key.LeftCtrl: case Key.RightCtrl:
+                    case Key.LeftAlt: case Key.RightAlt:
                     case Key.CapsLock:
 					case Key.Escape:
 					case Key.Space:

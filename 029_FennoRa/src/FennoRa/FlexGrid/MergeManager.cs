@@ -112,7 +112,7 @@ namespace FennoRa.FlexGrid
 					// without value merging.
 					while (rng.Column > 0)
 	                {
-	                    if (columns[rng.Column - 1].GroupAggregate != GroupAggregate.None)
+	                    if (columns[rng.Column - 1].GroupAggregate != Aggregate.None)
 	                        break;
 
 	                    if (columns.IsFrozen(rng.Column - 1) != frozenCol)
@@ -129,8 +129,8 @@ namespace FennoRa.FlexGrid
 	                // cell of their own.
 	                while (rng.Column2 < panel.Columns.Count - 1)
 	                {
-	                    if (panel.Columns[rng.Column2].GroupAggregate != GroupAggregate.None ||
-	                        panel.Columns[rng.Column2 + 1].GroupAggregate != GroupAggregate.None)
+	                    if (panel.Columns[rng.Column2].GroupAggregate != Aggregate.None ||
+	                        panel.Columns[rng.Column2 + 1].GroupAggregate != Aggregate.None)
 	                        break;
 
 	                    if (columns.IsFrozen(rng.Column2 + 1) != frozenCol)

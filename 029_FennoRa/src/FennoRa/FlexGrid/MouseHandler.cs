@@ -225,8 +225,8 @@ namespace FennoRa.FlexGrid
 
         private void OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e) 
         {
-            // give the client a chance to handle the event
-            _grid.OnPreviewMouseLeftButtonDown(e);
+            // the client had its chance to handle the event: the tunnelling
+            // PreviewMouseLeftButtonDown ran before this handler, with the same event data
 
             var ht = _grid.HitTest(e);
             var pos = e.GetPosition(null);
@@ -245,9 +245,9 @@ namespace FennoRa.FlexGrid
             {
                 // Focus moves to the grid unless the press landed on the editor that already has
                 // focus, so clicking inside the editor does not end the edit.
-                if (!Util.Util.ContainsFocus(_grid) || _grid.ActiveEditor == null ||
+                if (!C1.Util.Util.ContainsFocus(_grid) || _grid.ActiveEditor == null ||
                     !_grid.HitTestProjectionWorkaround(pos).Contains(_grid.ActiveEditor))
-                    Util.Util.SetFocus(_grid);
+                    C1.Util.Util.SetFocus(_grid);
             
                 // handle the event here
                 HandleClick(e, false);
@@ -263,7 +263,7 @@ namespace FennoRa.FlexGrid
 
             // don't take the focus away from an active editor that was tapped
             var pos = e.GetPosition(null);
-            if (Util.Util.ContainsFocus(_grid))
+            if (C1.Util.Util.ContainsFocus(_grid))
             {
                 if (_grid.ActiveEditor != null &&
                 _grid.HitTestProjectionWorkaround(pos).Contains(_grid.ActiveEditor))
@@ -271,7 +271,7 @@ namespace FennoRa.FlexGrid
                     return;
                 }
             }
-            Util.Util.SetFocus(_grid);
+            C1.Util.Util.SetFocus(_grid);
         }
         private void OnDoubleTapped(Object sender, C1TappedEventArgs e)
         {
@@ -504,7 +504,7 @@ namespace FennoRa.FlexGrid
 		private Point GetMouseDelta(HitTestInfo htDown, RoutedEventArgs e)
 		{
 			var p0 = htDown.Point;
-			var p1 = Util.Util.GetPosition(e, htDown.Panel);
+			var p1 = C1.Util.Util.GetPosition(e, htDown.Panel);
 			return new Point(p1.X - p0.X, p1.Y - p0.Y);
 		}
 

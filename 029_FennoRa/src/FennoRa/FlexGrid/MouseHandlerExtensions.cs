@@ -23,7 +23,7 @@ namespace FennoRa.FlexGrid
             // the element itself. This lets elements inside a popup and elements in the main tree
             // be found from the same point.
             UIElement rootVisual = element.GetTopMostParent();
-            return VisualTreeHelper.FindElementsInHostCoordinates(intersectingPoint, rootVisual);
+            return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingPoint, rootVisual);
         }
         /// <summary>
         /// Look up into the tree to find the topmost parent of this element, also looks in popups 
@@ -70,7 +70,7 @@ namespace FennoRa.FlexGrid
             // the result without a null check.
             try
             {
-                return VisualTreeHelper.FindElementsInHostCoordinates(intersectingPoint, element);
+                return VisualTreeHelperExtensions.FindElementsInHostCoordinates(intersectingPoint, element);
             }
             catch (Exception)
             {

@@ -1,4 +1,3 @@
-using FennoRa.FlexGrid.Cells;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -385,7 +385,7 @@ namespace FennoRa.FlexGrid
 		}
 		private static bool ContainsFocus(FrameworkElement e)
 		{
-			FrameworkElement focused = FocusManager.GetFocusedElement() as FrameworkElement;
+			FrameworkElement focused = Keyboard.FocusedElement as FrameworkElement;
 			while (focused != null)
 			{
 				ComboBoxItem cbi = focused as ComboBoxItem;
@@ -417,7 +417,7 @@ namespace FennoRa.FlexGrid
 			_editor.UpdateLayout();
 
 			// get position on screen
-			UIElement rootVisual = System.Windows.Application.Current.RootVisual;
+			UIElement rootVisual = System.Windows.Application.Current.RootVisual();
 			GeneralTransform gt = anchor.TransformToVisual(rootVisual);
 			var pt = gt.Transform(new Point(0, 0));
 
@@ -443,7 +443,9 @@ namespace FennoRa.FlexGrid
 				screenPoint.X = 0;
 			}
 
-			// show editor
+			// show editor (the offsets are in root coordinates)
+			_popup.PlacementTarget = rootVisual;
+			_popup.Placement = PlacementMode.Relative;
 			_popup.HorizontalOffset = screenPoint.X + 1;
 			_popup.VerticalOffset = screenPoint.Y;
 

@@ -148,7 +148,7 @@ namespace FennoRa.FlexGrid
                 }
                 if (value)
                 {
-                    _focus = FocusManager.GetFocusedElement() as FrameworkElement;
+                    _focus = Keyboard.FocusedElement as FrameworkElement;
                     if (_focus != null)
                     {
                         // Passing true for handledEventsToo lets Escape cancel the drag even when
