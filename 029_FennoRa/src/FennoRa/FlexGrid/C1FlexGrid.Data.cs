@@ -74,7 +74,10 @@ namespace FennoRa.FlexGrid
                 {
                     _childItemsPath = value;
                     UpdateChildItemsProperty();
-                    LoadRows();
+                    if (_view != null)
+                    {
+                        LoadRows();
+                    }
                 }
             }
         }
@@ -366,6 +369,7 @@ namespace FennoRa.FlexGrid
                 _addNewHandler.UpdateNewRowTemplate();
             }
             UpdateAggregates(null, true);
+            _colHdrs.Invalidate(); // the headers show the view's sort
 
             // keep the selection on the view's current item, or within the rows
             var sel = Selection;

@@ -428,7 +428,7 @@ namespace FennoRa.FlexGrid
 
         /// <summary>Identifies the <see cref="GroupRowPosition"/> dependency property.</summary>
         public static readonly DependencyProperty GroupRowPositionProperty =
-            DependencyProperty.Register("GroupRowPosition", typeof(GroupRowPosition), typeof(C1FlexGrid), new PropertyMetadata(GroupRowPosition.AboveData, (d, e) => { var g = (C1FlexGrid)d; g.LoadRows(); }));
+            DependencyProperty.Register("GroupRowPosition", typeof(GroupRowPosition), typeof(C1FlexGrid), new PropertyMetadata(GroupRowPosition.AboveData, (d, e) => { var g = (C1FlexGrid)d; if (g._view != null) g.LoadRows(); }));
         /// <summary>Gets or sets where group rows are shown.</summary>
         public GroupRowPosition GroupRowPosition
         {

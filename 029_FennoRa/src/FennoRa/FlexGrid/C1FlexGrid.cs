@@ -57,8 +57,6 @@ namespace FennoRa.FlexGrid
         /// </summary>
         public C1FlexGrid()
         {
-            DefaultStyleKey = typeof(C1FlexGrid);
-
             // the panels and the rows and columns they share
             _cells = new GridPanel(this, CellType.Cell, 22, 80);
             _colHdrs = new GridPanel(this, CellType.ColumnHeader, 22, 80);
@@ -97,6 +95,9 @@ namespace FennoRa.FlexGrid
             _keyHandler = new KeyboardHandler(this);
             _addNewHandler = new AddNewHandler(this);
             AddHandler(Validation.ErrorEvent, new EventHandler<ValidationErrorEventArgs>(OnValidationError));
+
+            // the default template (Themes/generic.xaml), whose settings need the parts above
+            DefaultStyleKey = typeof(C1FlexGrid);
         }
 
         #endregion

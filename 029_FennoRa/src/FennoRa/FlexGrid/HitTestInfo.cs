@@ -134,9 +134,9 @@ namespace FennoRa.FlexGrid
 			Point panelPt = pt;
 			try
 			{
-                // FindElementsInHostCoordinates needs root coordinates; if the transform fails the
-                // local point is used as is.
-                panelPt = grid.TransformToVisual(Application.Current.RootVisual()).Transform(pt);
+                // FindElementsInHostCoordinates needs root coordinates (here those of the root of
+                // the grid's window or popup); if the transform fails the local point is used as is.
+                panelPt = grid.TransformToVisual(PresentationSource.FromVisual(grid).RootVisual).Transform(pt);
 			}
 			catch
 			{
