@@ -356,6 +356,9 @@ namespace C1.Phone.FlexGrid
                 _firstVisible = -1;
                 _maxLevel = -1;
                 var dataIndex = 0;
+#if FENNORA
+                var visibleIndex = 0;
+#endif
                 var position = 0.0;
                 // When there is child items info, only level-0 group rows map to top-level data
                 // items. Otherwise each bound row maps to one, except the new-row template.
@@ -386,6 +389,11 @@ namespace C1.Phone.FlexGrid
                                 : -1;
                         }
                     }
+
+#if FENNORA
+                    // update visible index (FennoRa's rows alternate their backgrounds by it)
+                    item.VisibleIndex = item.IsVisible ? visibleIndex++ : -1;
+#endif
 
                     // update first visible index
                     if (_firstVisible < 0)

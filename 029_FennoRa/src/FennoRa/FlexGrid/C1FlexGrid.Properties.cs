@@ -288,7 +288,7 @@ namespace FennoRa.FlexGrid
 
         /// <summary>Identifies the <see cref="AreRowGroupHeadersFrozen"/> dependency property.</summary>
         public static readonly DependencyProperty AreRowGroupHeadersFrozenProperty =
-            DependencyProperty.Register("AreRowGroupHeadersFrozen", typeof(bool), typeof(C1FlexGrid), new PropertyMetadata(true, (d, e) => { var g = (C1FlexGrid)d; g.Invalidate(); }));
+            DependencyProperty.Register("AreRowGroupHeadersFrozen", typeof(bool), typeof(C1FlexGrid), new PropertyMetadata(false, (d, e) => { var g = (C1FlexGrid)d; g.Invalidate(); }));
         /// <summary>Gets or sets whether group row headers stay in view when the grid scrolls sideways.</summary>
         public bool AreRowGroupHeadersFrozen
         {
