@@ -134,15 +134,15 @@ namespace FennoRa.FlexGrid
 			Point panelPt = pt;
 			try
 			{
-                // FindElementsInHostCoordinates needs root coordinates; if the transform fails the
-                // local point is used as is.
-                panelPt = grid.TransformToVisual(Application.Current.RootVisual).Transform(pt);
+                // FindElementsInHostCoordinates needs root coordinates (here those of the root of
+                // the grid's window or popup); if the transform fails the local point is used as is.
+                panelPt = grid.TransformToVisual(PresentationSource.FromVisual(grid).RootVisual).Transform(pt);
 			}
 			catch
 			{
                 // keep the untransformed point
 			}
-			var hitTestList = VisualTreeHelper.FindElementsInHostCoordinates(panelPt, grid);
+			var hitTestList = VisualTreeHelperExtensions.FindElementsInHostCoordinates(panelPt, grid);
 			foreach (UIElement element in hitTestList)
 			{
 				panel = element as GridPanel;
