@@ -11,7 +11,6 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Markup;
-using FennoRa.TabControl;
 
 namespace FennoRa.Toolbar
 {

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Data;
+using System.Windows.Input;
 using System.Globalization;
 
 namespace FennoRa.Toolbar
@@ -20,9 +21,9 @@ namespace FennoRa.Toolbar
         /// </summary>
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // The value must be a FrameworkElement, or the cast throws. The result is the attached
-            // command when it is a C1ToolbarCommand, and otherwise the element itself.
-            object command = CommandExtensions.GetCommand((FrameworkElement)value);
+            // The value must be a FrameworkElement, or the cast throws. The result is the element's
+            // command (a button's Command) when it is a C1ToolbarCommand, and otherwise the element itself.
+            object command = ((FrameworkElement)value as ICommandSource)?.Command;
             return command is C1ToolbarCommand ? command : value;
         }
 

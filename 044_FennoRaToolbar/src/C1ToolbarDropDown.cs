@@ -244,7 +244,7 @@ namespace FennoRa.Toolbar
             // Otherwise the normal popup content is shown.
             if (Content == null && Menu != null)
             {
-                var root = (Application.Current.RootVisual as FrameworkElement);
+                var root = (Application.Current.RootVisual() as FrameworkElement);
                 if (root != null)
                 {
                     Size sizeApp = new Size(root.ActualWidth, root.ActualHeight);

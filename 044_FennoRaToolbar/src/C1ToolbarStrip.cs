@@ -239,7 +239,7 @@ namespace FennoRa.Toolbar
 
                                     if (menu.Items.Count > 0)
                                     {
-                                        var root = Application.Current.RootVisual;
+                                        var root = Application.Current.RootVisual();
                                         var point = overflow.TransformToVisual(root).Transform(new Point());
                                         menu.DetectBoundaries = true;
                                         // The menu opens at the drop-down's bottom-right corner,
@@ -263,7 +263,7 @@ namespace FennoRa.Toolbar
                                         overflow.popup.ClearValue(FrameworkElement.WidthProperty);
                                     }
 
-                                    var view = Application.Current.RootVisual as FrameworkElement;
+                                    var view = Application.Current.RootVisual() as FrameworkElement;
                                     // The panel is kept 10 pixels narrower than the root visual so
                                     // the popup stays inside the application area. This assumes
                                     // RootVisual is a FrameworkElement.

@@ -9,6 +9,11 @@ namespace FennoRa
     /// </summary>
     public class C1Command : RoutedUICommand
     {
+        /// <summary>A command with no name, described by its subclass (C1ToolbarCommand).</summary>
+        public C1Command()
+        {
+        }
+
         public C1Command(string name, Type ownerType)
             : base(name, name, ownerType)
         {
