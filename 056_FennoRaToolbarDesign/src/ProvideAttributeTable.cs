@@ -8,6 +8,7 @@ using System.Linq.Expressions;
 using Microsoft.Windows.Design.Model;
 using FennoRa;
 using FennoRa.Toolbar;
+using FennoRa.Design;
 #region ** ProvideAttributeTable
 
 namespace FennoRa.Toolbar.Design
