@@ -29,7 +29,7 @@ namespace FennoRa.Carousel
 
         private static readonly Dictionary<string, DependencyProperty> DependantAttachedProperties;
 
-        private static readonly UnifiedGeometry DefaultGeometry;
+        private static readonly FlattenedPathGeometry DefaultGeometry;
 
         private static readonly DependencyProperty ScrollTransitionFactorProperty = DependencyProperty.Register(
             "ScrollTransitionFactor",
@@ -55,7 +55,7 @@ namespace FennoRa.Carousel
 
         private VisibleRange _additionScrollVisibleRange;
 
-        private UnifiedGeometry _effectiveGeometry;
+        private FlattenedPathGeometry _effectiveGeometry;
         private ItemsControl _previousItemsControl;
         private int _negativeExtent;
 
@@ -81,7 +81,7 @@ namespace FennoRa.Carousel
                     StartPoint = new Point(0, 0),
                     Segments = { new LineSegment() { Point = new Point(400, 300) } } };
             var ellipsePathGeometry = new PathGeometry() { Figures = { ellipsePathFigure } };
-            DefaultGeometry = new UnifiedGeometry(ellipsePathGeometry);
+            DefaultGeometry = new FlattenedPathGeometry(ellipsePathGeometry);
 
             PathGeometryProperty =
                 DependencyProperty.RegisterAttached(
@@ -996,7 +996,7 @@ namespace FennoRa.Carousel
             get { return _scrollTransitionState; }
         }
 
-        private UnifiedGeometry EffectiveGeometry
+        private FlattenedPathGeometry EffectiveGeometry
         {
             get { return _effectiveGeometry; }
         }
@@ -1268,7 +1268,7 @@ namespace FennoRa.Carousel
             return ((IScrollInfo)this).MakeVisible(visual, rectangle);
         }
 
-        Rect IScrollInfo.MakeVisible(UIElement visual, Rect rectangle)
+        Rect IScrollInfo.MakeVisible(Visual visual, Rect rectangle)
         {
             if (visual == null
                 || rectangle.IsEmpty
@@ -1674,7 +1674,7 @@ namespace FennoRa.Carousel
                             "<Binding xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:c1car=\"clr-namespace:FennoRa.Carousel;assembly=FennoRa.Carousel\" Path=\"(c1car:C1CarouselPanel." +
                             dependantProperty.Key +
                             ")\" />";
-                        var binding = (WpfBinding)WpfXamlReader.Load(tempBinding);
+                        var binding = (WpfBinding)WpfXamlReader.Parse(tempBinding);
 
                         binding.Mode = WpfBindingMode.TwoWay;
                         binding.Source = itemsControl;
@@ -1852,7 +1852,7 @@ namespace FennoRa.Carousel
             }
             else
             {
-                this._effectiveGeometry = new UnifiedGeometry(newGeometry);
+                this._effectiveGeometry = new FlattenedPathGeometry(newGeometry);
             }
 
             this.InvalidateMeasure();

@@ -104,7 +104,7 @@ namespace FennoRa.Carousel
             }
             // Silverlight's FocusManager has no scope argument and returns the focused element of
             // the whole plug-in, or null when nothing has focus.
-            DependencyObject focusedObject = FocusManager.GetFocusedElement() as DependencyObject;
+            DependencyObject focusedObject = Keyboard.FocusedElement as DependencyObject;
             if (focusedObject == null)
             {
                 return false;
