@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Linq.Expressions;
 using System.Globalization;
+using System.Diagnostics;
 
 namespace FennoRa.Docking
 {

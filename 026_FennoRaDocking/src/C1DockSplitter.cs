@@ -110,12 +110,12 @@ namespace FennoRa.Docking
 		{
 			// The press offset is stored so later deltas measure movement of the splitter rather
 			// than absolute pointer position.
-			grabPosition = Isotropy.GetCoordinate(this.Orientation, ((C1InputEventArgs)e).GetPosition(this));
+			grabPosition = Isotropy.GetCoordinate(this.Orientation, e.GetPosition(this));
 		}
 
 		private void DragDelta(object sender, C1DragDeltaEventArgs e)
 		{
-			double delta = Isotropy.GetCoordinate(this.Orientation, ((C1InputEventArgs)e).GetPosition(this)) - grabPosition;
+			double delta = Isotropy.GetCoordinate(this.Orientation, e.GetPosition(this)) - grabPosition;
 
 			// A sliding panel has no neighbours to trade with, so its dock size follows the drag
 			// directly; right and bottom docks grow as the pointer moves toward lower coordinates.

@@ -82,6 +82,9 @@ namespace FennoRa
         private ButtonBase _elementCloseButton;
         private ButtonBase _elementMenuButton;
 
+        // the panel of the tab strip (a dock pane shows it in its own header or a sliding strip)
+        internal Panel _elementTabPanel;
+
         public C1TabControl()
         {
             DefaultStyleKey = typeof(C1TabControl);
@@ -329,6 +332,7 @@ namespace FennoRa
             base.OnApplyTemplate();
             _elementCloseButton = GetTemplateChild(CloseButtonElementName) as ButtonBase;
             _elementMenuButton = GetTemplateChild(MenuButtonElementName) as ButtonBase;
+            _elementTabPanel = GetTemplateChild(TabPanelElementName) as Panel;
             if (_elementCloseButton != null)
             {
                 _elementCloseButton.Click += (s, e) => OnTabItemClosing(SelectedIndex);

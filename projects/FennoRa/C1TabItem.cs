@@ -16,6 +16,14 @@ namespace FennoRa
 
         public static readonly DependencyProperty MouseOverBrushProperty = DependencyProperty.Register("MouseOverBrush", typeof(Brush), typeof(C1TabItem), new PropertyMetadata(null));
         public static readonly DependencyProperty PressedBrushProperty = DependencyProperty.Register("PressedBrush", typeof(Brush), typeof(C1TabItem), new PropertyMetadata(null));
+        public static readonly DependencyProperty CanUserCloseProperty = DependencyProperty.Register("CanUserClose", typeof(bool), typeof(C1TabItem), new PropertyMetadata(true, (s, e) => ((C1TabItem)s).UpdateVisualState()));
+        public static readonly DependencyProperty IsSelectableProperty = DependencyProperty.Register("IsSelectable", typeof(bool), typeof(C1TabItem), new PropertyMetadata(true, (s, e) => ((C1TabItem)s).CoerceValue(IsSelectedProperty)));
+
+        static C1TabItem()
+        {
+            // a tab that cannot be selected stays unselected
+            IsSelectedProperty.OverrideMetadata(typeof(C1TabItem), new FrameworkPropertyMetadata(false, null, (d, value) => (bool)value && !((C1TabItem)d).IsSelectable ? false : value));
+        }
 
         private ButtonBase _elementCloseButton;
 
@@ -42,6 +50,24 @@ namespace FennoRa
         {
             get { return (Brush)GetValue(PressedBrushProperty); }
             set { SetValue(PressedBrushProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the user can close the tab (its close button shows).
+        /// </summary>
+        public bool CanUserClose
+        {
+            get { return (bool)GetValue(CanUserCloseProperty); }
+            set { SetValue(CanUserCloseProperty, value); }
+        }
+
+        /// <summary>
+        /// Gets or sets whether the tab can be selected.
+        /// </summary>
+        public bool IsSelectable
+        {
+            get { return (bool)GetValue(IsSelectableProperty); }
+            set { SetValue(IsSelectableProperty, value); }
         }
 
         /// <summary>
@@ -115,7 +141,7 @@ namespace FennoRa
             if (_elementCloseButton != null)
             {
                 var tabControl = TabControl;
-                _elementCloseButton.Visibility = tabControl != null && tabControl.TabItemClose == C1TabItemCloseOptions.InEachTab
+                _elementCloseButton.Visibility = tabControl != null && tabControl.TabItemClose == C1TabItemCloseOptions.InEachTab && CanUserClose
                     ? Visibility.Visible : Visibility.Collapsed;
             }
         }
