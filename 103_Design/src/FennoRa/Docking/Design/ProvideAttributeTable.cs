@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using Microsoft.Windows.Design.Features;
 using Microsoft.Windows.Design.Model;
 using Microsoft.Windows.Design.PropertyEditing;
+using FennoRa.Design;
 
 namespace FennoRa.Docking.Design
 {
