@@ -51,7 +51,7 @@ namespace FennoRa.Gauge
 		/// </summary>
 		private void OnAfterApplyTemplate()
 		{
-			var brush = GetTemplateChild("backBrush") as FennoRa.Gauge.C1BrushBuilder;
+			var brush = GetTemplateChild("backBrush") as C1BrushBuilder;
 			var circle = GetTemplateChild(RootElementName) as Ellipse;
 			if (circle != null && brush != null)
 			{
