@@ -15,9 +15,6 @@ using System.Windows.Controls.Primitives;
 #endregion
 
 using FennoRa;
-using FennoRa.Extended;
-using FennoRa.Data;
-using FennoRa.RichTextEditor;
 
 #region ** mods
 

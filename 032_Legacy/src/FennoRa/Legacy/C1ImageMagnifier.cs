@@ -279,7 +279,7 @@ namespace FennoRa.Legacy
             }
 
             // zooms in using + (the = key with the Shift key)
-            if (e.PlatformKeyCode == 187 && (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
+            if (e.PlatformKeyCode() == 187 && (Keyboard.Modifiers & ModifierKeys.Shift) != 0)
             {
                 // The step is capped at ZoomMaximum rather than being refused.
                 this.Zoom = Math.Min(this.Zoom + this.ZoomIncrement, this.ZoomMaximum);
@@ -287,7 +287,7 @@ namespace FennoRa.Legacy
             }
 
             // zooms out using - (without the Shift key)
-            if (e.PlatformKeyCode == 189 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0)
+            if (e.PlatformKeyCode() == 189 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0)
             {
                 // The step is floored at ZoomMinimum.
                 this.Zoom = Math.Max(this.Zoom - this.ZoomIncrement, this.ZoomMinimum);
