@@ -508,9 +508,9 @@ namespace FennoRa.OutlookBar
                 // dragging past the plugin edge does not keep growing the bar.
                 Point p = e.GetPosition(this);
                 double pX = p.X;
-                double pScreenX = e.GetPosition( Application.Current.RootVisual ).X;
-                if ( Application.Current.Host.Content.ActualWidth < pScreenX )
-                    pX -= pScreenX - Application.Current.Host.Content.ActualWidth;
+                double pScreenX = e.GetPosition( Application.Current.RootVisual() ).X;
+                if ( Application.Current.Host().Content.ActualWidth < pScreenX )
+                    pX -= pScreenX - Application.Current.Host().Content.ActualWidth;
                 else if ( pScreenX < 0 )
                     pX -= pScreenX;
 

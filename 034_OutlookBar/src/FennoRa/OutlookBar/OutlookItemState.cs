@@ -9,6 +9,8 @@ namespace FennoRa.OutlookBar
         /// Indicates this item is normal visual state.
         /// </summary>
         Expanded,
+        // the state that the item reads for an expanded bar
+        Normal = Expanded,
         /// <summary>
         /// Indicates this item is collapsed inside the visual panel in order to display as many items as possible.
         /// </summary>
