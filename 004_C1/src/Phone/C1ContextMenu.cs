@@ -17,6 +17,7 @@ using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
 namespace C1.Phone
 {
@@ -178,7 +179,10 @@ namespace C1.Phone
 
                         // This captures the target's current look as a bitmap at the moment of
                         // opening. Later changes to the target are not reflected.
-                        var image = new Image() { Source = new WriteableBitmap(PlacementTarget, null) };
+                        var snapshot = new WriteableBitmap((int)PlacementTarget.ActualWidth, (int)PlacementTarget.ActualHeight, 96, 96, PixelFormats.Pbgra32, null);
+                        snapshot.Render(PlacementTarget, null);
+                        snapshot.Invalidate();
+                        var image = new Image() { Source = snapshot };
                         Canvas.SetLeft(image, placementTargetPos.X);
                         Canvas.SetTop(image, placementTargetPos.Y);
                         _overlay.Children.Add(image);
@@ -403,7 +407,7 @@ namespace C1.Phone
             // once, and any rotation closes the menu.
             if (_frame == null)
             {
-                _frame = Application.Current.RootVisual as PhoneApplicationFrame;
+                _frame = Application.Current.RootVisual() as PhoneApplicationFrame;
                 if (_frame != null)
                 {
                     _page = _frame.Content as PhoneApplicationPage;
@@ -483,7 +487,7 @@ namespace C1.Phone
             // The canvas is sized to the frame in UpdateMenuLocation, so a tap anywhere outside
             // the menu reaches this handler.
             var overlay = new Canvas() { Background = new SolidColorBrush(Colors.Transparent) };
-            overlay.Tap += (s, e) =>
+            overlay.Gestures().Tapped += (s, e) =>
                 {
                     var menuPoint = e.GetPosition(this);
                     // The position is taken relative to the menu. Anything outside 0..ActualWidth
@@ -520,7 +524,7 @@ namespace C1.Phone
                 PlacementTarget.Opacity = 0;
 
             // The size is truncated to whole pixels.
-            var bitmap = new WriteableBitmap((int)width, (int)height);
+            var bitmap = new WriteableBitmap((int)width, (int)height, 96, 96, PixelFormats.Pbgra32, null);
             bitmap.Render(_frame, null);
             // Invalidate is needed for the rendered pixels to show in the bitmap.
             bitmap.Invalidate();

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
 namespace C1.Phone
 {
@@ -69,7 +70,7 @@ namespace C1.Phone
         {
             // The handler is static and shared by every owner; the menu is found again at hold
             // time through the hidden attached property, so no per-owner closure is kept.
-            owner.Hold += OnHold;
+            owner.Gestures().Holding += OnHold;
             ((DependencyObject)owner).SetValue(ContextMenuObjectProperty, menu);
         }
 
@@ -107,7 +108,7 @@ namespace C1.Phone
             // to null still leaves it stored.
             if (((DependencyObject)owner).GetValue(ContextMenuObjectProperty) != null)
             {
-                owner.Hold -= OnHold;
+                owner.Gestures().Holding -= OnHold;
             }
         }
         /// <summary>

@@ -11,6 +11,8 @@ using System.Windows.Data;
 
 #if FENNORA
 using GestureEventArgs = FennoRa.C1TappedEventArgs;
+#else
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 #endif
 #if FENNORA
 namespace FennoRa
@@ -321,17 +323,13 @@ namespace C1.Phone
         {
             // Manipulation routing optimisation is turned off on the panel before the tap and zoom
             // helpers are attached.
-#if !FENNORA
-            Panel.UseOptimizedManipulationRouting = false;
-#endif
+            Panel.SetUseOptimizedManipulationRouting(false);
             UpdateViewport();
             var tapHelper = new C1TapHelper(Panel, false);
             tapHelper.Tapped += OnItemTapped;
-#if FENNORA
             tapHelper.Tapped += (s, e) => OnTap(e);
             tapHelper.DoubleTapped += (s, e) => OnDoubleTap(e);
             tapHelper.Holding += (s, e) => OnHold(e);
-#endif
             Panel.Zoom = Zoom;
             // In design mode the zoom helper is not attached and the orientation update is
             // skipped.
@@ -925,11 +923,7 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
-#if FENNORA
         private void OnTap(GestureEventArgs e)
-#else
-        protected override void OnTap(GestureEventArgs e)
-#endif
         {
             if (Panel != null)
             {
@@ -947,11 +941,7 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when an element is held.
         /// </summary>
         /// <param name="e">The event arguments</param>
-#if FENNORA
         private void OnHold(GestureEventArgs e)
-#else
-        protected override void OnHold(GestureEventArgs e)
-#endif
         {
             if (Panel != null)
             {
@@ -989,11 +979,7 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a double-tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
-#if FENNORA
         private void OnDoubleTap(GestureEventArgs e)
-#else
-        protected override void OnDoubleTap(GestureEventArgs e)
-#endif
         {
             if (ZoomMode == ZoomMode.Enabled)
             {

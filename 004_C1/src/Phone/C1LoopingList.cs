@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Xna.Framework.Input.Touch;
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
 namespace C1.Phone
 {
@@ -65,7 +66,7 @@ namespace C1.Phone
 
         public ILoopingListGroupOwner GroupOwner { get; set; }
 
-        public event EventHandler<System.Windows.Input.GestureEventArgs> ItemTap;
+        public event EventHandler<GestureEventArgs> ItemTap;
 
         private void OnShowUnselectedItemsChanged(bool oldValue)
         {
@@ -129,7 +130,7 @@ namespace C1.Phone
             }
         }
 
-        private void OnItemTap(object sender, System.Windows.Input.GestureEventArgs e)
+        private void OnItemTap(object sender, GestureEventArgs e)
         {
             // A tap ends the touch, so the neighbouring items are hidden again before subscribers
             // see the tap.
@@ -158,7 +159,7 @@ namespace C1.Phone
             // be undone in ClearContainerForItemOverride. Otherwise recycled containers keep a
             // handler and the Tap event fires twice.
             container.IsPrepared = true;
-            container.Tap += this.OnItemTap;
+            container.Gestures().Tapped += this.OnItemTap;
             // The binding follows later ItemStyle changes, not just the value at prepare time.
             container.SetBinding(StyleProperty, this, x => x.ItemStyle);
             container.CacheMode = new System.Windows.Media.BitmapCache();
@@ -171,7 +172,7 @@ namespace C1.Phone
             C1LoopingListItem container = element as C1LoopingListItem;
             container.IsPrepared = false;
             container.CacheMode = null;
-            container.Tap -= this.OnItemTap;
+            container.Gestures().Tapped -= this.OnItemTap;
             container.ClearValue(StyleProperty);
         }
 
@@ -224,7 +225,7 @@ namespace C1.Phone
         protected override void OnManipulationDelta(ManipulationDeltaEventArgs e)
         {
             base.OnManipulationDelta(e);
-            if (this.HandleManipulationDelta(e.IsInertial, e.DeltaManipulation.Translation))
+            if (this.HandleManipulationDelta(e.IsInertial, (Point)e.DeltaManipulation.Translation))
             {
                 e.Handled = true;
             }

@@ -431,7 +431,7 @@ namespace C1.Phone
                 IRecyclingItemContainerGenerator recyclingGenerator = (IRecyclingItemContainerGenerator)this.ItemContainerGenerator;
 
                 // Recycle items that are not needed anymore
-                var children = new List<UIElement>(this.Children); // Avoid changes manipulating the original list
+                var children = new List<UIElement>(this.Children.Cast<UIElement>()); // Avoid changes manipulating the original list
 
                 int count = GetItemsCount();
                 foreach (var child in children)
@@ -472,7 +472,7 @@ namespace C1.Phone
         {
             // Containers the generator unprepared during recycling are removed from the visual
             // tree; prepared ones stay.
-            foreach (C1LoopingListItem child in new List<UIElement>(this.Children))
+            foreach (C1LoopingListItem child in new List<UIElement>(this.Children.Cast<UIElement>()))
             {
                 if (!child.IsPrepared)
                 {
@@ -745,7 +745,7 @@ namespace C1.Phone
         /// <param name="visual">A Visual that becomes visible.</param>
         /// <param name="rectangle">A bounding rectangle that identifies the coordinate space to make visible.</param>
         /// <returns>A Rect that is visible.</returns>
-        public Rect MakeVisible(UIElement visual, Rect rectangle)
+        public Rect MakeVisible(System.Windows.Media.Visual visual, Rect rectangle)
         {
             throw new NotSupportedException();
         }

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using Microsoft.Phone.Controls;
 using Microsoft.Phone.Shell;
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
 namespace C1.Phone
 {
@@ -42,6 +43,7 @@ namespace C1.Phone
             : base()
         {
             this.DefaultStyleKey = typeof(C1MenuItem);
+            this.Gestures().Tapped += (s, e) => OnTap(e);
         }
 
         #endregion
@@ -52,10 +54,9 @@ namespace C1.Phone
         /// Called before the <c>Tap</c> event occurs.
         /// </summary>
         /// <param name="e">Event data for the event.</param>
-        protected override void OnTap(GestureEventArgs e)
+        protected virtual void OnTap(GestureEventArgs e)
         {
             // The parent menu is notified before the command runs.
-            base.OnTap(e);
             if (ParentMenu != null)
             {
                 ParentMenu.ChildMenuItemTapped(this, e);

@@ -51,7 +51,7 @@ namespace C1.Phone
             _elementPopup.Name = "Popup";
             // The storyboards animate Projection.RotationX on the element named "Content", so a
             // PlaneProjection must be present.
-            _elementContent.Projection = new PlaneProjection();
+            _elementContent.SetProjection(new PlaneProjection());
             // Handling ManipulationStarted keeps touch gestures from reaching the page beneath.
             _elementContent.ManipulationStarted += (s, e) =>
             {
@@ -111,7 +111,7 @@ namespace C1.Phone
 
             var closeRotationAnimation = new DoubleAnimationUsingKeyFrames();
             closeRotationAnimation.SetValue(Storyboard.TargetNameProperty, "Content");
-            closeRotationAnimation.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(UIElement.Projection).(PlaneProjection.RotationX)"));
+            closeRotationAnimation.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(0).(1)", ProjectionExtensions.ProjectionProperty, PlaneProjection.RotationXProperty));
             var discreteDoubleKeyFrame = new DiscreteDoubleKeyFrame();
             discreteDoubleKeyFrame.KeyTime = KeyTime.FromTimeSpan(TimeSpan.Zero);
             // Open rotates from -90 to 0 with EaseOut, and close from 0 to 90 with EaseIn. The
@@ -152,7 +152,7 @@ namespace C1.Phone
 
         private void OnIsAnimationEnabledChanged(bool oldValue)
         {
-            _elementContent.Projection = new PlaneProjection();
+            _elementContent.SetProjection(new PlaneProjection());
         }
 
         private void Open()
@@ -182,7 +182,7 @@ namespace C1.Phone
 
             // The focused control is remembered for Close, and focus moves to the frame, off the
             // page content.
-            this._oldFocus = FocusManager.GetFocusedElement() as Control;
+            this._oldFocus = Keyboard.FocusedElement as Control;
             this.Frame.Focus();
 
             // Deferred to the next dispatcher pass, after the popup has been added to the panel.
@@ -307,7 +307,7 @@ namespace C1.Phone
         {
             get
             {
-                return Application.Current.RootVisual as PhoneApplicationFrame;
+                return Application.Current.RootVisual() as PhoneApplicationFrame;
             }
         }
 

@@ -132,7 +132,7 @@ namespace C1.Phone
         private void Prune()
         {
             // Without a dispatcher, nothing is ever pruned.
-            if (_dispatcher == null && Deployment.Current != null) _dispatcher = Deployment.Current.Dispatcher;
+            if (_dispatcher == null && Application.Current != null) _dispatcher = Application.Current.Dispatcher;
 
             if (_dispatcher != null)
             {

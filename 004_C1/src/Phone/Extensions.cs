@@ -14,9 +14,6 @@ using System.Windows.Documents;
 using System.Windows.Threading;
 using System.Windows.Controls.Primitives;
 using System.Windows.Shapes;
-#if !FENNORA
-using Microsoft.Phone.Tasks;
-#endif
 
 #if FENNORA
 namespace FennoRa

@@ -2,7 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 
+#if FENNORA
 namespace FennoRa
+#else
+namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Assists in recognizing single and double taps using mouse input.

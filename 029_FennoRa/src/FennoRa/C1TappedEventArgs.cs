@@ -1,6 +1,10 @@
 using System.Windows;
 
+#if FENNORA
 namespace FennoRa
+#else
+namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Carries the original routed args, plus a flag that tells right taps apart from left taps.

@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
 namespace FennoRa
+#else
+namespace C1.Phone
+#endif
 {
     /// <summary>
     /// Carries the old and new values of a property that has changed.
@@ -21,6 +25,7 @@ namespace FennoRa
         public bool Cancel { get; set; }
     }
 
+#if FENNORA
     /// <summary>
     /// Data of a cancelable event, in the namespace that the controls use.
     /// </summary>
@@ -37,4 +42,5 @@ namespace FennoRa
     }
 
     public delegate void CancelEventHandler(object sender, CancelEventArgs e);
+#endif
 }
