@@ -61,6 +61,14 @@ namespace C1.Phone
         }
 
         /// <summary>
+        /// Runs the command on the target element.
+        /// </summary>
+        public void Execute(object parameter, UIElement target)
+        {
+            ExecuteImpl(parameter, target, target);
+        }
+
+        /// <summary>
         /// Whether a binding on the route from the target allows the command: the preview
         /// handlers are asked first, then the others.
         /// </summary>

@@ -79,6 +79,11 @@ namespace Microsoft.Windows.Design.Interaction
 	{
 		private readonly ObservableCollection<MenuBase> _items = new ObservableCollection<MenuBase>();
 
+		public MenuGroup(string groupName)
+			: this(groupName, groupName)
+		{
+		}
+
 		public MenuGroup(string groupName, string displayName)
 		{
 			Name = groupName;

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
 namespace C1.Phone.Tile
 {
@@ -59,6 +60,7 @@ namespace C1.Phone.Tile
             this.IsTabStop = false;
             // Setting IsEnabled here gives UpdateCanExecuteState a known starting value.
             this.IsEnabled = true;
+            this.Gestures().Tapped += (s, e) => this.OnTap(e);
         }
         #endregion Ctor
 
@@ -624,11 +626,10 @@ namespace C1.Phone.Tile
         /// <summary>
         /// Occurs when the <see cref="C1TileBase"/> control has clicked(Tap)
         /// </summary>
-        protected override void OnTap(GestureEventArgs e)
+        protected virtual void OnTap(GestureEventArgs e)
         {
             // Click is raised before the command runs. It fires even when the command cannot
             // execute.
-            base.OnTap(e);
 
             if (this.Click != null)
                 this.Click(this, new EventArgs());

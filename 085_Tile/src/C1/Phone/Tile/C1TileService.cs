@@ -247,7 +247,7 @@ namespace C1.Phone.Tile
                 // Clearing first removes handlers from an earlier press, so the += below never
                 // leaves them attached twice.
                 StopPointerAnimation(target);
-                var mtov = e.ManipulationContainer.TransformToVisual(target);
+                var mtov = ((Visual)e.ManipulationContainer).TransformToVisual(target);
                 Point origin = mtov.Transform(e.ManipulationOrigin);
                 Point center = new Point(target.ActualWidth / 2, target.ActualHeight / 2);
                 Storyboard sb = null;
@@ -295,17 +295,17 @@ namespace C1.Phone.Tile
                     }
                     else
                     {
-                        if (target.Projection == null)
+                        if (target.GetProjection() == null)
                         {
-                            target.Projection = new PlaneProjection();
+                            target.SetProjection(new PlaneProjection());
                         }
                         if (Math.Abs(xOffset) > Math.Abs(yOffset))
                         {
                             DoubleAnimation da = new DoubleAnimation();
                             Storyboard.SetTarget(da, target);
-                            (target.Projection as PlaneProjection).CenterOfRotationX = 0.5;
-                            (target.Projection as PlaneProjection).CenterOfRotationY = 0.5;
-                            da.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(FrameworkElement.Projection).RotationY"));
+                            (target.GetProjection() as PlaneProjection).CenterOfRotationX = 0.5;
+                            (target.GetProjection() as PlaneProjection).CenterOfRotationY = 0.5;
+                            da.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(0).(1)", ProjectionExtensions.ProjectionProperty, PlaneProjection.RotationYProperty));
                             // Example: on a 200-wide tile pressed 100 to the right of centre,
                             // RotationY goes to -100 * 30 / 200 = -15 degrees.
                             da.To = -xOffset * ROTATION_FACTOR / target.ActualWidth;
@@ -319,9 +319,9 @@ namespace C1.Phone.Tile
                         {
                             DoubleAnimation da = new DoubleAnimation();
                             Storyboard.SetTarget(da, target);
-                            (target.Projection as PlaneProjection).CenterOfRotationX = 0.5;
-                            (target.Projection as PlaneProjection).CenterOfRotationY = 0.5;
-                            da.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(FrameworkElement.Projection).RotationX"));
+                            (target.GetProjection() as PlaneProjection).CenterOfRotationX = 0.5;
+                            (target.GetProjection() as PlaneProjection).CenterOfRotationY = 0.5;
+                            da.SetValue(Storyboard.TargetPropertyProperty, new PropertyPath("(0).(1)", ProjectionExtensions.ProjectionProperty, PlaneProjection.RotationXProperty));
                             da.To = yOffset * ROTATION_FACTOR / target.ActualHeight;
                             if (Math.Abs(da.To.Value) < MIN_ROTATION)
                                 da.To = Math.Sign(da.To.Value) * MIN_ROTATION;
@@ -508,7 +508,7 @@ namespace C1.Phone.Tile
 		{
 			get
 			{
-				return DesignerProperties.IsInDesignTool;
+				return (bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue;
 			}
 		}
 
