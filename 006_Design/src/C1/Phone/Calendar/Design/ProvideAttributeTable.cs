@@ -26,8 +26,8 @@ namespace C1.Phone.Calendar.Design
       Part<WeekNumbersPresenter>();
 
       // MinDate and MaxDate get a date editor instead of the default text entry.
-      AddCustomAttributes<C1Calendar>(x => x.MinDate, PropertyValueEditor.CreateEditorAttribute(typeof(Silverlight.Design.Common.DateTimeEditor)));
-      AddCustomAttributes<C1Calendar>(x => x.MaxDate, PropertyValueEditor.CreateEditorAttribute(typeof(Silverlight.Design.Common.DateTimeEditor)));
+      AddCustomAttributes<C1Calendar>(x => x.MinDate, PropertyValueEditor.CreateEditorAttribute(typeof(FennoRa.Design.Common.DateTimeEditor)));
+      AddCustomAttributes<C1Calendar>(x => x.MaxDate, PropertyValueEditor.CreateEditorAttribute(typeof(FennoRa.Design.Common.DateTimeEditor)));
 
       AddCustomAttributes<C1Calendar>(x => x.MaxDate, new CategoryAttribute("Common Properties"));
       AddCustomAttributes<C1Calendar>(x => x.MinDate, new CategoryAttribute("Common Properties"));
@@ -43,7 +43,7 @@ namespace C1.Phone.Calendar.Design
       AddCustomAttributes<C1Calendar>(
         x => x.WorkDays,
         new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Visible),
-        PropertyValueEditor.CreateEditorAttribute(typeof(WPF.Design.Common.TextBoxEditor)),
+        PropertyValueEditor.CreateEditorAttribute(typeof(FennoRa.Design.Common.TextBoxEditor)),
         new DesignerSerializationOptionsAttribute(DesignerSerializationOptions.SerializeAsAttribute),
         new TypeConverterAttribute(typeof(WorkDaysConverter))
         );

@@ -1,0 +1,4 @@
+using C1.Util.Licensing;
+
+// the phone product (as in C1.Phone.8), so that the designers' nag connector reaches the calendar
+[assembly: C1ProductInfo("WP", "{365D5CBA-52A1-4F31-9B59-5977783C1B61}")]
