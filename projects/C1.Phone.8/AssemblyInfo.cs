@@ -9,13 +9,9 @@ using C1.Util.Licensing;
 // controls of an assembly that is or references C1.Phone.8 and carries it, when no licence is found
 [assembly: C1ProductInfo("WP", "{365D5CBA-52A1-4F31-9B59-5977783C1B61}")]
 
-// the shared helpers are internal; the phone assemblies built on this one use them
+// the shared helpers are internal; the phone products built on this one use them
 [assembly: InternalsVisibleTo("C1.Phone.Tile")]
-[assembly: InternalsVisibleTo("C1.Phone.Calendar")]
-[assembly: InternalsVisibleTo("C1.Phone.Chart")]
-[assembly: InternalsVisibleTo("C1.Phone.Extended")]
 [assembly: InternalsVisibleTo("C1.Phone.FlexGrid")]
 [assembly: InternalsVisibleTo("C1.Phone.RichTextBox")]
 [assembly: InternalsVisibleTo("C1.Phone.PdfViewer")]
 [assembly: InternalsVisibleTo("C1.Phone.Gauge")]
-[assembly: InternalsVisibleTo("C1.Phone.Excel")]
