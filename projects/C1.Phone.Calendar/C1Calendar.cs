@@ -57,6 +57,11 @@ namespace C1.Phone.Calendar
             WorkDays = new WorkDays();
         }
 
+        /// <summary>
+        /// Shows an element for true and collapses it for false (the template's month header).
+        /// </summary>
+        public static readonly System.Windows.Data.IValueConverter VisibilityConverter = new BooleanToVisibilityConverter();
+
         private static DependencyProperty Register(string name, Type type, object defaultValue, PropertyChangedCallback changed)
         {
             return DependencyProperty.Register(name, type, typeof(C1Calendar), new PropertyMetadata(defaultValue, changed));

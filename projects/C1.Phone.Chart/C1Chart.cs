@@ -32,7 +32,6 @@ namespace C1.Phone.Chart
 
         public C1Chart()
         {
-            DefaultStyleKey = typeof(C1Chart);
             Data = new ChartData();
         }
 

@@ -6,14 +6,9 @@ namespace C1.Phone.Chart
     /// <summary>
     /// The legend of a chart: it lists the chart's legend items.
     /// </summary>
-    public class C1ChartLegend : ItemsControl
+    public class C1ChartLegend : C1ItemsControl
     {
         public static readonly DependencyProperty ChartProperty = DependencyProperty.Register("Chart", typeof(C1Chart), typeof(C1ChartLegend), new PropertyMetadata(null, OnChartChanged));
-
-        public C1ChartLegend()
-        {
-            DefaultStyleKey = typeof(C1ChartLegend);
-        }
 
         /// <summary>Gets or sets the chart whose series the legend lists.</summary>
         public C1Chart Chart { get { return (C1Chart)GetValue(ChartProperty); } set { SetValue(ChartProperty, value); } }

@@ -15,11 +15,6 @@ namespace C1.Phone.Extended
         public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(int), typeof(C1CoverFlow),
             new PropertyMetadata(-1, OnSelectedIndexChanged, CoerceSelectedIndex));
 
-        public C1CoverFlow()
-        {
-            DefaultStyleKey = typeof(C1CoverFlow);
-        }
-
         /// <summary>
         /// Gets or sets the index of the cover in front; -1 when there is none.
         /// </summary>
@@ -70,9 +65,5 @@ namespace C1.Phone.Extended
     /// </summary>
     public class C1CoverFlowItem : ContentControl
     {
-        public C1CoverFlowItem()
-        {
-            DefaultStyleKey = typeof(C1CoverFlowItem);
-        }
     }
 }

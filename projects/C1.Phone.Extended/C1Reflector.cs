@@ -8,10 +8,6 @@ namespace C1.Phone.Extended
     /// </summary>
     public class C1Reflector : ContentControl
     {
-        public C1Reflector()
-        {
-            DefaultStyleKey = typeof(C1Reflector);
-        }
     }
 
     /// <summary>
