@@ -3,9 +3,17 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Text;
+#if PHONE
+using C1.Phone.Excel.Tokens;
+#else
 using FennoRa.Excel.Tokens;
+#endif
 
+#if PHONE
+namespace C1.Phone.Excel
+#else
 namespace FennoRa.Excel
+#endif
 {
 	internal class BiffFormula
 	{
@@ -1587,13 +1595,20 @@ namespace FennoRa.Excel
 					bool flag = false;
 					foreach (char ch in ends)
 					{
-						if (Char == ch && ch != NextChar)
+						if (Char == ch)
 						{
-							if (sb.Length == 0 || ch != PreviousChar)
+							// a doubled end character is kept whole, so "a""" ends after its
+							// third quote
+							if (ch == NextChar)
+							{
+								sb.Append(Char);
+								Next();
+							}
+							else
 							{
 								flag = true;
-								break;
 							}
+							break;
 						}
 					}
 					if (flag)

@@ -204,7 +204,7 @@ namespace C1
 		/// Throws when the array has fewer than actualCount free slots after arrayIndex. An index
 		/// equal to Length is accepted only when nothing is copied.
 		/// </summary>
-		internal static void CheckCopyToArgs(Array array, int arrayIndex, int actualCount)
+		internal static void CheckCopyToArgs(this Array array, int arrayIndex, int actualCount)
 		{
 			Argument.NotNull(array, "array");
 			Argument.NotLess(arrayIndex, 0, "arrayIndex");
@@ -220,7 +220,7 @@ namespace C1
 			}
 		}
 
-		internal static void CopyToArray<T>(ICollection<T> collection, Array array, int arrayIndex)
+		internal static void CopyToArray<T>(this ICollection<T> collection, Array array, int arrayIndex)
 		{
 			CheckCopyToArgs(array, arrayIndex, collection.Count);
 
@@ -263,7 +263,7 @@ namespace C1
 		/// Makes dest hold the same set of items as src, ignoring order. Src is snapshotted into a
 		/// set first, so it is enumerated only once.
 		/// </summary>
-		internal static void SyncOnce<T>(ICollection<T> dest, IEnumerable<T> src)
+		internal static void SyncOnce<T>(this ICollection<T> dest, IEnumerable<T> src)
 		{
 			var srcSet = src as ISet<T> ?? new HashSet<T>(src);
 			// Runs the edit through the current trampoline so that change notifications raised by
@@ -322,7 +322,7 @@ namespace C1
 		/// Keeps target in step with source until the returned object is disposed. The scheduler
 		/// defaults to a synchronous call. With syncAsSet, duplicates are never inserted.
 		/// </summary>
-		internal static IDisposable SyncOneWay<T>(INotifyCollectionChanged source, IList<T> target, Action<Action> scheduler = null, bool syncAsSet = true)
+		internal static IDisposable SyncOneWay<T>(this INotifyCollectionChanged source, IList<T> target, Action<Action> scheduler = null, bool syncAsSet = true)
 		{
 			if (scheduler == null)
 			{
@@ -602,11 +602,11 @@ namespace C1
 				}
 			};
 		}
-		internal static void ListenChanges(INotifyCollectionChanged collection, Action changeHandler, params string[] dependencyProperties)
+		internal static void ListenChanges(this INotifyCollectionChanged collection, Action changeHandler, params string[] dependencyProperties)
 		{
 			// Each item gets one subscription per named property, combined into a single
 			// disposable. Any collection change also calls changeHandler.
-			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => BindingObserver.Subscribe(x, p, changeHandler)).Aggregate(Disposable.Concat), _ => changeHandler());
+			SubscribeItems<DependencyObject>(collection, x => dependencyProperties.Select(p => BindingObserver.Subscribe(x, p, changeHandler)).Aggregate<IDisposable>(Disposable.Concat), _ => changeHandler());
 		}
 	}
 }

@@ -9,7 +9,16 @@ using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Data;
 
+#if FENNORA
+using GestureEventArgs = FennoRa.C1TappedEventArgs;
+#else
+using GestureEventArgs = C1.Phone.C1TappedEventArgs;
+#endif
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     /// <summary>
     /// An ItemsControl capable of displaying the items in a 2D scrolling viewport;
@@ -314,10 +323,13 @@ namespace C1.Phone
         {
             // Manipulation routing optimisation is turned off on the panel before the tap and zoom
             // helpers are attached.
-            Panel.UseOptimizedManipulationRouting = false;
+            Panel.SetUseOptimizedManipulationRouting(false);
             UpdateViewport();
             var tapHelper = new C1TapHelper(Panel, false);
             tapHelper.Tapped += OnItemTapped;
+            tapHelper.Tapped += (s, e) => OnTap(e);
+            tapHelper.DoubleTapped += (s, e) => OnDoubleTap(e);
+            tapHelper.Holding += (s, e) => OnHold(e);
             Panel.Zoom = Zoom;
             // In design mode the zoom helper is not attached and the orientation update is
             // skipped.
@@ -911,13 +923,13 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
-        protected override void OnTap(GestureEventArgs e)
+        private void OnTap(GestureEventArgs e)
         {
             if (Panel != null)
             {
                 // This looks for C1ListBoxItem elements under the tap. ItemTap is raised only when
                 // one is found, with that element as sender.
-                var item = System.Windows.Media.VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = System.Windows.Media.VisualTreeHelperExtensions.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemTap(item, e);
@@ -929,11 +941,11 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when an element is held.
         /// </summary>
         /// <param name="e">The event arguments</param>
-        protected override void OnHold(GestureEventArgs e)
+        private void OnHold(GestureEventArgs e)
         {
             if (Panel != null)
             {
-                var item = System.Windows.Media.VisualTreeHelper.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
+                var item = System.Windows.Media.VisualTreeHelperExtensions.FindElementsInHostCoordinates(e.GetPosition(null), null).FirstOrDefault(uie => uie is C1ListBoxItem) as C1ListBoxItem;
                 if (item != null)
                 {
                     OnItemHold(item, e);
@@ -967,7 +979,7 @@ namespace C1.Phone
         /// When overridden in a derived class, is called when a double-tap is detected on that element.
         /// </summary>
         /// <param name="e">The event arguments.</param>
-        protected override void OnDoubleTap(GestureEventArgs e)
+        private void OnDoubleTap(GestureEventArgs e)
         {
             if (ZoomMode == ZoomMode.Enabled)
             {

@@ -6,10 +6,19 @@ using System.Linq;
 using System.Globalization;
 
 
+#if FENNORA
+namespace FennoRa
+#else
 namespace C1.Phone
+#endif
 {
     internal static class VisualStateHelper
 	{
+        internal const string StateGroupCommon = "CommonStates";
+        internal const string StateNormal = "Normal";
+        internal const string StateMouseOver = "MouseOver";
+        internal const string StateDisabled = "Disabled";
+
         /// <summary>
         /// Any exception from the state change is rethrown as InvalidOperationException naming the
         /// state and control type, with the original as the inner exception.

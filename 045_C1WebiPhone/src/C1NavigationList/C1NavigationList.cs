@@ -14,7 +14,7 @@ using System.IO;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Web.UI.Design;
-using LicenseProviderAttribute = C1.Web.iPhone.Licensing.C1LicenseProviderAttribute;
+using LicenseProviderAttribute = C1.Web.iPhone.ProductLicenseProvider;
 
 namespace C1.Web.iPhone.C1NavigationList
 {
@@ -1590,7 +1590,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		{
 			C1NavigationListItem item = null;
 			PropertyDescriptorCollection pdc = TypeDescriptor.GetProperties(hierarchyData);
-			string itemType = C1NavigationListItem.GetValueFromItemOrDataItem(hierarchyData, pdc, binding, "ItemType");
+			string itemType = C1NavigationListItem.BindByProperty(hierarchyData, pdc, binding, "ItemType");
 			if (!string.IsNullOrEmpty(itemType))
 			{
 				itemType = itemType.ToLower();
@@ -1630,7 +1630,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 			if (item == null)
 			{
-				string navigateUrl = C1NavigationListItem.GetValueFromItemOrDataItem(hierarchyData, pdc, binding, "NavigateUrl");
+				string navigateUrl = C1NavigationListItem.BindByProperty(hierarchyData, pdc, binding, "NavigateUrl");
 				if (!string.IsNullOrEmpty(navigateUrl) || (hierarchyData is INavigateUIData) && !string.IsNullOrEmpty(((INavigateUIData)hierarchyData).NavigateUrl))
 				{
 					item = new C1NavigationListLinkItem();
@@ -1655,7 +1655,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		internal virtual C1NavigationListItemBinding GetBinding(string dataMember, int depth)
 		{
 			if (_dataBindings != null)
-				return _dataBindings.Find(dataMember, depth);
+				return _dataBindings.GetBinding(dataMember, depth);
 			return null;
 		}
 
@@ -1696,7 +1696,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			// request can queue response markers.
 			EnsureChildControls();
 
-			Common.RegisterMasterStyleSheet(this, Page);
+			Common.RenderSpecialIPhoneMetas(this, Page);
 
 			base.OnPreRender(e);
 
@@ -1704,7 +1704,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			{
 				ThemeHelper.RegisterRunTimeVisualStyle();
 
-				C1.Web.iPhone.C1Slider.C1Slider.RegisterSliderScripts(ThemeHelper, this, Page);
+				C1.Web.iPhone.C1Slider.C1Slider.RegisterStyles(ThemeHelper, this, Page);
 
 				// register client script
 				this.CurrentScriptManager.RegisterScriptControl<C1NavigationList>(this);
@@ -1795,7 +1795,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			this.CssClass = "C1Control C1NavigationList " + cssClassPostfix;
 
 			// render begin tag (with css and style attributes)
-            Common.RenderStandardBeginTag(writer, IsDesignMode);
+            ClientScriptHelper.WriteVersionComment(writer, IsDesignMode);
 			RenderBeginTag(writer);
 
 			RenderContents(writer);
@@ -2117,9 +2117,9 @@ namespace C1.Web.iPhone.C1NavigationList
 		{
 			List<ScriptReference> refs = new List<ScriptReference>();
 
-			refs.AddRange(FrameworkStringConstants.GetFrameworkScriptReferences());
+			refs.AddRange(FrameworkStringConstants.GetPSReferences());
 			string url = "C1.Web.iPhone.C1NavigationList.Resources.C1NavigationListClient.js";
-			ScriptReference refw = new ScriptReference(url, "C1.Web.iPhone.3");
+			ScriptReference refw = new ScriptReference(url, FrameworkStringConstants.FRAMEWORK_ASSEMBLY_NAME);
 			refw.NotifyScriptLoaded = true;
 
 			refs.Add(refw);
@@ -2310,28 +2310,28 @@ namespace C1.Web.iPhone.C1NavigationList
 					switch (propertyName)
 					{
 						case "ActiveUpdatePanelIndex":
-							this.ActiveUpdatePanelIndex = ToInt32(value);
+							this.ActiveUpdatePanelIndex = C1ThemeableControl.IntFromArray(value);
 							break;
 						case "ExpandedItemPath":
-							this.ExpandedItemPath = ToString(value);
+							this.ExpandedItemPath = C1ThemeableControl.TextFromArray(value);
 							break;
 						case "AllowEdit":
-							this.AllowEdit = ToBoolean(value);
+							this.AllowEdit = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "Enabled":
-							this.Enabled = ToBoolean(value);
+							this.Enabled = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "DisplayVisible":
-							DisplayVisible = ToBoolean(value);
+							DisplayVisible = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "LoadOnDemand":
-							LoadOnDemand = ToBoolean(value);
+							LoadOnDemand = C1ThemeableControl.ToBoolean(value);
 							break;
 						case "NavigationListType":
-							NavigationListType = (C1NavigationListType)ToInt32(value);
+							NavigationListType = (C1NavigationListType)C1ThemeableControl.IntFromArray(value);
 							break;
 						case "Text":
-							Text = ToString(value);
+							Text = C1ThemeableControl.TextFromArray(value);
 							break;
 						// Entries whose path no longer resolves to an item are ignored.
 						case "TrackedItemsState":
@@ -2457,7 +2457,7 @@ namespace C1.Web.iPhone.C1NavigationList
 						_click(this, new C1NavigationListBaseEventArgs(item));
 					}
 
-					item.RaisePostDataChangedEvent(this);
+					item.CallClickHandler(this);
 
 					// A click on a non-group item with children asks the client to expand it.
 					if (item.Items.Count > 0 && !(item is C1NavigationListGroupItem))
@@ -2481,11 +2481,11 @@ namespace C1.Web.iPhone.C1NavigationList
 
 					if (item is C1NavigationListOptionItem)
 					{
-						((C1NavigationListOptionItem)item).AfterItemClick(this);
+						((C1NavigationListOptionItem)item).RaiseChekedChangeEvent(this);
 					}
 					else if (item is C1NavigationListSwitchItem)
 					{
-						((C1NavigationListSwitchItem)item).AfterItemClick(this);
+						((C1NavigationListSwitchItem)item).RaiseChekedChangeEvent(this);
 					}
 				}
 			}
@@ -2558,7 +2558,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 		internal string ResolveClientUrlInternal(string url)
 		{
-			return Common.ResolveClientUrl(this, this.Page, url);
+			return Common.GetPlatformResourceUrl(this, this.Page, url);
 		}
 
 		#region ** master control support
@@ -2836,7 +2836,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			IC1NavigationListItemCollectionOwner firstParent = this;
 			for (int i = 0; i < s.Length; i++)
 			{
-				int currentStepIdx = ToInt32(s[i]);
+				int currentStepIdx = C1ThemeableControl.IntFromArray(s[i]);
 				if (firstParent.Items.Count >= 0 && currentStepIdx < firstParent.Items.Count)
 					firstParent = firstParent.Items[currentStepIdx];
 				else

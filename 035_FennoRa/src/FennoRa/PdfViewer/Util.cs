@@ -9,7 +9,11 @@ using System.Windows.Media.Imaging;
 using System.Linq;
 using System.Windows.Documents;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     internal static class Util
     {
@@ -105,7 +109,7 @@ namespace FennoRa.PdfViewer
             _textblock.FontStretch = srcTextBlock.FontStretch;
             _textblock.LineHeight = srcTextBlock.LineHeight;
             _textblock.LineStackingStrategy = srcTextBlock.LineStackingStrategy;
-            _textblock.FontSource = srcTextBlock.FontSource;
+            _textblock.SetFontSource(srcTextBlock.FontSource());
 
             // With one inline, copying Text is enough. Otherwise the runs are resized to the same
             // count and each run's text and size are copied.

@@ -13,9 +13,6 @@ namespace C1.Win.C1Ribbon.Design {
     using C1.Framework;
     using C1.Util.Design.Floaties;
     using C1.Util.Win;
-    using C1.Win.C1Command.Design;
-    using C1.Win.C1Command;
-    using C1.Win.C1Ribbon.Design.PropertyPages;
     using C1.Util.Localization;
     using C1.Util.Licensing;
 
@@ -27,7 +24,7 @@ namespace C1.Win.C1Ribbon.Design {
         private C1StatusBar _statusBar;
         private List<RibbonActionsFloatie> _floatieOwners;
         private EditCommand _floatieForm;
-        private InplaceEditForm _inplaceForm;
+        private InplaceTextForm _inplaceForm;
 
         private MenuCommand _paste;
         private MenuCommand _delete;
@@ -44,78 +41,76 @@ namespace C1.Win.C1Ribbon.Design {
 
         #region  IDesignerContext members
         
-        bool IDesignerContext.Initialized {
-            get { return _initialized; }
+        bool IDesignerContext.Initialized() {
+            return _initialized;
         }
         
-        bool IDesignerContext.Reverting {
-            get {
+        bool IDesignerContext.IsUndoing() {
                 UndoEngine undo = (UndoEngine)_sh.GetDesignerHost().GetService(typeof(UndoEngine));
                 return undo != null && undo.UndoInProgress;
-            }
         }
 
-        IComponentChangeService IDesignerContext.ComponentChangeService {
-            get { return _sh.GetComponentChangeService(); }
+        IComponentChangeService IDesignerContext.ChangeService() {
+            return _sh.GetComponentChangeService();
         }
 
-        IDesignerHost IDesignerContext.DesignerHost {
-            get { return _sh.GetDesignerHost(); }
+        IDesignerHost IDesignerContext.DesignerHost() {
+            return _sh.GetDesignerHost();
         }
 
-        ISelectionService IDesignerContext.SelectionService {
-            get { return _sh.GetSelectionService(); }
+        ISelectionService IDesignerContext.SelectionService() {
+            return _sh.GetSelectionService();
         }
 
-        bool IDesignerContext.TryPerformPropertyChange(Component component, PropertyDescriptor pd) {
-            return _sh.TryPerformPropertyChange(component, pd);
+        bool IDesignerContext.ChangePropertyValue(Component component, PropertyDescriptor pd) {
+            return _sh.NotifyComponentChanging(component, pd);
         }
 
-        void IDesignerContext.PerformPropertyChange(Component component, PropertyDescriptor pd) {
-            _sh.PerformPropertyChange(component, pd);
+        void IDesignerContext.CommitPropertyValue(Component component, PropertyDescriptor pd) {
+            _sh.NotifyComponentChanged(component, pd);
         }
 
-        void IDesignerContext.UpdateSelection() {
+        void IDesignerContext.CommitChanges() {
             _sh.ResetGroupIfNeeded();
         }
 
-        void IDesignerContext.RequeryControls(object item) {
+        void IDesignerContext.CreateItemRectangleForm(object item) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonGroup group) {
+        void IDesignerContext.CreateFloatieForm(RibbonGroup group) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonTab tab) {
+        void IDesignerContext.CreateFloatieForm(RibbonTab tab) {
         }
 
-        void IDesignerContext.ClearContent() {
+        void IDesignerContext.ClearFloatieOwners() {
             ClearFloatieOwners();
         }
 
-        void IDesignerContext.RequeryControls(RibbonQat qat) {
+        void IDesignerContext.CreateFloatieOwner(RibbonQat qat) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonConfigToolBar configToolBar) {
+        void IDesignerContext.CreateFloatieOwner(RibbonConfigToolBar configToolBar) {
         }
 
-        void IDesignerContext.RequeryControls(RibbonApplicationMenu appMenu) {
+        void IDesignerContext.CreateFloatieOwner(RibbonApplicationMenu appMenu) {
         }
 
-        void IDesignerContext.RequeryControls(bool isRightPane) {
+        void IDesignerContext.InvertGroupFlags(bool isRightPane) {
             AddStatusBarPaneFloatieOwner(isRightPane);
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonTab tab) {
+        void IDesignerContext.AddTabFloatieOwner(RibbonTab tab) {
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonGroup group) {
+        void IDesignerContext.AddGroupFloatieOwner(RibbonGroup group) {
         }
 
-        void IDesignerContext.UpdateFloaties(RibbonItem item) {
+        void IDesignerContext.AddItemFloatieOwner(RibbonItem item) {
             AddItemFloatieOwner(item);
         }
 
-        void IDesignerContext.UpdateFloaties(object element) {
+        void IDesignerContext.RemoveFloatieOwner(object element) {
             RemoveFloatieOwner((ViewElement)element);
         }
 
@@ -147,7 +142,7 @@ namespace C1.Win.C1Ribbon.Design {
             _inplaceFormVisible = value;
         }
         
-        InplaceEditForm IRibbonDesignHost.IsVisible() {
+        InplaceTextForm IRibbonDesignHost.IsVisible() {
             return _inplaceForm;
         }
         
@@ -187,7 +182,7 @@ namespace C1.Win.C1Ribbon.Design {
             _floatieForm = form;
             _floatieForm.FormClosed += new FormClosedEventHandler(FloatieFormClosed);
             _floatieForm.Location = loc;
-            _floatieForm.InitFormDesigner(_sh);
+            _floatieForm.Attach(_sh);
             ((IRibbonDesignHost)this).Hide();
             _floatieForm.Show();
         }
@@ -255,7 +250,7 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         internal void CreatePopupFloaties(RibbonDesignContext sh) {
-            _statusBar.RefreshPanes();
+            _statusBar.UpdateLayout();
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
                     _floatieOwners[i].Attach(sh);
@@ -279,7 +274,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal RibbonActionsFloatie GetFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 foreach (RibbonActionsFloatie fo in _floatieOwners) {
-                    if ((object)fo.IsVisible() == (object)element) {
+                    if ((object)fo.IsVisible == (object)element) {
                         return fo;
                     }
                 }
@@ -293,7 +288,7 @@ namespace C1.Win.C1Ribbon.Design {
         /// </summary>
         internal void AddItemFloatieOwner(RibbonItem item) {
             if (_sh != null) {
-                RemoveFloatieOwner(item.InternalComponent);
+                RemoveFloatieOwner(item.GetViewElement());
 
                 RibbonActionsFloatie fo;
 
@@ -321,7 +316,7 @@ namespace C1.Win.C1Ribbon.Design {
             if (_sh != null) {
                 // Same one-owner-per-element rule as for items, keyed on the left or right pane
                 // element.
-                RemoveFloatieOwner(isRightPane ? _statusBar.StatusBarElement.RightPane : _statusBar.StatusBarElement.LeftPane);
+                RemoveFloatieOwner(isRightPane ? _statusBar.GetPanes().GetRightPane() : _statusBar.GetPanes().GetLeftPane());
                 RibbonActionsFloatie fo = new StatusBarPaneActionList(_statusBar, isRightPane);
                 AddFloatieOwner(fo);
                 fo.Attach(_sh);
@@ -342,7 +337,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal void RemoveFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
-                    if (ReferenceEquals(_floatieOwners[i].IsVisible(), element)) {
+                    if (ReferenceEquals(_floatieOwners[i].IsVisible, element)) {
                         _floatieOwners[i].Dispose();
                         _floatieOwners.RemoveAt(i);
                         return;
@@ -361,7 +356,7 @@ namespace C1.Win.C1Ribbon.Design {
             base.InitializeNewComponent(defaultValues);
             AddStatusBarPaneFloatieOwner(false);
             AddStatusBarPaneFloatieOwner(true);
-            _statusBar.RefreshPanes();
+            _statusBar.UpdateLayout();
         }
 
         /// <summary>
@@ -375,19 +370,19 @@ namespace C1.Win.C1Ribbon.Design {
             // Inherited read-only status bars get no smart designer, so _sh stays null and every
             // _sh-guarded path falls back to default behavior.
             if (InheritanceAttribute != InheritanceAttribute.InheritedReadOnly) {
-                _sh = RibbonDesignContext.EnsureSmartDesignerHost(_statusBar, this);
+                _sh = RibbonDesignContext.Create(_statusBar, this);
                 if (_sh != null) {
                     _adorner = new Adorner();
                     _sh.GetBehaviorService().Adorners.Add(_adorner);
                     _adorner.Glyphs.Add(new ToggleGroupGlyph(_sh));
                     _adorner.Glyphs.Add(new ToolBarGlyph(_sh));
-                    _adorner.Glyphs.Add(new ItemGlyph(_sh));
+                    _adorner.Glyphs.Add(new DropIndicatorGlyph(_sh));
                     _adorner.Glyphs.Add(new RibbonDesignGlyph(_sh));
                     _adorner.Glyphs.Add(new RibbonTextGlyph(_sh));
 
                     _sh.GetSelectionService().SelectionChanged += new EventHandler(SelectionService_SelectionChanged);
 
-                    _inplaceForm = new InplaceEditForm(_sh);
+                    _inplaceForm = new InplaceTextForm(_sh);
                     Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Load StatusBar Template..."), new EventHandler(LoadStatusBarTemplate)));
                     Verbs.Add(new DesignerVerb(LocalizedStrings.GetString("Save StatusBar Template..."), new EventHandler(SaveStatusBarTemplate)));
                     
@@ -538,10 +533,10 @@ namespace C1.Win.C1Ribbon.Design {
                 _sh.GetGroups().Clear();
                 foreach (IComponent c in _sh.GetSelectionService().GetSelectedComponents()) {
                     RibbonElement xc = c as RibbonElement;
-                    if (xc != null && ReferenceEquals(xc.XView, _statusBar) && !ReferenceEquals(xc, _statusBar)) {
+                    if (xc != null && ReferenceEquals(xc.Owner, _statusBar) && !ReferenceEquals(xc, _statusBar)) {
                         _sh.GetGroupsBackup().Add(xc);
                         _sh.GetGroups().Add(xc);
-                        RibbonActionsFloatie fo = GetFloatieOwner(xc.InternalComponent);
+                        RibbonActionsFloatie fo = GetFloatieOwner(xc.GetViewElement());
                         // Items selected for the first time get a floatie owner on demand.
                         if (fo == null && xc is RibbonItem) {
                             AddItemFloatieOwner((RibbonItem)xc);
@@ -549,11 +544,11 @@ namespace C1.Win.C1Ribbon.Design {
                     }
                     // Selecting the bar itself recreates any pane owner that has gone missing.
                     if (ReferenceEquals(c, _statusBar)) {
-                        RibbonActionsFloatie fo = GetFloatieOwner(_statusBar.StatusBarElement.LeftPane);
+                        RibbonActionsFloatie fo = GetFloatieOwner(_statusBar.GetPanes().GetLeftPane());
                         if (fo == null) {
                             AddStatusBarPaneFloatieOwner(false);
                         }
-                        fo = GetFloatieOwner(_statusBar.StatusBarElement.RightPane);
+                        fo = GetFloatieOwner(_statusBar.GetPanes().GetRightPane());
                         if (fo == null) {
                             AddStatusBarPaneFloatieOwner(true);
                         }
@@ -595,7 +590,7 @@ namespace C1.Win.C1Ribbon.Design {
             base.PreFilterProperties(props);
             if (_sh != null) {
                 props["EnableSmartDesigner"] = TypeDescriptor.CreateProperty(this.GetType(), "EnableSmartDesigner", typeof(bool),
-                    CategoryAttribute.Design, DesignOnlyAttribute.Yes, new DefaultValueAttribute(true), new LocDescriptionAttribute("C1StatusBar.EnableSmartDesigner", "Specifies whether the smart designer behavior is enabled."),
+                    CategoryAttribute.Design, DesignOnlyAttribute.Yes, new DefaultValueAttribute(true), new DesignResAttribute("C1StatusBar.EnableSmartDesigner", "Specifies whether the smart designer behavior is enabled."),
                     new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Hidden));
             }
         }
@@ -716,7 +711,7 @@ namespace C1.Win.C1Ribbon.Design {
             }
 
             public void ShowAboutBox() {
-                C1AboutBox.ShowAboutBox(Component);
+                About.ShowAboutForm(Component);
             }
         }
 
