@@ -583,7 +583,7 @@ namespace C1.Phone.PdfViewer
             {
                 return null;
             }
-            return Document.GetPages();
+            return Document.GetPages(null);
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ namespace C1.Phone.PdfViewer
     using System.Windows.Input;
     using System.Windows.Media;
     using System.Windows.Shapes;
+    using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
     internal class PdfPageElement : Canvas
     {
@@ -276,7 +277,7 @@ namespace C1.Phone.PdfViewer
             r.Cursor = Cursors.Hand;
             r.Tag = annot;
 
-            r.MouseLeftButtonUp += (s, e) => r_Tap(s, new GestureEventArgs());
+            r.Gestures().Tapped += r_Tap;
 
             this.Children.Add(r);
         }

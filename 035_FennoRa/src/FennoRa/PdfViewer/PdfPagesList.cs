@@ -3,7 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 
+#if FENNORA
 namespace FennoRa.PdfViewer
+#else
+namespace C1.Phone.PdfViewer
+#endif
 {
     /// <summary>
     /// The pages of a document as elements of their own, apart from the viewer's (for printing or
