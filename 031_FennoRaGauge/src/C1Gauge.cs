@@ -4,7 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// The base of the gauges: a value between a minimum and a maximum shown by a pointer, and the
@@ -19,7 +23,7 @@ namespace FennoRa.Gauge
         internal const string DecoratorsLayerElementName = "DecoratorsLayer";
         internal const string PointerElementName = "Pointer";
 
-        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(C1Gauge), new PropertyMetadata(0.0, (d, e) => ((C1Gauge)d).UpdatePointer()));
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(C1Gauge), new PropertyMetadata(0.0, OnValuePropertyChanged));
         public static readonly DependencyProperty MinimumProperty = DependencyProperty.Register("Minimum", typeof(double), typeof(C1Gauge), new PropertyMetadata(0.0, (d, e) => ((C1Gauge)d).OnLayoutChanged()));
         public static readonly DependencyProperty MaximumProperty = DependencyProperty.Register("Maximum", typeof(double), typeof(C1Gauge), new PropertyMetadata(100.0, (d, e) => ((C1Gauge)d).OnLayoutChanged()));
         public static readonly DependencyProperty OffModeProperty = DependencyProperty.Register("OffMode", typeof(bool), typeof(C1Gauge), new PropertyMetadata(false, (d, e) => ((C1Gauge)d).UpdatePointer()));
@@ -46,6 +50,19 @@ namespace FennoRa.Gauge
         {
             get { return (double)GetValue(ValueProperty); }
             set { SetValue(ValueProperty, value); }
+        }
+
+        /// <summary>Occurs when <see cref="Value"/> changes (the ranges bound to the value follow it).</summary>
+        public event EventHandler<PropertyChangedEventArgs<double>> ValueChanged;
+
+        private static void OnValuePropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var gauge = (C1Gauge)d;
+            gauge.UpdatePointer();
+            if (gauge.ValueChanged != null)
+            {
+                gauge.ValueChanged(gauge, new PropertyChangedEventArgs<double> { OldValue = (double)e.OldValue, NewValue = (double)e.NewValue });
+            }
         }
 
         /// <summary>Gets or sets the value at the start of the scale.</summary>

@@ -2,7 +2,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Controls;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
 	/// <summary>
 	/// Represents a collection of <see cref="T:C1GaugeDecorator"/> classes.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// The bounds of a gauge's logical space where decorators may go: the locations across the

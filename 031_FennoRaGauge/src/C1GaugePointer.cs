@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// The pointer of a gauge. Its template's "Root" element is the pointer's shape; the sizes are

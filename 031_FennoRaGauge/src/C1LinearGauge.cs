@@ -6,7 +6,11 @@ using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// Represents a gauge with linear scale displayed from left to right or from top to bottom.
@@ -171,6 +175,8 @@ namespace FennoRa.Gauge
         }
         #endregion
 
+#if FENNORA
+        // the peers are FennoRa.Automation's; the phone has no automation assembly
         private AutomationPeer _peer;
         #region Overrides
         /// <summary>
@@ -187,6 +193,7 @@ namespace FennoRa.Gauge
             return _peer ?? base.OnCreateAutomationPeer();
         }
         #endregion //Overrides
+#endif
 
 
         #region Initialization

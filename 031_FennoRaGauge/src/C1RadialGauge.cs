@@ -3,7 +3,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// A gauge whose scale is an arc around the pointer's origin: the minimum at the start angle,
@@ -52,6 +56,42 @@ namespace FennoRa.Gauge
             get { return (Style)GetValue(PointerCapStyleProperty); }
             set { SetValue(PointerCapStyleProperty, value); }
         }
+
+#if !FENNORA
+        // the phone gauge sets its pointer cap's looks on the gauge (its template binds them)
+        public static readonly DependencyProperty PointerCapFillProperty = DependencyProperty.Register("PointerCapFill", typeof(Brush), typeof(C1RadialGauge), null);
+        public static readonly DependencyProperty PointerCapSizeProperty = DependencyProperty.Register("PointerCapSize", typeof(Size), typeof(C1RadialGauge), new PropertyMetadata(new Size(0.12, 0.12)));
+        public static readonly DependencyProperty PointerCapStrokeProperty = DependencyProperty.Register("PointerCapStroke", typeof(Brush), typeof(C1RadialGauge), null);
+        public static readonly DependencyProperty PointerCapStrokeThicknessProperty = DependencyProperty.Register("PointerCapStrokeThickness", typeof(double), typeof(C1RadialGauge), new PropertyMetadata(1.0));
+
+        /// <summary>Gets or sets the brush that fills the pointer cap.</summary>
+        public Brush PointerCapFill
+        {
+            get { return (Brush)GetValue(PointerCapFillProperty); }
+            set { SetValue(PointerCapFillProperty, value); }
+        }
+
+        /// <summary>Gets or sets the size of the pointer cap, as fractions of the gauge's smaller side.</summary>
+        public Size PointerCapSize
+        {
+            get { return (Size)GetValue(PointerCapSizeProperty); }
+            set { SetValue(PointerCapSizeProperty, value); }
+        }
+
+        /// <summary>Gets or sets the brush of the pointer cap's outline.</summary>
+        public Brush PointerCapStroke
+        {
+            get { return (Brush)GetValue(PointerCapStrokeProperty); }
+            set { SetValue(PointerCapStrokeProperty, value); }
+        }
+
+        /// <summary>Gets or sets the width of the pointer cap's outline.</summary>
+        public double PointerCapStrokeThickness
+        {
+            get { return (double)GetValue(PointerCapStrokeThicknessProperty); }
+            set { SetValue(PointerCapStrokeThicknessProperty, value); }
+        }
+#endif
 
         protected internal override C1GaugeDimension LogicalBounds
         {

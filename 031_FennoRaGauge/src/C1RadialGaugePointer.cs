@@ -2,7 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
 	/// <summary>
 	/// Represents the incremental line associated with a radial gauge.

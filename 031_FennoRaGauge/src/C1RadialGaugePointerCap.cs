@@ -4,7 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Shapes;
 using System.Windows.Data;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
 	/// <summary>
 	/// Represents the cap that appears in the center of the C1RadialGauge.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
 	/// <summary>
 	/// Represents a linear gauge resembling a ruler.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
 	/// <summary>
 	/// Represents a knob that has tick marks positioned evenly around it.

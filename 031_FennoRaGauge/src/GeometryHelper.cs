@@ -4,7 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// Helper class which creates various geometries.

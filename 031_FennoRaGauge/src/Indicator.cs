@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Diagnostics.CodeAnalysis;
 
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// Determines the axis in which direction the value is measured.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// Defines values which determine the way in which binding set to <see cref="Range.Value"/> behaves.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.Gauge
+#else
+namespace C1.Phone.Gauge
+#endif
 {
     /// <summary>
     /// Defines values which specify why layout needs to be updated.
