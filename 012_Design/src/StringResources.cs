@@ -2,11 +2,6 @@ using System;
 
 
 /// <summary>
-/// Distinguishes the two designer hosts the design assembly may run in.
-/// </summary>
-internal enum HostType { Expression, VisualStudio }
-
-/// <summary>
 /// Display texts shared by the design-time menus and categories; BRUSHES also names the custom
 /// property category.
 /// </summary>

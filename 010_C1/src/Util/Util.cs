@@ -115,7 +115,7 @@ namespace C1.Util
         /// <typeparam name="T">Type of element to search for.</typeparam>
         /// <param name="e">Parent element to search under.</param>
         /// <returns>An element of the required type.</returns>
-        public static T GetFirstChildOfType<T>(FrameworkElement e) where T : DependencyObject
+        public static T GetFirstChildOfType<T>(this FrameworkElement e) where T : DependencyObject
         {
             // The element itself counts as its first child of type T.
             T result = e as T;
@@ -159,9 +159,9 @@ namespace C1.Util
         /// <summary>
         /// Determines whether a control or a child of a control is focused.
         /// </summary>
-        public static bool ContainsFocus(FrameworkElement e)
+        public static bool ContainsFocus(this FrameworkElement e)
         {
-            var fe = FocusManager.GetFocusedElement() as FrameworkElement;
+            var fe = Keyboard.FocusedElement as FrameworkElement;
             while (fe != null && fe != e)
             {
                 // Focus inside a popup counts as contained, because a popup's content is not under
@@ -281,7 +281,7 @@ namespace C1.Util
         /// </summary>
         /// <param name="e">Element that is bound.</param>
         /// <returns>True if the binding source was updated.</returns>
-        public static bool UpdateBindingSource(FrameworkElement e)
+        public static bool UpdateBindingSource(this FrameworkElement e)
         {
             BindingExpression be = GetBindingExpression(e, out FrameworkElement child, out DependencyProperty dp);
             if (be != null)
@@ -297,7 +297,7 @@ namespace C1.Util
         /// </summary>
         /// <param name="e">Element that is bound.</param>
         /// <returns>The current value set on the binding.</returns>
-        public static object GetValueFromBindings(FrameworkElement e)
+        public static object GetValueFromBindings(this FrameworkElement e)
         {
             var be = GetBindingExpression(e, out FrameworkElement child, out DependencyProperty dp);
             // Null means no binding was found, not that the bound value is null.
@@ -309,7 +309,7 @@ namespace C1.Util
         /// the corresponding dependency properties.
         /// </summary>
         /// <param name="e">Element to cancel bindings for.</param>
-        public static void CancelBindings(FrameworkElement e)
+        public static void CancelBindings(this FrameworkElement e)
         {
             var flags = BindingFlags.Static | BindingFlags.Public | BindingFlags.FlattenHierarchy;
             foreach (var fe in Util.GetChildrenOfType<FrameworkElement>(e))
@@ -402,7 +402,7 @@ namespace C1.Util
         /// <summary>
         /// Sets the focus on the given control (even if not focusable).
         /// </summary>
-        public static bool SetFocus(Control ctl)
+        public static bool SetFocus(this Control ctl)
         {
             return ctl.Focus();
         }

@@ -179,7 +179,7 @@ namespace C1.Phone.FlexGrid
                 return;
             }
 
-            if (!DesignerProperties.IsInDesignTool)
+            if (!PlatformIndependent.IsInDesignMode(this))
             {
                 // hide system tray
                 Action hideSystemTray = () =>
@@ -210,7 +210,7 @@ namespace C1.Phone.FlexGrid
                 }
 
                 // get popup host and position popup to fit current orientation
-                _frame = _frame ?? Application.Current.RootVisual as PhoneApplicationFrame;
+                _frame = _frame ?? Application.Current.RootVisual() as PhoneApplicationFrame;
                 AdjustPopupChildForCurrentOrientation(_frame);
 
                 // handle orientation to position our popup correctly
@@ -245,7 +245,7 @@ namespace C1.Phone.FlexGrid
         {
             if (_isLoaded)
             {
-                if (!DesignerProperties.IsInDesignTool)
+                if (!PlatformIndependent.IsInDesignMode(this))
                 {
                     _frame.OrientationChanged -= HandleFrameOrientationChanged;
                     _listBox.SelectionChanged -= HandleListBoxSelectionChanged;

@@ -179,7 +179,7 @@ namespace C1.Phone.FlexGrid
                 {
                     Util.CancelBindings(bdr);
                 }
-                bdr.Tap -= new EventHandler<System.Windows.Input.GestureEventArgs>(bdr_Tap);
+                bdr.Gestures().Tapped -= new EventHandler<C1TappedEventArgs>(bdr_Tap);
             }
         }
         /// <summary>
@@ -767,7 +767,7 @@ namespace C1.Phone.FlexGrid
                         }
                         // DisposeCell removes this handler again; any new Tap subscription must
                         // also be removed there, or recycled cells will keep firing it.
-                        bdr.Tap += new EventHandler<System.Windows.Input.GestureEventArgs>(bdr_Tap);
+                        bdr.Gestures().Tapped += new EventHandler<C1TappedEventArgs>(bdr_Tap);
 
                         // apply styles & treeview icon
                         ApplyCellStyles(grid, panel, rng, bdr, false);
@@ -868,7 +868,7 @@ namespace C1.Phone.FlexGrid
             }
             return false;
         }
-        void bdr_Tap(object sender, System.Windows.Input.GestureEventArgs e)
+        void bdr_Tap(object sender, C1TappedEventArgs e)
         {
             // user clicked a bool cell
             Border c = sender as Border;

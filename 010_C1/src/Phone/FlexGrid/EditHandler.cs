@@ -6,6 +6,7 @@ namespace C1.Phone.FlexGrid
     using System.Windows.Data;
     using System.Windows.Input;
     using C1.Util;
+    using GestureEventArgs = C1.Phone.C1TappedEventArgs;
 
     internal class EditHandler
     {
@@ -26,7 +27,7 @@ namespace C1.Phone.FlexGrid
             // hook up events
             _grid.LostFocus += _grid_LostFocus;
             _grid.SelectionChanging += _grid_SelectionChanging;
-            _grid.DoubleTap += _grid_DoubleTap;
+            _grid.Gestures().DoubleTapped += _grid_DoubleTap;
         }
 
         public bool StartEditing(bool fullEdit, int row, int col)
@@ -565,7 +566,7 @@ namespace C1.Phone.FlexGrid
             // 220 - \
             // 221 - еЕ ]}
             // 222 - юЮ '"
-            switch (e.PlatformKeyCode)
+            switch (e.PlatformKeyCode())
             {
                 // These platform key codes are punctuation keys whose printed character depends on
                 // the keyboard locale, so all of them are accepted as text input.
@@ -588,7 +589,7 @@ namespace C1.Phone.FlexGrid
 
         private void _grid_DoubleTap(object sender, GestureEventArgs e)
         {
-            var ht = _grid.HitTest(e);
+            var ht = _grid.HitTest(e.OriginalEventArgs);
             if (ht.CellType == CellType.Cell)
             {
                 CellRange rngSel = _grid.Selection;

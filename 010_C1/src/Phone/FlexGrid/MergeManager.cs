@@ -117,7 +117,7 @@ namespace C1.Phone.FlexGrid
             {
                 // A group row spreads left over empty cells in columns without an aggregate,
                 // stopping at a non-empty cell, an aggregate column or the frozen boundary.
-                while (rng.Column > 0 && cols[rng.Column - 1].GroupAggregate == GroupAggregate.None && cols.IsFrozen(rng.Column - 1) == frozenColumns)
+                while (rng.Column > 0 && cols[rng.Column - 1].GroupAggregate == Aggregate.None && cols.IsFrozen(rng.Column - 1) == frozenColumns)
                 {
                     if (panel[row, rng.Column] == null)
                         rng.Column = rng.Column - 1;
@@ -127,8 +127,8 @@ namespace C1.Phone.FlexGrid
 
                 // Spreading right needs both the current last column and the next one to be
                 // without an aggregate, so an aggregate column is never absorbed or crossed.
-                while (rng.Column2 < panel.Columns.Count - 1 && cols[rng.Column2].GroupAggregate == GroupAggregate.None
-                        && cols[rng.Column2 + 1].GroupAggregate == GroupAggregate.None && cols.IsFrozen(rng.Column2 + 1) == frozenColumns
+                while (rng.Column2 < panel.Columns.Count - 1 && cols[rng.Column2].GroupAggregate == Aggregate.None
+                        && cols[rng.Column2 + 1].GroupAggregate == Aggregate.None && cols.IsFrozen(rng.Column2 + 1) == frozenColumns
                         && panel[row, rng.Column2 + 1] == null)
                 {
                     rng.Column2 = rng.Column2 + 1;

@@ -95,7 +95,7 @@ namespace C1.Phone.FlexGrid
             _dragHelper.DragCompleted += new EventHandler<C1DragCompletedEventArgs>(OnDragCompleted);
             _dragHelper.DragInertiaStarted += new EventHandler<C1DragInertiaStartedEventArgs>(OnDragInertiaStarted);
 
-            var tapHelper = new C1.Util.C1TapHelper(_grid, false);
+            var tapHelper = new C1TapHelper(_grid, false);
             tapHelper.Tapped += OnTapped;
             tapHelper.DoubleTapped += OnDoubleTapped;
 

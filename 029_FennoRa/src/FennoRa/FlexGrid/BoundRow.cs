@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a row in a 

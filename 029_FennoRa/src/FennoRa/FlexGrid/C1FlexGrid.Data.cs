@@ -8,7 +8,11 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     public partial class C1FlexGrid
     {
@@ -381,6 +385,12 @@ namespace FennoRa.FlexGrid
             {
                 Select(rows.Count - 1, sel.Column, false);
             }
+#if !FENNORA
+            if (KeepCurrentVisible)
+            {
+                ScrollIntoView(Selection.Row, Selection.Column);
+            }
+#endif
             if (LoadedRows != null)
             {
                 LoadedRows(this, EventArgs.Empty);

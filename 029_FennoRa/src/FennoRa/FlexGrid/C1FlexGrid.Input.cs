@@ -5,8 +5,20 @@ using System.Text;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+#if FENNORA
+using ClickEventArgs = System.Windows.Input.MouseButtonEventArgs;
+using ClickEventHandler = System.Windows.Input.MouseButtonEventHandler;
+#else
+// the phone's taps come with the pointer event that made them
+using ClickEventArgs = System.Windows.RoutedEventArgs;
+using ClickEventHandler = System.Windows.RoutedEventHandler;
+#endif
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     // selection, editing, pointer and keyboard input, clipboard
     public partial class C1FlexGrid
@@ -143,10 +155,10 @@ namespace FennoRa.FlexGrid
             return _editHandler.StartEditing(fullEdit, row, col);
         }
 
-        /// <summary>Commits the edit of the cell being edited (false when it is not valid).</summary>
-        public bool FinishEditing()
+        /// <summary>Commits (or cancels) the edit of the cell being edited (false when it is not valid).</summary>
+        public bool FinishEditing(bool cancel = false)
         {
-            return _editHandler.FinishEditing(false);
+            return _editHandler.FinishEditing(cancel);
         }
 
         /// <summary>Gets whether a cell can be edited.</summary>
@@ -166,13 +178,13 @@ namespace FennoRa.FlexGrid
         #region ** pointer
 
         /// <summary>Occurs when a cell is clicked or tapped.</summary>
-        public event MouseButtonEventHandler Click;
+        public event ClickEventHandler Click;
         /// <summary>Occurs when a cell is double-clicked or double-tapped.</summary>
-        public event MouseButtonEventHandler DoubleClick;
+        public event ClickEventHandler DoubleClick;
         /// <summary>Raises <see cref="Click"/>.</summary>
-        protected internal virtual void OnClick(MouseButtonEventArgs e) { if (Click != null) Click(this, e); }
+        protected internal virtual void OnClick(ClickEventArgs e) { if (Click != null) Click(this, e); }
         /// <summary>Raises <see cref="DoubleClick"/>.</summary>
-        protected internal virtual void OnDoubleClick(MouseButtonEventArgs e) { if (DoubleClick != null) DoubleClick(this, e); }
+        protected internal virtual void OnDoubleClick(ClickEventArgs e) { if (DoubleClick != null) DoubleClick(this, e); }
 
         /// <summary>Occurs while a column is resized.</summary>
         public event EventHandler<CellRangeEventArgs> ResizingColumn;

@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     // the grid's appearance and behaviour settings
     public partial class C1FlexGrid

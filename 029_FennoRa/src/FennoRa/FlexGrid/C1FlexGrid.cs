@@ -10,7 +10,11 @@ using System.Windows.Input;
 using System.Windows.Markup;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// A grid that shows the items of a data source (or unbound values) in rows and columns, with
@@ -178,7 +182,11 @@ namespace FennoRa.FlexGrid
         {
             internal static AutomationPeer CreateAutomationPeer(FrameworkElement owner, Type type, string name = null)
             {
+#if FENNORA
                 return global::FennoRa.AutomationPeerFactory.CreateAutomationPeer(owner, type, name ?? type.Name);
+#else
+                return null; // the phone has no automation assembly: the default peers serve
+#endif
             }
         }
 
@@ -547,6 +555,9 @@ namespace FennoRa.FlexGrid
             var max = GetMaxScroll();
             Update(_sbV, max.Height, _viewport.Height - Rows.GetFrozenSize(), Rows.DefaultSize, -_scrollPos.Y);
             Update(_sbH, max.Width, _viewport.Width - Columns.GetFrozenSize(), Columns.DefaultSize, -_scrollPos.X);
+#if !FENNORA
+            ApplyScrollBarVisibility();
+#endif
             if (-_scrollPos.X > max.Width || -_scrollPos.Y > max.Height)
             {
                 ScrollPosition = _scrollPos; // clamped to the new extent

@@ -1,7 +1,11 @@
 using System.ComponentModel;
 using System.Windows;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Provides information about events related to a cell range.

@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Controls;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     public partial struct CellRange
     {

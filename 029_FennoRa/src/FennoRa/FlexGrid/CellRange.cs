@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a range of cells in a <see cref="C1FlexGrid"/>: an anchor cell

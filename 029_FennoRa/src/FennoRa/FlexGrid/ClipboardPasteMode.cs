@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Specifies whether text pasted from the clipboard goes into the cells.

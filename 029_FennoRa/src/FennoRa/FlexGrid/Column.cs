@@ -4,11 +4,17 @@ using System.ComponentModel;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Data;
+#if FENNORA
 using FennoRa;
 using FennoRa.FlexGrid;
+#endif
 using C1.Util;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a column in a <see cref="FennoRa.FlexGrid.C1FlexGrid"/>.

@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     using System;
     using System.Collections;

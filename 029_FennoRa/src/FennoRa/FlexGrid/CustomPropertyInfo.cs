@@ -1,7 +1,11 @@
 using System;
 using System.Reflection;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Allows item properties to be accessed using binding path syntax,

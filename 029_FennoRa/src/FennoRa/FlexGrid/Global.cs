@@ -1,4 +1,8 @@
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Specifies behavior of Tab and Enter keys when pressed while editing a cell.

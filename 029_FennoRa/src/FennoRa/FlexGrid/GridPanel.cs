@@ -23,7 +23,11 @@ using System.Windows.Forms;
 #endif
 #endregion
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
 	/// <summary>Defines a panel that implements virtual rendering for the grid's cells.</summary>
     public class GridPanel : Panel
@@ -37,7 +41,7 @@ namespace FennoRa.FlexGrid
         {
             if (this._peer == null)
             {
-                this._peer = FennoRa.FlexGrid.C1FlexGrid.AutomationPeerFactory.CreateAutomationPeer(this, typeof(GridPanel), "C1FlexGridPanel");
+                this._peer = C1FlexGrid.AutomationPeerFactory.CreateAutomationPeer(this, typeof(GridPanel), "C1FlexGridPanel");
             }
             return this._peer != null ?
                 this._peer : 
@@ -314,7 +318,7 @@ namespace FennoRa.FlexGrid
             set
             { 
                 this.Rows[row][col] = value;
-                if (this.CellType != FennoRa.FlexGrid.CellType.Cell) 
+                if (this.CellType != FlexGrid.CellType.Cell) 
                 {
                     // for formatted cells, the change may affect neighboring cells, so update them all
                     Invalidate(new CellRange(row, col.Index));
@@ -654,7 +658,7 @@ namespace FennoRa.FlexGrid
 
             // add currently active editor (handling check boxes as a special case
             // because they should allow clicking when the rectangle's not active)
-            if (this.CellType == FennoRa.FlexGrid.CellType.Cell && _grid != null && _grid.ActiveEditor != null)
+            if (this.CellType == FlexGrid.CellType.Cell && _grid != null && _grid.ActiveEditor != null)
             {
                 var ae = _grid.ActiveEditor as Border;
                 if (ae != null && !(ae.Child is CheckBox))

@@ -2,7 +2,11 @@ using System;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     internal class GroupHeaderConverter : IValueConverter
     {

@@ -3,7 +3,11 @@ using System.Collections;
 using System.Windows;
 using System.Windows.Data;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a <see cref="Row"/> that is used to present grouping
@@ -175,7 +179,7 @@ namespace FennoRa.FlexGrid
         /// <remarks>
         /// The <see cref="CellRange.TopRow"/> property indicates the index of the group row itself.
         /// </remarks>
-        public FennoRa.FlexGrid.CellRange GetCellRange()
+        public CellRange GetCellRange()
         {
             RowCollection rows = Rows;
             int top = Index;

@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
 	/// <summary>
 	/// Provides information about a hit test that determined which part of the 

@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Input;
 using C1.Util;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
 	internal class KeyboardHandler
 	{

@@ -1,8 +1,14 @@
 using System.Windows;
+#if FENNORA
 using FennoRa;
+#endif
 using C1.Util;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a default template for new rows in the bound grid.

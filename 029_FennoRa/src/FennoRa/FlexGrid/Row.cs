@@ -2,7 +2,11 @@ using System;
 using System.ComponentModel;
 using System.Windows.Data;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// Represents a row in a <see cref="C1FlexGrid"/>. A row bound to a data item reads and writes

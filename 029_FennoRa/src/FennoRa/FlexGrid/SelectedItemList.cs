@@ -3,7 +3,11 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
     /// <summary>
     /// A live view of the data items of the selected rows that only reads. It is rebuilt on demand

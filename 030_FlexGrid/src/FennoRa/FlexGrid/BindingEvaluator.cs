@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Data;
 
+#if FENNORA
 namespace FennoRa.FlexGrid
+#else
+namespace C1.Phone.FlexGrid
+#endif
 {
   /// <summary>
   /// Gets the value that a column's binding yields for a data item that is not shown in a cell.
