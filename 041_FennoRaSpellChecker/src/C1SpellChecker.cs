@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
-using C1.Utils.WPF;
 using FennoRa;
 
 namespace FennoRa.SpellChecker

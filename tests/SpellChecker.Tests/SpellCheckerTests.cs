@@ -1,0 +1,73 @@
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace FennoRa.SpellChecker.Tests
+{
+    public class SpellCheckerTests
+    {
+        // the English dictionary that the spell checker's build zips beside it
+        static C1SpellChecker LoadedChecker()
+        {
+            var spell = new C1SpellChecker();
+            using (var stream = File.OpenRead(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, "Dictionaries", "en-US.zip")))
+                Assert.True(spell.MainDictionary.Load(stream));
+            return spell;
+        }
+
+        [Fact]
+        public void AMisspelledAndARepeatedWordAreFoundWithSuggestions()
+        {
+            var spell = LoadedChecker();
+            Assert.Equal(DictionaryState.Loaded, spell.MainDictionary.State);
+
+            var errors = spell.CheckText("The quick brown fox jumpd over the the lazy dog.");
+
+            Assert.Equal(new[] { "jumpd", "the" }, errors.Select(e => e.Text));
+            Assert.Equal(20, errors[0].Start);
+            Assert.False(errors[0].Duplicate);
+            Assert.Equal(35, errors[1].Start);
+            Assert.True(errors[1].Duplicate);
+            Assert.Contains("jumped", spell.GetSuggestions("jumpd"));
+        }
+
+        [Fact]
+        public void StemEndingsProperNounsSuffixesAndAbbreviationsFollowTheDictionaryRules()
+        {
+            var spell = LoadedChecker();
+
+            // "walk s ed ing" gives every form; a stem never gives an ending it lacks
+            Assert.True(spell.CheckWord("walking") && spell.CheckWord("Walked"));
+            Assert.False(spell.CheckWord("walkly"));
+            // a capitalized entry is a proper noun: not accepted in lower case
+            Assert.True(spell.CheckWord("London"));
+            Assert.False(spell.CheckWord("london"));
+            // the possessive 's and typographic apostrophes are taken off before the second look-up
+            Assert.True(spell.CheckWord("John's") && spell.CheckWord("John’s"));
+            // a word is accepted with its period when the dictionary holds the abbreviation
+            Assert.Empty(spell.CheckText("Bring paper, books etc. to school."));
+            Assert.Single(spell.CheckText("Bring paper, books etcc. to school."));
+        }
+
+        [Fact]
+        public void TheUserDictionaryAndIgnoreListAcceptWordsAndNumbersAreIgnored()
+        {
+            var spell = LoadedChecker();
+            Assert.False(spell.CheckWord("Kalevala"));
+
+            spell.UserDictionary.AddWord("Kalevala");
+            spell.IgnoreList.Add("zork");
+
+            Assert.Empty(spell.CheckText("Kalevala and zork in 1999 and B2B."));
+            Assert.Equal(new[] { "kalevalas" }, spell.CheckText("kalevalas").Select(e => e.Text));
+        }
+
+        [Fact]
+        public void NoWordIsMisspelledUntilADictionaryIsLoaded()
+        {
+            var spell = new C1SpellChecker();
+            Assert.False(spell.Enabled);
+            Assert.Empty(spell.CheckText("xqzt wrds"));
+        }
+    }
+}
