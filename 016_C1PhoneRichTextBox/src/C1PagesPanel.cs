@@ -3,7 +3,11 @@ using System.Linq;
 using System.Windows.Controls;
 using System.Windows;
 
+#if FENNORA
+namespace FennoRa.RichTextBox
+#else
 namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Lays out pages left to right in rows. Columns greater than 0 fixes the number per row; 0

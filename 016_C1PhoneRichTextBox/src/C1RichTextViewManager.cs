@@ -704,7 +704,7 @@ namespace C1.Phone.RichTextBox
     public enum NavigationMode { Never, Always }
     public enum ReturnMode { Default, HardLineBreak, SoftLineBreak }
     public enum ClipboardMode { PlainText, RichText }
-    public enum TextChangedAction { Add, Remove, Replace, StyleChange, Reset }
+    public enum TextChangedAction { Add, Insert = Add, Remove, Replace, StyleChange, Reset }
 
     /// <summary>
     /// Outside, Inside and All are combinations of the single-bit values, so combine and test them

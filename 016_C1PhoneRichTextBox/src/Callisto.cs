@@ -7,7 +7,11 @@ using System.Windows.Media;
 using System.Windows.Data;
 using System.ComponentModel;
 
+#if FENNORA
+namespace FennoRa.RichTextBox
+#else
 namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Draws thin overlay scroll indicators as two rectangles, laid out manually in

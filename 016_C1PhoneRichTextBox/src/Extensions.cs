@@ -2,7 +2,11 @@ using System;
 using System.Windows;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa.RichTextBox
+#else
 namespace C1.Phone.RichTextBox
+#endif
 {
     internal static class Extensions
     {

@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa.RichTextBox
+#else
 namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Provides attached properties that are used to serialize media data.

@@ -2,11 +2,19 @@ using System;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
+#if FENNORA
+using FennoRa.RichTextBox.Documents;
+#else
 using C1.Phone.RichTextBox.Documents;
+#endif
 using System.Windows;
 using System.Windows.Documents;
 
+#if FENNORA
+namespace FennoRa.RichTextBox
+#else
 namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Keeps ranges sorted by start and non-overlapping; the caller supplies how to read a range's

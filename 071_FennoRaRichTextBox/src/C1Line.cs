@@ -8,7 +8,6 @@ namespace FennoRa.RichTextBox
     using System.Windows.Documents;
     using System.Windows.Ink;
     using FennoRa.RichTextBox.Documents;
-    using FennoRa.RichTextBox.UI;
 
     /// <summary>
     /// Represents one line on the screen.

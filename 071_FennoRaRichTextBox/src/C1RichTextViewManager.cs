@@ -1045,6 +1045,7 @@ namespace FennoRa.RichTextBox
 	public enum TextChangedAction : int
 	{
 		Add,
+		Insert = Add,
 		Remove,
 		Replace,
 		StyleChange,

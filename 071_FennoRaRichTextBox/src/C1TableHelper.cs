@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Controls;
 using System.Collections.Generic;
 using FennoRa.RichTextBox.Documents;
 using System.Linq;

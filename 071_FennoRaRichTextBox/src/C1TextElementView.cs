@@ -291,7 +291,7 @@ namespace FennoRa.RichTextBox
 
 		internal void Paint(C1PaintingContext context)
 		{
-			if (Element.Visibility == System.Windows.Visibility.Visible)
+			if (Element.Visibility == C1Visibility.Visible)
 				PaintOverride(context);
 		}
 
@@ -303,7 +303,7 @@ namespace FennoRa.RichTextBox
 
 		internal void PaintInline(C1PaintingContext context, C1Line line, int start)
 		{
-			if (Element.Visibility == System.Windows.Visibility.Visible)
+			if (Element.Visibility == C1Visibility.Visible)
 				PaintInlineOverride(context, line, start);
 		}
 

@@ -97,7 +97,7 @@ namespace FennoRa.RichTextBox
                 // table structure stays in place. The walk follows NextSibling, so it stays within
                 // the row of startCell; if endCell is in another row it runs to the end of that
                 // row.
-                for (var cell = startCell; cell != null && cell != endCell.NextSibling; cell = cell.NextSibling)
+                for (var cell = startCell; cell != null && cell != endCell.NextSibling; cell = cell.NextSibling as C1TableCell)
                 {
                     // hasSelection is false here, so each emptied cell takes the style of the text
                     // to its right and not the deleted formatting.
@@ -533,7 +533,7 @@ namespace FennoRa.RichTextBox
         /// <param name="range">Text range</param>
         /// <param name="text">Text to replace with</param>
         /// <returns>The new text range</returns>
-        public static C1TextRange ReplaceText(C1TextRange range, string text)
+        public static C1TextRange ReplaceText(this C1TextRange range, string text)
         {
             if (range == null)
             {

@@ -478,7 +478,7 @@ namespace FennoRa.RichTextBox
 					}
 				}
 			}
-			else if (Extensions.IsHighSurrogate(text[offset]))
+			else if (char.IsHighSurrogate(text[offset]))
 			{
 				// A high surrogate is measured with the following char as one pair; this reads
 				// past the end if the pair is cut off.

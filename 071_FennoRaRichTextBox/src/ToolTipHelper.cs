@@ -126,8 +126,8 @@ namespace FennoRa.RichTextBox
 				                                  		// The offsets are clamped so the tooltip stays
 				                                  		// inside the root visual, with a floor of 0.
 				                                  		_currentToolTip.IsOpen = false;
-				                                  		_currentToolTip.HorizontalOffset = Math.Max(0, Math.Min(_mousePosition.X, Application.Current.RootVisual.RenderSize.Width - e.NewSize.Width));
-				                                  		_currentToolTip.VerticalOffset = Math.Max(0, Math.Min(_mousePosition.Y, Application.Current.RootVisual.RenderSize.Height - e.NewSize.Height));
+				                                  		_currentToolTip.HorizontalOffset = Math.Max(0, Math.Min(_mousePosition.X, Application.Current.RootVisual().RenderSize.Width - e.NewSize.Width));
+				                                  		_currentToolTip.VerticalOffset = Math.Max(0, Math.Min(_mousePosition.Y, Application.Current.RootVisual().RenderSize.Height - e.NewSize.Height));
 				                                  		// Remembering the size stops the reopen from
 				                                  		// triggering this handler again for the same size.
 				                                  		_lastSize = e.NewSize;
@@ -170,7 +170,7 @@ namespace FennoRa.RichTextBox
 		private const int _betweenShowDelay = 100;
 		private const int _initialShowDelay = 400;
 		private const int _showDuration = 5000;
-		private static readonly Key[] _specialKeys = new[] { Key.Alt, Key.Back, Key.Delete, Key.Down, Key.End, Key.Home, Key.Insert, Key.Left, Key.PageDown, Key.PageUp, Key.Right, Key.Space, Key.Up };
+		private static readonly Key[] _specialKeys = new[] { Key.LeftAlt, Key.RightAlt, Key.Back, Key.Delete, Key.Down, Key.End, Key.Home, Key.Insert, Key.Left, Key.PageDown, Key.PageUp, Key.Right, Key.Space, Key.Up };
 		private static DispatcherTimer _openTimer;
 		private static DispatcherTimer _closeTimer;
 		private static ToolTip _currentToolTip;

@@ -761,6 +761,14 @@ namespace C1.Phone
     }
 
     /// <summary>
+    /// Whether the char is the second of a surrogate pair.
+    /// </summary>
+    public static bool IsLowSurrogate(this char c)
+    {
+      return char.IsLowSurrogate(c);
+    }
+
+    /// <summary>
     /// Example: int? gives int. A non-nullable type is returned as is.
     /// </summary>
     public static Type GetNonNullableType(this Type type)

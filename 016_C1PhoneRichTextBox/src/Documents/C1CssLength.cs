@@ -1,6 +1,10 @@
 using System.Globalization;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
 	internal class C1CssLength
 	{

@@ -13,6 +13,7 @@ namespace C1.Phone.RichTextBox.Documents
         Mm,
         Pt,
         Pc,
-        Percent
+        Percent,
+        Number
     }
 }

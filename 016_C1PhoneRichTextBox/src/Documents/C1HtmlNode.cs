@@ -1,9 +1,14 @@
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Net;
+    using System.Windows.Browser;
     using System.Text;
 
     public abstract class C1HtmlNode

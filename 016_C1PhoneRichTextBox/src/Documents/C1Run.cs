@@ -2,7 +2,11 @@ using System;
 using System.Diagnostics;
 using System.Linq;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
 	/// <summary>
 	/// A collection of text with the same character formatting. Represents elements of a flow content.

@@ -1,7 +1,11 @@
 using System.Windows;
 using u32 = System.UInt32;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Hidden keeps its space, while Collapsed takes no layout at all.

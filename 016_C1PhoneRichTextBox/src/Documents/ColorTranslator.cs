@@ -4,7 +4,11 @@ using System.Text.RegularExpressions;
 using System.Windows.Media;
 using System.Globalization;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Converts colours between their HTML text form and Color values, for writing and for reading

@@ -9,7 +9,11 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Controls;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Property identity is by name (see Equals), so two instances with the same name act as one

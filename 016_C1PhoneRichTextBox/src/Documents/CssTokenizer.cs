@@ -5,7 +5,11 @@ using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     internal static class CssTokenizer
     {

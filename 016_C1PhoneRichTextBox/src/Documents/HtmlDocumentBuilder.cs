@@ -3,7 +3,11 @@ using System.Linq;
 using nu.validator.htmlparser.common;
 using nu.validator.htmlparser.impl;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     internal class HtmlDocumentBuilder : TreeBuilder
     {

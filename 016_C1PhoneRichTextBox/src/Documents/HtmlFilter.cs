@@ -12,9 +12,18 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using System.Globalization;
+using System.Windows.Browser;
+#if FENNORA
+using FennoRa.RichTextBox;
+#else
 using C1.Phone.RichTextBox;
+#endif
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     // Converts from and to HTML
     // HTML elements map to container TextElement (Paragraph, Span, etc).
@@ -377,7 +386,7 @@ namespace C1.Phone.RichTextBox.Documents
                             element.Background = (Brush)backgroundColor;
                         }
                     };
-                    brush.ImageFailed += onFail;
+                    image.DownloadFailed += (sender, e) => onFail(sender, null);
                     element.InternalSetValue(C1TextElement.BackgroundProperty, brush);
                 }
                 catch (NotSupportedException)
@@ -1978,7 +1987,7 @@ namespace C1.Phone.RichTextBox.Documents
                 if (!String.IsNullOrEmpty(source))
                 {
                     image = new BitmapImage();
-                    image.ImageFailed += delegate 
+                    image.DownloadFailed += delegate 
                     { 
                     };
                     Regex dataString = new Regex("data:(?<format>[\\w/]+);base64,(?<data>.*)");

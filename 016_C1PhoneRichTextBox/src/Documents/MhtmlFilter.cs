@@ -5,7 +5,11 @@ using System.Text;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Simplified MIME HTML (MHTML) filter.

@@ -1,7 +1,11 @@
 using System;
 using System.Text;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     // Reads and converts RTF to XAML
     internal class RtfParser

@@ -1,4 +1,8 @@
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// A lexical unit from RtfParser. Parameter has meaning only when HasParameter is true. Value

@@ -1,6 +1,10 @@
 using System.Diagnostics;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
 	public abstract class Tag
 	{

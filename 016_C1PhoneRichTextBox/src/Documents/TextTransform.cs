@@ -1,7 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
 	internal abstract class TextTransform
 	{

@@ -8,7 +8,11 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
   public class C1TextDecoration
   {

@@ -455,7 +455,7 @@ namespace C1.Phone.RichTextBox.Documents {
             }
         }
         private static bool Editable(C1TextElement e) {
-            return e.IsEditable && e.Visibility == System.Windows.Visibility.Visible && !e.IsCollapsed;
+            return e.IsEditable && e.Visibility == C1Visibility.Visible && !e.IsCollapsed;
         }
         /// <summary>
         /// Enumerates all elements that are one level down from this position.

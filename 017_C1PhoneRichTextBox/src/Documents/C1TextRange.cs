@@ -6,7 +6,11 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     ///     Represents a part of a <see cref="C1Document"/>.

@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
   /// <summary>
   /// Undo history of document edits, kept as groups of actions on two stacks. Each group also

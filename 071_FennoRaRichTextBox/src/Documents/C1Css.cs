@@ -14,7 +14,8 @@ namespace FennoRa.RichTextBox.Documents
 		Mm,
 		Pt,
 		Pc,
-		Percent
+		Percent,
+		Number
 	}
 	/// <summary>
 	/// Only Auto, Pixel and Percent lengths are defined here.

@@ -548,7 +548,7 @@ namespace FennoRa.RichTextBox.Documents
 
 		private static bool Editable(C1TextElement e)
 		{
-			return e.IsEditable && e.Visibility == System.Windows.Visibility.Visible && !e.IsCollapsed;
+			return e.IsEditable && e.Visibility == C1Visibility.Visible && !e.IsCollapsed;
 		}
 
 		private IEnumerable<C1TextElement> Siblings

@@ -43,16 +43,16 @@ namespace FennoRa.RichTextBox.Documents
         public StyleProperty(Object defaultValue)
         {
             _defaultValue = defaultValue;
-            this.Inherited = true;
+            this.Inherited = false;
         }
 
-        public StyleProperty(Object defaultValue, bool inherited)
+        public StyleProperty(Object defaultValue = null, bool inherited = false)
         {
             _defaultValue = defaultValue;
             this.Inherited = inherited;
         }
 
-        internal StyleProperty(Object defaultValue, Func<object, object> encode, Func<object, object> decode)
+        internal StyleProperty(Object defaultValue, Func<object, object> encode, Func<object, object> decode = null)
         {
             // The encoder runs once here, so it must accept the default value passed in.
             _defaultValue = encode(defaultValue);
