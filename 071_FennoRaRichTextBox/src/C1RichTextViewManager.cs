@@ -1062,6 +1062,7 @@ namespace FennoRa.RichTextBox
 		/// Text is displayed with minimal font mapping.
 		/// </summary>
 		Draft, 
+		Normal = Draft,
 		
 		/// <summary>
 		/// Text is displayed in print mode, making use of full font

@@ -964,6 +964,21 @@ namespace FennoRa.RichTextBox
         }
 
         /// <summary>
+        /// Lays out again the lists in the given range, so their markers follow a change of their
+        /// items' style (marker size and width come from the items).
+        /// </summary>
+        public static void RefreshList(this C1TextRange range)
+        {
+            var document = range.Start.Element.Root as C1Document;
+            if (document == null || document.RichTextBox == null)
+                return;
+            var viewManager = document.RichTextBox.ViewManager;
+            foreach (var list in range.Lists.ToList())
+                viewManager.InvalidateLayout(new C1TextRange(list.ContentStart, list.ContentEnd));
+            viewManager.InvalidatePaint();
+        }
+
+        /// <summary>
         /// Remove all break characters in the given range.
         /// </summary>
         /// <param name="range"></param>

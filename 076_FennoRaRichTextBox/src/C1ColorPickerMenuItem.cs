@@ -18,7 +18,7 @@ namespace FennoRa.RichTextBox
             icon.ContentTemplate = this.IconTemplate;
             // The icon content is bound to this item's Brush, so choosing a color updates the icon
             // right away.
-            icon.SetBinding(ContentPresenter.ContentProperty, Extensions.From<C1ColorPickerMenuItem>(new Binding(), this, x => x.Brush, null));
+            icon.SetBinding(ContentPresenter.ContentProperty, FennoRa.Extensions.From<C1ColorPickerMenuItem>(new Binding(), this, x => x.Brush, null));
             Icon = icon;
         }
         protected override void PrepareContainerForItemOverride(DependencyObject element, object item)

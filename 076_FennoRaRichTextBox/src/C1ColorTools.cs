@@ -401,7 +401,7 @@ namespace FennoRa.RichTextBox
 				}
 
 				// do this after the event so that the logic in the combo button doesn't run.
-				((FennoRa.C1DropDownButton)tool).IsDropDownOpen = false;
+				((FennoRa.C1DropDown)tool).IsDropDownOpen = false;
 				p.SetValue(SelectionProperty, null); // reset it so we can show the brush button again
 			}
 			private static void OnIsCheckedChanged(DependencyObject d, DependencyPropertyChangedEventArgs a)
@@ -420,7 +420,7 @@ namespace FennoRa.RichTextBox
 				}
 				else
 				{
-					((FennoRa.C1DropDownButton)tool).IsDropDownOpen = false;
+					((FennoRa.C1DropDown)tool).IsDropDownOpen = false;
 				}
 			}
 			

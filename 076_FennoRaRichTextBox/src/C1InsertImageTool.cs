@@ -122,7 +122,7 @@ namespace FennoRa.RichTextBox
                                 newElement.Remove();
                                 C1MessageBox.Show(string.Format(FennoRa_RichTextBox_Toolbar.Insert_InsertImage_NotLoaded, dialog.Url), FennoRa_RichTextBox_Toolbar.Insert_InsertImage, C1MessageBoxIcon.Error);
                             };
-                        bitmap.ImageFailed += imageFailedHandler;
+                        bitmap.DownloadFailed += (s, e) => imageFailedHandler(s, null);
                     }
                 }
                 this.RichTextBox.Focus();
@@ -147,7 +147,7 @@ namespace FennoRa.RichTextBox
                         newElement.Remove();
                         C1MessageBox.Show(string.Format(FennoRa_RichTextBox_Toolbar.Insert_InsertImage_NotLoaded, dialog.Filename), FennoRa_RichTextBox_Toolbar.Insert_InsertImage, C1MessageBoxIcon.Error);
                     });
-                    image.ImageFailed += imageFailedHanlder;
+                    image.DecodeFailed += (s, e) => imageFailedHanlder(s, null);
 
                     image.SetSource(new MemoryStream(dialog.Stream));
 

@@ -1,5 +1,6 @@
 using FennoRa.RichTextBox.Documents;
 using FennoRa.RichTextBox.Resources;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace FennoRa.RichTextBox

@@ -20,16 +20,16 @@ namespace FennoRa.RichTextBox
 
 			C1RichTextTool.Initialize(this, RichTextBoxProperty);
 
-			ToolTipService.SetToolTip(this, Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable);
+			ToolTipService.SetToolTip(this, FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable);
 
 			var list = new C1MenuList();
-			list.Items.Add(this.MenuItem(Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectCell,
+			list.Items.Add(this.MenuItem(FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectCell,
 				r => r.CellRange()));
-			list.Items.Add(this.MenuItem(Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectColumn,
+			list.Items.Add(this.MenuItem(FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectColumn,
 				r => r.ColumnRange()));
-			list.Items.Add(this.MenuItem(Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectRow,
+			list.Items.Add(this.MenuItem(FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectRow,
 				r => r.RowRange()));
-			list.Items.Add(this.MenuItem(Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectTable,
+			list.Items.Add(this.MenuItem(FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_SelectTable_SelectTable,
 				r => r.TableRange()));
 
 			this.Content = list;

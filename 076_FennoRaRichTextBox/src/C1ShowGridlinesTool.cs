@@ -17,7 +17,7 @@ namespace FennoRa.RichTextBox
 		{
 			this.DefaultStyleKey = typeof(C1ShowGridlinesTool);
 
-			ToolTipService.SetToolTip(this, Resources.FennoRa_RichTextBox_Toolbar.Tools_ShowGridlines);
+			ToolTipService.SetToolTip(this, FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_ShowGridlines);
 		}
 
 		/// <summary>

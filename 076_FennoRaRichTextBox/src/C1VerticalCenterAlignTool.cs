@@ -14,7 +14,7 @@ namespace FennoRa.RichTextBox
 		{
 			this.DefaultStyleKey = typeof(C1VerticalCenterAlignTool);
 
-			ToolTipService.SetToolTip(this, Resources.FennoRa_RichTextBox_Toolbar.Tools_VerticalCenterAlign);
+			ToolTipService.SetToolTip(this, FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar.Tools_VerticalCenterAlign);
 		}
 
 		public override void Update()

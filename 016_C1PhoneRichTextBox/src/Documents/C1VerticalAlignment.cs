@@ -14,6 +14,9 @@ namespace C1.Phone.RichTextBox.Documents
         Bottom,
         Middle,
         Super,
-        Sub
+        Sub,
+        Center = Middle,
+        Superscript = Super,
+        Subscript = Sub
     }
 }

@@ -25,6 +25,7 @@ namespace FennoRa.RichTextBox.Documents
 		Auto,
 		Pixel,
 		Percent,
+		Px = Pixel,
 	}
 
 	public enum C1TextAlignment

@@ -6,7 +6,7 @@ using FennoRa.RichTextBox;
 using System.Windows.Data;
 using FennoRa.Toolbar;
 using FennoRa;
-using FennoRa.Extensions;
+using static FennoRa.Extensions;
 using System.Globalization;
 using RTBResources = FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar;
 

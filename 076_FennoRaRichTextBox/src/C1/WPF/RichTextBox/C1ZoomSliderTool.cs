@@ -2,7 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using FennoRa.RichTextBox;
 using System.Windows.Data;
-using FennoRa.Extensions;
+using static FennoRa.Extensions;
 using RTBResources = FennoRa.RichTextBox.Resources.FennoRa_RichTextBox_Toolbar;
 
 #if WPF
