@@ -638,7 +638,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
             }
 
             // generate child elements
-            foreach (var child in e)
+            foreach (C1TextElement child in e)
             {
                 // generate child elements
                 AppendHtml(sb, child, styleSheet);

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Windows;
 using System.Windows.Input;
 using FennoRa.RichTextBox.Documents;
 
@@ -66,7 +67,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
                 case "sw-resize":
                     return Cursors.SizeWE;
                 case "crosshair":
-                    return Cursors.Stylus;
+                    return Cursors.Cross;
                 case "wait":
                 case "no-drop":
                 case "not-allowed":

@@ -182,6 +182,19 @@ namespace C1.Phone.RichTextBox.Documents
         }
 
         /// <summary>
+        /// Parses a value that is one CSS colour and nothing else ("red", "#ff8000",
+        /// "rgb(255, 128, 0)").
+        /// </summary>
+        public static bool TryParse(string value, out Color color)
+        {
+            var tokens = CssTokenizer.Tokenize(value == null ? null : value.Trim(), true);
+            var i = 0;
+            var parsed = Parse(tokens, ref i);
+            color = parsed ?? default(Color);
+            return parsed != null && i < tokens.Count && tokens[i].Token == CssToken.Eof;
+        }
+
+        /// <summary>
         /// i must index the first token of the colour. It is advanced past whatever the parser
         /// consumes. Null means the token was not a recognised colour, but i may still have moved.
         /// </summary>
