@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Ink;
 using Documents = C1.Phone.RichTextBox.Documents;
-using C1.Phone.RichTextBox.Documents.Internal;
 
 namespace C1.Phone.RichTextBox
 {

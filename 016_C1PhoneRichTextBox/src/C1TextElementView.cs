@@ -315,7 +315,7 @@ namespace C1.Phone.RichTextBox
         // Container ("block") paint method
         internal void Paint(C1PaintingContext context)
         {
-            if (Element.Visibility == Visibility.Visible)
+            if (Element.Visibility == C1Visibility.Visible)
                 PaintOverride(context);
         }
 
@@ -330,7 +330,7 @@ namespace C1.Phone.RichTextBox
         // BoxViews and such views.
         internal void PaintInline(C1PaintingContext context, C1Line line, int start)
         {
-            if (Element.Visibility == Visibility.Visible)
+            if (Element.Visibility == C1Visibility.Visible)
                 PaintInlineOverride(context, line, start);
         }
 

@@ -30,7 +30,7 @@ namespace C1.Phone.RichTextBox
 
         private static Point _mousePosition;
 
-        private static Key[] _specialKeys = { Key.Alt, Key.Back, Key.Delete, Key.Down, Key.End, Key.Home, Key.Insert, Key.Left, Key.PageDown, Key.PageUp, Key.Right, Key.Space, Key.Up };
+        private static Key[] _specialKeys = { Key.LeftAlt, Key.RightAlt, Key.Back, Key.Delete, Key.Down, Key.End, Key.Home, Key.Insert, Key.Left, Key.PageDown, Key.PageUp, Key.Right, Key.Space, Key.Up };
 
         /// <summary>
         /// Cleared when a tooltip closes and set again only on mouse leave, so a tooltip closed by

@@ -191,7 +191,7 @@ namespace C1.Phone.RichTextBox
 					{
 						TextBlock textBlock = TextHelper.CreateTextBlock(text, listItem.FontFamily,
 							listItem.FontWeight, listItem.FontStyle,
-							listItem.FontSize, LineStackingStrategy.BaselineToBaseline, listItem.FontSize);
+							listItem.FontSize, LineStackingStrategy.BlockLineHeight, listItem.FontSize);
 						textBlock.VerticalAlignment = VerticalAlignment.Bottom;
 						textBlock.Foreground = listItem.Foreground;
 

@@ -162,7 +162,7 @@ namespace C1.Phone.RichTextBox {
 				var lastFragment = lastRun != null ? lastRun.Last() : null;
 				// Only top-aligned fragments are batched; any other alignment flushes the batch so
 				// it is painted with its own position.
-				if (lastFragment != null && lastFragment.VerticalAlignment == VerticalAlignment.Top && fragment.VerticalAlignment == VerticalAlignment.Top) {
+				if (lastFragment != null && lastFragment.VerticalAlignment == C1VerticalAlignment.Top && fragment.VerticalAlignment == C1VerticalAlignment.Top) {
 					if (lastFragment.FontSize == fragment.FontSize && lastFragment.FontWeightCode == fragment.FontWeightCode && lastFragment.FontFamilyCode == fragment.FontFamilyCode && lastFragment.FontStyleCode == fragment.FontStyleCode && lastFragment.Foreground == fragment.Foreground && !lastFragment.FixedWidth && !fragment.FixedWidth) {
 						lastRun.Add(fragment);
 					} else {

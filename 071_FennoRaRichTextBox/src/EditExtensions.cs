@@ -1,4 +1,8 @@
+#if FENNORA
 using FennoRa.RichTextBox.Documents;
+#else
+using C1.Phone.RichTextBox.Documents;
+#endif
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,7 +11,11 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.RichTextBox
+#else
+namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Extension members that implement high-level editing operations on text tree content. 

@@ -4,9 +4,17 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using System.Text.RegularExpressions;
+#if FENNORA
 using FennoRa.RichTextBox.Documents;
+#else
+using C1.Phone.RichTextBox.Documents;
+#endif
 
+#if FENNORA
 namespace FennoRa.RichTextBox
+#else
+namespace C1.Phone.RichTextBox
+#endif
 {
 	/// <summary>
 	/// Represents additional information about font family, as measurment data.

@@ -7,7 +7,6 @@ using System.Windows.Media.Imaging;
 using System.Text;
 using System.Linq;
 using System.Windows.Controls;
-using C1.Phone.RichTextBox.Utilities;
 
 namespace C1.Phone.RichTextBox.Documents
 {

@@ -2,7 +2,11 @@ using System.ComponentModel;
 using System.Globalization;
 using System;
 
+#if FENNORA
 namespace FennoRa.RichTextBox.Documents
+#else
+namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// 一个单位长度。

@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 
+#if FENNORA
 namespace FennoRa.RichTextBox.Documents
+#else
+namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// A collection of inline elements (such as C1Run) or block elements (such as C1Paragraph).

@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
 namespace FennoRa.RichTextBox.Documents
+#else
+namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Defines a style property for the document. The style property has a default value and defines whether it is inherited from the parent element.

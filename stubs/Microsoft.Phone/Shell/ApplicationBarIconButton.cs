@@ -11,6 +11,13 @@ namespace Microsoft.Phone.Shell
 			IsEnabled = true;
 		}
 
+		public ApplicationBarIconButton(Uri iconUri) : this()
+		{
+			IconUri = iconUri;
+		}
+
+		public Uri IconUri { get; set; }
+
 		public string Text { get; set; }
 
 		public bool IsEnabled { get; set; }
