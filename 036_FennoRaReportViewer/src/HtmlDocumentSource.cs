@@ -16,6 +16,7 @@ using System.Windows.Media;
 using System.Windows.Printing;
 using FennoRa.RichTextBox;
 using FennoRa.RichTextBox.Documents;
+using FennoRa.PdfViewer;
 
 namespace FennoRa.ReportViewer
 {
@@ -223,7 +224,7 @@ namespace FennoRa.ReportViewer
     internal override void SaveDocument(Stream stream)
     {
       // The original markup is written back as UTF-8, not the converted document.
-      byte[] data = Encoding.UTF8.GetBytes(_html);
+      byte[] data = System.Text.Encoding.UTF8.GetBytes(_html);
       stream.Write(data, 0, data.Length);
     }
 

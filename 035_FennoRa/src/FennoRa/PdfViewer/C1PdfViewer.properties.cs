@@ -90,7 +90,7 @@ namespace FennoRa.PdfViewer
         /// Swaps the document source. The order matters: the old source's bindings and handlers are
         /// removed first, so it no longer writes into this viewer or raises events through it.
         /// </summary>
-        private DocumentSource DocSource
+        internal DocumentSource DocSource
         {
             get
             {

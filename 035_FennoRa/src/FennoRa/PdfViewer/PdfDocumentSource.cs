@@ -843,7 +843,7 @@ namespace FennoRa.PdfViewer
         {
             try
             {
-                Clipboard.SetText(GetSelectedText());
+                System.Windows.Clipboard.SetText(GetSelectedText());
             }
             catch (System.Security.SecurityException)
             {
