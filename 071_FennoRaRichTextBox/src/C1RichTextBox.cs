@@ -25,6 +25,7 @@ namespace C1.Phone.RichTextBox
     [TemplatePart(Name = "Presenter", Type = typeof(C1RichTextPresenter))]
     [TemplatePart(Name = "ScrollViewer", Type = typeof(ScrollViewer))]
     [TemplatePart(Name = "Watermark", Type = typeof(FrameworkElement))]
+    [TemplatePart(Name = "Pages", Type = typeof(ItemsControl))]
     public partial class C1RichTextBox : Control
     {
         private readonly C1SelectionPainter _selectionPainter = new C1SelectionPainter();
@@ -37,9 +38,12 @@ namespace C1.Phone.RichTextBox
         private C1RichTextPresenter _presenter;
         private ScrollViewer _scrollViewer;
         private FrameworkElement _watermark;
+        private ItemsControl _pages;
         private int _textChangedDepth;
         private bool _textChangedPending;
         private C1TextPointer _mouseAnchor;
+        private C1TextPointer _anchor;
+        private C1TextPointer _caret;
         private double _caretX = double.NaN;
         private Action<C1TextRange> _formatCopy;
 
@@ -54,6 +58,7 @@ namespace C1.Phone.RichTextBox
             ViewManager.Painter = _painterMerger;
             ViewManager.StyleOverride = _styleOverrideMerger;
             Document = new C1Document();
+            PrintLayout = new C1PageLayout { Width = 816, Height = 1056, Padding = new Thickness(96), Margin = new Thickness(10), Background = Brushes.White };
             GotFocus += (s, e) => { IsTextFocused = true; SetWatermark(false); };
             LostFocus += (s, e) => { IsTextFocused = false; SetWatermark(true); };
         }
@@ -152,15 +157,7 @@ namespace C1.Phone.RichTextBox
         /// </summary>
         public void Select(int start, int length)
         {
-            var from = GetPositionAtTextOffset(start);
-            Selection = new C1TextRange(from, GetPositionAtTextOffset(start + length, from));
-        }
-
-        private C1TextPointer GetPositionAtTextOffset(int offset, C1TextPointer from = null)
-        {
-            var start = from ?? Document.ContentStart;
-            var found = start.Enumerate().FirstOrDefault(p => p.TextOffset >= offset && p.IsCaretPosition);
-            return found ?? Document.ContentEnd;
+            Selection = new C1TextRange(Document, start, length);
         }
 
         /// <summary>
@@ -435,25 +432,39 @@ namespace C1.Phone.RichTextBox
             _presenter = GetTemplateChild("Presenter") as C1RichTextPresenter;
             _scrollViewer = GetTemplateChild("ScrollViewer") as ScrollViewer;
             _watermark = GetTemplateChild("Watermark") as FrameworkElement;
+            _pages = GetTemplateChild("Pages") as ItemsControl;
             _selectionPainter.CaretBrush = Foreground;
             if (_presenter != null)
-            {
                 _presenter.Source = ViewManager.Presenters[0];
-                _presenter.LayoutTransform = new ScaleTransform(Zoom, Zoom);
-            }
+            InvalidateView();
             SetWatermark(!IsTextFocused);
         }
 
+        /// <summary>
+        /// Shows the draft view (one presenter as wide as the view) or the print view (the
+        /// presenters as pages of <see cref="PrintLayout"/>'s size, as many as the document fills),
+        /// at the zoom.
+        /// </summary>
         private void InvalidateView()
         {
+            var print = ViewMode == TextViewMode.Print && PrintLayout != null;
+            var zoom = new ScaleTransform(Zoom, Zoom);
+            if (_pages != null)
+            {
+                _pages.LayoutTransform = zoom;
+                _pages.Visibility = print ? Visibility.Visible : Visibility.Collapsed;
+                _pages.ItemsSource = print ? ViewManager.Presenters : null;
+            }
             if (_presenter != null)
-                _presenter.LayoutTransform = new ScaleTransform(Zoom, Zoom);
-            var source = ViewManager.Presenters[0];
-            var layout = PrintLayout;
-            if (ViewMode == TextViewMode.Print && layout != null)
-                source.AvailableSize = new Size(Math.Max(0, layout.Width - layout.Padding.Left - layout.Padding.Right),
-                    Math.Max(0, layout.Height - layout.Padding.Top - layout.Padding.Bottom));
-            source.InvalidateMeasure();
+            {
+                _presenter.LayoutTransform = zoom;
+                _presenter.Visibility = print ? Visibility.Collapsed : Visibility.Visible;
+                if (!print)
+                    ViewManager.Presenters[0].Instance = _presenter;
+                _presenter.InvalidateMeasure();
+            }
+            foreach (var source in ViewManager.Presenters)
+                source.InvalidateMeasure();
             ViewManager.InvalidatePaint();
         }
 
@@ -508,7 +519,10 @@ namespace C1.Phone.RichTextBox
             {
                 var caret = edit();
                 if (caret != null)
+                {
                     Selection = new C1TextRange(caret);
+                    Caret = caret;
+                }
             }
             finally
             {
@@ -526,7 +540,7 @@ namespace C1.Phone.RichTextBox
 
         private C1TextPointer NextCaretPosition(C1TextPointer position, LogicalDirection direction)
         {
-            return position.Enumerate(direction).Skip(1).FirstOrDefault(IsCaret);
+            return position.Enumerate(direction).FirstOrDefault(IsCaret);
         }
 
         /// <summary>
@@ -553,7 +567,7 @@ namespace C1.Phone.RichTextBox
                         var other = NextCaretPosition(range.Start, e.Key == Key.Back ? LogicalDirection.Backward : LogicalDirection.Forward);
                         if (other == null)
                             break;
-                        range = new C1TextRange(range.Start, other);
+                        range = Ordered(range.Start, other);
                     }
                     Edit(() => range.Delete());
                     break;
@@ -569,7 +583,7 @@ namespace C1.Phone.RichTextBox
                 case Key.Right:
                     {
                         var dir = e.Key == Key.Left ? LogicalDirection.Backward : LogicalDirection.Forward;
-                        var from = shift || Selection.IsEmpty ? Selection.End : (dir == LogicalDirection.Backward ? Selection.Start : Selection.End);
+                        var from = shift || Selection.IsEmpty ? Caret : (dir == LogicalDirection.Backward ? Selection.Start : Selection.End);
                         var to = shift || Selection.IsEmpty ? NextCaretPosition(from, dir) ?? from : from;
                         MoveCaret(to, shift);
                     }
@@ -577,12 +591,12 @@ namespace C1.Phone.RichTextBox
                 case Key.Up:
                 case Key.Down:
                     {
-                        var rect = ViewManager.GetRectFromPosition(Selection.End);
+                        var rect = ViewManager.GetRectFromPosition(Caret);
                         if (double.IsNaN(_caretX))
                             _caretX = rect.Left;
                         var x = _caretX;
-                        var to = ViewManager.GetPositionInNextLine(e.Key == Key.Up ? LogicalDirection.Backward : LogicalDirection.Forward, Selection.End, (float)x);
-                        MoveCaret(to ?? Selection.End, shift);
+                        var to = ViewManager.GetPositionInNextLine(e.Key == Key.Up ? LogicalDirection.Backward : LogicalDirection.Forward, Caret, (float)x);
+                        MoveCaret(to ?? Caret, shift);
                         _caretX = x;
                     }
                     break;
@@ -592,8 +606,8 @@ namespace C1.Phone.RichTextBox
                         var to = ctrl ? (e.Key == Key.Home ? Document.ContentStart : Document.ContentEnd) : null;
                         if (to == null)
                         {
-                            var line = ViewManager.GetLine(Selection.End);
-                            to = line == null ? Selection.End : (e.Key == Key.Home ? line.Start : line.End);
+                            var line = ViewManager.GetLine(Caret);
+                            to = line == null ? Caret : (e.Key == Key.Home ? line.Start : line.End);
                         }
                         MoveCaret(to.Closest(IsCaret, (a, b) => Math.Abs(a.GetOffsetToPosition(b))) ?? to, shift);
                     }
@@ -638,12 +652,40 @@ namespace C1.Phone.RichTextBox
             }
         }
 
+        /// <summary>
+        /// Moves the caret; when extending, the selection runs from the anchor (where it started)
+        /// to the caret, in document order.
+        /// </summary>
         private void MoveCaret(C1TextPointer to, bool extend)
         {
-            Selection = extend ? new C1TextRange(Selection.Start, to) : new C1TextRange(to);
-            if (!double.IsNaN(_caretX))
-                _caretX = double.NaN;
+            var anchor = extend ? Anchor : to;
+            Selection = Ordered(anchor, to);
+            _anchor = anchor;
+            Caret = to;
+            _caretX = double.NaN;
             ScrollToCaret();
+        }
+
+        private static C1TextRange Ordered(C1TextPointer a, C1TextPointer b)
+        {
+            return a <= b ? new C1TextRange(a, b) : new C1TextRange(b, a);
+        }
+
+        /// <summary>
+        /// The end of the selection that stays when it is extended.
+        /// </summary>
+        private C1TextPointer Anchor
+        {
+            get { return _anchor != null && (_anchor == Selection.Start || _anchor == Selection.End) ? _anchor : Selection.Start; }
+        }
+
+        /// <summary>
+        /// The end of the selection that moves with the keys and the mouse.
+        /// </summary>
+        private C1TextPointer Caret
+        {
+            get { return _caret != null && (_caret == Selection.Start || _caret == Selection.End) ? _caret : Selection.End; }
+            set { _caret = value; }
         }
 
         /// <summary>
@@ -656,8 +698,8 @@ namespace C1.Phone.RichTextBox
             var position = GetPositionFromPoint(e.GetPosition(this));
             if (position == null)
                 return;
-            _mouseAnchor = (Keyboard.Modifiers & ModifierKeys.Shift) != 0 ? Selection.Start : position;
-            Selection = new C1TextRange(_mouseAnchor, position);
+            _mouseAnchor = (Keyboard.Modifiers & ModifierKeys.Shift) != 0 ? Anchor : position;
+            MoveMouseCaret(position);
             CaptureMouse();
             e.Handled = true;
         }
@@ -672,7 +714,14 @@ namespace C1.Phone.RichTextBox
                 return;
             var position = GetPositionFromPoint(e.GetPosition(this));
             if (position != null)
-                Selection = new C1TextRange(_mouseAnchor, position);
+                MoveMouseCaret(position);
+        }
+
+        private void MoveMouseCaret(C1TextPointer position)
+        {
+            Selection = Ordered(_mouseAnchor, position);
+            _anchor = _mouseAnchor;
+            Caret = position;
         }
 
         /// <summary>
