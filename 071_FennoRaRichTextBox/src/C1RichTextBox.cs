@@ -151,6 +151,34 @@ namespace C1.Phone.RichTextBox
         }
 
         /// <summary>
+        /// Gets or sets the document's plain text; setting it replaces the whole content (one undo
+        /// step).
+        /// </summary>
+        public string Text
+        {
+            get { return Document.ContentRange.Text; }
+            set { Edit(() => Document.ContentRange.ReplaceText(value ?? string.Empty).End); }
+        }
+
+        /// <summary>
+        /// Gets or sets where the selection starts, as an offset into <see cref="Text"/>.
+        /// </summary>
+        public int SelectionStart
+        {
+            get { return Document.ContentStart.GetOffsetToPosition(Selection.Start, C1TextRange.TextTagFilter); }
+            set { Select(value, SelectionLength); }
+        }
+
+        /// <summary>
+        /// Gets or sets how many characters of <see cref="Text"/> the selection holds.
+        /// </summary>
+        public int SelectionLength
+        {
+            get { return Selection.Start.GetOffsetToPosition(Selection.End, C1TextRange.TextTagFilter); }
+            set { Select(SelectionStart, value); }
+        }
+
+        /// <summary>
         /// Selects <paramref name="length"/> characters of text from the text offset
         /// <paramref name="start"/> of the document (offsets count the characters of
         /// <see cref="C1TextRange.Text"/>).
