@@ -1045,6 +1045,7 @@ namespace FennoRa.RichTextBox
 	public enum TextChangedAction : int
 	{
 		Add,
+		Insert = Add,
 		Remove,
 		Replace,
 		StyleChange,
@@ -1061,6 +1062,7 @@ namespace FennoRa.RichTextBox
 		/// Text is displayed with minimal font mapping.
 		/// </summary>
 		Draft, 
+		Normal = Draft,
 		
 		/// <summary>
 		/// Text is displayed in print mode, making use of full font

@@ -1,4 +1,8 @@
+#if FENNORA
 using FennoRa.RichTextBox.Documents;
+#else
+using C1.Phone.RichTextBox.Documents;
+#endif
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,7 +11,11 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 
+#if FENNORA
 namespace FennoRa.RichTextBox
+#else
+namespace C1.Phone.RichTextBox
+#endif
 {
     /// <summary>
     /// Extension members that implement high-level editing operations on text tree content. 
@@ -97,7 +105,7 @@ namespace FennoRa.RichTextBox
                 // table structure stays in place. The walk follows NextSibling, so it stays within
                 // the row of startCell; if endCell is in another row it runs to the end of that
                 // row.
-                for (var cell = startCell; cell != null && cell != endCell.NextSibling; cell = cell.NextSibling)
+                for (var cell = startCell; cell != null && cell != endCell.NextSibling; cell = cell.NextSibling as C1TableCell)
                 {
                     // hasSelection is false here, so each emptied cell takes the style of the text
                     // to its right and not the deleted formatting.
@@ -533,7 +541,7 @@ namespace FennoRa.RichTextBox
         /// <param name="range">Text range</param>
         /// <param name="text">Text to replace with</param>
         /// <returns>The new text range</returns>
-        public static C1TextRange ReplaceText(C1TextRange range, string text)
+        public static C1TextRange ReplaceText(this C1TextRange range, string text)
         {
             if (range == null)
             {
@@ -961,6 +969,21 @@ namespace FennoRa.RichTextBox
         public static C1List MakeList(this C1TextRange range)
         {
             return range.MakeList(TextMarkerStyle.Disc);
+        }
+
+        /// <summary>
+        /// Lays out again the lists in the given range, so their markers follow a change of their
+        /// items' style (marker size and width come from the items).
+        /// </summary>
+        public static void RefreshList(this C1TextRange range)
+        {
+            var document = range.Start.Element.Root as C1Document;
+            if (document == null || document.RichTextBox == null)
+                return;
+            var viewManager = document.RichTextBox.ViewManager;
+            foreach (var list in range.Lists.ToList())
+                viewManager.InvalidateLayout(new C1TextRange(list.ContentStart, list.ContentEnd));
+            viewManager.InvalidatePaint();
         }
 
         /// <summary>

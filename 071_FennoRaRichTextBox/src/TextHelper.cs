@@ -4,9 +4,17 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows;
 using System.Text.RegularExpressions;
+#if FENNORA
 using FennoRa.RichTextBox.Documents;
+#else
+using C1.Phone.RichTextBox.Documents;
+#endif
 
+#if FENNORA
 namespace FennoRa.RichTextBox
+#else
+namespace C1.Phone.RichTextBox
+#endif
 {
 	/// <summary>
 	/// Represents additional information about font family, as measurment data.
@@ -478,7 +486,7 @@ namespace FennoRa.RichTextBox
 					}
 				}
 			}
-			else if (Extensions.IsHighSurrogate(text[offset]))
+			else if (char.IsHighSurrogate(text[offset]))
 			{
 				// A high surrogate is measured with the following char as one pair; this reads
 				// past the end if the pair is cut off.

@@ -1,4 +1,8 @@
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Super and Sub shift the text relative to the baseline.
@@ -10,6 +14,9 @@ namespace C1.Phone.RichTextBox.Documents
         Bottom,
         Middle,
         Super,
-        Sub
+        Sub,
+        Center = Middle,
+        Superscript = Super,
+        Subscript = Sub
     }
 }

@@ -4,7 +4,11 @@ using System.Text.RegularExpressions;
 using System.Windows.Media;
 using System.Globalization;
 
+#if FENNORA
+namespace FennoRa.RichTextBox.Documents
+#else
 namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Converts colours between their HTML text form and Color values, for writing and for reading
@@ -175,6 +179,19 @@ namespace C1.Phone.RichTextBox.Documents
             // Alpha is dropped, so a colour with no named match is written as opaque lowercase
             // #rrggbb. For example, R=255, G=128, B=0 gives "#ff8000".
             return string.Format(CultureInfo.InvariantCulture, "#{0:x2}{1:x2}{2:x2}", color.R, color.G, color.B);
+        }
+
+        /// <summary>
+        /// Parses a value that is one CSS colour and nothing else ("red", "#ff8000",
+        /// "rgb(255, 128, 0)").
+        /// </summary>
+        public static bool TryParse(string value, out Color color)
+        {
+            var tokens = CssTokenizer.Tokenize(value == null ? null : value.Trim(), true);
+            var i = 0;
+            var parsed = Parse(tokens, ref i);
+            color = parsed ?? default(Color);
+            return parsed != null && i < tokens.Count && tokens[i].Token == CssToken.Eof;
         }
 
         /// <summary>

@@ -14,7 +14,8 @@ namespace FennoRa.RichTextBox.Documents
 		Mm,
 		Pt,
 		Pc,
-		Percent
+		Percent,
+		Number
 	}
 	/// <summary>
 	/// Only Auto, Pixel and Percent lengths are defined here.
@@ -24,6 +25,7 @@ namespace FennoRa.RichTextBox.Documents
 		Auto,
 		Pixel,
 		Percent,
+		Px = Pixel,
 	}
 
 	public enum C1TextAlignment

@@ -1,6 +1,10 @@
 using System;
 
+#if FENNORA
 namespace FennoRa.RichTextBox.Documents
+#else
+namespace C1.Phone.RichTextBox.Documents
+#endif
 {
     /// <summary>
     /// Defines a style property for the document. The style property has a default value and defines whether it is inherited from the parent element.
@@ -43,16 +47,16 @@ namespace FennoRa.RichTextBox.Documents
         public StyleProperty(Object defaultValue)
         {
             _defaultValue = defaultValue;
-            this.Inherited = true;
+            this.Inherited = false;
         }
 
-        public StyleProperty(Object defaultValue, bool inherited)
+        public StyleProperty(Object defaultValue = null, bool inherited = false)
         {
             _defaultValue = defaultValue;
             this.Inherited = inherited;
         }
 
-        internal StyleProperty(Object defaultValue, Func<object, object> encode, Func<object, object> decode)
+        internal StyleProperty(Object defaultValue, Func<object, object> encode, Func<object, object> decode = null)
         {
             // The encoder runs once here, so it must accept the default value passed in.
             _defaultValue = encode(defaultValue);
