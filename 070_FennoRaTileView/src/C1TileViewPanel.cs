@@ -496,7 +496,7 @@ namespace FennoRa.TileView {
 							continue;
 						var gp = this.ItemContainerGenerator.GeneratorPositionFromIndex(id);
 						var gen = panel.ItemContainerGenerator;
-						gen.Recycle(gp, 1);
+						((IRecyclingItemContainerGenerator)gen).Recycle(gp, 1);
 					}
 					this.RemoveInternalChildRange(i, 1);
 				}
