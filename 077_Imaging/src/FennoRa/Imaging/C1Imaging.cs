@@ -79,7 +79,7 @@ namespace FennoRa.Imaging
             // that has already been read.
             if (this.Count > 1 && LoopCount > 0)
             {
-                BitmapImage img = _bmp.GetImageSource();
+                DisplayImage img = _bmp.GetImageSource();
                 if (img != null)
                 {
                     if (_sb == null)
@@ -134,7 +134,7 @@ namespace FennoRa.Imaging
         /// </summary>
         private void ShowCurrentFrame()
         {
-            BitmapImage img = _bmp.GetImageSource();
+            DisplayImage img = _bmp.GetImageSource();
 
             // get current frame
             AnimationFrame frame = this[_frameIndex];
@@ -257,7 +257,7 @@ namespace FennoRa.Imaging
 		bool _dirty;
 		int _lockUpdate;
 		Uri _uriSource;
-		BitmapImage _imgSource;
+		DisplayImage _imgSource;
         AnimationFrameCollection _frames;
         InterpolationMode _interpolationMode;
 
@@ -342,7 +342,7 @@ namespace FennoRa.Imaging
 					// WriteableBitmap packs each pixel as ARGB in one int, so the shifts pull
 					// alpha from the top byte, then red, green and blue. Updates are suspended so
 					// the image is re-encoded once, not per pixel.
-					int pixel = writeableBitmap.Pixels[(row * Width) + col];
+					int pixel = writeableBitmap.Pixels()[(row * Width) + col];
 					this.SetPixel(col, row, (byte)(pixel >> 16), (byte)(pixel >> 8), (byte)pixel, (byte)(pixel >> 24));
 				}
 			}
@@ -431,7 +431,7 @@ namespace FennoRa.Imaging
 			// Even after this succeeds, the code continues to the relative-URI and web branches
 			// below.
 			if (_uriSource.IsAbsoluteUri && _uriSource.Scheme == "file" && Application.Current != null &&
-				Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
+				Application.Current.IsRunningOutOfBrowser() && Application.Current.HasElevatedPermissions())
 			{
 				// from local with elevated permission
 				try
@@ -842,7 +842,7 @@ namespace FennoRa.Imaging
 				{
 					// The BitmapImage is created lazily. Invalidate fills it straight away so the
 					// first caller sees current pixels.
-					_imgSource = new BitmapImage();
+					_imgSource = new DisplayImage();
 					Invalidate();
 				}
 				return _imgSource;
@@ -873,7 +873,7 @@ namespace FennoRa.Imaging
 			return (_rowLength * row) + (col << 2) + _rowExtra;
 		}
 
-		internal BitmapImage GetImageSource()
+		internal DisplayImage GetImageSource()
 		{
 			return _imgSource;
 		}
@@ -1328,7 +1328,7 @@ namespace FennoRa.Imaging
             }
 
             if (_uriSource.IsAbsoluteUri && _uriSource.Scheme == "file" && Application.Current != null &&
-                Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
+                Application.Current.IsRunningOutOfBrowser() && Application.Current.HasElevatedPermissions())
             {
                 // from local with elevated permission
                 try
