@@ -117,7 +117,7 @@ namespace System.Windows.Media
 namespace System.Windows.Controls
 {
 	/// <summary>The plug-in's MediaElement.SetSource.</summary>
-	public static class MediaElementExtensions
+	public static partial class MediaElementExtensions
 	{
 		/// <summary>Plays media given as a stream: WPF's media element plays files, so the stream is saved to one.</summary>
 		public static void SetSource(this MediaElement media, Stream stream)

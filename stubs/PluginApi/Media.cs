@@ -7,6 +7,7 @@ namespace System.Windows.Media
 	/// <summary>The states of a media element (those that the parts ask about).</summary>
 	public enum MediaElementState
 	{
+		Buffering,
 		Playing,
 		Paused,
 		Stopped,

@@ -11,6 +11,8 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+// the player's states are named by the namespace's older name
+using Silverlight = FennoRa;
 
 namespace FennoRa.MediaPlayer
 {
@@ -309,7 +311,7 @@ namespace FennoRa.MediaPlayer
 				}
 				else
 				{
-					switch (MediaObject.CurrentState)
+					switch (MediaObject.CurrentState())
 					{
 						case System.Windows.Media.MediaElementState.Playing:
 							this.MediaState = Silverlight.MediaPlayer.MediaState.Playing;
@@ -416,21 +418,21 @@ namespace FennoRa.MediaPlayer
 
 			if (this.IsFullScreen)
 			{
-				Application.Current.Host.Content.IsFullScreen = true;
-				if (!Application.Current.Host.Content.IsFullScreen)
+				Application.Current.Host().Content.IsFullScreen = true;
+				if (!Application.Current.Host().Content.IsFullScreen)
 				{
 					this.IsFullScreen = false;
 					return;
 				}
 				// Lets IsFullScreen follow the host when full screen is left by other means.
-				Application.Current.Host.Content.FullScreenChanged += Content_FullScreenChanged;
+				Application.Current.Host().Content.FullScreenChanged += Content_FullScreenChanged;
 				
 				// Resized to the host on each entry, because the size taken when the part was set
 				// up may no longer match.
 				if (_elementFullScreenElement != null)
 				{
-					_elementFullScreenElement.Width = Application.Current.Host.Content.ActualWidth;
-					_elementFullScreenElement.Height = Application.Current.Host.Content.ActualHeight;
+					_elementFullScreenElement.Width = Application.Current.Host().Content.ActualWidth;
+					_elementFullScreenElement.Height = Application.Current.Host().Content.ActualHeight;
 				}
 				_fullScreenPopup.IsOpen = true;
 				// The windowed element is hidden while the popup covers the host.
@@ -439,16 +441,16 @@ namespace FennoRa.MediaPlayer
 			else
 			{
 				_windowedMediaObject.Visibility = Visibility.Visible;
-				Application.Current.Host.Content.IsFullScreen = false;
+				Application.Current.Host().Content.IsFullScreen = false;
 				// Removing the handler does nothing when entry failed before it was attached.
-				Application.Current.Host.Content.FullScreenChanged -= Content_FullScreenChanged;
+				Application.Current.Host().Content.FullScreenChanged -= Content_FullScreenChanged;
 				_fullScreenPopup.IsOpen = false;
 			}
 			this.UpdateFullScreenWPFWindow();
 		}
 		void Content_FullScreenChanged(object sender, EventArgs e)
 		{
-            IsFullScreen = Application.Current.Host.Content.IsFullScreen;
+            IsFullScreen = Application.Current.Host().Content.IsFullScreen;
 		}
 		#endregion
 
@@ -559,8 +561,8 @@ namespace FennoRa.MediaPlayer
 			_elementFullScreenElement.MouseMove += (param0, param1) => { Interacting(); };
 			_elementFullScreenElement.RemoveFromParent();
 			_fullScreenPopup.Child = _elementFullScreenElement;
-			_elementFullScreenElement.Width = Application.Current.Host.Content.ActualWidth;
-			_elementFullScreenElement.Height = Application.Current.Host.Content.ActualHeight;
+			_elementFullScreenElement.Width = Application.Current.Host().Content.ActualWidth;
+			_elementFullScreenElement.Height = Application.Current.Host().Content.ActualHeight;
 		}
 
 		/// <summary>
@@ -569,8 +571,8 @@ namespace FennoRa.MediaPlayer
 		/// </summary>
 		public event TimelineMarkerRoutedEventHandler MarkerReached
 		{
-			add { MediaObject.MarkerReached += value; }
-			remove { MediaObject.MarkerReached -= value; }
+			add { MediaObject.AddMarkerReached(value); }
+			remove { MediaObject.RemoveMarkerReached(value); }
 		}
 		public event EventHandler<ExceptionRoutedEventArgs> MediaFailed
 		{
@@ -596,7 +598,7 @@ namespace FennoRa.MediaPlayer
             _items.CollectionChanged += _items_CollectionChanged;
 
             MediaObject = new MediaElement();
-            MediaObject.AutoPlay = false;
+            MediaObject.LoadedBehavior = System.Windows.Controls.MediaState.Manual;
             VideoBrush v = new VideoBrush();
             v.SetSource(MediaObject);
             v.Stretch = Stretch.Uniform;
@@ -610,7 +612,7 @@ namespace FennoRa.MediaPlayer
 
             MediaObject.MediaEnded += MediaElement_MediaEnded;
             // Two-way, so a value set on either the player or the element is kept in step.
-            MediaObject.SetBinding(MediaElement.BufferingTimeProperty, new Binding { Mode = BindingMode.TwoWay }.From(this, x => x.BufferingTime, null));
+            MediaObject.SetBinding(MediaElementExtensions.BufferingTimeProperty, new Binding { Mode = BindingMode.TwoWay }.From(this, x => x.BufferingTime, null));
 
             MediaElementPolling = new DispatcherTimer();
             // Polls 20 times a second; this is what keeps MediaState, IsPlaying, Position and the
