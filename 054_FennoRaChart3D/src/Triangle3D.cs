@@ -188,10 +188,10 @@ namespace FennoRa.Chart3D
                     if ((((value >= m) && (value >= M)) && (value >= o)) && ((prevValue <= m) && (prevValue <= M)) && (prevValue <= o))
                     {
                         elements.Add(new PolygonProjection(new PointCollection { 
-                    new Point(pt1._x, pt1._y), 
-                    new Point(pt2._x, pt2._y), 
-                    new Point(pt3._x, pt3._y), 
-                    new Point(pt1._x, pt1._y) 
+                    new Point(pt1.X, pt1.Y), 
+                    new Point(pt2.X, pt2.Y), 
+                    new Point(pt3.X, pt3.Y), 
+                    new Point(pt1.X, pt1.Y) 
                  }, null, fill, zorder));
                         elements.Add(new LineProjection(pt3.X, pt3.Y, pt1.X, pt1.Y, zorder, fill));
                     }
@@ -452,9 +452,9 @@ public virtual IList<Element3DProjection> Render(IView3D view)
         pf.Segments.Add(new LineSegment() { Point = new Point(t2.X, t2.Y) });
         pf.Segments.Add(new LineSegment() { Point = new Point(t3.X, t3.Y) });
 
-        Vector3D p1 = new Vector3D(t1._x, t1._y, t1._z);
-        Vector3D p2 = new Vector3D(t2._x, t2._y, t2._z);
-        Vector3D p3 = new Vector3D(t3._x, t3._y, t3._z);
+        Vector3D p1 = new Vector3D(t1.X, t1.Y, t1.Z);
+        Vector3D p2 = new Vector3D(t2.X, t2.Y, t2.Z);
+        Vector3D p3 = new Vector3D(t3.X, t3.Y, t3.Z);
 
         // Face normal in view space; an angle above 90 degrees from the eye means the back side
         // faces the viewer, so the back brushes are chosen.
@@ -467,7 +467,7 @@ public virtual IList<Element3DProjection> Render(IView3D view)
 
         // Plain surface, mesh and zone types need no contour work; every other type goes through
         // contour level handling.
-        if ((ct == Chart3DType.Surface) || (ct == Chart3DType.SurfaceMesh) || ct == Chart3DType.SurfaceZone)
+        if ((ct == Chart3DType.Surface) || (ct == Chart3DType.SurfaceWireframe) || ct == Chart3DType.SurfaceZone)
         {
             return RenderSimple(t1, t2, t3, data, stroke, fill, ct);
         }
