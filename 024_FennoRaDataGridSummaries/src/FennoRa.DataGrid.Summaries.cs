@@ -189,7 +189,7 @@ namespace FennoRa.DataGrid.Summaries {
 
             // When the format produces no runs, the TextBlock is empty and the template shows
             // nothing.
-            return XamlReader.Load("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\">" +
+            return XamlReader.Parse("<DataTemplate xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\" xmlns:x=\"http://schemas.microsoft.com/winfx/2006/xaml\">" +
             "<TextBlock>" +
             xaml +
             "</TextBlock>"
@@ -360,9 +360,8 @@ namespace FennoRa.DataGrid.Summaries {
         /// </summary>
         public static string ReplaceFromRight(this string value, string oldValue, string newValue) {
             return new string(
-                new string(
                     new string(value.ToArray().Reverse().ToArray()).Replace(oldValue, newValue)
-                ).ToArray().Reverse().ToArray());
+                .ToArray().Reverse().ToArray());
         }
 
     }
