@@ -1,6 +1,6 @@
 // Stand-in for the data source control's library (System.Windows.Controls.DomainServices): the
 // filter descriptions and query parameters that a view source is given. Only the members that the
-// client data source uses; the DomainDataSource control itself is not rebuilt.
+// client data source uses; the DomainDataSource control is in DomainDataSource.cs.
 using System.Collections.ObjectModel;
 
 namespace System.Windows.Controls
