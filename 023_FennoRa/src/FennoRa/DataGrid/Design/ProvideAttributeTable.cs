@@ -1,5 +1,6 @@
 using FennoRa.DataGrid;
 using FennoRa.DataGrid.Design;
+using FennoRa.Design;
 using Microsoft.Windows.Design.PropertyEditing;
 using System.ComponentModel;
 using Microsoft.Windows.Design.Features;

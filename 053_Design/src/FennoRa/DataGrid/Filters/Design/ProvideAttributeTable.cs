@@ -1,5 +1,6 @@
 using Microsoft.Windows.Design.Interaction;
 using Microsoft.Windows.Design.Metadata;
+using FennoRa.Design;
 
 namespace FennoRa.DataGrid.Filters.Design
 {
