@@ -642,7 +642,7 @@ namespace FennoRa.DataGrid
             var editable = _view as IEditableCollectionView;
             if (!IsRemovingRowsAllowed)
                 return;
-            foreach (var item in SelectedItems.Cast<object>().ToList())
+            foreach (var item in SelectedItems)
                 editable.Remove(item);
         }
 

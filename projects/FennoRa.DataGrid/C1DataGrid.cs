@@ -260,7 +260,7 @@ namespace FennoRa.DataGrid
         }
 
         /// <summary>The items of the selected rows.</summary>
-        public IList SelectedItems
+        public IList<object> SelectedItems
         {
             get { return _selection.SelectedRows.Where(r => r.Type == DataGridRowType.Item).Select(r => r.DataItem).ToList(); }
         }
