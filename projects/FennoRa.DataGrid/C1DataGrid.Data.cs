@@ -429,12 +429,16 @@ namespace FennoRa.DataGrid
                 row.Type = DataGridRowType.Top;
                 rows.Add(row);
             }
-            bool newRowOnTop = IsAddingNewRowsAllowed && (NewRowVisibility & DataGridNewRowVisibility.Top) != 0;
-            bool newRowAtBottom = IsAddingNewRowsAllowed && !newRowOnTop;
+            // the item being added stands in the new row until it is committed
+            var editable = _view as IEditableCollectionView;
+            var adding = editable != null && editable.IsAddingNew ? editable.CurrentAddItem : null;
+            bool newRow = IsAddingNewRowsAllowed || (adding != null && _newRow != null && _newRow.DataItem == adding);
+            bool newRowOnTop = newRow && (NewRowVisibility & DataGridNewRowVisibility.Top) != 0;
+            bool newRowAtBottom = newRow && !newRowOnTop;
             if (newRowOnTop)
                 rows.Add(GetNewRow());
 
-            var items = _view != null ? _view.Cast<object>().Where(i => i != CollectionView.NewItemPlaceholder).ToList() : new List<object>();
+            var items = _view != null ? _view.Cast<object>().Where(i => i != CollectionView.NewItemPlaceholder && (adding == null || i != adding)).ToList() : new List<object>();
             var itemRows = new Dictionary<object, DataGridRow>();
             var groupRows = new Dictionary<string, DataGridGroupRow>();
             AddItemRows(rows, items, 0, null, "", itemRows, groupRows);

@@ -621,6 +621,7 @@ namespace FennoRa.DataGrid
                     else
                         editable.CancelNew();
                     cell.Row.DataItem = null;
+                    cell.Row.Refresh(true, false, true);
                 }
                 else if (editable.IsEditingItem)
                 {
