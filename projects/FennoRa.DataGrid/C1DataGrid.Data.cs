@@ -432,7 +432,7 @@ namespace FennoRa.DataGrid
             // the item being added stands in the new row until it is committed
             var editable = _view as IEditableCollectionView;
             var adding = editable != null && editable.IsAddingNew ? editable.CurrentAddItem : null;
-            bool newRow = IsAddingNewRowsAllowed || (adding != null && _newRow != null && _newRow.DataItem == adding);
+            bool newRow = IsAddingNewRowsAllowed || (adding != null && _newRow != null);
             bool newRowOnTop = newRow && (NewRowVisibility & DataGridNewRowVisibility.Top) != 0;
             bool newRowAtBottom = newRow && !newRowOnTop;
             if (newRowOnTop)

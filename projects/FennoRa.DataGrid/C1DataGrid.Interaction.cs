@@ -571,7 +571,10 @@ namespace FennoRa.DataGrid
                 if (!IsAddingNewRowsAllowed)
                     return false;
                 if (row.DataItem == null)
+                {
                     row.DataItem = editable.AddNew();
+                    row.Refresh(true, false, true);
+                }
             }
             else if (editable != null && editable.CurrentEditItem != row.DataItem)
                 editable.EditItem(row.DataItem);
