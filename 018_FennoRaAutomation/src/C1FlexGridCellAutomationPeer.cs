@@ -38,7 +38,7 @@ namespace FennoRa.Automation
         /// <param name="rowPeer">The automation peer of the panel that owns the cell.</param>
         /// <param name="cellControl">The underlying <see cref="FrameworkElement"/>.</param>
         public C1FlexGridCellAutomationPeer(dynamic grid, dynamic panel, int row, int col, AutomationPeer rowPeer, FrameworkElement cellControl)
-            : base(grid, panel)
+            : base((object)grid, (object)panel)
         {
             _row = row;
             _col = col;

@@ -9,7 +9,7 @@ namespace FennoRa.Automation
     /// </summary>
     public abstract class C1FlexGridPartAutomationPeer : C1AutomationPeer
     {
-        protected C1FlexGridPartAutomationPeer(dynamic grid, dynamic panel)
+        protected C1FlexGridPartAutomationPeer(object grid, object panel)
         {
             Grid = grid;
             Panel = panel;

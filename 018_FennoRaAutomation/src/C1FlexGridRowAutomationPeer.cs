@@ -25,7 +25,7 @@ namespace FennoRa.Automation
         /// <param name="panel">Grid cells panel</param>
         /// <param name="row">Row index.</param>
         public C1FlexGridRowAutomationPeer(dynamic grid, dynamic panel, int row)
-            : base(grid, panel)
+            : base((object)grid, (object)panel)
         {
             _row = row;
             _rowObj = grid.Rows[row];

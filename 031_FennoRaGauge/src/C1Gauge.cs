@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Automation.Peers;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Windows.Media;
@@ -37,6 +38,12 @@ namespace FennoRa.Gauge
         {
             Context = new GaugeDrawingContext { Gauge = this };
             Decorators = new C1GaugeDecoratorCollection(this);
+        }
+
+        /// <summary>The gauge's peer of the automation assembly (the linear gauge and the knob ask for their own).</summary>
+        protected override AutomationPeer OnCreateAutomationPeer()
+        {
+            return AutomationPeerFactory.CreateAutomationPeer(this, typeof(C1Gauge)) ?? base.OnCreateAutomationPeer();
         }
 
         #region properties

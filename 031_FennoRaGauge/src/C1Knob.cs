@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Automation.Peers;
 using System.Windows.Input;
 
 namespace FennoRa.Gauge
@@ -16,6 +17,11 @@ namespace FennoRa.Gauge
         public C1Knob()
         {
             DefaultStyleKey = typeof(C1Knob);
+        }
+
+        protected override AutomationPeer OnCreateAutomationPeer()
+        {
+            return AutomationPeerFactory.CreateAutomationPeer(this, typeof(C1Knob)) ?? base.OnCreateAutomationPeer();
         }
 
         /// <summary>Gets or sets how the mouse sets the value.</summary>

@@ -6,3 +6,6 @@ using C1.Util.Licensing;
 
 // the suite's product (as in FennoRa): the designer's nag connector marks this assembly's controls
 [assembly: C1ProductInfo("FR", "{BD14EF2E-DD88-41BD-B0A8-9803EE1A12B7}")]
+
+// the item's automation peer (FennoRa.Automation) reads the item's bar, which the item keeps internal
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("FennoRa.Automation")]
