@@ -61,7 +61,7 @@ namespace FennoRa.Extended
                 bool cWindowless = checkWindowless.Length > 0 ? checkWindowless[0] : true;
                 // Passing false as checkWindowless skips the plugin's windowless check and builds
                 // the HTML overlay anyway.
-                _isWindowless = Application.Current.Host.Settings.Windowless || !cWindowless;
+                _isWindowless = Application.Current.Host().Settings.Windowless || !cWindowless;
                 if (_isWindowless)
                 {
                     _element = HtmlPage.Document.CreateElement("div");
@@ -257,7 +257,7 @@ namespace FennoRa.Extended
             bool isVisible = (this.ActualWidth != 0 || this.ActualHeight != 0) && parents.All((e) => e.Visibility == Visibility.Visible);
             // The panel is on screen only if its top ancestor is the application root or the child
             // of an open Popup.
-            bool inVisualTree = rootVisual == Application.Current.RootVisual || rootVisual.Parent is Popup && (rootVisual.Parent as Popup).IsOpen;
+            bool inVisualTree = rootVisual == Application.Current.RootVisual() || rootVisual.Parent is Popup && (rootVisual.Parent as Popup).IsOpen;
 
             if (isVisible)
             {
@@ -334,7 +334,7 @@ namespace FennoRa.Extended
             // Silverlight is arranged.
             if (!HtmlPage.IsEnabled || !_isWindowless)
             {
-                foreach (var child in Children)
+                foreach (UIElement child in Children)
                 {
                     child.Arrange(new Rect(0, 0,
                         finalSize.Width,

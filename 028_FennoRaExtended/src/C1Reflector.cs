@@ -131,9 +131,9 @@ namespace FennoRa.Extended
 		private void OnContentProjectionChanged(Projection old)
 		{
 			if (old != null && this._elementReflected != null)
-				this._elementReflected.Projection = null;
+				this._elementReflected.SetProjection(null);
 			if (ContentProjection != null && this._elementReflected != null)
-				this._elementReflected.SetBinding(UIElement.ProjectionProperty, new Binding().From(this, x => x.ContentProjection));
+				this._elementReflected.SetBinding(ProjectionExtensions.ProjectionProperty, new Binding().From(this, x => x.ContentProjection));
 		}
 
 		private void OnAutoUpdateChanged(bool old)
@@ -159,12 +159,12 @@ namespace FennoRa.Extended
 			// Each effect gets its own nested Grid because an element holds only one Effect; the
 			// first effect in the collection ends up outermost.
 			this._elementReflection.Children.Add(new Grid());
-			var grid = this._elementReflection.Children.First() as Panel;
+			var grid = this._elementReflection.Children[0] as Panel;
 			foreach (var effect in ReflectionEffects)
 			{
 				grid.Effect = effect;
 				grid.Children.Add(new Grid());
-				grid = grid.Children.First() as Panel;
+				grid = grid.Children[0] as Panel;
 			}
 
 			// Without a ContentTemplate the innermost grid paints the rendered bitmap; with one,
@@ -199,7 +199,7 @@ namespace FennoRa.Extended
 				// Following the reflected part's Projection makes UpdateProjection run whenever
 				// that projection is replaced.
 				SetBinding(C1Reflector.InternalContentProjection,
-					new Binding().From(this._elementReflected, x => x.Projection));
+					new Binding() { Source = this._elementReflected, Path = new PropertyPath(ProjectionExtensions.ProjectionProperty) });
 			}
 		}
 
@@ -208,7 +208,7 @@ namespace FennoRa.Extended
 			var oldProjection = this._contentProjection;
 			// Falls back to a default PlaneProjection when the reflected part is missing or has no
 			// projection, so UpdateReflection always has a concrete projection type to mirror.
-			this._contentProjection = (this._elementReflected == null ? null : this._elementReflected.Projection) ?? new PlaneProjection();
+			this._contentProjection = (this._elementReflected == null ? null : this._elementReflected.GetProjection()) ?? new PlaneProjection();
 			// Rebinding only on a new projection instance keeps one set of bindings per
 			// projection; changes to its properties arrive through those bindings instead.
 			if (this._contentProjection != oldProjection)
@@ -271,7 +271,7 @@ namespace FennoRa.Extended
 					CenterOfRotationZ = 0
 				};
 
-				this._elementReflection.Projection = projection;
+				this._elementReflection.SetProjection(projection);
 				matrix = MatrixUtil.ProjectionMatrix(projection, new Size(width, height));
 			}
 			else if (this._contentProjection is Matrix3DProjection)
@@ -286,10 +286,10 @@ namespace FennoRa.Extended
 				// The model part comes from the ModelMatrix attached value on the projection,
 				// which stays Identity unless something sets it.
 				matrix = topMat * (Matrix3D)p.GetValue(ModelMatrixProperty);
-				this._elementReflection.Projection = new Matrix3DProjection()
+				this._elementReflection.SetProjection(new Matrix3DProjection()
 				{
 					ProjectionMatrix = topMat * p.ProjectionMatrix
-				};
+				});
 			}
 			// scale to reflection dimensions, then to see through and XY view
 			matrix = MatrixUtil.Scale(width, height, 1) *

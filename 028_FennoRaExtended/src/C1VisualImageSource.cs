@@ -130,16 +130,19 @@ namespace FennoRa.Extended
 					// The local Projection value is read before rendering and written back
 					// afterwards, rebinding when it was a binding, so the element keeps its
 					// projection and any live binding.
-					var projection = this.Element.ReadLocalValue(FrameworkElement.ProjectionProperty);
-					this._target.ImageSource = new WriteableBitmap(Element, null);
+					var projection = this.Element.ReadLocalValue(ProjectionExtensions.ProjectionProperty);
+					var bitmap = new WriteableBitmap(Math.Max(1, (int)Element.ActualWidth), Math.Max(1, (int)Element.ActualHeight), 96, 96, PixelFormats.Pbgra32, null);
+					bitmap.Render(Element, null);
+					bitmap.Invalidate();
+					this._target.ImageSource = bitmap;
 					var projectionBinding = projection as BindingExpression;
 					if (projectionBinding != null)
 					{
-						this.Element.SetBinding(FrameworkElement.ProjectionProperty, projectionBinding.ParentBinding);
+						this.Element.SetBinding(ProjectionExtensions.ProjectionProperty, projectionBinding.ParentBinding);
 					}
 					else
 					{
-						this.Element.SetValue(FrameworkElement.ProjectionProperty, projection);
+						this.Element.SetValue(ProjectionExtensions.ProjectionProperty, projection);
 					}
 					this._dirty = false;
 				}

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using FennoRa.PropertyGrid;
+using FennoRa.Extended.PropertyGrid;
 using System.Globalization;
 using System.Windows.Media.Animation;
 using FennoRa;

@@ -537,7 +537,7 @@ namespace FennoRa.Extended
             }
             else if (targetType == typeof(ImageSource))
             {
-                return new BitmapImage(value.ToString().GetAbsoluteUri());
+                return new BitmapImage(Extensions.GetAbsoluteUri(value.ToString()));
             }
             else if (targetType.IsNumeric())
             {
@@ -547,7 +547,7 @@ namespace FennoRa.Extended
             }
             else if (targetType == typeof(Uri))
             {
-                return value.ToString().GetAbsoluteUri();
+                return Extensions.GetAbsoluteUri(value.ToString());
             }
 
             // This is the fallback for any other type. It throws when no conversion exists, and

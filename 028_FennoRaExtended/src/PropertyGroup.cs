@@ -257,7 +257,7 @@ namespace FennoRa.Extended
                     string e = string.Format("<Thickness xmlns='http://schemas.microsoft.com/" +
                         "winfx/2006/xaml/presentation' xmlns:x='http://schemas.microsoft.com/" +
                         "winfx/2006/xaml'>{0}</Thickness>", obj);
-                    return XamlReader.Load(e);
+                    return XamlReader.Parse(e);
                 }
                 catch
                 {

@@ -173,7 +173,7 @@ namespace FennoRa.Extended.PropertyGrid
 			CreateWindow();
 
 			// find the top left corner on the page
-			System.Windows.Point p = TransformToVisual(Application.Current.RootVisual).Transform(new System.Windows.Point());
+			System.Windows.Point p = TransformToVisual(Application.Current.RootVisual()).Transform(new System.Windows.Point());
 			// Places the window's top left corner on this control's top left corner in root-visual
 			// coordinates.
 			_elementWindow.Top = p.Y;

@@ -136,7 +136,7 @@ namespace FennoRa.Extended.PropertyGrid
  
 			// Palette names are compared case-sensitively, and the first match wins if two
 			// palettes share a name.
-			return (ColorPalette)Items.FirstOrDefault<object>(p => ((ColorPalette)p).ThemeName.Equals(paletteName));
+			return (ColorPalette)Items.Cast<object>().FirstOrDefault(p => ((ColorPalette)p).ThemeName.Equals(paletteName));
 		}
 
 		#region implementation of ITypedEditorControl
