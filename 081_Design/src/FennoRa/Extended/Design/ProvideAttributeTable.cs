@@ -14,6 +14,9 @@ using System.Diagnostics.CodeAnalysis;
 
 namespace FennoRa.Extended.Design
 {
+    // the designer's attribute, not the property grid's FennoRa.Extended.BrowsableAttribute
+    using BrowsableAttribute = System.ComponentModel.BrowsableAttribute;
+
     /// <summary>
     /// Provides design-time metadata with respect to the library
     /// </summary>
