@@ -10,7 +10,6 @@ namespace FennoRa.Chart.Editor
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using FennoRa.Extended;
-    using Internal;
 
     /// <summary>
     /// Provides user interface elements for C1Chart <see cref="LabelOptions"/>
@@ -286,7 +285,7 @@ namespace FennoRa.Chart.Editor
             // rather than stopping the editor.
             try
             {
-                DataTemplate tmpl = System.Windows.Markup.XamlReader.Load(str) as DataTemplate;
+                DataTemplate tmpl = System.Windows.Markup.XamlReader.Parse(str) as DataTemplate;
                 return tmpl;
             }
             catch

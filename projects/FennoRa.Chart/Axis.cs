@@ -12,7 +12,7 @@ namespace FennoRa.Chart
     /// means automatic (a linear scale over the data); a null brush means the chart's foreground
     /// for ticks and text, and no line for a grid.
     /// </summary>
-    public class Axis : DependencyObject
+    public class Axis : FrameworkElement
     {
         public static readonly DependencyProperty AxisTypeProperty = Register("AxisType", typeof(AxisType), AxisType.X);
         public static readonly DependencyProperty TitleProperty = Register("Title", typeof(object), null);

@@ -22,7 +22,7 @@ namespace FennoRa.Chart
     /// <summary>
     /// A series of values, one a chart item, with the label that the legend shows.
     /// </summary>
-    public class DataSeries : DependencyObject, IDataSeriesInfo
+    public class DataSeries : FrameworkElement, IDataSeriesInfo
     {
         public static readonly DependencyProperty ValuesProperty = Register("Values", typeof(DoubleCollection), null);
         public static readonly DependencyProperty ValuesSourceProperty = Register("ValuesSource", typeof(IEnumerable), null);

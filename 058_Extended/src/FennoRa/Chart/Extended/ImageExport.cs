@@ -33,7 +33,7 @@ namespace FennoRa.Chart.Extended
             int w = (int)chart.ActualWidth;
             int h = (int)chart.ActualHeight;
 
-            var wb = new WriteableBitmap(w, h);
+            var wb = new WriteableBitmap(w, h, 96, 96, PixelFormats.Pbgra32, null);
 
             if (background != null)
             {

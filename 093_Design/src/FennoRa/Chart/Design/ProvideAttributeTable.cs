@@ -4,6 +4,7 @@ using System.Linq;
 using System.ComponentModel;
 using Microsoft.Windows.Design;
 using Microsoft.Windows.Design.PropertyEditing;
+using FennoRa.Design;
 
 namespace FennoRa.Chart.Design
 {
