@@ -508,7 +508,7 @@ namespace FennoRa.Chart.Editor
                         changed = true;
                     }
                 }
-                else if (name == "View.Plotbackground")
+                else if (name == "View.PlotBackground")
                 {
                     if (Chart.View.ReadLocalValue(ChartView.PlotBackgroundProperty) is BindingExpressionBase)
                     {
