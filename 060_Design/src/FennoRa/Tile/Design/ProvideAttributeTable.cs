@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using System.Windows.Controls;
+using FennoRa.Design;
 
 namespace FennoRa.Tile.Design
 {

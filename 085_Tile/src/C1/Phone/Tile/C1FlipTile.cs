@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
     /// <summary>
     /// Represents a flipping tile.

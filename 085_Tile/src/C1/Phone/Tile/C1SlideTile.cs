@@ -1,7 +1,11 @@
 using System.Windows;
 using System.Windows.Media.Animation;
 
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
     /// <summary>
     /// Represents a sliding tile.   
@@ -78,19 +82,19 @@ namespace C1.Phone.Tile
             // animation.
             this._contentChangeAnimations.Clear();
 
-            if ((this.SlideDirection & C1.Phone.Tile.SlideDirection.Left) != 0 && this._left != null)
+            if ((this.SlideDirection & Tile.SlideDirection.Left) != 0 && this._left != null)
             {
                 this._contentChangeAnimations.Add(this._left);
             }
-            if ((this.SlideDirection & C1.Phone.Tile.SlideDirection.Up) != 0 && this._up != null)
+            if ((this.SlideDirection & Tile.SlideDirection.Up) != 0 && this._up != null)
             {
                 this._contentChangeAnimations.Add(this._up);
             }
-            if ((this.SlideDirection & C1.Phone.Tile.SlideDirection.Down) != 0 && this._down != null)
+            if ((this.SlideDirection & Tile.SlideDirection.Down) != 0 && this._down != null)
             {
                 this._contentChangeAnimations.Add(this._down);
             }
-            if ((this.SlideDirection & C1.Phone.Tile.SlideDirection.Right) != 0 && this._right != null)
+            if ((this.SlideDirection & Tile.SlideDirection.Right) != 0 && this._right != null)
             {
                 this._contentChangeAnimations.Add(this._right);
             }

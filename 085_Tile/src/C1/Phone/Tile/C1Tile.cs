@@ -6,7 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
     /// <summary>
     /// Represents a <see cref="C1TileBase"/> control which shows its content and back content

@@ -4,9 +4,17 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Data;
+#if FENNORA
+using GestureEventArgs = FennoRa.C1TappedEventArgs;
+#else
 using GestureEventArgs = C1.Phone.C1TappedEventArgs;
+#endif
 
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
     /// <summary>
     /// Represents the base class of the tile controls.
@@ -60,7 +68,11 @@ namespace C1.Phone.Tile
             this.IsTabStop = false;
             // Setting IsEnabled here gives UpdateCanExecuteState a known starting value.
             this.IsEnabled = true;
+#if FENNORA
+            new C1TapHelper(this).Tapped += (s, e) => this.OnTap(e);
+#else
             this.Gestures().Tapped += (s, e) => this.OnTap(e);
+#endif
         }
         #endregion Ctor
 

@@ -1,4 +1,8 @@
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
 	using System;
 	using System.Collections.Generic;
@@ -7,7 +11,11 @@ namespace C1.Phone.Tile
 	using System.Windows.Threading;
 	using System.Windows.Media;
 	using System.Windows.Input;
+#if FENNORA
+	using FennoRa;
+#else
 	using C1.Phone;
+#endif
 	using System.ComponentModel;
 
 	/// <summary>

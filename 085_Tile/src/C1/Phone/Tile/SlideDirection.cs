@@ -1,4 +1,8 @@
+#if FENNORA
+namespace FennoRa.Tile
+#else
 namespace C1.Phone.Tile
+#endif
 {
     using System;
 
