@@ -1,5 +1,5 @@
 using System.Windows;
-using FennoRa.Design.Aggregate;
+using FennoRa.Design;
 
 namespace FennoRa.Olap.Design
 {
