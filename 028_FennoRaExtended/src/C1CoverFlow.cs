@@ -7,9 +7,17 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using System.Windows.Media.Media3D;
+#if PHONE
+using C1.Phone;
+#else
 using FennoRa;
+#endif
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
     /// <summary>
     /// Represents a CoverFlow control. CoverFlow organizes items such as album cover images,
@@ -55,6 +63,8 @@ namespace FennoRa.Extended
         /// <summary>
         /// Provides automation properties and controls for C1CoverFlow.
         /// </summary>
+#if !PHONE
+        // the phone has no automation peers of its own
         protected override AutomationPeer OnCreateAutomationPeer()
         {
             // The peer is created once and reused. If the factory returns null, the base peer is
@@ -65,6 +75,7 @@ namespace FennoRa.Extended
             }
             return _peer ?? base.OnCreateAutomationPeer();
         }
+#endif
 		#endregion
 
         #region Constructor

@@ -10,7 +10,11 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using System.Globalization;
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
 	/// <summary>
 	/// Represents control that be used with <see cref="C1CoverFlow"/> control.
@@ -31,6 +35,8 @@ namespace FennoRa.Extended
 
 		#region Overriden methods
 
+#if !PHONE
+        // the phone has no automation peers of its own
 		protected override AutomationPeer OnCreateAutomationPeer()
 		{
 			// The factory is only asked while no peer is cached. If it returns null, the base peer
@@ -39,6 +45,7 @@ namespace FennoRa.Extended
 				this._peer = AutomationPeerFactory.CreateAutomationPeer(this, typeof(C1CoverFlowItem));
 			return this._peer != null ? this._peer : base.OnCreateAutomationPeer();
 		}
+#endif
 
 		#endregion
 

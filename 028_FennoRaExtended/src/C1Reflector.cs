@@ -9,7 +9,11 @@ using System.Windows.Media;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Media3D;
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
 	/// <summary>
 	/// Provides a visual reflection of its content.

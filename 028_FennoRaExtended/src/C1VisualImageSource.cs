@@ -6,7 +6,11 @@ using System.Windows.Data;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
 	/// <summary>
 	/// Represents an image source that is backed by a live visual tree.

@@ -3,7 +3,11 @@ using System.Windows.Media.Media3D;
 using System.Windows;
 using System.Windows.Media;
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
     internal static class MatrixUtil
     {

@@ -2,7 +2,11 @@ using System.Windows;
 using System.Windows.Media.Effects;
 using System.Windows.Media.Media3D;
 
+#if PHONE
+namespace C1.Phone.Extended
+#else
 namespace FennoRa.Extended
+#endif
 {
     /// <summary>
     /// Custom PixelShader for Reflection

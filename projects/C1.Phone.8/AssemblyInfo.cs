@@ -15,3 +15,4 @@ using C1.Util.Licensing;
 [assembly: InternalsVisibleTo("C1.Phone.RichTextBox")]
 [assembly: InternalsVisibleTo("C1.Phone.PdfViewer")]
 [assembly: InternalsVisibleTo("C1.Phone.Gauge")]
+[assembly: InternalsVisibleTo("C1.Phone.Extended")]
