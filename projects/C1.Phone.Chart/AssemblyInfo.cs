@@ -1,4 +1,8 @@
+using System.Windows;
 using C1.Util.Licensing;
+
+// the default templates of the chart and legend are in Themes/generic.xaml of this assembly
+[assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
 
 // the phone product (as in C1.Phone.8), so that the designers' nag connector reaches the chart
 [assembly: C1ProductInfo("WP", "{365D5CBA-52A1-4F31-9B59-5977783C1B61}")]

@@ -4,7 +4,11 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// An axis of the chart view: its range and scale, its annotations (the value labels), its

@@ -7,7 +7,11 @@ using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Data;
 
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// The data of a chart: its series and the names of the items that their values stand for.

@@ -8,7 +8,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// The plot area of a chart with its axes: it turns the chart's series into plot elements

@@ -5,7 +5,11 @@ using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// Gives a series' values as the chart plots them.

@@ -1,4 +1,8 @@
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// How a chart draws its data.

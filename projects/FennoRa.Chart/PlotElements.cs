@@ -3,7 +3,11 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
+#if PHONE
+namespace C1.Phone.Chart
+#else
 namespace FennoRa.Chart
+#endif
 {
     /// <summary>
     /// The shape that draws one value (a bar, a slice, a symbol) or one series (its lines) of a
