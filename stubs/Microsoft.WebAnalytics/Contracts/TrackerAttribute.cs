@@ -1,26 +1,21 @@
-// Stand-in for the web-analytics framework's TrackerAttribute: exports a track handler for the
-// framework's composition, with the control type it handles as metadata.
+// Stand-in for the web-analytics framework's attribute that exports a track handler (through the
+// framework's composition) for the elements of one type.
 using System;
 using System.ComponentModel.Composition;
 
 namespace Microsoft.WebAnalytics.Contracts
 {
-	[MetadataAttribute]
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
-	public class TrackerAttribute : ExportAttribute
-	{
-		public TrackerAttribute(Type controlType)
-			: base(typeof(ITrackHandler))
-		{
-			ControlType = controlType;
-		}
+    [MetadataAttribute]
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class TrackerAttribute : ExportAttribute
+    {
+        public TrackerAttribute(Type trackerType)
+            : base(typeof(ITrackHandler))
+        {
+            TrackerType = trackerType;
+        }
 
-		public Type ControlType { get; private set; }
-	}
-
-	/// <summary>The metadata of a handler's export.</summary>
-	public interface ITrackerMetadata
-	{
-		Type ControlType { get; }
-	}
+        /// <summary>The type of the elements whose events the handler takes.</summary>
+        public Type TrackerType { get; private set; }
+    }
 }
