@@ -9,7 +9,7 @@ namespace FennoRa.DataGrid
 {
     /// <summary>
     /// A column of dates and times: shown in the date and time formats of the date-time editors,
-    /// edited in a date picker (with the time kept, or typed, as the edit mode says).
+    /// edited in the date-time picker of the date-time editors.
     /// </summary>
     public class DataGridDateTimeColumn : DataGridBoundColumn
     {
@@ -65,29 +65,26 @@ namespace FennoRa.DataGrid
             BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
         }
 
-        /// <summary>A date picker for the date (the time of the value is kept); a text box in the column's format for the time.</summary>
+        /// <summary>The date-time picker of the date-time editors, with the column's formats, edit mode and range.</summary>
         public override FrameworkElement CreateCellEditingContent(DataGridRow row)
         {
-            if (EditMode == DataGridDateTimeColumnEditMode.Date)
+            var picker = new C1DateTimePicker
             {
-                var picker = new DatePicker
-                {
-                    SelectedDateFormat = DateFormat == C1DatePickerFormat.Long ? DatePickerFormat.Long : DatePickerFormat.Short,
-                    FirstDayOfWeek = FirstDayOfWeek,
-                    DisplayDateStart = MinDate,
-                    DisplayDateEnd = MaxDate,
-                };
-                picker.SetBinding(DatePicker.SelectedDateProperty, CreateBinding(row, false, true));
-                return picker;
-            }
-            var box = new TextBox { BorderThickness = new Thickness(0), VerticalContentAlignment = VerticalAlignment };
-            box.SetBinding(TextBox.TextProperty, CreateBinding(row, true, true));
-            return box;
+                DateFormat = DateFormat,
+                TimeFormat = TimeFormat,
+                FirstDayOfWeek = FirstDayOfWeek,
+                MinDate = MinDate,
+                MaxDate = MaxDate,
+                AllowNull = AllowNull,
+                EditMode = EditMode == DataGridDateTimeColumnEditMode.Date ? DateTimeEditors.C1DateTimePickerEditMode.Date : EditMode == DataGridDateTimeColumnEditMode.Time ? DateTimeEditors.C1DateTimePickerEditMode.Time : DateTimeEditors.C1DateTimePickerEditMode.DateTime,
+            };
+            picker.SetBinding(C1DateTimePicker.DateTimeProperty, CreateBinding(row, false, true));
+            return picker;
         }
 
         protected override DependencyProperty EditingProperty
         {
-            get { return EditMode == DataGridDateTimeColumnEditMode.Date ? DatePicker.SelectedDateProperty : TextBox.TextProperty; }
+            get { return C1DateTimePicker.DateTimeProperty; }
         }
 
         public override IDataGridFilter CreateFilter()
