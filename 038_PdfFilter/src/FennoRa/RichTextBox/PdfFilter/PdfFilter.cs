@@ -8,6 +8,8 @@ using System.Windows.Media.Imaging;
 using System.Windows.Resources;
 using System.Windows.Shapes;
 using FennoRa.Pdf;
+using Pen = FennoRa.Pdf.Pen;
+using DashStyle = FennoRa.Pdf.DashStyle;
 using FennoRa.RichTextBox.Documents;
 using System.Text.RegularExpressions;
 
@@ -73,7 +75,7 @@ namespace FennoRa.RichTextBox.PdfFilter
 			if (element is Canvas)
 			{
 				var panel = (Canvas)element;
-				foreach (var child in panel.Children)
+				foreach (UIElement child in panel.Children)
 				{
 					// Child positions are relative to their Canvas, so they are added to the
 					// accumulated offset.
@@ -148,7 +150,7 @@ namespace FennoRa.RichTextBox.PdfFilter
 							if (bi != null)
 							{
 								var uri = bi.UriSource;
-								if (uri.IsAbsoluteUri && uri.Scheme == "file" && Application.Current != null && Application.Current.IsRunningOutOfBrowser && Application.Current.HasElevatedPermissions)
+								if (uri.IsAbsoluteUri && uri.Scheme == "file" && Application.Current != null && Application.Current.IsRunningOutOfBrowser() && Application.Current.HasElevatedPermissions())
 									using (var teFile = File.OpenRead(uri.LocalPath))
 										bi.SetSource(teFile);
 								if (!uri.IsAbsoluteUri)
