@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace FennoRa.SpellChecker.Tests
@@ -18,7 +19,12 @@ namespace FennoRa.SpellChecker.Tests
         [Fact]
         public void AMisspelledAndARepeatedWordAreFoundWithSuggestions()
         {
-            var spell = LoadedChecker();
+            // an application loads the dictionary by a URI relative to its own folder
+            var spell = new C1SpellChecker();
+            var loaded = new ManualResetEvent(false);
+            spell.MainDictionary.LoadCompleted += (s, e) => loaded.Set();
+            spell.MainDictionary.LoadAsync("Dictionaries/en-US.zip");
+            Assert.True(loaded.WaitOne(10000));
             Assert.Equal(DictionaryState.Loaded, spell.MainDictionary.State);
 
             var errors = spell.CheckText("The quick brown fox jumpd over the the lazy dog.");

@@ -875,7 +875,8 @@ namespace C1.Phone
         {
           uriString = uriString.Substring(1);
         }
-        Uri appURI = new Uri(string.Empty);
+        // the application's own folder, as the plug-in resolved an empty URI to its package
+        Uri appURI = new Uri(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('\\', '/') + "/");
         string baseString = appURI.AbsoluteUri.Split(new[] { '#' })[0];
         int pos = baseString.LastIndexOf('/');
         uriString = baseString.Substring(0, pos + 1) + uriString;
