@@ -81,7 +81,7 @@ namespace FennoRa.SpellChecker
         {
             try
             {
-                using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication())
+                using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForAssembly())
                 {
                     // GetFileNames treats the name as a search pattern, so a name containing
                     // wildcards can match other files.
@@ -110,7 +110,7 @@ namespace FennoRa.SpellChecker
         /// <param name="fileName">Path to the file (it should be located in your application's IsolatedStorage folder).</param>
         public void SaveToIsolatedStorage(string fileName)
         {
-            using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForApplication())
+            using (IsolatedStorageFile iso = IsolatedStorageFile.GetUserStoreForAssembly())
             using (IsolatedStorageFileStream stream = new IsolatedStorageFileStream(fileName, FileMode.Create, iso))
             {
                 C1ZStreamWriter zip = new C1ZStreamWriter(stream);

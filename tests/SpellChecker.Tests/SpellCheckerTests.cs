@@ -69,6 +69,20 @@ namespace FennoRa.SpellChecker.Tests
         }
 
         [Fact]
+        public void TheUserDictionaryIsSavedAndLoadedAgainFromIsolatedStorage()
+        {
+            var spell = new C1SpellChecker();
+            spell.UserDictionary.AddWord("Kalevala");
+            spell.UserDictionary.AddWord("zork");
+            spell.UserDictionary.SaveToIsolatedStorage("SpellChecker.Tests.dic");
+
+            var again = new C1SpellChecker();
+            Assert.True(again.UserDictionary.LoadFromIsolatedStorage("SpellChecker.Tests.dic"));
+            Assert.True(again.CheckWord("Kalevala") && again.CheckWord("Zork"));
+            Assert.False(again.CheckWord("kalevala"));
+        }
+
+        [Fact]
         public void NoWordIsMisspelledUntilADictionaryIsLoaded()
         {
             var spell = new C1SpellChecker();
