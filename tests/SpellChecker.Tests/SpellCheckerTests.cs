@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace FennoRa.SpellChecker.Tests
@@ -18,7 +19,12 @@ namespace FennoRa.SpellChecker.Tests
         [Fact]
         public void AMisspelledAndARepeatedWordAreFoundWithSuggestions()
         {
-            var spell = LoadedChecker();
+            // an application loads the dictionary by a URI relative to its own folder
+            var spell = new C1SpellChecker();
+            var loaded = new ManualResetEvent(false);
+            spell.MainDictionary.LoadCompleted += (s, e) => loaded.Set();
+            spell.MainDictionary.LoadAsync("Dictionaries/en-US.zip");
+            Assert.True(loaded.WaitOne(10000));
             Assert.Equal(DictionaryState.Loaded, spell.MainDictionary.State);
 
             var errors = spell.CheckText("The quick brown fox jumpd over the the lazy dog.");
@@ -60,6 +66,20 @@ namespace FennoRa.SpellChecker.Tests
 
             Assert.Empty(spell.CheckText("Kalevala and zork in 1999 and B2B."));
             Assert.Equal(new[] { "kalevalas" }, spell.CheckText("kalevalas").Select(e => e.Text));
+        }
+
+        [Fact]
+        public void TheUserDictionaryIsSavedAndLoadedAgainFromIsolatedStorage()
+        {
+            var spell = new C1SpellChecker();
+            spell.UserDictionary.AddWord("Kalevala");
+            spell.UserDictionary.AddWord("zork");
+            spell.UserDictionary.SaveToIsolatedStorage("SpellChecker.Tests.dic");
+
+            var again = new C1SpellChecker();
+            Assert.True(again.UserDictionary.LoadFromIsolatedStorage("SpellChecker.Tests.dic"));
+            Assert.True(again.CheckWord("Kalevala") && again.CheckWord("Zork"));
+            Assert.False(again.CheckWord("kalevala"));
         }
 
         [Fact]
