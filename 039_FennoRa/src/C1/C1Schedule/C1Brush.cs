@@ -53,7 +53,7 @@ namespace C1.C1Schedule
 		/// Gets or sets the foreground color.
 		/// </summary>
 		[Browsable( false )]
-		[TypeConverter( typeof( C1.DesignerSerializers.Converters.ColorConverter ) )]
+		[TypeConverter( typeof( ColorConverter ) )]
 		public Color ForeColor
 		{
 			get
@@ -71,7 +71,7 @@ namespace C1.C1Schedule
 		/// Gets or sets the background color.
 		/// </summary>
 		[Browsable( false )]
-		[TypeConverter( typeof( C1.DesignerSerializers.Converters.ColorConverter ) )]
+		[TypeConverter( typeof( ColorConverter ) )]
 		public Color BackColor
 		{
 			get

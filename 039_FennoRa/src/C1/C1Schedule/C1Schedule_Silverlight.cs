@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using FennoRa.Data;
 using System.Windows;
 using System.Windows.Media;

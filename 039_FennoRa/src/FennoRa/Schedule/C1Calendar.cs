@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using FennoRa;
-using C1.Util.Globalization;
 using C1.Util.Localization;
 
 namespace FennoRa.Schedule

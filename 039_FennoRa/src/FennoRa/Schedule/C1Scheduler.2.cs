@@ -13,7 +13,6 @@ using System.Windows.Media;
 
 using C1.C1Schedule;
 using FennoRa.Data;
-using FennoRa.Utilities;
 using C1.Util.Localization;
 
 namespace FennoRa.Schedule

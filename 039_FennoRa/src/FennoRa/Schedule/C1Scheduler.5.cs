@@ -10,10 +10,8 @@ using System.Collections;
 using System.Windows.Input;
 using C1.C1Schedule;
 using FennoRa.DateTimeEditors;
-using FennoRa.Calendar;
 using C1.Util.Localization;
 using System.ComponentModel;
-using FennoRa.CellsPanel;
 
 namespace FennoRa.Schedule
 {

@@ -12,7 +12,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using C1.C1Schedule;
 using C1.Util.Localization;
-using FennoRa.Schedule.Primitives;
 using FennoRa.Schedule.Resources;
 using ScrollBarVisibility = System.Windows.Controls.ScrollBarVisibility;
 
@@ -24,7 +23,6 @@ namespace FennoRa.Schedule
     /// </summary>
     [TemplatePart(Name = "PART_GroupNavigationScrollBar", Type = typeof(ScrollBar))]
     [TemplatePart(Name = "PART_C1SchedulerScrollBar", Type = typeof(ScrollBar))]
-    [ContentProperty("NestedSetters")]
     public partial class C1Scheduler : Control, ICoverPaneHost, IDisposable
     {
         private void DetachFromStorage()

@@ -404,7 +404,7 @@ namespace FennoRa.Schedule
 		/// scheduler's EmptyGroupName through a propagator, while Name keeps the value it had at
 		/// construction.
 		/// </summary>
-		internal SchedulerGroupItem(C1Scheduler scheduler, C1Schedule.BaseObject owner)
+		internal SchedulerGroupItem(C1Scheduler scheduler, C1.C1Schedule.BaseObject owner)
 		{
 			_scheduler = scheduler;
 			_owner = owner;

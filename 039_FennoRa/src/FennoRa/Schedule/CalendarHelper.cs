@@ -16,8 +16,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Resources;
 using System.Text;
 using FennoRa.Schedule;
-using FennoRa.AppointmentStorage;
-using FennoRa.Schedule.Export;
 using FennoRa.DateTimeEditors;
 
 namespace FennoRa.Schedule

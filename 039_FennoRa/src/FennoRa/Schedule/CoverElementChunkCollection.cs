@@ -6,7 +6,7 @@ namespace FennoRa.Schedule
 	/// <summary>
 	/// Provides the base class for a generic collection of the CoverElement objects.
 	/// </summary>
-	public class CoverElementChunkCollection : C1ObservableCollection<CoverElementChunk>
+	public class CoverElementChunkCollection : C1.C1Schedule.C1ObservableCollection<CoverElementChunk>
 	{
 		private readonly CoverElement _owner;
 

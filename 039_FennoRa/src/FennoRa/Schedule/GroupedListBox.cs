@@ -5,7 +5,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
-using System.Windows.Controls.Primitives.Internal;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 
 namespace FennoRa.Schedule
 {
