@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows;
 using Microsoft.Windows.Design.Metadata;
 using Microsoft.Windows.Design.PropertyEditing;
+using FennoRa.Design;
 using FennoRa.Design.Common;
 using System.Windows.Controls;
 using Microsoft.Windows.Design;
