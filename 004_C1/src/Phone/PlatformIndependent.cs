@@ -34,7 +34,7 @@ namespace C1.Phone
         /// <summary>
         /// Gets whether the element is connected to a presentation source (shown in a window).
         /// </summary>
-        public static bool IsInVisualTree(DependencyObject element)
+        public static bool IsInVisualTree(this DependencyObject element)
         {
             var visual = element as Visual;
             return visual != null && PresentationSource.FromVisual(visual) != null;
@@ -65,7 +65,7 @@ namespace C1.Phone
         /// <summary>
         /// Runs the action later on the dispatcher of the given object.
         /// </summary>
-        public static DispatcherOperation C1BeginInvoke(DispatcherObject obj, Action action)
+        public static DispatcherOperation C1BeginInvoke(this DispatcherObject obj, Action action)
         {
             return obj.Dispatcher.BeginInvoke(action);
         }

@@ -85,7 +85,7 @@ namespace C1.Phone
 		/// <returns>The first occurrence of a parent of the given type
 		/// starting at the given reference object. NULL if not found.</returns>
 		public static DependencyObject GetParentOfType(
-			DependencyObject reference, Type type)
+			this DependencyObject reference, Type type)
 		{
 			return GetParentOfType(reference, type, null, false);
 		}
@@ -100,7 +100,7 @@ namespace C1.Phone
 		/// <returns>The first occurrence of a parent of the given type
 		/// starting at the given reference object. NULL if not found.</returns>
 		public static DependencyObject GetParentOfType(
-			DependencyObject reference, Type type, DependencyObject endObject)
+			this DependencyObject reference, Type type, DependencyObject endObject)
 		{
 			return GetParentOfType(reference, type, endObject, false);
 		}
@@ -116,7 +116,7 @@ namespace C1.Phone
 		/// <returns>The first occurrence of a parent of the given type
 		/// starting at the given reference object. NULL if not found.</returns>
 		public static DependencyObject GetParentOfType(
-			DependencyObject reference, Type type, bool lookOutsideVisualTree)
+			this DependencyObject reference, Type type, bool lookOutsideVisualTree)
 		{
 			return GetParentOfType(reference, type, null, lookOutsideVisualTree);
 		}
@@ -133,7 +133,7 @@ namespace C1.Phone
 		/// <returns>The first occurrence of a parent of the given type
 		/// starting at the given reference object. NULL if not found.</returns>
 		public static DependencyObject GetParentOfType(
-			DependencyObject reference, Type type, DependencyObject endObject, bool lookOutsideVisualTree)
+			this DependencyObject reference, Type type, DependencyObject endObject, bool lookOutsideVisualTree)
 		{
 			// The reference itself is never tested; only its ancestors are.
 			if (reference == null)

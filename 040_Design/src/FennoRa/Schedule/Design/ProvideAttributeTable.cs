@@ -5,6 +5,7 @@ using Microsoft.Windows.Design;
 using Microsoft.Windows.Design.Metadata;
 using FennoRa.Schedule;
 using Microsoft.Windows.Design.PropertyEditing;
+using FennoRa.Design;
 using FennoRa.Design.Common;
 using C1.Util;
 using C1.Util.Localization;
