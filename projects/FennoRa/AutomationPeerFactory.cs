@@ -35,5 +35,20 @@ namespace FennoRa
             }
             return (AutomationPeer)Activator.CreateInstance(peerType, owner);
         }
+
+        /// <summary>
+        /// Creates the peer of <paramref name="owner"/> for its control type, whose constructor also
+        /// takes the control that hosts the part (a calendar's day slot and its calendar), or returns
+        /// null when there is none.
+        /// </summary>
+        public static AutomationPeer CreateAutomationPeer(FrameworkElement owner, Type type, System.Windows.Controls.Control host)
+        {
+            Type peerType = Type.GetType(string.Format("{0}.{1}AutomationPeer, {0}", AutomationAssemblyName, type.Name), false);
+            if (peerType == null || !typeof(AutomationPeer).IsAssignableFrom(peerType))
+            {
+                return null;
+            }
+            return (AutomationPeer)Activator.CreateInstance(peerType, owner, host);
+        }
     }
 }

@@ -41,6 +41,8 @@ namespace C1.C1Schedule
 		private Appointment _parentRecurrence;
 		private AppointmentCollection _parentCollection;
 		private object _tag;
+		/// <summary>Whether the appointment stands in its collection.</summary>
+		internal bool _inCollection;
 		private Appointment _saved;
 		#endregion
 

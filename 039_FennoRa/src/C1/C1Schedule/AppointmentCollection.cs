@@ -77,6 +77,14 @@ namespace C1.C1Schedule
 		}
 
 		/// <summary>
+		/// Gets the storage that keeps the collection.
+		/// </summary>
+		public AppointmentStorage ParentStorage
+		{
+			get { return (AppointmentStorage)OwnerInternal; }
+		}
+
+		/// <summary>
 		/// Gets the days that hold the appointments and occurrences made so far.
 		/// </summary>
 		public DayCollection Days
@@ -229,6 +237,7 @@ namespace C1.C1Schedule
 				return;
 			item.ParentCollection = this;
 			base.InsertItem(index, item);
+			item._inCollection = true;
 			if (item.RecurrenceState == RecurrenceStateEnum.NotRecurring)
 			{
 				Days.AddAppointment(item);
@@ -249,6 +258,7 @@ namespace C1.C1Schedule
 			Appointment item = this[index];
 			Release(item);
 			base.RemoveItem(index);
+			item._inCollection = false;
 			if (AppointmentRemoved != null)
 				AppointmentRemoved(this, new AppointmentEventArgs(item));
 		}
@@ -261,6 +271,8 @@ namespace C1.C1Schedule
 			Days.ClearAppointments();
 			_reminders.Clear();
 			_actions.Clear();
+			foreach (Appointment item in Items)
+				item._inCollection = false;
 			base.ClearItems();
 		}
 
@@ -498,12 +510,11 @@ namespace C1.C1Schedule
 	public class Day
 	{
 		private readonly DateTime _date;
-		private readonly AppointmentList _appointments;
+		private readonly List<Appointment> _appointments = new List<Appointment>();
 
 		internal Day(DayCollection owner, DateTime date)
 		{
 			_date = date;
-			_appointments = new AppointmentList(owner._parentCollection);
 		}
 
 		/// <summary>
@@ -517,7 +528,7 @@ namespace C1.C1Schedule
 		/// <summary>
 		/// Gets the appointments of the day.
 		/// </summary>
-		public AppointmentList Appointments
+		public List<Appointment> Appointments
 		{
 			get { return _appointments; }
 		}

@@ -77,5 +77,21 @@ namespace C1.C1Schedule
 			Add(new Status(BusyId, StatusTypeEnum.Busy, new C1Brush(blue), C1_Schedule_Statuses.Busy));
 			Add(new Status(OutOfOfficeId, StatusTypeEnum.OutOfOffice, new C1Brush(PlatformIndependenceHelper.GetColor(0xFF800080)), C1_Schedule_Statuses.OutOfOffice));
 		}
+
+		/// <summary>
+		/// Gives the standard statuses the texts of the current culture.
+		/// </summary>
+		internal void RefreshDefaults()
+		{
+			Status status;
+			if ((status = this[FreeId]) != null)
+				status.Text = status.MenuCaption = C1_Schedule_Statuses.Free;
+			if ((status = this[TentativeId]) != null)
+				status.Text = status.MenuCaption = C1_Schedule_Statuses.Tentative;
+			if ((status = this[BusyId]) != null)
+				status.Text = status.MenuCaption = C1_Schedule_Statuses.Busy;
+			if ((status = this[OutOfOfficeId]) != null)
+				status.Text = status.MenuCaption = C1_Schedule_Statuses.OutOfOffice;
+		}
 	}
 }

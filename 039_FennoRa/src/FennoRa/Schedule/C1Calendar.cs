@@ -1178,7 +1178,7 @@ namespace FennoRa.Schedule
 
 		protected override void OnKeyUp(KeyEventArgs e)
 		{
-			if (e.Key == Key.Shift)
+			if (e.Key == Key.LeftShift || e.Key == Key.RightShift)
 				FinishSelection();
 			base.OnKeyUp(e);
 		}
@@ -1188,7 +1188,7 @@ namespace FennoRa.Schedule
 			ctrl = (System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Control) == ModifierKeys.Control;
 			// The Apple (Command) modifier counts as Ctrl so that toggle selection works on Mac
 			// keyboards.
-			ctrl |= (System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Apple) == ModifierKeys.Apple;
+			ctrl |= (System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Windows) == ModifierKeys.Windows;
 			shift = (System.Windows.Input.Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift;
 		}
 
@@ -1559,7 +1559,7 @@ namespace FennoRa.Schedule
 			// ignored, and adjacent-month days are not picked up.
 			if (!KeyboardUtil.Ctrl && _leftButtonDown)
 			{
-				Point pos = e.GetPosition(Application.Current.RootVisual);
+				Point pos = e.GetPosition(Application.Current.RootVisual());
 				IEnumerable<UIElement> elements = this.HitTest(pos);
 				foreach (UIElement el in elements)
 				{

@@ -191,7 +191,7 @@ namespace FennoRa.Schedule
         internal C1CalendarItem(C1Calendar owner)
         {
             this.DefaultStyleKey = typeof(C1CalendarItem);
-            this.TabNavigation = KeyboardNavigationMode.Local;
+            KeyboardNavigation.SetTabNavigation(this, KeyboardNavigationMode.Local);
             if (owner == null)
                 throw new ArgumentNullException("owner");
 

@@ -42,9 +42,9 @@ namespace FennoRa.Schedule
         /// then empties the first items-host panel found below this control, and ignores any
         /// exception raised during that work.
         /// </summary>
-        void Current_Exit(object sender, EventArgs e)
+        void Current_Exit(object sender, ExitEventArgs e)
         {
-            Application.Current.Exit -= new EventHandler(Current_Exit);
+            Application.Current.Exit -= new ExitEventHandler(Current_Exit);
             if (_prevCalendar != null)
             {
                 try
@@ -143,7 +143,7 @@ namespace FennoRa.Schedule
             if (calendar != null)
             {
                 if (Application.Current != null)
-                    Application.Current.Exit += new EventHandler(Current_Exit);
+                    Application.Current.Exit += new ExitEventHandler(Current_Exit);
                 calendar._presenter = this;
                 ItemsSource = calendar.CalendarItems;
                 BindingUtils.SetupPropagationBinding(calendar, C1Calendar.MonthSlotStyleProperty, "MonthSlotStyle", this, ItemContainerStyleProperty, false);
@@ -156,7 +156,7 @@ namespace FennoRa.Schedule
 
         internal void DetachFromCalendar(C1Calendar calendar)
         {
-            Application.Current.Exit -= new EventHandler(Current_Exit);
+            Application.Current.Exit -= new ExitEventHandler(Current_Exit);
             if (calendar != null)
             {
                 calendar._presenter = null;

@@ -493,7 +493,7 @@ namespace FennoRa.Schedule
             IsDragDropDisabledProperty = DependencyProperty.Register("IsDragDropDisabled", typeof(bool), typeof(C1Scheduler), new PropertyMetadata(false));
             IsInPlaceEditingDisabledProperty = DependencyProperty.Register("IsInPlaceEditingDisabled", typeof(bool), typeof(C1Scheduler), new PropertyMetadata(false));
             ShowWorkTimeOnlyProperty = DependencyProperty.Register("ShowWorkTimeOnly", typeof(bool), typeof(C1Scheduler), new PropertyMetadata(false, new PropertyChangedCallback(OnShowWorkTimeOnlyChanged)));
-            if (!DesignerProperties.IsInDesignTool)
+            if (!(bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
             {
                 RegisterCommands();
             }

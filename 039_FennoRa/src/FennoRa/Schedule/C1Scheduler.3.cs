@@ -471,7 +471,7 @@ namespace FennoRa.Schedule
 		/// <param name="appointment">An appointment to initialize.</param>
 		private void InitializeAppointmentByPane(Appointment appointment)
 		{
-			FrameworkElement fe = FocusManager.GetFocusedElement() as FrameworkElement;
+			FrameworkElement fe = Keyboard.FocusedElement as FrameworkElement;
 			if (fe != null)
 			{
 				VisualInterval vi = fe.DataContext as VisualInterval;

@@ -358,7 +358,7 @@ namespace FennoRa.Schedule
 		#region Handlers
 		private void Import()
 		{
-			OpenFileDialog dialog = new OpenFileDialog();
+			Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
 			dialog.Filter = "Xml (*.xml)|*.xml|iCal (*.ics)|*.ics|All Files (*.*)|*.*";
 			dialog.Multiselect = true;
 			dialog.FilterIndex = 1;
@@ -368,7 +368,7 @@ namespace FennoRa.Schedule
 				FileFormatEnum format = FileFormatEnum.XML;
 				// The format comes from the first selected file's extension; unknown extensions
 				// are imported as XML.
-				string ext = dialog.File.Extension.ToLower();
+				string ext = Path.GetExtension(dialog.FileName).ToLower();
 				switch (ext)
 				{
 					case ".xml":
@@ -381,7 +381,7 @@ namespace FennoRa.Schedule
 
 				try
 				{
-					using (var file = dialog.File.OpenRead())
+					using (var file = dialog.OpenFile())
 					{
 						DataStorage.Import(file, format);
 					}
@@ -399,7 +399,7 @@ namespace FennoRa.Schedule
 
 		private void Export(object parameter)
 		{
-			SaveFileDialog dialog = new SaveFileDialog();
+			Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
 			dialog.DefaultExt = "xml";
 
 			// A single appointment is wrapped in a list so it takes the same export path as a list

@@ -290,7 +290,7 @@ namespace FennoRa.Schedule
         {
             // In a design tool, the default style key is set so the control picks up its default
             // style.
-            if (DesignerProperties.IsInDesignTool)
+            if ((bool)DesignerProperties.IsInDesignModeProperty.GetMetadata(typeof(DependencyObject)).DefaultValue)
             {
                 DefaultStyleKey = typeof(C1Scheduler);
             }
@@ -430,7 +430,7 @@ namespace FennoRa.Schedule
         {
             // Without an appointment and covered elements on an appointments pane, the chunk keeps
             // the original data object and no interval wrapper is built.
-            if (baseDataObject == null || coveredElements == null || coveredElements.Count == 0 || !this.IsAppointmentsPane(pane))
+            if (baseDataObject == null || coveredElements == null || coveredElements.Count == 0 || !IsAppointmentsPane(pane))
             {
                 return baseDataObject;
             }

@@ -167,7 +167,7 @@ namespace FennoRa.Schedule
                 // reset first to tell "nothing under the pointer" apart from a stale hit left by
                 // an earlier call.
                 _processDataObjectActionHitTest = null;
-                VTreeHelper.HitTest(this, null, AppointmentHostHitTestResultCallback, new PointHitTestParameters(newPoint));
+                VisualTreeHelper.HitTest(this, null, AppointmentHostHitTestResultCallback, new PointHitTestParameters(newPoint));
                 // While dragging over empty space nothing changes, but a finishing action must
                 // still run so the edit is ended or cancelled; it falls back to the last slot that
                 // was hit.
@@ -623,7 +623,7 @@ namespace FennoRa.Schedule
                             // Editing starts on a later dispatcher pass, after the chunk's
                             // template has built its visual tree, so the presenter can then be
                             // found.
-                            PlatformIndependent.C1BeginInvoke(this, new Action(() =>
+                            PlatformIndependent.C1BeginInvoke(this, new System.Action(() =>
                             {
                                 IntervalAppointmentPresenter iap = VTreeHelper.GetChildOfType(cp, typeof(IntervalAppointmentPresenter)) as IntervalAppointmentPresenter;
                                 if (iap != null)

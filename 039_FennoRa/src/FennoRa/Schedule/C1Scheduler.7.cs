@@ -121,9 +121,9 @@ namespace FennoRa.Schedule
     {
       C1Scheduler sched = (C1Scheduler)d;
       // ba is raised with the scheduler as sender and null arguments.
-      if (sched.ba != null)
+      if (sched.SelectedDateTimeIntervalChanged != null)
       {
-        sched.ba(sched, null);
+        sched.SelectedDateTimeIntervalChanged(sched, null);
       }
     }
 
@@ -241,7 +241,7 @@ namespace FennoRa.Schedule
       }
       foreach (CoverElementsPane pane in _coverPanes)
       {
-        UpdateSelectedAppointments(newApp, this.GetCoverPaneIntervalAppointments(pane));
+        UpdateSelectedAppointments(newApp, GetCoverPaneIntervalAppointments(pane));
       }
 
       OnSelectedAppointmentChanged(new PropertyChangeEventArgsBase(SelectedAppointmentProperty));

@@ -569,7 +569,7 @@ namespace FennoRa.Schedule
             }
         }
 
-        internal void UpdateVisibleGroups(int increment, bool? home)
+        internal void UpdateVisibleGroups(int increment = 0, bool? home = null)
         {
             if (string.IsNullOrEmpty(_groupBy))
             {

@@ -5,7 +5,7 @@ namespace FennoRa.Schedule
 {
     internal static class DataValueUtils
     {
-        internal static bool EmptyOrSpaceString(string s)
+        internal static bool EmptyOrSpaceString(this string s)
         {
             // Null, empty and whitespace-only strings all count as empty.
             return string.IsNullOrEmpty(s) || string.IsNullOrEmpty(s.Trim());

@@ -17,7 +17,7 @@ namespace FennoRa.Schedule
         public DaysOfWeekPresenter()
         {
             DefaultStyleKey = typeof(DaysOfWeekPresenter);
-            TabNavigation = KeyboardNavigationMode.Once;
+            KeyboardNavigation.SetTabNavigation(this, KeyboardNavigationMode.Once);
         }
 
         /// <summary>

@@ -40,7 +40,7 @@ namespace FennoRa.Schedule
         /// </summary>
         internal static bool HasFocus(this FrameworkElement element)
         {
-            DependencyObject focused = FocusManager.GetFocusedElement() as DependencyObject;
+            DependencyObject focused = Keyboard.FocusedElement as DependencyObject;
             while (focused != null)
             {
                 if (object.ReferenceEquals(focused, element))
@@ -57,8 +57,8 @@ namespace FennoRa.Schedule
             // root.
             while ((par = (fe.Parent ?? VisualTreeHelper.GetParent(fe)) as FrameworkElement) != null)
                 fe = par;
-            // True only when the root is a Page whose navigation cache is not disabled.
-            return fe is Page && (fe as Page).NavigationCacheMode != System.Windows.Navigation.NavigationCacheMode.Disabled; 
+            // True only when the root is a Page that navigation keeps alive.
+            return fe is Page && (fe as Page).KeepAlive; 
         }
     }
 }

@@ -365,7 +365,7 @@ namespace FennoRa.Schedule
             {
                 // Focus is moved only when this control already has focus and a button does not
                 // hold it, so clicking a button inside an item keeps its focus.
-                if (!(FocusManager.GetFocusedElement() is ButtonBase) && Extensions.HasFocus(this))
+                if (!(Keyboard.FocusedElement is ButtonBase) && Extensions.HasFocus(this))
                 {
                     Focus();
                 }
@@ -385,7 +385,7 @@ namespace FennoRa.Schedule
                     }
                 }
 
-                if (!(FocusManager.GetFocusedElement() is ButtonBase) && Extensions.HasFocus(this))
+                if (!(Keyboard.FocusedElement is ButtonBase) && Extensions.HasFocus(this))
                 {
                     ((Control)item).Focus();
                 }
@@ -419,7 +419,7 @@ namespace FennoRa.Schedule
             }
             if (changed)
             {
-                var e = new SelectionChangedEventArgs(new List<Object>(_oldSelection), new List<Object>(_selectedItems));
+                var e = new SelectionChangedEventArgs(Selector.SelectionChangedEvent, new List<Object>(_oldSelection), new List<Object>(_selectedItems));
                 OnSelectionChanged(e);
             }
             _oldSelection.Clear();
@@ -551,12 +551,12 @@ namespace FennoRa.Schedule
                 if (item != null)
                 {
                     _leftButtonDown = true;
-                    _leftButtonDownPoint = e.GetPosition(Application.Current.RootVisual);
+                    _leftButtonDownPoint = e.GetPosition(Application.Current.RootVisual());
 
                     // A touch press with panning enabled and no Ctrl or Shift only records the
                     // anchor; selection is postponed until release or until the move is known not
                     // to be a pan.
-                    if (e.StylusDevice.DeviceType != TabletDeviceType.Touch || PanningDirection == null || KeyboardUtil.Ctrl || KeyboardUtil.Shift)
+                    if (C1InputEventArgs.GetPointerType(e) != C1PointerDeviceType.Touch || PanningDirection == null || KeyboardUtil.Ctrl || KeyboardUtil.Shift)
                     {
                         HandleItemSelection(item, true);
                     }
@@ -595,12 +595,12 @@ namespace FennoRa.Schedule
         {
             // A touch tap selects only if the item under the finger on release is the same one
             // that was under the press point, so a pan that ends on another item selects nothing.
-            if (e.StylusDevice.DeviceType == TabletDeviceType.Touch && !KeyboardUtil.Shift)
+            if (C1InputEventArgs.GetPointerType(e) == C1PointerDeviceType.Touch && !KeyboardUtil.Shift)
             {
                 GroupedListBoxItem item = VTreeHelper.GetParentOfType(e.OriginalSource as DependencyObject, typeof(GroupedListBoxItem)) as GroupedListBoxItem;
                 if (item != null)
                 {
-                    IEnumerable<UIElement> hitTestResult = Extensions.HitTest(this, _leftButtonDownPoint);
+                    IEnumerable<UIElement> hitTestResult = FennoRa.Extensions.HitTest(this, _leftButtonDownPoint);
                     foreach (UIElement tappedElement in hitTestResult)
                     {
                         ListBoxItem listBoxItem = tappedElement as ListBoxItem;
@@ -627,7 +627,7 @@ namespace FennoRa.Schedule
             // mouse moves.
             if (!KeyboardUtil.Ctrl && _leftButtonDown)
             {
-                Point p = e.GetPosition(Application.Current.RootVisual);
+                Point p = e.GetPosition(Application.Current.RootVisual());
 
                 if (_touchDown)
                 {
@@ -635,7 +635,7 @@ namespace FennoRa.Schedule
                     {
                         // A non-touch move during a touch-down sequence ends the sequence instead
                         // of mixing pointer types.
-                        if (e.StylusDevice.DeviceType != TabletDeviceType.Touch)
+                        if (C1InputEventArgs.GetPointerType(e) != C1PointerDeviceType.Touch)
                         {
                             FinishMouseSelection();
                             base.OnMouseMove(e);
@@ -661,7 +661,7 @@ namespace FennoRa.Schedule
                 // The first ListBoxItem under the pointer becomes the range end; with the button
                 // held, HandleItemSelection treats a non-mouse-down call as a drag and ranges from
                 // the anchor.
-                IEnumerable<UIElement> hitTestResult = Extensions.HitTest(this, p);
+                IEnumerable<UIElement> hitTestResult = FennoRa.Extensions.HitTest(this, p);
                 foreach (UIElement item in hitTestResult)
                 {
                     ListBoxItem listBoxItem = item as ListBoxItem;
@@ -691,7 +691,7 @@ namespace FennoRa.Schedule
                 // Get index for item that should be selected
                 int index = -1;
                 bool rightToLeft = this.FlowDirection == FlowDirection.RightToLeft;
-                ListBoxItem focusedItem = FocusManager.GetFocusedElement() as ListBoxItem;
+                ListBoxItem focusedItem = Keyboard.FocusedElement as ListBoxItem;
 
                 switch (e.Key)
                 {

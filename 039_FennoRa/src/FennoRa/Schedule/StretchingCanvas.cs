@@ -53,7 +53,7 @@ namespace FennoRa.Schedule {
     }
 
     protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeSize) {
-      foreach (UIElement child in (PresentationFrameworkCollection<UIElement>)this.Children) {
+      foreach (UIElement child in this.Children) {
         if (child != null) {
           double num1 = 0.0;
           double num2 = 0.0;
@@ -74,7 +74,7 @@ namespace FennoRa.Schedule {
     }
 
     protected override System.Windows.Size MeasureOverride(System.Windows.Size constraint) {
-      foreach (UIElement child in (PresentationFrameworkCollection<UIElement>)this.Children) {
+      foreach (UIElement child in this.Children) {
         // Children are measured without limits so they report their natural size.
         if (child != null)
           child.Measure(StretchingCanvas.infiniteSize);

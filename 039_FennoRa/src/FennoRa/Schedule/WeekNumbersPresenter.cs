@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace FennoRa.Schedule
 {
@@ -8,7 +9,7 @@ namespace FennoRa.Schedule
         public WeekNumbersPresenter()
         {
             DefaultStyleKey = typeof(WeekNumbersPresenter);
-            TabNavigation = System.Windows.Input.KeyboardNavigationMode.Once;
+            KeyboardNavigation.SetTabNavigation(this, System.Windows.Input.KeyboardNavigationMode.Once);
         }
 
         private C1CalendarItem Calendar
