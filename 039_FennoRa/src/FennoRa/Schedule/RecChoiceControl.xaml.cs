@@ -116,13 +116,14 @@ namespace FennoRa.Schedule
 		public static readonly DependencyProperty TitleProperty = DependencyProperty.Register("Title", typeof(string), typeof(RecChoiceControl), new PropertyMetadata(""));
 
 		/// <summary>
-		/// OK sets DialogResult, while Cancel closes the window without setting it.
+		/// OK sets DialogResult and closes the window, while Cancel closes it without setting it.
 		/// </summary>
 		private void PART_DialogOkButton_Click(object sender, RoutedEventArgs e)
 		{
 			if (_parentWindow != null)
 			{
 				((C1Window)_parentWindow).DialogResult = MessageBoxResult.OK;
+				((C1Window)_parentWindow).Close();
 			}
 		}
 
