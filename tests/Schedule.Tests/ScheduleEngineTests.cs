@@ -99,6 +99,24 @@ namespace Schedule.Tests
             }
         }
 
+        [Fact]
+        public void OccurrenceLimitEndsTheSeriesAndAnEndBeforeTheStartIsRefused()
+        {
+            C1ScheduleStorage storage = new C1ScheduleStorage();
+            DateTime monday = NextMonday();
+            Appointment master = Weekly(monday, "Course");
+            master.GetRecurrencePattern().Occurrences = 3;
+            storage.AppointmentStorage.Appointments.Add(master);
+
+            AppointmentList month = storage.AppointmentStorage.Appointments.GetOccurrences(monday, monday.AddDays(28));
+            Assert.Equal(new[] { monday, monday.AddDays(2), monday.AddDays(7) }, month.Select(a => a.Start.Date).OrderBy(d => d).ToArray());
+            Assert.Equal(monday.AddDays(7), master.GetRecurrencePattern().PatternEndDate);
+
+            Appointment single = new Appointment(monday.AddHours(9), TimeSpan.FromHours(1));
+            Assert.Throws<ArgumentException>(() => single.End = monday.AddHours(8));
+            Assert.Equal(monday.AddHours(10), single.End);
+        }
+
         private static DataTable NewTable()
         {
             DataTable table = new DataTable("Appointments");
@@ -162,6 +180,10 @@ namespace Schedule.Tests
             Assert.Equal("Room 1", standup2.Location);
             Assert.Equal(8, apps2.GetOccurrences(monday, monday.AddDays(28)).Count(a => a.ParentRecurrence == standup2));
             Assert.Equal("Design review", apps2[reviewId].Subject);
+
+            // a change of a row reaches its appointment
+            table.Rows.Single(r => (Guid)r["Id"] == standup.Id)["Subject"] = "Daily standup";
+            Assert.Equal("Daily standup", standup2.Subject);
 
             // a row removed from the table takes its appointment away
             table.Rows.Remove(table.Rows.Single(r => (Guid)r["Id"] == reviewId));
