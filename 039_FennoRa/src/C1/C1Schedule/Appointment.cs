@@ -516,8 +516,11 @@ namespace C1.C1Schedule
 						if (days != null)
 							days.RemoveAppointment(this);
 						ClearReminder();
-						_parentCollection.Actions.Remove(_action);
+						if (_parentCollection != null && _action != null)
+							_parentCollection.Actions.Remove(_action);
 					}
+					// the series keeps its exceptions and removed occurrences: it has changed
+					_parentRecurrence.SetDirty();
 				}
 				else
 				{
@@ -690,7 +693,6 @@ namespace C1.C1Schedule
 			if (_parentRecurrence != null && (_recurrenceState == RecurrenceStateEnum.Occurrence || _recurrenceState == RecurrenceStateEnum.Exception))
 			{
 				RecurrenceState = RecurrenceStateEnum.Removed;
-				_parentRecurrence.SetDirty();
 			}
 			else if (_parentCollection != null)
 				_parentCollection.Remove(this);
