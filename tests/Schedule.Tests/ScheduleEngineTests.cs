@@ -193,7 +193,7 @@ namespace Schedule.Tests
         [Theory]
         [InlineData(FileFormatEnum.iCal)]
         [InlineData(FileFormatEnum.XML)]
-        public void ExportAndImportKeepTheSeriesAndItsRemovedOccurrence(FileFormatEnum format)
+        public void ExportAndImportKeepTheSeriesWithItsRemovedOccurrenceAndException(FileFormatEnum format)
         {
             C1ScheduleStorage storage = new C1ScheduleStorage();
             DateTime monday = NextMonday();
@@ -204,6 +204,10 @@ namespace Schedule.Tests
             storage.AppointmentStorage.Appointments.Add(lunch);
             storage.AppointmentStorage.Appointments.GetOccurrences(monday, monday.AddDays(28))
                 .Single(a => a.Start.Date == monday.AddDays(2)).Delete();
+            Appointment moved = storage.AppointmentStorage.Appointments.GetOccurrences(monday.AddDays(7), monday.AddDays(8)).Single();
+            moved.BeginEdit();
+            moved.Start = moved.Start.AddHours(2);
+            moved.EndEdit();
 
             MemoryStream stream = new MemoryStream();
             storage.Export(stream, format);
@@ -220,7 +224,9 @@ namespace Schedule.Tests
             AppointmentList month = apps.GetOccurrences(monday, monday.AddDays(28));
             Assert.Equal(8, month.Count);
             Assert.DoesNotContain(month, a => a.Start.Date == monday.AddDays(2));
-            Assert.Equal(7, month.Count(a => a.ParentRecurrence == master2 && a.Start.Hour == 9));
+            Assert.Equal(6, month.Count(a => a.ParentRecurrence == master2 && a.Start.Hour == 9));
+            Assert.Equal(11, month.Single(a => a.ParentRecurrence == master2 && a.Start.Date == monday.AddDays(7)).Start.Hour);
+            Assert.Single(master2.GetRecurrencePattern().Exceptions);
         }
     }
 }

@@ -483,14 +483,11 @@ namespace C1.C1Schedule
 
 		#region recurrence
 		/// <summary>
-		/// Gets or sets the recurrence state of the appointment.
+		/// Gets or sets the recurrence state of the appointment. A single appointment set to
+		/// <see cref="RecurrenceStateEnum.Master"/> gets a recurrence pattern, a master set to
+		/// <see cref="RecurrenceStateEnum.NotRecurring"/> loses it; an appointment set to
+		/// NotRecurring belongs to no series.
 		/// </summary>
-		/// <remarks>
-		/// An occurrence set to <see cref="RecurrenceStateEnum.Exception"/> joins the exceptions of its
-		/// series, one set to <see cref="RecurrenceStateEnum.Removed"/> joins the removed occurrences;
-		/// a single appointment set to <see cref="RecurrenceStateEnum.Master"/> gets a recurrence pattern,
-		/// a master set to <see cref="RecurrenceStateEnum.NotRecurring"/> loses it.
-		/// </remarks>
 		public RecurrenceStateEnum RecurrenceState
 		{
 			get { return _recurrenceState; }
@@ -499,43 +496,22 @@ namespace C1.C1Schedule
 				if (_recurrenceState == value)
 					return;
 				RecurrenceStateEnum old = _recurrenceState;
-				if (_parentRecurrence != null && _parentRecurrence._pattern != null)
+				_recurrenceState = value;
+				if (value == RecurrenceStateEnum.NotRecurring)
 				{
-					RecurrencePattern pattern = _parentRecurrence._pattern;
-					DayCollection days = _parentCollection != null ? _parentCollection.Days : null;
-					if (old == RecurrenceStateEnum.Exception)
-						pattern.Exceptions.Remove(this);
-					else if (old == RecurrenceStateEnum.Removed)
-						pattern.RemovedOccurrences.Remove(this);
-					_recurrenceState = value;
-					if (value == RecurrenceStateEnum.Exception)
-						pattern.Exceptions.Add(this);
-					else if (value == RecurrenceStateEnum.Removed)
+					_parentRecurrence = null;
+					if (old == RecurrenceStateEnum.Master)
 					{
-						pattern.RemovedOccurrences.Add(this);
-						if (days != null)
-							days.RemoveAppointment(this);
-						ClearReminder();
-						if (_parentCollection != null && _action != null)
-							_parentCollection.Actions.Remove(_action);
-					}
-					// the series keeps its exceptions and removed occurrences: it has changed
-					_parentRecurrence.SetDirty();
-				}
-				else
-				{
-					_recurrenceState = value;
-					if (value == RecurrenceStateEnum.Master)
-					{
-						ClearReminder();
-						GetRecurrencePattern();
-					}
-					else if (value == RecurrenceStateEnum.NotRecurring && old == RecurrenceStateEnum.Master)
-					{
+						_recurrenceState = RecurrenceStateEnum.Master;
 						ClearRecurrencePattern();
-						if (_reminderSet)
-							SetReminder();
+						return;
 					}
+				}
+				else if (value == RecurrenceStateEnum.Master && _parentRecurrence == null && _pattern == null)
+				{
+					_recurrenceState = old;
+					GetRecurrencePattern();
+					return;
 				}
 				OnPropertyChanged("RecurrenceState");
 				OnPropertyChanged("IsRecurring");
@@ -545,6 +521,31 @@ namespace C1.C1Schedule
 					_parentCollection.OnAppointmentRecurrenceStateChanged(this);
 				}
 			}
+		}
+
+		/// <summary>
+		/// Makes an occurrence an exception of its series, or removes it from the series; the series has changed.
+		/// </summary>
+		private void ChangeInSeries(RecurrenceStateEnum value)
+		{
+			RecurrencePattern pattern = _parentRecurrence.GetRecurrencePattern();
+			if (_recurrenceState == RecurrenceStateEnum.Exception)
+				pattern.Exceptions.Remove(this);
+			if (value == RecurrenceStateEnum.Exception)
+				pattern.Exceptions.Add(this);
+			else
+			{
+				pattern.RemovedOccurrences.Add(this);
+				if (_parentCollection != null)
+				{
+					_parentCollection.Days.RemoveAppointment(this);
+					if (_action != null)
+						_parentCollection.Actions.Remove(_action);
+				}
+				ClearReminder();
+			}
+			RecurrenceState = value;
+			_parentRecurrence.SetDirty();
 		}
 
 		/// <summary>
@@ -692,7 +693,7 @@ namespace C1.C1Schedule
 		{
 			if (_parentRecurrence != null && (_recurrenceState == RecurrenceStateEnum.Occurrence || _recurrenceState == RecurrenceStateEnum.Exception))
 			{
-				RecurrenceState = RecurrenceStateEnum.Removed;
+				ChangeInSeries(RecurrenceStateEnum.Removed);
 			}
 			else if (_parentCollection != null)
 				_parentCollection.Remove(this);
@@ -761,7 +762,7 @@ namespace C1.C1Schedule
 			if (EditLevel == 1 && IsDirty && _recurrenceState == RecurrenceStateEnum.Occurrence && _parentRecurrence != null && _saved != null)
 			{
 				if (!SameData(_saved))
-					RecurrenceState = RecurrenceStateEnum.Exception;
+					ChangeInSeries(RecurrenceStateEnum.Exception);
 			}
 			base.EndEdit();
 			if (!IsEdit)
