@@ -99,6 +99,24 @@ namespace Schedule.Tests
             }
         }
 
+        [Fact]
+        public void OccurrenceLimitEndsTheSeriesAndAnEndBeforeTheStartIsRefused()
+        {
+            C1ScheduleStorage storage = new C1ScheduleStorage();
+            DateTime monday = NextMonday();
+            Appointment master = Weekly(monday, "Course");
+            master.GetRecurrencePattern().Occurrences = 3;
+            storage.AppointmentStorage.Appointments.Add(master);
+
+            AppointmentList month = storage.AppointmentStorage.Appointments.GetOccurrences(monday, monday.AddDays(28));
+            Assert.Equal(new[] { monday, monday.AddDays(2), monday.AddDays(7) }, month.Select(a => a.Start.Date).OrderBy(d => d).ToArray());
+            Assert.Equal(monday.AddDays(7), master.GetRecurrencePattern().PatternEndDate);
+
+            Appointment single = new Appointment(monday.AddHours(9), TimeSpan.FromHours(1));
+            Assert.Throws<ArgumentException>(() => single.End = monday.AddHours(8));
+            Assert.Equal(monday.AddHours(10), single.End);
+        }
+
         private static DataTable NewTable()
         {
             DataTable table = new DataTable("Appointments");
@@ -163,6 +181,10 @@ namespace Schedule.Tests
             Assert.Equal(8, apps2.GetOccurrences(monday, monday.AddDays(28)).Count(a => a.ParentRecurrence == standup2));
             Assert.Equal("Design review", apps2[reviewId].Subject);
 
+            // a change of a row reaches its appointment
+            table.Rows.Single(r => (Guid)r["Id"] == standup.Id)["Subject"] = "Daily standup";
+            Assert.Equal("Daily standup", standup2.Subject);
+
             // a row removed from the table takes its appointment away
             table.Rows.Remove(table.Rows.Single(r => (Guid)r["Id"] == reviewId));
             Assert.Null(apps2[reviewId]);
@@ -171,7 +193,7 @@ namespace Schedule.Tests
         [Theory]
         [InlineData(FileFormatEnum.iCal)]
         [InlineData(FileFormatEnum.XML)]
-        public void ExportAndImportKeepTheSeriesAndItsRemovedOccurrence(FileFormatEnum format)
+        public void ExportAndImportKeepTheSeriesWithItsRemovedOccurrenceAndException(FileFormatEnum format)
         {
             C1ScheduleStorage storage = new C1ScheduleStorage();
             DateTime monday = NextMonday();
@@ -182,6 +204,10 @@ namespace Schedule.Tests
             storage.AppointmentStorage.Appointments.Add(lunch);
             storage.AppointmentStorage.Appointments.GetOccurrences(monday, monday.AddDays(28))
                 .Single(a => a.Start.Date == monday.AddDays(2)).Delete();
+            Appointment moved = storage.AppointmentStorage.Appointments.GetOccurrences(monday.AddDays(7), monday.AddDays(8)).Single();
+            moved.BeginEdit();
+            moved.Start = moved.Start.AddHours(2);
+            moved.EndEdit();
 
             MemoryStream stream = new MemoryStream();
             storage.Export(stream, format);
@@ -198,7 +224,9 @@ namespace Schedule.Tests
             AppointmentList month = apps.GetOccurrences(monday, monday.AddDays(28));
             Assert.Equal(8, month.Count);
             Assert.DoesNotContain(month, a => a.Start.Date == monday.AddDays(2));
-            Assert.Equal(7, month.Count(a => a.ParentRecurrence == master2 && a.Start.Hour == 9));
+            Assert.Equal(6, month.Count(a => a.ParentRecurrence == master2 && a.Start.Hour == 9));
+            Assert.Equal(11, month.Single(a => a.ParentRecurrence == master2 && a.Start.Date == monday.AddDays(7)).Start.Hour);
+            Assert.Single(master2.GetRecurrencePattern().Exceptions);
         }
     }
 }
