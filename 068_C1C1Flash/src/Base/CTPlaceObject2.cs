@@ -77,9 +77,8 @@ namespace C1.C1Flash.Base
 			if(_hasCharID)
 				dataStream.WriteWord(_characterID);
 
-			// An identity matrix still sets the matrix flag but writes no matrix bytes, so the
-			// flag can promise data that is never written.
-			if(_matrix != null && _matrix.IsIdentity == false)
+			// The matrix flag is set whenever a matrix is given, so an identity matrix is written too.
+			if(_matrix != null)
 				_matrix.WriteToSWFStream(dataStream);
 
 			if(_colorTransform != null)
