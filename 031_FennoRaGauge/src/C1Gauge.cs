@@ -44,11 +44,13 @@ namespace C1.Phone.Gauge
             Decorators = new C1GaugeDecoratorCollection(this);
         }
 
+#if FENNORA
         /// <summary>The gauge's peer of the automation assembly (the linear gauge and the knob ask for their own).</summary>
         protected override AutomationPeer OnCreateAutomationPeer()
         {
             return AutomationPeerFactory.CreateAutomationPeer(this, typeof(C1Gauge)) ?? base.OnCreateAutomationPeer();
         }
+#endif
 
         #region properties
 

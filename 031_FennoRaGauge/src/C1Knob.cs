@@ -19,10 +19,12 @@ namespace FennoRa.Gauge
             DefaultStyleKey = typeof(C1Knob);
         }
 
+#if FENNORA
         protected override AutomationPeer OnCreateAutomationPeer()
         {
             return AutomationPeerFactory.CreateAutomationPeer(this, typeof(C1Knob)) ?? base.OnCreateAutomationPeer();
         }
+#endif
 
         /// <summary>Gets or sets how the mouse sets the value.</summary>
         public KnobInteractionMode InteractionMode
