@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
@@ -29,7 +30,8 @@ namespace WebiPhone.Tests
 		}
 
 		// the markup holds each class, every client type that the page creates is defined by a
-		// script the page registers, and the page loads the framework and visual style sheets
+		// script the page registers, the page loads the framework and visual style sheets, and
+		// every web resource that it names is served
 		private string AssertPage(string page, params string[] markup)
 		{
 			string html = _host.Get(page);
@@ -37,19 +39,30 @@ namespace WebiPhone.Tests
 			{
 				Assert.Contains(m, html);
 			}
+			foreach (Match m in Regex.Matches(html, "\"(/WebResource.axd[^\"]+)\""))
+			{
+				_host.Get(m.Groups[1].Value.TrimStart('/'));
+			}
+			string scripts = Scripts(html);
+			MatchCollection creates = Regex.Matches(html, @"\$create\(([A-Za-z0-9.]+),");
+			Assert.NotEmpty(creates);
+			foreach (Match m in creates)
+			{
+				Assert.Contains("'" + m.Groups[1].Value + "'", scripts);
+			}
+			Assert.Contains("c1_iphone_framework_common_css", html);
+			return html;
+		}
+
+		// the scripts that the page registers
+		private string Scripts(string html)
+		{
 			StringBuilder scripts = new StringBuilder();
 			foreach (Match m in Regex.Matches(html, "<script src=\"(/ScriptResource.axd[^\"]+)\""))
 			{
 				scripts.Append(_host.Get(m.Groups[1].Value.TrimStart('/')));
 			}
-			MatchCollection creates = Regex.Matches(html, @"\$create\(([A-Za-z0-9.]+),");
-			Assert.NotEmpty(creates);
-			foreach (Match m in creates)
-			{
-				Assert.Contains("'" + m.Groups[1].Value + "'", scripts.ToString());
-			}
-			Assert.Contains("c1_iphone_framework_common_css", html);
-			return html;
+			return scripts.ToString();
 		}
 
 		[Fact]
@@ -107,6 +120,20 @@ namespace WebiPhone.Tests
 			string views = _host.Get("Views.aspx");
 			string selected = _host.PostBack("Views.aspx", views, "Pages__jsonserverstate_ffcache", "{\"__events\": [\"SelectedIndexChanged:1\"]}");
 			Assert.Contains("<span id=\"Result\">Tab 1</span>", selected);
+		}
+
+		[Fact]
+		public void ListItemClickPostsBackAsTheServerReadsIt()
+		{
+			// the list's script sends item:<path>:Click for the item whose class holds C1Path_<path>,
+			// with the whole state of the list, when the state says PostBackOnClick
+			string lists = _host.Get("Lists.aspx");
+			Assert.Contains("'item:' + path + ':Click'", Scripts(lists));
+			string path = Regex.Match(lists, "C1ButtonItem C1Path_(\\S+)\"").Groups[1].Value;
+			string state = WebUtility.HtmlDecode(SiteHost.Attribute(Regex.Match(lists, "<input name=\"Menu__jsonserverstate_ffcache\"[^>]*>").Value, "value"));
+			Assert.Contains("\"PostBackOnClick\": true", state);
+			string clicked = _host.PostBack("Lists.aspx", lists, "Menu__jsonserverstate_ffcache", "{\"__events\": [\"item:" + path + ":Click\"], " + state.Substring(1));
+			Assert.Contains("<span id=\"Result\">Item Save</span>", clicked);
 		}
 	}
 }

@@ -2088,7 +2088,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 		internal string ResolveClientUrl(string relativeUrl)
 		{
-			return this.NavigationList.ResolveClientUrl(relativeUrl);
+			return this.NavigationList.ResolveClientUrlInternal(relativeUrl);
 		}
 
 		/// <summary>
