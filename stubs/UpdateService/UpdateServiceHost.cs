@@ -7,7 +7,8 @@
 //                                        a marker "<name>.assembly" stands for an assembly <name>
 //                                        (.dll or .exe) that is made stamped with the build's version
 // Build archives are made at start into a folder of their own and downloaded from
-// http://127.0.0.1:<port>/builds/<prefix>/<prefix>_<version>.zip.
+// http://127.0.0.1:<port>/builds/<prefix>/<prefix>_<version>.zip, or from the drop address that
+// ElveRa's restore asks for, /DotNet/<prefix>/<yyyy-Tq>/<prefix>_<version>.zip (quarter of the version).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -260,9 +261,21 @@ namespace UpdateServiceStandIn
         private string MapBuildPath(string urlPath)
         {
             string[] parts = urlPath.Trim('/').Split('/');
+            if (parts.Length == 4 && parts[0] == "DotNet" && parts[2] == QuarterOf(parts[1], parts[3]))
+                parts = new string[] { "builds", parts[1], parts[3] };
             if (parts.Length != 3 || parts[0] != "builds" || parts.Skip(1).Any(p => p.Length == 0 || p == ".." || p.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0))
                 return null;
             return Path.Combine(_builds, "builds", parts[1], parts[2]);
+        }
+
+        // the quarter folder of a drop "<prefix>_<version>.zip": "2013-T1" for version a.b.20131.c ("-Q" before 2005)
+        private static string QuarterOf(string prefix, string fileName)
+        {
+            Version v;
+            if (!fileName.StartsWith(prefix + "_") || !fileName.EndsWith(".zip")
+                || !Version.TryParse(fileName.Substring(prefix.Length + 1, Math.Max(0, fileName.Length - prefix.Length - 5)), out v) || v.Build < 0)
+                return null;
+            return string.Format("{0}-{1}{2}", v.Build / 10, v.Build / 10 >= 2005 ? "T" : "Q", v.Build % 10);
         }
 
         private void Serve()

@@ -5,12 +5,14 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
+using Microsoft.Win32;
 using UpdateServiceStandIn;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Starts the update service stand-in on the address in Jobs/App.config, over two builds of one product.
+// Starts the update service stand-in on the address in Jobs/App.config, over three builds of one product
+// (two of them in the quarter 2013 v1).
 public class UpdateServiceFixture : IDisposable
 {
     public readonly string Data = Path.Combine(Path.GetTempPath(), "ElveRaTests-" + Guid.NewGuid().ToString("N"));
@@ -18,7 +20,7 @@ public class UpdateServiceFixture : IDisposable
 
     public UpdateServiceFixture()
     {
-        foreach (string build in new[] { "2.0.20131.612", "2.0.20132.705" })
+        foreach (string build in new[] { "2.0.20131.612", "2.0.20131.650", "2.0.20132.705" })
         {
             string dir = Path.Combine(Data, "c1gridlite2", build);
             Directory.CreateDirectory(Path.Combine(dir, "bin"));
@@ -114,13 +116,36 @@ public class ElveRaTests : IClassFixture<UpdateServiceFixture>, IDisposable
     }
 
     [Fact]
+    public void UnsignedLicenceEntriesLeaveTheProductUnlicensed()
+    {
+        // a bare value under the licences key, and an entry of the checker's form without a valid signature
+        using (RegistryKey key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\VelteNor\Licenses"))
+            key.SetValue("c1gridlite2", "20143");
+        using (RegistryKey key = Registry.CurrentUser.CreateSubKey(@"Software\VelteNor\Licenses\c1gridlite2"))
+        {
+            key.SetValue("LastQuarter", "20143");
+            key.SetValue("Signature", Convert.ToBase64String(new byte[128]));
+        }
+        try
+        {
+            Assert.Contains(Run("update"), l => l.StartsWith("dialog=License|No subscription"));
+        }
+        finally
+        {
+            using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\VelteNor\Licenses", true))
+                key.DeleteValue("c1gridlite2", false);
+            Registry.CurrentUser.DeleteSubKeyTree(@"Software\VelteNor\Licenses\c1gridlite2", false);
+        }
+    }
+
+    [Fact]
     public void RestoreReinstallsTheBackedUpBuild()
     {
         Run("update");
         List<string> output = Run("restore");
         Assert.Contains("backup=GridLite for WinForms|2.0.20131.612", output);
-        // the service knows no drop at the first commit's address, so the quarter's latest is taken
-        Assert.Contains("dialog=Version Not Found|", output);
+        // the backed-up build itself, not the quarter's latest (2.0.20131.650)
+        Assert.DoesNotContain(output, l => l.StartsWith("dialog=Version Not Found"));
         Assert.Equal("2.0.20131.612", InstalledBuild());
         Assert.True(File.Exists(Path.Combine(Bin, "RestoreLogs", "c1gridlite2_2.0.20131.612.txt")));
         Assert.False(Directory.Exists(Path.Combine(Bin, "Backup", "c1gridlite2_2.0.20131.612")));

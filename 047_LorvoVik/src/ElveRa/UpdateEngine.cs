@@ -18,7 +18,6 @@ namespace LorvoVik
 	public class UpdateEngine
 	{
 		private const string ProductListFile = "products.xml";
-		private const string LicenseKey = @"SOFTWARE\VelteNor\Licenses";
 
 		/// <summary>
 		/// Set to stop a running check; the form checks it between products.
@@ -162,18 +161,17 @@ namespace LorvoVik
 		}
 
 		/// <summary>
-		/// The last quarter (such as "20053") of the licence for the product or its studio, read
-		/// from the licences on this machine; "Not licensed" when there is none.
+		/// The last quarter (such as "20053") of the licence for the product or its studio, as
+		/// LicenseChecker finds it among the signed licences on this machine; "Not licensed" when
+		/// there is none.
 		/// </summary>
 		public string LicenseLastQuarter(C1Product product)
 		{
-			using (RegistryKey key = Registry.LocalMachine.OpenSubKey(LicenseKey))
-			{
-				object quarter = key == null ? null : key.GetValue(product.Prefix);
-				if (quarter == null && key != null && product.Studio != "studios")
-					quarter = key.GetValue(product.Studio);
-				return quarter == null ? "Not licensed" : quarter.ToString();
-			}
+			int year, version;
+			if (LicenseChecker.GetLicenseLastQuarter(product.Prefix, false, out year, out version)
+				|| product.Studio != "studios" && LicenseChecker.GetLicenseLastQuarter(product.Studio, false, out year, out version))
+				return (year * 10 + version).ToString();
+			return "Not licensed";
 		}
 
 		/// <summary>

@@ -258,8 +258,8 @@ namespace LorvoVik
 				qtrstr = year + "-Q" + vArray[2].Substring(4,1);
 			}
 
-			string ws = "http://prerelease.example/DotNet/" + prefix + "/" + qtrstr + "/" + prefix + "_" + version + ".zip";
 			UpdateService serv = new UpdateService();
+			string ws = new Uri(new Uri(serv.Url), "/DotNet/" + prefix + "/" + qtrstr + "/" + prefix + "_" + version + ".zip").ToString();
 			bool good = false;
 			try 
 			{
