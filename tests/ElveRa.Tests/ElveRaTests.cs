@@ -147,7 +147,8 @@ public class ElveRaTests : IClassFixture<UpdateServiceFixture>, IDisposable
         // the backed-up build itself, not the quarter's latest (2.0.20131.650)
         Assert.DoesNotContain(output, l => l.StartsWith("dialog=Version Not Found"));
         Assert.Equal("2.0.20131.612", InstalledBuild());
-        Assert.True(File.Exists(Path.Combine(Bin, "RestoreLogs", "c1gridlite2_2.0.20131.612.txt")));
+        // the restore log is written and closed
+        Assert.NotEqual(0, new FileInfo(Path.Combine(Bin, "RestoreLogs", "c1gridlite2_2.0.20131.612.txt")).Length);
         Assert.False(Directory.Exists(Path.Combine(Bin, "Backup", "c1gridlite2_2.0.20131.612")));
     }
 

@@ -230,6 +230,7 @@ namespace LorvoVik
 					progress.Show();
 				progress.SetProductText("Restoring " + prod.Name + " Version " + myversion);
 				madre.UpdateEngine.UpdateComponent( prod, sw, progress ); 
+				sw.Close();
 				progress.SetProductText("Restored " + prod.Name + " Version " + myversion);
 				progress.Close();
 				System.IO.Directory.Delete(temp, true);
