@@ -11,6 +11,8 @@ namespace RibbonExample
 	/// </summary>
 	internal static class Program
 	{
+		private static RibbonLabel _ready;
+
 		[STAThread]
 		private static void Main()
 		{
@@ -30,12 +32,14 @@ namespace RibbonExample
 			RibbonButton paste = new RibbonButton();
 			paste.Text = "Paste";
 			paste.LargeImage = Picture(32, Color.SteelBlue);
+			paste.Click += Clicked;
 			clipboard.Items.Add(paste);
 			foreach (string text in new string[] { "Cut", "Copy", "Format Painter" })
 			{
 				RibbonButton button = new RibbonButton();
 				button.Text = text;
 				button.SmallImage = Picture(16, Color.SlateGray);
+				button.Click += Clicked;
 				clipboard.Items.Add(button);
 			}
 
@@ -52,12 +56,14 @@ namespace RibbonExample
 			{
 				RibbonToggleButton toggle = new RibbonToggleButton();
 				toggle.Text = text;
+				toggle.Click += Clicked;
 				styles.Items.Add(toggle);
 			}
 			font.Items.Add(styles);
 			RibbonCheckBox wrap = new RibbonCheckBox();
 			wrap.Text = "Wrap text";
 			wrap.Checked = true;
+			wrap.Click += Clicked;
 			font.Items.Add(wrap);
 
 			RibbonGroup view = new RibbonGroup();
@@ -68,7 +74,11 @@ namespace RibbonExample
 			zoom.Text = "100";
 			zoom.TextAreaWidth = 50;
 			view.Items.Add(zoom);
-			view.Items.Add(new RibbonTrackBar());
+			RibbonTrackBar slider = new RibbonTrackBar();
+			slider.Minimum = 10;
+			slider.Maximum = 400;
+			slider.Value = 100;
+			view.Items.Add(slider);
 
 			RibbonTab insert = new RibbonTab();
 			insert.Text = "Insert";
@@ -78,15 +88,16 @@ namespace RibbonExample
 			insert.Groups.Add(tables);
 			RibbonButton table = new RibbonButton();
 			table.Text = "Table";
+			table.Click += Clicked;
 			tables.Items.Add(table);
 
 			ribbon.Qat.Items.Add(paste);
 			ribbon.Qat.Items.Add(clipboard);
 
 			C1StatusBar status = new C1StatusBar();
-			RibbonLabel ready = new RibbonLabel();
-			ready.Text = "Ready";
-			status.LeftPaneItems.Add(ready);
+			_ready = new RibbonLabel();
+			_ready.Text = "Ready";
+			status.LeftPaneItems.Add(_ready);
 			RibbonLabel page = new RibbonLabel();
 			page.Text = "Page 1 of 1";
 			status.RightPaneItems.Add(page);
@@ -94,6 +105,15 @@ namespace RibbonExample
 			form.Controls.Add(status);
 			form.Controls.Add(ribbon);
 			Application.Run(form);
+		}
+
+		// shows the clicked item, and the state a click gave a toggle button or check box
+		private static void Clicked(object sender, EventArgs e)
+		{
+			RibbonToggleButton toggle = sender as RibbonToggleButton;
+			RibbonCheckBox check = sender as RibbonCheckBox;
+			string state = toggle != null ? (toggle.Pressed ? " (pressed)" : " (released)") : check != null ? (check.Checked ? " (checked)" : " (unchecked)") : "";
+			_ready.Text = "Clicked " + ((RibbonItem)sender).Text + state;
 		}
 
 		private static Image Picture(int size, Color color)

@@ -12,8 +12,14 @@ namespace C1.Win.C1Ribbon
 
 	public class RibbonToggleButton : RibbonButton
 	{
+		private bool _pressed;
+
 		[DefaultValue(false)]
-		public bool Pressed { get; set; }
+		public bool Pressed
+		{
+			get { return _pressed; }
+			set { _pressed = value; OnChanged(); }
+		}
 
 		[DefaultValue(true)]
 		public bool CanDepress { get; set; } = true;
@@ -28,6 +34,16 @@ namespace C1.Win.C1Ribbon
 		public bool FromRbg()
 		{
 			return GetParent() is RibbonToggleGroup;
+		}
+
+		/// <summary>
+		/// A click presses the button, or releases it when it can be released.
+		/// </summary>
+		protected internal override void OnClick(EventArgs e)
+		{
+			if (!_pressed || CanDepress)
+				Pressed = !_pressed;
+			base.OnClick(e);
 		}
 	}
 
@@ -45,6 +61,12 @@ namespace C1.Win.C1Ribbon
 		protected override RibbonItemContext CreateContext()
 		{
 			return new CheckBoxItemContext(this);
+		}
+
+		protected internal override void OnClick(EventArgs e)
+		{
+			Checked = !_checked;
+			base.OnClick(e);
 		}
 	}
 
@@ -142,14 +164,30 @@ namespace C1.Win.C1Ribbon
 
 	public class RibbonProgressBar : RibbonItem
 	{
+		private int _minimum;
+		private int _maximum = 100;
+		private int _value;
+
 		[DefaultValue(0)]
-		public int Minimum { get; set; }
+		public int Minimum
+		{
+			get { return _minimum; }
+			set { _minimum = value; OnChanged(); }
+		}
 
 		[DefaultValue(100)]
-		public int Maximum { get; set; } = 100;
+		public int Maximum
+		{
+			get { return _maximum; }
+			set { _maximum = value; OnChanged(); }
+		}
 
 		[DefaultValue(0)]
-		public int Value { get; set; }
+		public int Value
+		{
+			get { return _value; }
+			set { _value = value; OnChanged(); }
+		}
 
 		[DefaultValue(100)]
 		public int Width { get; set; } = 100;
@@ -165,14 +203,30 @@ namespace C1.Win.C1Ribbon
 
 	public class RibbonTrackBar : RibbonItem
 	{
+		private int _minimum;
+		private int _maximum = 100;
+		private int _value;
+
 		[DefaultValue(0)]
-		public int Minimum { get; set; }
+		public int Minimum
+		{
+			get { return _minimum; }
+			set { _minimum = value; OnChanged(); }
+		}
 
 		[DefaultValue(100)]
-		public int Maximum { get; set; } = 100;
+		public int Maximum
+		{
+			get { return _maximum; }
+			set { _maximum = value; OnChanged(); }
+		}
 
 		[DefaultValue(0)]
-		public int Value { get; set; }
+		public int Value
+		{
+			get { return _value; }
+			set { _value = value; OnChanged(); }
+		}
 
 		[DefaultValue(1)]
 		public int StepFrequency { get; set; } = 1;

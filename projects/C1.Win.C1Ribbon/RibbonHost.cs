@@ -16,6 +16,7 @@ namespace C1.Win.C1Ribbon
 	public abstract class RibbonHost : XView, RibbonElement
 	{
 		private VisualStyle _visualStyle;
+		private RibbonItemContext _hotItem;
 
 		protected RibbonHost()
 		{
@@ -67,6 +68,67 @@ namespace C1.Win.C1Ribbon
 			RibbonPainter painter = new RibbonPainter(_visualStyle, Font);
 			painter.DrawBackground(e.Graphics, ClientRectangle);
 			RootObject.PaintTree(e.Graphics, RootObject.LogicalBounds, painter);
+		}
+
+		/// <summary>
+		/// Gets the element of the enabled item under a point that takes clicks (not a toolbar, nor
+		/// the Quick Access Toolbar's bar), or null.
+		/// </summary>
+		private RibbonItemContext GetClickableItem(Point p)
+		{
+			for (ViewElement hit = HitTest(p); hit != null; hit = hit.GetParent())
+			{
+				RibbonItemContext context = hit as RibbonItemContext;
+				if (context != null)
+				{
+					RibbonItem item = context.GetOwnerItem();
+					return item is RibbonItemContainer || item is RibbonQat || !item.Enabled ? null : context;
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// A left click goes to the item under the mouse; a Quick Access Toolbar entry passes it
+		/// to the item it stands for.
+		/// </summary>
+		protected override void OnMouseDown(MouseEventArgs e)
+		{
+			base.OnMouseDown(e);
+			RibbonItemContext context = e.Button == MouseButtons.Left ? GetClickableItem(e.Location) : null;
+			if (context != null)
+			{
+				RibbonItem item = context.GetOwnerItem();
+				(item._qatSource ?? item).OnClick(EventArgs.Empty);
+			}
+		}
+
+		protected override void OnMouseMove(MouseEventArgs e)
+		{
+			base.OnMouseMove(e);
+			RibbonItemContext context = GetClickableItem(e.Location);
+			// labels and separators are not lit
+			SetHotItem(context == null || context.GetOwnerItem() is RibbonLabel || context.GetOwnerItem() is RibbonSeparator ? null : context);
+		}
+
+		protected override void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+			SetHotItem(null);
+		}
+
+		/// <summary>
+		/// Lights the item under the mouse and puts out the one it left.
+		/// </summary>
+		private void SetHotItem(RibbonItemContext context)
+		{
+			if (context == _hotItem)
+				return;
+			if (_hotItem != null)
+				_hotItem.SetHot(false);
+			_hotItem = context;
+			if (context != null)
+				context.SetHot(true);
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ namespace C1.Win.C1Ribbon
 	/// The base of everything a group, toolbar, status bar pane or the Quick Access Toolbar holds.
 	/// </summary>
 	[Designer("C1.Win.C1Ribbon.Design.RibbonItemDesigner, C1.Win.C1Ribbon.Design")]
+	[DefaultEvent("Click")]
 	public abstract partial class RibbonItem : RibbonComponent
 	{
 		private Image _smallImage;
@@ -19,6 +20,21 @@ namespace C1.Win.C1Ribbon
 
 		[Localizable(true), DefaultValue("")]
 		public string Description { get; set; }
+
+		/// <summary>
+		/// Occurs when the user clicks the item.
+		/// </summary>
+		public event EventHandler Click;
+
+		/// <summary>
+		/// Raises Click; the ribbon calls it for a click on the item or on its Quick Access Toolbar entry.
+		/// </summary>
+		protected internal virtual void OnClick(EventArgs e)
+		{
+			EventHandler handler = Click;
+			if (handler != null)
+				handler(this, e);
+		}
 
 		[DefaultValue(null), Editor("C1.Win.C1Ribbon.Design.SmallImageUITypeEditor, C1.Win.C1Ribbon.Design", typeof(System.Drawing.Design.UITypeEditor))]
 		public Image SmallImage

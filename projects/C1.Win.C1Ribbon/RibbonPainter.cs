@@ -96,14 +96,33 @@ namespace C1.Win.C1Ribbon
 					g.DrawString(item.Text, _font, b, bounds, f);
 				return;
 			}
-			if (item is RibbonProgressBar || item is RibbonTrackBar)
+			RibbonProgressBar progress = item as RibbonProgressBar;
+			RibbonTrackBar track = item as RibbonTrackBar;
+			if (progress != null || track != null)
 			{
 				Rectangle bar = new Rectangle(bounds.X + 2, bounds.Y + bounds.Height / 2 - 4, bounds.Width - 4, 8);
 				using (Brush b = new SolidBrush(Color.White))
 					g.FillRectangle(b, bar);
+				// the fill or the thumb stands at (Value - Minimum) / (Maximum - Minimum) of the bar
+				float part = progress != null ? Part(progress.Minimum, progress.Maximum, progress.Value) : Part(track.Minimum, track.Maximum, track.Value);
+				using (Brush b = new SolidBrush(_accent))
+				{
+					if (progress != null)
+						g.FillRectangle(b, bar.X, bar.Y, (int)(part * bar.Width), bar.Height);
+					else
+						g.FillRectangle(b, bar.X + (int)(part * (bar.Width - 6)), bounds.Y + 3, 6, bounds.Height - 6);
+				}
 				using (Pen p = new Pen(_border))
 					g.DrawRectangle(p, bar);
 				return;
+			}
+			RibbonToggleButton toggle = item as RibbonToggleButton;
+			if (toggle != null && toggle.Pressed)
+			{
+				using (Brush b = new SolidBrush(Color.FromArgb(255, 200, 120)))
+					g.FillRectangle(b, bounds);
+				using (Pen p = new Pen(Color.FromArgb(194, 138, 48)))
+					g.DrawRectangle(p, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
 			}
 			Image image = large ? item.LargeImage : item.SmallImage ?? item.LargeImage;
 			if (image == null && !large && text.Width <= 0 && !string.IsNullOrEmpty(item.Text))
@@ -171,6 +190,11 @@ namespace C1.Win.C1Ribbon
 				g.FillRectangle(b, bounds);
 			using (Pen p = new Pen(Color.FromArgb(230, 170, 40)))
 				g.DrawRectangle(p, bounds.X, bounds.Y, bounds.Width - 1, bounds.Height - 1);
+		}
+
+		private static float Part(int minimum, int maximum, int value)
+		{
+			return maximum > minimum ? System.Math.Max(0f, System.Math.Min(1f, (float)(value - minimum) / (maximum - minimum))) : 0f;
 		}
 
 		private void DrawText(Graphics g, string text, Rectangle bounds, StringAlignment alignment, bool enabled = true)

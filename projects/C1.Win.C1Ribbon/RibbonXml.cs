@@ -1,4 +1,9 @@
 using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
 using System.Xml;
 using C1.Framework;
 
@@ -8,6 +13,13 @@ namespace C1.Win.C1Ribbon
 	// <tab id text tooltip><group ...><item type="RibbonButton" ...><item .../></item></group></tab>
 	public abstract partial class RibbonComponent
 	{
+		// the properties 063's floaties and editors set besides text, tooltip and visible; each is
+		// written, as an attribute of its name in lower case, where the element has it and it is
+		// not at its default; images are written as PNG in base64
+		private static readonly string[] EditedProperties = { "Description", "Label", "Enabled", "SmallImage", "LargeImage", "Image",
+			"HasLauncherButton", "Pressed", "CanDepress", "ToggleGroupName", "Checked", "Minimum", "Maximum", "Value", "StepFrequency",
+			"TickFrequency", "Width", "Height", "ButtonPressDelay", "ButtonPressInterval", "TextAreaWidth", "TextAlign", "MaxLength", "DropDownStyle" };
+
 		/// <summary>
 		/// Writes the element and what it holds.
 		/// </summary>
@@ -21,9 +33,14 @@ namespace C1.Win.C1Ribbon
 			XmlAttributeReader.WriteAttribute(writer, "tooltip", ToolTip, null);
 			if (!Visible)
 				writer.WriteAttributeString("visible", "false");
-			RibbonTextItem textItem = this as RibbonTextItem;
-			if (textItem != null)
-				XmlAttributeReader.WriteAttribute(writer, "label", textItem.Label, null);
+			foreach (string name in EditedProperties)
+			{
+				PropertyInfo p = GetType().GetProperty(name);
+				object value = p == null ? null : p.GetValue(this, null);
+				DefaultValueAttribute d = value == null ? null : (DefaultValueAttribute)Attribute.GetCustomAttribute(p, typeof(DefaultValueAttribute));
+				if (value != null && (d == null || !Equals(d.Value, value)))
+					writer.WriteAttributeString(name.ToLowerInvariant(), ToXmlValue(value));
+			}
 			RibbonTab tab = this as RibbonTab;
 			if (tab != null)
 			{
@@ -41,6 +58,26 @@ namespace C1.Win.C1Ribbon
 			writer.WriteEndElement();
 		}
 
+		private static string ToXmlValue(object value)
+		{
+			Image image = value as Image;
+			if (image == null)
+				return TypeDescriptor.GetConverter(value).ConvertToInvariantString(value);
+			using (MemoryStream stream = new MemoryStream())
+			{
+				image.Save(stream, ImageFormat.Png);
+				return Convert.ToBase64String(stream.ToArray());
+			}
+		}
+
+		private static object FromXmlValue(string text, Type type)
+		{
+			// the bitmap keeps its stream, as GDI+ asks
+			if (typeof(Image).IsAssignableFrom(type))
+				return new Bitmap(new MemoryStream(Convert.FromBase64String(text)));
+			return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
+		}
+
 		/// <summary>
 		/// Reads the element's properties and adds what it holds, as written by <see cref="Save"/>.
 		/// </summary>
@@ -49,9 +86,13 @@ namespace C1.Win.C1Ribbon
 			Text = XmlAttributeReader.GetAttribute(node, "text", string.Empty);
 			ToolTip = XmlAttributeReader.GetAttribute(node, "tooltip", string.Empty);
 			Visible = XmlAttributeReader.GetAttribute(node, "visible", "true") != "false";
-			RibbonTextItem textItem = this as RibbonTextItem;
-			if (textItem != null)
-				textItem.Label = XmlAttributeReader.GetAttribute(node, "label", string.Empty);
+			foreach (string name in EditedProperties)
+			{
+				PropertyInfo p = GetType().GetProperty(name);
+				string text = XmlAttributeReader.GetAttribute(node, name.ToLowerInvariant(), null);
+				if (p != null && text != null)
+					p.SetValue(this, FromXmlValue(text, p.PropertyType), null);
+			}
 			foreach (XmlNode child in node.ChildNodes)
 			{
 				if (child.NodeType != XmlNodeType.Element)

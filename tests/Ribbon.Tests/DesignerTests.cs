@@ -89,6 +89,18 @@ namespace C1.Tests
 		}
 	}
 
+	// the item designer, noting the default action it runs and the default event of its item
+	internal class RecordingItemDesigner : RibbonItemDesigner
+	{
+		public static readonly List<string> DefaultActions = new List<string>();
+
+		public override void DoDefaultAction()
+		{
+			DefaultActions.Add(((RibbonItem)Component).Text + "." + TypeDescriptor.GetDefaultEvent(Component).Name);
+			base.DoDefaultAction();
+		}
+	}
+
 	public class DesignerTests
 	{
 		static DesignerTests()
@@ -302,6 +314,39 @@ namespace C1.Tests
 				});
 				Assert.Equal(new[] { "StringsDesigner: Localize Strings - C1.Win.C1Ribbon" }, dialogs);
 				Assert.Equal(new[] { "ApplicationMenu=File", "NewGroup=Group", "NewTab=Tab" }, rows.OrderBy(r => r));
+			}
+		}
+
+		[Fact]
+		public void DoubleClickingARibbonButtonOnTheDesignSurfaceRunsItsDefaultActionForItsClickEvent()
+		{
+			using (Designed d = new Designed())
+			{
+				RibbonDesignContext context = d.SmartDesigners();
+				RibbonTab tab = new RibbonTab { Text = "Home" };
+				d.Ribbon.Tabs.Add(tab);
+				RibbonGroup group = new RibbonGroup { Text = "Clipboard" };
+				tab.Groups.Add(group);
+				RibbonButton paste = new RibbonButton { Text = "Paste" };
+				TypeDescriptor.AddAttributes(paste, new DesignerAttribute(typeof(RecordingItemDesigner)));
+				group.Items.Add(paste);
+				RecordingItemDesigner.DefaultActions.Clear();
+
+				// a double-click on the button under the pointer runs its designer's default action,
+				// which makes the handler of the item's default event; Mono leaves Behavior's
+				// constructor and its own OnMouseDoubleClick (called last) unimplemented, so the
+				// design glyph's behavior is a bare object given its context
+				context.SetCurrentGroup(paste);
+				RibbonDesignBehavior behavior = (RibbonDesignBehavior)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(RibbonDesignBehavior));
+				typeof(RibbonDesignBehavior).GetField("m_EC", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(behavior, context);
+				try
+				{
+					behavior.OnMouseDoubleClick(null, MouseButtons.Left, Point.Empty);
+				}
+				catch (NotImplementedException)
+				{
+				}
+				Assert.Equal(new[] { "Paste.Click" }, RecordingItemDesigner.DefaultActions);
 			}
 		}
 

@@ -122,7 +122,11 @@ namespace C1.Tests
 			group.Items.Add(new RibbonTextBox { Label = "Find:", Text = "word" });
 			RibbonToolBar bar = new RibbonToolBar();
 			group.Items.Add(bar);
-			bar.Items.Add(new RibbonToggleButton { Text = "Aa", Visible = false });
+			bar.Items.Add(new RibbonToggleButton { Text = "Aa", Visible = false, Pressed = true });
+			Bitmap red = new Bitmap(16, 16);
+			red.SetPixel(3, 4, Color.Red);
+			group.Items.Add(new RibbonButton { Text = "Paint", SmallImage = red });
+			group.Items.Add(new RibbonTrackBar { Minimum = 10, Maximum = 400, Value = 100 });
 			string file = System.IO.Path.GetTempFileName();
 			try
 			{
@@ -139,6 +143,11 @@ namespace C1.Tests
 				RibbonToggleButton toggle = Assert.IsType<RibbonToggleButton>(Assert.Single(Assert.IsType<RibbonToolBar>(g.Items[1]).Items.Cast<RibbonItem>()));
 				Assert.Equal("Aa", toggle.Text);
 				Assert.False(toggle.Visible);
+				Assert.True(toggle.Pressed);
+				Bitmap image = Assert.IsType<Bitmap>(Assert.IsType<RibbonButton>(g.Items[2]).SmallImage);
+				Assert.Equal(Color.Red.ToArgb(), image.GetPixel(3, 4).ToArgb());
+				RibbonTrackBar track = Assert.IsType<RibbonTrackBar>(g.Items[3]);
+				Assert.Equal("10 400 100", track.Minimum + " " + track.Maximum + " " + track.Value);
 
 				System.IO.File.WriteAllText(file, "<statusbar />");
 				Assert.False(copy.Load(file));
@@ -149,6 +158,49 @@ namespace C1.Tests
 			finally
 			{
 				System.IO.File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void AClickOnAnItemRaisesItsClickAndFlipsAToggleButtonOrCheckBox()
+		{
+			ClickableRibbon ribbon = null;
+			Modal.Close(() => ribbon = new ClickableRibbon());
+			RibbonTab tab = new RibbonTab { Text = "Home" };
+			ribbon.Tabs.Add(tab);
+			RibbonGroup group = new RibbonGroup { Text = "Font" };
+			tab.Groups.Add(group);
+			RibbonButton paste = new RibbonButton { Text = "Paste" };
+			RibbonToolBar bar = new RibbonToolBar();
+			RibbonToggleButton bold = new RibbonToggleButton { Text = "B" };
+			RibbonCheckBox wrap = new RibbonCheckBox { Text = "Wrap" };
+			group.Items.Add(paste);
+			group.Items.Add(bar);
+			bar.Items.Add(bold);
+			group.Items.Add(wrap);
+			ribbon.Qat.Items.Add(paste);
+			List<string> clicks = new List<string>();
+			foreach (RibbonItem item in new RibbonItem[] { paste, bold, wrap })
+				item.Click += (sender, e) => clicks.Add(((RibbonItem)sender).Text);
+
+			using (Form form = new Form { ClientSize = new Size(600, 300) })
+			{
+				form.Controls.Add(ribbon);
+				form.Show();
+				Application.DoEvents();
+
+				ribbon.Click(Center(ribbon.GetElementBounds(paste.GetViewElement())));
+				ribbon.Click(Center(ribbon.GetElementBounds(bold.GetViewElement())));
+				ribbon.Click(Center(ribbon.GetElementBounds(wrap.GetViewElement())));
+				Assert.Equal(new[] { "Paste", "B", "Wrap" }, clicks);
+				Assert.True(bold.Pressed);
+				Assert.True(wrap.Checked);
+
+				// a second click releases the toggle button; the toolbar entry clicks the item it stands for
+				ribbon.Click(Center(ribbon.GetElementBounds(bold.GetViewElement())));
+				Assert.False(bold.Pressed);
+				ribbon.Click(Center(ribbon.GetElementBounds(ribbon.Qat.Items[0].GetViewElement())));
+				Assert.Equal(new[] { "Paste", "B", "Wrap", "B", "Paste" }, clicks);
 			}
 		}
 
