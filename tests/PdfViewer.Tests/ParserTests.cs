@@ -26,6 +26,14 @@ namespace FennoRa.PdfViewer.Tests
         }
 
         [Fact]
+        public void PageTextIsReadThroughAnAsciiHexStream()
+        {
+            var parser = Parse(PdfFile.Write(new[] { "Hello Hex" }, null, "/ASCIIHexDecode"));
+
+            Assert.Equal("Hello Hex", parser.Pages[0].PageText);
+        }
+
+        [Fact]
         public void EncryptedDocumentOpensOnlyWithItsUserPassword()
         {
             var pdf = PdfFile.Write(new[] { "Secret text", "More secrets" }, "user");

@@ -9,8 +9,8 @@ namespace FennoRa.PdfViewer.Tests
 {
     /// <summary>
     /// Writes small PDF files for the parser tests: one text line a page, the first page's content
-    /// Flate-compressed, optionally encrypted with the standard security handler (revision 2,
-    /// 40-bit RC4) under a user password.
+    /// Flate-compressed (or hex-encoded), optionally encrypted with the standard security handler
+    /// (revision 2, 40-bit RC4) under a user password.
     /// </summary>
     static class PdfFile
     {
@@ -19,7 +19,7 @@ namespace FennoRa.PdfViewer.Tests
             0x2E, 0x2E, 0x00, 0xB6, 0xD0, 0x68, 0x3E, 0x80, 0x2F, 0x0C, 0xA9, 0xFE, 0x64, 0x53, 0x69, 0x7A };
         const int Permissions = -44;
 
-        public static byte[] Write(string[] pageTexts, string userPassword = null)
+        public static byte[] Write(string[] pageTexts, string userPassword = null, string firstFilter = "/FlateDecode")
         {
             var id = Encoding.ASCII.GetBytes("0123456789abcdef");
             byte[] owner = null, user = null, key = null;
@@ -47,8 +47,8 @@ namespace FennoRa.PdfViewer.Tests
                 string filter = "";
                 if (i == 0)
                 {
-                    content = Deflate(content);
-                    filter = " /Filter /FlateDecode";
+                    content = firstFilter == "/ASCIIHexDecode" ? Ascii(Hex(content) + ">") : Deflate(content);
+                    filter = " /Filter " + firstFilter;
                 }
                 if (key != null)
                     content = Rc4(ObjectKey(key, firstContent + i), 10, content);

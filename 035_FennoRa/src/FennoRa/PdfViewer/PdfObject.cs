@@ -244,6 +244,8 @@ namespace FennoRa.PdfViewer
                     data = ASCII85Decode(ms);
                 }
             }
+            else if (filter == "/AHx" || filter == "/ASCIIHexDecode")
+                data = ASCIIHexDecode(data);
             else if (filter == "/CCITTFaxDecode" || filter == "/CCF")
             {
                 if (contentDic != null)
