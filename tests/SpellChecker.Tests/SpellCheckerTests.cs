@@ -38,11 +38,26 @@ namespace FennoRa.SpellChecker.Tests
         }
 
         [Fact]
-        public void StemEndingsProperNounsSuffixesAndAbbreviationsFollowTheDictionaryRules()
+        public void OnlyTheMisspelledWordsOfAnOrdinaryParagraphAreFlagged()
         {
             var spell = LoadedChecker();
 
-            // "walk s ed ing" gives every form; a stem never gives an ending it lacks
+            var errors = spell.CheckText(
+                "The committee met on Tuesday to review the department's budget for next year. Despite the " +
+                "bad weather, most members arrived early, and the chairman thanked everyone who couldn’t " +
+                "attend for sending their notes. Each invoice was recieved and checked carefully before it " +
+                "was approved; the treasurer explained why some expenses had risen, and we beleive the new " +
+                "figures are correct.");
+
+            Assert.Equal(new[] { "recieved", "beleive" }, errors.Select(e => e.Text));
+        }
+
+        [Fact]
+        public void WordFormsProperNounsSuffixesAndAbbreviationsFollowTheDictionaryRules()
+        {
+            var spell = LoadedChecker();
+
+            // the list holds the inflected forms, and no form it lacks
             Assert.True(spell.CheckWord("walking") && spell.CheckWord("Walked"));
             Assert.False(spell.CheckWord("walkly"));
             // a capitalized entry is a proper noun: not accepted in lower case
@@ -50,22 +65,23 @@ namespace FennoRa.SpellChecker.Tests
             Assert.False(spell.CheckWord("london"));
             // the possessive 's and typographic apostrophes are taken off before the second look-up
             Assert.True(spell.CheckWord("John's") && spell.CheckWord("John’s"));
-            // a word is accepted with its period when the dictionary holds the abbreviation
-            Assert.Empty(spell.CheckText("Bring paper, books etc. to school."));
-            Assert.Single(spell.CheckText("Bring paper, books etcc. to school."));
+            // a word is accepted with its period when a dictionary holds the abbreviation
+            spell.UserDictionary.AddWord("incl.");
+            Assert.Empty(spell.CheckText("Prices incl. tax."));
+            Assert.Single(spell.CheckText("Prices incl tax."));
         }
 
         [Fact]
         public void TheUserDictionaryAndIgnoreListAcceptWordsAndNumbersAreIgnored()
         {
             var spell = LoadedChecker();
-            Assert.False(spell.CheckWord("Kalevala"));
+            Assert.False(spell.CheckWord("Vellamo"));
 
-            spell.UserDictionary.AddWord("Kalevala");
+            spell.UserDictionary.AddWord("Vellamo");
             spell.IgnoreList.Add("zork");
 
-            Assert.Empty(spell.CheckText("Kalevala and zork in 1999 and B2B."));
-            Assert.Equal(new[] { "kalevalas" }, spell.CheckText("kalevalas").Select(e => e.Text));
+            Assert.Empty(spell.CheckText("Vellamo and zork in 1999 and B2B."));
+            Assert.Equal(new[] { "vellamos" }, spell.CheckText("vellamos").Select(e => e.Text));
         }
 
         [Fact]
