@@ -212,7 +212,7 @@ namespace C1.Data.Design
             Type ctxtType = null;
             if (dataSourceOwner != null)
             {
-                var ctxtProp = dataSourceOwner.GetType().GetProperty(ContextTypePropName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance);
+                var ctxtProp = dataSourceOwner.GetType().GetProperty(ContextTypePropName, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
                 if (ctxtProp != null)
                 {
                     ctxtType = ctxtProp.GetValue(dataSourceOwner, null) as Type;
