@@ -279,10 +279,12 @@ namespace C1.Phone.Tile
                 if (anim != null)
                 {
                     // A running storyboard is jumped to its end before it restarts, so the new run
-                    // always starts from a settled state.
-                    if (anim.GetCurrentState() == ClockState.Active)
-                        anim.SkipToFill();
-                    anim.Begin();
+                    // always starts from a settled state. It runs on the layout root, whose template
+                    // name scope resolves the storyboard's target names (WPF's Begin() with no element
+                    // has no name scope).
+                    if (anim.GetCurrentState(this._root) == ClockState.Active)
+                        anim.SkipToFill(this._root);
+                    anim.Begin(this._root, true);
                 }
             }
         }
