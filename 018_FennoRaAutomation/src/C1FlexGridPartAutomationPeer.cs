@@ -30,5 +30,14 @@ namespace FennoRa.Automation
         {
             get { return UIElementAutomationPeer.CreatePeerForElement((UIElement)Panel) as C1FlexGridPanelAutomationPeer; }
         }
+
+        /// <summary>
+        /// Rows and cells are no elements of their own: the grid, which holds the keyboard focus for
+        /// them, is focused (as an element's peer focuses its owner).
+        /// </summary>
+        protected override void SetFocusCore()
+        {
+            ((UIElement)Grid).Focus();
+        }
     }
 }
