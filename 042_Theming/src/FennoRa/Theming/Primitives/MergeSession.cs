@@ -90,8 +90,9 @@ namespace FennoRa.Theming.Primitives
 
             ResourceItem res = null;
             object key;
-            // Elements without a unique key are dropped without an error.
-            if (elem.Document.TryGetUniqueKey(summary, out key))
+            // Elements without a unique key are dropped without an error. The key is read from the
+            // element as its document declares it (the copy's TargetType carries session prefixes).
+            if (elem.Document.TryGetUniqueKey(elem, out key))
                 res = new ResourceItem(summary, location, key);
             else
                 return;
