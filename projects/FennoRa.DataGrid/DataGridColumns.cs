@@ -126,6 +126,25 @@ namespace FennoRa.DataGrid
             return DefaultConverter.Convert(value, typeof(string), GetActualFormat(), GetActualCulture()) as string;
         }
 
+        /// <summary>Cells show their value as text in the column's format and alignment.</summary>
+        public override FrameworkElement CreateCellContent(DataGridRow row)
+        {
+            return new TextBlock { Margin = new Thickness(4, 2, 4, 2) };
+        }
+
+        public override void BindCellContent(FrameworkElement cellContent, DataGridRow row)
+        {
+            var text = (TextBlock)cellContent;
+            text.HorizontalAlignment = HorizontalAlignment;
+            text.VerticalAlignment = VerticalAlignment;
+            text.SetBinding(TextBlock.TextProperty, CreateBinding(row, true, false));
+        }
+
+        public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
+        {
+            BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
+        }
+
         /// <summary>
         /// A binding of a cell element to the row's item: the column's path and converter (the
         /// text converter with the format when the column's binding has none).
@@ -164,24 +183,17 @@ namespace FennoRa.DataGrid
 
         public int MaxLength { get { return (int)GetValue(MaxLengthProperty); } set { SetValue(MaxLengthProperty, value); } }
 
-        public override FrameworkElement CreateCellContent(DataGridRow row)
-        {
-            return new TextBlock { Margin = new Thickness(4, 2, 4, 2) };
-        }
-
         public override void BindCellContent(FrameworkElement cellContent, DataGridRow row)
         {
             var text = (TextBlock)cellContent;
             text.TextWrapping = TextWrapping;
             text.TextTrimming = TextTrimming;
-            text.HorizontalAlignment = HorizontalAlignment;
-            text.VerticalAlignment = VerticalAlignment;
-            text.SetBinding(TextBlock.TextProperty, CreateBinding(row, true, false));
+            base.BindCellContent(cellContent, row);
         }
 
         public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
         {
-            BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
+            base.UnbindCellContent(cellContent, row);
             ((TextBlock)cellContent).Text = string.Empty;
         }
 
@@ -219,24 +231,6 @@ namespace FennoRa.DataGrid
         protected override IValueConverter CreateDefaultConverter()
         {
             return new DataGridNumericConverter();
-        }
-
-        public override FrameworkElement CreateCellContent(DataGridRow row)
-        {
-            return new TextBlock { Margin = new Thickness(4, 2, 4, 2) };
-        }
-
-        public override void BindCellContent(FrameworkElement cellContent, DataGridRow row)
-        {
-            var text = (TextBlock)cellContent;
-            text.HorizontalAlignment = HorizontalAlignment;
-            text.VerticalAlignment = VerticalAlignment;
-            text.SetBinding(TextBlock.TextProperty, CreateBinding(row, true, false));
-        }
-
-        public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
-        {
-            BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
         }
 
         public override FrameworkElement CreateCellEditingContent(DataGridRow row)
@@ -351,17 +345,17 @@ namespace FennoRa.DataGrid
             return System.Convert.ToString(C1DataGridFilterHelper.GetPropertyValue<object>(item, DisplayMemberPath), GetActualCulture());
         }
 
-        public override FrameworkElement CreateCellContent(DataGridRow row)
-        {
-            return new TextBlock { Margin = new Thickness(4, 2, 4, 2) };
-        }
-
         public override void BindCellContent(FrameworkElement cellContent, DataGridRow row)
         {
             var text = (TextBlock)cellContent;
             text.HorizontalAlignment = HorizontalAlignment;
             text.VerticalAlignment = VerticalAlignment;
             text.Text = row.DataItem != null ? GetItemText(row.DataItem) : string.Empty;
+        }
+
+        public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
+        {
+            cellContent.DataContext = null;
         }
 
         public override FrameworkElement CreateCellEditingContent(DataGridRow row)

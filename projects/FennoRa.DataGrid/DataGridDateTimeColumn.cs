@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Data;
 using FennoRa.DateTimeEditors;
 
 namespace FennoRa.DataGrid
@@ -45,24 +44,6 @@ namespace FennoRa.DataGrid
                 default:
                     return date;
             }
-        }
-
-        public override FrameworkElement CreateCellContent(DataGridRow row)
-        {
-            return new TextBlock { Margin = new Thickness(4, 2, 4, 2) };
-        }
-
-        public override void BindCellContent(FrameworkElement cellContent, DataGridRow row)
-        {
-            var text = (TextBlock)cellContent;
-            text.HorizontalAlignment = HorizontalAlignment;
-            text.VerticalAlignment = VerticalAlignment;
-            text.SetBinding(TextBlock.TextProperty, CreateBinding(row, true, false));
-        }
-
-        public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
-        {
-            BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
         }
 
         /// <summary>The date-time picker of the date-time editors, with the column's formats, edit mode and range.</summary>
