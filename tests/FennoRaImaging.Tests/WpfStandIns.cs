@@ -35,16 +35,6 @@ namespace System.Windows.Resources
 
 namespace System.Windows.Media
 {
-    public struct Color
-    {
-        public byte A, R, G, B;
-
-        public static Color FromArgb(byte a, byte r, byte g, byte b)
-        {
-            return new Color { A = a, R = r, G = g, B = b };
-        }
-    }
-
     public abstract class ImageSource { }
 }
 
