@@ -58,9 +58,22 @@ namespace LorvoVik.Tests
             psi.EnvironmentVariables["MONO_IOMAP"] = "all";
             using (Process p = Process.Start(psi))
                 Assert.True(p.WaitForExit(90000), "the program did not end");
-            for (int i = 0; i < 100 && FileVersionInfo.GetVersionInfo(exe).FileVersion != NewBuild; i++)
+            for (int i = 0; i < 100 && VersionOf(exe) != NewBuild; i++)
                 System.Threading.Thread.Sleep(100); // the Updater replaces the program once it has ended
             return exe;
+        }
+
+        // the file's version, or null while the Updater has deleted the program and not yet copied the download over it
+        private static string VersionOf(string exe)
+        {
+            try
+            {
+                return FileVersionInfo.GetVersionInfo(exe).FileVersion;
+            }
+            catch (FileNotFoundException)
+            {
+                return null;
+            }
         }
 
         [Fact]
