@@ -142,6 +142,7 @@ namespace FennoRa.DataGrid
 
         public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
         {
+            base.UnbindCellContent(cellContent, row);
             BindingOperations.ClearBinding(cellContent, TextBlock.TextProperty);
         }
 
@@ -351,11 +352,6 @@ namespace FennoRa.DataGrid
             text.HorizontalAlignment = HorizontalAlignment;
             text.VerticalAlignment = VerticalAlignment;
             text.Text = row.DataItem != null ? GetItemText(row.DataItem) : string.Empty;
-        }
-
-        public override void UnbindCellContent(FrameworkElement cellContent, DataGridRow row)
-        {
-            cellContent.DataContext = null;
         }
 
         public override FrameworkElement CreateCellEditingContent(DataGridRow row)
