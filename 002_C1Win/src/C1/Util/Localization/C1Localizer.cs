@@ -34,7 +34,7 @@ namespace C1.Util.Localization
 			_htForms = null;
 
 			// Hardcoded CultureInfo for project/system.
-			CurrentUICulture = CultureInfo.CurrentCulture;
+			CurrentUICulture = CultureInfo.CurrentUICulture;
 		}
 
 		/// <summary>
