@@ -836,9 +836,9 @@ namespace C1.Win.C1ChartBase {
 
 						};
 
-						// For an inverted triangle m_halfSizeF is negative here, so this value is
-						// negative as well.
-						m_actualSize = 3*m_halfSizeF+1; // adjust size to have no offset
+						// For an inverted triangle m_halfSizeF is negative here, so its magnitude
+						// is used.
+						m_actualSize = 3*Math.Abs(m_halfSizeF)+1; // adjust size to have no offset
 				}
 
 				System.Drawing.Point[] points = getAdjustedPoints(p);
