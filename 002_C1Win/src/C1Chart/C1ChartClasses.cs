@@ -139,6 +139,7 @@ namespace C1.Win.C1Chart
 			{ 
 				C1ChartDataConverter dc = new C1ChartDataConverter((object)value);
 				m_value = dc.DoubleVal;
+				NotifyChanges();
 			}
 		}
 
