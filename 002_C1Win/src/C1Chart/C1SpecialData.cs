@@ -589,7 +589,7 @@ namespace C1.Win.C1Chart
 		{
 			if( m_degrees )
 				return val;
-			return _toRadians( val );
+			return _radiansFromDegrees( val );
 		}
 
 		/// <summary>
@@ -598,7 +598,7 @@ namespace C1.Win.C1Chart
 		internal double _fromRadians( double val )
 		{
 			if( m_degrees )
-				return _toDegrees( val );
+				return _degreesFromRadians( val );
 			return val;
 		}
 
