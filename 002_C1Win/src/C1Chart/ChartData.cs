@@ -446,10 +446,10 @@ namespace C1.Win.C1Chart
 						double[] y2 = null;
 						double[] y3 = null;
 
-						// HiLo also takes Y1 into account, and Candle and HiLoOpenClose take Y2
-						// and Y3. Those arrays may be shorter than the points, which is why each
-						// is checked against its own length.
-						if ( _group.ChartType == Chart2DTypeEnum.HiLo )
+						// HiLo, Candle and HiLoOpenClose also take Y1 into account, and Candle and
+						// HiLoOpenClose take Y2 and Y3. Those arrays may be shorter than the points,
+						// which is why each is checked against its own length.
+						if ( _group.ChartType == Chart2DTypeEnum.HiLo || _group.ChartType == Chart2DTypeEnum.Candle || _group.ChartType == Chart2DTypeEnum.HiLoOpenClose )
 							y1 = ( double[] ) cds.Y1.CopyDataOut( typeof( double[] ) );
 						
 						if ( _group.ChartType == Chart2DTypeEnum.Candle || _group.ChartType == Chart2DTypeEnum.HiLoOpenClose )
