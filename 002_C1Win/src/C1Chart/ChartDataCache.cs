@@ -848,7 +848,7 @@ namespace C1.Win.C1Chart
 			x = m_circ._circularMax;
 			// The quarter-circle offset starts the first spoke at the top of the chart. With a max
 			// of 360 and 4 ticks, tick 1 gives 90+90 plus the start angle.
-			x = 0.25*x + i * x/ntv + m_circStart;
+			x = 0.25*x + i * x/ntv;
 
 			double angle = m_circ._toRadians(x + m_circStart);
 
