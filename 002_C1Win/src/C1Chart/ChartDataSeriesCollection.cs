@@ -201,6 +201,9 @@ namespace C1.Win.C1Chart
 		/// </summary>
 		private void _initSeries( ChartDataSeries s )
 		{
+			if ( m_parent == null )
+				return;
+
 			int nCount = 0;
 			bool bColorSet = (s.LineStyle.m_colorModified && s.SymbolStyle.m_colorModified);
 	
