@@ -260,12 +260,14 @@ namespace C1.Win.C1Chart
 			if (index >= this.m_xData.Length && !this.m_series.IsHole(pnt.X))
 					m_xData = extendArrayLength(m_xData, cnt, hole);
 
-			this.m_xData[index] = pnt.X;
+			if (index < this.m_xData.Length)
+				this.m_xData[index] = pnt.X;
 
 			if (index >= this.m_yData.Length && !this.m_series.IsHole(pnt.Y))
 					m_yData = extendArrayLength(m_yData, cnt, hole);
 
-			this.m_yData[index] = pnt.Y;
+			if (index < this.m_yData.Length)
+				this.m_yData[index] = pnt.Y;
 		}
 
 		internal enum _arrayIndexEnum 
