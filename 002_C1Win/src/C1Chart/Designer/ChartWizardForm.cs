@@ -547,6 +547,7 @@ namespace C1.Win.C1Chart.Designer
 			if (this.wizard_mode)
 			{
 				this.btnApply.Enabled = true;
+				return;
 			}
 			updateProps();
 			if (props != null)
