@@ -123,11 +123,11 @@ namespace C1.Win.C1Chart{
 								}
 								// A zone whose inner radius lies past the plot's outer ring is not
 								// drawn.
-								if(innerSize > y2*yscaling){
+								if(innerSize > (y2-y)*yscaling){
 									if(br != null) br.Dispose(); if(pn != null) pn.Dispose();
 									continue;
 								}
-								if(outerSize > y2*yscaling) outerSize = y2*yscaling;
+								if(outerSize > (y2-y)*yscaling) outerSize = (y2-y)*yscaling;
 								// A zone with zero or negative outer radius draws nothing.
 								if(outerSize > 0){
 									rd.Width = outerSize * 2;
