@@ -81,7 +81,8 @@ namespace FennoRa.Resources
 					try
 					{
 						string res = _resMgrApp.GetString(name, culture);
-						return res;
+						if (res != null)
+							return res;
 					}
 					catch { }
 				}
