@@ -451,6 +451,14 @@ namespace C1.Phone
 
         private void PlacementTarget_Loaded(object sender, RoutedEventArgs e)
         {
+            // InitializeFrame may already have set _page without attaching the back-key handler,
+            // so the handler is detached and _page cleared before attaching again below.
+            if (_page != null)
+            {
+                _page.BackKeyPress -= this._page_BackKeyPress;
+                _page = null;
+            }
+
             if (_page == null)
             {
                 this.InitializeFrame();
