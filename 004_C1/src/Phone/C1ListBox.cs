@@ -342,14 +342,14 @@ namespace C1.Phone
       if (!this._updatingSelectionDP)
       {
         // Setting SelectedItem replaces the whole selection with that one item.
-        this._selectedItems = new List<object> { this.SelectedItem };
+        List<object> newSelection = new List<object> { this.SelectedItem };
 
         // The manager's events are told not to sync during the clear-and-add steps, so a single
         // sync runs at the end.
         this._updatingSelectionManager = true;
         this._selectionManager.ClearSelection();
         // When the item is not in Items, IndexOf returns -1 and that index goes to the manager.
-        this._selectionManager.HandleSelectionChange(this.Items.IndexOf(this.SelectedItem), true);
+        this._selectionManager.HandleSelectionChange(this.Items.IndexOf(newSelection[0]), true);
         this._updatingSelectionManager = false;
 
         this.SyncSelectedItems();
@@ -386,12 +386,12 @@ namespace C1.Phone
       if (!this._updatingSelectionDP)
       {
         // A null value means an empty selection. Items not found in Items are skipped.
-        this._selectedItems = this.SelectedItems == null ? new List<object>() : this.SelectedItems.Cast<object>().ToList();
+        List<object> newSelection = this.SelectedItems == null ? new List<object>() : this.SelectedItems.Cast<object>().ToList();
 
         this._updatingSelectionManager = true;
         _selectionManager.ClearSelection();
         int index;
-        foreach (var item in this._selectedItems)
+        foreach (var item in newSelection)
         {
           index = this.Items.IndexOf(item);
           if (index != -1)
