@@ -48,7 +48,7 @@ namespace C1.Phone
                 // Normalizes a start that may be negative or past the end into 0..count-1; with
                 // count 5, a start of -2 becomes 3. A zero count divides by zero here, so callers
                 // only start when items exist.
-                _startPosition = (startPosition + count) % count;
+                _startPosition = (startPosition % count + count) % count;
                 GeneratorPosition position = _generator.GeneratorPositionFromIndex(_startPosition);
                 // The true argument allows starting at an unrealized item, so a container is
                 // realized there.
