@@ -288,7 +288,7 @@ namespace C1.Phone
           // For example, shrinking [4,4] out of [2,6] gives [2,5], and out of [2,4] gives [2,3].
           if (range.LowerBound < shrink.LowerBound)
           {
-            if (range.UpperBound <= shrink.LowerBound)
+            if (range.UpperBound <= shrink.UpperBound)
             {
               shrinkedRanges = new Range<int>[]
               {
