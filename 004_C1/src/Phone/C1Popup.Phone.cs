@@ -70,6 +70,10 @@ namespace C1.Phone
             _closeStoryboard.Completed += (param0, param1) =>
             {
                 RestoreParentPanel();
+                if (this.IsOpen)
+                {
+                    return;
+                }
                 RemovePopup(_parentPanel);
                 _parentPanel = null;
             };
