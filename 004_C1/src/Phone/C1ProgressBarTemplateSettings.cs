@@ -105,7 +105,7 @@ namespace C1.Phone
                 {
                     return -63;
                 }
-                return 50.5;
+                return -50.5;
             }
         }
 
