@@ -240,7 +240,7 @@ namespace C1.Phone
                     this.PerformSelection(addedItems, removedItems);
                 }
             }
-            else if (SelectedItems.Count > 0 || this.SelectedItems[0].Equals(index))
+            else if (this.SelectedItems.Contains(index))
             {
                 var removedItems = new C1OrderedSet(this.SelectedItems);
                 var addedItems = new C1OrderedSet();
