@@ -715,7 +715,7 @@ namespace C1.Phone
     /// </summary>
     internal static void SetValue(this PropertyInfo propertyInfo, object target, object value, object[] index, IValueConverter converter, object converterParameter, CultureInfo culture)
     {
-      if (converter != null && propertyInfo.PropertyType != value.GetType())
+      if (converter != null && value != null && propertyInfo.PropertyType != value.GetType())
       {
         value = converter.Convert(value, propertyInfo.PropertyType, converterParameter, culture);
       }
