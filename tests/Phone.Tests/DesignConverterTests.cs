@@ -13,12 +13,12 @@ namespace Phone.Tests
     public class DesignConverterTests
     {
         [Fact]
-        public void ItemNamesSplitAtWhiteSpaceAndJoinWithATrailingSpace()
+        public void ItemNamesSplitAtWhiteSpaceAndJoinWithSingleSpaces()
         {
             var converter = new ItemNamesConverter();
             var names = (string[])converter.ConvertFrom(null, CultureInfo.InvariantCulture, "P1 P2\tP3");
             Assert.Equal(new[] { "P1", "P2", "P3" }, names);
-            Assert.Equal("P1 P2 P3 ", converter.ConvertTo(null, CultureInfo.InvariantCulture, names, typeof(string)));
+            Assert.Equal("P1 P2 P3", converter.ConvertTo(null, CultureInfo.InvariantCulture, names, typeof(string)));
             Assert.Throws<NotSupportedException>(() => converter.ConvertFrom(null, CultureInfo.InvariantCulture, null));
         }
 

@@ -111,11 +111,11 @@ namespace C1.Phone.Chart.Design
                 IList<string> strs = value as IList<string>;
                 if (destinationType == typeof(string))
                 {
-                    // Each name is followed by one space, so the text always ends with a trailing
-                    // space; that text split again yields one extra empty name.
+                    // Names are separated by one space, with no trailing space, so the text
+                    // split again yields the same names.
                     string result = "";
                     for (int i = 0; i < strs.Count; i++)
-                        result += strs[i] + " ";
+                        result += (i > 0 ? " " : "") + strs[i];
                     return result;
                 }
             }
