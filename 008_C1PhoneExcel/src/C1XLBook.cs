@@ -650,7 +650,7 @@ namespace C1.Phone.Excel
 
         internal int CharsToTwips(int value)
         {
-            decimal dig = TwipsPerChar / 72;
+            decimal dig = (decimal)TwipsPerChar / 72;
             // Converts a width in characters to twips. The result is truncated at each step and
             // scaled by 15 twips per pixel at 96 DPI.
             int ch = (256 * value - 9216 / TwipsPerChar) / 256;
@@ -661,7 +661,7 @@ namespace C1.Phone.Excel
 
         internal int TwipsToChars(int value)
         {
-            decimal dig = TwipsPerChar / 72;
+            decimal dig = (decimal)TwipsPerChar / 72;
             // This is the inverse of CharsToTwips. Pixels = value × 96 / 1440, divided by the
             // digit width, plus three quarters of a digit as padding, then truncated.
             return (int)Math.Truncate(value * 96 / dig / 1440 + 3 * dig / 4);
@@ -1120,6 +1120,7 @@ namespace C1.Phone.Excel
                         }
                     }
                 }
+                outlineLevel = -1;
                 for (int row = 0; row < sheet.Rows.Count; row++)
                 {
                     XLRow xlrow = sheet.Rows[row];
