@@ -96,7 +96,7 @@ namespace C1.Phone.FlexGrid
 			{
 				// A composite format like "{0:N2}" is reduced to "N2"; a string without a colon
 				// before the closing brace is kept as is.
-				int i0 = dt.LastIndexOf(':');
+				int i0 = dt.IndexOf(':', dt.IndexOf('{') + 1);
 				int i1 = dt.LastIndexOf('}');
 				if (i0 > -1 && i1 > i0)
 				{
