@@ -81,9 +81,9 @@ namespace C1.Phone.FlexGrid
             if (!ReferenceEquals(row0, _grid.Rows[row]))
             {
                 var cv = _grid.CollectionView as IEditableCollectionView;
-                // Assumes the collection view is an IEditableCollectionView whenever the row
-                // object changes; with no such view this cast yields null.
-                if (_grid.Rows[row].DataItem != cv.CurrentAddItem)
+                // Without an IEditableCollectionView there is no add-new item, so the edit is
+                // aborted.
+                if (cv == null || _grid.Rows[row].DataItem != cv.CurrentAddItem)
                     return false;
             }
 
