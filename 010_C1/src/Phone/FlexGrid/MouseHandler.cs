@@ -113,7 +113,7 @@ namespace C1.Phone.FlexGrid
 		/// </summary>
 		internal bool IsMouseDown
 		{
-			// Set when a drag starts; nothing shown here clears it again.
+			// Set when a drag starts and cleared when it completes.
 			get { return (_htDragStarted != null); }
 		}
 
@@ -213,6 +213,7 @@ namespace C1.Phone.FlexGrid
 		void OnDragCompleted(object sender, C1DragCompletedEventArgs e)
 		{
 			_tmScroll.Stop();
+			_htDragStarted = null;
 		}
 
 		void OnDragInertiaStarted(object sender, C1DragInertiaStartedEventArgs e)
