@@ -42,6 +42,9 @@ namespace C1.Phone.FlexGrid
 		/// </exception>
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
+			// A cleared cell stores an empty value.
+			if (value == null || (value is string && ((string)value).Length == 0))
+				return null;
 			// Enum names match case-insensitively, so "red" parses for a Red member; an unknown
 			// name throws rather than falling through to ChangeType.
 			if (typeof(T).IsEnum)
