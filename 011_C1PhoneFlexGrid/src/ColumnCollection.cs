@@ -35,8 +35,9 @@ namespace C1.Phone.FlexGrid
         {
             get
             {
-                // IndexOf returns -1 for an unknown name, so indexing with it throws.
-                return this[IndexOf(colName)];
+                // IndexOf returns -1 for an unknown name, in which case no column is returned.
+                var index = IndexOf(colName);
+                return index > -1 ? this[index] : null;
             }
         }
 
