@@ -344,7 +344,7 @@ namespace C1.Phone.FlexGrid
         }
         internal void OnCollectionChanged()
         {
-            base.OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
         internal virtual void Update()
         {
