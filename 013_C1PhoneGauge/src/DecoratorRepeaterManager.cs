@@ -106,6 +106,10 @@ namespace C1.Phone.Gauge
                         }
                     }
                     
+                    if (insertPos == 0 && _data[value].Count > 0)
+                    {
+                        _data[value][0].HideVisual(context, value);
+                    }
                     _data[value].Insert(insertPos, dec);
                 }
 
