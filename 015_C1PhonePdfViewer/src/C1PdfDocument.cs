@@ -247,7 +247,7 @@ namespace C1.Phone.PdfViewer
             ClearHighlights(pages != null);
 
             PdfPageElement pageElement = null;
-            for (int index = 0; index < _pdfParser.Pages.Count && length > 0; index++)
+            for (int index = 0; index < (pages == null ? _pdfParser.Pages.Count : pages.Count) && length > 0; index++)
             {
                 PdfPage currentPage = pages == null ? _pdfParser.Pages[index] : (pages[index] as PdfPageElement)._page;
                 int pageTextLength = currentPage.PageText.Length;
