@@ -96,7 +96,7 @@ namespace C1.Phone.PdfViewer
         {
             // Each CanExecute is evaluated when queried. UpdateCommands re-raises
             // CanExecuteChanged for every command created through CreateCommand, and this class
-            // calls it from OnFindTextChanged.
+            // calls it from OnFindTextChanged and RaisePropertyChanged.
             FirstPageCommand = CreateCommand(p => PageNumber > 1, p => GoToPage(1));
             PreviousPageCommand = CreateCommand(p => PageNumber > 1, p => GoToPage(PageNumber - 1));
             NextPageCommand = CreateCommand(p => PageNumber < PageCount, p => GoToPage(PageNumber + 1));
@@ -1335,6 +1335,7 @@ namespace C1.Phone.PdfViewer
                 FindNumber = FindCount = 0;
                 // Resets the external cursor too.
                 _findNumberOfPageList = 0;
+                _findIndexes.Clear();
                 // Command states follow the cleared count.
                 this.UpdateCommands();
                 int index;
@@ -1589,6 +1590,8 @@ namespace C1.Phone.PdfViewer
                 // The property name is passed as given.
                 this.PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
             }
+            // Page, page count and zoom changes can alter command states.
+            this.UpdateCommands();
         }
 
         #endregion
