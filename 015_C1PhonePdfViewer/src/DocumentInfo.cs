@@ -206,8 +206,8 @@ namespace C1.Phone.PdfViewer
 		}
 
 		/// <summary>
-		/// Needs at least "D:YYYYMMDDHHmm", fourteen characters; a shorter string or a non-digit
-		/// field makes int.Parse or Substring throw.
+		/// Needs at least "D:YYYY"; missing later fields take their earliest value, and a non-digit
+		/// field makes int.Parse throw.
 		/// </summary>
 		private DateTime? StringToDate(string strDate)
 		{
@@ -217,10 +217,10 @@ namespace C1.Phone.PdfViewer
 			// D - Begining
 // ReSharper disable StringLiteralTypo
 			int year = int.Parse(strDate.Substring(2, 4)); // YYYY, both required
-			int month = int.Parse(strDate.Substring(6, 2)); // MM
-			int day = int.Parse(strDate.Substring(8, 2)); // DD
-			int hour = int.Parse(strDate.Substring(10, 2)); // HH
-			int minute = int.Parse(strDate.Substring(12, 2)); // mm
+			int month = strDate.Length >= 8 ? int.Parse(strDate.Substring(6, 2)) : 1; // MM
+			int day = strDate.Length >= 10 ? int.Parse(strDate.Substring(8, 2)) : 1; // DD
+			int hour = strDate.Length >= 12 ? int.Parse(strDate.Substring(10, 2)) : 0; // HH
+			int minute = strDate.Length >= 14 ? int.Parse(strDate.Substring(12, 2)) : 0; // mm
 // ReSharper restore StringLiteralTypo
 			int second = 0;
 			// Seconds are optional; "D:20120315093045" yields 30 for minute and 45 for second, and
