@@ -616,14 +616,14 @@ namespace C1.Phone.PdfViewer
         {
             get
             {
-                return _baseFont.Contains("Symbol");
+                return _baseFont != null && _baseFont.Contains("Symbol");
             }
         }
         bool IsWingdings
         {
             get
             {
-                return _baseFont.Contains("Wingdings");
+                return _baseFont != null && _baseFont.Contains("Wingdings");
             }
         }
         public string ToString(byte[] bytes)
