@@ -89,7 +89,7 @@ namespace C1.Phone.PdfViewer
           if (src == null && filter == "/FlateDecode")
             src = GetStencilMaskedPixels(obj, width, height, data);
           if (src == null)
-            src = GetImageMonochrome(obj, width, height, data);
+            src = GetImageMonochrome(obj, width, height, data, filter == "/CCITTFaxDecode");
           if (src == null)
             src = GetImageIndexed(colorSpaceDict, obj, width, height, data);
           if (src == null)
@@ -388,7 +388,7 @@ namespace C1.Phone.PdfViewer
      * ImageMask true + onValue black + offValue not set (https://www.adobe.com/devnet/adobepdf/pdfs/PDF32000_2008.pdf Table 93)
      * 
      */
-    static ImageSource GetImageMonochrome(PdfObject obj, int width, int height, byte[] data)
+    static ImageSource GetImageMonochrome(PdfObject obj, int width, int height, byte[] data, bool isFax)
     {
       int paddingBitToByteAlign = (8 - (width % 8)) % 8;
       if (data.Length == (width + paddingBitToByteAlign) * height / 8)
@@ -400,8 +400,9 @@ namespace C1.Phone.PdfViewer
 
         WriteableBitmap bmp = CreateBitmap(width, height);
 
-        // should black colors be inverted?
-        bool invert = false;
+        // should black colors be inverted? Only fax data sets a bit for black (unless BlackIs1);
+        // other samples are DeviceGray values, 0 black, and map as BlackIs1 data does.
+        bool invert = !isFax;
         int readed = 0;
         Color onValue = Colors.Black, offValue = Colors.White;
         Dictionary<string, object> elem = (obj.GetValue("/DecodeParms") ?? obj.GetValue("/DP")) as Dictionary<string, object>;
@@ -697,6 +698,8 @@ namespace C1.Phone.PdfViewer
             byte pixel = (byte)(shifter >> (shifterBits - bpc));
             shifter ^= (pixel << (shifterBits - bpc));
             shifterBits -= bpc;
+            if (bpc < 8)
+              pixel = (byte)(pixel * 255 / ((1 << bpc) - 1));
 
             if (isBlack)
             {
@@ -743,6 +746,8 @@ namespace C1.Phone.PdfViewer
             byte pixel = (byte)(shifter >> (shifterBits - bpc));
             shifter ^= (pixel << (shifterBits - bpc));
             shifterBits -= bpc;
+            if (bpc < 8)
+              pixel = (byte)(pixel * 255 / ((1 << bpc) - 1));
 
             Color color = mask ? Color.FromArgb(pixel, 255, 255, 255) : Color.FromArgb(255, pixel, pixel, pixel);
             SetPixel(bmp, j, i, color);
