@@ -499,12 +499,12 @@ namespace C1.Phone.PdfViewer
                 bytesPerPixel = columns;
                 for (i = 0; i < rows; i++)
                 {
-                    for (k = bytesPerPixel - 1; k >= 1; k--)
+                    for (k = 1; k < bytesPerPixel; k++)
                     {
                         p = i * columns + k;
                         p *= colors;
                         for (q = 0; q < colors; q++)
-                            data[p + q] -= data[q + p - colors];
+                            data[p + q] += data[q + p - colors];
                     }
                 }
             }
