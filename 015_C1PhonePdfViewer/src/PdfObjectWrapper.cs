@@ -97,7 +97,7 @@ namespace C1.Phone.PdfViewer
                     param = dest as List<object>;
                     if (param != null)
                     {
-                        if (param.Count > 0)
+                        if (param.Count > 0 && param[0] is PdfObject)
                         {
                             return GetPage((PdfObject)param[0]);
                         }
