@@ -83,6 +83,11 @@ namespace C1.Phone.PdfViewer
         {
             // initialize
             _objects.Clear();
+            _catalog = null;
+            _encrypt = null;
+            _ID = null;
+            _info = null;
+            _acroform = null;
 
             // read stream
             _stream = new MemoryStream();
@@ -582,10 +587,15 @@ namespace C1.Phone.PdfViewer
             while ( rdChar > 0 && rdChar != '>' )
             {
                 char ch = ReadChar(br);
-                if (ch != '\n')
+                if (!char.IsWhiteSpace(ch))
                 {
                     string h = ch.ToString();
                     rdChar = PeekChar(br);
+                    while (rdChar > 0 && char.IsWhiteSpace((char)rdChar))
+                    {
+                        ReadChar(br);
+                        rdChar = PeekChar(br);
+                    }
                     h += rdChar > 0 && rdChar != '>' ? ReadChar(br).ToString() : "0";
                     int n;
                     if (h != Environment.NewLine &&
