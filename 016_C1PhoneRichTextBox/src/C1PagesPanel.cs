@@ -89,8 +89,8 @@ namespace C1.Phone.RichTextBox
                 size.Width = size.Width + child.DesiredSize.Width;
                 size.Height = Math.Max(size.Height, child.DesiredSize.Height);
             }
-            // Counts items only in completed rows. With one row, or no children, this is 0.
-            ActualColumns = maxColumn;
+            // Counts items in the fullest row, the last row included. With no children, this is 0.
+            ActualColumns = Math.Max(maxColumn, column);
             // Width is the widest row, and height is the sum of the row heights. Each row's height
             // is its tallest child.
             return new Size(Math.Max(maxWidth, size.Width), height + size.Height);
