@@ -100,7 +100,7 @@ namespace C1.Phone.RichTextBox
         this.NeedsLayout = true;
         // With several presenters a size change only marks this source for layout and reports zero
         // size, leaving the real measure to a later pass.
-        if (!this.ViewManager.SinglePresenter)
+        if (this.ViewManager != null && !this.ViewManager.SinglePresenter)
         {
           return new Size();
         }
@@ -144,7 +144,7 @@ namespace C1.Phone.RichTextBox
     {
       // While any layout is pending, painting would use stale positions, so every presenter is
       // asked to measure again and nothing is drawn in this pass.
-      if (this.NeedsLayout)
+      if (this.NeedsLayout && this.ViewManager != null)
       {
         foreach (var presenter in this.ViewManager.Presenters)
         {
