@@ -32,9 +32,9 @@ namespace C1.Phone.RichTextBox.Documents
         /// <returns><c>true</c> if this converter can perform the conversion; otherwise, <c>false</c>.</returns>
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            // The same check direction as CanConvertFrom: C1Length itself or any base of it, such
+            // The same check direction as ConvertTo: string itself or any base of it, such
             // as object, passes.
-            return (destinationType.IsAssignableFrom(typeof(C1Length)));
+            return (destinationType.IsAssignableFrom(typeof(string)));
         }
 
         /// <summary>
@@ -55,14 +55,14 @@ namespace C1.Phone.RichTextBox.Documents
                 double d;
 
                 // A trailing % makes a percent length, e.g. "25%" gives 25 percent. TryParse gets
-                // no culture, so the current culture decides the decimal separator.
+                // the given culture, which decides the decimal separator.
                 if (text.EndsWith("%"))
-                    if (double.TryParse(text.TrimEnd('%'), out d))
+                    if (double.TryParse(text.TrimEnd('%'), NumberStyles.Float | NumberStyles.AllowThousands, culture, out d))
                         return new C1Length(d, C1LengthUnitType.Percent);
 
                 // A plain number such as "120" becomes a length with the default unit. A text like
                 // "abc%" also fails here and falls through.
-                if (double.TryParse(text, out d))
+                if (double.TryParse(text, NumberStyles.Float | NumberStyles.AllowThousands, culture, out d))
                     return new C1Length(d);
             }
 
