@@ -700,13 +700,16 @@ namespace C1.Phone.RichTextBox.Documents
                         case '(':
                         case ')':
                         case '*':
+                        case '+':
                         case ',':
                         case '.':
                         case '/':
                         case ':':
                         case '=':
+                        case '>':
                         case '[':
                         case ']':
+                        case '~':
                             return true;
                     }
                     break;
