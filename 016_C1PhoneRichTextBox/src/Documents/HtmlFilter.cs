@@ -1703,6 +1703,7 @@ namespace C1.Phone.RichTextBox.Documents
         private void AddColumns(C1HtmlElement element, C1Table table, C1Length defaultWidth)
         {
             bool hasColgroup = false;
+            bool hasRow = false;
             foreach (C1HtmlElement child in element.Children.OfType<C1HtmlElement>())
             {
                 object display;
@@ -1710,6 +1711,7 @@ namespace C1.Phone.RichTextBox.Documents
                 bool isColgroup = "table-column-group".Equals(display);
                 if (isColgroup)
                     hasColgroup = true;
+                bool isRow = "table-row".Equals(display);
                 if ("table-column".Equals(display) || isColgroup || "table-cell".Equals(display))
                 {
                     // find width
@@ -1750,8 +1752,12 @@ namespace C1.Phone.RichTextBox.Documents
                 }
                 else if (!hasColgroup && "table-row-group".Equals(display) && child.Children.OfType<C1HtmlElement>().Any())
                     AddColumns(child.Children.OfType<C1HtmlElement>().First(), table, defaultWidth);
-                else if ("table-row".Equals(display))
+                else if (isRow && !hasRow)
+                {
+                    // Only the first row decides the columns.
+                    hasRow = true;
                     AddColumns(child, table, defaultWidth);
+                }
             }
         }
 
@@ -1996,15 +2002,25 @@ namespace C1.Phone.RichTextBox.Documents
                     // can write them back as data. A SetSource failure leaves an empty image.
                     if (dataString_.Success)
                     {
-                        byte[] data = System.Convert.FromBase64String(dataString_.Groups["data"].Value);
-                        ImageAttach.SetStream(image, data);
-                        ImageAttach.SetFormat(image, dataString_.Groups["format"].Value);
+                        byte[] data = null;
                         try
                         {
-                            image.SetSource(new MemoryStream(data));
+                            data = System.Convert.FromBase64String(dataString_.Groups["data"].Value);
                         }
-                        catch (Exception)
+                        catch (FormatException)
                         {
+                        }
+                        if (data != null)
+                        {
+                            ImageAttach.SetStream(image, data);
+                            ImageAttach.SetFormat(image, dataString_.Groups["format"].Value);
+                            try
+                            {
+                                image.SetSource(new MemoryStream(data));
+                            }
+                            catch (Exception)
+                            {
+                            }
                         }
                     }
                     else {
