@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Windows.Controls;
@@ -84,10 +85,30 @@ namespace C1.Phone.RichTextBox.Documents
                 //take first html
                 if (html == null && type == "text" && subtype == "html")
                 {
-                    // Every body, the HTML included, is decoded as base64; a body that is not
-                    // valid base64 makes Convert.FromBase64String throw.
-                    buf = ParseBody(mhtml, i, boundary);
-                    html = Encoding.UTF8.GetString(buf, 0, buf.Length);
+                    // The HTML body is read by its Content-Transfer-Encoding; any other value is
+                    // decoded as base64, and a body that is not valid base64 makes
+                    // Convert.FromBase64String throw.
+                    string encoding;
+                    headers.TryGetValue("Content-Transfer-Encoding", out encoding);
+                    encoding = (encoding ?? "").Trim();
+                    var bodyEnd = mhtml.IndexOf(boundary, i);
+                    var text = mhtml.Substring(i, (bodyEnd < 0 ? mhtml.Length : bodyEnd) - i);
+                    if (string.Equals(encoding, "quoted-printable", StringComparison.OrdinalIgnoreCase))
+                    {
+                        buf = DecodeQuotedPrintable(text);
+                        html = Encoding.UTF8.GetString(buf, 0, buf.Length);
+                    }
+                    else if (string.Equals(encoding, "7bit", StringComparison.OrdinalIgnoreCase) ||
+                        string.Equals(encoding, "8bit", StringComparison.OrdinalIgnoreCase) ||
+                        string.Equals(encoding, "binary", StringComparison.OrdinalIgnoreCase))
+                    {
+                        html = text;
+                    }
+                    else
+                    {
+                        buf = ParseBody(mhtml, i, boundary);
+                        html = Encoding.UTF8.GetString(buf, 0, buf.Length);
+                    }
                 }
                 else if (type == "image")
                 {
@@ -170,6 +191,30 @@ namespace C1.Phone.RichTextBox.Documents
             }
             // Line breaks are removed so that wrapped base64 lines decode as one string.
             return Convert.FromBase64String(mhtml.Substring(i, end - i).Replace("\r", "").Replace("\n", ""));
+        }
+
+        private static byte[] DecodeQuotedPrintable(string text)
+        {
+            var bytes = new List<byte>();
+            for (int k = 0; k < text.Length; k++)
+            {
+                byte b;
+                if (text[k] == '=' && CRLF(text, k + 1))
+                {
+                    k += 2;
+                }
+                else if (text[k] == '=' && k + 2 < text.Length &&
+                    byte.TryParse(text.Substring(k + 1, 2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out b))
+                {
+                    bytes.Add(b);
+                    k += 2;
+                }
+                else
+                {
+                    bytes.AddRange(Encoding.UTF8.GetBytes(text[k].ToString()));
+                }
+            }
+            return bytes.ToArray();
         }
 
         private static Dictionary<string, string> ParseHeaders(string str, ref int i)
