@@ -718,6 +718,9 @@ namespace C1.Phone.RichTextBox.Documents
 
 				case "row":
 				case "nestrow":
+					if (token.Value == "row")
+						_isNestedTable = false;
+
 					if (!_isNestedTable)
 					{
 						_preColsWidth = 0;
@@ -1517,10 +1520,12 @@ namespace C1.Phone.RichTextBox.Documents
 				RenderText(run.Text, sb);
 
 				// background run 
-				if (run.Background != null)
+				var runBg = run.Background as SolidColorBrush;
+				var curBg = _currentStyle.Background as SolidColorBrush;
+				if (runBg != null && runBg.Color != (curBg != null ? curBg.Color : Colors.Transparent))
 				{
 					// Closes the '{' that SetBackground opened before \highlight. It is written
-					// whenever the run has any background, even when SetBackground skipped it.
+					// only when SetBackground opened it.
 					sb.Append("}");
 				}
 				return;
@@ -1581,14 +1586,14 @@ namespace C1.Phone.RichTextBox.Documents
 				if (container.Width.IsAbsolute)
 				{
 					sb.Append(@"\picwgoal");
-					sb.Append((int)container.Width.Value);
+					sb.Append((int)(container.Width.Value * PIXEL_TO_TWIP));
 				}
 				sb.Append(@"\pich");
 				sb.Append(bmp.PixelHeight);
 				if (container.Height.IsAbsolute)
 				{
 					sb.Append(@"\pichgoal");
-					sb.Append((int)container.Height.Value);
+					sb.Append((int)(container.Height.Value * PIXEL_TO_TWIP));
 				}
 				sb.Append(" ");
 
@@ -1695,7 +1700,7 @@ namespace C1.Phone.RichTextBox.Documents
 
 				if (trow.Height.IsAbsolute)
 				{
-					sb.Append(@"\trrh" + trow.Height.Value);
+					sb.Append(@"\trrh" + (int)(trow.Height.Value * PIXEL_TO_TWIP));
 				}
 
 				sb.AppendLine();
