@@ -138,6 +138,11 @@ namespace C1.Phone.RichTextBox.Documents
                         token.Parameter = int.Parse(_rtf.Substring(start, _index - start));
                     }
                 }
+                // One space after a control word is a delimiter, not text. Only a single
+                // whitespace character is dropped.
+                if (_index < _rtf.Length && char.IsWhiteSpace(_rtf, _index))  // Skip terminating space
+                    _index++;
+
                 // Cheat to make sense of uXXX keywords.  Need to skip the next character as well
                 if (token.Value == "u" && _index < _rtf.Length)
                 {
@@ -150,11 +155,6 @@ namespace C1.Phone.RichTextBox.Documents
                         _index++;
                     }
                 }
-
-                // One space after a control word is a delimiter, not text. Only a single
-                // whitespace character is dropped.
-                if (_index < _rtf.Length && char.IsWhiteSpace(_rtf, _index))  // Skip terminating space
-                    _index++;
             }
             else // Symbol
             {
@@ -180,6 +180,10 @@ namespace C1.Phone.RichTextBox.Documents
                             token.HasParameter = true;
                             token.Parameter = Convert.ToInt32(hex, 16);
                             _index += 3;
+                        }
+                        else
+                        {
+                            _index++;
                         }
 
                         break;
