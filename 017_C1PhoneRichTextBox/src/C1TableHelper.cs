@@ -93,11 +93,11 @@ namespace C1.Phone.RichTextBox
                 if (group.Key != null)
                 {
                     var maxWidth = 0;
-                    for (int i = groupStart; i < rowIndex && i < _grid.Count; i++)
+                    for (int i = groupStart; i < rowIndex && 2 * i + 1 < _grid.Count; i++)
                     {
                         // Stored rows hold 2n+1 slots for n cells, so (Count - 1) / 2 gives n. For
                         // example, Count 7 gives 3 columns.
-                        maxWidth = Math.Max((_grid[i].Count - 1) / 2, maxWidth);
+                        maxWidth = Math.Max((_grid[2 * i + 1].Count - 1) / 2, maxWidth);
                     }
 
                     CollapseBorders(groupStart, 0, rowIndex - groupStart, maxWidth, group.Key);
