@@ -561,10 +561,10 @@ namespace C1.Phone.RichTextBox.Documents
                     foreach (var kv in newEl.Style.ToList())
                         if (!oldStyle.ContainsKey(kv.Key))
                             newEl.ClearValue(kv.Key);
-                    // Only keys missing on the new half are added. A key present on both keeps the
-                    // value copied from the left element.
+                    // Keys missing on the new half, or holding a different value, are set to the
+                    // value the sibling had.
                     foreach (var kv in oldStyle)
-                        if (!newEl.Style.ContainsKey(kv.Key))
+                        if (!newEl.Style.ContainsKey(kv.Key) || !Equals(newEl.Style[kv.Key], kv.Value))
                             newEl.SetValue(kv.Key, kv.Value);
                 }, 
                 p => p.Element.JoinSibling(), () =>
