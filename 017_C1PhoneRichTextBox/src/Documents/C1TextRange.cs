@@ -207,7 +207,7 @@ namespace C1.Phone.RichTextBox.Documents
                         C1TableCell c = cellSpan[i, j];
                         // A cell equal to the one in the row above is a vertically merged cell
                         // that was already covered, so it is skipped to avoid a duplicate range.
-                        if (c == null || c == cellSpan[i - 1, j])
+                        if (c == null || i > firstRowIndex && c == cellSpan[i - 1, j])
                             continue;
                         // Only the first cell in the row sets start, and each later cell moves
                         // end, so a row yields one range from its first to its last cell.
