@@ -68,7 +68,12 @@ namespace FennoRa.Automation
 
         public override object GetPattern(PatternInterface patternInterface)
         {
-            var children = base.GetChildrenCore();
+            return base.GetPattern(patternInterface);
+        }
+
+        protected override List<AutomationPeer> GetChildrenCore()
+        {
+            var children = base.GetChildrenCore() ?? new List<AutomationPeer>();
 
             // The four zone peers are built once and reused, so their identity stays stable across
             // calls.
