@@ -80,7 +80,7 @@ namespace FennoRa.Automation
     /// <returns>Returns a list of child AutomationPeer elements.</returns>
     protected override List<AutomationPeer> GetChildrenCore()
     {
-        List<AutomationPeer> list = base.GetChildrenCore();
+        List<AutomationPeer> list = base.GetChildrenCore() ?? new List<AutomationPeer>();
         List<AutomationPeer> res = new List<AutomationPeer>();
         foreach (AutomationPeer item in list)
         {
