@@ -4,6 +4,7 @@ namespace FennoRa.Automation
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
+    using System.Windows.Controls;
     using System.Windows.Automation.Peers;
     using System.Windows.Automation.Provider;
 
@@ -224,9 +225,23 @@ namespace FennoRa.Automation
             // A negative SelectedIndex means no selection and is not used as an index.
             if (selectedIndex >= 0)
             {
-                // Items[selectedIndex] is passed to FromElement as the element itself, so the item
-                // must be a UI element.
-                peer = FrameworkElementAutomationPeer.FromElement(this._owner.Items[selectedIndex]);
+                // Items[selectedIndex] is used as the element when it is a UI element; otherwise the
+                // generated container for that index is used, when there is one.
+                object item = this._owner.Items[selectedIndex];
+                UIElement element = item as UIElement;
+                if (element == null)
+                {
+                    ItemsControl itemsControl = this.Owner as ItemsControl;
+                    if (itemsControl != null)
+                    {
+                        element = itemsControl.ItemContainerGenerator.ContainerFromIndex(selectedIndex) as UIElement;
+                    }
+                }
+
+                if (element != null)
+                {
+                    peer = FrameworkElementAutomationPeer.FromElement(element);
+                }
             }
 
             return peer;
