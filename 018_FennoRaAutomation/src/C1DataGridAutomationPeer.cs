@@ -142,7 +142,7 @@ namespace FennoRa.Automation
                     // The cell peer is looked up by the column's display index rather than its
                     // position in Columns. A reordered column still maps to the cell the user
                     // sees.
-                    AutomationPeer peer = _cellsPeer.GetCellPeer(cellInfo.Column.DisplayIndex, cellInfo.Row.Index);
+                    AutomationPeer peer = _cellsPeer.GetCellPeer(cellInfo.Row.Index, cellInfo.Column.DisplayIndex);
                     if (peer != null)
                     {
                         selection.Add(ProviderFromPeer(peer));
@@ -442,11 +442,11 @@ namespace FennoRa.Automation
             {
                 EnsureChildren();
                 // When Maximum equals Minimum there is nothing to scroll, and this guard keeps the
-                // division below from dividing by zero. The result is a fraction from 0 to 1, not
-                // 0 to 100. For example, Value 50 with a range of 0 to 200 gives 0.25.
+                // division below from dividing by zero. The result is a percentage from 0 to
+                // 100. For example, Value 50 with a range of 0 to 200 gives 25.
                 if (null != _verticalScrollBar && _verticalScrollBar.Maximum > _verticalScrollBar.Minimum)
                 {
-                    return (_verticalScrollBar.Value - _verticalScrollBar.Minimum) / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
+                    return 100 * (_verticalScrollBar.Value - _verticalScrollBar.Minimum) / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
                 }
                 else
                 {
@@ -466,9 +466,9 @@ namespace FennoRa.Automation
                 EnsureChildren();
                 if (null != _verticalScrollBar && _verticalScrollBar.Maximum > _verticalScrollBar.Minimum)
                 {
-                    // This is the viewport as a fraction of the scroll range. For example,
-                    // ViewportSize 100 over a range of 0 to 400 gives 0.25.
-                    return _verticalScrollBar.ViewportSize / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
+                    // This is the viewport as a percentage of the scroll range. For example,
+                    // ViewportSize 100 over a range of 0 to 400 gives 25.
+                    return 100 * _verticalScrollBar.ViewportSize / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
                 }
                 else
                 {
@@ -507,9 +507,9 @@ namespace FennoRa.Automation
                 EnsureChildren();
                 if (null != _horizonalScrollBar && _horizonalScrollBar.Maximum > _horizonalScrollBar.Minimum)
                 {
-                    // This is the same fraction as VerticalScrollPercent, taken from the
+                    // This is the same percentage as VerticalScrollPercent, taken from the
                     // horizontal bar.
-                    return (_horizonalScrollBar.Value - _horizonalScrollBar.Minimum) / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
+                    return 100 * (_horizonalScrollBar.Value - _horizonalScrollBar.Minimum) / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
                 }
                 else
                 {
@@ -530,7 +530,7 @@ namespace FennoRa.Automation
                 if (null != _horizonalScrollBar && _horizonalScrollBar.Maximum > _horizonalScrollBar.Minimum)
                 {
                     // This is the same ratio as VerticalViewSize, taken from the horizontal bar.
-                    return _horizonalScrollBar.ViewportSize / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
+                    return 100 * _horizonalScrollBar.ViewportSize / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
                 }
                 else
                 {
@@ -651,17 +651,17 @@ namespace FennoRa.Automation
                 throw new ElementNotEnabledException();
             }
 
-            // Each axis is set only when its scroll bar has been found by GetChildrenCore;
-            // otherwise that percentage is ignored.
-            if (_horizonalScrollBar != null)
+            // Each axis is set only when its scroll bar has been found by GetChildrenCore and its
+            // percentage is not NoScroll; otherwise that percentage is ignored.
+            if (_horizonalScrollBar != null && horizontalPercent != ScrollPatternIdentifiers.NoScroll)
             {
-                double scroll = -horizontalPercent * _horizonalScrollBar.Maximum;
+                double scroll = _horizonalScrollBar.Minimum + horizontalPercent / 100 * (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
                 _owner.Viewport.ScrollToHorizontalOffset(scroll);
             }
 
-            if (_verticalScrollBar != null)
+            if (_verticalScrollBar != null && verticalPercent != ScrollPatternIdentifiers.NoScroll)
             {
-                double scroll = -verticalPercent * _verticalScrollBar.Maximum;
+                double scroll = _verticalScrollBar.Minimum + verticalPercent / 100 * (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
                 _owner.Viewport.ScrollToVerticalOffset(scroll);
             }
         }
