@@ -80,6 +80,8 @@ namespace FennoRa.Automation
         {
             // Children are the inner list box's item peers, so the order of the children follows
             // the list order and an index from SelectedIndex can be used on them directly.
+            if (_owner.ListBox == null)
+                return null;
             AutomationPeer peer = FrameworkElementAutomationPeer.CreatePeerForElement(_owner.ListBox);
             if (peer != null)
                 return peer.GetChildren();
