@@ -195,7 +195,7 @@ namespace FennoRa.Automation
             {
                 // The selection mode is compared by its enum name, because the dynamic owner gives
                 // no compile-time enum type.
-                return ((string)_owner.SelectionMode.ToString()) == "Cell";
+                return ((string)_owner.SelectionMode.ToString()) != "Cell";
             }
         }
 
@@ -356,9 +356,10 @@ namespace FennoRa.Automation
 
                 if (_horizonalScrollBar != null)
                 {
-					// This is a fraction, not a percentage. With Minimum 0, Maximum 400 and Value
-					// 100 it gives 0.25.
-					return (_horizonalScrollBar.Value - _horizonalScrollBar.Minimum) / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
+					// This is a percentage. With Minimum 0, Maximum 400 and Value
+					// 100 it gives 25.
+					var range = _horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum;
+					return range > 0 ? (_horizonalScrollBar.Value - _horizonalScrollBar.Minimum) * 100 / range : ScrollPatternIdentifiers.NoScroll;
                 }
 
 				return 0;
@@ -376,8 +377,9 @@ namespace FennoRa.Automation
 
 				if (_horizonalScrollBar != null)
                 {
-					// With ViewportSize 100 on a range of 0 to 400 this gives 0.25.
-					return _horizonalScrollBar.ViewportSize / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
+					// With ViewportSize 100 on a range of 0 to 400 this gives 20.
+					var extent = _horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum + _horizonalScrollBar.ViewportSize;
+					return extent > 0 ? _horizonalScrollBar.ViewportSize * 100 / extent : 100;
 				}
 
 				return 0;
@@ -416,7 +418,8 @@ namespace FennoRa.Automation
 
                 if (_verticalScrollBar != null)
 				{
-					return (_verticalScrollBar.Value - _verticalScrollBar.Minimum) / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
+					var range = _verticalScrollBar.Maximum - _verticalScrollBar.Minimum;
+					return range > 0 ? (_verticalScrollBar.Value - _verticalScrollBar.Minimum) * 100 / range : ScrollPatternIdentifiers.NoScroll;
                 }
 
 				return 0;
@@ -434,7 +437,8 @@ namespace FennoRa.Automation
 
                 if (_verticalScrollBar != null)
                 {
-					return _verticalScrollBar.ViewportSize / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
+					var extent = _verticalScrollBar.Maximum - _verticalScrollBar.Minimum + _verticalScrollBar.ViewportSize;
+					return extent > 0 ? _verticalScrollBar.ViewportSize * 100 / extent : 100;
                 }
 
 				return 0;
@@ -523,12 +527,13 @@ namespace FennoRa.Automation
 
             // An axis with no scroll bar is set to offset 0 rather than kept, unlike in Scroll.
             Point point = new Point();
+            var current = (Point)_owner.ScrollPosition;
 
             if (_horizonalScrollBar != null)
-                point.X = -horizontalPercent * _horizonalScrollBar.Maximum;
+                point.X = horizontalPercent == ScrollPatternIdentifiers.NoScroll ? current.X : -horizontalPercent / 100 * _horizonalScrollBar.Maximum;
 
             if (_verticalScrollBar != null)
-                point.Y = -verticalPercent * _verticalScrollBar.Maximum;
+                point.Y = verticalPercent == ScrollPatternIdentifiers.NoScroll ? current.Y : -verticalPercent / 100 * _verticalScrollBar.Maximum;
 
             _owner.ScrollPosition = point;
 		}
