@@ -99,7 +99,7 @@ namespace FennoRa.Automation
       { 
         // FromElement returns an existing peer only; it does not create one for the bar.
         FrameworkElementAutomationPeer parent = FrameworkElementAutomationPeer.FromElement(((dynamic)_owner).OutlookBar);
-        return base.ProviderFromPeer(parent);
+        return parent == null ? null : base.ProviderFromPeer(parent);
       }
     }
   }
