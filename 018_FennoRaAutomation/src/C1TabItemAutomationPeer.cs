@@ -17,11 +17,16 @@ namespace FennoRa.Automation
         IScrollItemProvider
     {
         /// <summary>
-        /// Both fields are dynamic so that members such as Header, IsSelected and
+        /// Both members are dynamic so that members such as Header, IsSelected and
         /// ItemContainerGenerator are resolved at run time, without referencing the concrete tab
         /// types.
         /// </summary>
-        private dynamic _owner;
+        private dynamic _ownerContainer;
+        private dynamic _owner
+        {
+            get { return _ownerContainer ?? (_ownerContainer = _parent.ItemContainerGenerator.ContainerFromItem(Item)); }
+            set { _ownerContainer = value; }
+        }
         private dynamic _parent;
 
         /// <summary>
@@ -106,9 +111,9 @@ namespace FennoRa.Automation
         /// </returns>
         protected override string GetNameCore()
         {
-            // Header is returned as a string through a dynamic conversion, so a header that is not
-            // a string fails at run time instead of being converted to text.
-            return ((dynamic)_owner).Header;
+            // Header is converted to text, whatever its type.
+            object header = ((dynamic)_owner).Header;
+            return header != null ? header.ToString() : null;
         }
 
         /// <summary>
