@@ -55,6 +55,8 @@ namespace FennoRa.Automation
         public AutomationPeer GetRowHeaderPeer(int index)
         {
             EnsureChildren();
+            if (_children == null)
+                return null;
 
             dynamic dataGrid = ((dynamic)_owner).DataGrid;
             dynamic firstVisibleRow = dataGrid.Viewport.FirstVisibleRow;
