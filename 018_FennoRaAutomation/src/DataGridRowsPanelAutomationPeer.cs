@@ -103,7 +103,7 @@ namespace FennoRa.Automation
             dynamic offset = ((dynamic)_owner).DataGrid.Viewport.FirstVisibleRow;
             // Only the upper bound is checked, so a sum at or past the child count returns null
             // instead of throwing.
-            if (offset + index < _children.Count)
+            if (_children != null && offset + index < _children.Count)
             {
                 // The element is converted to the row peer type at run time, so a child of another
                 // peer type fails here.
