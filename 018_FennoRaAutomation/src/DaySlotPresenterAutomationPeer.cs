@@ -308,12 +308,13 @@ namespace FennoRa.Automation
         /// </summary>
         public void Select()
         {
+            DateTime date = ((DateTime?)(DaySlotPresenter as dynamic).DaySlot.Date).Value;
             (Calendar as dynamic).SelectedDates.BeginUpdate();
             (Calendar as dynamic).SelectedDates.Clear();
             // Clearing first and adding inside one BeginUpdate/EndUpdate pair makes Select replace
             // the whole selection with this single date, so listeners see one change rather than
             // an empty selection followed by an add.
-            AddToSelection();
+            (Calendar as dynamic).SelectedDates.Add(date);
             (Calendar as dynamic).SelectedDates.EndUpdate();
         }
         
