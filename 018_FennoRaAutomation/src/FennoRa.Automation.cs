@@ -13,7 +13,7 @@ namespace FennoRa.Automation
 		}
 		protected override System.Windows.Automation.Peers.AutomationOrientation GetOrientationCore()
 		{
-			return (Gauge.Orientation == System.Windows.Controls.Orientation.Vertical) ? System.Windows.Automation.Peers.AutomationOrientation.Horizontal : System.Windows.Automation.Peers.AutomationOrientation.Vertical;
+			return (Gauge.Orientation == System.Windows.Controls.Orientation.Vertical) ? System.Windows.Automation.Peers.AutomationOrientation.Vertical : System.Windows.Automation.Peers.AutomationOrientation.Horizontal;
 		}
 	}
 }
