@@ -1944,7 +1944,7 @@ namespace FennoRa.Carousel
         private void EnsureItemsAmountAdjusted()
         {
             if (_adjustItemsAmountOperation != null) return;
-            _adjustItemsAmountOperation = Dispatcher.BeginInvoke(() =>
+            _adjustItemsAmountOperation = Dispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() =>
                                 {
                                     if (_pendingOffset.HasValue)
                                     {
@@ -1976,7 +1976,7 @@ namespace FennoRa.Carousel
                                     {
                                         EnsureItemsAmountAdjusted();
                                     }
-                                });
+                                }));
         }
 
         private bool AdjustItemsAmount()
