@@ -199,6 +199,11 @@ namespace FennoRa.Carousel
             // Once we know one of the legs of the right triangle and the length of the hypotenuse
             // (radius, in this case, since we transformed the ellipse into a circle), we can find
             // the length of the opposite side with the Pythagorean theorem.
+            if (halfLength > radiusY)
+            {
+                radiusX *= halfLength / radiusY;
+                radiusY = halfLength;
+            }
             double offsetDistance = Math.Sqrt(radiusY * radiusY - halfLength * halfLength);
             Point circleCenter = new Point(midpoint.X + offsetDistance * offsetDirection.X,
                                            midpoint.Y + offsetDistance * offsetDirection.Y);
@@ -223,8 +228,8 @@ namespace FennoRa.Carousel
             GeneralTransform backTransform = transform.Inverse;
 
             // Step count grows with the arc's share of a full turn; a full circle with radii 10
-            // and 10 gives 80 steps. A step count of 0 makes the loop divide 0 by 0.
-            int numSegments = (int)(4 * (radiusX + radiusY) * Math.Abs(a2 - a1) / (2 * Math.PI) / tolerance);
+            // and 10 gives 80 steps. The step count is at least 1.
+            int numSegments = Math.Max(1, (int)(4 * (radiusX + radiusY) * Math.Abs(a2 - a1) / (2 * Math.PI) / tolerance));
 
             for (int i = 0; i <= numSegments; i++)
             {
@@ -307,8 +312,8 @@ namespace FennoRa.Carousel
             double endOffset = _segments[endBoundIndex].Offset;
 
             // Linear interpolation between the two points by distance. Zero-length pairs from
-            // repeated points give NaN here, but only when the target lies exactly on them.
-            point = new Point(
+            // repeated points give the end point.
+            point = (endOffset == startOffset) ? endPoint : new Point(
                 ((endOffset - fractionOffset) * startPoint.X +
                 (fractionOffset - startOffset) * endPoint.X) / (endOffset - startOffset),
                 ((endOffset - fractionOffset) * startPoint.Y +
