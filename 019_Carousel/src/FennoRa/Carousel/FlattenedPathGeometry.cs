@@ -153,6 +153,6 @@ namespace FennoRa.Carousel
                 return x.FractionOffset.CompareTo(y.FractionOffset);
             }
         }
-        Rect _bounds = new Rect();
+        Rect _bounds = Rect.Empty;
     }
 }
