@@ -191,15 +191,13 @@ namespace FennoRa.Chart.Editor
                     tb.AcceptsReturn = true;
                     tb.TextChanged += (s, e) =>
                     {
+                        if (FieldValue == null && tb.Text.Length == 0) return;
                         FieldValue = tb.Text;
                         OnValueChanged(this, EventArgs.Empty);
                     };
                 }
-                // A null value keeps whatever text the box already holds rather than clearing it.
-                if (val is string) 
-                {
-                    tb.Text = (string)val;
-                }
+                // A null value clears the text the box already holds.
+                tb.Text = (string)val ?? string.Empty;
                 editor.Content = tb;
             }
         }
