@@ -475,12 +475,14 @@ namespace C1.Data.ClientDb {
 
                 // Invalidate paging
                 if ((this.Paging != null)) {
-                    this.Paging.Exclude(entity);
+                    this.Paging.OnEntityDeleted(entity);
                 }
             }
             internal void OnDeletedEntityRestored(T entity) {
                 // Invalidate cache
-                this.NonFilteringChild.Include(entity);
+                if (this.PassesFilter(entity)) {
+                    this.NonFilteringChild.Include(entity);
+                }
 
                 // Invalidate paging
                 if (((this.Paging != null) 
