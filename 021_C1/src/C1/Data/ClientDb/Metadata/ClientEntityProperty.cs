@@ -132,16 +132,18 @@ namespace C1.Data.ClientDb.Metadata
 
         internal object AsRemoteQueryOrderKey(bool ascending)
         {
-            // The key is cached after the first call, so a later call with a different ascending
-            // value still returns the first key.
-            if (_remoteQueryOrderKey == null)
+            // Only the ascending key is cached; a descending key is created on each call.
+            var key = ascending ? _remoteQueryOrderKey : null;
+            if (key == null)
             {
-                _remoteQueryOrderKey = ReflectionExtensions.CreateInstance<object>(
+                key = ReflectionExtensions.CreateInstance<object>(
                     typeof(RemoteQueryOrderKey<,>).MakeGenericType(ClrDeclaringType, ClrPropertyType),
                     new object[] { AsLambda(), ascending }
                 );
+                if (ascending)
+                    _remoteQueryOrderKey = key;
             }
-            return _remoteQueryOrderKey;
+            return key;
         }
         public object RemoteQueryOrderKey
         {
