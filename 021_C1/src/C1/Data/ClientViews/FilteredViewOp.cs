@@ -175,7 +175,13 @@ namespace C1.Data.ClientViews
 		[DoNotObfuscate]
 		internal bool PassesFilter(object value)
 		{
-			return ClientViewSourceHelper.ApplyFilterOperator(Operator, IsCaseSensitive, value, FilterKey);
+			object key = GetCoercedFilterKey();
+			if (key is UnfilteredKey)
+			{
+				return true;
+			}
+
+			return ClientViewSourceHelper.ApplyFilterOperator(Operator, IsCaseSensitive, value, key);
 		}
 
 		#endregion
@@ -368,8 +374,14 @@ namespace C1.Data.ClientViews
 
 		protected override ViewImpl<T> Clone(ViewImpl<T> baseOp)
 		{
-			// Each clone gets its own key container, so the clone starts unbound with a null key.
-			return new FilteredViewOp<T>(Source, baseOp, _keySelector, _keySelectorFunc, new FilterKeyContainer());
+			// Each clone gets its own key container, so the clone starts unbound but with this view's
+			// key, operator and case setting.
+			var clone = new FilteredViewOp<T>(Source, baseOp, _keySelector, _keySelectorFunc, new FilterKeyContainer());
+			clone._op = _op;
+			clone._isCaseSensitive = _isCaseSensitive;
+			clone.FilterKey = FilterKey;
+			clone.UpdateCurrentFilter();
+			return clone;
 		}
 	}
 }
