@@ -115,8 +115,8 @@ namespace C1.Data.DataSource
                     else
                         expression3 = Expression.Call(expr, methodName, null, value);
                     // After the swap, expr1 still is the member but the call target is the
-                    // constant, so no null guard on the member is added.
-                    if (op == FilterOperator.IsContainedIn)
+                    // constant, so a null guard on the member is added only for string members.
+                    if (op == FilterOperator.IsContainedIn && expr1.Type != typeof(string))
                         return expression3;
 
                     var expression4 = Expression.NotEqual(expr1, Expression.Constant(null, expr1.Type));
@@ -201,6 +201,8 @@ namespace C1.Data.DataSource
                     {
                         s1 = s1.ToLower();
                         s2 = s2.ToLower();
+                        if (b is string)
+                            b = s2;
                         if (a1 != null)
                             a1 = a1.Select(x => new
                             {
