@@ -76,9 +76,9 @@ namespace FennoRa.Data
                 return false;
             }
             first = (int)viewRange.Row;
-            // Row2 is inclusive, so a range of rows 10 to 14 gives count 4, not 5; callers receive
-            // one less than the number of rows spanned.
-            count = (int)viewRange.Row2 - first;
+            // Row2 is inclusive, so a range of rows 10 to 14 gives count 5; callers receive
+            // the number of rows spanned.
+            count = (int)viewRange.Row2 - first + 1;
             return true;
         }
     }
