@@ -209,7 +209,8 @@ namespace FennoRa.Data.RiaServices
                         {
                             // An entity arriving in a state other than New was pending deletion
                             // and is now back in the set.
-                            _deletedEntities.Remove(entity);
+                            if (_deletedEntities.Remove(entity))
+                                _currentEntities.Add(entity);
                         }
                 else if (change.Action == System.Collections.Specialized.NotifyCollectionChangedAction.Remove)
                     foreach (T entity in change.OldItems)
