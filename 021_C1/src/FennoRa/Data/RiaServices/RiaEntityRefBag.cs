@@ -153,12 +153,19 @@ namespace FennoRa.Data.RiaServices
 
                 }, false);
 
-            // cancelQuery is assigned through the out parameter before the fetch mark is taken. A
-            // completion that arrives first disposes the empty placeholder and leaves the mark set
-            // afterwards.
-            _query.Load(db.Context.DomainClient, IncludeTotalCount, queryCallback, out cancelQuery);
-
+            // The fetch mark is taken before the load starts, so a completion that arrives before
+            // Load returns still releases it. cancelQuery is assigned through the out parameter.
             fetch = db.MarkFetch();
+            try
+            {
+                _query.Load(db.Context.DomainClient, IncludeTotalCount, queryCallback, out cancelQuery);
+            }
+            catch
+            {
+                fetch.Dispose();
+                throw;
+            }
+
             cancel = () =>
             {
                 fetch.Dispose();
