@@ -52,6 +52,8 @@ namespace FennoRa.Data.RiaServices
         {
             var entity = (Entity)rawEntity;
             var original = entity.GetOriginal();
+            if (original == null)
+                yield break;
             // Compares each property value against the original copy. Any property whose value
             // differs by Equals is reported.
             foreach (var prop in Properties)
