@@ -38,8 +38,10 @@ namespace FennoRa.Data.RiaServices
         EntitySet FindEntitySet(Entity entity)
         {
             var entityType = entity.GetType();
-            // Matches the exact runtime type. Single throws when no set, or more than one set, has
-            // that entity type.
+            // Matches the runtime type, or the nearest base type that has a set. Single throws when
+            // no set, or more than one set, has that entity type.
+            while (entityType != null && !_container.EntitySets.Any(es => es.EntityType == entityType))
+                entityType = entityType.BaseType;
             return _container.EntitySets.Single(es => es.EntityType == entityType);
         }
 
