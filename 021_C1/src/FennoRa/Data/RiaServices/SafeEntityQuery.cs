@@ -59,19 +59,22 @@ namespace FennoRa.Data.RiaServices
         {
             CheckMutation();
 
-            // Captured by both lambdas. Once cancel sets it, a late completion reports
-            // cancellation instead of a result.
+            // Captured by both lambdas. Once cancel sets it, a late completion is ignored,
+            // since cancel has already reported cancellation.
             var isCanceled = false;
+            var isFinished = false;
+            var sync = new object();
 
             // This sets the flag on the wrapped EntityQuery itself.
             this.Query.IncludeTotalCount = includeTotalCount;
 
             var asyncResult = client.BeginQuery(this.Query, (r) =>
             {                
-                if (isCanceled)
+                lock (sync)
                 {
-                    callback(null, null, true);
-                    return;
+                    if (isCanceled)
+                        return;
+                    isFinished = true;
                 }
 
                 QueryCompletedResult result;
@@ -94,10 +97,13 @@ namespace FennoRa.Data.RiaServices
             cancel = () =>
             {
                 // Cancel does nothing once the query has completed.
-                if (asyncResult.IsCompleted)
-                    return;
+                lock (sync)
+                {
+                    if (isFinished || asyncResult.IsCompleted)
+                        return;
 
-                isCanceled = true;
+                    isCanceled = true;
+                }
                 client.CancelQuery(asyncResult);
                 callback(null, null, true);
             };
