@@ -306,10 +306,9 @@ namespace FennoRa.Design
 							string lower = node.ToString();
 							int dot = lower.LastIndexOf('.');
 							int quote = lower.LastIndexOf('"');
-							// Only one of the two may be found; if a quote comes before the last
-							// dot, or neither is found, Substring gets a negative length and
-							// throws.
-							if (dot != -1 || quote != -1)
+							// Only the text between the last dot and the last quote is kept;
+							// nodes whose last quote does not follow the last dot are skipped.
+							if (quote > dot)
 							{
 								desc += lower.Substring(dot + 1, quote - dot - 1);
 							}
