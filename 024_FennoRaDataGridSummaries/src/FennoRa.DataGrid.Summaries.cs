@@ -178,7 +178,11 @@ namespace FennoRa.DataGrid.Summaries {
                     literal = literal.Replace("{{", "{").Replace("}}", "}");
                     // Wrapping the literal in XText escapes XML special characters such as "<" and
                     // "&" so the generated XAML still parses.
-                    xaml += String.Format("<Run Text=\"{0}\"/>", new System.Xml.Linq.XText(literal));
+                    string escaped = new System.Xml.Linq.XText(literal).ToString().Replace("\"", "&quot;");
+                    if (literal.StartsWith("{", StringComparison.Ordinal)) {
+                        escaped = "{}" + escaped;
+                    }
+                    xaml += String.Format("<Run Text=\"{0}\"/>", escaped);
                 }
 
                 if (pos >= 0) {
