@@ -173,7 +173,7 @@ namespace FennoRa.Docking
                         {
                             // Records the window position only for a tab control shown in a
                             // floating window.
-                            XAttribute floatingWindowLocationAttribute = new XAttribute("FloatingWindowLocation", new Point(window.Left, window.Top));
+                            XAttribute floatingWindowLocationAttribute = new XAttribute("FloatingWindowLocation", string.Format(CultureInfo.InvariantCulture, "{0},{1}", window.Left, window.Top));
                             item.Element.Add(floatingWindowLocationAttribute);
                         }
                     }
@@ -288,10 +288,10 @@ namespace FennoRa.Docking
                     if (elem.Attribute("FloatingWindowLocation") != null)
                     {
                         // Reads the "x,y" text written by SavePreserve. Both parts are parsed as
-                        // integers.
+                        // invariant-culture numbers.
                         string[] floatingWindowLocation = elem.Attribute("FloatingWindowLocation").Value.Split(',');
-                        int x = int.Parse(floatingWindowLocation[0]);
-                        int y = int.Parse(floatingWindowLocation[1]);
+                        double x = double.Parse(floatingWindowLocation[0], CultureInfo.InvariantCulture);
+                        double y = double.Parse(floatingWindowLocation[1], CultureInfo.InvariantCulture);
                         tabControl.FloatingWindowLocation = new Point(x, y);
                     }
                     LoadItems(tabControl.Items, elem, preserveItems);                    
@@ -306,12 +306,14 @@ namespace FennoRa.Docking
                     {
                         try
                         {
-                            C1DockTabItem retval = new C1DockTabItem();
+                            C1DockTabItem retval = null;
                             // The search starts from _items[0], which is always the dock control
                             // added in Load. Any exception here, including a missing Name
                             // attribute, is reported as a single InvalidOperationException naming
                             // the element.
                             GetDockControlItemByName(elem.Attribute("Name").Value, (_items[0].Object as C1DockControl).Items, ref retval);
+                            if (retval == null)
+                                throw new InvalidOperationException();
                             tabControlItem = retval;
                             C1DockTabControl parentTabControl = tabControlItem.Parent as C1DockTabControl;
                             if (parentTabControl != null)
