@@ -1657,6 +1657,7 @@ namespace FennoRa.Excel
 					if (Char == ',' || Char == ';')
 					{
 						_tokens.Push(new MissingArgumentToken(Book));
+						_levels.Pop();
 						count++;
 					}
 					else
@@ -2197,9 +2198,18 @@ namespace FennoRa.Excel
 				{
 					bool skipWhite = false;
 					Next(skipWhite, '#');
-					string text = GetText();
+					StringBuilder sb = new StringBuilder();
+					while (char.IsLetterOrDigit(Char) || Char == '/')
+					{
+						sb.Append(Char);
+						Next();
+					}
+					string text = sb.ToString();
 					bool skipWhite1 = false;
-					Next(skipWhite1, '!');
+					if (Char == '!' || Char == '?')
+					{
+						Next(skipWhite1, '!');
+					}
 					Byte code = XLCell.GetErrorCode(new Exception(text));
 					_tokens.Push(new ErrorToken(Book, code));
 					return;
@@ -2258,7 +2268,7 @@ namespace FennoRa.Excel
 						{
 							// Larger whole numbers become floating-point number tokens instead.
 							double d = Convert.ToDouble(text);
-							if (_outsides.Count > 0 && _outsides.Peek() is UnaryMinusToken)
+							if (prevChar == '-' && _outsides.Count > 0 && _outsides.Peek() is UnaryMinusToken)
 							{
 								_outsides.Pop();
 								d = -d;
@@ -2272,6 +2282,7 @@ namespace FennoRa.Excel
 				{
 					Next('{');
 					ArrayToken array = new ArrayToken(Book);
+					bool firstRow = true;
 
 					while (true)
 					{
@@ -2279,12 +2290,16 @@ namespace FennoRa.Excel
 						if (Char == ',')
 						{
 							Next(',');
-							array.Columns += 1;
+							if (firstRow)
+							{
+								array.Columns += 1;
+							}
 						}
 						else if (Char == ';')
 						{
 							Next(';');
 							array.Rows += 1;
+							firstRow = false;
 						}
 						else
 						{
@@ -2422,14 +2437,18 @@ namespace FennoRa.Excel
 				{
 					if (_tokens.Count <= 1)
 					{
+						for (int i = operands.Count - 1; i >= 0; i--)
+						{
+							_tokens.Push(operands[i]);
+						}
 						return;
 					}
 					operands.Add(_tokens.Pop());
 				}
 				_tokens.Push(new PercentToken(Book));
-				foreach (Token token in operands)
+				for (int i = operands.Count - 1; i >= 0; i--)
 				{
-					_tokens.Push(token);
+					_tokens.Push(operands[i]);
 				}
 			}
 

@@ -286,7 +286,7 @@ namespace FennoRa.Excel.Tokens
         /// </summary>
         public int Rows { get; set; }
         /// <summary>
-        /// The parser counts one more for each ','; the values are laid out by Rows.
+        /// The parser counts one more for each ',' of the first row; the values are laid out by Rows.
         /// </summary>
         public int Columns { get; set; }
         int ColumnCount
