@@ -95,7 +95,7 @@ namespace FennoRa.Excel
                     _jpCalendar = new JapaneseCalendar();
                 }
                 // GetEra is one-based here and indexes the era arrays directly, so a date whose
-                // era is past the fourth would index outside them.
+                // era is past the last entry would index outside them.
                 int era = _jpCalendar.GetEra(value);
                 // Longest specifier first: replacing "g" before "ggg" would turn "ggg" into three
                 // single-letter eras.
@@ -122,13 +122,13 @@ namespace FennoRa.Excel
         }
 
         // abbreviations for JP eras
-        static string[] _htEraGgg = new string[] { "明治", "大正", "昭和", "平成" };
-        static string[] _htEraGg = new string[] { "明", "大", "昭", "平" };
+        static string[] _htEraGgg = new string[] { "明治", "大正", "昭和", "平成", "令和" };
+        static string[] _htEraGg = new string[] { "明", "大", "昭", "平", "令" };
         /// <summary>
         /// Single quotes make the .NET formatter print the letter literally rather than read it as
         /// a specifier.
         /// </summary>
-        static string[] _htEraG = new string[] { "'M'", "'T'", "'S'", "'H'" };
+        static string[] _htEraG = new string[] { "'M'", "'T'", "'S'", "'H'", "'R'" };
 
         // cached calendar, minimum supported date
         static DateTime _minJpDate = new DateTime(1868 /*明治 元年*/, 9, 8);
