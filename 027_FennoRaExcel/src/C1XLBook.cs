@@ -1028,7 +1028,7 @@ namespace FennoRa.Excel
 			{
 				foreach (XLCellRange cr in nr.CellRanges)
 				{
-					cr.ExtSheetIndex = BiffExtSheet.Add(this, nr.CellRange.SheetFrom, nr.CellRange.SheetTo);
+					cr.ExtSheetIndex = BiffExtSheet.Add(this, cr.SheetFrom, cr.SheetTo);
 				}
 			}
 		}
