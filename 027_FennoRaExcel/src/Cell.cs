@@ -172,10 +172,11 @@ namespace FennoRa.Excel
                     }
                 }
                 _parameters = list.ToArray();
+                r = p[0];
             }
 
             // The text is split on '!', and parts[1] is read below as the cell part. For OFFSET,
-            // that part still contains the trailing ",n" pieces.
+            // only the text before the first comma is kept.
             string[] parts = r.Split(new char[] { '!' });
 
             if (parts.Length == 1)
@@ -358,16 +359,16 @@ namespace FennoRa.Excel
 
             if (this.RowFrom != this.RowTo || this.ColumnFrom != this.ColumnTo)
             {
-                int row = this.RowCount > 0 && this.RowCount != this.Book.MaxRows ? this.RowFrom : -1;
-                int col = this.ColumnCount > 0 && this.ColumnCount != this.Book.MaxColumns ? this.ColumnFrom : -1;
+                int row = this.RowCount > 0 && (this.Book == null || this.RowCount != this.Book.MaxRows) ? this.RowFrom : -1;
+                int col = this.ColumnCount > 0 && (this.Book == null || this.ColumnCount != this.Book.MaxColumns) ? this.ColumnFrom : -1;
 
                 cr = GetReference(show, row, col, this.RowFromRef, this.ColumnFromRef);
                 result.Append(cr.ToString()).Append(':');
 
                 // For the "to" end, the -1 is used only when the full axis is spanned. When show
                 // is true, the real end value is always kept.
-                row = show || this.RowCount != this.Book.MaxRows ? this.RowTo : -1;
-                col = show || this.ColumnCount != this.Book.MaxColumns ? this.ColumnTo : -1;
+                row = show || this.Book == null || this.RowCount != this.Book.MaxRows ? this.RowTo : -1;
+                col = show || this.Book == null || this.ColumnCount != this.Book.MaxColumns ? this.ColumnTo : -1;
                 cr = GetReference(show, row, col, this.RowToRef, this.ColumnToRef);
                 result.Append(cr.ToString());
             }
@@ -376,7 +377,7 @@ namespace FennoRa.Excel
                 // A single cell keeps its row unless the row count is 0. The column still switches
                 // to -1 when the count equals MaxColumns.
                 int row = this.RowCount > 0 ? this.RowFrom : -1;
-                int col = this.ColumnCount > 0 && this.ColumnCount != this.Book.MaxColumns ? this.ColumnFrom : -1;
+                int col = this.ColumnCount > 0 && (this.Book == null || this.ColumnCount != this.Book.MaxColumns) ? this.ColumnFrom : -1;
                 cr = GetReference(show, row, col, this.RowFromRef, this.ColumnFromRef);
                 result.Append(cr.ToString());
             }
@@ -635,6 +636,7 @@ namespace FennoRa.Excel
 
                 if (wss.Length == 0)
                 {
+                    Book._loading = false;
                     return;
                 }
 
@@ -642,6 +644,7 @@ namespace FennoRa.Excel
                 if (wss.Length == 1 && (wss[0].MergedCells.Contains(this)))
                 {
                     wss[0][this._rowFrom, this._colFrom].Value = value;
+                    Book._loading = false;
                     return;
                 }
 
@@ -882,7 +885,7 @@ namespace FennoRa.Excel
 
         internal void Union(XLCellRange cr)
         {
-            if (Book != null && cr.Book != null && Book != cr.Book)
+            if (Book != null && cr.Book != null && Book == cr.Book)
             {
                 this._sheetFrom = Math.Min(this._sheetFrom, cr.SheetFrom);
                 this._sheetTo = Math.Max(this._sheetTo, cr.SheetTo);
