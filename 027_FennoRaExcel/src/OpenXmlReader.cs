@@ -371,8 +371,11 @@ namespace FennoRa.Excel
                                     XlsxAssert(id != null || type != null);
                                     try
                                     {
-                                        var rId = Convert.ToInt32(id.Substring(3));
-                                        relationshipSet.Add(rId, target);
+                                        int rId;
+                                        if (id.StartsWith("rId") && int.TryParse(id.Substring(3), out rId))
+                                        {
+                                            relationshipSet.Add(rId, target);
+                                        }
                                     }
                                     catch
                                     {
@@ -583,10 +586,6 @@ namespace FennoRa.Excel
                             if (handlePreserve)
                             {
                                 handlePreserve = false;
-                                if (!reader.Value.StartsWith(" ") && !reader.Value.EndsWith(" "))
-                                {
-                                    sb.Append(' ');
-                                }
                             }
                             var value = reader.Value;
                             
@@ -594,14 +593,15 @@ namespace FennoRa.Excel
                             for (var i = 0; i < value.Length; i++)
                             {
                                 int res;
-                                if (i < value.Length - 7 &&
+                                if (i <= value.Length - 7 &&
                                     value[i] == '_' && 
-                                    value[i+1] == '_' &&
+                                    value[i+1] == 'x' &&
                                     value[i+6] == '_' && 
-                                    int.TryParse(value.Substring(i + 2, 4), out res))
+                                    int.TryParse(value.Substring(i + 2, 4), System.Globalization.NumberStyles.HexNumber,
+                                        System.Globalization.CultureInfo.InvariantCulture, out res))
                                 {
                                     sb.Append((char)res);
-                                    i += 7;
+                                    i += 6;
                                 }
                                 else
                                 {
@@ -1329,7 +1329,7 @@ namespace FennoRa.Excel
                                     switch (reader.Name)
                                     {
                                         case "fitToPage":
-                                            pageSetup.AutoScale = reader.Value.Equals("0");
+                                            pageSetup.AutoScale = reader.Value.Equals("1");
                                             break;
                                     }
                                 }
@@ -1528,6 +1528,7 @@ namespace FennoRa.Excel
                                     var hidden = false;
                                     var outlineLevel = -1;
                                     var collapsed = false;
+                                    width = -1;
 
                                     while (reader.MoveToNextAttribute())
                                     {
@@ -1562,6 +1563,11 @@ namespace FennoRa.Excel
                                             case "width":
                                                 XlsxAssert(min > -1 && max > -1 && min <= max);
                                                 width = (int)Math.Round(_book.TwipsPerChar * ToDouble(reader.Value));
+                                                for (var i = min; i <= Math.Min(18277, max); i++)
+                                                {
+                                                    var column = sheet.Columns[i];
+                                                    column.Width = width;
+                                                }
                                                 break;
 
                                             case "customWidth":
@@ -2005,6 +2011,7 @@ namespace FennoRa.Excel
             var initialDepth = reader.Depth;
             var valueType = string.Empty;
             BiffFormula formula = null;
+            var sharedMasters = new Dictionary<int, BiffFormula>();
             XLStyle style = null;
             XLCell cell = null;
             XLRow row = null;
@@ -2107,6 +2114,7 @@ namespace FennoRa.Excel
 
                             case "c":
                                 XlsxAssert(reader.Depth == (initialDepth + 2));
+                                formula = null;
 
                                 while (reader.MoveToNextAttribute())
                                 {
@@ -2225,13 +2233,14 @@ namespace FennoRa.Excel
 
                                 reader.MoveToElement();
 
-                                if (refRange == null && si >= 0 && si < sheet._sharedFormulas.Count)
+                                BiffFormula sharedMaster;
+                                if (refRange == null && si >= 0 && sharedMasters.TryGetValue(si, out sharedMaster))
                                 {
                                     // Explicit shared formula reference
                                     formula = new BiffFormula(_book);
                                     formula.SharedRow = fRow;
                                     formula.SharedColumn = fCol;
-                                    shrFmla = sheet._sharedFormulas[si];
+                                    shrFmla = sharedMaster;
                                     fIsShared = true;
                                 }
                                 else if (formulaType == FormulaType.Table)
@@ -2276,6 +2285,7 @@ namespace FennoRa.Excel
                                             formula.Sheet = sheet;
                                             formula.SetSharedText(formulaText, formulaType);
                                             sheet._sharedFormulas.Add(formula);
+                                            if (si >= 0) sharedMasters[si] = formula;
                                             fIsShared = true;
                                         }
                                         catch (Exception)
@@ -2569,11 +2579,6 @@ namespace FennoRa.Excel
             var clr = Color.FromArgb(0, 255, 255, 255);
             lineColor = Color.FromArgb(0, 255, 255, 255);
 
-            if (reader.IsEmptyElement)
-            {
-                return;
-            }
-
             while (reader.MoveToNextAttribute())
             {
                 switch (reader.Name)
@@ -2585,6 +2590,12 @@ namespace FennoRa.Excel
                         XmlFormat(reader);
                         break;
                 }
+            }
+
+            reader.MoveToElement();
+            if (reader.IsEmptyElement)
+            {
+                return;
             }
 
             while (reader.Read())
@@ -3475,7 +3486,7 @@ namespace FennoRa.Excel
                 g = (byte)Math.Round((1 + tint) * g);
                 b = (byte)Math.Round((1 + tint) * b);
             }
-            return AlphaBlendPixel(Color.FromArgb(255, 255, 255, 255), Color.FromArgb(a, r, g, b));
+            return AlphaBlendPixel(Color.FromArgb(a, r, g, b), Color.FromArgb(255, 255, 255, 255));
         }
 
         /// <summary> 
