@@ -2814,12 +2814,12 @@ namespace FennoRa.Excel
 
 								foreach (HlinkPosition hp in hyperlinks)
 								{
-									// A link equal to one already recorded, in a cell inside the
-									// rectangle or on its edge just below or to the right, grows
-									// that rectangle instead of adding a new entry.
+									// A link equal to one already recorded, in the cell just right
+									// of a one-row rectangle or just below a one-column rectangle,
+									// grows that rectangle instead of adding a new entry.
 									if (hp.Hlink.Equals(link) && 
-										pos >= hp.Row && pos <= hp.Row + hp.Rows &&
-										j >= hp.Column && j <= hp.Column + hp.Columns)
+										((pos == hp.Row && hp.Rows == 1 && j == hp.Column + hp.Columns) ||
+										(j == hp.Column && hp.Columns == 1 && pos == hp.Row + hp.Rows)))
 									{
 										if (j == hp.Column + hp.Columns)
 										{
@@ -2976,7 +2976,7 @@ namespace FennoRa.Excel
 
 			if (ps.PrintHeaders || ps.ScalingFactor != 100 || ps.StartPage != 1 || ps.BlackAndWhite 
 				|| ps.FitPagesAcross != 0 || ps.FitPagesDown != 0 || ps.DraftQuality
-				|| ps.Landscape || ps.PrintPagesInRows || ps.Copies > 1)
+				|| ps.Landscape || ps.PrintPagesInRows || ps.Copies > 1 || ps.PaperKind != 1)
 			{
 				writer.WriteStartElement("pageSetup");
 
