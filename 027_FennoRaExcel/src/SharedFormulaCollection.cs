@@ -42,7 +42,7 @@ namespace FennoRa.Excel
             {
                 AreaReference area = this[i].SharedArea;
                 int adv;
-                if (area.Contains(row, col, out adv))
+                if (area.Contains(row, col, out adv) && !list.ContainsKey(adv))
                     list.Add(adv, i);
             }
             // int.MaxValue marks that nothing matched.
