@@ -223,10 +223,11 @@ namespace FennoRa.Excel
                 //remove the merged cell ranges if any.
                 foreach (XLCellRange mcr in intersect)
                 {
-                    _list.Remove(mcr);
-                    // Assumes each removed range sat before the insert point; this keeps Add
+                    // Only ranges that sat before the insert point shift it; this keeps Add
                     // appending at the end after removals.
-                    index--; //adjust the index.
+                    if (_list.IndexOf(mcr) < index)
+                        index--; //adjust the index.
+                    _list.Remove(mcr);
                 }
             }
 
