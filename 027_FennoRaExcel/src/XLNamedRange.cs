@@ -353,15 +353,14 @@ namespace FennoRa.Excel
             {
                 if (i > cr.SheetTo)
                 {
-                    // Processing stops at the first range that lies wholly before or after the
-                    // sheet, so later ranges are left unadjusted.
-                    return false;
+                    // A range that lies wholly before the sheet needs no adjustment.
+                    continue;
                 }
                 if (i < cr.SheetFrom)
                 {
                     cr.SheetFrom--;
                     cr.SheetTo--;
-                    return false;
+                    continue;
                 }
                 if (cr.SheetCount == 1)
                 {
