@@ -189,6 +189,7 @@ namespace FennoRa.Excel
             // The name is re-parented to this collection's book even if it came from another one.
             // Its cell ranges are re-parented only when CellRanges is read.
             namedRange._book = _book;
+            UpdateBeforeInsert(index);
             _list.Insert(index, namedRange);
             return namedRange;
         }
@@ -324,6 +325,46 @@ namespace FennoRa.Excel
                                     // re-encoded with the renumbered index.
                                     cell._formula.Data = cell._formula.SharedData = null;
                                 }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+        /// <summary>
+        /// Shifts name tokens that point at position index or later up by one before a name is
+        /// inserted at index. Nothing is done unless the book keeps formulas.
+        /// </summary>
+        private void UpdateBeforeInsert(int index)
+        {
+            if (_book == null || index < 0 || index >= _list.Count || !_book.KeepFormulas)
+            {
+                return;
+            }
+            foreach (XLSheet sheet in _book.Sheets)
+            {
+                for (int r = 0; r < sheet.Rows.Count; r++)
+                {
+                    XLRow row = sheet.Rows[r];
+                    if (row._cells == null)
+                    {
+                        continue;
+                    }
+                    for (int c = 0; c < row._cells.Count; c++)
+                    {
+                        XLCell cell = row._cells[c];
+                        if (cell == null || cell._formula == null)
+                        {
+                            continue;
+                        }
+                        var tokens = cell._formula.IsParentShared ? cell._formula.SharedTokens : cell._formula.Tokens;
+                        foreach (Tokens.Token token in tokens)
+                        {
+                            Tokens.NameToken nt = token as Tokens.NameToken;
+                            if (nt != null && nt.Index - 1 >= index)
+                            {
+                                nt.Index++;
+                                cell._formula.Data = cell._formula.SharedData = null;
                             }
                         }
                     }
