@@ -662,8 +662,8 @@ namespace FennoRa.Excel
 				// A format is treated as a date only if it has no unquoted '0' or '#', and has at
 				// least one unquoted d, m, y or s.
 				_isDateFormat = 
-					(IndexOfAnyUnquoted(_format, _numberChars) < 0) && 
-					(IndexOfAnyUnquoted(_format, _dateTimeChars) > -1);
+					(IndexOfAnyUnquoted(Format, _numberChars) < 0) && 
+					(IndexOfAnyUnquoted(Format, _dateTimeChars) > -1);
 			}
 		}
 
@@ -1053,7 +1053,7 @@ namespace FennoRa.Excel
 			{
 				// An empty format falls back to short date for DateTime and to no format for any
 				// other type.
-				return dataType == typeof(DateTime) ? "d" : string.Empty;
+				return dataType == typeof(DateTime) ? FormatDotNetToXLInternal("d", dataType, culture) : string.Empty;
 			}
 
 			// get flag indicating whether format may be a date format
@@ -1112,7 +1112,7 @@ namespace FennoRa.Excel
 					case "D": case "d":
 						// At least one digit is always produced. For example, "D3" becomes "000"
 						// and "D0" becomes "0".
-						return new string('0', Math.Max(1, decimals));
+						return new string('0', Math.Max(1, hasPrecision ? decimals : 0));
 					case "F": case "f":
 						return string.Format("0{0}", strDigits);
 					case "G": case "g":
