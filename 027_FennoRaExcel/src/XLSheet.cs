@@ -1003,8 +1003,8 @@ namespace FennoRa.Excel
 			if (topRow > 0 && rightCol > 0)
 			{
 				if (row < topRow && col < rightCol) return PaneEnum.TopLeft;
-				if (row < topRow) return PaneEnum.BottomLeft;
-				if (col < rightCol) return PaneEnum.TopRight;
+				if (row < topRow) return PaneEnum.TopRight;
+				if (col < rightCol) return PaneEnum.BottomLeft;
 				return PaneEnum.BottomRight;
 			}
 			return PaneEnum.TopLeft;
