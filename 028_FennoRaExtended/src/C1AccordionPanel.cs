@@ -72,11 +72,12 @@ namespace FennoRa.Extended
             double y = 0.0;
             finalSize = this.OrientedSize(finalSize);
 
-            // Collapsed items keep their measured height. Under Fill each expanded item gets the
-            // full remainder, e.g. a final height of 300 with collapsed items of 40 and 40 gives
-            // 220. Without Fill, expanded items use their desired height.
+            // Collapsed items keep their measured height. Under Fill expanded items share the
+            // remainder equally, e.g. a final height of 300 with collapsed items of 40 and 40 gives
+            // 220 to a single expanded item. Without Fill, expanded items use their desired height.
             double fixedHeightSum = this.Children.Cast<C1AccordionItem>().Where(item => !item.IsExpanded).Sum(item => this.OrientedSize(item.DesiredSize).Height);
-            double fillHeight = Math.Max(0.0, finalSize.Height - fixedHeightSum);
+            int expandedCount = this.Children.Cast<C1AccordionItem>().Count(item => item.IsExpanded);
+            double fillHeight = Math.Max(0.0, finalSize.Height - fixedHeightSum) / Math.Max(1, expandedCount);
 
             foreach (C1AccordionItem item in this.Children)
             {
