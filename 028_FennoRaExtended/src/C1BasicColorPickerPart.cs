@@ -440,17 +440,21 @@ namespace FennoRa.Extended
                     break;
 
                 case Key.End:
-                    y = this.GetRowCount(0);
-                    x = this.GetColCount(y);
+                    x = this.GetRowCount(0);
+                    y = this.GetColCount(x);
                     e.Handled = true;
                     break;
 
                 case Key.Enter:
                     // Enter commits the highlighted button. This assigns SelectedColor, which also
                     // updates the recent colors before ColorPicked is raised.
-                    this.SelectedColor = this._buttons[this.CurrentSelection].Color;
+                    C1ColorButton currentButton;
                     e.Handled = true;
-                    this.RaiseColorPicked();
+                    if (this._buttons.TryGetValue(this.CurrentSelection, out currentButton))
+                    {
+                        this.SelectedColor = currentButton.Color;
+                        this.RaiseColorPicked();
+                    }
                     break;
 
                 default:
