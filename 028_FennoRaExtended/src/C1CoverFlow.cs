@@ -173,6 +173,7 @@ namespace FennoRa.Extended
         #region Drag&Drop
         void OnDragStarted(object sender, C1DragStartedEventArgs e)
         {
+            _offset = _selectedIndex;
             StartAnimation();
         }
         void OnDragDelta(object sender, C1DragDeltaEventArgs e)
@@ -190,13 +191,13 @@ namespace FennoRa.Extended
         }
         void OnDragInertiaStarted(object sender, C1DragInertiaStartedEventArgs e)
         {
-            // Inertia projects the release velocity into extra offset. It only updates the
-            // _selectedIndex field, so the SelectedIndex property, the scroll bar and the
-            // SelectedIndexChanged event are not raised here.
+            // Inertia projects the release velocity into extra offset. The closest cover is set
+            // through the SelectedIndex property, so the scroll bar and the SelectedIndexChanged
+            // event follow.
             _offset = Math.Max(0, Math.Min(Items.Count, _offset - e.Velocity.X / 10 / NearSeparation));
             int ind = GetClosestCoverIndex(_offset);
             if (ind != _selectedIndex)
-                _selectedIndex = ind;
+                SelectedIndex = ind;
         }
         void OnDragCompleted(object sender, C1DragCompletedEventArgs e)
         {
