@@ -373,7 +373,8 @@ namespace FennoRa.Extended
 
         private void CleanHtml()
         {
-            HtmlPage.Document.Body.RemoveChild(_element);
+            if (_element.Parent != null)
+                _element.Parent.RemoveChild(_element);
             HtmlPage.Window.Eval(
                 String.Format(CultureInfo.InvariantCulture, "if(this['C1HtmlHost'] && C1HtmlHost.{0}) delete C1HtmlHost.{0}", _onloadname)
             );
@@ -485,7 +486,7 @@ namespace FennoRa.Extended
 			else if (_mode == HtmlHostMode.Uri)
 			{
 				// Without the HTML bridge, the address is shown as text instead of being loaded.
-				DisplayMessage(SourceUri.AbsoluteUri);
+				DisplayMessage(SourceUri.IsAbsoluteUri ? SourceUri.AbsoluteUri : SourceUri.OriginalString);
 			}
 
             // Each innerHTML assignment creates a new first child, so overflow must be set again
