@@ -48,8 +48,8 @@ namespace FennoRa.Extended
         AutomationPeer _peer = null;
         /// <summary>
         /// Counts the property boxes created by the last refresh whose Loaded event has not fired
-        /// yet. It is set to the number of groups, so a group whose box was cancelled is never
-        /// counted down. When the count reaches zero, PropertyBoxesLoaded is raised and the
+        /// yet. It is set to the number of groups, and a group whose box was cancelled is
+        /// counted down at once. When the count reaches zero, PropertyBoxesLoaded is raised and the
         /// measured label width is published.
         /// </summary>
         int _propertyBoxesToLoad = 0;
@@ -891,8 +891,8 @@ namespace FennoRa.Extended
                 // The entries are grouped per member across the selected objects, and the object
                 // count is passed along.
                 PropertyGroup[] groups = PropertyGroupHelper.CreateGroupsbyProperties(toSort, SelectedObjects.Count);
-                // The number of groups is set before any box is cancelled, so a cancelled group
-                // keeps the count above zero and PropertyBoxesLoaded is then never raised.
+                // The number of groups is set before any box is cancelled, and each cancelled
+                // box is counted down as it is skipped.
                 _propertyBoxesToLoad = groups.Length;
                 foreach (PropertyGroup group in groups)
                 {
@@ -927,6 +927,10 @@ namespace FennoRa.Extended
 
                             // add item in collection (single point of adding)
                             PropertyBoxes.Add(box);
+                        }
+                        else
+                        {
+                            _propertyBoxesToLoad--;
                         }
                     }
                     else
@@ -1062,7 +1066,7 @@ namespace FennoRa.Extended
                     var cCount = currentParams != null ? currentParams.Length : -1;
 
                     equals = tCount == cCount;
-                    if (equals)
+                    if (equals && currentParams != null)
                     {
                         for (int i = 0; i < currentMethod.Parameters.Length; i++)
                         {
