@@ -74,6 +74,11 @@ namespace FennoRa.Extended
 		private void SetCustomDefaultValues()
 		{
 			this.Unloaded += new RoutedEventHandler(C1Reflector_Unloaded);
+			this.Loaded += (s, e) =>
+			{
+				if (C1VisualImageSource.GetSource(_reflectionBrush) == null)
+					UpdateContent();
+			};
 			this.LayoutUpdated += new EventHandler(OnLayoutUpdated);
 			ObservableCollection<Effect> reflectionEffects = new ObservableCollection<Effect>();
 			ReflectionEffects = reflectionEffects;
