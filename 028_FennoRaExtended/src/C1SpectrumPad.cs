@@ -82,8 +82,12 @@ namespace FennoRa.Extended
                     top = Math.Max(top, 0);
                     Canvas.SetTop(_elementIndicator, top);
                 }
+                else
+                {
+                    return;
+                }
 
-                // Any other key also recomputes the colour from the indicator's place and is
+                // An arrow key recomputes the colour from the indicator's place and is
                 // marked handled.
                 Point p = new Point(Canvas.GetLeft(_elementIndicator), Canvas.GetTop(_elementIndicator));
 
