@@ -34,8 +34,8 @@ namespace FennoRa.Extended.PropertyGrid
 						_cachedList.Add(v);
 					}
 					ContentControl cc = v as ContentControl;
-					// When an item is null, v.GetType() throws here.
-					_showList.Add(new ListBoxItem() { Content = (cc == null) ? v.GetType().Name : cc.Content });
+					// A null item is shown with an empty label.
+					_showList.Add(new ListBoxItem() { Content = (cc == null) ? ((v == null) ? string.Empty : v.GetType().Name) : cc.Content });
 				}
 			}
 
@@ -175,9 +175,8 @@ namespace FennoRa.Extended.PropertyGrid
 			if (type == typeof(uint)) return new PropertyWrapper<uint>(value);
 			if (type == typeof(ulong)) return new PropertyWrapper<ulong>(value);
 			if (type == typeof(ushort)) return new PropertyWrapper<ushort>(value);
-			// Only the listed primitive types are wrapped. Any other value type, such as an enum
-			// or a struct, gives null here.
-			return null;
+			// Any other value type, such as an enum or a struct, gets a wrapper of its own type.
+			return Activator.CreateInstance(typeof(PropertyWrapper<>).MakeGenericType(type), value);
 		}
 		public static object GetDefaultWrapper(Type type)
 		{
