@@ -33,7 +33,7 @@ namespace FennoRa.Extended.PropertyGrid
 			// For non-generic or object-typed collections the type of the first item is used; an
 			// empty collection returns the declared element type, which may be object or null.
 			return (from object item in enumerable
-					select item.GetType()).FirstOrDefault() ?? elementType;
+					select item == null ? null : item.GetType()).FirstOrDefault() ?? elementType;
 		}
 
 		public static bool IsEnumerableType(Type enumerableType)
