@@ -240,7 +240,7 @@ namespace FennoRa.Extended
             if (EditorControl is ImageSourceEditor)
                 return new BitmapImage(Extensions.GetAbsoluteUri(obj as string));
 
-            if (property.PropertyType.Name == "Double")
+            if (property.PropertyType.GetNonNullableType().Name == "Double")
             {
                 // NaN from the editor stands for an empty value on a nullable double.
                 if (property.PropertyType.IsNullableType() && ((double)obj).Equals(double.NaN))
