@@ -194,8 +194,8 @@ namespace C1.Phone.FlexGrid
                         var key = valuePathInfo.GetValue(item, null);
                         var display = displayPathInfo.GetValue(item, null);
                         // A duplicate key overwrites the earlier entry, so the last item wins; a
-                        // null display value would throw.
-                        newdct[key] = display.ToString();
+                        // null display value maps to an empty string.
+                        newdct[key] = display != null ? display.ToString() : string.Empty;
                     }
                 }
             }
