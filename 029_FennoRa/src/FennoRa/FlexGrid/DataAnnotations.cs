@@ -120,7 +120,7 @@ namespace FennoRa.FlexGrid
             if (!string.IsNullOrEmpty(f))
             {
                 // support shared formats (e.g. {0:c})
-                var n = f.LastIndexOf(':');
+                var n = f.IndexOf(':', f.IndexOf('{') + 1);
                 var e = f.LastIndexOf('}');
                 if (n > -1 && e > n)
                 {
