@@ -123,6 +123,7 @@ namespace FennoRa.FlexGrid
                 _grid.Select(row, col, false);
             }
             _grid.ScrollIntoView(row, col);
+            sel = _grid.Selection;
             // Editability is checked again because handlers run by Select and ScrollIntoView may
             // have changed the grid or the cell's state.
             if (!AllowEditing(row, col))
