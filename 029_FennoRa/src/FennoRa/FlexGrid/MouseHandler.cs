@@ -318,10 +318,13 @@ namespace FennoRa.FlexGrid
 
         private void OnDragTimerTick(Object sender, EventArgs e)
         {
-            // Panel is null only when the last move hit outside every panel. Re-running the drag
-            // then keeps extending and scrolling the selection while the pointer rests there.
-            if (_htMove != null && _htMove.Panel == null)
+            // Re-running the last drag with a fresh hit test on each tick keeps extending and
+            // scrolling the selection while the pointer rests past the grid edge.
+            if (_htMove != null && _htMove.Panel != null)
+            {
+                _htMove = _htMove.Panel.HitTest(_htMove.MouseEventArgs);
                 HandleDrag(_htMove.MouseEventArgs, _htDragStarted, _htMove);
+            }
         }
 
 		// handle mouse drag
@@ -768,7 +771,7 @@ namespace FennoRa.FlexGrid
             // check rows             
             if (ht.CellType == CellType.RowHeader || ht.CellType == CellType.TopLeft)
             {
-                if (Math.Abs(ht.Point.Y - ht.Rect.Y) <= MOUSE_THRESHOLD)
+                if (Math.Abs(ht.Point.Y - ht.Rect.Y) <= thr)
                 {
                     // The border above a row belongs to the nearest visible row before it, which
                     // skips hidden rows.
@@ -782,7 +785,7 @@ namespace FennoRa.FlexGrid
                         }
                     }
                 }
-                else if (Math.Abs(ht.Point.Y - ht.Rect.Bottom) <= MOUSE_THRESHOLD)
+                else if (Math.Abs(ht.Point.Y - ht.Rect.Bottom) <= thr)
                 {
                     int r = ht.Row;
                     var row = ht.Panel.Rows[r];
