@@ -84,10 +84,13 @@ namespace FennoRa.Resources
                 {
                     try
                     {
-                        // The application's string is tried first. Any exception falls back to the
-                        // assembly's string, but a null result from the application manager is
-                        // returned as it is.
-                        return _resMgrApp.GetString(name, culture);
+                        // The application's string is tried first. Any exception or a null result
+                        // from the application manager falls back to the assembly's string.
+                        string s = _resMgrApp.GetString(name, culture);
+                        if (s != null)
+                        {
+                            return s;
+                        }
                     }
                     catch
                     {
