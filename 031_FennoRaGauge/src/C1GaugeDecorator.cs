@@ -170,13 +170,15 @@ namespace C1.Phone.Gauge
 				// context. Subclasses therefore see the old context with their visuals still in
 				// it.
 				var oldValue = _context;
+				var oldPresenters = new List<ContentPresenter>(_cache.Values);
+				_cache.Clear();
 				_context = value;
 				OnContextChanged(oldValue);
 				if (oldValue != null)
 				{
-					// The cache is not cleared here, so the presenters stay cached after removal
-					// from the old context.
-					foreach (var pres in _cache.Values)
+					// The cache is cleared before the change, so the new context gets fresh
+					// presenters while the old ones are removed from the old context.
+					foreach (var pres in oldPresenters)
 					{
 						oldValue.RemoveElement(pres);
 					}
