@@ -93,12 +93,13 @@ namespace C1.Phone.Gauge
 		/// <param name="item">The new value for the <see cref="C1GaugeDecorator"/>.</param>
 		protected override void SetItem(int index, C1GaugeDecorator item)
 		{
-			// Only the old item is detached. Unlike InsertItem, the new item's Context is not
-			// assigned here.
+			// The old item is detached and, as in InsertItem, the new item joins the context.
 			C1GaugeDecorator oldItem = this[index];
 			base.SetItem(index, item);
 
 			oldItem.Context = null;
+			item.Context = Gauge.Context;
+			item.UpdateLayout(UpdateLayoutReason.DefinitionChanged);
 
 			this.Gauge.Context.FixDecoratorPanels();
 			this.Gauge.UpdateLayout();
