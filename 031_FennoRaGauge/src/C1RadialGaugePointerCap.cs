@@ -107,9 +107,9 @@ namespace C1.Phone.Gauge
 		/// </returns>
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			// NaN cannot be scaled, so the cap asks for no space.
-			if (double.IsNaN(availableSize.Height)
-				|| double.IsNaN( availableSize.Width ) )
+			// An unbounded length cannot be scaled, so the cap asks for no space when both sides are unbounded.
+			if (double.IsPositiveInfinity(availableSize.Height)
+				&& double.IsPositiveInfinity( availableSize.Width ) )
 			{
 				return new Size(0, 0);
 			}
