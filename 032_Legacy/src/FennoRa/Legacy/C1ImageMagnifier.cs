@@ -346,9 +346,9 @@ namespace FennoRa.Legacy
 
         private void _elementMagnifier_MouseWheel(object sender, MouseWheelEventArgs e)
         {
-            // The wheel delta is added unscaled, so a single notch can move zoom by much more than
-            // ZoomIncrement. The result is still kept between ZoomMinimum and ZoomMaximum.
-            this.Zoom = Math.Max(ZoomMinimum, Math.Min(ZoomMaximum, Zoom + e.Delta));
+            // Each wheel event moves zoom by one ZoomIncrement in the direction of the wheel.
+            // The result is still kept between ZoomMinimum and ZoomMaximum.
+            this.Zoom = Math.Max(ZoomMinimum, Math.Min(ZoomMaximum, Zoom + Math.Sign(e.Delta) * ZoomIncrement));
         }
 
         #endregion Private Event Handlers
