@@ -360,19 +360,6 @@ namespace C1
 						case NotifyCollectionChangedAction.Add:
 						case NotifyCollectionChangedAction.Replace:
 						case NotifyCollectionChangedAction.Move:
-							if (e.NewItems != null)
-							{
-								// Max pushes inserts to the end whenever the source index is
-								// smaller than the target's count.
-								int index = Math.Max(e.NewStartingIndex, target.Count);
-								foreach (T item in e.NewItems)
-								{
-									if (!syncAsSet || !target.Contains(item))
-									{
-										target.Insert(index++, item);
-									}
-								}
-							}
 							if (e.OldItems != null)
 							{
 								if (syncAsSet)
@@ -387,6 +374,19 @@ namespace C1
 										// starting index, because the following items shift down
 										// after every removal.
 										target.RemoveAt(e.OldStartingIndex);
+									}
+								}
+							}
+							if (e.NewItems != null)
+							{
+								// Min keeps the source position but never goes past the end of
+								// target.
+								int index = e.NewStartingIndex < 0 ? target.Count : Math.Min(e.NewStartingIndex, target.Count);
+								foreach (T item in e.NewItems)
+								{
+									if (!syncAsSet || !target.Contains(item))
+									{
+										target.Insert(index++, item);
 									}
 								}
 							}
@@ -435,6 +435,7 @@ namespace C1
 					case NotifyCollectionChangedAction.Add:
 					case NotifyCollectionChangedAction.Replace:
 					case NotifyCollectionChangedAction.Move:
+					case NotifyCollectionChangedAction.Remove:
 						if (e.OldItems != null)
 						{
 							foreach (T item in e.OldItems)
@@ -496,9 +497,10 @@ namespace C1
 					case NotifyCollectionChangedAction.Add:
 					case NotifyCollectionChangedAction.Replace:
 					case NotifyCollectionChangedAction.Move:
+					case NotifyCollectionChangedAction.Remove:
 						// Only single-item changes are supported. A removal before the page drops
 						// the first row, because every row shifts left by one.
-						if (e.OldItems != null && e.OldStartingIndex < pageEnd)
+						if (e.OldItems != null && e.OldStartingIndex < pageEnd && items.Count > 0)
 						{
 							Ensure.That(e.OldItems.Count == 1);
 							int index = e.OldStartingIndex - pageStart;
@@ -515,11 +517,15 @@ namespace C1
 							{
 								items.Insert(e.NewStartingIndex - pageStart, (T)e.NewItems[0]);
 							}
-							else
+							else if (pageStart < sourceList.Count)
 							{
 								// An insert before the page shifts the item just before the page
 								// start into row 0.
-								items.Insert(0, (T)sourceList[pageStart - 1]);
+								items.Insert(0, (T)sourceList[pageStart]);
+							}
+							while (items.Count > pageSize)
+							{
+								items.RemoveAt(items.Count - 1);
 							}
 						}
 						// Tops the page back up to pageSize after a removal shifted later items
@@ -579,6 +585,7 @@ namespace C1
 					case NotifyCollectionChangedAction.Add:
 					case NotifyCollectionChangedAction.Move:
 					case NotifyCollectionChangedAction.Replace:
+					case NotifyCollectionChangedAction.Remove:
 						if (e.NewItems != null)
 						{
 							subscribeMany(e.NewItems);
@@ -588,7 +595,7 @@ namespace C1
 							foreach (T item in e.OldItems)
 							{
 								IDisposable subscription;
-								if (subscriptions.TryGetValue(item, out subscription))
+								if (subscriptions.Remove(item, out subscription))
 								{
 									subscription.Dispose();
 								}
