@@ -84,11 +84,10 @@ namespace C1.LiveLinq
 
                 for (int i = 0; i < _propertyDescriptors.Length - 1; i++)
                 {
-                    // Value-type links matter only up to the first reference-type link; beyond it
-                    // the changed object is reached by reference and no further write-back is
-                    // needed.
+                    // Reference-type links are never written back, so only value-type links,
+                    // wherever they sit in the chain, must be writable.
                     if (!_propertyDescriptors[i].PropertyType.IsValueType)
-                        break;
+                        continue;
 
                     if (_propertyDescriptors[i].IsReadOnly)
                         return true;
