@@ -710,7 +710,7 @@ namespace C1.LiveLinq.DataStructures
 			for (var i = 0; i < _size; i++)
 			{
 				if (match(_items[i]))
-					s.Add(CreateEventData(_items[i], SourceChangeType.Modify, i));
+					s.Add(CreateEventData(_items[i], changeType, i));
 			}
 			return s.ToArray();
 		}
