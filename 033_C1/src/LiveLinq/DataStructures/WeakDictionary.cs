@@ -226,9 +226,9 @@ namespace C1.LiveLinq.DataStructures
 
       public bool Equals(KeyEntry x, KeyEntry y)
       {
-        // An entry whose key was collected equals no entry, so lookups by a live key never match
+        // An entry whose key was collected equals only itself, so lookups by a live key never match
         // it.
-        return x.IsAlive && y.IsAlive && _keyComparer.Equals(x.Key, y.Key);
+        return ReferenceEquals(x, y) || (x.IsAlive && y.IsAlive && _keyComparer.Equals(x.Key, y.Key));
       }
 
       public int GetHashCode(KeyEntry obj)
