@@ -146,6 +146,10 @@ namespace C1.LiveLinq.Indexing
                     break;
 
                 case SourceChangeType.Modify:
+                    var m = _index.BinarySearch(e.Ordinal);
+                    var included = _predicate(e.Item);
+                    if (included && m < 0) _index.Insert(~m, e.Ordinal);
+                    else if (!included && m >= 0) _index.RemoveAt(m);
                     break;
 
                 default:
