@@ -62,8 +62,8 @@ namespace C1.LiveLinq.Listeners
       if (events.Length == 0)
         return;
 
-      // ToDictionary throws if two public properties share a name.
-      var properties = typeof (T).GetProperties().ToDictionary(p => p.Name);
+      // When two public properties share a name, only the first one is kept.
+      var properties = typeof (T).GetProperties().GroupBy(p => p.Name).ToDictionary(g => g.Key, g => g.First());
       _events = new Dictionary<PropertyInfo, PropertyChangedEvent>();
       foreach (var ei in events)
       {
