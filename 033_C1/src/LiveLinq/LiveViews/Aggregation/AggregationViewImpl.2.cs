@@ -183,11 +183,11 @@ namespace C1.LiveLinq.LiveViews.Aggregation
             // accumulate every row in source
             foreach (var row in Source.View)
             {
-                // Null rows are left out of the row dictionary too, so a later removal of such a
-                // row will throw unless nulls are processed.
+                // Every row is recorded in the row dictionary, but null rows are accumulated only
+                // when nulls are processed.
+                AddAccumulatedRow(row);
                 if (row.Item != null || CanProcessNulls)
                 {
-                    AddAccumulatedRow(row);
                     AccumulationStep(ref _accumulator, row.Item, ref _empty);
                 }
             }
@@ -281,8 +281,11 @@ namespace C1.LiveLinq.LiveViews.Aggregation
                 // current source, after which the rest of the batch is already covered.
                 if (ProcessChange(change))
                 {
+                    var oldItem = _row.Item;
                     RebuildCore();
-                    break;
+                    if (_empty || !_row.ItemIs(oldItem))
+                        OnReplaced(_row, oldItem, 0);
+                    return;
                 }
             }
 
@@ -390,8 +393,9 @@ namespace C1.LiveLinq.LiveViews.Aggregation
 
         private bool ProcessRemove(TSourceImage x)
         {
-            // A null image was never added to the accumulator, so there is nothing to undo.
-            if (x == null)
+            // A null image was never added to the accumulator unless nulls are processed, so there
+            // is nothing to undo.
+            if (x == null && !CanProcessNulls)
                 return false;
 
             //Remove from accumulator - try undo
