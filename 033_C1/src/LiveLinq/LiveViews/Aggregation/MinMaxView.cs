@@ -184,7 +184,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
 
         /// <summary>
         /// Null items or a null accumulator always count as defined removals; otherwise only a
-        /// value comparing equal to the current extreme does.
+        /// value comparing different from the current extreme does.
         /// </summary>
         protected override bool FuncRemoveDefined(TResult a, TResult x)
         {
@@ -192,7 +192,7 @@ namespace C1.LiveLinq.LiveViews.Aggregation
                 return true;
             if (a == null)
                 return true;
-            return _comparer.Compare(x, a) == 0;
+            return _comparer.Compare(x, a) != 0;
         }
 
         protected override bool IsEmptyAllowed { get { return true; } }
