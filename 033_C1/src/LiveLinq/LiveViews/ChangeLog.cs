@@ -719,7 +719,7 @@ namespace C1.LiveLinq.LiveViews
         return;
 
 
-      var value = Row.ValueInternal;
+      var value = Row != null ? Row.ValueInternal : null;
 
       System.Collections.Specialized.NotifyCollectionChangedEventArgs arg;
       switch (Type)
