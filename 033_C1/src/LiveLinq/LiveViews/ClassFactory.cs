@@ -240,7 +240,7 @@ namespace C1.LiveLinq.LiveViews
 
 		public bool Equals(DynamicRowPropertyDefinition def)
 		{
-			return Name == def.Name && PropertyType == def.PropertyType && PropertyIndex == def.PropertyIndex;
+			return Name == def.Name && PropertyType == def.PropertyType && PropertyIndex == def.PropertyIndex && IsReadOnly == def.IsReadOnly;
 		}
 
 		public override bool Equals(object obj)
