@@ -556,7 +556,7 @@ namespace C1.LiveLinq.LiveViews.Join
             // before the removal, so Remove notifications carry the latest values.
             if (_outer.View.IsDeletedStateAvailable && editBeforeChange != null)
             {
-              _transformation.UpdateRowAfterOuterEdit(row, -1, !editBeforeChange.IsModification);
+              _transformation.UpdateRowAfterOuterEdit(row, -1, editBeforeChange.IsModification);
             }
             _innerController.RemovePair(inRow, outRow);
           }
