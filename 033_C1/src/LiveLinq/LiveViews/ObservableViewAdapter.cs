@@ -91,9 +91,8 @@ namespace C1.LiveLinq.LiveViews
 
 		IEnumerator IEnumerable.GetEnumerator()
 		{
-			// The non-generic enumeration comes from the view itself, not from the typed
-			// GetEnumerator override.
-			return ((IEnumerable)_view).GetEnumerator();
+			// The non-generic enumeration goes through the typed GetEnumerator override.
+			return GetEnumerator();
 		}
 	}
 
