@@ -142,9 +142,9 @@ namespace C1.LiveLinq.LiveViews.Projection
 
 		private void ProcessAddition(ViewRow<TSource> sourceRow, int ordinal)
 		{
-			// Ordinal is only checked against the lower bound when the order is preserved; with
+			// Ordinal is only checked when the order is preserved; with
 			// NotPreserved it is ignored, because the row is appended.
-			if( (_order == ViewOrder.Preserved && ordinal < 0) || ordinal > Count )
+			if( _order == ViewOrder.Preserved && (ordinal < 0 || ordinal > Count) )
 			{
 				throw new InvalidOperationException(StringExtensions.InvariantFormat(
 					EMLiveViews.View_InvalidOrdinalInOrderedView, this, ordinal, sourceRow,
