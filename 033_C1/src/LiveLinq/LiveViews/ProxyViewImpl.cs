@@ -66,7 +66,7 @@ namespace C1.LiveLinq.LiveViews
 
 				// A new view replacing an initialized one is brought to the same state (built if
 				// the old one was built), and listeners get a Reset because every row may differ.
-				if (oldReal != null)
+				if (oldReal != null && _real != null)
 				{
 					if (oldReal.State != ViewState.NotInitialized)
 					{
