@@ -328,8 +328,8 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 
 		internal sealed override bool MaintainFromLogs()
 		{
-			// Only the outermost call skips inner maintenance when the source has no log; nested
-			// calls still maintain the inner views.
+			// Only the outermost call maintains the inner views when the source has no log; nested
+			// calls skip inner maintenance.
 			var isRootEntry = _maintaining == 0;
 			_maintaining++;
 			try
@@ -337,7 +337,7 @@ namespace C1.LiveLinq.LiveViews.SelectMany
 				var changes = this.Source.GetChanges(preserveItemOrder: this.Order == ViewOrder.Preserved);
 				if (changes == null) // Does not produce log - ignoring
 				{
-					if (!isRootEntry)
+					if (isRootEntry)
 						MaintainInnerViews(null);
 					return false;
 				}
