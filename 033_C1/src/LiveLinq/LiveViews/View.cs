@@ -350,7 +350,7 @@ namespace C1.LiveLinq.LiveViews
         private ViewOrder? GetSourcesOrder()
         {
             if (RootOp.ArgView1 == null) return null;
-            if (RootOp.ArgView2 == null) return RootOp.ArgView1.View.Order;
+            if (RootOp.ArgView2 == null) return RootOp.ArgView1.View.Wrapper.Order;
             return GetWorstOrder(RootOp.ArgView1.View.Wrapper.Order, RootOp.ArgView2.View.Wrapper.Order);
         }
 
