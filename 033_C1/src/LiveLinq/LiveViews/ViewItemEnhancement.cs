@@ -331,6 +331,10 @@ namespace C1.LiveLinq.LiveViews
 						if (impl != null)
 							type.DefineMethodOverride(impl, im.InterfaceMethods[k]);
 					}
+					// Handlers of a private base event are held by the helper only, so the helper
+					// raises the notifications.
+					if (im.TargetMethods.Any(m => m.IsPrivate))
+						baseOnPropertyChanged = null;
 				}
 				else
 				{
@@ -474,7 +478,7 @@ namespace C1.LiveLinq.LiveViews
 
 					gen.Emit(OpCodes.Call, helper); // this.___getHelper()
 					gen.Emit(OpCodes.Ldarg_1); // this.___getHelper(), propertyName
-					gen.Emit(OpCodes.Call, typeof(ViewItemEnhancementHelper).GetMethod("FallbackOnPropertyChanged")); // this.___getHelper().FallbackOnPropertyChanged(propertyName)
+					gen.Emit(OpCodes.Call, typeof(ViewItemEnhancementHelper).GetMethod("OnPropertyChanged")); // this.___getHelper().OnPropertyChanged(propertyName)
 				}
 
 				gen.Emit(OpCodes.Ret);
@@ -547,16 +551,19 @@ namespace C1.LiveLinq.LiveViews
 				ILGenerator gen = newMethod.GetILGenerator();
 
 				// The handler is first registered with the helper and then passed on to the base
-				// accessor, so subscribers are reached both by the helper's notifications and by
-				// the base type's own events.
+				// accessor when it is not private, so subscribers are reached both by the helper's
+				// notifications and by the base type's own events.
 				gen.Emit(OpCodes.Ldarg_0);
 				gen.Emit(OpCodes.Call, helper);
 				gen.Emit(OpCodes.Ldarg_1);
 				string helperMethod = increase ? "add_PropertyChanged" : "remove_PropertyChanged";
 				gen.Emit(OpCodes.Call, helper.ReturnType.GetMethod(helperMethod));
-				gen.Emit(OpCodes.Ldarg_0);
-				gen.Emit(OpCodes.Ldarg_1);
-				gen.Emit(OpCodes.Call, baseMethod);
+				if (!baseMethod.IsPrivate)
+				{
+					gen.Emit(OpCodes.Ldarg_0);
+					gen.Emit(OpCodes.Ldarg_1);
+					gen.Emit(OpCodes.Call, baseMethod);
+				}
 				gen.Emit(OpCodes.Ret);
 
 				return newMethod;
@@ -792,7 +799,7 @@ namespace C1.LiveLinq.LiveViews
 		public static GeneratorResult GetExtendedType(ClassDefinition def)
 		{
 			// The lock covers both the lookup and the generation, so the same definition is never
-			// emitted twice. Count read under the lock makes each name suffix unique, for example
+			// emitted twice. A counter advanced under the lock makes each name suffix unique, for example
 			// Order_Extended0, then Order_Extended1.
 			GeneratorResult type;
 
@@ -801,7 +808,7 @@ namespace C1.LiveLinq.LiveViews
 			{
 				if (!_typeCache.TryGetValue(def, out type))
 				{
-					string name = string.Format("{0}_Extended{1}", def.BaseType.Name, _typeCache.Count);
+					string name = string.Format("{0}_Extended{1}", def.BaseType.Name, _typeCounter++);
 					ViewItemEnhancement.Generator generator;
 					if (def is ExtendedClassDefinition)
 						generator = new ExtendedClassGenerator();
@@ -824,6 +831,10 @@ namespace C1.LiveLinq.LiveViews
 		/// life of the process.
 		/// </summary>
 		private static Dictionary<ClassDefinition, GeneratorResult> _typeCache = new Dictionary<ClassDefinition, GeneratorResult>();
+		/// <summary>
+		/// Number of type names handed out so far; read and incremented under the lock on <see cref="_typeCache"/>.
+		/// </summary>
+		private static int _typeCounter;
 		/// <summary>
 		/// Replaces all <see cref="LambdaExpression">expression trees</see> and uses of implicitly emitted delegates in the <paramref name="expression"/>
 		/// with the same ones but with only reference to extended or new types that have implicitly emitted getters and setters for scalar properties.
