@@ -384,7 +384,7 @@ namespace C1.LiveLinq.LiveViews
                 void BeginEdit(bool allowExceptions)
                 {
                     if (UpdateAttempt(Owner.CanEdit, allowExceptions))
-                        _state.BeginEdit(true);
+                        _state.BeginEdit(allowExceptions);
                 }
 
                 internal class DetachedState : State
