@@ -125,7 +125,7 @@ namespace C1.LiveLinq.LiveViews
             ordinal = _rows.IndexOf(r => ExtractReal(r) == real);
           }
 
-          row = (ViewRow<T>)_rows[change.Ordinal];
+          row = (ViewRow<T>)_rows[ordinal];
           break;
         default:
           break;
