@@ -166,6 +166,8 @@ namespace C1.LiveLinq.LiveViews.Xml
 				case ChangeTypeEx.Value:
 				case ChangeTypeEx.Name:
 				case ChangeTypeEx.NameAndValue:
+					entry.Change = change;
+					entry.SecondChange = null;
 					entry.Type = ChangeTypeEx.Remove;
 					break;
 				// A second Remove is ignored.
@@ -223,6 +225,18 @@ namespace C1.LiveLinq.LiveViews.Xml
 		// Example changes: Add a; Add Ab; Remove Abc; Add Abd; Remove a; Remove Abd <= Don't fire add events for Abd!
 		private enum ChangeTypeEx { Add, Remove, Move, Value, Name, NameAndValue }
 		
+		private static IEnumerable<NodeChange> Flush(NodeChangeSet set)
+		{
+			var pending = set._changes.Values.ToArray();
+			set._changes.Clear();
+			Array.Sort(pending);
+			foreach (var item in pending)
+			{
+				yield return item.Change;
+				if (item.SecondChange != null) yield return item.SecondChange;
+			}
+		}
+
 		public static IEnumerable<NodeChange> Collapse(IEnumerable changes)
 		{
 			var xn = new NodeChangeSet();
@@ -232,6 +246,8 @@ namespace C1.LiveLinq.LiveViews.Xml
 				{
 					// Reset passes straight through in its original position and does not enter
 					// the merge.
+					foreach (var merged in Flush(xn))
+						yield return merged;
 					yield return change;
 					continue;
 				}
