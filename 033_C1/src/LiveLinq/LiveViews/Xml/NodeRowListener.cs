@@ -29,15 +29,21 @@ namespace C1.LiveLinq.LiveViews.Xml
 		public void StopListening(ViewRow<T> row)
 		{
 			if (_handlers == null) return;
-			// Only forgets the row; its handler stays registered on the annotation.
+			// Unregisters the row's handler from the annotation and forgets the row.
+			RowHandlers h;
+			if (_handlers.TryGetValue(row, out h))
+				h.Annotation.ChangeEvents.Remove(h.Handlers);
 			_handlers.Remove(row);
 		}
 
 		public void Clear()
 		{
 			if (_handlers != null)
+			{
 				foreach (var handler in _handlers.Values)
 					handler.Annotation.ChangeEvents.Remove(handler.Handlers);
+				_handlers.Clear();
+			}
 		}
 
 		private struct RowHandlers
