@@ -27,7 +27,7 @@ namespace C1.LiveLinq.Metadata
             : base(property)
         {
             Contract.Requires(getter != null);
-            Contract.Requires(getter.Body.Type.IsAssignableFrom(typeof(object)), "The getter must return a System.Object or a subtype.");
+            Contract.Requires(typeof(object).IsAssignableFrom(getter.Body.Type), "The getter must return a System.Object or a subtype.");
             Contract.Requires(getter.Parameters.Count == 1 && getter.Parameters[0].Type.IsAssignableFrom(property.DeclaringType), "The getter must receive a parameter of type " + property.DeclaringType + ".");
             Contract.Requires(setter == null
                 || setter.Body.Type == typeof(void) && setter.Parameters.Count == 2 && setter.Parameters[0].Type.IsAssignableFrom(property.DeclaringType) && typeof(object).IsAssignableFrom(setter.Parameters[1].Type),
