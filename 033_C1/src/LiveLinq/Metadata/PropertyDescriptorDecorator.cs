@@ -118,6 +118,7 @@ namespace C1.LiveLinq.Metadata
     public override int GetHashCode()
     {
       // Hashes only what Equals compares, so equal decorators hash alike.
+      if(GetType() == typeof(PropertyDescriptorDecorator) && _isReadOnly == null) return _baseProperty.GetHashCode();
       int result = _baseProperty.GetHashCode() ^ GetType().GetHashCode();
       if(_isReadOnly != null) result ^= _isReadOnly.GetHashCode();
       return result;
@@ -197,9 +198,8 @@ namespace C1.LiveLinq.Metadata
     {
       if(value != null)
       {
-        // The value is converted to _destType, not back to the wrapped property type, before being
-        // stored.
-        value = Convert.ChangeType(value, _destType, System.Globalization.CultureInfo.CurrentCulture);
+        // The value is converted back to the wrapped property type before being stored.
+        value = _baseProperty.PropertyType.IsInstanceOfType(value) ? value : Convert.ChangeType(value, _baseProperty.PropertyType, System.Globalization.CultureInfo.CurrentCulture);
       }
       base.SetValueCore(component, value);
     }
