@@ -364,10 +364,9 @@ namespace C1.LiveLinq
             const string XmlHintsContainerClass = "C1.LiveLinq.Xml.XmlExtensions";
             const string AttributeHint = "IndexedAttribute";
             /// <summary>
-            /// Both hints carry the same name, so the attribute check always wins and the element
-            /// branch in ReadNode is never reached.
+            /// Name of the element hint method, checked after the attribute hint in ReadNode.
             /// </summary>
-            const string ElementHint = "IndexedAttribute";
+            const string ElementHint = "IndexedElement";
 
             LinkedList<PropertyDescriptor> _path;
 
@@ -524,6 +523,7 @@ namespace C1.LiveLinq
                         property.PropertyType != typeof(string))
                         return null;
 
+                    expression = member.Expression;
                     resultType = typeof(string);
                 }
                 else
