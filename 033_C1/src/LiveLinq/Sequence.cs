@@ -369,7 +369,7 @@ namespace C1.LiveLinq
     [SmartAssembly.Attributes.DoNotObfuscate]
     public static int GetSequenceHashCode<T>(this IEnumerable<T> source)
     {
-      return source.Aggregate(0, (h, x) => h ^ x.GetHashCode());
+      return source.Aggregate(0, (h, x) => h ^ (x == null ? 0 : x.GetHashCode()));
     }
 
     [SmartAssembly.Attributes.DoNotObfuscate]
@@ -558,7 +558,7 @@ namespace C1.LiveLinq
       {
         get
         {
-          if (_cache != null)
+          if (_state == StateType.Cached)
             return _cache.Count;
           var coll = _source as ICollection<T>;
           if (coll != null)
@@ -639,7 +639,7 @@ namespace C1.LiveLinq
 
       public bool Contains(T item)
       {
-        if (_cache != null)
+        if (_state == StateType.Cached)
           return _cache.Contains(item);
 
         EqualityComparer<T> c = EqualityComparer<T>.Default;
