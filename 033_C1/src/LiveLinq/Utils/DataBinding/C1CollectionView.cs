@@ -122,7 +122,7 @@ namespace C1.LiveLinq.Utils.DataBinding {
         // at the beginning of this non-complete view!!!
         ordinal = Count;
       }
-      else {
+      else if (ItemComparer == null) {
         // ordinal points to position in source ignoring filter
         // but we are supposed to insert the item's ordinal in view
         // so use the knowledge about ordinal in source to change it accordingly
