@@ -67,7 +67,6 @@ namespace C1
         }
 
         internal sealed class ValueTypeCloner<T> : Cloner<T>
-            where T : struct
         {
             public override T Clone(T item)
             {
@@ -93,7 +92,7 @@ namespace C1
             private static PropertyInfo[] _props =
                 typeof(T).GetProperties()
                          .Where(p => p.CanRead && p.CanWrite)
-                         .Where(p => p.GetGetMethod().GetParameters().Length == 0)
+                         .Where(p => p.GetIndexParameters().Length == 0)
                          .ToArray();
 
             public override T Clone(T item)
@@ -112,6 +111,10 @@ namespace C1
                 // Public fields only; private state is not copied.
                 foreach (var field in typeof(T).GetFields())
                 {
+                    if (field.IsLiteral)
+                    {
+                        continue;
+                    }
                     var fieldValue = field.GetValue(item);
                     field.SetValue(cloned, fieldValue);
                 }
