@@ -19,12 +19,12 @@ namespace System.ComponentModel
 			}
 
 			/// <summary>
-			/// IConvertible.ToType only covers primitives, string and DateTime, so any other target
+			/// IConvertible.ToType only covers primitives, decimal, string and DateTime, so any other target
 			/// type is refused rather than attempted.
 			/// </summary>
 			private static bool CanIConvertibleConvertTo(Type destinationType)
 			{
-				return destinationType.IsPrimitive || destinationType == typeof(string) || destinationType == typeof(DateTime);
+				return destinationType.IsPrimitive || destinationType == typeof(decimal) || destinationType == typeof(string) || destinationType == typeof(DateTime);
 			}
 
 			public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
