@@ -622,12 +622,13 @@ namespace FennoRa.OutlookBar
                     {
                         if(ValidatePath(outlookItem.SmallIcon))
                         {
-                            // A BitmapImage is shown through its source URI string so it can pass
-                            // through a template.
+                            // A BitmapImage with a source URI is shown through that URI string so
+                            // it can pass through a template.
                             if(outlookItem.SmallIcon is BitmapImage)
                             {
                                 BitmapImage image = outlookItem.SmallIcon as BitmapImage;
-                                content.Content = image.UriSource.OriginalString;
+                                if(image.UriSource != null)
+                                    content.Content = image.UriSource.OriginalString;
                             }
                             if(SmallIconTemplate != null)
                                 content.ContentTemplate = SmallIconTemplate;
