@@ -231,8 +231,8 @@ namespace FennoRa.OutlookBar
 		#region State
 		/// <summary>
 		/// Setting the same value does nothing. A new value moves to the matching StateStates
-		/// visual state by name and rebuilds the presenters, so every enum member's name must match
-		/// a visual state in the template.
+		/// visual state and rebuilds the presenters. Normal maps to Expanded; every other enum
+		/// member's name must match a visual state in the template.
 		/// </summary>
 		internal OutlookItemState State
 		{
@@ -247,7 +247,7 @@ namespace FennoRa.OutlookBar
 				{
 					_state = value;
 
-					VisualStateHelper.GoToState(this, _state.ToString(), true);
+					VisualStateHelper.GoToState(this, _state == OutlookItemState.Normal ? "Expanded" : _state.ToString(), true);
 					ItemUpdate();
 				}
 			}
