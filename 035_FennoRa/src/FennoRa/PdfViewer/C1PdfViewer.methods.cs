@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -86,7 +87,7 @@ namespace FennoRa.PdfViewer
                 {
                     // Each word is replaced by spaces of the same length, so character offsets
                     // into _text do not shift.
-                    src._text = src._text.ToLower().Replace(this.BlackoutWords[i].ToLower(), new string(' ', this.BlackoutWords[i].Length));
+                    src._text = Regex.Replace(src._text, Regex.Escape(this.BlackoutWords[i]), new string(' ', this.BlackoutWords[i].Length), RegexOptions.IgnoreCase);
                 } 
             }
         }
