@@ -191,13 +191,13 @@ namespace FennoRa.PdfViewer
         /// </summary>
         private DateTime? StringToDate(string strDate)
         {
-            // These fields are required; a string shorter than 14 characters, or one with
-            // non-digits, throws.
+            // The date fields are required; a string shorter than 10 characters, or one with
+            // non-digits, throws. Hour and minute default to 0 when absent.
             int year = int.Parse(strDate.Substring(2, 4));
             int mouth = int.Parse(strDate.Substring(6, 2));
             int day = int.Parse(strDate.Substring(8, 2));
-            int hour = int.Parse(strDate.Substring(10, 2));
-            int minute = int.Parse(strDate.Substring(12, 2));
+            int hour = strDate.Length >= 12 ? int.Parse(strDate.Substring(10, 2)) : 0;
+            int minute = strDate.Length >= 14 ? int.Parse(strDate.Substring(12, 2)) : 0;
 
             int second = 0;
             // Seconds are optional and default to 0; an unparsable value leaves second at 0 as
