@@ -370,7 +370,7 @@ namespace FennoRa.PdfViewer
             int tableIndex = 0;
             for (i = 0; i < NumInputs; i++)
             {
-                for (int j = 0; j < getSize(i) && tableIndex < nSamples; j++)
+                for (int j = 0; j < nSamples && tableIndex < nSamples; j++)
                 {
                     for (int k = 0; k < NumOutputs; k++)
                     {
@@ -436,7 +436,7 @@ namespace FennoRa.PdfViewer
                 map |= (1 << minDistance);
                 double newSample = getSample(encoded, map, od);
                 outer = outer + (distance[minDistance] * (newSample - outerOld));
-                outerOld = outer;
+                outerOld = newSample;
                 distance[minDistance] = -1;
             }
             return outer;
