@@ -623,8 +623,8 @@ namespace FennoRa.PdfViewer
             var pd = new PrintDocument();
             var page = 0;
             // Each page is rebuilt and fully loaded synchronously for printing, independent of the
-            // on-screen wrappers. With TimeSpan.Zero the call returns after one batch of commands,
-            // so this relies on ContinueLoadingCommands finishing when it is given a zero budget.
+            // on-screen wrappers. TimeSpan.Zero sets no time limit, so ContinueLoadingCommands runs
+            // every command of the page before it returns.
             pd.PrintPage +=
                 (s, e) =>
                 {
@@ -1078,7 +1078,7 @@ namespace FennoRa.PdfViewer
 
                 if (index < selectionStart + selectionLength && selectionStart < nextIndex)
                 {
-                    var sstart = Math.Max(selectionStart - index, 0);
+                    var sstart = Math.Min(Math.Max(selectionStart - index, 0), text.Length);
                     var sstop = Math.Min(selectionStart + selectionLength - index, text.Length);
 
                     var sstartOffset = 0.0;
