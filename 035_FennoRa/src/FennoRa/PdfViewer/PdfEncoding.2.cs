@@ -650,11 +650,11 @@ namespace FennoRa.PdfViewer
 					_encoding = Encoding.Macintosh;
 					break;
 				default:
-					if (code.Contains("-UCS2"))
+					if (code.Contains("-UCS2") || code.Contains("-UTF16"))
 					{
 						_encoding = Encoding.BigEndianUnicode;
 					}
-					else if (code.Contains("-UTF8") || code.Contains("-UTF16"))
+					else if (code.Contains("-UTF8"))
 					{
 						_encoding = Encoding.UTF8;
 					}
