@@ -281,20 +281,20 @@ namespace FennoRa.PdfViewer
             }
 
             // Clip inputs to domain
-            for (int i = 0; i < inputs.Length; i++)
+            for (int i = 0; i < NumInputs; i++)
             {
-                inputs[i] = Math.Max(inputs[i], getDomain(2 * i));
-                inputs[i] = Math.Min(inputs[i], getDomain(2 * i + 1));
+                inputs[inputOffset + i] = Math.Max(inputs[inputOffset + i], getDomain(2 * i));
+                inputs[inputOffset + i] = Math.Min(inputs[inputOffset + i], getDomain(2 * i + 1));
             }
 
             // Do the calculation
             doFunction(inputs, inputOffset, outputs, outputOffset);
 
             // Clip outputs to range
-            for (int i = 0; range != null && i < outputs.Length; i++)
+            for (int i = 0; range != null && i < NumOutputs; i++)
             {
-                outputs[i] = Math.Max(outputs[i], getRange(2 * i));
-                outputs[i] = Math.Min(outputs[i], getRange(2 * i + 1));
+                outputs[outputOffset + i] = Math.Max(outputs[outputOffset + i], getRange(2 * i));
+                outputs[outputOffset + i] = Math.Min(outputs[outputOffset + i], getRange(2 * i + 1));
             }
 
             return outputs;
