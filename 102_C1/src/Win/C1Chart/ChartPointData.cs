@@ -250,14 +250,16 @@ namespace C1.Win.C1Chart
 			if (index < 0 || index >= npts) throw new ArgumentOutOfRangeException();
 			double hole = _hole;
 			// An index beyond the stored array is within Count because another array is longer;
-			// the array is grown only when the value is not a hole. Writing a hole past the end
-			// still indexes out of range.
+			// the array is grown only when the value is not a hole. A hole past the end is not
+			// written, as it reads back as a hole.
 			if (index >= m_xData.Length && !m_series.IsHole(pnt.X) )
 				m_xData = extendArrayLength(m_xData, npts, hole);
-			m_xData[index] = pnt.X;
+			if (index < m_xData.Length)
+				m_xData[index] = pnt.X;
 			if (index >= m_yData.Length && !m_series.IsHole(pnt.Y) )
 				m_yData = extendArrayLength(m_yData, npts, hole);
-			m_yData[index] = pnt.Y;
+			if (index < m_yData.Length)
+				m_yData[index] = pnt.Y;
 		}
 
 		/// <summary>
