@@ -122,10 +122,10 @@ namespace FennoRa.Chart.Design
                 if (destinationType == typeof(string))
                 {
                     string s = "";
-                    // Each name is followed by one space, so { "P1", "P2" } becomes "P1 P2 " with
-                    // a trailing space; converting it back adds an empty last name.
+                    // Names are separated by one space, so { "P1", "P2" } becomes "P1 P2", which
+                    // converts back to the same names.
                     for (int i = 0; i < e.Count; i++)
-                        s += e[i] + " ";
+                        s += (i > 0 ? " " : "") + e[i];
                     return s;
                 }
             }
