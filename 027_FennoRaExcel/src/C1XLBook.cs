@@ -870,8 +870,7 @@ namespace FennoRa.Excel
 						}
 					}
 				}
-				// curOL is not reset here, so an outline still active after the last column
-				// carries into the first rows.
+				curOL = -1;
 				for (int i = 0; i < sheet.Rows.Count; i++)
 				{
 					XLRow row = sheet.Rows[i];
