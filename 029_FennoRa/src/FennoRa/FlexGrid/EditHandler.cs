@@ -135,7 +135,7 @@ namespace FennoRa.FlexGrid
             if (oldRow != _grid.Rows[row])
             {
                 var view = _grid.CollectionView as IEditableCollectionView;
-                if (_grid.Rows[row].DataItem != view.CurrentAddItem)
+                if (view == null || _grid.Rows[row].DataItem != view.CurrentAddItem)
                 {
                     return false;
                 }
