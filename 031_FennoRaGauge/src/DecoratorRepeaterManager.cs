@@ -113,6 +113,10 @@ namespace FennoRa.Gauge
                             break;
                         }
                     }
+                    if (i == 0 && _data[val].Count > 0)
+                    {
+                        _data[val][0].HideVisual(context, val);
+                    }
                     _data[val].Insert(i, dec);
                 }
                 // Update the visual.
