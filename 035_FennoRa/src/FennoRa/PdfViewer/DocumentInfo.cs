@@ -191,11 +191,11 @@ namespace FennoRa.PdfViewer
         /// </summary>
         private DateTime? StringToDate(string strDate)
         {
-            // The date fields are required; a string shorter than 10 characters, or one with
-            // non-digits, throws. Hour and minute default to 0 when absent.
+            // The year is required; a string shorter than 6 characters, or one with non-digits,
+            // throws. Month and day default to 1, hour and minute to 0 when absent.
             int year = int.Parse(strDate.Substring(2, 4));
-            int mouth = int.Parse(strDate.Substring(6, 2));
-            int day = int.Parse(strDate.Substring(8, 2));
+            int mouth = strDate.Length >= 8 ? int.Parse(strDate.Substring(6, 2)) : 1;
+            int day = strDate.Length >= 10 ? int.Parse(strDate.Substring(8, 2)) : 1;
             int hour = strDate.Length >= 12 ? int.Parse(strDate.Substring(10, 2)) : 0;
             int minute = strDate.Length >= 14 ? int.Parse(strDate.Substring(12, 2)) : 0;
 
