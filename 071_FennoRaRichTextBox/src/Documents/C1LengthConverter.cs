@@ -44,9 +44,8 @@ namespace FennoRa.RichTextBox.Documents
         /// </returns>
         public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
         {
-            // Only destination types that can hold a C1Length count, although ConvertTo produces
-            // strings.
-            return (destinationType.IsAssignableFrom(typeof(C1Length)));
+            // Only destination types that can hold a string count, as ConvertTo produces strings.
+            return (destinationType.IsAssignableFrom(typeof(string)));
         }
 
         /// <summary>
@@ -77,14 +76,14 @@ namespace FennoRa.RichTextBox.Documents
                 {
                     // The percent sign is trimmed before parsing, so "25%" becomes a percent
                     // length of 25.
-                    if (double.TryParse(unitString.TrimEnd('%'), out unitValue))
+                    if (double.TryParse(unitString.TrimEnd('%'), NumberStyles.Float | NumberStyles.AllowThousands, culture, out unitValue))
                     {
                         return new C1Length(unitValue, C1LengthUnitType.Percent);
                     }
                 }
                 // Text that fails as a percent falls through to this check and then to Auto, so
                 // "abc%" yields Auto.
-                if (double.TryParse(unitString, out unitValue))
+                if (double.TryParse(unitString, NumberStyles.Float | NumberStyles.AllowThousands, culture, out unitValue))
                 {
                     return new C1Length(unitValue);
                 }
