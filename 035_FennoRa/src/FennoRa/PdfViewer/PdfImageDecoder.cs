@@ -683,6 +683,8 @@ namespace FennoRa.PdfViewer
                         byte paletteIdx = (byte)((currentByte >> (bitsLeft - nrBPC)) & ((1 << nrBPC) - 1));
                         currentByte = currentByte ^ (paletteIdx << (bitsLeft - nrBPC));
                         bitsLeft -= nrBPC;
+                        if (nrBPC < 8)
+                            paletteIdx = (byte)(paletteIdx * 255 / ((1 << nrBPC) - 1));
                         if (isBlack)
                             paletteIdx = (byte)(0xFF ^ paletteIdx);
                         Color clr = Color.FromArgb(255, paletteIdx, paletteIdx, paletteIdx);
@@ -777,6 +779,8 @@ namespace FennoRa.PdfViewer
                         byte pixel = (byte)((currentByte >> (bitsLeft - nrBPC)) & ((1 << nrBPC) - 1));
                         currentByte = currentByte ^ (pixel << (bitsLeft - nrBPC));
                         bitsLeft -= nrBPC;
+                        if (nrBPC < 8)
+                            pixel = (byte)(pixel * 255 / ((1 << nrBPC) - 1));
                         // in /DeviceGray pixel == 0 is black, == 255 is white
                         Color clr = mask ? Color.FromArgb(pixel, 0xFF, 0xFF, 0xFF) : Color.FromArgb(255, pixel, pixel, pixel);
                         SetPixel(bmp, w, h, clr);
