@@ -57,7 +57,7 @@ namespace FennoRa.PdfViewer
                 {
                     obj = action.GetValue("/D");
                     objList = obj as List<Object>;
-                    if (objList != null && objList.Count > 0)
+                    if (objList != null && objList.Count > 0 && objList[0] is PdfObject)
                     {
                         return GetPage((PdfObject)objList[0]);
                     }
