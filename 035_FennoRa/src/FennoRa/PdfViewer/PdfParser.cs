@@ -105,6 +105,12 @@ namespace FennoRa.PdfViewer
         public void Parse(Stream stream)
         {
             this._objects.Clear();
+            this._catalog = null;
+            this._encrypt = null;
+            this._ID = null;
+            this._info = null;
+            this._acroform = null;
+            this._encryptID = this._catalogID = -1;
             this._stream = new MemoryStream();
             var buf = new byte[65536];
             int cnt;
@@ -468,9 +474,14 @@ namespace FennoRa.PdfViewer
             while ((c = PeekChar(br)) > 0 && c != '>')
             {
                 var xc = ReadChar(br);
-                if (xc == '\n') continue;
+                if (char.IsWhiteSpace(xc)) continue;
                 var hexStr = xc.ToString();
                 c = PeekChar(br);
+                while (c > 0 && char.IsWhiteSpace((char)c))
+                {
+                    ReadChar(br);
+                    c = PeekChar(br);
+                }
                 hexStr += (c > 0 && c != '>') ? ReadChar(br).ToString() : "0";
                 int ivalue;
                 if (hexStr != Environment.NewLine && int.TryParse(hexStr, System.Globalization.NumberStyles.HexNumber, System.Globalization.CultureInfo.InvariantCulture, out ivalue))
