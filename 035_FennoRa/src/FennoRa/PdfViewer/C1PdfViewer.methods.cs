@@ -123,6 +123,7 @@ namespace FennoRa.PdfViewer
             {
                 FindNumber = FindCount = 0;
                 _findNumberOfPageList = 0;
+                _findIndexes.Clear();
 
                 UpdateCommands();
                 _source.Select(_source.SelectionStart, 0);
