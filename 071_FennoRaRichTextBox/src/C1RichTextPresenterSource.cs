@@ -78,7 +78,7 @@ namespace FennoRa.RichTextBox
             if (oldAvailableSize != AvailableSize)
             {
                 NeedsLayout = true;
-                if (!ViewManager.SinglePresenter)
+                if (ViewManager != null && !ViewManager.SinglePresenter)
                 {
                     return new Size();
                 }
@@ -110,7 +110,7 @@ namespace FennoRa.RichTextBox
         {
             // A pending layout makes painting pointless; every presenter is asked to measure
             // again, and _needsRepaint stays untouched until that happens.
-            if (NeedsLayout)
+            if (NeedsLayout && ViewManager != null)
             {
                 foreach (var source in ViewManager.Presenters)
                 {
