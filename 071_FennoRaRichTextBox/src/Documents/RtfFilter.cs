@@ -912,6 +912,8 @@ namespace FennoRa.RichTextBox.Documents
                     break;
                 case "row":
                 case "nestrow":
+                    if (token.Value == "row")
+                        _isNestedTable = false;
                     // At top level the column boundaries and cell-mode flag reset with each row; a
                     // nested row keeps them for the outer table.
                     if (!_isNestedTable)
@@ -1857,10 +1859,11 @@ namespace FennoRa.RichTextBox.Documents
                 RenderFormat(e, sb);
                 RenderText(r.Text, sb);
 
-                // SetBackground opened a group for \highlight, which is closed here. The test uses
-                // any Background, so a run's highlight equal to the tracked colour still gets a
-                // '}' without a matching '{'.
-                if (r.Background != null)
+                // SetBackground opened a group for \highlight, which is closed here, under the same
+                // test that opened it.
+                var runBrush = r.Background as SolidColorBrush;
+                var currentBrush = _currentStyle.Background as SolidColorBrush;
+                if (runBrush != null && runBrush.Color != (currentBrush != null ? currentBrush.Color : Colors.Transparent))
                 {
                     sb.Append('}');
                 }
@@ -1923,19 +1926,19 @@ namespace FennoRa.RichTextBox.Documents
                 }
                 sb.Append(@"\picw");
                 // \picw and \pich carry pixel sizes. The goal values come from the container size,
-                // written as it is.
+                // in twips.
                 sb.Append(img.PixelWidth);
                 if (container.Width.IsAbsolute)
                 {
                     sb.Append(@"\picwgoal");
-                    sb.Append((int)container.Width.Value);
+                    sb.Append((int)(container.Width.Value * PIXEL_TO_TWIP));
                 }
                 sb.Append(@"\pich");
                 sb.Append(img.PixelHeight);
                 if (container.Height.IsAbsolute)
                 {
                     sb.Append(@"\pichgoal");
-                    sb.Append((int)container.Height.Value);
+                    sb.Append((int)(container.Height.Value * PIXEL_TO_TWIP));
                 }
                 sb.Append(" ");
                 var bytes = ImageAttach.GetStream(img);
@@ -2061,9 +2064,8 @@ namespace FennoRa.RichTextBox.Documents
 
                 if (tblrow.Height.IsAbsolute)
                 {
-                    // Row height is written in pixels as it is, while \trrh on import is read as
-                    // twips.
-                    sb.Append(@"\trrh" + tblrow.Height.Value);
+                    // Row height is written in twips, as \trrh on import is read.
+                    sb.Append(@"\trrh" + (int)(tblrow.Height.Value * PIXEL_TO_TWIP));
                 }
                 sb.AppendLine();
 
