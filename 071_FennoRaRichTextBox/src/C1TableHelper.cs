@@ -86,8 +86,8 @@ namespace FennoRa.RichTextBox
           int groupColCount = 0;
           // A raw row of length n covers (n - 1) / 2 cells; for example a raw length of 7 means
           // three columns.
-          for (int i = firstRow; i < ri && i < _grid.Count; i++)
-            groupColCount = Math.Max((_grid[i].Count - 1) / 2, groupColCount);
+          for (int i = firstRow; i < ri && 2 * i + 1 < _grid.Count; i++)
+            groupColCount = Math.Max((_grid[2 * i + 1].Count - 1) / 2, groupColCount);
           CollapseBorders(firstRow, 0, ri - firstRow, groupColCount, group.Key);
         }
       }
