@@ -95,7 +95,7 @@ namespace FennoRa.Automation
         /// <returns></returns>
         protected override List<AutomationPeer> GetChildrenCore()
         {
-            List<AutomationPeer> children = base.GetChildrenCore();
+            List<AutomationPeer> children = base.GetChildrenCore() ?? new List<AutomationPeer>();
 
             // Scans from the last child backwards, so when several list boxes are present the last
             // one is the one whose days are exposed.
