@@ -58,6 +58,8 @@ namespace FennoRa.Automation
         public AutomationPeer GetColumnHeaderPeer(int index)
         {
             EnsureChildren();
+            if (_children == null)
+                return null;
 
             // The owner is reached late-bound, so it must expose
             // DataGrid.Viewport.FirstVisibleColumn at run time.
