@@ -466,9 +466,9 @@ namespace FennoRa.Automation
                 EnsureChildren();
                 if (null != _verticalScrollBar && _verticalScrollBar.Maximum > _verticalScrollBar.Minimum)
                 {
-                    // This is the viewport as a percentage of the scroll range. For example,
-                    // ViewportSize 100 over a range of 0 to 400 gives 25.
-                    return 100 * _verticalScrollBar.ViewportSize / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum);
+                    // This is the viewport as a percentage of the content, the scroll range plus the
+                    // viewport. For example, ViewportSize 100 over a range of 0 to 400 gives 20.
+                    return 100 * _verticalScrollBar.ViewportSize / (_verticalScrollBar.Maximum - _verticalScrollBar.Minimum + _verticalScrollBar.ViewportSize);
                 }
                 else
                 {
@@ -530,7 +530,7 @@ namespace FennoRa.Automation
                 if (null != _horizonalScrollBar && _horizonalScrollBar.Maximum > _horizonalScrollBar.Minimum)
                 {
                     // This is the same ratio as VerticalViewSize, taken from the horizontal bar.
-                    return 100 * _horizonalScrollBar.ViewportSize / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum);
+                    return 100 * _horizonalScrollBar.ViewportSize / (_horizonalScrollBar.Maximum - _horizonalScrollBar.Minimum + _horizonalScrollBar.ViewportSize);
                 }
                 else
                 {
