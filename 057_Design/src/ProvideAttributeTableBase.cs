@@ -409,7 +409,7 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 							var prefix = node.ToString();
 							var from = prefix.LastIndexOf('.');
 							var to = prefix.LastIndexOf('"');
-							if (from != -1 || to != -1)
+							if (to > from)
 							{
 								buf += prefix.Substring(from+1, to-from-1);
 							}
