@@ -172,7 +172,7 @@ namespace FennoRa.Automation
             get
             {
                 FrameworkElementAutomationPeer peer = FrameworkElementAutomationPeer.FromElement(TabControlParent);
-                return ProviderFromPeer(peer);
+                return peer == null ? null : ProviderFromPeer(peer);
             }
         }
 

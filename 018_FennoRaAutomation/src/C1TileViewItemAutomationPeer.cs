@@ -86,7 +86,7 @@ namespace FennoRa.Automation
             get
             {
                 AutomationPeer peer = FrameworkElementAutomationPeer.FromElement(_owner.TileView);
-                return base.ProviderFromPeer(peer);
+                return peer == null ? null : base.ProviderFromPeer(peer);
             }
         }
 

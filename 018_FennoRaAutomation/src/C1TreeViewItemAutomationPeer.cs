@@ -122,7 +122,7 @@ namespace FennoRa.Automation
 			{
 				// The container is the peer of the owning tree, not of the parent entry.
 				AutomationPeer peer = (AutomationPeer)FrameworkElementAutomationPeer.FromElement(_owner.TreeView);
-				return ProviderFromPeer(peer);
+				return peer == null ? null : ProviderFromPeer(peer);
 			}
 		}
 

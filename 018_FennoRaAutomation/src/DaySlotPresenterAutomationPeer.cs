@@ -332,7 +332,7 @@ namespace FennoRa.Automation
                 // container reflects whatever peer the calendar has at that moment; this may be
                 // null if none has been created.
                 AutomationPeer peer = FrameworkElementAutomationPeer.FromElement(Calendar as dynamic);
-                return this.ProviderFromPeer(peer);
+                return peer == null ? null : this.ProviderFromPeer(peer);
             }
         }
     }
