@@ -724,7 +724,11 @@ namespace FennoRa.Excel
                 Book._loading = true;
 
                 XLSheet[] wss = Sheets;
-                if (wss.Length == 0) return;
+                if (wss.Length == 0)
+                {
+                    Book._loading = false;
+                    return;
+                }
 
                 foreach (XLSheet ws in wss)
                 {
