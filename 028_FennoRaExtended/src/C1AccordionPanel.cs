@@ -49,9 +49,9 @@ namespace FennoRa.Extended
             {
                 if (item.IsExpanded)
                 {
-                    // With Fill, every expanded item is offered the whole remainder, not a share
-                    // of it. The remainder is clamped to 0 when collapsed items already overflow.
-                    double height = fill ? Math.Max(0.0, paneHeight) : double.PositiveInfinity;
+                    // With Fill, expanded items are offered equal shares of the remainder. The
+                    // remainder is clamped to 0 when collapsed items already overflow.
+                    double height = fill ? Math.Max(0.0, paneHeight) / this.Children.Cast<C1AccordionItem>().Count(i => i.IsExpanded) : double.PositiveInfinity;
                     var maxSize = this.OrientedSize(new Size(availableSize.Width, height));
                     item.Measure(maxSize);
 
