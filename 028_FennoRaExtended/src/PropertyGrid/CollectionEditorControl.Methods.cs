@@ -104,7 +104,7 @@ namespace FennoRa.Extended.PropertyGrid
 				_showList.RemoveAt(oldIndex);
 				// The label here comes from ToString, not from the type name or Content used
 				// elsewhere, so a moved item's label can change.
-				_showList.Insert(newIndex, new ListBoxItem() { Content = val.ToString() });
+				_showList.Insert(newIndex, new ListBoxItem() { Content = (val == null) ? string.Empty : val.ToString() });
 				this._elementItemsSelector.SelectedIndex = newIndex;
 				_collectionChanged = true;
 			}
