@@ -266,10 +266,11 @@ namespace C1.Phone.FlexGrid
         // this allows us to keep scrolling even when mouse has not moved
         void OnDragTimerTick(object sender, EventArgs e)
         {
-            // On a tick the drag is replayed with the last move position so selection and
-            // scrolling go on without new pointer events.
-            if (_htMove != null && _htMove.Panel == null)
+            // On a tick the drag is replayed with a fresh hit test of the last move position so
+            // selection and scrolling go on without new pointer events.
+            if (_htMove != null && _htMove.Panel != null)
             {
+                _htMove = _htMove.Panel.HitTest(_htMove.MouseEventArgs);
                 HandleDrag(_htMove.MouseEventArgs, _htDragStarted, _htMove);
             }
         }
