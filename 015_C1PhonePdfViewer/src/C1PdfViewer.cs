@@ -5,6 +5,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -1315,7 +1316,7 @@ namespace C1.Phone.PdfViewer
                 {
                     // Each word becomes as many spaces as it has characters, so a search cannot
                     // match inside a blacked-out word.
-                    document.Text = document.Text.ToLower().Replace(BlackoutWords[i].ToLower(), new string(' ', BlackoutWords[i].Length));
+                    document.Text = Regex.Replace(document.Text, Regex.Escape(BlackoutWords[i]), new string(' ', BlackoutWords[i].Length), RegexOptions.IgnoreCase);
                 }
             }
         }
