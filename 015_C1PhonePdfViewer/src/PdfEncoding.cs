@@ -901,12 +901,12 @@ namespace C1.Phone.PdfViewer
                     _encoding = Encoding.Macintosh;
                     break;
                 default:
-                    if (code.Contains("-UCS2"))
+                    if (code.Contains("-UCS2") || code.Contains("-UTF16"))
                     {
                         _encoding = Encoding.BigEndianUnicode;
                         return;
                     }
-                    if (code.Contains("-UTF8") || code.Contains("-UTF16"))
+                    if (code.Contains("-UTF8"))
                     {
                         _encoding = Encoding.UTF8;
                         return;
