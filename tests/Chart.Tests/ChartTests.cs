@@ -135,6 +135,25 @@ public class ChartTests
     }
 
     [Fact]
+    public void StockChartsScaleTheValueAxisToTheLows()
+    {
+        foreach (Chart2DTypeEnum type in new[] { Chart2DTypeEnum.HiLoOpenClose, Chart2DTypeEnum.Candle })
+        {
+            C1Chart chart = NewChart(type);
+            foreach (ChartDataSeries s in chart.ChartGroups[0].ChartData.SeriesList)
+            {
+                // high, low, open, close
+                s.Y.CopyDataIn(new double[] { 10, 12, 11, 13, 12 });
+                s.Y1.CopyDataIn(new double[] { 2, 3, 1, 4, 3 });
+                s.Y2.CopyDataIn(new double[] { 5, 6, 5, 7, 6 });
+                s.Y3.CopyDataIn(new double[] { 8, 9, 7, 10, 9 });
+            }
+            chart.GetImage();
+            Assert.True(chart.ChartArea.AxisY.Min <= 1, type + " cuts off the lows at " + chart.ChartArea.AxisY.Min);
+        }
+    }
+
+    [Fact]
     public void SavesTheChartAndLoadsItBack()
     {
         C1Chart chart = NewChart(Chart2DTypeEnum.Bar);
