@@ -40,5 +40,33 @@ namespace C1.Phone.Excel.Tests
             d.Rows.Insert(0);
             Assert.Equal("SUM(A2:A3)", d[4, 0].Formula);
         }
+
+        [Fact]
+        public void CollapsedColumnGroupLeavesTheRowGroupVisible()
+        {
+            var book = new C1XLBook();
+            XLSheet sheet = book.Sheets[0];
+            // summary column A left of its collapsed detail columns B and C
+            sheet.OutlinesRight = false;
+            sheet.Columns[0].Collapsed = true;
+            sheet.Columns[1].OutlineLevel = 1;
+            sheet.Columns[2].OutlineLevel = 1;
+            // an expanded group of rows 1 and 2 above its summary row 3
+            sheet.Rows[0].OutlineLevel = 1;
+            sheet.Rows[1].OutlineLevel = 1;
+            for (int row = 0; row < 3; row++)
+                sheet[row, 0].Value = row + 1.0;
+
+            var stream = new MemoryStream();
+            book.Save(stream);
+            var back = new C1XLBook();
+            back.Load(new MemoryStream(stream.ToArray()));
+
+            XLSheet s = back.Sheets[0];
+            Assert.False(s.Columns[1].Visible);
+            Assert.False(s.Columns[2].Visible);
+            Assert.True(s.Rows[0].Visible);
+            Assert.True(s.Rows[1].Visible);
+        }
     }
 }
