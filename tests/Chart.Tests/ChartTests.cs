@@ -247,4 +247,15 @@ public class ChartTests
             Assert.Equal(Chart2DTypeEnum.XYPlot, chart.ChartGroups[0].ChartType);
         }
     }
+
+    [Fact]
+    public void SetsAPointWithAHoleXPastTheShorterXArray()
+    {
+        C1Chart chart = NewChart(Chart2DTypeEnum.XYPlot);
+        ChartDataSeries s = chart.ChartGroups[0].ChartData.SeriesList[0];
+        s.X.CopyDataIn(new double[] { 1, 2, 3 });
+        s.PointData[4] = new PointF(float.NaN, 7);
+        Assert.Equal(new double[] { 1, 3, 2, 5, 7 }, (double[])s.Y.CopyDataOut(typeof(double[])));
+        Assert.Equal(new double[] { 1, 2, 3 }, (double[])s.X.CopyDataOut(typeof(double[])));
+    }
 }
