@@ -94,6 +94,24 @@ public class ChartTests
     }
 
     [Fact]
+    public void RadarPointsTurnOnceByTheStartAngle()
+    {
+        C1Chart chart = NewChart(Chart2DTypeEnum.Radar);
+        // one spoke for each of the five X values
+        chart.ChartArea.AxisX.UnitMajor = 1;
+        chart.ChartGroups[0].Radar.Start = 90;
+        using (Bitmap bmp = (Bitmap)chart.GetImage())
+        {
+            for (int p = 1; p < 5; p++)
+            {
+                int x = 0, y = 0;
+                Assert.True(chart.ChartGroups[0].DataIndexToCoord(0, p, ref x, ref y));
+                Assert.Equal(Color.Red.ToArgb(), bmp.GetPixel(x, y).ToArgb());
+            }
+        }
+    }
+
+    [Fact]
     public void PlacesPointsByTheAxesItScalesFromTheData()
     {
         C1Chart chart = NewChart(Chart2DTypeEnum.XYPlot);
