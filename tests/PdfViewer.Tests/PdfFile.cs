@@ -10,7 +10,8 @@ namespace FennoRa.PdfViewer.Tests
     /// <summary>
     /// Writes small PDF files for the parser tests: one text line a page, the first page's content
     /// Flate-compressed (or hex-encoded), optionally encrypted with the standard security handler
-    /// (revision 2, 40-bit RC4) under a user password.
+    /// (revision 2, 40-bit RC4) under a user password, optionally with a document information
+    /// dictionary (not encrypted).
     /// </summary>
     static class PdfFile
     {
@@ -19,7 +20,7 @@ namespace FennoRa.PdfViewer.Tests
             0x2E, 0x2E, 0x00, 0xB6, 0xD0, 0x68, 0x3E, 0x80, 0x2F, 0x0C, 0xA9, 0xFE, 0x64, 0x53, 0x69, 0x7A };
         const int Permissions = -44;
 
-        public static byte[] Write(string[] pageTexts, string userPassword = null, string firstFilter = "/FlateDecode")
+        public static byte[] Write(string[] pageTexts, string userPassword = null, string firstFilter = "/FlateDecode", string info = null)
         {
             var id = Encoding.ASCII.GetBytes("0123456789abcdef");
             byte[] owner = null, user = null, key = null;
@@ -59,6 +60,11 @@ namespace FennoRa.PdfViewer.Tests
             {
                 objects.Add(Ascii("<< /Filter /Standard /V 1 /R 2 /O <" + Hex(owner) + "> /U <" + Hex(user) + "> /P " + Permissions + " >>"));
                 trailerExtra = " /Encrypt " + objects.Count + " 0 R /ID [<" + Hex(id) + "> <" + Hex(id) + ">]";
+            }
+            if (info != null)
+            {
+                objects.Add(Ascii("<< " + info + " >>"));
+                trailerExtra += " /Info " + objects.Count + " 0 R";
             }
 
             var pdf = new MemoryStream();
