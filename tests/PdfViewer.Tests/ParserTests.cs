@@ -91,5 +91,15 @@ namespace FennoRa.PdfViewer.Tests
             new CCITTFaxDecoder(1, 8, 2).decodeT6(rows, new byte[] { 0x2E, 0xFC }, 0, 2);
             Assert.Equal(new byte[] { 0x3C, 0x3C }, rows);
         }
+
+        [Fact]
+        public void PhoneViewerUndoesTiffPredictor()
+        {
+            // two rows of three one-byte pixels, each pixel after the first stored as the
+            // difference to the pixel before it
+            var parms = new Dictionary<string, object> { { "/Predictor", "2" }, { "/Columns", "3" } };
+            var data = C1.Phone.PdfViewer.PdfObject.DecodePredictor(new byte[] { 10, 5, 5, 20, 1, 255 }, parms);
+            Assert.Equal(new byte[] { 10, 15, 20, 20, 21, 20 }, data);
+        }
     }
 }
