@@ -98,6 +98,23 @@ namespace RichTextBox.Tests
             Assert.Equal(RtfTokenType.Eof, parser.GetToken().Type);
         }
 
+        // the space after \u233 ends the keyword and "e" is its fallback; a control symbol such as
+        // \~ or \- is one token, not also the start of the text after it
+        [Fact]
+        public void SkipsUnicodeFallbackAndControlSymbols()
+        {
+            var parser = new RtfParser("\\u233 e\\~x\\-y");
+
+            var tokens = Enumerable.Range(0, 5).Select(i => parser.GetToken()).ToList();
+
+            Assert.Equal(Names(RtfTokenType.Keyword, RtfTokenType.Control, RtfTokenType.Text, RtfTokenType.Control, RtfTokenType.Text),
+                Names(tokens.Select(t => t.Type).ToArray()));
+            Assert.Equal(233, tokens[0].Parameter);
+            Assert.Equal("x", tokens[2].Value);
+            Assert.Equal("y", tokens[4].Value);
+            Assert.Equal(RtfTokenType.Eof, parser.GetToken().Type);
+        }
+
         // \'hh bytes above 0x7F are read through the document's \ansicpg code page
         [Fact]
         public void MapsSingleByteCodePages()
