@@ -79,6 +79,8 @@ namespace FennoRa.Excel.Tests
         [InlineData("CONCATENATE(\"say \"\"hi\"\"\",TRUE,-$C$5)")]
         [InlineData("SUM({1,2;3,4})-Total")]
         [InlineData("AVERAGE(A1,B2:C3,7.5)^2<>MYFUNC(1)")]
+        [InlineData("#DIV/0!+1")]
+        [InlineData("-ABS(40000)")]
         public void FormulaSurvivesItsBinaryForm(string text)
         {
             var book = new C1XLBook();
