@@ -182,5 +182,51 @@ namespace FennoRa.Excel.Tests
             Assert.True(back._fonts[rich.Runs[0]].Bold);
             Assert.True(back._fonts[rich.Runs[4]].Italic);
         }
+
+        /// <summary>
+        /// The hand-written workbook with the text of one part changed.
+        /// </summary>
+        static byte[] WithPart(byte[] xlsx, string name, Func<string, string> change)
+        {
+            var ms = new MemoryStream();
+            ms.Write(xlsx, 0, xlsx.Length);
+            using (var zip = new System.IO.Compression.ZipArchive(ms, System.IO.Compression.ZipArchiveMode.Update, true))
+            {
+                var entry = zip.GetEntry(name);
+                string text;
+                using (var r = new StreamReader(entry.Open()))
+                    text = r.ReadToEnd();
+                entry.Delete();
+                using (var w = new StreamWriter(zip.CreateEntry(name).Open(), new UTF8Encoding(false)))
+                    w.Write(change(text));
+            }
+            return ms.ToArray();
+        }
+
+        [Fact]
+        public void ExcelsSharedFormulaNumbersAndEscapesLoad()
+        {
+            // As Excel writes them: si numbers the shared formulas only, so the array formula in
+            // A1 takes none, and a preserved string escapes its carriage return as _x000D_.
+            byte[] xlsx = WithPart(HandWrittenXlsx(), "xl/worksheets/sheet1.xml",
+                s => s.Replace("<c r=\"A1\"><v>1</v></c>", "<c r=\"A1\"><f t=\"array\" ref=\"A1\">ABS(1)</f><v>1</v></c>"));
+            xlsx = WithPart(xlsx, "xl/sharedStrings.xml",
+                s => s.Replace("<t>plain</t>", "<t xml:space=\"preserve\">two_x000D_lines</t>"));
+            var book = new C1XLBook();
+            book.Load(new MemoryStream(xlsx));
+
+            XLSheet sheet = book.Sheets["Calc"];
+            Assert.Equal("A2*2+$A$1", sheet[1, 1].Formula);
+            Assert.Equal("A3*2+$A$1", sheet[2, 1].Formula);
+            Assert.Equal("two\rlines", sheet[0, 2].Value);
+
+            // saved again, the shared formula still finds its cells
+            var saved = new MemoryStream();
+            book.Save(saved);
+            var back = new C1XLBook();
+            back.Load(new MemoryStream(saved.ToArray()));
+            Assert.Equal("A3*2+$A$1", back.Sheets["Calc"][2, 1].Formula);
+            Assert.Equal("ABS(1)", back.Sheets["Calc"][0, 0].Formula);
+        }
     }
 }
