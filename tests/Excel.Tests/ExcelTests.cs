@@ -68,6 +68,27 @@ namespace FennoRa.Excel.Tests
                 File.Delete(path);
             }
         }
+
+        [Fact]
+        public void PaperSizeAndLinksSurviveSave()
+        {
+            var book = new C1XLBook();
+            XLSheet sheet = book.Sheets[0];
+            sheet.PrintSettings.PaperKind = 9;
+            // one link in A1, B1 and A2, none in B2
+            sheet[0, 0].Hyperlink = sheet[0, 1].Hyperlink = sheet[1, 0].Hyperlink = "http://127.0.0.1/";
+            sheet[1, 1].Value = "no link";
+
+            var saved = new MemoryStream();
+            book.Save(saved);
+            var back = new C1XLBook();
+            back.Load(new MemoryStream(saved.ToArray()));
+            sheet = back.Sheets[0];
+            Assert.Equal(9, sheet.PrintSettings.PaperKind);
+            Assert.Equal("http://127.0.0.1/", sheet[0, 1].Hyperlink);
+            Assert.Equal("http://127.0.0.1/", sheet[1, 0].Hyperlink);
+            Assert.Null(sheet[1, 1].Hyperlink);
+        }
     
         /// <summary>
         /// Formulas are parsed into tokens, written in their binary form and read back.
