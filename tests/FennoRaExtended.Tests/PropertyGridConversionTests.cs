@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using FennoRa.Extended.PropertyGrid;
 using Xunit;
@@ -36,6 +37,13 @@ namespace FennoRaExtended.Tests
             Assert.Null(converter.ConvertBack("", typeof(TimeSpan), null, Invariant));
             Assert.Equal(1.5, new StringValueConverter(typeof(double)).ConvertBack("1,5", typeof(double), null, CultureInfo.GetCultureInfo("de-DE")));
             Assert.Equal("", new StringValueConverter(typeof(string)).ConvertBack("", typeof(string), null, Invariant));
+        }
+
+        [Fact]
+        public void CollectionEditorFindsTheItemTypeOfAListThatStartsWithNull()
+        {
+            Assert.Equal(typeof(string), GenericTypeHelper.GetEnumerableGenericType(new List<object> { "a", null }));
+            Assert.Equal(typeof(object), GenericTypeHelper.GetEnumerableGenericType(new List<object> { null, "a" }));
         }
 
         [Fact]

@@ -128,3 +128,15 @@ namespace FennoRa.Chart
     {
     }
 }
+
+namespace FennoRa
+{
+    /// <summary>The suite's type extension (part 004's Extensions) that the property grid's type helper calls.</summary>
+    internal static class Extensions
+    {
+        public static System.Type GetNonNullableType(this System.Type type)
+        {
+            return System.Nullable.GetUnderlyingType(type) ?? type;
+        }
+    }
+}
