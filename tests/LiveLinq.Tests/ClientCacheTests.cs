@@ -1,5 +1,6 @@
 using System.ComponentModel.DataAnnotations;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.ServiceModel.DomainServices.Client;
 using FennoRa.Data.RiaServices;
@@ -86,6 +87,39 @@ namespace LiveLinq.Tests
             {
                 SynchronizationContext.SetSynchronizationContext(previous);
             }
+        }
+
+        [Fact]
+        public void SubQueryFilterAndPageFollowRemovesAndInserts()
+        {
+            // A sub query of a cached result is filtered live, then paged, as the client table does.
+            var items = new ObservableCollection<int>(Enumerable.Range(1, 20));
+            var even = C1.CollectionExtensions.LiveWhere<int>(items, i => i % 2 == 0);
+            var page = C1.CollectionExtensions.LivePage<int>(even, 3, 1);
+            Assert.Equal(new[] { 8, 10, 12 }, page);
+
+            items.Remove(10);
+            Assert.Equal(new[] { 2, 4, 6, 8, 12, 14, 16, 18, 20 }, even);
+            Assert.Equal(new[] { 8, 12, 14 }, page);
+
+            items.Insert(0, 0);
+            Assert.Equal(new[] { 6, 8, 12 }, page);
+        }
+
+        [Fact]
+        public void PageContentSyncKeepsTheSourceOrder()
+        {
+            // The paging view copies a loaded page into its content this way (as a set).
+            var source = new ObservableCollection<string> { "a", "b", "c" };
+            var asSet = new List<string>();
+            var asList = new List<string>();
+            C1.CollectionExtensions.SyncOneWay(source, asSet);
+            C1.CollectionExtensions.SyncOneWay(source, asList, null, false);
+
+            source.Insert(0, "x");
+            source[2] = "y";
+            Assert.Equal(new[] { "x", "a", "y", "c" }, asSet);
+            Assert.Equal(new[] { "x", "a", "y", "c" }, asList);
         }
 
         private static void LoadFilterAndPage(QueuedContext ui)
