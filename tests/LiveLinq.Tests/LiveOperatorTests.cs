@@ -162,6 +162,22 @@ namespace LiveLinq.Tests
         }
 
         [Fact]
+        public void MaxFollowsRemovalOfTheMaximum()
+        {
+            var people = People();
+            var lastName = people.AsLive().LiveMax(p => p.Name);
+            var oldest = people.AsLive().LiveMax(p => p.Age);
+            Assert.Equal("Cid", lastName.Value);
+            Assert.Equal(45, oldest.Value);
+            var seen = new List<int>();
+            ((INotifyPropertyChanged)oldest).PropertyChanged += (s, e) => seen.Add(oldest.Value);
+
+            people.RemoveAt(2);
+            Assert.Equal("Bob", lastName.Value);
+            Assert.Equal(new[] { 30 }, seen);
+        }
+
+        [Fact]
         public void XmlElementsFollowTheDocument()
         {
             var root = XElement.Parse("<r><a n='1'/><b/><a n='2'/></r>");
