@@ -189,5 +189,18 @@ namespace LiveLinq.Tests
             root.Element("b").Name = "a";
             Assert.Equal(new[] { "2", "3", "b" }, Sorted(items.Select(e => (string)e.Attribute("n") ?? "b")));
         }
+
+        [Fact]
+        public void DeletedRowIgnoresBeginEditThroughIEditableObject()
+        {
+            var people = People();
+            var row = people.AsLive().Rows[0];
+            row.Delete();
+            Assert.Equal(2, people.Count);
+
+            // what a grid calls on its current row; only the row's own BeginEdit throws
+            ((IEditableObject)row).BeginEdit();
+            Assert.Equal(C1.LiveLinq.LiveViews.ViewRowState.Detached, row.RowState);
+        }
     }
 }
