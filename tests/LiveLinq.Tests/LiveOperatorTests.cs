@@ -44,6 +44,26 @@ namespace LiveLinq.Tests
         }
     }
 
+    public class Badge : INotifyPropertyChanged
+    {
+        private PropertyChangedEventHandler _changed;
+
+        event PropertyChangedEventHandler INotifyPropertyChanged.PropertyChanged
+        {
+            add { _changed += value; }
+            remove { _changed -= value; }
+        }
+
+        public virtual string Name { get; set; }
+
+        protected virtual void OnPropertyChanged(string name)
+        {
+            var handler = _changed;
+            if (handler != null)
+                handler(this, new PropertyChangedEventArgs(name));
+        }
+    }
+
     public class LiveOperatorTests
     {
         private static ObservableCollection<Person> People()
@@ -92,6 +112,20 @@ namespace LiveLinq.Tests
             people.Add(new Person { Name = "Dan", City = "Lund" });
             people.RemoveAt(1);
             Assert.Equal(new[] { "Anna/Oslo", "Cid/Oslo", "Dan/Lund" }, Sorted(names));
+        }
+
+        [Fact]
+        public void SelectIntoATypeWithAnExplicitPropertyChangedEventNotifiesItsSubscribers()
+        {
+            var people = People();
+            var badges = people.AsLive().Select(p => new Badge { Name = p.Name });
+            var badge = badges.First(b => b.Name == "Ann");
+            int notified = 0;
+            ((INotifyPropertyChanged)badge).PropertyChanged += (s, e) => notified++;
+
+            people[0].Name = "Anna";
+            Assert.Equal("Anna", badge.Name);
+            Assert.NotEqual(0, notified);
         }
 
         [Fact]
