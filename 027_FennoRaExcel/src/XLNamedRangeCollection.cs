@@ -341,32 +341,18 @@ namespace FennoRa.Excel
             {
                 return;
             }
-            foreach (XLSheet sheet in _book.Sheets)
+            FormulaCollection formulas = new FormulaCollection(_book);
+            formulas.Fill(null);
+            foreach (BiffFormula formula in formulas)
             {
-                for (int r = 0; r < sheet.Rows.Count; r++)
+                var tokens = formula.IsParentShared ? formula.SharedTokens : formula.Tokens;
+                foreach (Tokens.Token token in tokens)
                 {
-                    XLRow row = sheet.Rows[r];
-                    if (row._cells == null)
+                    Tokens.NameToken nt = token as Tokens.NameToken;
+                    if (nt != null && nt.Index - 1 >= index)
                     {
-                        continue;
-                    }
-                    for (int c = 0; c < row._cells.Count; c++)
-                    {
-                        XLCell cell = row._cells[c];
-                        if (cell == null || cell._formula == null)
-                        {
-                            continue;
-                        }
-                        var tokens = cell._formula.IsParentShared ? cell._formula.SharedTokens : cell._formula.Tokens;
-                        foreach (Tokens.Token token in tokens)
-                        {
-                            Tokens.NameToken nt = token as Tokens.NameToken;
-                            if (nt != null && nt.Index - 1 >= index)
-                            {
-                                nt.Index++;
-                                cell._formula.Data = cell._formula.SharedData = null;
-                            }
-                        }
+                        nt.Index++;
+                        formula.Data = formula.SharedData = null;
                     }
                 }
             }
