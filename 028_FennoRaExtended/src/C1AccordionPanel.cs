@@ -45,13 +45,15 @@ namespace FennoRa.Extended
                 }
             }
 
+            // With Fill, expanded items are offered equal shares of the remainder. The remainder is
+            // clamped to 0 when collapsed items already overflow.
+            int expandedCount = this.Children.Cast<C1AccordionItem>().Count(item => item.IsExpanded);
+            double fillHeight = Math.Max(0.0, paneHeight) / Math.Max(1, expandedCount);
             foreach (C1AccordionItem item in this.Children)
             {
                 if (item.IsExpanded)
                 {
-                    // With Fill, expanded items are offered equal shares of the remainder. The
-                    // remainder is clamped to 0 when collapsed items already overflow.
-                    double height = fill ? Math.Max(0.0, paneHeight) / this.Children.Cast<C1AccordionItem>().Count(i => i.IsExpanded) : double.PositiveInfinity;
+                    double height = fill ? fillHeight : double.PositiveInfinity;
                     var maxSize = this.OrientedSize(new Size(availableSize.Width, height));
                     item.Measure(maxSize);
 
