@@ -729,7 +729,17 @@ namespace FennoRa.PdfViewer
                     _parsingErrorAction(this, new ParsingErrorEventArgs(ex));
                 }
             }
-            stream.Seek(currentOffset, SeekOrigin.Begin);
+            catch (FormatException ex)
+            {
+                if (_parsingErrorAction != null)
+                {
+                    _parsingErrorAction(this, new ParsingErrorEventArgs(ex));
+                }
+            }
+            finally
+            {
+                stream.Seek(currentOffset, SeekOrigin.Begin);
+            }
         }
 
         internal static byte[] DecodePredictor(byte[] data, Dictionary<string, Object> decodeParameters)
