@@ -99,6 +99,11 @@ namespace FennoRa.PdfViewer
                                 var obj1 = PdfEncoding.GetString(names[i] as byte[]);
                                 if (obj1.Equals(name))
                                 {
+                                    var directArr = names[i + 1] as List<object>;
+                                    if (directArr != null && directArr.Count > 0)
+                                    {
+                                        return GetPage(directArr[0] as PdfObject);
+                                    }
                                     var dependObj = names[i + 1] as PdfObject;
                                     if (dependObj != null)
                                     {
@@ -136,7 +141,12 @@ namespace FennoRa.PdfViewer
                 if (objList != null && objList[0] is PdfObject)
                 {
                     double dest = 0;
-                    double.TryParse(objList[3].ToString(), out dest);
+                    var kind = objList.Count > 1 && objList[1] != null ? objList[1].ToString() : null;
+                    int topIndex = (kind == "/FitH" || kind == "/FitBH") ? 2 : 3;
+                    if (objList.Count > topIndex && objList[topIndex] != null)
+                    {
+                        double.TryParse(objList[topIndex].ToString(), out dest);
+                    }
                     return dest;
                 }
 
