@@ -55,8 +55,15 @@ namespace FennoRa.PdfViewer
             if (_mediaBox.IsEmpty)
             {
                 _mediaBox = new Rect(0, 0, 595.3, 841.9);
-                XOffset = -Util.ParseDouble(mediaBox[0]);
-                YOffset = -Util.ParseDouble(mediaBox[1]);
+                try
+                {
+                    double x = -Util.ParseDouble(mediaBox[0]);
+                    YOffset = -Util.ParseDouble(mediaBox[1]);
+                    XOffset = x;
+                }
+                catch
+                {
+                }
                 _cropBox = _mediaBox;
             }
             object r = page.GetValue("/Rotate");
@@ -71,8 +78,8 @@ namespace FennoRa.PdfViewer
                 // = 3 is odd, so the axes swap. 180 and 360 keep the boxes as they are.
                 if (((_rotate / 90) % 2) == 1)
                 {
-                    _mediaBox = new Rect(new Point(_mediaBox.Y, _mediaBox.X), new Point(_mediaBox.Height, _mediaBox.Width));
-                    _cropBox = new Rect(new Point(_cropBox.Y, _cropBox.X), new Point(_cropBox.Height, _cropBox.Width));
+                    _mediaBox = new Rect(_mediaBox.Y, _mediaBox.X, _mediaBox.Height, _mediaBox.Width);
+                    _cropBox = new Rect(_cropBox.Y, _cropBox.X, _cropBox.Height, _cropBox.Width);
                 }
             }
         }
@@ -286,9 +293,15 @@ namespace FennoRa.PdfViewer
                                             PdfObject tempParent = xObject.PageParentForXObject;
                                             this.PdfObject = xObject;
                                             xObject.PageParentForXObject = tempPdfObject;
-                                            sb.Append(GetPageText(xObjectReader));
-                                            this.PdfObject = tempPdfObject;
-                                            xObject.PageParentForXObject = tempParent;
+                                            try
+                                            {
+                                                sb.Append(GetPageText(xObjectReader));
+                                            }
+                                            finally
+                                            {
+                                                this.PdfObject = tempPdfObject;
+                                                xObject.PageParentForXObject = tempParent;
+                                            }
                                         }
                                     }
                                 }
@@ -296,21 +309,6 @@ namespace FennoRa.PdfViewer
                                 {
                                     _contentChain.RemoveAt(_contentChain.Count - 1);
                                 }
-                            }
-                            // This runs after every Do whose XObject resolves, not only after
-                            // forms. Annotation entries may be indirect PdfObjects or inline
-                            // dictionaries, so both shapes are handled.
-                            var annots = PdfObject.Dereference(this.PdfObject.GetValue("/Annots")) as List<object>;
-                            if (annots == null)
-                                break;
-                            foreach (var item in annots)
-                            {
-                                var xObj = item as PdfObject;
-                                if (xObj != null)
-                                    sb.Append(TextFromAnnotation(xObj.Dictionary));
-                                var dic = item as Dictionary<string, object>;
-                                if (dic != null)
-                                    sb.Append(TextFromAnnotation(dic));
                             }
                             break;
                         default:
@@ -325,6 +323,22 @@ namespace FennoRa.PdfViewer
                 // font key used by Tf.
                 preOp = preToken;
                 preToken = op;
+            }
+
+            // This runs once per pass, after the content. Annotation entries may be indirect
+            // PdfObjects or inline dictionaries, so both shapes are handled.
+            var annots = PdfObject.Dereference(this.PdfObject.GetValue("/Annots")) as List<object>;
+            if (annots != null)
+            {
+                foreach (var item in annots)
+                {
+                    var xObj = item as PdfObject;
+                    if (xObj != null)
+                        sb.Append(TextFromAnnotation(xObj.Dictionary));
+                    var dic = item as Dictionary<string, object>;
+                    if (dic != null)
+                        sb.Append(TextFromAnnotation(dic));
+                }
             }
 
             return sb;
@@ -374,9 +388,15 @@ namespace FennoRa.PdfViewer
                             PdfObject tempParent = stream.PageParentForXObject;
                             this.PdfObject = stream;
                             stream.PageParentForXObject = tempPdfObject;
-                            sb.Append(GetPageText(xObjectReader));
-                            this.PdfObject = tempPdfObject;
-                            stream.PageParentForXObject = tempParent;
+                            try
+                            {
+                                sb.Append(GetPageText(xObjectReader));
+                            }
+                            finally
+                            {
+                                this.PdfObject = tempPdfObject;
+                                stream.PageParentForXObject = tempParent;
+                            }
                         }
                     }
                 }
@@ -517,8 +537,11 @@ namespace FennoRa.PdfViewer
                     bpc = int.Parse((string)p);
                 if (pars.TryGetValue("/ColorSpace", out p) || pars.TryGetValue("/CS", out p))
                 {
-                    if (((string)p).EndsWith("RGB"))
+                    string cs = p as string;
+                    if (cs != null && cs.EndsWith("RGB"))
                         ncomps = 3;
+                    else if (cs != null && cs.EndsWith("CMYK"))
+                        ncomps = 4;
                 }
                 if (width < 0 || height < 0 || bpc < 0)
                     PdfParser.Throw("Invalid inline image size");
@@ -569,6 +592,8 @@ namespace FennoRa.PdfViewer
             }
 
             List<object> a = args as List<object>;
+            if (a == null)
+                return;
             foreach (var i in a)
             {
                 bytes = i as byte[];
