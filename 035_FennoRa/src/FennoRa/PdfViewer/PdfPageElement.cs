@@ -2559,13 +2559,13 @@ namespace FennoRa.PdfViewer
                     if (arr[i] == "Tf")
                     {
                         fontFamily = new FontFamily(arr[i - 2]);
-                        fontSize = double.Parse(arr[i - 1]);
+                        fontSize = double.Parse(arr[i - 1], System.Globalization.CultureInfo.InvariantCulture);
                     }
                     else if (arr[i] == "rg")
                     {
-                        double k = double.Parse(arr[i - 3]);
-                        double j = double.Parse(arr[i - 2]);
-                        double p = double.Parse(arr[i - 1]);
+                        double k = double.Parse(arr[i - 3], System.Globalization.CultureInfo.InvariantCulture);
+                        double j = double.Parse(arr[i - 2], System.Globalization.CultureInfo.InvariantCulture);
+                        double p = double.Parse(arr[i - 1], System.Globalization.CultureInfo.InvariantCulture);
                         color = Color.FromArgb(255, (byte)(k * 255), (byte)(j * 255), (byte)(p * 255));
                         foregroundBrush = new SolidColorBrush(color);
                     }
@@ -3538,7 +3538,7 @@ namespace FennoRa.PdfViewer
             {
                 ((img as Rectangle)).OpacityMask = new ImageBrush { ImageSource = src };
             }
-            else if (img == null)
+            else if (img == null && (xObject.CompositeImageSource != null || src is ImageComposition))
             {             
                 ImageComposition composition = null;
                 if (xObject.CompositeImageSource != null)
@@ -3555,12 +3555,16 @@ namespace FennoRa.PdfViewer
                 var compControl = composition.RenderControl;
                 // The composite control is scaled to a unit box and flipped, in the same way as
                 // the 1×1 image elements.
-                var scaleMatrix = new Matrix(_gState.Matrix.M11 / compControl.Width, _gState.Matrix.M12, _gState.Matrix.M21, -(_gState.Matrix.M22 / compControl.Height), _gState.Matrix.OffsetX, _gState.Matrix.M22);
+                var scaleMatrix = new Matrix(_gState.Matrix.M11 / compControl.Width, _gState.Matrix.M12, _gState.Matrix.M21, -(_gState.Matrix.M22 / compControl.Height), _gState.Matrix.OffsetX, _gState.Matrix.OffsetY + _gState.Matrix.M22);
                 compControl.RenderTransform = new MatrixTransform { Matrix = scaleMatrix };
                 _gState.Canvas.Children.Add(compControl);
             }   
             else
             {
+                if (img == null)
+                {
+                    img = InitialImageElement(false);
+                }
                 (img as Image).Source = src;                
             }
 
