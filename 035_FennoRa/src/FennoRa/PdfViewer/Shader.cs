@@ -195,8 +195,8 @@ namespace FennoRa.PdfViewer
 			object o2 = null;
 			if (dic.TryGetValue("/Function", out o2))
 			{
-				// A /Function that is not a PdfObject, or whose content is not a dictionary,
-				// leaves functions null, and GetBrush then fails on Functions.Length.
+				// A /Function may be a reference, a direct dictionary or an array of functions;
+				// any other form raises a PdfParserException.
 				if (o2 is PdfObject)
 				{
 					Dictionary<string, object> funcDic = (o2 as PdfObject).Content as Dictionary<string, object>;
@@ -219,6 +219,23 @@ namespace FennoRa.PdfViewer
 						}
 					}
 				}
+				else if (o2 is Dictionary<string, object>)
+				{
+					functions = new PdfFunction[] { ReadFunction(o2) };
+				}
+				else if (o2 is List<object>)
+				{
+					List<object> funcList = o2 as List<object>;
+					functions = new PdfFunction[funcList.Count];
+					for (int i = 0; i < funcList.Count; i++)
+					{
+						functions[i] = ReadFunction(funcList[i]);
+					}
+				}
+				if (functions == null)
+				{
+					throw new PdfParserException("Invalid function defined for shader!");
+				}
 			}
 			else
 			{
@@ -234,6 +251,27 @@ namespace FennoRa.PdfViewer
 				this.ExtendStart = bool.Parse(ext[0].ToString());
 				this.ExtendEnd = bool.Parse(ext[1].ToString());
 			}
+		}
+
+		/// <summary>
+		/// Read one function from a reference or a direct dictionary
+		/// </summary>
+		/// <param name="item">Function entry</param>
+		/// <returns>The function</returns>
+		private static PdfFunction ReadFunction(object item)
+		{
+			PdfObject obj = item as PdfObject;
+			Dictionary<string, object> funcDic = obj != null ? obj.Content as Dictionary<string, object> : item as Dictionary<string, object>;
+			if (funcDic == null)
+			{
+				throw new PdfParserException("Invalid function defined for shader!");
+			}
+			PdfFunction f = PdfFunction.getFunction(funcDic);
+			if (obj != null && f is FunctionType0)
+			{
+				(f as FunctionType0).readSamples(obj.GetStreamData());
+			}
+			return f;
 		}
 
 		/// <summary>
@@ -373,13 +411,15 @@ namespace FennoRa.PdfViewer
 			switch (this.ColorSpace)
 			{
 				case ColorSpace.RGB:
-					// Only RGB asks the functions for output channels; every other colour space
-					// leaves x at 0, so each pixel holds only the alpha byte.
+					// RGB, Gray and CMYK ask the functions for output channels; every other colour
+					// space leaves x at 0, so each pixel holds only the alpha byte.
 					x = 3;
 					break;
 				case ColorSpace.Gray:
+					x = 1;
 					break;
 				case ColorSpace.CMYK:
+					x = 4;
 					break;
 				case ColorSpace.Separation:
 					break;
@@ -421,8 +461,8 @@ namespace FennoRa.PdfViewer
 					{
 						for (int s = 0; s < sint.Length; s++)
 						{
-							sint[s].NumOutputs = x;
-							// With several functions, each writes its result at an offset s in
+							sint[s].NumOutputs = 1;
+							// With several functions, each writes its one result at an offset s in
 							// numOut, one function per output slot.
 							sint[s].calculate(inOut, 0, numOut, s);
 						}
@@ -439,6 +479,17 @@ namespace FennoRa.PdfViewer
 						rgb[location + x] = 255;
 					}
 				}
+			}
+			if (x == 1)
+			{
+				return System.Windows.Media.Color.FromArgb(rgb[1], rgb[0], rgb[0], rgb[0]);
+			}
+			if (x == 4)
+			{
+				return System.Windows.Media.Color.FromArgb(rgb[4],
+					(byte)((255 - rgb[0]) * (255 - rgb[3]) / 255),
+					(byte)((255 - rgb[1]) * (255 - rgb[3]) / 255),
+					(byte)((255 - rgb[2]) * (255 - rgb[3]) / 255));
 			}
 			// With x of 0, rgb has only one byte, so reading index 3 throws
 			// IndexOutOfRangeException.
