@@ -217,15 +217,16 @@ namespace FennoRa.PdfViewer
 				// bytes are compared in CheckUserPassword.
 				Array.Copy(hash, 0, result, 0, 16);
 				for (int i = 16; i < 32; i++) { result[i] = 0; }
+				byte[] roundKey = new byte[generalKey.Length];
 				for (int i = 0; i < 20; i++)
 				{
 					for (int j = 0; j < generalKey.Length; j++)
 					{
-						// Reuses the hash array as round key storage; its first generalKey.Length
-						// bytes form the key, which works only while that length is at most 16.
-						hash[j] = (byte)(generalKey[j] ^ i);
+						// Each round key is the general key with every byte XORed by the round
+						// number, and has the same length as the general key.
+						roundKey[j] = (byte)(generalKey[j] ^ i);
 					}
-					RC4(ref result, hash);
+					RC4(ref result, roundKey);
 				}
 				return result;
 			}
