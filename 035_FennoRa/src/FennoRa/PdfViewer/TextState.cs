@@ -353,7 +353,7 @@ namespace C1.Phone.PdfViewer
                     List<object> lstWidth = obj as List<object>;
                     foreach (object width in lstWidth)
                     {
-                        double doubWidth = double.Parse(width.ToString());
+                        double doubWidth = double.Parse(width.ToString(), System.Globalization.CultureInfo.InvariantCulture);
                         dicIndexWidth.Add(firstIndex, doubWidth);
                         firstIndex++;
                     }
