@@ -453,10 +453,11 @@ namespace FennoRa.ReportViewer
       if (_viewManager != null && (IsFlowing || PagesPanel.Children.Count > 0))
       {
         Rect rect = _viewManager.GetRectFromPosition(position);
-        // Points are mapped relative to PagesPanel even in flowing mode, where the panel is not
-        // placed in ScrollPresenter.
-        Point start = _viewManager.GetRelativePointFromPoint(PagesPanel, new Point(rect.X, rect.Y));
-        Point end = _viewManager.GetRelativePointFromPoint(PagesPanel, new Point(rect.Right, rect.Bottom));
+        // Points are mapped relative to the element placed in ScrollPresenter: the presenter panel
+        // in flowing mode, PagesPanel otherwise.
+        UIElement reference = IsFlowing ? ScrollPresenter.Children[0] : PagesPanel;
+        Point start = _viewManager.GetRelativePointFromPoint(reference, new Point(rect.X, rect.Y));
+        Point end = _viewManager.GetRelativePointFromPoint(reference, new Point(rect.Right, rect.Bottom));
         ScrollPresenter.ScrollIntoView(new Rect(start, end));
       }
     }
