@@ -460,6 +460,11 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
         /// </returns>
         protected virtual C1TextElement CloseTag(HtmlFragment hf, Uri baseUri, C1TextElement parent)
         {
+            // third-party tags were ignored when opened, so their end tags are ignored too
+            if (hf.Node.Namespace == "urn:schemas-microsoft-com:office:office")
+            {
+                return parent;
+            }
             switch (hf.Node.Name)
             {
                 case "br":
@@ -845,7 +850,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
             if (hlink != null)
             {
                 var href = hlink.NavigateUri == null || string.IsNullOrEmpty(hlink.NavigateUri.ToString()) ? 
-                    string.Empty : string.Format(_ic, " href=\"{0}\"", hlink.NavigateUri);
+                    string.Empty : string.Format(_ic, " href=\"{0}\"", hlink.NavigateUri.ToString().Replace("\"", "&quot;"));
                 var target = string.IsNullOrEmpty(hlink.TargetName) ?
                     string.Empty : string.Format(_ic, " target=\"{0}\"", HttpUtility.HtmlEncode(hlink.TargetName));
                 // The default blue underline is implied by <a>, so it is left out.
@@ -920,7 +925,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
                 sb.AppendFormat(_ic, " height=\"{0:0}\"", img.Height); // use math height if specified
             }
             var bi = img.Source as BitmapImage;
-            sb.AppendFormat(_ic, " src=\"{0}\"/>", bi != null ? bi.UriSource : null); // src = "..."
+            sb.AppendFormat(_ic, " src=\"{0}\"/>", bi != null && bi.UriSource != null ? bi.UriSource.ToString().Replace("\"", "&quot;") : null); // src = "..."
             return sb.ToString();
         }
 
