@@ -137,7 +137,10 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
             {
                 // The end of the tag is the first '>' that is not inside quotes, so a value such
                 // as title="a>b" does not cut the tag short.
-                pos = IndexOfUnquoted(_html, '>', _position + 1);
+                // A comment ignores quotes when looking for its '>', since its text is not markup.
+                pos = string.CompareOrdinal(_html, _position + 1, COMMENT_TAG, 0, COMMENT_TAG.Length) == 0
+                    ? _html.IndexOf('>', _position + 1)
+                    : IndexOfUnquoted(_html, '>', _position + 1);
                 if (pos > -1)
                 {
                     string tag = _html.Substring(_position + 1, pos - _position - 1);
@@ -145,7 +148,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
                     {
                         // A comment runs to the next "-->", even if that contains '>'. For
                         // example, in "<!--x-->", Value is "x" and reading continues after "-->".
-                        // Without a "-->", the comment ends at the first unquoted '>'.
+                        // Without a "-->", the comment ends at the first '>'.
                         int posEndOfComment = _html.IndexOf(COMMENT_TAG.Substring(1) + ">", _position + 1);
                         if (posEndOfComment > -1)
                         {
