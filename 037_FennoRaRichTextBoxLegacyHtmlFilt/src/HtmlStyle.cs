@@ -392,7 +392,11 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
 						}
 						break;
 					case HtmlStyleAttribute.VerticalAlign:
-						sb.AppendFormat("vertical-align:{0};", this[k].ToString().ToLower());
+						var va = (C1VerticalAlignment)this[k];
+						sb.AppendFormat("vertical-align:{0};",
+							va == C1VerticalAlignment.Center ? "middle" :
+							va == C1VerticalAlignment.Subscript ? "sub" :
+							va == C1VerticalAlignment.Superscript ? "super" : va.ToString().ToLower());
 						break;
 					case HtmlStyleAttribute.TextAlignment:
 						sb.AppendFormat("text-align:{0};", this[k].ToString().ToLower());
@@ -847,7 +851,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
 								// example, "+1" gives 16 + 2 * 1 = 18.
 								return defaultSize + 2 * size;
 							case '-':
-								return Math.Max(4, defaultSize - 2 * size);
+								return Math.Max(4, defaultSize + 2 * size);
 							default:
 								return size; // = <font_size> | <length> | <percentage>
 						}
