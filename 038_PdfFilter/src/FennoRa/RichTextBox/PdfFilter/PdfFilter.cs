@@ -153,7 +153,7 @@ namespace FennoRa.RichTextBox.PdfFilter
 								if (uri.IsAbsoluteUri && uri.Scheme == "file" && Application.Current != null && Application.Current.IsRunningOutOfBrowser() && Application.Current.HasElevatedPermissions())
 									using (var teFile = File.OpenRead(uri.LocalPath))
 										bi.SetSource(teFile);
-								if (!uri.IsAbsoluteUri)
+								else if (!uri.IsAbsoluteUri)
 								{
 									// A relative URI without a ";component/" prefix is treated as
 									// a resource of the running application's assembly.
