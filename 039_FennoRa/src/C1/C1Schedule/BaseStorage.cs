@@ -91,6 +91,7 @@ namespace C1.C1Schedule
 			}
 			set
 			{
+				var previous = _mappings;
 				_mappings = value;
 				if (_mappings != null)
 				{
@@ -99,10 +100,10 @@ namespace C1.C1Schedule
 					Mappings.IdMapping = _mappings["Id"];
 					Mappings.IndexMapping = _mappings["Index"];
 				}
-				else
+				else if (previous != null)
 				{
-					Mappings.IdMapping = null;
-					Mappings.IndexMapping = null;
+					previous.IdMapping = null;
+					previous.IndexMapping = null;
 				}
 			}
 		}
