@@ -339,7 +339,7 @@ namespace C1.C1Schedule
             }
             // The reminder offset is written with the same duration format that ParseDuration
             // reads back.
-            sw.WriteLine("TRIGGER:" + GetDurationString(app.ReminderTimeBeforeStart));
+            sw.WriteLine("TRIGGER:" + GetDurationString(-app.ReminderTimeBeforeStart));
             sw.WriteLine("END:VALARM");
         }
         internal static bool ReadAlarm(StreamReader sr, Appointment app)
