@@ -188,7 +188,7 @@ namespace C1.C1Schedule
 						}
 						else
 						{
-							if (parts[1].Contains("VALUE=DATE:"))
+							if (parts[1].Trim().ToUpper() == "VALUE=DATE")
 							{
 								allDay = true;
 							}
