@@ -165,11 +165,11 @@ namespace C1.C1Schedule
 			if (_indexMapping.IsMapped)
 			{
 				// An object without an index (-1) adopts the one already stored in the source.
-				// That stored value must be a boxed int for this cast.
+				// That stored value is converted to int before the comparison.
 				if (internalObject.Index == -1)
 				{
 					object oIdx = _indexMapping.GetPropertyValue(boundObject);
-					if (oIdx != null && (int)oIdx != -1)
+					if (oIdx != null && Convert.ToInt32(oIdx) != -1)
 						internalObject.SetIndex(Convert.ToInt32(oIdx));
 				}
 			}
