@@ -444,7 +444,7 @@ namespace C1.C1Schedule
             }
             // When more than one pattern results, a COUNT limit cannot be shared among them, so
             // such a rule is rejected.
-            if(list.Count > 1 && info._occurrences > 0)
+            if(pattern_list.Count > 1 && info._occurrences > 0)
             {
                 return false;
             }
