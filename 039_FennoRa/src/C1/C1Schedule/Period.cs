@@ -34,6 +34,8 @@ namespace C1.C1Schedule
         {
             Period p = new Period();
             string[] splitted = value.Split(new Char[] { '/' });
+            if (splitted.Length < 2)
+                return null;
             if (!ICalUtils.ParseTime(splitted[0], tzid, out p._start))
                 return null;
             if (!ICalUtils.ParseTime(splitted[1], tzid, out p._end))
