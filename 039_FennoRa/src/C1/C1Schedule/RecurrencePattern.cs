@@ -1257,12 +1257,14 @@ namespace C1.C1Schedule
 				// Moves the start back to the first day of its week. Example: start on a Thursday
 				// (4) with WeekStart Monday (1) gives a point three days earlier, so weekly
 				// interval blocks begin on a week boundary.
-				_patternReferencePoint = PatternStartDate.Date.Subtract(TimeSpan.FromDays((int)PatternStartDate.DayOfWeek - (int)info.WeekStart));
+				_patternReferencePoint = PatternStartDate.Date.Subtract(TimeSpan.FromDays(((int)PatternStartDate.DayOfWeek - (int)info.WeekStart + 7) % 7));
 				// A weekly pattern with no days can never match, so the end date is set at once
 				// instead of letting the loop below run forever.
 				if (Occurrences > 0 && !NoEndDate && _listDays.Count == 0 && RecurrenceType == RecurrenceTypeEnum.Weekly)
 					_patternEndDate = PatternStartDate.Date;
 			}
+			if (Occurrences > 0 && !NoEndDate && _listDays.Count == 0 && (RecurrenceType == RecurrenceTypeEnum.MonthlyNth || RecurrenceType == RecurrenceTypeEnum.YearlyNth))
+				_patternEndDate = PatternStartDate.Date;
 			if (Occurrences > 0)
 			{
 				// Days before info.FirstDate are not otherwise checked, so they are walked here
@@ -1300,6 +1302,7 @@ namespace C1.C1Schedule
 		internal RecurrencePattern Copy()
 		{
 			RecurrencePattern rp = (RecurrencePattern)MemberwiseClone();
+			rp._listDays = new List<DayOfWeek>();
 			rp._exceptions = Exceptions.Clone();
 			rp._removed = RemovedOccurrences.Clone();
 			rp.Owner = null;
