@@ -100,7 +100,7 @@ namespace FennoRa.Schedule
                     // The item would run into the docked area. Wrapping stops, and the remaining
                     // items join the current line, where arrangeLine squeezes them against
                     // exclude.X.
-                    if (!exclude.IsEmpty && size.Height + sizeY > exclude.Y && size.Width + sizeX > exclude.X)
+                    if (!exclude.IsEmpty && accumY + size.Height + sizeY > exclude.Y && size.Width + sizeX > exclude.X)
                     {
                         if (size.Height == 0 && size.Width == 0)
                         {
@@ -114,7 +114,7 @@ namespace FennoRa.Schedule
                     {
                         // There is no room for another line. The remaining items stay on the
                         // current line and are clipped to the panel width.
-                        if (size.Height + sizeY > finalSize.Height) // next line will exceed panel bounds, exit
+                        if (accumY + size.Height + sizeY > finalSize.Height) // next line will exceed panel bounds, exit
                         {
                             break;
                         }
@@ -130,10 +130,12 @@ namespace FennoRa.Schedule
                         if (sizeX > finalSize.Width)
                         {
                             // An item wider than the panel gets a line of its own and is clipped
-                            // to the panel width. The increment moves past it.
-                            arrangeLine(accumY, sizeY, arrangeIndex, ++arrangeIndex, useItemWidth, itemWidth, finalSize, Rect.Empty);
+                            // to the panel width. The next line starts after it.
+                            arrangeLine(accumY, sizeY, arrangeIndex, arrangeIndex + 1, useItemWidth, itemWidth, finalSize, Rect.Empty);
                             accumY += sizeY;
                             size = new Size();
+                            firstInLine = arrangeIndex + 1;
+                            continue;
                         }
 
                         firstInLine = arrangeIndex;
