@@ -88,7 +88,7 @@ namespace FennoRa.Schedule
         /// </summary>
         public C1CalendarResources()
         {
-            Theme = DefaultTheme;
+            Theme = null;
             RefreshResources();
         }
 
