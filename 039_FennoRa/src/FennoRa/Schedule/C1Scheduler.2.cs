@@ -76,6 +76,7 @@ namespace FennoRa.Schedule
                     // position even when the command throws or moves to a place other than the one
                     // asked for.
                     SynchScrollBarWithScheduler(_scrollBar);
+                    _synchingWithScheduler = false;
                 }
             }
         }
@@ -172,6 +173,7 @@ namespace FennoRa.Schedule
                 }
                 finally {
                     SynchScrollBarWithScheduler(_groupScrollBar);
+                    _synchingWithScheduler = false;
                 }
             }
         }
