@@ -310,7 +310,7 @@ namespace FennoRa.Schedule
 			// 45-minute step back with a 30-minute small change gives -1, then -2, a 60-minute
 			// shift.
 			long i = (long)(tsDiff.Ticks / sc.Ticks);
-			if (i < 0)
+			if (i < 0 && tsDiff.Ticks % sc.Ticks != 0)
 				i--;
 			VisualStartTime = VisualStartTime.AddTicks(i * sc.Ticks);
 		}
@@ -855,9 +855,9 @@ namespace FennoRa.Schedule
 			Style style = styleOrKey as Style;
 			if (style == null)
 			{
-				// A non-Style argument is assumed to be a string here; it is matched against the
-				// built-in style names, then used as a theme resource key.
-				string s = (string)styleOrKey;
+				// A string argument is matched against the built-in style names; any other
+				// argument is then used as a theme resource key.
+				string s = styleOrKey as string;
 				switch (s)
 				{
 					case "OneDayStyle":
