@@ -856,7 +856,7 @@ namespace FennoRa.Schedule
             // Translation is scaled so that one scroll-bar length equals the number of visible
             // dates. For example, an X movement of 150 over a width of 300 with 7 dates gives 3.5
             // days.
-            if (_scrollBar.Orientation != Orientation.Horizontal)
+            if (_scrollBar.Orientation == Orientation.Horizontal)
             {
                 days = e.CumulativeTranslation.X * _visibleDates.Count / _scrollBar.ActualWidth;
             }
