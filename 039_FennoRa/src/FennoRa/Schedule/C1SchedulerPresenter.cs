@@ -345,7 +345,7 @@ namespace FennoRa.Schedule
 
 		void ICollectionChangedListener.OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
 		{
-			if (sender != SelectedItems || (SchedulerGroup != null && sender != SchedulerGroup.VisualIntervals))
+			if (sender != SelectedItems && (SchedulerGroup == null || sender != SchedulerGroup.VisualIntervals))
 			{
 				return;
 			}
