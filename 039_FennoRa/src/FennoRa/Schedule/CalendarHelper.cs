@@ -404,7 +404,8 @@ namespace FennoRa.Schedule
             C1Scheduler locator = value as C1Scheduler;
             if (locator != null && locator.DataStorage.Info != _info)
                 locator.DataStorage.Info.CopyFrom(_info);
-            _info = locator.DataStorage.Info;
+            if (locator != null)
+                _info = locator.DataStorage.Info;
 
             newHolidays();
             OnPropertyChanged("Holidays");
