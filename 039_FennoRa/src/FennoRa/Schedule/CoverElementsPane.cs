@@ -337,12 +337,11 @@ namespace FennoRa.Schedule
 					}
 					CoverElement ce = new CoverElement(kvp.Key);
 					ce.AddCoveredElements(this, kvp.Value);
-					// An entry whose elements all fail to attach ends the whole loop, so later
-					// entries are not added; RebuildUI and the SizeChanged hookup are skipped as
-					// well.
+					// An entry whose elements all fail to attach is skipped; later entries are
+					// still added.
 					if (ce.CoveredElements.Count == 0)
 					{
-						return;
+						continue;
 					}
 					_dataCoverElements.Add(ce);
 				}
@@ -389,10 +388,11 @@ namespace FennoRa.Schedule
 
 				if (ce.CoveredElements.Count == 0)
 				{
-					// An object whose elements no longer fall in this pane is dropped without a
-					// rebuild, so its old chunks stay on the canvas until the next RebuildUI.
+					// An object whose elements no longer fall in this pane is dropped and the
+					// pane is rebuilt without it.
 					_dataCoverElements.Remove(dataObject);
 
+					RebuildUI();
 					return;
 				}
 			}
