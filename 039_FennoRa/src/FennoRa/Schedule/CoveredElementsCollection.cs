@@ -74,7 +74,7 @@ namespace FennoRa.Schedule
 		{
 			// Exposes the keys of the lookup dictionary, which KeyedCollection creates only once
 			// items exist.
-			get { return (ICollection<FrameworkElement>)this.Dictionary.Keys; }
+			get { return this.Dictionary == null ? new List<FrameworkElement>() : (ICollection<FrameworkElement>)this.Dictionary.Keys; }
 		}
 
 		internal int TotalLanes
