@@ -63,7 +63,7 @@ namespace FennoRa.Schedule
         internal bool IsFullWeek(DayOfWeek firstDayOfWeek)
         {
             // A full week needs a multiple of 7 dates starting on the given first day of the week.
-            if (this.Count % 7 != 0)
+            if (this.Count == 0 || this.Count % 7 != 0)
                 return false;
             // at least the 1st day of the row should match the first day of the week
             if (this[0].DayOfWeek != firstDayOfWeek)
