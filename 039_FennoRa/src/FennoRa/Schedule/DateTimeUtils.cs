@@ -49,10 +49,14 @@ namespace FennoRa.Schedule
                     try
                     {
                         // Falls back to "en-us" only when the constructor throws
-                        // InvalidOperationException; other exceptions propagate.
+                        // InvalidOperationException or ArgumentException; other exceptions propagate.
                         culture = new CultureInfo(language.IetfLanguageTag);
                     }
                     catch (InvalidOperationException)
+                    {
+                        culture = new CultureInfo("en-us");
+                    }
+                    catch (ArgumentException)
                     {
                         culture = new CultureInfo("en-us");
                     }
