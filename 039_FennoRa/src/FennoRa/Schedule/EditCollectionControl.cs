@@ -194,7 +194,7 @@ namespace FennoRa.Schedule
 		private void combo_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			// bind to the target collection if control is visible.
-			if (combo.Visibility == Visibility.Visible && _targetCollection != null)
+			if (combo.Visibility == Visibility.Visible && _targetCollection != null && combo.SelectedIndex >= 0)
 			{
 				// if selected index has not been changed.
 				if (_targetCollection.Count > 0 && combo.SelectedItem == _targetCollection[0])
