@@ -70,7 +70,7 @@ namespace FennoRa.Schedule
             foreach (FrameworkElement el in coll)
             {
                 el.InvalidateMeasure();
-                if (ActualWidth < el.ActualWidth)
+                if (ActualWidth < el.ActualWidth && MinWidth < el.ActualWidth)
                 {
                     MinWidth = el.ActualWidth;
                 }
