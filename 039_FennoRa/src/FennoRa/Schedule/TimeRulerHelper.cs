@@ -140,7 +140,10 @@ namespace FennoRa.Schedule
                 }
             }
             else
+            {
+                SetValue(IsZeroMinuteProperty, false);
                 SetValue(MinutesProperty, date.Minute.ToString("D2"));
+            }
             // The hour pattern runs from the first to the last h or H, ignoring case. "h:mm tt"
             // gives "h", and "HH:mm" gives "HH". With no h at all, "hh" is used.
             string s = "hh";
