@@ -177,10 +177,10 @@ namespace FennoRa.SpellChecker
             if (this.Enabled)
             {
                 string lastWord = null;
-                // With start reset to 0, the scan limit equals length. For example,
-                // CheckText(text, 10, 5) scans words that start at index 5 or earlier and reports
+                // The scan limit is the end of the requested range. For example,
+                // CheckText(text, 10, 5) scans words that start at index 15 or earlier and reports
                 // only those ending at or after index 10.
-                int maxStart = start + length;
+                int maxStart = firstStart + length;
                 while (start <= maxStart)
                 {
                     CharRange range = (this._customParser != null) ?
