@@ -164,14 +164,15 @@ namespace FennoRa.SpellChecker
 
         // static members
 
-        static uint[] _crcTbl;
+        static volatile uint[] _crcTbl;
         static uint[] GetCrc32Table()
         {
-            // The null test is outside the lock. A second thread can therefore rebuild the table
-            // while another reads it, and any thread may see a partly filled array.
+            // The null test is repeated inside the lock, and the table is published only once it
+            // is filled, so no thread sees a partly filled array.
             if (_crcTbl == null) lock (typeof(SpellDictionary))
+            if (_crcTbl == null)
             {
-                _crcTbl = new uint[256];
+                uint[] tbl = new uint[256];
                 // Start CRC lookup table.  For any byte value, lookup table
                 // contains corresponding CRC.
                 for (int i = 0; i < 256; i++)
@@ -183,9 +184,10 @@ namespace FennoRa.SpellChecker
                         // the standard CRC-32 of one byte.
                         r = ((r & 1) > 0) ? (0xEDB88320 ^ (r >> 1)) : (r >> 1);
                     }
-                    _crcTbl[i] = r;
+                    tbl[i] = r;
                 }
                 // End CRC lookup table
+                _crcTbl = tbl;
             }
             return _crcTbl;
         }
