@@ -98,7 +98,7 @@ namespace FennoRa.SpellChecker
                 _word.CopyTo(0, _buffer, 0, _len);
                 // The swap happens only when both characters have the same case, since swapping
                 // across cases would move a capital letter.
-                if (char.IsLower(_buffer[i]) == char.IsLower(_buffer[i+1]))
+                if (char.IsUpper(_buffer[i]) == char.IsUpper(_buffer[i+1]))
                 {
                     char tmp = _buffer[i];
                     _buffer[i] = _buffer[i+1];
