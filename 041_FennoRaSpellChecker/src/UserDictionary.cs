@@ -115,6 +115,7 @@ namespace FennoRa.SpellChecker
             {
                 C1ZStreamWriter zip = new C1ZStreamWriter(stream);
                 Save(zip);
+                zip.Close();
             }
         }
 
