@@ -181,6 +181,8 @@ namespace FennoRa.Theming
 			XDocument customOverrides = XDocument.Load(resReader);
 			var session = new ThemingSession();
 			session.Add(customOverrides, "MergedDictionary", assemblyName);
+			if (resAssembly3 != null)
+				AddParts(session, new List<C1ThemePart> { new C1ThemePart { Assembly = resAssembly3, UriSource = name3 } });
 			var s = Merge(session);
 			string all = session.MergedDocument.ToString();
 			return s;
