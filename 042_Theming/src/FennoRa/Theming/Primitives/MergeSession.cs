@@ -12,6 +12,7 @@ namespace FennoRa.Theming.Primitives
 
         protected ResourcesGraph _dependencies = new ResourcesGraph();
         protected static readonly Regex staticResourceRegex = new Regex(@"^{.*(StaticResource|DynamicResource) (?<resName>[^}]*)");
+        private static readonly Regex resourceReferenceRegex = new Regex(@"(StaticResource|DynamicResource) (?<resName>[^}]*)");
         protected Dictionary<string, XNamespace> _currentNamespaces = new Dictionary<string, XNamespace>();
         private List<string> _ignorableNamespaces = new List<string>();
 
@@ -124,8 +125,9 @@ namespace FennoRa.Theming.Primitives
                 {
                     var match = staticResourceRegex.Match(attribute.Value);
                     if (match.Success)
+                    foreach (Match reference in resourceReferenceRegex.Matches(attribute.Value))
                     {
-                        var resName = match.Groups["resName"].Value.Trim();
+                        var resName = reference.Groups["resName"].Value.Trim();
                         bool localFound = false;
                         // A reference is local when an element earlier in the same resource
                         // carries that key; those create no graph edge.
