@@ -69,8 +69,8 @@ namespace FennoRa.Theming.Primitives
         protected override void AddInheritedStyles()
         {
             var prefix = string.Format("clr-namespace:C1.{0};assembly=C1.{0}", "Silverlight");
-            var extendedNS = "clr-namespace:C1.{0}.Extended;assembly=C1.{0}.Extended";
-            var propertyGridNS = "clr-namespace:C1.{0}.Extended.PropertyGrid;assembly=C1.{0}.Extended";
+            var extendedNS = string.Format("clr-namespace:C1.{0}.Extended;assembly=C1.{0}.Extended", "Silverlight");
+            var propertyGridNS = string.Format("clr-namespace:C1.{0}.Extended.PropertyGrid;assembly=C1.{0}.Extended", "Silverlight");
             var typesToStyle = new XName[] 
             {
                 XName.Get("C1MaskedTextBox", prefix), 
