@@ -161,10 +161,10 @@ namespace FennoRa.Toolbar
                     ((Grid) _elementHeaderPresenter.Parent).Children.Remove(_elementHeaderPresenter);
                 }
 
-                // When the vertical grid is visible, the presenter is hosted in the horizontal
+                // When the vertical grid is visible, the presenter is hosted in the vertical
                 // grid. In every other case, including a missing vertical grid, it goes into the
-                // vertical grid.
-                if (_elementVerticalTemplate != null && Visibility.Visible == _elementVerticalTemplate.Visibility)
+                // horizontal grid.
+                if (_elementVerticalTemplate == null || Visibility.Visible != _elementVerticalTemplate.Visibility)
                 {
                     // remove from vertical template
                     if (_elementVerticalTemplate != null &&
