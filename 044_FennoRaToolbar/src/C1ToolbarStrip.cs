@@ -268,7 +268,8 @@ namespace FennoRa.Toolbar
                                     // the popup stays inside the application area. This assumes
                                     // RootVisual is a FrameworkElement.
                                     var width = view.ActualWidth - 10;
-                                    overflowPanel.MaxWidth = width;
+                                    if (overflowPanel != null)
+                                        overflowPanel.MaxWidth = width;
 
                                     break;
                             }
