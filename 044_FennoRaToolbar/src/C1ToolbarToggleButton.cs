@@ -66,9 +66,11 @@ namespace FennoRa.Toolbar
                                                                              null);
         
         /// <summary>
-        /// A state set by ChangeState, used once on the next measure pass and then cleared.
+        /// A state resolved on each measure pass from the state requested by ChangeState.
         /// </summary>
         private string _state;
+        // The state last requested through ChangeState.
+        private string _requestedState;
         // Table used for grouping RadioButtons together (automatic group management):
         // Key is group name
         // Value is a list of weak references to elements that are part of the automatic management
@@ -212,6 +214,7 @@ namespace FennoRa.Toolbar
         {
             // The state depends on which image and label are set; the measure pass below applies
             // it.
+            _requestedState = state;
             _state = ButtonHelper.GetState(state, LargeImageSource, SmallImageSource, LabelTitle);
             InvalidateMeasure();
         }
@@ -219,8 +222,13 @@ namespace FennoRa.Toolbar
 
         protected override Size MeasureOverride(Size availableSize)
         {           
-            // A pending state is applied once; after that, every measure pass falls back to the
-            // default state for the current image and label.
+            // A requested state is resolved again on every measure pass for the current image and
+            // label; without one, the default state is used.
+            if (!string.IsNullOrEmpty(_requestedState))
+            {
+                _state = ButtonHelper.GetState(_requestedState, LargeImageSource, SmallImageSource, LabelTitle);
+            }
+
             if (!string.IsNullOrEmpty(_state))
             {
                 VisualStateManager.GoToState(this, _state, false);
