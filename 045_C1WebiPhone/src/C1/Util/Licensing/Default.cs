@@ -567,6 +567,15 @@ namespace C1.Web.iPhone.C1ViewScroller
 			RemoveItem(index);
 		}
 
+		protected override void SetItem(int index, C1ScrollerItem item)
+		{
+			if (item != null)
+			{
+				item.SetOwner(Owner);
+			}
+			base.SetItem(index, item);
+		}
+
 		#region IJsonEmptiable Members
 
 		/// <summary>
