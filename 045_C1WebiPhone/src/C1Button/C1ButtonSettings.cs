@@ -94,9 +94,9 @@ namespace C1.Web.iPhone.C1Button
 		/// </summary>
 		public bool IsEmpty
 		{
-			// NavigateUrl is not part of this check, so settings that hold only a URL still count
+			// NavigateUrl is part of this check, so settings that hold only a URL do not count
 			// as empty. A null Text also makes this false, because it does not equal string.Empty.
-			get { return this.Text == string.Empty && ButtonType == C1ButtonType.Standard; }
+			get { return this.Text == string.Empty && ButtonType == C1ButtonType.Standard && string.IsNullOrEmpty(NavigateUrl); }
 		}
 		#endregion
 	}
