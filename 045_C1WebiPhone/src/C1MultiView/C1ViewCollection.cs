@@ -140,7 +140,8 @@ namespace C1.Web.iPhone.C1MultiView
             // The index is read before removal; a control not in the collection gives -1, which
             // RemoveTimes ignores.
             int index = this.IndexOf(value);
-            base.Remove(value);
+            if (index >= 0)
+                base.RemoveAt(index);
             RemoveTimes(index);
         }
 
