@@ -2769,7 +2769,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		/// <summary>
 		/// Resolves a client path string to an item; a "__d_" marker splits the text into path and
 		/// item id, otherwise the id is whatever follows the first '|'. Any exception is swallowed
-		/// after showing its message, and null is returned.
+		/// after tracing its message, and null is returned.
 		/// </summary>
 		private IC1NavigationListItemCollectionOwner GetItemByPath(string s)
 		{
@@ -2790,7 +2790,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			}
 			catch (Exception e)
 			{
-				System.Windows.Forms.MessageBox.Show(e.Message);
+				Trace.TraceError(e.Message);
 			}
 
 			return null;
