@@ -314,6 +314,10 @@ namespace C1.Web.iPhone.C1NavigationList
 				{
 					_defaultBinding = b;
 				}
+				else
+				{
+					ResetDefaultBinding();
+				}
 			}
 		}
 		void itemRemoved_EventHandler(object sender, CollectionChangedEventArgs e)
