@@ -174,10 +174,12 @@ namespace C1.Web.iPhone.C1NavigationList
         /// <returns></returns>
         public IEnumerator<C1NavigationListOptionItem> GetEnumerator()
         {
-            // The underlying enumerator is cast to the option-item enumerator type, so this
-            // succeeds only if the underlying collection's GetEnumerator returns an object that
-            // also implements that interface.
-            return (IEnumerator<C1NavigationListOptionItem>)_itemsOwner.GetEnumerator();
+            // Each item of the underlying collection is cast to the option-item type as it is
+            // yielded.
+            foreach (C1NavigationListOptionItem item in _itemsOwner)
+            {
+                yield return item;
+            }
         }
 
         #endregion
