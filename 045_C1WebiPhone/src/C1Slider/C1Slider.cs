@@ -443,7 +443,7 @@ namespace C1.Web.iPhone.C1Slider
 
         [C1Category("Category.Behavior")]
         [C1Description("C1Slider.TrackMarginLeft")]
-        [DefaultValue(10)]
+        [DefaultValue(5)]
         [Json(true)]
         public int TrackMarginLeft
         {
@@ -466,7 +466,7 @@ namespace C1.Web.iPhone.C1Slider
 
         [C1Category("Category.Behavior")]
         [C1Description("C1Slider.TrackMarginRight")]
-        [DefaultValue(10)]
+        [DefaultValue(5)]
         [Json(true)]
         public int TrackMarginRight
         {
