@@ -411,6 +411,8 @@ namespace C1.Web.iPhone.C1ViewPort
                 {
                     ViewState["NavigationBarVisible"] = value;
                     OnPropertyChanged("NavigationBarVisible");
+                    if (_navigatonBarPanel != null)
+                        _navigatonBarPanel.DisplayVisible = value;
                 }
             }
         }
@@ -641,8 +643,8 @@ namespace C1.Web.iPhone.C1ViewPort
             _navigatonBarPanel = new C1NavigationBarPanel(this);
             _navigatonBarPanel.ID = "NavBarPnl";
             this.Controls.Add(_navigatonBarPanel);
-            // Visibility is copied at creation time. Later changes to NavigationBarVisible do not
-            // reach this panel.
+            // Visibility is copied at creation time. Later changes to NavigationBarVisible are
+            // applied to this panel by its setter.
             _navigatonBarPanel.DisplayVisible = NavigationBarVisible;
 
             // Templates are instantiated after the panel is added, so the child controls take part
