@@ -443,13 +443,14 @@ namespace C1.Web.iPhone.C1MultiView
 		/// <param name="index">The view index.</param>
 		public void RemoveView(int index)
 		{
+			int selectedIndex = SelectedIndex;
 			Views.RemoveAt(index);
 			// Removing a view before the selected one shifts the rest down one place, so the index
 			// is decremented to keep the same view selected. Example: selected 3, remove 1, new
 			// index 2.
-			if (index < SelectedIndex)
+			if (index < selectedIndex)
 			{
-				SelectedIndex = Math.Max(0, SelectedIndex - 1);
+				SelectedIndex = Math.Max(0, selectedIndex - 1);
 			}
 		}
 		protected override ControlCollection CreateControlCollection()
