@@ -1950,7 +1950,19 @@ namespace C1.Web.iPhone.C1NavigationList
 					}
 					string clid = propertyName.Substring(0, clnIndex);
 					propertyName = propertyName.Substring(clid.Length + 1);
-					itm = FindItemOrRootByPath(clid) as C1NavigationListItem;
+					IC1NavigationListItemCollectionOwner target = FindItemOrRootByPath(clid);
+					if (target == null)
+					{
+						return;
+					}
+					itm = target as C1NavigationListItem;
+					if (itm != null)
+					{
+						Hashtable itemProps = new Hashtable();
+						itemProps[propertyName] = value;
+						itm.LoadPropertiesFromClientData(itemProps);
+						return;
+					}
 				}
 				if (itm == null)
 				{
@@ -2424,7 +2436,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			}
 			catch(Exception ex)
 			{
-				System.Windows.Forms.MessageBox.Show(ex.Message);
+				Debug.WriteLine(ex.Message);
 			}
 			return null;
 		}
