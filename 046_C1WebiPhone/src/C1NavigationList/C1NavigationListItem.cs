@@ -1110,11 +1110,10 @@ namespace C1.Web.iPhone.C1NavigationList
     {
       get 
       {
-        // Index is recomputed by IndexOf on each use, so sibling lookups scan the owner's
-        // collection.
-        if ((this.Owner != null) && ((this.Owner.Items.Count - 2) >= this.Index))
+        // The last item is read from the end of the owner's collection.
+        if ((this.Owner != null) && (this.Owner.Items.Count > 0))
         {
-          return this.Owner.Items[this.Index + 1];
+          return this.Owner.Items[this.Owner.Items.Count - 1];
         }
         return null;
       }
@@ -1491,7 +1490,7 @@ namespace C1.Web.iPhone.C1NavigationList
       writer.RenderEndTag();
       // An extra empty div is emitted for Internet Explorer and in the designer, selected by a
       // simple substring match on the user agent.
-      if (IsDesignMode || this.Page.Request.UserAgent.Contains("MSIE"))
+      if (IsDesignMode || (this.Page.Request.UserAgent != null && this.Page.Request.UserAgent.Contains("MSIE")))
       {
         writer.AddAttribute(HtmlTextWriterAttribute.Class, "c1-valign-aux-ie");
         writer.RenderBeginTag(HtmlTextWriterTag.Div);
