@@ -204,9 +204,11 @@ namespace C1.Web.iPhone.C1NavigationList
 		/// </returns>
 		public IEnumerator<C1NavigationListOptionItem> GetEnumerator()
 		{
-			// This is a direct cast of the owner's enumerator object; it succeeds only if that
-			// object also implements IEnumerator of option items.
-			return (IEnumerator<C1NavigationListOptionItem>)(object)_owner.GetEnumerator();
+			// Each item of the shared collection is cast to an option item as it is returned.
+			for (int i = 0; i < _owner.Count; i++)
+			{
+				yield return (C1NavigationListOptionItem)_owner[i];
+			}
 		}
 
 		System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
