@@ -163,7 +163,7 @@ namespace C1.Web.iPhone
 			// Raised under the Cleared key with a null item and index -1.
 			CollectionChangedEventHandler eh = Events[CollEventCleared] as CollectionChangedEventHandler;
 			if (eh != null)
-				eh(this, new CollectionChangedEventArgs(ChangeType.Removed, null, -1));
+				eh(this, new CollectionChangedEventArgs(ChangeType.Cleared, null, -1));
 		}
 
 		/// <summary>
