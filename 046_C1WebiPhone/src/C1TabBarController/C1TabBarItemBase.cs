@@ -47,13 +47,14 @@ namespace C1.Web.iPhone.C1TabBarController
 			get 
 			{ 
 				return this.Enabled 
+					&& _owner != null
 					&& _owner.SelectedIndex == this.Index;
 			}
 			set
 			{
 				// Assigning the current state does nothing. Setting false on the selected item
 				// sets the owner's index to -1, which leaves no item selected.
-				if (value != this.Selected)
+				if (_owner != null && value != this.Selected)
 				{
 					_owner.SelectedIndex = value ? this.Index : -1;
 				}
