@@ -317,6 +317,10 @@ namespace C1.Web.iPhone.C1ViewPort
 				{
                     ViewState["NavigationBarVisible"] = value;
                     OnPropertyChanged("NavigationBarVisible");
+                    if (_navigationBarPanel != null)
+                    {
+                        _navigationBarPanel.DisplayVisible = value;
+                    }
 				}
 			}
 		}
