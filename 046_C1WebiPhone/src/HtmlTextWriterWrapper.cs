@@ -1,5 +1,7 @@
 using System.Web.UI;
 using System.Collections.Generic;
+using System.Web;
+using System.Text.RegularExpressions;
 
 namespace C1.Web.iPhone
 {
@@ -18,7 +20,7 @@ namespace C1.Web.iPhone
 			if(this.useWriter)
 				this.writer.AddAttribute(key, value);
 			else
-                AttributesString += " " + key + "=\"" + value + "\"";
+                AttributesString += " " + key + "=\"" + HttpUtility.HtmlAttributeEncode(value) + "\"";
 		}
 
 		internal void RenderBeginTag(HtmlTextWriterTag tag)
@@ -45,7 +47,7 @@ namespace C1.Web.iPhone
             if (this.useWriter)
                 this.writer.AddStyleAttribute(style, value);
             else
-                StyleString += style + ":" + value + ";";
+                StyleString += Regex.Replace(style.ToString(), "(?<!^)([A-Z])", "-$1").ToLowerInvariant() + ":" + value + ";";
         }
 
 		internal void RenderEndTag()
