@@ -1092,7 +1092,12 @@ namespace C1.Win.C1TopicBar
 		{
 			while(true)
 			{
-				C1TopicBar._animeBar.Invalidate(C1TopicBar._animeRec);
+				C1TopicBar bar = C1TopicBar._animeBar;
+				Rectangle rec = C1TopicBar._animeRec;
+				if(bar.IsHandleCreated)
+				{
+					bar.BeginInvoke(new MethodInvoker(delegate { bar.Invalidate(rec); }));
+				}
 				// About 50 repaints per second; the thread never ends by itself and stops only
 				// when it is aborted.
 				System.Threading.Thread.Sleep(20);
