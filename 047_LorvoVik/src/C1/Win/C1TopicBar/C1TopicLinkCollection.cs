@@ -51,8 +51,8 @@ namespace C1.Win.C1TopicBar
 			// CollectionBase checks the index, so an out-of-range value throws
 			// ArgumentOutOfRangeException here.
 			get { return (C1TopicLink)List[index]; }
-			// Replacing an element runs OnSetComplete, which relayouts the whole bar, but OnInsert
-			// is not run, so the new link is not attached through SetInCollection.
+			// Replacing an element runs OnSetComplete, which attaches the new link through
+			// SetInCollection and relayouts the whole bar.
 			set { List[index] = value; }
 		}
 
@@ -222,6 +222,7 @@ namespace C1.Win.C1TopicBar
 		/// </param>
 		protected override void OnSetComplete(int index, object oldValue, object newValue)
 		{
+			((C1TopicLink)newValue).SetInCollection(_topicPage.TopicBar, _topicPage);
 			_topicPage.TopicBar.RefreshBounds();
 			base.OnSetComplete(index, oldValue, newValue);
 		}
