@@ -362,10 +362,12 @@ namespace C1.Win.C1TopicBar
 				{
 					_wrapText = value;
 					RefreshStringFlags();
-					// Unlike PageVisible, this setter does not check _topicBar for null, so
-					// changing WrapText on a page that is not attached to a bar throws.
-					_topicBar.RefreshBounds();
-					InvalidateFull();
+					// Like PageVisible, the bar is refreshed only when the page is attached to one.
+					if (_topicBar != null)
+					{
+						_topicBar.RefreshBounds();
+						InvalidateFull();
+					}
 				}
 			}
 		}
@@ -1157,7 +1159,7 @@ namespace C1.Win.C1TopicBar
 			{
 				using (Brush brush = new SolidBrush(GetCurrentPageBackColor()))
 				{
-					e.Graphics.FillRectangle(brush, BodyBounds);
+					e.Graphics.FillRectangle(brush, new Rectangle(BodyBounds.Left, BodyBounds.Top + TopicBar.AutoScrollPosition.Y, BodyBounds.Width, BodyBounds.Height));
 				}
 			}
 		}
