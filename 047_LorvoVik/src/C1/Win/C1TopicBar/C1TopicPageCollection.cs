@@ -52,7 +52,9 @@ namespace C1.Win.C1TopicBar
 			set
 			{
 				// Replacing an entry goes through OnSet and OnSetComplete but not OnInsert, so the
-				// new page is not bound to the control by this collection.
+				// new page is bound to the control here.
+				if (value != null)
+					value.SetInCollection(_topicBar);
 				List[index] = value;
 			}
 		}
