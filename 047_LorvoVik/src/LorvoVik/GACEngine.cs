@@ -86,6 +86,8 @@ namespace LorvoVik
 				}
 				// When showErrors is false, stdout is redirected but never read.
 				proc.WaitForExit();
+				if (proc.ExitCode != 0)
+					result = false;
 			}
 			catch(Exception e) 
 			{
