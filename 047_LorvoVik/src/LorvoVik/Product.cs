@@ -115,12 +115,6 @@ namespace LorvoVik
                 return null;
             }
 			String prodInfo = null;
-			ProductItemGroup group = (Utils.FindElement(node.ChildNodes, "filemain") != null) ?
-				ProductItemGroup.Load(node, p.DropPrefix) : null;
-            if (group != null)
-            {
-                p.GroupMain = group;
-            }
             foreach (XmlAttribute attr in node.Attributes)
             {
                 switch (attr.Name.ToLower())
@@ -129,6 +123,12 @@ namespace LorvoVik
                         p.ContainerPrefix = attr.Value;
                         break;
                 }
+            }
+			ProductItemGroup group = (Utils.FindElement(node.ChildNodes, "filemain") != null) ?
+				ProductItemGroup.Load(node, p.DropPrefix) : null;
+            if (group != null)
+            {
+                p.GroupMain = group;
             }
 			foreach (XmlNode n in node.ChildNodes)
 			{
@@ -196,6 +196,7 @@ namespace LorvoVik
 			{
 				prodInfo = p.Prefix + ".xml";
 			}
+			p.ProdInfo = prodInfo;
             p.Studio = studio;
             int ver;
             string baseProductName;
