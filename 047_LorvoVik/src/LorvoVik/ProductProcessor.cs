@@ -224,9 +224,18 @@ namespace LorvoVik
 
             protected void Suspend()
             {
-                State = StateEnum.Stopped;
-                _sleepEvent.Reset();
+                lock (_stateLock)
+                {
+                    if (_sleepEvent.WaitOne(0))
+                    {
+                        _sleepEvent.Reset();
+                        return;
+                    }
+                    _state = StateEnum.Stopped;
+                }
+                DoStateChanged();
                 _sleepEvent.WaitOne();
+                _sleepEvent.Reset();
             }
 
             protected void Resume()
@@ -320,16 +329,19 @@ namespace LorvoVik
             /// </summary>
             public void Start()
             {
-                if (_thread == null)
+                lock (_stateLock)
                 {
-                    _thread = new Thread(ThreadProc);
-                    _thread.Start();
+                    if (_thread == null)
+                    {
+                        _thread = new Thread(ThreadProc);
+                        _thread.Start();
+                    }
+                    else
+                    {
+                        Resume();
+                    }
+                    State = StateEnum.Working;
                 }
-                else
-                {
-                    Resume();
-                }
-                State = StateEnum.Working;
             }
             #endregion
 
@@ -346,8 +358,11 @@ namespace LorvoVik
                     return;
                 }
 
-                State = StateEnum.Closing;
-                Resume();
+                lock (_stateLock)
+                {
+                    State = StateEnum.Closing;
+                    Resume();
+                }
             }
             #endregion
 
@@ -396,6 +411,7 @@ namespace LorvoVik
             }
 
             private ManualResetEvent _sleepEvent;
+            private readonly object _stateLock = new object();
             private StateEnum _state;
             private Thread _thread;
         }
