@@ -625,7 +625,7 @@ namespace LorvoVik
 
                 Program.Exit(Program.ExitCodes.FatalError);
             }
-            if (TempDirExists)
+            if (TempDirExists && String.Compare(s_TempDir, Path.GetTempPath(), true) != 0)
                 Utils.ClearDirectory(s_TempDir);
 
             s_BackupDir = InitializeDir("Backup");
@@ -639,7 +639,7 @@ namespace LorvoVik
 
                 Program.Exit(Program.ExitCodes.FatalError);
             }
-            if (BackupDirExists && !BackupDir.StartsWith(Path.GetDirectoryName(Application.ExecutablePath)))
+            if (BackupDirExists && !BackupDir.StartsWith(Path.GetDirectoryName(Application.ExecutablePath)) && String.Compare(s_BackupDir, Path.GetTempPath(), true) != 0)
             {
                 Utils.ClearDirectory(s_BackupDir);
             }
