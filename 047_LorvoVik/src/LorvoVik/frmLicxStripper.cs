@@ -506,6 +506,8 @@ namespace LorvoVik
 				ScanPath(path, sender);
 			}
 			catch (UserCancelledException){}
+			catch (UnauthorizedAccessException){}
+			catch (IOException){}
 
 			// Always sent, even after a cancel, so the form leaves the busy state.
 			ShowProgressArgs args = new ShowProgressArgs("", "", true);
