@@ -614,6 +614,12 @@ namespace LorvoVik
 			sscreen.AddLoadEvent("Checking for ElveRa Updates");
 			Application.DoEvents();
 			_UpdateLive(sscreen);
+			if (this.IsDisposed)
+			{
+				sscreen.Close();
+				sscreen.Dispose();
+				return;
+			}
 
 			sscreen.AddLoadEvent("Populating Product Grid");
 			Application.DoEvents();
@@ -900,7 +906,10 @@ namespace LorvoVik
 		private void Exit_Click(object sender, C1.Win.C1Command.ClickEventArgs e)
 		{
 			Close();
-			this.Dispose();
+			if (!_closeReq)
+			{
+				this.Dispose();
+			}
 		}
 
 		private void miAbout_Click(object sender, C1.Win.C1Command.ClickEventArgs e)
