@@ -23,6 +23,11 @@ namespace SampleExplorer
         {
         }
 
+        public override object InitializeLifetimeService()
+        {
+            return null;
+        }
+
         private Assembly Load(string assemblyPath)
         {
             Assembly asm = null;
@@ -46,7 +51,7 @@ namespace SampleExplorer
                         {
                             // Only successful loads are cached. A failure leaves asm null and is
                             // retried on the next call.
-                            asm = Assembly.LoadFile(assemblyPath);
+                            asm = Assembly.LoadFile(fi.FullName);
                             _asmList.Add(path, asm);
                         }
                         catch
