@@ -567,6 +567,7 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
                     if (controlType.IsPublic && controlType.IsClass && controlType.IsSubclassOf(typeof(FrameworkElement)))
                     {
                         string description = ParseDescription(element);
+                        if (description == null) continue;
                         description = description.Trim();
                         // Collapses runs of whitespace to single spaces, so indented XML text
                         // becomes one line.
