@@ -156,7 +156,8 @@ namespace FennoRa.Chart3D
                     this.OnRender();
                     // A new handler is attached each time a different canvas is set. Handlers on a
                     // previous canvas stay attached and still raise Render.
-                    this._canvas.SizeChanged += (s, e) => { this.OnRender(); };
+                    if (this._canvas != null)
+                        this._canvas.SizeChanged += (s, e) => { this.OnRender(); };
                 }
             }
         }
