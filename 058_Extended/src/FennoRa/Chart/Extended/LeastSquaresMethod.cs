@@ -27,9 +27,10 @@ namespace FennoRa.Chart.Extended
                 }
                 else
                 {
-                    // This branch writes column 1 even when nt is 1, so it needs nt of at least 2.
+                    // The second column is written only if it exists, so nt may be 1 here too.
                     basis[i, 0] = 1;
-                    basis[i, 1] = x[i];
+                    if (nt > 1)
+                        basis[i, 1] = x[i];
                 }
 
                 for (int j = 2; j < nt; j++)
@@ -451,6 +452,9 @@ namespace FennoRa.Chart.Extended
                     case FitType.Exponent:
                         yfit[i] = factor * Math.Exp(yfit[i]);
                         break;
+                    case FitType.Polynom:
+                        yfit[i] += factor;
+                        break;
                 }
 
                 Residuals[i] = (y[i] - yfit[i]);
@@ -515,6 +519,9 @@ namespace FennoRa.Chart.Extended
             {
                 factor = solution[0];
                 nt--;
+                yt = new double[np];
+                for (int i = 0; i < np; i++)
+                    yt[i] = y[i] - factor;
             }
 
             var basis = new double[np, nt];
