@@ -43,6 +43,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		/// <param name="e">A KeyPressEventArgs that contains the event data. </param>
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
+			base.OnKeyPress(e);
 		}
 
 		/// <summary>
