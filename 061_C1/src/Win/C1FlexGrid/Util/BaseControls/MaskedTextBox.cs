@@ -51,6 +51,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		/// <param name="e">An EventArgs that contains the event data. </param>
 		protected override void OnTextChanged(EventArgs e)
 		{
+			base.OnTextChanged(e);
 		}
 	}
 }
