@@ -42,15 +42,14 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		}
         /// <summary>
         /// This new member hides Control.ClientRectangle rather than overriding it. Callers typed
-        /// as Control still reach the base value, while callers typed as this class always get an
-        /// empty rectangle.
+        /// as Control and callers typed as this class both reach the base value.
         /// </summary>
         [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
         [Browsable(false)]
         public Rectangle ClientRectangle
         {
             get
-            { return new Rectangle(); }
+            { return base.ClientRectangle; }
         }
 
 		/// <summary>
@@ -119,6 +118,8 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 
 		protected override void OnPaint(PaintEventArgs pe)
 		{
+			DrawBorders(pe);
+			base.OnPaint(pe);
 		}
 
 
