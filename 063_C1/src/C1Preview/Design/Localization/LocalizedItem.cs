@@ -51,8 +51,8 @@ namespace C1.C1Preview.Design.Localization
 			// ends, t is the top-level type passed to GetCustomString.
 			for (Type ddc = t.DeclaringType; ddc != null; ddc = ddc.DeclaringType)
 			{
-				sb.Insert(0, '.');
-				sb.Insert(0, t.Name);
+				sb.Insert(@"StringsDescriptions.".Length, '.');
+				sb.Insert(@"StringsDescriptions.".Length, t.Name);
 				t = ddc;
 			}
 			LocalizedText = StringsManager.GetCustomString(t, sb.ToString(), String.Empty);
