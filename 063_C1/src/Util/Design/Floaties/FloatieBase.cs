@@ -69,9 +69,9 @@ namespace C1.Util.Design.Floaties
         {
             if (disposing)
             {
-                // The count is checked before Remove, so a count of 1 here means this is the last
-                // floatie.
-                if (s_floaties.Count == 1)
+                // The count is checked before Remove, so a count of 1 with this floatie registered
+                // means this is the last floatie.
+                if (s_floaties.Count == 1 && s_floaties.Contains(this))
                 {
                     s_timer.Stop();
                 }
