@@ -90,11 +90,13 @@ namespace C1.Util.Win {
 		[DllImport("gdi32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr CreateRectRgnIndirect(ref RectL rect);
 		/// <summary>
-		/// This overload passes the rectangle by value, so it needs an explicit EntryPoint to bind
-		/// to the same export as the by-ref overload above.
+		/// This overload takes the rectangle by value and passes it on by reference through the
+		/// overload above.
 		/// </summary>
-		[DllImport("gdi32.dll", EntryPoint="CreateRectRgnIndirect", CharSet=CharSet.Auto)]
-		public static extern IntPtr CreateRectRgnIndirect(RectL rect);
+		public static IntPtr CreateRectRgnIndirect(RectL rect)
+		{
+			return CreateRectRgnIndirect(ref rect);
+		}
 		[DllImport("gdi32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr CreatePen(int style, int width, int color);
 		[DllImport("gdi32.dll", CharSet=CharSet.Auto)]
@@ -105,8 +107,10 @@ namespace C1.Util.Win {
 		public static extern bool DrawFrameControl(IntPtr hdc, ref RectL rect, uint type, uint state);
 		[DllImport("kernel32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr LoadLibrary(string fileName);
-		[DllImport("kernel32.dll", CharSet=CharSet.Auto)]
-		public static extern IntPtr CreateWindow(string className, string windowName, uint style, int x, int y, int width, int height, IntPtr parent, IntPtr menu, IntPtr instance, IntPtr param);
+		public static IntPtr CreateWindow(string className, string windowName, uint style, int x, int y, int width, int height, IntPtr parent, IntPtr menu, IntPtr instance, IntPtr param)
+		{
+			return CreateWindowEx(0, className, windowName, style, x, y, width, height, parent, menu, instance, param);
+		}
 		[DllImport("user32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr CreateWindowEx(uint exStyle, string className, string windowName, uint style, int x, int y, int width, int height, IntPtr parent, IntPtr menu, IntPtr instance, IntPtr param);
 		[DllImport("user32.dll", CharSet=CharSet.Auto)]
@@ -302,13 +306,17 @@ namespace C1.Util.Win {
 		public static extern int AddFontResource(string fileName);
 		[DllImport("gdi32.dll")]
 		public static extern bool RemoveFontResource(string fileName);
-		[DllImport("user32.dll", CharSet=CharSet.Auto)]
-		public static extern int ChangeDisplaySettings(ref DevMode devMode, uint flags);
+		public static int ChangeDisplaySettings(ref DevMode devMode, uint flags)
+		{
+			return ChangeDisplaySettingsByRecord(devMode, flags);
+		}
+		[DllImport("user32.dll", EntryPoint="ChangeDisplaySettings", CharSet=CharSet.Auto)]
+		private static extern int ChangeDisplaySettingsByRecord(DevMode devMode, uint flags);
 		[DllImport("gdi32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr CreateCompatibleDC(IntPtr hdc);
 		[DllImport("User32.dll", CharSet=CharSet.Auto)]
 		public static extern bool UpdateLayeredWindow(IntPtr hWnd, IntPtr hdcDestination, ref PointL destination, ref PointOffset size, IntPtr hdcSource, ref PointL source, int colorKey, ref BlendFunction blend, int flags);
-		[DllImport("User32.dll")]
+		[DllImport("User32.dll", CharSet=CharSet.Auto)]
 		public static extern bool SystemParametersInfo(uint action, uint param, ref NonClientMetrics metrics, uint winIni);
 		[DllImport("User32.dll")]
 		public static extern bool SystemParametersInfo(int action, int param, int value, int winIni);
