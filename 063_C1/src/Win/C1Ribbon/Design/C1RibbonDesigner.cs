@@ -651,12 +651,16 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			try	{
 				// A null member reports the whole component as changing; the change service throws
-				// InvalidOperationException when the change is refused, which is reported and
-				// turned into false.
+				// CheckoutException or InvalidOperationException when the change is refused, which
+				// is reported and turned into false.
 				ccs.OnComponentChanging(Component, null);
 				return true;
 			}
 			catch (InvalidOperationException e) {
+				(this as IRibbonDesignHost).ReportError(e);
+				return false;
+			}
+			catch (CheckoutException e) {
 				(this as IRibbonDesignHost).ReportError(e);
 				return false;
 			}
