@@ -78,7 +78,7 @@ namespace C1.Win.C1Ribbon.Design
 					string newValue = _textbox.Text;
 					// The value is set only when the text differs, so an unchanged edit adds no
 					// designer change.
-					if (!_propertyDescriptor.GetValue(_component).Equals(newValue))
+					if (!string.Equals(_propertyDescriptor.GetValue(_component) as string ?? string.Empty, newValue))
 					{
 						_propertyDescriptor.SetValue(_component, newValue);
 						isPositionChanged = true;
