@@ -253,6 +253,10 @@ namespace C1.Win.C1Ribbon.Design
       {
         this.topImageComboBox.SelectedItem = Hint2;
         this.bottomImageComboBox.SelectedItem = Hint2;
+        this.titleHtmlBox.Text = string.Empty;
+        this.topLineCheckBox.Checked = false;
+        this.bottomLineCheckBox.Checked = false;
+        this.subtitleHtmlBox.Text = string.Empty;
         this.bodyHtmlBox.Text = content;
       }
       else
