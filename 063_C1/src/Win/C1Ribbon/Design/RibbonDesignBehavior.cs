@@ -755,6 +755,7 @@ namespace C1.Win.C1Ribbon.Design
         {
             IMenuCommandService cs = m_EC.GetMenuCommandService();
             cs.RemoveCommand(m_menuCommand2);
+            m_EC.SetIdleTimerEnabled(false);
             // The saved Escape command is re-added only while no KeyCancel command is registered,
             // because a duplicate ID cannot be added.
             if (m_menuCommand != null && cs.FindCommand(MenuCommands.KeyCancel) == null)
