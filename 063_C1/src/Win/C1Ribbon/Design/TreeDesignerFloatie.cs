@@ -463,7 +463,7 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					RibbonTab tab = (RibbonTab)tag;
 					int oldIndex = _ribbon.Tabs.IndexOf(tab);
-					if (oldIndex != _treeDragIndex)
+					if (oldIndex != _treeDragIndex - 2)
 					{
 						owner = host.GetProperty(_ribbon, "Tabs");
 						// InvokeEditor must succeed before the collection is changed; if it fails
@@ -475,7 +475,7 @@ namespace C1.Win.C1Ribbon.Design
 						// toolbar ahead of the tabs, and that offset is subtracted from the tree
 						// index to get the index in Tabs; any change to the roots added before the
 						// tabs in RefreshTree must change this offset.
-						_ribbon.Tabs.Insert(_treeDragIndex - 3, tab);
+						_ribbon.Tabs.Insert(_treeDragIndex - 2, tab);
 						host.NotifyComponentChanged(_ribbon, owner);
 					}
 				}
