@@ -341,8 +341,8 @@ namespace C1.Win.C1Ribbon.Design
         this.removeFromHotItemsButton.Visible = false;
         return;
       }
-      // This check uses item, not TargetItem, while the add and remove handlers act on TargetItem.
-      if (ribbon.Qat.MenuItems.Contains(this.item))
+      // This check uses TargetItem, as the add and remove handlers do.
+      if (ribbon.Qat.MenuItems.Contains(this.TargetItem))
       {
         this.addToHotItemsButton.Visible = false;
         this.removeFromHotItemsButton.Visible = true;
