@@ -56,7 +56,7 @@ namespace C1.Phone.RichTextBox
         {
             // Written to every edit range when the button is pressed while all of them are left
             // aligned.
-            get { return C1TextAlignment.Center; }
+            get { return null; }
         }
     }
 }
