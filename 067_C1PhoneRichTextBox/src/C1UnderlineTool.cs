@@ -60,6 +60,11 @@ namespace C1.Phone.RichTextBox
                 }
                 textDecorations.Add(value[0]);
             }
+            else
+            {
+                // Already underlined: keep the range's decorations as they are.
+                return;
+            }
             range.TextDecorations = textDecorations;
         }
 
