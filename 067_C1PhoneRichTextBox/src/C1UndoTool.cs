@@ -34,6 +34,7 @@ namespace C1.Phone.RichTextBox
                 if (this._documentHistory != null)
                 {
                     this._documentHistory.HistoryChanged -= this.OnHistoryChanged;
+                    this._documentHistory = null;
                 }
                 return;
             }
