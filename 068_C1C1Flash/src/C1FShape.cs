@@ -338,14 +338,14 @@ namespace C1.C1Flash {
 				for (int j = 0; j < bmpData.Width; j++)
 				{
 					int ii = i * bmpData.Stride + j * bytesPerPixel;
-					// Pixels are read in memory order B,G,R(,A) and written out as R,G,B plus
-					// alpha or a zero pad byte per pixel.
-					ms.WriteByte(scan[ii + 2]);//RED
-					ms.WriteByte(scan[ii + 1]);//GREEN
-					ms.WriteByte(scan[ii + 0]);//BLUE
+					// Pixels are read in memory order B,G,R(,A) and written out as alpha or a
+					// zero pad byte, then R,G,B per pixel.
 					if (hasAlpha)
 						ms.WriteByte(scan[ii + 3]);//ALPHA
 					else ms.WriteByte(0);
+					ms.WriteByte(scan[ii + 2]);//RED
+					ms.WriteByte(scan[ii + 1]);//GREEN
+					ms.WriteByte(scan[ii + 0]);//BLUE
 				}
 			}
 			ms.Close();

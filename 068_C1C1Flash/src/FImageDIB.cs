@@ -364,10 +364,10 @@ namespace C1.C1Flash
 					colorIndex = ((_data[_offBitsSrc + index] >> 4) & 0x0F);
 					// Indexes beyond the color table produce black instead of throwing.
 					int clr = colorIndex < _bmi.bmiColors.Length ? _bmi.bmiColors[colorIndex] : 0;
+					s.WriteByte(0); // reserved
 					s.WriteByte((byte)((clr>>16) & 0xFF));
 					s.WriteByte((byte)((clr>> 8) & 0xFF));
 					s.WriteByte((byte)((clr    ) & 0xFF));
-					s.WriteByte(0); // reserved
 
 					// For an odd width the final low nibble is padding and is skipped.
 					if (x + 1 >= _bmi.biWidth)
@@ -376,10 +376,10 @@ namespace C1.C1Flash
 					// Low 4 bits.
 					colorIndex = (_data[_offBitsSrc + index] & 0x0F);
 					clr = colorIndex < _bmi.bmiColors.Length ? _bmi.bmiColors[colorIndex] : 0;
+					s.WriteByte(0); // reserved
 					s.WriteByte((byte)((clr>>16) & 0xFF));
 					s.WriteByte((byte)((clr>> 8) & 0xFF));
 					s.WriteByte((byte)((clr    ) & 0xFF));
-					s.WriteByte(0); // reserved
 				}
 			}
 		}
@@ -399,10 +399,10 @@ namespace C1.C1Flash
 					int index = i*cbRow + x;
 					byte colorIndex = _data[_offBitsSrc + index];
 					int clr = colorIndex < _bmi.bmiColors.Length ? _bmi.bmiColors[colorIndex] : 0;
+					s.WriteByte(0);
 					s.WriteByte((byte)((clr >> 16) & 0xFF));
 					s.WriteByte((byte)((clr >> 8 ) & 0xFF));
 					s.WriteByte((byte)((clr      ) & 0xFF));
-					s.WriteByte(0);
 				}
 			}
 		}
@@ -425,10 +425,10 @@ namespace C1.C1Flash
 					short color = (short)(_data[_offBitsSrc + index] | (_data[_offBitsSrc + index + 1] << 8));
 
 					// Convert 15-bit (five bits for each color) to 24-bit (eight bits for each color).
+					s.WriteByte(0);
 					s.WriteByte((byte)((((color >> 10) & 0x1F) << 3)));
 					s.WriteByte((byte)((((color >>  5) & 0x1F) << 3)));
 					s.WriteByte((byte)((((color      ) & 0x1F) << 3)));
-					s.WriteByte(0);
 				}
 			}
 		}
@@ -438,7 +438,7 @@ namespace C1.C1Flash
 			int cy = this.Size.Height;
 			int cbRow = this.BytesPerRow;
 			bool setBottomFirst = false;
-			// At 32 bpp the fourth byte is skipped. The output's fourth byte is always 0.
+			// At 32 bpp the fourth byte is skipped. The output's first byte is always 0.
 			int inc = _bmi.biBitCount == 24 ? 3 : 4;
 
 			for (int y = 0; y < cy; y++)
@@ -449,10 +449,10 @@ namespace C1.C1Flash
 
 					int index = i*cbRow + x*inc;
 					// The source order is B, G, R, so it is reversed to write R, G, B.
+					s.WriteByte(0);
 					s.WriteByte(_data[_offBitsSrc + index + 2]);
 					s.WriteByte(_data[_offBitsSrc + index + 1]);
 					s.WriteByte(_data[_offBitsSrc + index + 0]);
-					s.WriteByte(0);
 				}
 			}
 		}

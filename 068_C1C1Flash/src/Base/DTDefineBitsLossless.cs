@@ -35,15 +35,9 @@ namespace C1.C1Flash.Base
 			BinaryWriter bw = new BinaryWriter(zs);
 			if(_colorTableCount>0)
 				bw.Write(colorTableData);
-			else
-			{
-				// With no color table a single zero byte is compressed in its place, so the
-				// compressed stream is never empty.
-				byte data=0;
-				bw.Write(data);
-			}
 			bw.Write(imageData);
 			bw.Flush();
+			bw.Close();
 
 			_compressed = ms.ToArray();
 		}
