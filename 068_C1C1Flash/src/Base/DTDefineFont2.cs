@@ -182,8 +182,8 @@ namespace C1.C1Flash.Base
 			bool wideChar=false;
 			foreach(Glyph glyph in _glyphs)
 			{
-				// Codes above 65530 switch the code table to wide codes.
-				if(glyph.code > 65530)
+				// Codes above 255 switch the code table to wide codes.
+				if(glyph.code > 255)
 					wideChar = true;
 			}
 
@@ -213,6 +213,13 @@ namespace C1.C1Flash.Base
 
 				index++;
 			}
+
+			// Offsets count from the start of the offset table, past it and the code table offset.
+			uint tableSize = (uint)(_glyphs.Count + 1) * 2;
+			if(fSsub.Size + tableSize > 0xFFFF)
+				forceWideOffsets = true;
+			if(forceWideOffsets)
+				tableSize = (uint)(_glyphs.Count + 1) * 4;
 
 			//write new definefont2 tag
 			fStream.WriteWord(ID);
@@ -260,13 +267,24 @@ namespace C1.C1Flash.Base
 			{
 				for(;index<offsetTable.Length;index++)
 				{
-					// Without wide offsets each offset is written as a single byte, so values
-					// above 255 are cut off.
+					// Offsets are written as 32 bits with wide offsets and 16 bits otherwise.
 					if(forceWideOffsets)
-						fStream.WriteWord(offsetTable[index]);
+					{
+						fStream.WriteWord((offsetTable[index] + tableSize) & 0xFFFF);
+						fStream.WriteWord((offsetTable[index] + tableSize) >> 16);
+					}
 					else
-						fStream.WriteByte(offsetTable[index]);
+						fStream.WriteWord(offsetTable[index] + tableSize);
 				}
+
+				//write code table offset
+				if(forceWideOffsets)
+				{
+					fStream.WriteWord((fSsub.Size + tableSize) & 0xFFFF);
+					fStream.WriteWord((fSsub.Size + tableSize) >> 16);
+				}
+				else
+					fStream.WriteWord(fSsub.Size + tableSize);
 			}
 
 
@@ -275,7 +293,12 @@ namespace C1.C1Flash.Base
 
 			//write codetable
             foreach(Glyph glyph in _glyphs)
-				fStream.WriteWord(glyph.code);
+			{
+				if(wideChar)
+					fStream.WriteWord(glyph.code);
+				else
+					fStream.WriteByte(glyph.code);
+			}
 
 			//write new data
 			if(_hasLayout)
@@ -298,9 +321,8 @@ namespace C1.C1Flash.Base
 
 				foreach(KerningRec rec in _kerningTable)
 				{
-					// Kerning codes are always written narrow, so pair codes above 255 are cut to
-					// one byte.
-					rec.WideCodes = false;
+					// Kerning codes follow the font's wide codes flag.
+					rec.WideCodes = wideChar;
 					rec.WriteToSWFStream(fStream);
 				}
 			}
