@@ -38,8 +38,8 @@ namespace C1.C1Flash.Base
 
 			foreach(ushort code in _codeTable)
 			{
-				// Codes above 65530 switch the whole table to 16-bit entries.
-				if(code > 65530)
+				// Codes above 255 switch the whole table to 16-bit entries.
+				if(code > 255)
 					wideCodes = 1;
 			}
 
