@@ -29,6 +29,8 @@ namespace C1.C1Flash.Base
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
 			stream.WriteByte(0x9a);
+			stream.WriteByte(0x01);
+			stream.WriteByte(0x00);
 			// The enum value goes straight into the top two bits: None=0, GET=1, POST=2.
 			stream.WriteBits((uint)this._method, 2);
 			stream.WriteBits(0, 4);
