@@ -11,8 +11,9 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			// The label string follows the action code directly, with no length word in between.
+			// The action code is followed by a length word, then the label string.
 			stream.WriteByte(0x8c);
+			stream.WriteWord((uint)(this._label.Length + 1));
 			this._label.WriteToSWFStream(stream);
 		}
 	}
