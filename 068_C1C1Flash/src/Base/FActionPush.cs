@@ -49,20 +49,20 @@ namespace C1.C1Flash.Base
 			uint type = this._type;
 			if (type == 0)
 			{
-				// The string length plus one byte. For example, "abc" gives 4.
-				num = (uint)(this._string.Length + 1);
+				// The type byte, the string and its ending zero. For example, "abc" gives 5.
+				num = (uint)(this._string.Length + 2);
 			}
 			else if (type == 1)
 			{
-				num = 2;
+				num = 5;
 			}
 			else if (type == 5)
 			{
-				num = 1;
+				num = 2;
 			}
 			else if (type == 7)
 			{
-				num = 2;
+				num = 5;
 			}
 			stream.WriteWord(num);
 			// The type byte follows the length word and selects which value layout comes next.
@@ -75,7 +75,7 @@ namespace C1.C1Flash.Base
 			}
 			if (num1 == 1)
 			{
-				stream.WriteDWord((uint)this._float);
+				stream.WriteDWord(System.BitConverter.ToUInt32(System.BitConverter.GetBytes(this._float), 0));
 				return;
 			}
 			if (num1 == 5)
