@@ -11,9 +11,9 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			// Uses the same action code as FActionWaitForFrame, but the payload holds only the
+			// Uses its own action code, distinct from FActionWaitForFrame; the payload holds only the
 			// one-byte skip count.
-			stream.WriteByte(0x8a);
+			stream.WriteByte(0x8d);
 			stream.WriteWord(1);
 			stream.WriteByte(this._skipCount);
 		}
