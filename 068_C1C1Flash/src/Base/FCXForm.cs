@@ -70,8 +70,8 @@ namespace C1.C1Flash.Base
 		}
 
 		/// <summary>
-		/// Adds the add terms and multiplies the multiply terms in place; _nBits is not recomputed
-		/// here.
+		/// Adds the add terms and multiplies the multiply terms in place; _nBits is recomputed
+		/// afterwards.
 		/// </summary>
 		public void Multiply(FCXForm xform)
 		{
@@ -86,10 +86,11 @@ namespace C1.C1Flash.Base
 			if (xform._hasMult)
 			{
 				_hasMult = true;
-				_redMultTerm *= xform._redMultTerm;
-				_greenMultTerm *= xform._greenMultTerm;
-				_blueMultTerm *= xform._blueMultTerm;
+				_redMultTerm = _redMultTerm * xform._redMultTerm / 256;
+				_greenMultTerm = _greenMultTerm * xform._greenMultTerm / 256;
+				_blueMultTerm = _blueMultTerm * xform._blueMultTerm / 256;
 			}
+			_nBits = MinBits();
 		}
 
 		public override void WriteToSWFStream(FSWFStream stream)
