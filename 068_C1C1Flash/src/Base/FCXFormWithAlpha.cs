@@ -85,11 +85,12 @@ namespace C1.C1Flash.Base
 			if (xform._hasMult)
 			{
 				_hasMult = true;
-				_redMultTerm *= xform._redMultTerm;
-				_greenMultTerm *= xform._greenMultTerm;
-				_blueMultTerm *= xform._blueMultTerm;
-				_alphaMultTerm *= xform._alphaMultTerm;
+				_redMultTerm = _redMultTerm * xform._redMultTerm / 256;
+				_greenMultTerm = _greenMultTerm * xform._greenMultTerm / 256;
+				_blueMultTerm = _blueMultTerm * xform._blueMultTerm / 256;
+				_alphaMultTerm = _alphaMultTerm * xform._alphaMultTerm / 256;
 			}
+			_nBits = MinBits();
 		}
 		/// <summary>
 		/// Combines with a transform without alpha; the alpha terms stay unchanged.
@@ -107,10 +108,11 @@ namespace C1.C1Flash.Base
 			if (xform._hasMult)
 			{
 				_hasMult = true;
-				_redMultTerm *= xform._redMultTerm;
-				_greenMultTerm *= xform._greenMultTerm;
-				_blueMultTerm *= xform._blueMultTerm;
+				_redMultTerm = _redMultTerm * xform._redMultTerm / 256;
+				_greenMultTerm = _greenMultTerm * xform._greenMultTerm / 256;
+				_blueMultTerm = _blueMultTerm * xform._blueMultTerm / 256;
 			}
+			_nBits = MinBits();
 		}
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
