@@ -319,7 +319,7 @@ namespace C1.C1Flash {
 					break;
 				case PixelFormat.Format32bppPArgb:
 					format = BMPFormat.bmp32Bit;
-					bmpdata = GetBmpData(bmpData, 4, false);
+					bmpdata = GetBmpData(bmpData, 4, true);
 					break;
 				case PixelFormat.Format8bppIndexed:
 					format = BMPFormat.bmp8Bit;
@@ -501,18 +501,18 @@ namespace C1.C1Flash {
 			float scaley = Constants.FixedToFloat(_scaleY);
 			float rotation = Constants.FixedToFloat(_rotation);
 
-			float rx = (float)(centerx * Math.Cos(Math.PI / 180 * rotation) - centery * Math.Sin(Math.PI / 180 * rotation) - centerx);
-			float ry = (float)(centerx * Math.Sin(Math.PI / 180 * rotation) + centery * Math.Cos(Math.PI / 180 * rotation) - centery);
+			float rx = (float)(centerx * Math.Cos(Math.PI / 180 * rotation) * scalex - centery * Math.Sin(Math.PI / 180 * rotation) * scaley - centerx);
+			float ry = (float)(centerx * Math.Sin(Math.PI / 180 * rotation) * scalex + centery * Math.Cos(Math.PI / 180 * rotation) * scaley - centery);
 
 			float m11 = (float)Math.Cos(Math.PI /180 * rotation) * scalex;
 			float m12 = (float)Math.Sin(Math.PI / 180 * rotation) * scalex;
 			float m21 = (float)(-Math.Sin(Math.PI / 180 * rotation)) * scaley;
 			float m22 = (float)Math.Cos(Math.PI / 180 * rotation) * scaley;
 
-			// Rotation and scale apply around the bounds' center: rx/ry are how far rotating moves
-			// the center, and subtracting them (scaled) keeps the center in place before the user
-			// translation is added.
-			FMatrix matrix = new FMatrix(Constants.FloatToFixed(m11), Constants.FloatToFixed(m22), Constants.FloatToFixed(m12), Constants.FloatToFixed(m21), _translateX - (int)(rx * scalex), _translateY - (int)(ry * scaley));
+			// Rotation and scale apply around the bounds' center: rx/ry are how far rotating and
+			// scaling move the center, and subtracting them keeps the center in place before the
+			// user translation is added.
+			FMatrix matrix = new FMatrix(Constants.FloatToFixed(m11), Constants.FloatToFixed(m22), Constants.FloatToFixed(m12), Constants.FloatToFixed(m21), _translateX - (int)rx, _translateY - (int)ry);
 			return matrix;
 		}
 
@@ -617,7 +617,7 @@ namespace C1.C1Flash {
 			// Only closed outlines (pie, chord or a full turn) get fill styles; an open arc is
 			// drawn with the line style alone, since filling an open path would close it
 			// implicitly.
-			if (_pie || _chord || Math.Abs(sa - ea) >= 2 * Math.PI)
+			if (_pie || _chord || Math.Abs(ea) >= 2 * Math.PI)
 				shapeTag.Shapes.AddShapeRec(new ShapeRecChange(false, true, true, false, true, px, py, _fillStyleID0, _fillStyleID1, _lineStyleID, null, null));
 			else
 				shapeTag.Shapes.AddShapeRec(new ShapeRecChange(false, true, true, false, true, px, py, 0, 0, _lineStyleID, null, null));
