@@ -209,12 +209,12 @@ namespace C1.C1Flash
 			mask._isMask = true;
 		}
 
-		public int GetHashCode()
+		public override int GetHashCode()
 		{
-			return _data.GetHashCode();
+			return _offBmiSrc ^ (_cbBmiSrc << 8) ^ (_offBitsSrc << 16) ^ (_cbBitsSrc << 24);
 		}
 
-		public bool Equals(object value)
+		public override bool Equals(object value)
 		{
 			FImageDIB y = value as FImageDIB;
 			if (y == null)
