@@ -848,7 +848,7 @@ namespace C1.C1Flash
             int txtx = 0;
 			int wtxty = (int)txty;
 
-			if ((_textAlign & TA_CENTER) != 0) // horizontal
+			if ((_textAlign & TA_CENTER) == TA_CENTER) // horizontal
 			{
 				if (rcClip.Width > 0 && rcClip.Height > 0)
 					txtx = ((int)(ptsReference.X - rcClip.X));
@@ -1434,8 +1434,9 @@ namespace C1.C1Flash
 
         private Pen CreatePen(int color, float width, int style)
 		{
-			// Style is compared as a whole value, so pens with extra flag bits above the style
-			// mask get neither PS_NULL transparency nor a dash pattern.
+			// Only the bits inside the style mask are compared, so extra flag bits above it do
+			// not affect PS_NULL transparency or the dash pattern.
+			style			&= PS_STYLE_MASK;
 			Color clr		= (style == PS_NULL) ? Color.Transparent : ColorTranslator.FromWin32(color);
 			Pen pen			= new Pen(clr, (width == 0) ? 1 : width);
 			switch (style)
