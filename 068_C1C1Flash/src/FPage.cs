@@ -1316,7 +1316,7 @@ namespace C1.C1Flash
                 return;
             }
             FEditText edittext = CreateFEditText(s, font, brush,
-                layoutRectangle, autoSize, format);
+                layoutRectangle, autoSize, format ?? StringFormat.GenericDefault);
             edittext.Depth = GetDepth();
 
             _movie.Frames(_index).AddObject(edittext);
