@@ -87,17 +87,16 @@ namespace C1.C1Flash.Util
 				switch (cs)
 				{
 					case CheckState.Checked:
-						// Themed checkboxes are drawn at the origin, not inside rc; callers must
-						// move the Graphics origin first.
-						CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal);
+						// Themed checkboxes are drawn at the location of rc.
+						CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal);
 						break;
 
 					case CheckState.Indeterminate:
-						CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.MixedNormal);
+						CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.MixedNormal);
 						break;
 
 					case CheckState.Unchecked:
-						CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
+						CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
 						break;
 				}
 
@@ -127,10 +126,11 @@ namespace C1.C1Flash.Util
 				{
 					System.Windows.Forms.VisualStyles.VisualStyleRenderer vsr = new System.Windows.Forms.VisualStyles.VisualStyleRenderer(element);
 					vsr.DrawBackground(g, rc, Rectangle.Truncate(g.ClipBounds));
+					return true;
 				}
 			}
 
-			// Returns false even when the themed glyph was drawn, and with visual styles off
+			// Returns false when the themed glyph was not drawn, and with visual styles off
 			// nothing is drawn at all.
 			return false;
 		}
