@@ -187,7 +187,7 @@ namespace FennoRa.TileView {
 			};
 			// Only used by the scroll bar's own arrow buttons. Offsets here are item ranks, not
 			// pixels.
-			scrollBar.SmallChange = 42;
+			scrollBar.SmallChange = 1;
 			scrollBar.Scroll += (s, e) => {
 				// Page steps move one whole grid line, a row in vertical layout or a column in
 				// horizontal layout, so the grid stays aligned. With a maximized item or no fixed
@@ -200,7 +200,7 @@ namespace FennoRa.TileView {
 						if (CalculatedDock.GetOrientation() == Orientation.Vertical)
 							SetOffset(_firstVisibleItemRank - panel.Columns);
 						else
-							SetOffset(_firstVisibleItemRank - panel.Rows);
+							SetOffset(_firstVisibleItemRank - ComputedRows);
 					}
 				} else if (e.ScrollEventType == ScrollEventType.LargeIncrement) {
 					var panel = this.GetItemsOwner();
@@ -210,7 +210,7 @@ namespace FennoRa.TileView {
 						if (CalculatedDock.GetOrientation() == Orientation.Vertical)
 							SetOffset(_firstVisibleItemRank + panel.Columns);
 						else
-							SetOffset(_firstVisibleItemRank + panel.Rows);
+							SetOffset(_firstVisibleItemRank + ComputedRows);
 					}
 				} else {
 					SetOffset((int)e.NewValue);
@@ -248,15 +248,15 @@ namespace FennoRa.TileView {
 			// Left or Right dock only makes sense beside a maximized item; in grid mode they
 			// become Top and Bottom so the scroll bar runs along an edge.
 			CalculatedDock = panel.MinimizedItemsPosition;
-			// Taken before the dock is remapped, so orientation comes from the configured
-			// position.
-			var orientation = CalculatedDock.GetOrientation();
 			if (panel.MaximizedItem == null) {
 				if (CalculatedDock == Dock.Left)
 					CalculatedDock = Dock.Top;
 				else if (CalculatedDock == Dock.Right)
 					CalculatedDock = Dock.Bottom;
 			}
+			// Taken after the dock is remapped, so measure, arrange and scrolling agree on
+			// orientation.
+			var orientation = CalculatedDock.GetOrientation();
 			scrollBar.SetBinding(FrameworkElement.StyleProperty, new Binding().From(panel, x => x.ScrollBarStyle));
 			scrollBar.SetBinding(Control.BackgroundProperty, new Binding().From(panel, x => x.Background));
 			scrollBar.SetBinding(Control.ForegroundProperty, new Binding().From(panel, x => x.Foreground));
