@@ -32,9 +32,9 @@ namespace FennoRa.RichTextBox
       for (int i = start_pos; i < list.Count; i++)
       {
         var item = list[i];
-        // Items are assumed sorted by start, so the first item beginning at or after end ends the
-        // scan. Example: starts 0, 5, 10 with end 10 yield the first two.
-        if (itemStart(item).CompareTo(end) >= 0) break;
+        // Items are assumed sorted by start, so the first item beginning at or after end (after end
+        // when start equals end) ends the scan. Example: starts 0, 5, 10 with end 10 yield the first two.
+        if (itemStart(item).CompareTo(end) > 0 || (itemStart(item).CompareTo(end) == 0 && start.CompareTo(end) != 0)) break;
 
         yield return item;
       }
