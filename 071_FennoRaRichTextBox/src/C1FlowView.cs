@@ -596,8 +596,8 @@ namespace FennoRa.RichTextBox
                     Canvas cvs = line.Canvas;
                     double indent = this.Element.GetValue<double>(C1Block.TextIndentProperty);
                     
-                    // A negative first-line indent is recorded only on the first visible line.
-                    if (line == lines[0] && indent < 0)
+                    // A negative first-line indent is recorded only on the element's first line.
+                    if (line == this._lines[0] && indent < 0)
                     {
                         line.NegativeIndent = indent;
                     }
