@@ -165,10 +165,10 @@ namespace FennoRa.RichTextBox
                 // Next links each edge to its successor; FindEdge uses it to get a segment's upper
                 // bound.
                 edge.Next = _edges[index];
-                if (index > 0)
-                {
-                    _edges[index - 1].Next = edge;
-                }
+            }
+            if (index > 0)
+            {
+                _edges[index - 1].Next = edge;
             }
             _edges.Insert(index, edge);
         }
@@ -237,7 +237,7 @@ namespace FennoRa.RichTextBox
             }
             // A found edge at exactly this position still gets the new edge placed after it; a
             // non-matching hit lies below the position, so the new edge goes just after it.
-            return (_edges[index].Position == position) ? index : index + 1;
+            return index + 1;
         }
 
         private void OnStylesChanged(C1TextRange range)
