@@ -46,7 +46,14 @@ namespace FennoRa.RichTextBox
 
         private void OnSourceChanged(C1RichTextPresenterSource old)
         {
-            Source.Instance = this;
+            if (old != null && old.Instance == this)
+            {
+                old.Instance = null;
+            }
+            if (Source != null)
+            {
+                Source.Instance = this;
+            }
             InvalidateMeasure();
         }
 
