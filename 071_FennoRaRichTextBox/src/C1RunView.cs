@@ -145,6 +145,8 @@ namespace FennoRa.RichTextBox
           if (fragment.Width > availableWidth)
           {
             offset++;
+            if (ch.IsHighSurrogate() && offset < run.Text.Length)
+              offset++;
             break;
           }
         }
