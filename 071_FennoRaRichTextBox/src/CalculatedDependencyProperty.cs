@@ -93,9 +93,12 @@ namespace FennoRa.RichTextBox
         /// <param name="force">if set to <c>true</c> it will force an update even if it is set.</param>
         public static void Update(DependencyObject obj, DependencyProperty property, bool force)
         {
-            // Without force, recalculation happens only when the local value is a binding; a plain
-            // local value is left untouched.
-            if (force || obj.ReadLocalValue(property) is BindingExpressionBase)
+            // Without force, recalculation happens only when there is no local value; a binding is
+            // re-evaluated and a plain local value is left untouched.
+            object local = obj.ReadLocalValue(property);
+            if (!force && local is BindingExpressionBase)
+                ((BindingExpressionBase)local).UpdateTarget();
+            else if (force || local == DependencyProperty.UnsetValue)
             {
                 // Throws KeyNotFoundException if the property was not registered through Register.
                 Metadata md = _metadata[property];
@@ -103,7 +106,10 @@ namespace FennoRa.RichTextBox
                 // The key is set before SetValue because SetValue raises the changed callback
                 // synchronously; it is removed afterwards so later real changes notify again.
                 _updating[k] = true;
-                obj.SetValue(property, md.Calculate(obj));
+                if (force)
+                    obj.SetValue(property, md.Calculate(obj));
+                else
+                    obj.SetCurrentValue(property, md.Calculate(obj));
                 _updating.Remove(k);
             }
         }
@@ -117,9 +123,9 @@ namespace FennoRa.RichTextBox
         public static Property GetValue<Property>(DependencyObject obj, DependencyProperty property)
         {
             //need to update or evaluate binding
-            Update(obj, property, true);
-            // Reads the value after a forced Update, so each get runs Calculate and writes its
-            // result first.
+            Update(obj, property, false);
+            // Reads the value after a non-forced Update, so each get of an unset property runs
+            // Calculate and writes its result first.
             return (Property)obj.GetValue(property);
         }
     }
