@@ -55,35 +55,29 @@ namespace FennoRa.RichTextBox.Documents
                var oldColumns = columns.ToList();
                // Replaced after undo runs with the post-change columns, so redo can put them back.
                var currentColumns = columns.ToList();
+               // Widths saved with each snapshot, so undo and redo put back the widths each column had.
+               var oldWidths = oldColumns.Select(c => c.Width).ToList();
+               var currentWidths = currentColumns.Select(c => c.Width).ToList();
                textChangedArgs = new C1TextChangedEventArgs(this, ColumnsProperty,
                    p =>
                    {
-                       // On undo, every percent column is set to an equal share, rounded down. For
-                       // example, 3 columns give 33% each.
-                       var auto = oldColumns.Count > 0 ? new C1Length(Math.Floor(100d / oldColumns.Count), C1LengthUnitType.Percent) : C1Length.Auto;
-                       foreach (var column in oldColumns)
-                       {
-                           if (column.Width.IsPercent)
-                           {
-                               column.Width = auto;
-                           }
-                       }
                        // Capture the post-change columns before rolling back, so redo has
                        // something to reapply.
                        currentColumns = columns.ToList();
+                       currentWidths = currentColumns.Select(c => c.Width).ToList();
+                       // On undo, every column gets back the width it had before the change.
+                       for (int i = 0; i < oldColumns.Count; i++)
+                       {
+                           oldColumns[i].Width = oldWidths[i];
+                       }
                        columns.ResetItems(oldColumns);
                    },
                    p =>
                    {
-                       // Redo uses the same rule on the post-change set. For example, 4 columns
-                       // give 25% each, and an empty set gives Auto.
-                       var auto = currentColumns.Count > 0 ? new C1Length(Math.Floor(100d / currentColumns.Count), C1LengthUnitType.Percent) : C1Length.Auto;
-                       foreach (var column in currentColumns)
+                       // Redo puts back the widths the post-change columns had.
+                       for (int i = 0; i < currentColumns.Count; i++)
                        {
-                           if (column.Width.IsPercent)
-                           {
-                               column.Width = auto;
-                           }
+                           currentColumns[i].Width = currentWidths[i];
                        }
                        columns.ResetItems(currentColumns);
                    });

@@ -13,8 +13,6 @@ namespace FennoRa.RichTextBox.Documents
         /// </summary>
         public C1Length Width
         {
-            // A column whose Width is a percent may be replaced by an equal share when column
-            // changes are undone or redone.
             get;
             set;
         }
