@@ -638,9 +638,9 @@ namespace FennoRa.RichTextBox.Documents
 
 		private bool IsChild(C1TextPointer child, C1TextElement parent)
 		{
-			// Starts at the child's parent, so a pointer directly in range still counts, but range
-			// itself never matches as its own ancestor.
-			for (var element = child.Element.Parent; element != null; element = element.Parent)
+			// Starts at the child's own element, so a pointer directly in range counts as well as
+			// one nested deeper inside it.
+			for (var element = child.Element; element != null; element = element.Parent)
 			{
 				if (element == parent)
 					return true;
