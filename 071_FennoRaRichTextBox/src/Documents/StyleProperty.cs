@@ -26,7 +26,7 @@ namespace C1.Phone.RichTextBox.Documents
             }
             internal set
             {
-                _defaultValue = value;
+                _defaultValue = Encode == null ? value : Encode(value);
             }
         }
 
