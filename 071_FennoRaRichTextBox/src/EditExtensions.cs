@@ -676,7 +676,7 @@ namespace C1.Phone.RichTextBox
                         var decorations = new C1TextDecorationCollection();
                         // Only the underline added by the link is dropped. Other decorations stay,
                         // and duplicates are removed.
-                        foreach (var decoration in run.TextDecorations.Except(C1TextDecorations.Underline))
+                        foreach (var decoration in (run.TextDecorations ?? new C1TextDecorationCollection()).Except(C1TextDecorations.Underline))
                         {
                             if (!decorations.Contains(decoration))
                             {
@@ -753,7 +753,7 @@ namespace C1.Phone.RichTextBox
                     run = new C1Run();
                     // The new run goes into the link's parent at the link's own offset, so it
                     // comes just before the link.
-                    hyperParent.Parent.Children.Insert(hyperParent.ContentStart.Offset, run);
+                    hyperParent.Parent.Children.Insert(hyperParent.Index, run);
                     position = run.ContentStart;
                 }
                 else
