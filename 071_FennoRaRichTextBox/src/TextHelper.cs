@@ -175,6 +175,11 @@ namespace C1.Phone.RichTextBox
 		private static Dictionary<uint, double> _charWidth = new Dictionary<uint, double>();
 
 		/// <summary>
+		/// Measurement cache for strings, keyed by font pack and text
+		/// </summary>
+		private static Dictionary<string, double> _strWidth = new Dictionary<string, double>();
+
+		/// <summary>
 		/// Main method to measure character width depending of font specification and character itself
 		/// </summary>
 		/// <param name="c">Character to measure</param>
@@ -512,23 +517,18 @@ namespace C1.Phone.RichTextBox
 		internal static double Measure(string str, uint fontpack, double fontsize)
 		{
 			double result;
-			// The key XORs fontpack once per character, so with an even length the font bits
-			// cancel and strings in different fonts can share a key; character order is also lost.
-			uint key = fontpack ^ str[0];
-			// Throws on an empty string because str[0] is read first.
-			for (int i = 1; i < str.Length; i++)
-			{
-				key ^= (fontpack ^ str[i]);
-			}
-			if (_charWidth.TryGetValue(key, out result))
+			// The key holds the font pack and the whole string, so both the font and the character
+			// order are kept.
+			string key = fontpack.ToString() + ":" + str;
+			if (_strWidth.TryGetValue(key, out result))
 				return result * fontsize;
 			else
 			{
 				var tb = CreateTextBlock(str, fontpack, fontsize);
 				result = tb.ActualWidth;
-				// Shares the per-character cache, so a string key equal to a single-character key
-				// returns that character's entry.
-				_charWidth.Add(key, result / fontsize);
+				// Kept apart from the per-character cache, so string and character entries do not
+				// mix.
+				_strWidth.Add(key, result / fontsize);
 			}
 			return result;
 		}
