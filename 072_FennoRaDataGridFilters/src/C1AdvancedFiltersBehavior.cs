@@ -326,15 +326,15 @@ namespace FennoRa.DataGrid.Filters
                 dateFilter.SetBinding(DataGridMultiLineDateTimeFilter.InputBackgroundProperty, AssociatedObject, (C1DataGrid dg) => dg.RowBackground);
                 dateFilter.SetBinding(DataGridMultiLineDateTimeFilter.InputForegroundProperty, AssociatedObject, (C1DataGrid dg) => dg.RowForeground);
                 // A Date-only filter is used only when the column filters on a member other than
-                // its binding path and edits dates. Otherwise DateTime edit mode maps to DateTime
-                // and every other mode maps to Time.
+                // its binding path and edits dates. Otherwise Time edit mode maps to Time and every
+                // other mode maps to DateTime, so dates and times stored in the column can be entered.
                 if (column.Binding != null && column.ActualFilterMemberPath != column.Binding.Path.Path && column.EditMode == DataGridDateTimeColumnEditMode.Date)
                 {
                     dateFilter.EditMode = C1DateTimePickerEditMode.Date;
                 }
                 else
                 {
-                    dateFilter.EditMode = column.EditMode == DataGridDateTimeColumnEditMode.DateTime ? C1DateTimePickerEditMode.DateTime : C1DateTimePickerEditMode.Time;
+                    dateFilter.EditMode = column.EditMode == DataGridDateTimeColumnEditMode.Time ? C1DateTimePickerEditMode.Time : C1DateTimePickerEditMode.DateTime;
                 }
 
                 var textFilter = new DataGridTextFilter();
