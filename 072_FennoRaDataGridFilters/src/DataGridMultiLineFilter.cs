@@ -154,6 +154,7 @@ namespace FennoRa.DataGrid.Filters
                 {
                     _items.Add(CreateCombinationsItem(DataGridFilterCombination.None));
                 }
+                UpdateIsNoneEnabled();
                 return;
             }
             // There is always at least one line, even when MaxLines is zero or negative.
@@ -163,6 +164,7 @@ namespace FennoRa.DataGrid.Filters
             {
                 _items.Add(CreateCombinationsItem(DataGridFilterCombination.None));
             }
+            UpdateIsNoneEnabled();
         }
 
         /// <summary>
