@@ -118,9 +118,8 @@ namespace FennoRa.DataGrid.Filters
                 switch(o)
                 {
                     case DataGridFilterOperation.Equals: return s.Equals(text.ToLower());
-                    // NotContains compares the whole string here, so it keeps every item whose
-                    // text differs from the input rather than every item that lacks it.
-                    case DataGridFilterOperation.NotContains: return !s.Equals(text.ToLower());
+                    // NotContains keeps every item whose text does not contain the input.
+                    case DataGridFilterOperation.NotContains: return !s.Contains(text.ToLower());
                     case DataGridFilterOperation.StartsWith: return s.StartsWith(text.ToLower());
                     case DataGridFilterOperation.EndsWith: return s.EndsWith(text.ToLower());
                     // Contains and every other operation not named above fall back to a substring
