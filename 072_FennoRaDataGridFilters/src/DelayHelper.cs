@@ -57,7 +57,7 @@ namespace FennoRa.DataGrid.Filters
                 timer.Tick += action = (s, e) =>
                 {
                     timer.Stop();
-                    method(parameter);
+                    method((T)timer.Tag);
                     _timers.Remove(method);
                 };
                 _timers.Add(method, timer);
@@ -67,6 +67,7 @@ namespace FennoRa.DataGrid.Filters
                 timer.Stop();
             }
             timer.Interval = delay;
+            timer.Tag = parameter;
             timer.Start();
         }
     }
