@@ -738,7 +738,10 @@ namespace FennoRa.DataGrid.Excel
 
 					// The RTF header is added only when something was written.
 					if (sb.Length > 0)
-						sb.Insert(0, @"{\rtf1}\pard ");
+					{
+						sb.Insert(0, @"{\rtf1\pard ");
+						sb.Append("}");
+					}
 
 					string rtf = sb.ToString();
 
