@@ -161,7 +161,7 @@ namespace FennoRa.RichTextBox
 		/// </summary>
 		private static IEnumerable<Color> GenerateLuminance(IEnumerable<Color> baseColors)
 		{
-			var lums = new[] { 0xEB, 0xEC, 0xC5, 0x77, 0x4F };
+			var lums = new[] { 0xEB, 0xD8, 0xC5, 0x77, 0x4F };
 			return baseColors.Concat(lums.SelectMany(lum =>
 				baseColors.Select(c => ChangeColorLuminance(c, lum))
 			));
