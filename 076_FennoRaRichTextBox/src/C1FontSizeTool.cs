@@ -80,9 +80,8 @@ namespace FennoRa.RichTextBox
 			public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 			{
 				double size;
-				// Keeps digits only, so "12pt" parses as 12, but "10.5" becomes 105 because the
-				// separator is dropped.
-				string valueAsString = new string(value.ToString().ToCharArray().Where<char>(char.IsDigit).ToArray());
+				// Keeps digits and the decimal separator only, so "12pt" parses as 12 and "10.5" as 10.5.
+				string valueAsString = new string(value.ToString().ToCharArray().Where<char>(c => char.IsDigit(c) || CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator.Contains(c)).ToArray());
 
 				// When no number can be read, falls back to the font size of a fresh run.
 				if (double.TryParse(valueAsString, System.Globalization.NumberStyles.Any, CultureInfo.CurrentCulture, out size))
