@@ -55,8 +55,8 @@ namespace FennoRa.RichTextBox
 		/// </summary>
 		protected override C1TextAlignment? UnCheckedValue
 		{
-			// Unchecking a left-aligned range sets it to Center, not to a default alignment.
-			get { return C1TextAlignment.Center; }
+			// Unchecking a left-aligned range clears the alignment, reverting it to the default.
+			get { return null; }
 		}
 	}
 }
