@@ -148,9 +148,8 @@ namespace FennoRa.RichTextBox
 					}
 				};
 
-				// The read-only handler is attached only on the box's Loaded event, and each
-				// Loaded adds it once more.
-				richTextBox.Loaded += (sender, arg) => richTextBox.IsReadOnlyChanged += isReadOnlyChanged;
+				// The read-only handler is attached once, right away.
+				richTextBox.IsReadOnlyChanged += isReadOnlyChanged;
 				d.SetValue(IsReadOnlyChangedHandlerProperty, isReadOnlyChanged);
 			}
 		}
