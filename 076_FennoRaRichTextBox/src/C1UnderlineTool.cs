@@ -38,8 +38,9 @@ namespace FennoRa.RichTextBox
 				decorations = new C1TextDecorationCollection();
 				if (value == null)
 				{
-					foreach (var dc in run.TextDecorations)
-						decorations.Add(dc);
+					if (run.TextDecorations != null)
+						foreach (var dc in run.TextDecorations)
+							decorations.Add(dc);
 					// A null value means unchecked: the run keeps everything except the underline.
 					decorations.Remove(C1TextDecorations.Underline[0]);
 					// Deny to set empty collection as it is interpreted as "non-set" rather than as "None"
