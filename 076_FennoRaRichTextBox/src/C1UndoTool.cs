@@ -28,7 +28,9 @@ namespace FennoRa.RichTextBox
 			{
 				// This runs when the box is removed. If Update was never called with a box,
 				// _documentHistory is still null here.
-				_documentHistory.HistoryChanged -= OnHistoryChanged;
+				if (_documentHistory != null)
+					_documentHistory.HistoryChanged -= OnHistoryChanged;
+				_documentHistory = null;
 				return;
 			}
 
