@@ -423,13 +423,11 @@ namespace FennoRa.Imaging
 			_uriSource = uriSource;
 			if (_uriSource == null)
 			{
-				SetStream(null);
+				SetSize(0, 0);
 				return;
 			}
 
 			// Local files can be opened directly only out of browser with elevated permissions.
-			// Even after this succeeds, the code continues to the relative-URI and web branches
-			// below.
 			if (_uriSource.IsAbsoluteUri && _uriSource.Scheme == "file" && Application.Current != null &&
 				Application.Current.IsRunningOutOfBrowser() && Application.Current.HasElevatedPermissions())
 			{
@@ -438,6 +436,7 @@ namespace FennoRa.Imaging
 				{
 					using (var strm = System.IO.File.OpenRead(_uriSource.LocalPath))
 						SetStream(strm);
+					return;
 				}
 					#pragma warning disable 168
 				catch (System.Security.SecurityException)
@@ -1322,8 +1321,8 @@ namespace FennoRa.Imaging
             _uriSource = uriSource;
             if (_uriSource == null)
             {
-                // A null URI goes to SetSource(null), where reading Length throws.
-                SetSource(null);
+                // A null URI clears the bitmap.
+                _bmp.SetSize(0, 0);
                 return;
             }
 
@@ -1335,6 +1334,7 @@ namespace FennoRa.Imaging
                 {
                     using (var strm = System.IO.File.OpenRead(_uriSource.LocalPath))
                         SetSource(strm);
+                    return;
                 }
                 #pragma warning disable 168
                 catch (System.Security.SecurityException)
