@@ -896,6 +896,10 @@ namespace FennoRa.CollectionView
 						// deferred, the refresh that ends the deferral sets the page index.
 						RefreshPaging( false, _pageSize > 0 ? 0 : -1, prevCurr );
 					}
+					else
+					{
+						SetFlag( Flags.NeedsRefresh, true );
+					}
 				}
 			}
 		}
@@ -2480,7 +2484,10 @@ namespace FennoRa.CollectionView
 						if ( IsPaging )
 							_groupPage.RemoveAddNew( item );
 					}
-					_addingItem = null;
+					if ( isAddingToRemove )
+					{
+						_addingItem = null;
+					}
 					_countInqr = 0;
 				}
 				finally
