@@ -251,8 +251,12 @@ namespace FennoRa.CollectionView
                     // reached a group of interest:
                     if (baseItemAccessor.GetAt(idx) == i)
                     {
-                        groupIndexes = new List<int>(groupCount);
-                        e.FillCurrentGroupIndexes(groupIndexes);
+                        List<int> indexes = new List<int>(groupCount);
+                        e.FillCurrentGroupIndexes(indexes);
+                        if (IsPathOfThisGroup(indexes))
+                        {
+                            groupIndexes = indexes;
+                        }
                         break;
                     }
                     idx++;
@@ -263,6 +267,21 @@ namespace FennoRa.CollectionView
                 return -1;
             }
             return groupIndexes[level];
+        }
+
+        // true when the group indexes lie under this group at every ancestor level
+        private bool IsPathOfThisGroup(List<int> groupIndexes)
+        {
+            C1CollectionViewGroupBase child = this;
+            for (C1CollectionViewGroupBase parent = ParentGroup; parent != null; parent = parent.ParentGroup)
+            {
+                if (groupIndexes[child.Level] != parent.ProtectedItems.IndexOf(child))
+                {
+                    return false;
+                }
+                child = parent;
+            }
+            return true;
         }
 
         /// <summary>
