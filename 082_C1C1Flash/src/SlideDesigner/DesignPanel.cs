@@ -43,6 +43,8 @@ namespace C1.C1Flash.SlideDesigner
 		internal VBar _vertSB;
 		internal HBar _horzSB;
 		private ArrayList _reverseRects = new ArrayList();
+		private static int _brushUsers;
+		private bool _usesBrush;
 
 		public event LayoutEventHandler Layout
 		{
@@ -75,8 +77,13 @@ namespace C1.C1Flash.SlideDesigner
 			_elements = new UIElementCollection(this);
 
 			// The brush lives in a static field on UIElement and is shared by every element;
-			// Dispose releases it.
-			UIElement._selectorBrush = new HatchBrush(HatchStyle.Percent60, Color.Black, Color.Transparent);
+			// the Dispose of the last open panel releases it.
+			if (UIElement._selectorBrush == null)
+			{
+				UIElement._selectorBrush = new HatchBrush(HatchStyle.Percent60, Color.Black, Color.Transparent);
+			}
+			_brushUsers++;
+			_usesBrush = true;
 
 			_theme = new XpTheme();
 		}
@@ -200,9 +207,15 @@ namespace C1.C1Flash.SlideDesigner
 
 		protected override void Dispose(bool disposing)
 		{
-			if (disposing && UIElement._selectorBrush != null)
+			if (disposing && _usesBrush)
 			{
-                UIElement._selectorBrush.Dispose();
+				_usesBrush = false;
+				_brushUsers--;
+				if (_brushUsers == 0 && UIElement._selectorBrush != null)
+				{
+					UIElement._selectorBrush.Dispose();
+					UIElement._selectorBrush = null;
+				}
 			}
 			base.Dispose (disposing);
 		}
