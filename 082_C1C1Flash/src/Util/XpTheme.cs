@@ -83,15 +83,14 @@ namespace C1.C1Flash.Util
 				switch (cs)
 				{
 					case CheckState.Checked:
-						// Themed check boxes are drawn at Point.Empty, not at rc, so the graphics
-						// origin must already sit at the box position.
-						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal);
+						// Themed check boxes are drawn at the location of rc.
+						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal);
 						break;
 					case CheckState.Indeterminate:
-						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.MixedNormal);
+						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.MixedNormal);
 						break;
 					case CheckState.Unchecked:
-						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, Point.Empty, System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
+						System.Windows.Forms.CheckBoxRenderer.DrawCheckBox(g, rc.Location, System.Windows.Forms.VisualStyles.CheckBoxState.UncheckedNormal);
 						break;
 				}
 				return true;
@@ -121,9 +120,10 @@ namespace C1.C1Flash.Util
 				{
 					System.Windows.Forms.VisualStyles.VisualStyleRenderer renderer = new System.Windows.Forms.VisualStyles.VisualStyleRenderer(element);
 					renderer.DrawBackground(g, rc, Rectangle.Truncate(g.ClipBounds));
+					return true;
 				}
 			}
-			// This always returns false, even after drawing a themed glyph.
+			// This returns false when no themed glyph was drawn.
 			return false;
 		}
 		internal bool DrawHeader(Graphics g, Rectangle rc, Brush br, Border3DStyle bs, int state)
