@@ -154,7 +154,9 @@ namespace C1.Win.C1Gauge
 			gradient.CopyFrom(source.gradient);
 			customImage.CopyFrom(source.customImage);
 			shadow.CopyFrom(source.shadow);
+			moreCircles.Clear();
 			foreach (CapCircle circle in source.moreCircles) moreCircles.Add((CapCircle)((ICloneable)circle).Clone());
+			clippings.Clear();
 			foreach (Clipping clipping in source.clippings) clippings.Add((Clipping)((ICloneable)clipping).Clone());
 		}
 
