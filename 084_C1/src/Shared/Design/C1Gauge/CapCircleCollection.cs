@@ -194,7 +194,7 @@ namespace C1.Shared.Design.C1Gauge
             CapCircle item = (CapCircle)value;
 
             // if an owner is set, the circle belongs to another cap! (not allowed)
-            if (item.Owner != null)
+            if (item.Owner() != null)
             {
                 throw new ApplicationException("This C1GaugeCapCircle has already been added to another collection.");
             }
