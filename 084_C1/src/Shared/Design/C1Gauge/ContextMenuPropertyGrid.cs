@@ -232,9 +232,9 @@ namespace C1.Shared.Design.C1Gauge
 					resetComp = parent.Value;
 				}
 
-				if (resetComp != null && base.Site != null)
+				if (resetComp != null)
 				{
-					IComponentChangeService componentChangeSvc = 
+					IComponentChangeService componentChangeSvc = base.Site == null ? null :
 						(IComponentChangeService)base.Site.GetService(typeof(IComponentChangeService));
 					if (componentChangeSvc != null)
 					{
@@ -261,6 +261,8 @@ namespace C1.Shared.Design.C1Gauge
 								resetComp, targetProp, prvValue, targetProp.GetValue(resetComp));
 						}
 					}
+					else
+						targetProp.ResetValue(resetComp);
 				}
 
 				// Refresh runs even when no site or change service is available, so the grid
