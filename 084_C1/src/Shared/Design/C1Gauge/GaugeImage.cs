@@ -445,7 +445,7 @@ namespace C1.Shared.Design.C1Gauge
         /// </summary>
         private void RenderImage()
         {
-            this.needsRender = false;
+            this.ClearRenderedImage();
             this.renderedImage = this.sourceImage;
             RotateFlipType flipType = RotateFlipType.RotateNoneFlipNone;
             switch (this.GetRotateFlipType())
