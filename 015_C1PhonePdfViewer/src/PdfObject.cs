@@ -447,7 +447,17 @@ namespace C1.Phone.PdfViewer
                     _parsingErrorAction(this, new ParsingErrorEventArgs(ex));
                 }
             }
-            s.Seek(originalPosition, SeekOrigin.Begin);
+            catch (FormatException ex)
+            {
+                if (_parsingErrorAction != null)
+                {
+                    _parsingErrorAction(this, new ParsingErrorEventArgs(ex));
+                }
+            }
+            finally
+            {
+                s.Seek(originalPosition, SeekOrigin.Begin);
+            }
         }
 
         /// <summary>
