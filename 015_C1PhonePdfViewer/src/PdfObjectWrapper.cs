@@ -139,6 +139,9 @@ namespace C1.Phone.PdfViewer
                         string objname = PdfEncoding.GetString(lst[i] as byte[]);
                         if (objname.Equals(name))
                         {
+                            List<object> direct = lst[i + 1] as List<object>;
+                            if (direct != null && direct.Count > 0)
+                                return GetPage(direct[0] as PdfObject);
                             PdfObject param = lst[i + 1] as PdfObject;
                             if (param != null)
                             {
@@ -173,8 +176,9 @@ namespace C1.Phone.PdfViewer
                 if (param != null && param.Count > 0 && param[0] is PdfObject)
                 {
                     Double topOffset = 0.0;
-                    if (param.Count > 3)
-                        double.TryParse(param[3].ToString(), out topOffset);
+                    int top = param.Count > 1 && (Equals(param[1], "/FitH") || Equals(param[1], "/FitBH")) ? 2 : 3;
+                    if (param.Count > top)
+                        double.TryParse(param[top].ToString(), out topOffset);
                     return topOffset;
                 }
                 return 0;
