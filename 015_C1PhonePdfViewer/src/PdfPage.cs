@@ -88,8 +88,15 @@ namespace C1.Phone.PdfViewer
             {
                 // default to A4
                 _mediaBox = new Rect(0, 0, 595.3, 841.9);
-                XOffset = -Util.ParseDouble(box[0]);
-                YOffset = -Util.ParseDouble(box[1]);
+                try
+                {
+                    double x = -Util.ParseDouble(box[0]);
+                    YOffset = -Util.ParseDouble(box[1]);
+                    XOffset = x;
+                }
+                catch
+                {
+                }
             }
             object value = page.GetValue("/Rotate");
             // Rotate is only honoured when the parser returned it as a string that parses as a
@@ -288,10 +295,13 @@ namespace C1.Phone.PdfViewer
                 int samplesPerPixel = 1;
                 if (dict.TryGetValue("/ColorSpace", out val) || dict.TryGetValue("/CS", out val))
                 {
-                    // Only colour spaces ending in RGB count as three samples. Every other colour
-                    // space is read as one.
-                    if (((string)val).EndsWith("RGB"))
+                    // Colour spaces ending in RGB count as three samples and CMYK as four. Every
+                    // other colour space, an indexed array too, is read as one.
+                    string cs = val as string;
+                    if (cs != null && cs.EndsWith("RGB"))
                         samplesPerPixel = 3;
+                    else if (cs != null && cs.EndsWith("CMYK"))
+                        samplesPerPixel = 4;
                 }
 
                 if (width < 0 || height < 0 || bpc < 0)
@@ -413,6 +423,8 @@ namespace C1.Phone.PdfViewer
             // Otherwise the operand is expected to be a TJ array of strings mixed with spacing
             // numbers. Numbers are ignored.
             List<object> list = args as List<object>;
+            if (list == null)
+                return;
             foreach (object arg in list)
             {
                 buff = arg as byte[];
