@@ -375,7 +375,7 @@ namespace FennoRa.PdfViewer
                         // SMask with indexed color space with 2 colors
                         if (Equals(list[0], "/Indexed") && Equals(list[1], "/DeviceRGB") && Equals(list[2], "1"))
                         {
-                            byte[] rgbParams = list[3] as byte[];
+                            byte[] rgbParams = list[3] is PdfObject ? (list[3] as PdfObject).GetStreamData() : list[3] as byte[];
                             color1 = GetColorInColorSpace(true, 0, rgbParams);
                             color2 = GetColorInColorSpace(true, 1, rgbParams);
                         }
@@ -453,7 +453,7 @@ namespace FennoRa.PdfViewer
                 {
                     // "1" bit SMask with indexed color space with 2 colors
                     isRGB = true;
-                    rgbParams = list[3] as byte[];
+                    rgbParams = list[3] is PdfObject ? (list[3] as PdfObject).GetStreamData() : list[3] as byte[];
                 }
                 else if (o is string)
                 {
