@@ -730,12 +730,13 @@ namespace FennoRa.PdfViewer
                 {
                     n = int.Parse(nValue.ToString());
                 }
+                bool encryptMetadata = true;
                 if (v == 4)
                 {
                     var encryptMeta = _encrypt.GetValue("/EncryptMetadata");
                     if (encryptMeta != null)
                     {
-                        bool.Parse(encryptMeta.ToString());
+                        encryptMetadata = bool.Parse(encryptMeta.ToString());
                     }
                 }
                 foreach (var c in userPassword)
@@ -757,6 +758,13 @@ namespace FennoRa.PdfViewer
                         objRec.Add(c);
                     }
                 };
+                if (!encryptMetadata)
+                {
+                    objRec.Add(0xFF);
+                    objRec.Add(0xFF);
+                    objRec.Add(0xFF);
+                    objRec.Add(0xFF);
+                }
                 md5.ComputeHash(objRec.ToArray());
                 byte[] rc4Key = md5.Hash;
 
