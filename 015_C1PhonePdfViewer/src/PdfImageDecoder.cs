@@ -352,7 +352,7 @@ namespace C1.Phone.PdfViewer
               && object.Equals(csParams[1], "/DeviceRGB")
               && object.Equals(csParams[2], "1"))
           {
-            byte[] paletteArray = csParams[3] as byte[];
+            byte[] paletteArray = csParams[3] is PdfObject ? (csParams[3] as PdfObject).GetStreamData() : csParams[3] as byte[];
 
             onValue = GetColorInColorSpace(true, 0, paletteArray);
             offValue = GetColorInColorSpace(true, 1, paletteArray);
@@ -433,7 +433,7 @@ namespace C1.Phone.PdfViewer
             && object.Equals(csParams[2], "1"))
         {
           isRGB = true;
-          rgbPalette = csParams[3] as byte[];
+          rgbPalette = csParams[3] is PdfObject ? (csParams[3] as PdfObject).GetStreamData() : csParams[3] as byte[];
         }
         else if (rgbObj != null && rgbObj is string)
         {
