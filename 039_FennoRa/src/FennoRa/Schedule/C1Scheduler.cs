@@ -808,6 +808,7 @@ namespace FennoRa.Schedule
                 finally
                 {
                     SynchScrollBarWithScheduler(_groupScrollBar);
+                    _synchingWithScheduler = false;
                 }
                 e.Handled = true;
                 return;
