@@ -228,5 +228,24 @@ namespace Schedule.Tests
             Assert.Equal(11, month.Single(a => a.ParentRecurrence == master2 && a.Start.Date == monday.AddDays(7)).Start.Hour);
             Assert.Single(master2.GetRecurrencePattern().Exceptions);
         }
+
+        [Fact]
+        public void EveryOtherWeekCountsItsWeeksFromTheWeekStartBeforeTheFirstDate()
+        {
+            C1ScheduleStorage storage = new C1ScheduleStorage();
+            storage.Info.WeekStart = DayOfWeek.Monday;
+            DateTime sunday = NextMonday().AddDays(6);
+            Appointment app = new Appointment(sunday.AddHours(9), TimeSpan.FromHours(1));
+            RecurrencePattern pattern = app.GetRecurrencePattern();
+            pattern.RecurrenceType = RecurrenceTypeEnum.Weekly;
+            pattern.Interval = 2;
+            pattern.DayOfWeekMask = WeekDaysEnum.Sunday | WeekDaysEnum.Monday;
+            storage.AppointmentStorage.Appointments.Add(app);
+
+            // the first week (Monday to Sunday) holds only the start; the next week is skipped
+            AppointmentList month = storage.AppointmentStorage.Appointments.GetOccurrences(sunday, sunday.AddDays(29));
+            Assert.Equal(new[] { sunday, sunday.AddDays(8), sunday.AddDays(14), sunday.AddDays(22), sunday.AddDays(28) },
+                month.Select(a => a.Start.Date).OrderBy(d => d).ToArray());
+        }
     }
 }
