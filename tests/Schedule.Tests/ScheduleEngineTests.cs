@@ -247,5 +247,32 @@ namespace Schedule.Tests
             Assert.Equal(new[] { sunday, sunday.AddDays(8), sunday.AddDays(14), sunday.AddDays(22), sunday.AddDays(28) },
                 month.Select(a => a.Start.Date).OrderBy(d => d).ToArray());
         }
+
+        [Fact]
+        public void ICalDateOnlyEventLastsItsDayAndReminderIsWrittenBeforeTheStart()
+        {
+            string ical = "BEGIN:VCALENDAR\r\nPRODID:-//Other//EN\r\nBEGIN:VEVENT\r\nUID:holiday\r\nSUMMARY:Holiday\r\n"
+                + "DTSTART;VALUE=DATE:20300610\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+            C1ScheduleStorage imported = new C1ScheduleStorage();
+            imported.Import(new MemoryStream(System.Text.Encoding.ASCII.GetBytes(ical)), FileFormatEnum.iCal);
+            Appointment holiday = Assert.Single(imported.AppointmentStorage.Appointments);
+            Assert.Equal(new DateTime(2030, 6, 10), holiday.Start);
+            Assert.Equal(TimeSpan.FromDays(1), holiday.Duration);
+            Assert.True(holiday.AllDayEvent);
+
+            // RFC 5545: a trigger before the start is a negative duration; reading it back keeps the offset
+            C1ScheduleStorage storage = new C1ScheduleStorage();
+            Appointment meeting = new Appointment(NextMonday().AddHours(9), TimeSpan.FromHours(1)) { Subject = "Meeting" };
+            meeting.ReminderTimeBeforeStart = TimeSpan.FromMinutes(15);
+            meeting.ReminderSet = true;
+            storage.AppointmentStorage.Appointments.Add(meeting);
+            MemoryStream stream = new MemoryStream();
+            storage.Export(stream, FileFormatEnum.iCal);
+            string text = System.Text.Encoding.UTF8.GetString(stream.ToArray());
+            Assert.Contains("TRIGGER:-PT0H15M0S", text);
+            C1ScheduleStorage reloaded = new C1ScheduleStorage();
+            reloaded.Import(new MemoryStream(stream.ToArray()), FileFormatEnum.iCal);
+            Assert.Equal(TimeSpan.FromMinutes(15), Assert.Single(reloaded.AppointmentStorage.Appointments).ReminderTimeBeforeStart);
+        }
     }
 }
