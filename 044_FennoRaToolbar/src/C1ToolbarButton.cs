@@ -93,10 +93,13 @@ namespace FennoRa.Toolbar
 		}
 
 		private string _state;
+		// The state last requested through ChangeState.
+		private string _requestedState;
 
 		void IC1ToolbarControl.ChangeState(string state)
 		{
 			// The state is only recorded here and takes effect in the next measure pass.
+			_requestedState = state;
 			_state = ButtonHelper.GetState(state, LargeImageSource, SmallImageSource, LabelTitle);
 			InvalidateMeasure();
 		}
@@ -108,8 +111,12 @@ namespace FennoRa.Toolbar
 		/// <returns>The size that was required to meet the constraints.</returns>
 		protected override Size MeasureOverride(Size availableSize)
 		{
-			// A state requested through ChangeState is applied once and then cleared. Later
-			// measure passes go back to the state derived from icons and label.
+			// A state requested through ChangeState is resolved again on every measure pass for
+			// the current icons and label; without one, the state derived from them is used.
+			if (!string.IsNullOrEmpty(_requestedState))
+			{
+				_state = ButtonHelper.GetState(_requestedState, LargeImageSource, SmallImageSource, LabelTitle);
+			}
 			if (!string.IsNullOrEmpty(_state))
 			{
 				VisualStateManager.GoToState(this, _state, false);
