@@ -24,6 +24,8 @@ namespace FennoRa.Toolbar
         #region ** fields
 
         string _state;
+        // The state last requested through ChangeState.
+        string _requestedState;
         internal Grid _elementVerticalTemplate;
         internal Grid _elementHorizontalTemplate;
 
@@ -273,6 +275,7 @@ namespace FennoRa.Toolbar
             // The toolbar's requested state is adjusted by ButtonHelper against the images and
             // label this control actually has. It is only stored here and is applied in
             // MeasureOverride.
+            _requestedState = state;
             _state = ButtonHelper.GetState(state, this.LargeImageSource, this.SmallImageSource, this.LabelTitle);
 
             // Force state changing
@@ -281,9 +284,12 @@ namespace FennoRa.Toolbar
 
         protected override Size MeasureOverride(Size availableSize)
         {
-            // A state pushed through ChangeState is applied once and then cleared. Every later
-            // measure pass falls back to the state derived from the images and label, until
-            // ChangeState is called again.
+            // A state pushed through ChangeState is resolved again on every measure pass for the
+            // current images and label; without one, the state derived from them is used.
+            if (!string.IsNullOrEmpty(_requestedState))
+            {
+                _state = ButtonHelper.GetState(_requestedState, this.LargeImageSource, this.SmallImageSource, this.LabelTitle);
+            }
             if(!string.IsNullOrEmpty(_state))
             {
                 VisualStateManager.GoToState(this, _state, false);
