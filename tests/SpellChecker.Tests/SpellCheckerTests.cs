@@ -99,6 +99,17 @@ namespace FennoRa.SpellChecker.Tests
         }
 
         [Fact]
+        public void ARangeOfTheTextIsCheckedToItsEnd()
+        {
+            var spell = LoadedChecker();
+
+            // "wrnog" starts at 8, past the range's length
+            var errors = spell.CheckText("one two wrnog", 8, 5);
+
+            Assert.Equal(new[] { "wrnog" }, errors.Select(e => e.Text));
+        }
+
+        [Fact]
         public void NoWordIsMisspelledUntilADictionaryIsLoaded()
         {
             var spell = new C1SpellChecker();
