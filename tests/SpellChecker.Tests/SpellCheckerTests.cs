@@ -110,6 +110,14 @@ namespace FennoRa.SpellChecker.Tests
         }
 
         [Fact]
+        public void AWordWithItsApostropheOneLetterOffIsCorrectedBySwapping()
+        {
+            var spell = LoadedChecker();
+
+            Assert.Contains("don't", spell.GetSuggestions("do'nt"));
+        }
+
+        [Fact]
         public void NoWordIsMisspelledUntilADictionaryIsLoaded()
         {
             var spell = new C1SpellChecker();
