@@ -105,5 +105,17 @@ namespace FennoRaDataGrid.Tests
             Assert.True(Passes(3, state));
             Assert.False(Passes(2, state));
         }
+
+        [Fact]
+        public void AComboColumnFilteredForNamesNotContainingTheTextKeepsOnlyTheOthers()
+        {
+            var colors = new[] { new Color { Id = 1, Name = "Red" }, new Color { Id = 2, Name = "Green" }, new Color { Id = 3, Name = "Dark red" } };
+            var combo = new DataGridComboBoxColumn { Binding = new Binding("ColorId"), ItemsSource = colors, DisplayMemberPath = "Name", SelectedValuePath = "Id" };
+            DataGridFilterRow.SetFilterOperation(combo, DataGridFilterOperation.NotContains);
+
+            var state = DataGridTextFilterHelper.BuildFilterState(combo, "red");
+
+            Assert.Equal(new object[] { 2 }, ((IEnumerable<object>)state.FilterInfo[0].Value).ToArray());
+        }
     }
 }
