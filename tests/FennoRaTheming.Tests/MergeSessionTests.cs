@@ -51,6 +51,21 @@ namespace FennoRaTheming.Tests
 		}
 
 		[Fact]
+		public void EveryResourceThatAValueRefersToComesFirst()
+		{
+			var session = new Session();
+			session.Add(Dictionary(
+				"<Style x:Key='Title' TargetType='TextBlock'><Setter Property='Text' Value='{Binding Name, Converter={StaticResource Upper}, ConverterParameter={StaticResource Culture}}' /></Style>"), "Base", "Base");
+			session.Add(Dictionary("<Converter x:Key='Upper' /><Culture x:Key='Culture' />"), "Helpers", "Helpers");
+
+			string[] keys = Keys(session.MergedDocument);
+
+			Assert.Empty(session.Errors);
+			Assert.True(Array.IndexOf(keys, "Upper") < Array.IndexOf(keys, "Title"));
+			Assert.True(Array.IndexOf(keys, "Culture") < Array.IndexOf(keys, "Title"));
+		}
+
+		[Fact]
 		public void FaultsAreReported()
 		{
 			var session = new Session();
