@@ -2286,9 +2286,9 @@ namespace C1.Web.iPhone.C1NavigationList
 		/// <param name="value">The value.</param>
 		protected override void LoadPropertyFromClientData(string propertyName, object value)
 		{
-			// Properties named "item:path:prop" target an item. If the path does not resolve, the
-			// bare property name is applied to the control itself. The base handler always runs as
-			// well.
+			// Properties named "item:path:prop" target an item; the root path "r" targets the
+			// control itself, and a path that does not resolve is ignored. The base handler runs for
+			// the control's own properties.
 			if (value != null)
 			{
 				C1NavigationListItem item = null;
@@ -2302,7 +2302,17 @@ namespace C1.Web.iPhone.C1NavigationList
 					propertyName = propertyName.Substring(s_item.Length + 1);
 
 					// A path without an id goes through the numeric index walk.
-					item = GetItemByPath(s_item) as C1NavigationListItem;	// fast search for item
+					IC1NavigationListItemCollectionOwner target = GetItemByPath(s_item);	// fast search for item
+					if (target == null)
+						return;
+					item = target as C1NavigationListItem;
+					if (item != null)
+					{
+						Hashtable itemProps = new Hashtable();
+						itemProps[propertyName] = value;
+						item.LoadPropertiesFromClientData(itemProps);
+						return;
+					}
 				}
 
 				if (item == null)
