@@ -140,9 +140,10 @@ namespace C1.Web.iPhone.C1MultiView
             // The index is read before removal; a control not in the collection gives -1, which
             // RemoveTimes ignores.
             int index = this.IndexOf(value);
+            int selIndex = this.MultiPage.SelectedIndex;
             if (index >= 0)
                 base.RemoveAt(index);
-            RemoveTimes(index);
+            RemoveTimes(index, selIndex);
         }
 
         /// <summary>
@@ -152,20 +153,21 @@ namespace C1.Web.iPhone.C1MultiView
         /// <param name="index">The index location in the collection of the System.Web.UI.Control to remove.</param>
         public override void RemoveAt(int index)
         {
+            int selIndex = this.MultiPage.SelectedIndex;
             base.RemoveAt(index);
-            RemoveTimes(index);
+            RemoveTimes(index, selIndex);
         }
         /// <summary>
         /// Keeps SelectedIndex pointing at the same view after a removal. Removing below the
         /// selection moves it down by one. Removing the selected last view moves the selection to
-        /// the new last view, or to -1 when the collection is now empty.
+        /// the new last view, or to -1 when the collection is now empty. selIndex is the
+        /// selection read before the removal.
         /// </summary>
-        private void RemoveTimes(int index)
+        private void RemoveTimes(int index, int selIndex)
         {
             C1MultiView multiple = this.MultiPage;
             if (index < 0 || index > this.Count )
                 return;
-            int selIndex = multiple.SelectedIndex;
             if (selIndex >= 0)
             {
                 if (index < selIndex) //adjust SelectedIndex
