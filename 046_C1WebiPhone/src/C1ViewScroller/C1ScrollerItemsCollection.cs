@@ -75,6 +75,15 @@ namespace C1.Web.iPhone.C1ViewScroller
             RemoveItem(index);
         }
 
+        protected override void SetItem(int index, C1ScrollerItem item)
+        {
+            if (item != null)
+            {
+                item.SetScroller(Owner);
+            }
+            base.SetItem(index, item);
+        }
+
         public bool IsEmpty
         {
             get { return Count <= 0; }
