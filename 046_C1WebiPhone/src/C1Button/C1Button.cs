@@ -1134,9 +1134,10 @@ namespace C1.Web.iPhone.C1Button
     {
       get
       {
-        // NavigateUrl is not considered, so settings with only a URL still count as empty.
+        // NavigateUrl is considered, so settings with only a URL do not count as empty.
         return ((this.Text == string.Empty)
-          && (this.ButtonType == C1ButtonType.Standard));
+          && (this.ButtonType == C1ButtonType.Standard)
+          && string.IsNullOrEmpty(this.NavigateUrl));
       }
     }
   }
