@@ -599,7 +599,9 @@ namespace C1.Web.iPhone.C1NavigationList
             switch (TextMode)
             {
                 case TextBoxMode.Password:
-                    writer.AddAttribute(HtmlTextWriterAttribute.Value, Value);
+                    // The password field is rendered with an empty value attribute, so the stored
+                    // Value does not appear in the page markup.
+                    writer.AddAttribute(HtmlTextWriterAttribute.Value, String.Empty);
                     writer.AddAttribute(HtmlTextWriterAttribute.Type, "password");
                     writer.RenderBeginTag(HtmlTextWriterTag.Input);
                     break;
