@@ -351,6 +351,10 @@ namespace C1.Web.iPhone.C1NavigationList
                 // This is the new default binding.
                 this._defaultBinding = newBinding;
             }
+            else if (newBinding != null)
+            {
+                this.ClearDefaultBinding();
+            }
         }
 
         /// <summary>
