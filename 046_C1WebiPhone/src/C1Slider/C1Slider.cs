@@ -531,7 +531,7 @@ namespace C1.Web.iPhone.C1Slider
         /// Gets or sets a value indicating the amount to offset from the
         /// left side of the slider.
         /// </summary>
-        [DefaultValue(10)]
+        [DefaultValue(5)]
         [Json(true)]
         [C1Description("C1Slider.TrackMarginLeft")]
         [C1Category("Category.Behavior")]
@@ -556,7 +556,7 @@ namespace C1.Web.iPhone.C1Slider
         /// Gets or sets a value indicating the amount to offset from the 
         /// right side of the slider.
         /// </summary>
-        [DefaultValue(10)]
+        [DefaultValue(5)]
         [Json(true)]
         [C1Description("C1Slider.TrackMarginRight")]
         [C1Category("Category.Behavior")]
