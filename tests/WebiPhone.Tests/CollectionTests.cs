@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using C1.Web.iPhone.C1MultiView;
+using C1.Web.iPhone.C1NavigationList;
 using Xunit;
 
 namespace WebiPhone.Tests
@@ -34,5 +36,18 @@ namespace WebiPhone.Tests
 			Assert.Equal("V1", multiView.SelectedPageView.ID);
 		}
 
+		[Fact]
+		public void OptionItemsOfAnOptionListCanBeEnumerated()
+		{
+			C1NavigationListOptionListItem list = new C1NavigationListOptionListItem();
+			list.OptionItems.Add(new C1NavigationListOptionItem { Text = "Small" });
+			list.OptionItems.Add(new C1NavigationListOptionItem { Text = "Large" });
+			List<string> texts = new List<string>();
+			foreach (C1NavigationListOptionItem item in list.OptionItems)
+			{
+				texts.Add(item.Text);
+			}
+			Assert.Equal(new[] { "Small", "Large" }, texts);
+		}
 	}
 }
