@@ -135,5 +135,17 @@ namespace WebiPhone.Tests
 			string clicked = _host.PostBack("Lists.aspx", lists, "Menu__jsonserverstate_ffcache", "{\"__events\": [\"item:" + path + ":Click\"], " + state.Substring(1));
 			Assert.Contains("<span id=\"Result\">Item Save</span>", clicked);
 		}
+
+		[Fact]
+		public void ItemPropertyPostedForAListGoesToThatItemOnly()
+		{
+			// item:<path>:<property> sets the property of the item at the path; a path that finds
+			// no item changes nothing
+			string lists = _host.Get("Lists.aspx");
+			string state = WebUtility.HtmlDecode(SiteHost.Attribute(Regex.Match(lists, "<input name=\"Menu__jsonserverstate_ffcache\"[^>]*>").Value, "value"));
+			string posted = _host.PostBack("Lists.aspx", lists, "Menu__jsonserverstate_ffcache", "{\"item:r_4:Text\": \"Full name\", \"item:r_99:Text\": \"Other\", " + state.Substring(1));
+			Assert.Contains("<span class=\"C1TextNode\">Full name</span>", posted);
+			Assert.DoesNotContain("Other", posted);
+		}
 	}
 }
