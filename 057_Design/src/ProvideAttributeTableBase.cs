@@ -508,6 +508,10 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 						)
 					{
 						string str4 = ParseDescription(xElement);
+						if (str4 == null)
+						{
+							continue;
+						}
 						str4 = str4.Trim();
 						// Collapses whitespace runs from the XML into single spaces.
 						str4 = string.Join(" ", str4.Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
