@@ -215,7 +215,8 @@ namespace C1.Win.C1TopicBar
 				if (_specialStyle != value)
 				{
 					_specialStyle = value;
-					Invalidate(false, false);
+					if (_topicBar != null)
+						Invalidate(false, false);
 				}
 			}
 		}
