@@ -53,4 +53,27 @@ public class TopicBarTests
             Assert.Equal(2, clicked.Count);
         }
     }
+
+    [Fact]
+    public void PagesAndLinksPutInPlaceThroughTheIndexersOrStyledBeforeJoiningTakePart()
+    {
+        using (Form form = new Form())
+        {
+            C1TopicBar bar = new C1TopicBar { Dock = DockStyle.Fill };
+            form.Controls.Add(bar);
+            bar.Pages.Add(new C1TopicPage("Old"));
+            // a page still outside a bar takes its look without a bar to refresh
+            C1TopicPage page = new C1TopicPage("Tasks") { WrapText = false, SpecialStyle = true };
+            bar.Pages[0] = page;
+            page.Links.Add(new C1TopicLink("Old", "", -1, "old"));
+            C1TopicLink open = new C1TopicLink("Open", "", -1, "open");
+            page.Links[0] = open;
+            form.Show();
+            List<object> clicked = new List<object>();
+            bar.LinkClick += (s, e) => clicked.Add(e.Link.Tag);
+
+            Click(bar, open);
+            Assert.Equal(new object[] { "open" }, clicked);
+        }
+    }
 }
