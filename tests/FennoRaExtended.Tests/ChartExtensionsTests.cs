@@ -31,6 +31,15 @@ namespace FennoRaExtended.Tests
         }
 
         [Fact]
+        public void FirstOrderTrendLineIsTheMeanOfTheValues()
+        {
+            var trend = new TrendLine { Order = 1, ThrowException = true, XValuesSource = new double[] { 1, 2, 3, 4 }, ValuesSource = new double[] { 2, 4, 5, 9 } };
+
+            Values(trend);
+            Assert.Equal(5, trend.Coefficients[0], 9);
+        }
+
+        [Fact]
         public void ExponentTrendLineFitsThroughTheLogTransform()
         {
             var x = new double[] { 0, 1, 2, 3, 4 };
