@@ -19,4 +19,22 @@ public class SampleExplorerTests
             Assert.Equal(new[] { "System.Reflection.AssemblyProductAttribute", "C1ProjectUpdater" }, attrs.Single());
         }
     }
+
+    [Fact]
+    public void ProxyReadsAnAssemblyNamedRelativeToTheCurrentFolder()
+    {
+        string current = Environment.CurrentDirectory;
+        Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+        try
+        {
+            using (AssemblyByProxy proxy = new AssemblyByProxy())
+            {
+                Assert.Equal(typeof(C1ProjectUpdater.Form1).Assembly.GetName().Version.ToString(), proxy.GetVersionString("C1ProjectUpdater.exe"));
+            }
+        }
+        finally
+        {
+            Environment.CurrentDirectory = current;
+        }
+    }
 }
