@@ -504,7 +504,7 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         /// <summary>
-        /// OnComponentChanging throws InvalidOperationException when the change is not allowed;
+        /// OnComponentChanging throws CheckoutException or InvalidOperationException when the change is not allowed;
         /// that is shown to the user and reported as false.
         /// </summary>
         private bool Changing(IComponentChangeService ccs) {
@@ -513,6 +513,10 @@ namespace C1.Win.C1Ribbon.Design {
                 return true;
             }
             catch (InvalidOperationException ex) {
+                ((IRibbonDesignHost)this).ReportError(ex);
+                return false;
+            }
+            catch (CheckoutException ex) {
                 ((IRibbonDesignHost)this).ReportError(ex);
                 return false;
             }
