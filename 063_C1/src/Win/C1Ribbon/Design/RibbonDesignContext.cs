@@ -805,6 +805,11 @@ namespace C1.Win.C1Ribbon.Design
 				designHost.ReportError(ex);
 				return false;
 			}
+			catch (CheckoutException ex)
+			{
+				designHost.ReportError(ex);
+				return false;
+			}
 		}
 
 		/// <summary>
