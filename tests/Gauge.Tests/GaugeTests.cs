@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
 using C1.Win.C1Gauge;
 using Xunit;
@@ -185,6 +186,39 @@ namespace C1.Tests
             Assert.Equal(C1GaugePointerShape.Arrow1, gauge.Pointer.Shape());
             Assert.Single(gauge.FaceShapes);
             surface.Dispose();
+        }
+
+        [Fact]
+        public void AnImageShapeLeavesTheCallersPictureUsableOnceItStopsFlippingIt()
+        {
+            using (Bitmap screen = new Bitmap(10, 10))
+            using (Graphics g = Graphics.FromImage(screen))
+            using (C1Gauge control = new C1Gauge())
+            {
+                IntPtr hdc = g.GetHdc();
+                Metafile picture = new Metafile(new System.IO.MemoryStream(), hdc, new RectangleF(0, 0, 20, 10), MetafileFrameUnit.Pixel, EmfType.EmfPlusDual);
+                g.ReleaseHdc(hdc);
+                using (Graphics pg = Graphics.FromImage(picture))
+                {
+                    pg.FillRectangle(Brushes.Red, 0, 0, 20, 10);
+                }
+                control.Size = new Size(200, 200);
+                C1RadialGauge gauge = new C1RadialGauge();
+                control.Gauges.Add(gauge);
+                C1GaugeImage shape = new C1GaugeImage();
+                gauge.FaceShapes.AddShape(shape);
+
+                // drawn flipped (a copy), then as it is, then taken off the shape
+                shape.SetFlipType(C1GaugeFlipType.FlipX);
+                shape.SetImage(picture);
+                control.GetImage().Dispose();
+                shape.SetFlipType(C1GaugeFlipType.FlipNone);
+                control.GetImage().Dispose();
+                shape.SetImage(null);
+
+                Assert.Equal(20, picture.Width);
+                picture.Dispose();
+            }
         }
 
         [Fact]
