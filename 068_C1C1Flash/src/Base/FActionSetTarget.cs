@@ -11,8 +11,9 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			// The target name follows the action code directly, with no length word in between.
+			// The action code is followed by a length word, then the target name.
 			stream.WriteByte(0x8b);
+			stream.WriteWord((uint)(this._targetName.Length + 1));
 			this._targetName.WriteToSWFStream(stream);
 		}
 	}
