@@ -12,7 +12,7 @@ namespace C1.Tests
 	public class FlashTests
 	{
 		const int ShowFrame = 1, SetBackgroundColor = 9, PlaceObject2 = 26, DefineShape3 = 32,
-			DefineBitsLossless2 = 36, DefineEditText = 37, DefineFont2 = 48, End = 0;
+			DefineBitsLossless = 20, DefineBitsLossless2 = 36, DefineEditText = 37, DefineFont2 = 48, End = 0;
 
 		/// <summary>
 		/// Nothing here holds a licence, so the first movie or canvas of a run shows the
@@ -133,6 +133,39 @@ namespace C1.Tests
 			// placed without a matrix, then with the page's translation of 5 pixels
 			Assert.Equal(0x02, swf.Tags[3].Value[0]);
 			Assert.Equal(0x06, swf.Tags[5].Value[0]);
+		}
+
+		[Fact]
+		public void BitmapsAreStoredAsPixelsOfPadOrAlphaThenRedGreenBlue()
+		{
+			C1FlashMovie movie = DismissingNag(() => new C1FlashMovie(2000, 2000));
+			using (Bitmap opaque = new Bitmap(2, 1, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+			using (Bitmap alpha = new Bitmap(2, 1, System.Drawing.Imaging.PixelFormat.Format32bppArgb))
+			{
+				opaque.SetPixel(0, 0, Color.FromArgb(10, 20, 30));
+				opaque.SetPixel(1, 0, Color.FromArgb(40, 50, 60));
+				alpha.SetPixel(0, 0, Color.FromArgb(255, 1, 2, 3));
+				alpha.SetPixel(1, 0, Color.FromArgb(128, 4, 5, 6));
+				FImage image = new FImage(new Rectangle(0, 0, 40, 20), opaque);
+				image.Depth = 1;
+				movie.Frames(0).AddObject(image);
+				image = new FImage(new Rectangle(0, 40, 40, 20), alpha);
+				image.Depth = 2;
+				movie.Frames(0).AddObject(image);
+			}
+			MemoryStream ms = new MemoryStream();
+			movie.RenderToStream(ms);
+			SwfFile swf = new SwfFile(ms.ToArray());
+
+			// DefineBitsLossless(2): id, format 5 (32 bit), width, height, then the zlib data
+			Func<int, byte[]> pixels = code =>
+			{
+				byte[] tag = swf.Tags.First(t => t.Key == code).Value;
+				Assert.Equal(5, tag[2]);
+				return SwfFile.Inflate(tag, 7);
+			};
+			Assert.Equal(new byte[] { 0, 10, 20, 30, 0, 40, 50, 60 }, pixels(DefineBitsLossless));
+			Assert.Equal(new byte[] { 255, 1, 2, 3, 128, 4, 5, 6 }, pixels(DefineBitsLossless2));
 		}
 
 		[Fact]

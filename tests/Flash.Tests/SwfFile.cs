@@ -63,6 +63,19 @@ namespace C1.Tests
 		}
 
 		/// <summary>
+		/// The data of a zlib stream that starts at the given offset of a tag.
+		/// </summary>
+		public static byte[] Inflate(byte[] tag, int offset)
+		{
+			using (DeflateStream inflate = new DeflateStream(new MemoryStream(tag, offset + 2, tag.Length - offset - 2), CompressionMode.Decompress))
+			using (MemoryStream data = new MemoryStream())
+			{
+				inflate.CopyTo(data);
+				return data.ToArray();
+			}
+		}
+
+		/// <summary>
 		/// The tag body of a DefineShape3 after its character ID and bounds, where the fill
 		/// styles begin, with the bounds (xmin, xmax, ymin, ymax).
 		/// </summary>
