@@ -169,6 +169,36 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void EachActionOfCode0x80OrMoreGivesTheLengthOfWhatFollows()
+		{
+			C1.C1Flash.Base.FSWFStream stream = new C1.C1Flash.Base.FSWFStream();
+			new C1.C1Flash.Base.FActionGetURL2(C1.C1Flash.Base.FActionGetURL2.SendMethod.POST, true, false).WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionGotoLabel("Gr\u00f6\u00dfe").WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionSetTarget("clip").WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionPush("ab").WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionPush(1.5f).WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionPush(true).WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionPush(7u).WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionWaitForFrame2(3).WriteToSWFStream(stream);
+			new C1.C1Flash.Base.FActionStop().WriteToSWFStream(stream);
+			byte[] bytes = stream.GetBuffer().Take((int)stream.Size).ToArray();
+
+			// a reader skips each action by its length word
+			var starts = new System.Collections.Generic.List<int>();
+			int pos = 0;
+			while (pos < bytes.Length)
+			{
+				starts.Add(pos);
+				pos += bytes[pos] >= 0x80 ? 3 + BitConverter.ToUInt16(bytes, pos + 1) : 1;
+			}
+			Assert.Equal(new[] { 0x9a, 0x8c, 0x8b, 0x96, 0x96, 0x96, 0x96, 0x8d, 0x07 }, starts.Select(i => (int)bytes[i]));
+			Assert.Equal(bytes.Length, pos);
+			// the float is pushed (type 1) as its IEEE bits
+			Assert.Equal(1, bytes[starts[4] + 3]);
+			Assert.Equal(1.5f, BitConverter.ToSingle(bytes, starts[4] + 4));
+		}
+
+		[Fact]
 		public void TheSlideDesignerOpensWithTheHeaderFooterAndPageNumber()
 		{
 			Assembly design = Assembly.Load("C1.C1Flash.4.Design");
