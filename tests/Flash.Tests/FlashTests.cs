@@ -199,6 +199,17 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void TextIsDrawnInARectangleWithoutAStringFormat()
+		{
+			C1FlashCanvas canvas = DismissingNag(() => new C1FlashCanvas(200, 100));
+			using (Font font = new Font(FontFamily.GenericSansSerif, 10))
+				canvas.DrawString("Hello", font, Brushes.Black, new RectangleF(10, 10, 150, 40), null);
+			MemoryStream ms = new MemoryStream();
+			canvas.RenderToStream(ms);
+			Assert.Contains(DefineEditText, new SwfFile(ms.ToArray()).TagCodes);
+		}
+
+		[Fact]
 		public void TheSlideDesignerOpensWithTheHeaderFooterAndPageNumber()
 		{
 			Assembly design = Assembly.Load("C1.C1Flash.4.Design");
