@@ -17,7 +17,7 @@ namespace C1.Phone.RichTextBox
             for (int INDEX = System.Math.Max(FindValue<T,T2>(list, itemStart, itemEnd, start), 0), INDEX1 = INDEX; INDEX1 < list.Count; INDEX1++)
             {
                 T item = list[INDEX1];
-                if (itemStart(item).CompareTo(end) >= 0)
+                if (itemStart(item).CompareTo(end) > 0 || (itemStart(item).CompareTo(end) == 0 && start.CompareTo(end) != 0))
                     break;
 
                 yield return item;
