@@ -463,8 +463,8 @@ namespace C1.Phone.RichTextBox
 				if (line.Canvas.Children.Count > 0)
 				{
 					var indent = Element.GetValue<double>(C1Block.TextIndentProperty);
-					// A negative indent is applied only to the first visible line.
-					if (line == lines[0] && (indent < 0))
+					// A negative indent is applied only to the element's first line.
+					if (line == _lines[0] && (indent < 0))
 						line.NegativeIndent = indent;
 					context.Presenter.Paint(line.Left, line.Top, false, line.Canvas);
 				}
