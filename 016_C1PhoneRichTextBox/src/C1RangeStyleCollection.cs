@@ -160,7 +160,7 @@ namespace C1.Phone.RichTextBox
     private void AddEdges(C1RangeStyle item)
     {
       // The start edge is inserted before the end edge; if both positions are equal, FindEdge puts
-      // the end edge ahead of the start edge.
+      // the end edge after the start edge.
       AddEdge(this.FindEdge(item.Range.Start), new RangeStyleEdge(item, true));
       AddEdge(this.FindEdge(item.Range.End), new RangeStyleEdge(item, false));
       OnStylesChanged(item.Range);
@@ -178,10 +178,10 @@ namespace C1.Phone.RichTextBox
         // Next links each edge to the following one so FindEdge can read the upper bound of an
         // edge's interval.
         edge.Next = _edges[index];
-        if (index > 0)
-        {
-          _edges[index-1].Next = edge;
-        }
+      }
+      if (index > 0)
+      {
+        _edges[index-1].Next = edge;
       }
       _edges.Insert(index, edge);
     }
@@ -238,7 +238,7 @@ namespace C1.Phone.RichTextBox
     }
 
     /// <summary>
-    /// Finds the first edge that is equal or after the start position.
+    /// Finds the index just after the last edge at or before the start position.
     /// </summary>
     /// <param name="position"></param>
     /// <returns></returns>
@@ -259,11 +259,7 @@ namespace C1.Phone.RichTextBox
       {
         return _edges.Count;
       }
-      else if (_edges[index].Position == position)
-      {
-        return index;
-      }
-      // The found edge lies before the position, so the insertion point is right after it.
+      // The found edge lies at or before the position, so the insertion point is right after it.
       return index + 1;
     }
 
