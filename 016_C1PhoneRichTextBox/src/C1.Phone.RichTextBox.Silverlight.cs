@@ -406,6 +406,8 @@ namespace C1.Phone.RichTextBox
 
 		void OnSourceChanged(C1RichTextPresenterSource old)
 		{
+			if (old != null && old.Instance == this)
+				old.Instance = null;
 			// Links the new source back to this presenter before a new measure is requested.
 			if (Source != null)
 				Source.Instance = this;
