@@ -71,24 +71,30 @@ namespace C1.Phone.RichTextBox
 
         public static void Update(DependencyObject obj, DependencyProperty property, bool force)
         {
-            // Without force, only recalculates when the property is bound, so local values set by
-            // code are not overwritten.
-            if (force || obj.ReadLocalValue(property) is BindingExpressionBase)
+            // Without force, only recalculates when the property has no local value; a binding is
+            // re-evaluated, and local values set by code are not overwritten.
+            var local = obj.ReadLocalValue(property);
+            if (!force && local is BindingExpressionBase)
+                ((BindingExpressionBase)local).UpdateTarget();
+            else if (force || local == DependencyProperty.UnsetValue)
             {
                 var m = _metadata[property];
                 var key = new UpdateKey(obj, property);
                 _updating[key] = true;
-                obj.SetValue(property, m.Calculate(obj));
+                if (force)
+                    obj.SetValue(property, m.Calculate(obj));
+                else
+                    obj.SetCurrentValue(property, m.Calculate(obj));
                 _updating.Remove(key);
             }
         }
 
         /// <summary>
-        /// Always forces recalculation first, so reads never return a stale value.
+        /// Recalculates an unset property and re-evaluates a binding first; a set value is kept.
         /// </summary>
         public static Property GetValue<Property>(DependencyObject obj, DependencyProperty property)
         {    
-            CalculatedDependencyProperty.Update(obj, property, true);
+            CalculatedDependencyProperty.Update(obj, property, false);
             return (Property)obj.GetValue(property);
         }
     }
