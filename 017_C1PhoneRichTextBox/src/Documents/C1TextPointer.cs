@@ -568,11 +568,11 @@ namespace C1.Phone.RichTextBox.Documents {
         }
 
         /// <summary>
-        /// Only strict ancestors count: a pointer whose own element is the range element is not a
-        /// child.
+        /// The pointer's own element counts as well as its ancestors, so a pointer directly in the
+        /// range element is a child.
         /// </summary>
         private bool IsChild(C1TextPointer child, C1TextElement parent) {
-            for (C1TextElement e = child.Element.Parent; e != null; e = e.Parent) {
+            for (C1TextElement e = child.Element; e != null; e = e.Parent) {
                 if (e == parent)
                     return true;
             }
