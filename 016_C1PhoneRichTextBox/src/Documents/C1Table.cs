@@ -32,27 +32,27 @@ namespace C1.Phone.RichTextBox.Documents
                     // to the layout that undo replaced.
                     var oldColumns = columns.ToList();
                     var currentColumns = columns.ToList();
+                    // Widths saved with each snapshot, so undo and redo put back the widths each
+                    // column had.
+                    var oldWidths = oldColumns.Select(c => c.Width).ToList();
+                    var currentWidths = currentColumns.Select(c => c.Width).ToList();
                     textChangedArgs = new C1TextChangedEventArgs(this, ColumnsProperty,
                         p =>
                         {
-                            // Undo gives every percent-width column an equal floored share, e.g. 3
-                            // columns get 33% each; other widths are kept. An empty snapshot gives
-                            // an infinite share, but then no column takes it.
-                            var commonWidth = new C1Length(System.Math.Floor(100d / oldColumns.Count), C1LengthUnitType.Percent);
-                            foreach (var column in oldColumns)
-                                if (column.Width.IsPercent) column.Width = commonWidth;
                             // Captured before the reset, so redo can restore the columns that undo
                             // is removing.
                             currentColumns = columns.ToList();
+                            currentWidths = currentColumns.Select(c => c.Width).ToList();
+                            // Undo gives every column back the width it had before the change.
+                            for (int i = 0; i < oldColumns.Count; i++)
+                                oldColumns[i].Width = oldWidths[i];
                             columns.ResetItems(oldColumns);
                         },
                         p =>
                         {
-                            // Mirrors undo: percent widths are evened out over the redo snapshot,
-                            // e.g. 4 columns get 25% each.
-                            var commonWidth = new C1Length(System.Math.Floor(100d / currentColumns.Count), C1LengthUnitType.Percent);
-                            foreach (var column in currentColumns)
-                                if (column.Width.IsPercent) column.Width = commonWidth;
+                            // Redo puts back the widths the post-change columns had.
+                            for (int i = 0; i < currentColumns.Count; i++)
+                                currentColumns[i].Width = currentWidths[i];
                             columns.ResetItems(currentColumns);
                         });
                     // Raised while the collection still holds the old columns.
