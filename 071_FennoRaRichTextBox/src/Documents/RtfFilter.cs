@@ -2598,7 +2598,7 @@ namespace FennoRa.RichTextBox.Documents
                         }
                         else
                         {
-                            sb.AppendFormat(@"\u{0}{1} ", (int)c, '?');
+                            sb.AppendFormat(@"\u{0}{1}", (int)c, '?');
                         }
                         break;
                 }
