@@ -2128,7 +2128,7 @@ namespace C1.Phone.RichTextBox.Documents
 						}
 						else
 						{
-							sb.AppendFormat(@"\u{0}{1} ", (int)c, '?');
+							sb.AppendFormat(@"\u{0}{1}", (int)c, '?');
 						}
 						break;
 				}
