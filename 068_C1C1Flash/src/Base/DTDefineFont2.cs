@@ -269,20 +269,14 @@ namespace C1.C1Flash.Base
 				{
 					// Offsets are written as 32 bits with wide offsets and 16 bits otherwise.
 					if(forceWideOffsets)
-					{
-						fStream.WriteWord((offsetTable[index] + tableSize) & 0xFFFF);
-						fStream.WriteWord((offsetTable[index] + tableSize) >> 16);
-					}
+						fStream.WriteDWord(offsetTable[index] + tableSize);
 					else
 						fStream.WriteWord(offsetTable[index] + tableSize);
 				}
 
 				//write code table offset
 				if(forceWideOffsets)
-				{
-					fStream.WriteWord((fSsub.Size + tableSize) & 0xFFFF);
-					fStream.WriteWord((fSsub.Size + tableSize) >> 16);
-				}
+					fStream.WriteDWord(fSsub.Size + tableSize);
 				else
 					fStream.WriteWord(fSsub.Size + tableSize);
 			}
