@@ -26,15 +26,7 @@ namespace C1.Tests
 			Length = BitConverter.ToUInt32(file, 4);
 			Body = file;
 			if (Signature == "CWS")
-			{
-				// skip the two byte zlib header; the framework inflates the rest
-				using (DeflateStream inflate = new DeflateStream(new MemoryStream(file, 10, file.Length - 10), CompressionMode.Decompress))
-				using (MemoryStream body = new MemoryStream())
-				{
-					inflate.CopyTo(body);
-					Body = body.ToArray();
-				}
-			}
+				Body = Inflate(file, 8);
 			else
 				Body = new ArraySegment<byte>(file, 8, file.Length - 8).ToArray();
 
@@ -63,11 +55,12 @@ namespace C1.Tests
 		}
 
 		/// <summary>
-		/// The data of a zlib stream that starts at the given offset of a tag.
+		/// The data of a zlib stream that starts at the given offset of a file or tag: the two byte
+		/// zlib header is skipped, the framework inflates the rest.
 		/// </summary>
-		public static byte[] Inflate(byte[] tag, int offset)
+		public static byte[] Inflate(byte[] bytes, int offset)
 		{
-			using (DeflateStream inflate = new DeflateStream(new MemoryStream(tag, offset + 2, tag.Length - offset - 2), CompressionMode.Decompress))
+			using (DeflateStream inflate = new DeflateStream(new MemoryStream(bytes, offset + 2, bytes.Length - offset - 2), CompressionMode.Decompress))
 			using (MemoryStream data = new MemoryStream())
 			{
 				inflate.CopyTo(data);
