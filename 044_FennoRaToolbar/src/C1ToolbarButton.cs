@@ -92,15 +92,13 @@ namespace FennoRa.Toolbar
 			OnClick();
 		}
 
-		private string _state;
 		// The state last requested through ChangeState.
-		private string _requestedState;
+		private string _state;
 
 		void IC1ToolbarControl.ChangeState(string state)
 		{
 			// The state is only recorded here and takes effect in the next measure pass.
-			_requestedState = state;
-			_state = ButtonHelper.GetState(state, LargeImageSource, SmallImageSource, LabelTitle);
+			_state = state;
 			InvalidateMeasure();
 		}
 
@@ -113,14 +111,10 @@ namespace FennoRa.Toolbar
 		{
 			// A state requested through ChangeState is resolved again on every measure pass for
 			// the current icons and label; without one, the state derived from them is used.
-			if (!string.IsNullOrEmpty(_requestedState))
+			string state = ButtonHelper.GetState(_state, LargeImageSource, SmallImageSource, LabelTitle);
+			if (!string.IsNullOrEmpty(state))
 			{
-				_state = ButtonHelper.GetState(_requestedState, LargeImageSource, SmallImageSource, LabelTitle);
-			}
-			if (!string.IsNullOrEmpty(_state))
-			{
-				VisualStateManager.GoToState(this, _state, false);
-				_state = null;
+				VisualStateManager.GoToState(this, state, false);
 			}
 			else
 			{

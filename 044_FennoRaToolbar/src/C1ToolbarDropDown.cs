@@ -23,9 +23,8 @@ namespace FennoRa.Toolbar
 
         #region ** fields
 
-        string _state;
         // The state last requested through ChangeState.
-        string _requestedState;
+        string _state;
         internal Grid _elementVerticalTemplate;
         internal Grid _elementHorizontalTemplate;
 
@@ -275,8 +274,7 @@ namespace FennoRa.Toolbar
             // The toolbar's requested state is adjusted by ButtonHelper against the images and
             // label this control actually has. It is only stored here and is applied in
             // MeasureOverride.
-            _requestedState = state;
-            _state = ButtonHelper.GetState(state, this.LargeImageSource, this.SmallImageSource, this.LabelTitle);
+            _state = state;
 
             // Force state changing
             InvalidateMeasure(); 
@@ -286,15 +284,10 @@ namespace FennoRa.Toolbar
         {
             // A state pushed through ChangeState is resolved again on every measure pass for the
             // current images and label; without one, the state derived from them is used.
-            if (!string.IsNullOrEmpty(_requestedState))
+            string state = ButtonHelper.GetState(_state, this.LargeImageSource, this.SmallImageSource, this.LabelTitle);
+            if(!string.IsNullOrEmpty(state))
             {
-                _state = ButtonHelper.GetState(_requestedState, this.LargeImageSource, this.SmallImageSource, this.LabelTitle);
-            }
-            if(!string.IsNullOrEmpty(_state))
-            {
-                VisualStateManager.GoToState(this, _state, false);
-                
-                _state = null;
+                VisualStateManager.GoToState(this, state, false);
             }
             else
             {

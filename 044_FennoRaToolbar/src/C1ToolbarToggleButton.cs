@@ -66,11 +66,9 @@ namespace FennoRa.Toolbar
                                                                              null);
         
         /// <summary>
-        /// A state resolved on each measure pass from the state requested by ChangeState.
+        /// The state last requested by ChangeState, resolved on each measure pass.
         /// </summary>
         private string _state;
-        // The state last requested through ChangeState.
-        private string _requestedState;
         // Table used for grouping RadioButtons together (automatic group management):
         // Key is group name
         // Value is a list of weak references to elements that are part of the automatic management
@@ -214,8 +212,7 @@ namespace FennoRa.Toolbar
         {
             // The state depends on which image and label are set; the measure pass below applies
             // it.
-            _requestedState = state;
-            _state = ButtonHelper.GetState(state, LargeImageSource, SmallImageSource, LabelTitle);
+            _state = state;
             InvalidateMeasure();
         }
         #endregion
@@ -224,15 +221,10 @@ namespace FennoRa.Toolbar
         {           
             // A requested state is resolved again on every measure pass for the current image and
             // label; without one, the default state is used.
-            if (!string.IsNullOrEmpty(_requestedState))
+            string state = ButtonHelper.GetState(_state, LargeImageSource, SmallImageSource, LabelTitle);
+            if (!string.IsNullOrEmpty(state))
             {
-                _state = ButtonHelper.GetState(_requestedState, LargeImageSource, SmallImageSource, LabelTitle);
-            }
-
-            if (!string.IsNullOrEmpty(_state))
-            {
-                VisualStateManager.GoToState(this, _state, false);
-                _state = null;
+                VisualStateManager.GoToState(this, state, false);
             }
             else
             {
