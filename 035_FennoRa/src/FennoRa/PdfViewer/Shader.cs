@@ -197,33 +197,7 @@ namespace FennoRa.PdfViewer
 			{
 				// A /Function may be a reference, a direct dictionary or an array of functions;
 				// any other form raises a PdfParserException.
-				if (o2 is PdfObject)
-				{
-					Dictionary<string, object> funcDic = (o2 as PdfObject).Content as Dictionary<string, object>;
-					if (funcDic != null)
-					{
-						// Gather the functions and store
-						functions = new PdfFunction[1];
-						PdfFunction f = PdfFunction.getFunction(funcDic);
-						// Sampled functions need their stream data loaded before calculate can
-						// run; other function types are stored as they are.
-						if (f is FunctionType0)
-						{
-							FunctionType0 f0 = f as FunctionType0;
-							f0.readSamples((o2 as PdfObject).GetStreamData());
-							functions[0] = f;
-						}
-						else
-						{
-							functions[0] = f;
-						}
-					}
-				}
-				else if (o2 is Dictionary<string, object>)
-				{
-					functions = new PdfFunction[] { ReadFunction(o2) };
-				}
-				else if (o2 is List<object>)
+				if (o2 is List<object>)
 				{
 					List<object> funcList = o2 as List<object>;
 					functions = new PdfFunction[funcList.Count];
@@ -232,9 +206,9 @@ namespace FennoRa.PdfViewer
 						functions[i] = ReadFunction(funcList[i]);
 					}
 				}
-				if (functions == null)
+				else
 				{
-					throw new PdfParserException("Invalid function defined for shader!");
+					functions = new PdfFunction[] { ReadFunction(o2) };
 				}
 			}
 			else
@@ -267,6 +241,8 @@ namespace FennoRa.PdfViewer
 				throw new PdfParserException("Invalid function defined for shader!");
 			}
 			PdfFunction f = PdfFunction.getFunction(funcDic);
+			// Sampled functions need their stream data loaded before calculate can run; other
+			// function types are stored as they are.
 			if (obj != null && f is FunctionType0)
 			{
 				(f as FunctionType0).readSamples(obj.GetStreamData());
