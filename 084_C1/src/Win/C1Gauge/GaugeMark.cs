@@ -147,7 +147,7 @@ namespace C1.Win.C1Gauge
 				writer.WriteAttributeString("shape", GetEnabled().ToString());
 
 			if (HasWidth())
-				writer.WriteAttributeString("width", GetWidth().ToString());
+				XmlAttributeHelper.WriteDoubleAttribute(writer, "width", GetWidth(), 5);
 		}
 
 		internal override void WriteChildren(XmlWriter writer)
@@ -255,7 +255,7 @@ namespace C1.Win.C1Gauge
 				writer.WriteAttributeString("shape", GetEnabled().ToString());
 
 			if (HasWidth())
-				writer.WriteAttributeString("width", GetWidth().ToString());
+				XmlAttributeHelper.WriteDoubleAttribute(writer, "width", GetWidth(), 5);
 		}
 
 		internal override void WriteDecoratorChildren(XmlWriter writer)
@@ -510,6 +510,7 @@ namespace C1.Win.C1Gauge
 				if (value == C1GaugeMarkShape.Custom)
 				{
 					GetCustomShape().ResetToDefaults();
+					NotifyChanged();
 					return;
 				}
 
