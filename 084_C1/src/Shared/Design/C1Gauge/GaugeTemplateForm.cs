@@ -502,7 +502,7 @@ namespace C1.Shared.Design.C1Gauge
 				{
 					// GetStreamType closes this stream. Files that fail to open or parse, or whose
 					// root is another gauge kind, are skipped.
-					FileStream fs = new FileStream(path, FileMode.Open);
+					FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read);
 					if (GetStreamType(fs) == this._type)
 					{
 						string name = Path.GetFileNameWithoutExtension(path);
