@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using C1.Util.Localization;
 
 namespace C1.Shared.Design.C1Gauge
@@ -114,11 +115,11 @@ namespace C1.Shared.Design.C1Gauge
             XmlAttributeHelper.WriteStringAttribute(writer, "commonShadowName", ShadowName, String.Empty);
 
             // An attribute is written only when it differs from the "unset" or default state, so
-            // ReadXml's fallbacks restore the same value. ToString uses the current culture, so
-            // the written number depends on that culture.
+            // ReadXml's fallbacks restore the same value. Numbers are written with the invariant
+            // culture, so the written number does not depend on the current culture.
             if (HasOpacity())
             {
-                writer.WriteAttributeString("opacity", Opacity.ToString());
+                writer.WriteAttributeString("opacity", Opacity.ToString(CultureInfo.InvariantCulture));
             }
 
             if (HasColor())
@@ -128,12 +129,12 @@ namespace C1.Shared.Design.C1Gauge
 
             if (HasOffsetX())
             {
-                writer.WriteAttributeString("offsetX", OffsetX.ToString());
+                writer.WriteAttributeString("offsetX", OffsetX.ToString(CultureInfo.InvariantCulture));
             }
 
             if (HasOffsetY())
             {
-                writer.WriteAttributeString("offsetY", OffsetY.ToString());
+                writer.WriteAttributeString("offsetY", OffsetY.ToString(CultureInfo.InvariantCulture));
             }
 
             if (HasVisible())
