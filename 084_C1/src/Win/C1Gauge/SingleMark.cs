@@ -465,11 +465,11 @@ namespace C1.Win.C1Gauge
             base.WriteAttributes(writer);
             if (HasAngle())
             {
-                writer.WriteAttributeString("angle", Angle.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "angle", Angle, double.NaN);
             }
             if (HasPosition())
             {
-                writer.WriteAttributeString("position", Position.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "position", Position, double.NaN);
             }
             XmlAttributeHelper.WriteDoubleAttribute(writer, "value", Value, double.NaN);
             XmlAttributeHelper.WriteIntAttribute(writer, "pointerIndex", PointerIndex, -1);
@@ -497,7 +497,7 @@ namespace C1.Win.C1Gauge
             }
             if (HasWidth())
             {
-                writer.WriteAttributeString("width", Width.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "width", Width, 5d);
             }
         }
 
@@ -601,11 +601,11 @@ namespace C1.Win.C1Gauge
             base.WriteDecoratorAttributes(writer);
             if (HasAngle())
             {
-                writer.WriteAttributeString("angle", Angle.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "angle", Angle, double.NaN);
             }
             if (HasPosition())
             {
-                writer.WriteAttributeString("position", Position.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "position", Position, double.NaN);
             }
             XmlAttributeHelper.WriteDoubleAttribute(writer, "length", Length, 14d);
             XmlAttributeHelper.WriteDoubleAttribute(writer, "shapeAngle", ShapeAngle, 0d);
@@ -626,7 +626,7 @@ namespace C1.Win.C1Gauge
             }
             if (HasWidth())
             {
-                writer.WriteAttributeString("width", Width.ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "width", Width, 5d);
             }
         }
 
