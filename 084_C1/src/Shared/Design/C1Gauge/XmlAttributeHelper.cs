@@ -63,6 +63,11 @@ namespace C1.Shared.Design.C1Gauge
 			XmlAttribute attribute = node.Attributes[name];
 			if (attribute != null)
 			{
+				double result;
+				if (double.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+				{
+					return result;
+				}
 				return double.Parse(attribute.Value);
 			}
 			return defaultValue;
@@ -73,6 +78,11 @@ namespace C1.Shared.Design.C1Gauge
 			XmlAttribute attribute = node.Attributes[name];
 			if (attribute != null)
 			{
+				float result;
+				if (float.TryParse(attribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out result))
+				{
+					return result;
+				}
 				return float.Parse(attribute.Value);
 			}
 			return defaultValue;
@@ -160,7 +170,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!value.Equals(defaultValue))
 			{
-				writer.WriteAttributeString(name, value.ToString());
+				writer.WriteAttributeString(name, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 
@@ -168,7 +178,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (!value.Equals(defaultValue))
 			{
-				writer.WriteAttributeString(name, value.ToString());
+				writer.WriteAttributeString(name, value.ToString(CultureInfo.InvariantCulture));
 			}
 		}
 
