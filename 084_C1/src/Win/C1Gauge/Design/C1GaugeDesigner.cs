@@ -35,6 +35,16 @@ namespace C1.Win.C1Gauge.Design
 		private BringToFrontCommand _bringForward;
 		private SendToBackCommand _sendBack;
 		private static bool _suppressSelectionChange;
+		private static byte[] _copiedData;
+
+		private static bool IsOwnCopy(byte[] data)
+		{
+			byte[] own = _copiedData;
+			if (own == null || data.Length != own.Length) return false;
+			for (int i = 0; i < own.Length; i++)
+				if (own[i] != data[i]) return false;
+			return true;
+		}
 
 		#region Table of components
 
@@ -833,7 +843,7 @@ namespace C1.Win.C1Gauge.Design
 			}
 			PropertyDescriptor gaugeProp = TypeDescriptor.GetProperties(_gauge).Find("Gauges", false);
 
-			if (!(o is byte[]) || gaugeProp == null)
+			if (!(o is byte[]) || gaugeProp == null || !IsOwnCopy((byte[])o))
 				return;
 
 			// NOTE: this effectively suspends change events until we commit the pasting transaction.
@@ -1030,6 +1040,7 @@ namespace C1.Win.C1Gauge.Design
 			formatter.Serialize(ms, o);
 			ms.Seek(0, SeekOrigin.Begin);
 			byte[] s = ms.GetBuffer();
+			_copiedData = s;
 			IDataObject od = new System.Windows.Forms.DataObject(GaugesClipboardFormat, s);
 			System.Windows.Forms.Clipboard.SetDataObject(od);
 		}
