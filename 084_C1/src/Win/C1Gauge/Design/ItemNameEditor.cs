@@ -124,7 +124,8 @@ namespace C1.Win.C1Gauge.Design
             if (this.srv != null)
             {
                 IList items = this.sel.Items;
-                // Items are added to the list left from an earlier call without clearing it here.
+                // Names left from an earlier call are cleared before the list is refilled.
+                items.Clear();
                 FillItemNames(context.Instance, items);
                 int count = items.Count;
 
