@@ -228,7 +228,7 @@ namespace C1.Win.C1Gauge.Design
 			public int WindowStatus;
 			public int BorderX;
 			public int BorderY;
-			public IntPtr WindowType;
+			public short WindowType;
 			public short CreatorVersion;
 
 			/// <summary>
