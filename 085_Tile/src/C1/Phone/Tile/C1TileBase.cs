@@ -41,6 +41,11 @@ namespace C1.Phone.Tile
         /// </summary>
         private bool _isEnabled;
 
+        /// <summary>
+        /// True while IsEnabled is held false because the command cannot execute.
+        /// </summary>
+        private bool _isCommandDisabled;
+
         #region Ctor
         /// <summary>
         /// Constructor of <see cref="C1TileBase"/>.
@@ -522,8 +527,10 @@ namespace C1.Phone.Tile
             if (this._elementHeaderPresenter != null)
                 this._elementHeaderPresenter.Content = this.Header;
 
-            // Treats the enabled state at template time as the state the user wanted.
-            this._isEnabled = this.IsEnabled;
+            // Treats the enabled state at template time as the state the user wanted, unless the
+            // command holds it off.
+            if (!this._isCommandDisabled)
+                this._isEnabled = this.IsEnabled;
         }
 
         /// <summary>
@@ -593,12 +600,15 @@ namespace C1.Phone.Tile
                 if (canExecute)
                 {
                     // make the item enabled in case the command is executable.
+                    this._isCommandDisabled = false;
                     this.IsEnabled = this._isEnabled;
                 }
                 else
                 {
                     // make the item disabled in case the command is not executable.
-                    this._isEnabled = this.IsEnabled;
+                    if (!this._isCommandDisabled)
+                        this._isEnabled = this.IsEnabled;
+                    this._isCommandDisabled = true;
                     this.IsEnabled = false;
                 }
             }
