@@ -382,9 +382,14 @@ namespace C1.Phone.Tile
 			for (int i = _suspendedTiles.Count - 1; i >= 0; i--)
 			{
 				var animatedTile = _suspendedTiles[i].Target as C1TileBase;
+				if (animatedTile == null)
+				{
+					_suspendedTiles.RemoveAt(i);
+					continue;
+				}
 
-				// A tile waits two ticks after updating before it can be chosen again; the weak
-				// reference target is assumed still alive here.
+				// A tile waits two ticks after updating before it can be chosen again; entries
+				// whose tile was collected are dropped above.
 				animatedTile._suspendCount--;
 				if (animatedTile._suspendCount == 0)
 				{
@@ -402,6 +407,11 @@ namespace C1.Phone.Tile
 				{
 					var tileIndex = _random.Next(_enabledTiles.Count);
 					var animatedTile = _enabledTiles[tileIndex].Target as C1TileBase;
+					if (animatedTile == null)
+					{
+						_enabledTiles.RemoveAt(tileIndex);
+						continue;
+					}
 					animatedTile.UpdateTile();
 
 					animatedTile._suspendCount = 2;
