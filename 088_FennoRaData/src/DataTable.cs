@@ -249,7 +249,7 @@ namespace FennoRa.Data
 				{
 					// Null is always accepted; a non-null value is checked only once DataType is
 					// known.
-					if (value != null && DataType != null && !value.GetType().IsAssignableFrom(DataType))
+					if (value != null && DataType != null && !DataType.IsAssignableFrom(value.GetType()))
 						throw new ArgumentException("Default value is incompatible with DataType.");
 					_defaultValue = value;
 					RaisePropertyChanged("DefaultValue");
@@ -457,7 +457,7 @@ namespace FennoRa.Data
 		internal bool IsMaxLengthViolated() 
 		{
 			if (_maxLength < 0)
-				return true;
+				return false;
 
 			var maxLengthViolation = false;
 			foreach (var row in _table.Rows)
@@ -1458,9 +1458,9 @@ namespace FennoRa.Data
 					}
 				}
 			}
-			// Base removal runs last; removing first would shift the index before the cascade
-			// finished.
-			base.RemoveItem(index);
+			// Base removal runs last; the row's position is looked up again because cascade
+			// removals in the same collection may have shifted it.
+			base.RemoveItem(IndexOf(row));
 		}
 
 		/// <summary>
