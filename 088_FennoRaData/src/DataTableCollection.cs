@@ -60,6 +60,18 @@ namespace FennoRa.Data
 			}
 			base.Clear();
 		}
+
+		/// <summary>
+		/// Detaches each table when the list is emptied through any reference.
+		/// </summary>
+		protected override void ClearItems()
+		{
+			foreach (var table in this)
+			{
+				table.SetDataSet(null);
+			}
+			base.ClearItems();
+		}
 		#endregion
 	}
 }
