@@ -730,7 +730,7 @@ namespace FennoRa.Data
          {
             // The old table's handlers are removed so that its row and column changes no longer
             // reach this view.
-            if (_dt != null)
+            if (_dt != null && _dt != value)
             {
                _dt.Rows.CollectionChanged -= Rows_CollectionChanged;
                _dt.Columns.CollectionChanged -= Columns_CollectionChanged;
@@ -885,7 +885,21 @@ namespace FennoRa.Data
          // a column change calls this method.
          Type type = _dt.GetAnonymousType(_columnNames).GetItemType();
          IEnumerable<object> iterable = _dt.Rows.Select(r => r.GetRowView(_columnNames));
+         PagedCollectionView oldView = _collectionView;
          _collectionView = new PagedCollectionView(MakeObservable(iterable, type));
+         if (oldView != null)
+         {
+            // Filter, sort, grouping and paging carry over to the rebuilt inner view.
+            using (_collectionView.DeferRefresh())
+            {
+               _collectionView.Filter = oldView.Filter;
+               foreach (var sd in oldView.SortDescriptions)
+                  _collectionView.SortDescriptions.Add(sd);
+               foreach (var gd in oldView.GroupDescriptions)
+                  _collectionView.GroupDescriptions.Add(gd);
+            }
+            _collectionView.PageSize = oldView.PageSize;
+         }
 
          _collectionView.CollectionChanged += OnCollectionView_CollectionChanged;
          _collectionView.CurrentChanging += OnCollectionView_CurrentChanging;
