@@ -373,7 +373,7 @@ namespace FennoRa.Data
                 case TKID.ISNULL:
                     // Parm(0) is evaluated again when returned, and a DBNull value is not treated
                     // as null here.
-                    if (Parm(0) == null)
+                    if (Parm(0) == null && ParmCnt > 1)
                         return Parm(1);
                     return Parm(0);
                 case TKID.CONVERT:
@@ -582,8 +582,8 @@ namespace FennoRa.Data
                 // function keywords
                 AddKeyword("Convert", TKID.CONVERT, TKTYPE.BUILTIN, 2);
                 AddKeyword("Len", TKID.LEN, TKTYPE.BUILTIN, 1);
-                // IsNull accepts one or two arguments, though Evaluate reads Parm(1) when the
-                // first value is null.
+                // IsNull accepts one or two arguments; Evaluate reads Parm(1) only when it is
+                // given and the first value is null.
                 AddKeyword("IsNull", TKID.ISNULL, TKTYPE.BUILTIN, 1, 2);
                 AddKeyword("Iif", TKID.IIF, TKTYPE.BUILTIN, 3);
                 AddKeyword("Trim", TKID.TRIM, TKTYPE.BUILTIN, 1);
