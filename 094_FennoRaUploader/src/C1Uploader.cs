@@ -48,8 +48,8 @@ namespace FennoRa.Uploader
         public C1Uploader(UploadManagerSettings settings, FilePackager filePackager, IUploadManager uploadManager)
         {
             // Captured on the constructing thread so that every event can be posted back to it
-            // later. This assumes a context exists there, such as the user-interface thread.
-            _context = SynchronizationContext.Current;
+            // later. Without one there, a default context posts events to the thread pool.
+            _context = SynchronizationContext.Current ?? new SynchronizationContext();
             if (uploadManager == null)
                 throw new ArgumentNullException("uploadAlgorithm");
 
@@ -248,9 +248,10 @@ namespace FennoRa.Uploader
                 }
                 catch (Exception e)
                 {
-                    // Any file opened before the failure is closed here. The busy flag stays set
-                    // after the rethrow.
+                    // Any file opened before the failure is closed here. The busy flag is cleared
+                    // before the rethrow.
                     CloseFiles();
+                    _isBusy = false;
                     throw new Exception("There was an error trying to open the files", e);
                 }
 
@@ -262,8 +263,10 @@ namespace FennoRa.Uploader
                 }
                 else
                 {
-                    // This is thrown while the busy flag is still true and the opened files are
-                    // still open.
+                    // The opened files are closed and the busy flag is cleared before this is
+                    // thrown.
+                    CloseFiles();
+                    _isBusy = false;
                     throw new MaximumUploadSizeExceededException();
                 }
                 return true;
