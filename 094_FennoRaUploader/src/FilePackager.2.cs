@@ -90,7 +90,7 @@ namespace FennoRa.Uploader
 
             foreach (UploadFileInfo file in Files)
             {
-                var lastByteRead = 0;
+                long lastByteRead = 0;
                 long fileLength = file.File.Length;
                 // For example, a 2500000-byte file with 1048576-byte chunks gives Ceiling(2.38) =
                 // 3 parts.
@@ -105,9 +105,23 @@ namespace FennoRa.Uploader
                     // a 402848-byte chunk.
                     var buffer = new byte[remainingBytes > maxUploadSize ? maxUploadSize : remainingBytes];
 
-                    // The position advances by the count actually read, not by the buffer size; a
-                    // short read leaves the rest of the buffer zeroed.
-                    var readBytes = file.File.Read(buffer, 0, buffer.Length);
+                    // The position advances by the count actually read, not by the buffer size;
+                    // reads repeat until the buffer is full or the stream ends.
+                    var readBytes = 0;
+                    int chunkRead;
+                    while (readBytes < buffer.Length
+                           && (chunkRead = file.File.Read(buffer, readBytes, buffer.Length - readBytes)) > 0)
+                    {
+                        readBytes += chunkRead;
+                    }
+                    if (readBytes == 0)
+                    {
+                        break;
+                    }
+                    if (readBytes < buffer.Length)
+                    {
+                        System.Array.Resize(ref buffer, readBytes);
+                    }
                     lastByteRead += readBytes;
 
                     var package = new UploadFilePartPackage { ServerWaitForOneFile = true };
