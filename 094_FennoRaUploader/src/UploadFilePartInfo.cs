@@ -36,10 +36,15 @@ namespace FennoRa.Uploader
         /// <param name="file">File</param>
         public UploadFilePartInfo(UploadFileInfo file)
         {
-            // This reads the whole stream into memory at once. A single Read call may return fewer
-            // bytes than requested, leaving the rest zero.
+            // This reads the whole stream into memory at once. Read is called repeatedly until the
+            // buffer is full or the stream ends.
             byte[] data = new byte[file.File.Length];
-            file.File.Read(data, 0, data.Length);
+            int offset = 0;
+            int read;
+            while (offset < data.Length && (read = file.File.Read(data, offset, data.Length - offset)) > 0)
+            {
+                offset += read;
+            }
             _data = data;
             _name = file.Name;
             _partCount = 1;
