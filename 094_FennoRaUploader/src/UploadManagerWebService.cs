@@ -157,7 +157,7 @@ namespace FennoRa.Uploader
                 {
                     _request.BeginGetResponse(ResponseProceed, null);
                 }
-                catch (OutOfMemoryException exc)
+                catch (Exception exc)
                 {
                     OnUploadCompleted(false, false, new Exception("There was an error trying to send the upload request", exc), string.Empty);
                 }
@@ -211,8 +211,11 @@ namespace FennoRa.Uploader
 
                     OnUploadCompleted(success, false, exception, result);
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    var webExc = exc as WebException;
+                    if (webExc != null && webExc.Response != null)
+                        webExc.Response.Close();
                     // Any failure reading or parsing the reply is reported as the generic error
                     // message for the request address.
                     OnUploadCompleted(false, false, new Exception(string.Format(Resources.Resources.ResourceManager.GetString("Uploader_Error_Message"), _request.RequestUri)), string.Empty);
