@@ -16,9 +16,9 @@ namespace FennoRa.Uploader
         {
             _bytesUploaded = bytesUploaded;
             _totalBytesToUpload = totalBytesToUpload;
-            // Integer division truncates, so 999 of 1000 bytes gives 99; a zero total throws
-            // DivideByZeroException.
-            _progressPercentage = System.Convert.ToInt32(((_bytesUploaded * 100) / _totalBytesToUpload));
+            // Integer division truncates, so 999 of 1000 bytes gives 99; a zero total gives
+            // 100, as there is nothing left to upload.
+            _progressPercentage = _totalBytesToUpload == 0 ? 100 : System.Convert.ToInt32(((_bytesUploaded * 100) / _totalBytesToUpload));
             _userState = userState;
         }
 
