@@ -146,9 +146,9 @@ namespace C1.Phone.Chart.Design {
           string namesValue="";
           for(int i=0;i<names.Count;i++)
           {
-            // Every name, the last included, gets a trailing space, so two names "P1","P2" give
-            // "P1 P2 ", which splits back into three entries with an empty one at the end.
-            namesValue += names[i] + " ";
+            // Names are separated by a single space with none after the last, so two names
+            // "P1","P2" give "P1 P2", which splits back into the same two entries.
+            namesValue += names[i] + (i < names.Count - 1 ? " " : "");
           }
           return namesValue;
         }
