@@ -237,7 +237,7 @@ namespace C1.Win.C1FlexGrid
 			Style st = (Style)_styles[index];
 
 			// remove it from rows
-			for (int r = 0; r < _grid._rows.Count; r++)
+			for (int r = 0; _grid != null && r < _grid._rows.Count; r++)
 			{
 				// Row, column and cell references are cleared before removal so nothing keeps
 				// using a style no longer in the collection.
@@ -246,14 +246,14 @@ namespace C1.Win.C1FlexGrid
 			}
 
 			// remove it from cols
-			for (int c = 0; c < _grid._cols.Count; c++)
+			for (int c = 0; _grid != null && c < _grid._cols.Count; c++)
 			{
 				if (_grid._cols[c]._style == st)
 					_grid._cols[c]._style = null;
 			}
 
 			// remove it from cells
-			for (int r = 0; r < _grid._rows.Count; r++)
+			for (int r = 0; _grid != null && r < _grid._rows.Count; r++)
 			{
 				for (int c = 0; c < _grid._cols.Count; c++)
 				{
