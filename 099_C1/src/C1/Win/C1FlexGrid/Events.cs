@@ -42,13 +42,15 @@ namespace C1.Win.C1FlexGrid
 		public bool						Cancel;
 
 		/// <summary>
-		/// Clicks and Delta are never set here, so they are always zero.
+		/// Copies the button, click count, position and wheel delta from the mouse arguments.
 		/// </summary>
 		internal BeforeMouseDownEventArgs(MouseEventArgs e)
 		{
 			Button = e.Button;
+			Clicks = e.Clicks;
 			X = e.X;
 			Y = e.Y;
+			Delta = e.Delta;
 			// Cancel starts as false; a handler sets it to true to stop the default mouse action.
 			Cancel = false;
 		}
