@@ -805,9 +805,8 @@ namespace C1.Win.C1FlexGrid
 		/// <returns>The number of rows displayed in the grid. If the grid isn't set, the return value is -1.</returns>
 		public int GetVisibleRowCount()
 		{
-			// Counts the records between the top and bottom visible rows, which is one less than
-			// the number of rows shown.
-			return RecordIndex(_view.BottomRow) - RecordIndex(_view.TopRow);
+			// Counts the records from the top to the bottom visible row, both included.
+			return RecordIndex(_view.BottomRow) - RecordIndex(_view.TopRow) + 1;
 		}
 
 		/// <summary>
