@@ -89,7 +89,7 @@ namespace C1.Win.C1FlexGrid
 			if (key <= ' ')
 			{
 				string value = _view._grid.GetDataDisplay(row, col);
-				SelectedIndex = FindString(value);
+				SelectedIndex = FindStringExact(value);
 				if (SelectedIndex < 0 && IsCombo())
 				{
 					Text = _view._grid.GetDataDisplay(row, col);
@@ -243,7 +243,7 @@ namespace C1.Win.C1FlexGrid
 				{
 					// Keys are matched by comparing each map value to the item text; the first
 					// match wins, so duplicate values always resolve to the first key.
-					if (dm[o].Equals(s))
+					if (dm[o].ToString().Equals(s))
 						return o;
 				}
 			}
@@ -382,8 +382,14 @@ namespace C1.Win.C1FlexGrid
 		protected override void OnMouseMove(MouseEventArgs e)
 		{
 			base.OnMouseMove(e);
-			// Any mouse movement over the control ends the edit.
-			OnCloseUp(); // (32744)
+			// Mouse movement after the drop-down list has closed ends the edit.
+			if (_wasDown && !DroppedDown)
+				OnCloseUp(); // (32744)
+		}
+		protected override void OnDropDown(EventArgs e)
+		{
+			base.OnDropDown(e);
+			_wasDown = true;
 		}
 
 		// close editor after user makes a selection
@@ -482,9 +488,9 @@ namespace C1.Win.C1FlexGrid
 			// 158800:usd to be case senstive
 			for (int i = start; i < Items.Count; i++)
 			{
-				// FindString only matches whole items, ignoring case, so a buffer "ab" finds "AB"
-				// but not "abc".
-				if (string.Compare(Items[i].ToString(), s, true) == 0)
+				// FindString matches items that start with the string, ignoring case, so a buffer
+				// "ab" finds "AB" and "abc".
+				if (string.Compare(Items[i].ToString(), 0, s, 0, s.Length, true) == 0)
 					return i;
 			}
 			return -1;
