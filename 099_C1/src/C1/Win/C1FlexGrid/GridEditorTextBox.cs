@@ -79,7 +79,7 @@ namespace C1.Win.C1FlexGrid
 				int pos = EditPosition(0);
 				// EditPosition may return a value past the end of Text; then no character is
 				// placed and the text stays empty.
-				if (pos <= Text.Length)
+				if (pos < Text.Length || (pos == 0 && Text.Length == 0))
 				{
 					// The typed key replaces the character at the edit position. For "123" with
 					// '9' at position 0, the result is "923".
