@@ -192,6 +192,7 @@ namespace C1.Win.C1FlexGrid
 				// A click on a fixed column leaves the selected columns unchanged.
 				if (col >= grid._cols.Fixed)
 					_range.c1 = _range.c2 = col;
+				SaveRange(_range);
 				rows[row].Selected = select;
 
 				// notify views that selection changed
@@ -230,7 +231,7 @@ namespace C1.Win.C1FlexGrid
 			}
 
 			// store new range
-			_range = _newRange;
+			SaveRange(_newRange);
 
 			// select rows and update range
 			for (int r = _range.TopRow; r <= _range.BottomRow; r++)
