@@ -257,12 +257,13 @@ namespace C1.Win.C1FlexGrid
 
 			Point rng = GetRowSpan();
 			// The range starts at the node row itself rather than its first child, so a childless
-			// node yields a one-row range, and all columns are included.
+			// node yields a one-row range, starting at the tree column (at column 0 without a tree
+			// column).
 			rng.X = _row.SafeIndex;
 			if (rng.Y < 0)
 				rng.Y = rng.X;
 
-			CellRange cr = new CellRange(g, rng.X, 0, rng.Y, g._cols.Count - 1);
+			CellRange cr = new CellRange(g, rng.X, Math.Max(g._tree.Column, 0), rng.Y, g._cols.Count - 1);
 			return cr;
 		}
 
