@@ -130,8 +130,8 @@ namespace C1.Win.C1FlexGrid
 
 				GridModel grid = _coll._grid;
 				// Caption lives in column 0 of this row, so it exists only when there is at least
-				// one fixed row.
-				if ( grid != null && grid._rows._fixed > 0 )
+				// one fixed column.
+				if ( grid != null && grid._cols._fixed > 0 )
 					return grid.GetDataDisplay( SafeIndex, 0 ); 
 			
 				return string.Empty;
@@ -142,7 +142,7 @@ namespace C1.Win.C1FlexGrid
 					return;
 
 				GridModel grid = _coll._grid;
-				if ( grid != null && grid._rows._fixed > 0 )
+				if ( grid != null && grid._cols._fixed > 0 )
 					grid.SetData( SafeIndex, 0, value, false ); 
 			}
 		}
