@@ -212,16 +212,17 @@ namespace C1.Win.C1FlexGrid
 				_dataType = value;
 
 				// set display to default for type, shortcut using isassignable
-				if (value == typeof(bool) || value == typeof(Image))
+				if (_coll != null && (value == typeof(bool) || value == typeof(Image)))
 					this.ImageAlign = ImageAlignEnum.CenterCenter;
-				else if (value == typeof(string))
+				else if (_coll != null && value == typeof(string))
 					this.TextAlign = TextAlignEnum.LeftCenter;
 				else if (value == typeof(DateTime))
 				{
-					TextAlign = TextAlignEnum.LeftCenter;
+					if (_coll != null)
+						TextAlign = TextAlignEnum.LeftCenter;
 					this.Format = "d";
 				}
-				else if (value != null && value.IsAssignableFrom(typeof(int)))
+				else if (_coll != null && value != null && value.IsAssignableFrom(typeof(int)))
 					this.TextAlign = TextAlignEnum.RightCenter;
 				// A "d" format is applied only with DateTime, so it is dropped when the type moves
 				// away from DateTime.
