@@ -80,7 +80,7 @@ namespace C1.Win.C1FlexGrid
 		/// <summary>
 		/// Gets or sets the number of frozen rows or columns.
 		/// </summary>
-		[DefaultValue(1)]
+		[DefaultValue(0)]
 		public virtual int Frozen
 		{
 			get { return _frozen; }
@@ -780,6 +780,7 @@ namespace C1.Win.C1FlexGrid
 			_maxNodeLevel = -1;
 			// With no node rows the max stays -1 and min stays int.MaxValue.
 			_minNodeLevel = int.MaxValue;
+			_lastVisible = -1;
 		    
 			int offset = 0;
 			int index = 0;
@@ -793,6 +794,8 @@ namespace C1.Win.C1FlexGrid
 				// update offset
 				row._offset = offset;
 				offset += row.SizeDisplay;
+				if ( ( row._flags & RowColFlags.Hidden ) == 0 )
+					_lastVisible = row._index;
 				
 				// update node level
 				if ( ( row._flags & RowColFlags.Node ) != 0 )
@@ -1002,8 +1005,9 @@ namespace C1.Win.C1FlexGrid
 		{
 			for ( int i = 0; i < count; i++ )
 			{
-				((RowCol)_items[index]).Detach();
-				_items.RemoveAt( index ); 
+				RowCol col = (RowCol)_items[index];
+				RemoveAt( index ); 
+				col.Detach();
 			}
 			SetDirty();
 
