@@ -70,11 +70,11 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		// C1FlexGrid can't tell the difference between combo and list
 		// in order to fix 32651 added IsCombo to emulate bahavior without
 		// forcing users to derive from this class.
-		protected bool IsCombo()
+		protected virtual bool IsCombo()
 		{
-			// This always returns false here, so key presses and text changes go straight to the
-			// base ComboBox and the mask handlers are never called.
-			return false;
+			// An editable combo (DropDown) goes through the mask handlers; a fixed list
+			// (DropDownList) takes no typed text, so its keys go straight to the base ComboBox.
+			return DropDownStyle != ComboBoxStyle.DropDownList;
 		}
 
 		// overrides to use masked edit implementation
