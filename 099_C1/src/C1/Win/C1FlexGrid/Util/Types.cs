@@ -340,15 +340,13 @@ namespace C1.Win.C1FlexGrid.Util
 				if (type == typeof(System.Drawing.Font))
 				{
 					// Reverses the "Font(name,size,style)" form from ToString by stripping "Font("
-					// and ")". A font name containing a comma, or a style listing several flags,
-					// splits into extra parts and is read wrongly.
+					// and ")". A font name containing a comma splits into extra parts and is read
+					// wrongly; a style listing several flags stays together in the last part.
 					data = data.Substring(5, data.Length - 6);
-					string[] parts = data.Split(new char[] { ',' });
+					string[] parts = data.Split(new char[] { ',' }, 3);
 					System.Drawing.FontStyle s = (System.Drawing.FontStyle)System.Enum.Parse(typeof(System.Drawing.FontStyle), parts[2], true);
-					// float.Parse uses the current culture, while ToString writes with the
-					// invariant culture, so the size can fail to parse under a comma-decimal
-					// culture.
-					return new System.Drawing.Font(parts[0], float.Parse(parts[1]), s);
+					// The size is read with the invariant culture, matching ToString.
+					return new System.Drawing.Font(parts[0], float.Parse(parts[1], CultureInfo.InvariantCulture), s);
 				}
 				if (type == typeof(System.Drawing.Color))
 				{
