@@ -664,7 +664,7 @@ namespace FennoRa.MediaPlayer
 				}
 
 				// Never autoplays in the designer.
-				IsPlaying = AutoPlay && !DesignerProperties.GetIsInDesignMode(this);
+				IsPlaying = mediaItem != null && AutoPlay && !DesignerProperties.GetIsInDesignMode(this);
 				if (IsPlaying)
 				{
 					Play();
