@@ -388,10 +388,16 @@ namespace C1.Win.C1Chart
 		public override void LoadChartFromString( string str)
 		{
 			StartBatchUpdate();
-			// Unlike LoadChartFromFile there is no try/finally here, so an exception leaves the
-			// batch count raised.
-			m_bag.Load( str, true);
-			EndBatchUpdate();
+			// As in LoadChartFromFile, the batch count is restored in finally, so an exception
+			// does not leave it raised.
+			try
+			{
+				m_bag.Load( str, true);
+			}
+			finally
+			{
+				EndBatchUpdate();
+			}
 		}
 		/// <summary>
 		/// Loads chart groups from the selected string
