@@ -588,10 +588,10 @@ namespace C1.Win.C1Chart
 				}
 
 				// Restores the original color so the next segment starts unshaded.
-				if (vert && sbr != null)
+				if (sbr != null)
 				{
 					sbr.Color = clr;
-					if (!_outline)
+					if (!_outline && pen != null)
 						pen.Color = sbr.Color;
 				}
 			}
