@@ -420,7 +420,7 @@ namespace C1.Win.C1ChartBase
 				defaultValue.GetType().Equals(typeof(int)) && (int)o == (int)defaultValue)
 				return;
 
-			if (vis == DesignerSerializationVisibility.Visible)
+			if (vis == DesignerSerializationVisibility.Visible || (vis == DesignerSerializationVisibility.Content && !(o is ICollection)))
 			{
 				if (t != TypeSerialization.Custom)
 					mte = null;
