@@ -131,6 +131,24 @@ namespace C1.Win.C1ChartBase
 			throw new Exception( "GetCallingAssembly() must be overriden by the derived class");
 		}
 
+		protected override void Dispose( bool disposing)
+		{
+			if (disposing)
+			{
+				if ( m_osGraph != null)
+				{
+					m_osGraph.Dispose();
+					m_osGraph = null;
+				}
+				if ( m_osBmp != null)
+				{
+					m_osBmp.Dispose();
+					m_osBmp = null;
+				}
+			}
+			base.Dispose( disposing);
+		}
+
 		public new void Dispose()
 		{
 			base.Dispose();
