@@ -106,14 +106,12 @@ namespace C1.Win.C1Gauge
 
             if (HasAngle())
             {
-                // This writes with the current culture, while the reading helper parses it. The
-                // two must agree for values with decimals.
-                writer.WriteAttributeString("angle", GetAngle().ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "angle", GetAngle(), double.NaN);
             }
 
             if (HasPosition())
             {
-                writer.WriteAttributeString("position", GetPosition().ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "position", GetPosition(), double.NaN);
             }
 
             XmlAttributeHelper.WriteDoubleAttribute(writer, "value", GetValue(), double.NaN);
@@ -222,12 +220,12 @@ namespace C1.Win.C1Gauge
 
             if (HasAngle())
             {
-                writer.WriteAttributeString("angle", GetAngle().ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "angle", GetAngle(), double.NaN);
             }
 
             if (HasPosition())
             {
-                writer.WriteAttributeString("position", GetPosition().ToString());
+                XmlAttributeHelper.WriteDoubleAttribute(writer, "position", GetPosition(), double.NaN);
             }
 
             XmlAttributeHelper.WriteStringAttribute(writer, "format", GetFormat(), string.Empty);
