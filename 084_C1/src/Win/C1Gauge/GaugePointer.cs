@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
+using System.Globalization;
 using System.Xml;
 using C1.Util.Localization;
 
@@ -95,9 +96,9 @@ namespace C1.Win.C1Gauge
 			attr = node.Attributes["offset"];
 			// Offset and length are read only when present. Their defaults depend on the gauge
 			// type, so they cannot be given as fixed fallbacks here.
-			if (attr != null) Offset(double.Parse(attr.Value));
+			if (attr != null) Offset(XmlAttributeHelper.ReadDoubleAttribute(node, "offset", 0.0));
 			attr = node.Attributes["length"];
-			if (attr != null) Length(double.Parse(attr.Value));
+			if (attr != null) Length(XmlAttributeHelper.ReadDoubleAttribute(node, "length", 0.0));
 
 			Offset2(XmlAttributeHelper.ReadDoubleAttribute(node, "offset2", double.NaN));
 			Length2(XmlAttributeHelper.ReadDoubleAttribute(node, "length2", double.NaN));
@@ -117,7 +118,7 @@ namespace C1.Win.C1Gauge
 			else Shape(C1GaugePointerShape.Thumb);
 
 			attr = node.Attributes["width"];
-			if (attr != null) Width(double.Parse(attr.Value));
+			if (attr != null) Width(XmlAttributeHelper.ReadDoubleAttribute(node, "width", 0.0));
 		}
 
 		private void ReadChildren(XmlNode node)
@@ -164,9 +165,9 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "sweepTime", SweepTime(), 0.0);
 			// Offset and length are written only when they differ from the defaults for this gauge
 			// type, so they load back the same way.
-			if (HasOffset()) writer.WriteAttributeString("offset", Offset().ToString());
+			if (HasOffset()) writer.WriteAttributeString("offset", Offset().ToString(CultureInfo.InvariantCulture));
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "offset2", Offset2(), double.NaN);
-			if (HasLength()) writer.WriteAttributeString("length", GetVisible().ToString());
+			if (HasLength()) writer.WriteAttributeString("length", GetVisible().ToString(CultureInfo.InvariantCulture));
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "length2", Length2(), double.NaN);
 			if (Alignment() != C1GaugeAlignment.Out)
 				writer.WriteAttributeString("alignment", Alignment().ToString());
@@ -177,7 +178,7 @@ namespace C1.Win.C1Gauge
 				writer.WriteAttributeString("shape", Shape().ToString());
 			// Width is stored only for built-in shapes. A Custom shape's width is part of its
 			// custom shape data.
-			if (HasWidth()) writer.WriteAttributeString("width", Width().ToString());
+			if (HasWidth()) writer.WriteAttributeString("width", Width().ToString(CultureInfo.InvariantCulture));
 		}
 
 		private void WriteChildren(XmlWriter writer)
@@ -214,9 +215,9 @@ namespace C1.Win.C1Gauge
 
 			XmlAttribute attr;
 			attr = node.Attributes["offset"];
-			if (attr != null) Offset(double.Parse(attr.Value));
+			if (attr != null) Offset(XmlAttributeHelper.ReadDoubleAttribute(node, "offset", 0.0));
 			attr = node.Attributes["length"];
-			if (attr != null) Length(double.Parse(attr.Value));
+			if (attr != null) Length(XmlAttributeHelper.ReadDoubleAttribute(node, "length", 0.0));
 
 			Offset2(XmlAttributeHelper.ReadDoubleAttribute(node, "offset2", double.NaN));
 			Length2(XmlAttributeHelper.ReadDoubleAttribute(node, "length2", double.NaN));
@@ -236,7 +237,7 @@ namespace C1.Win.C1Gauge
 			else Shape(C1GaugePointerShape.Thumb);
 
 			attr = node.Attributes["width"];
-			if (attr != null) Width(double.Parse(attr.Value));
+			if (attr != null) Width(XmlAttributeHelper.ReadDoubleAttribute(node, "width", 0.0));
 		}
 
 		private void ReadViewChildren(XmlNode node)
@@ -271,9 +272,9 @@ namespace C1.Win.C1Gauge
 			if (!IsAttached()) XmlAttributeHelper.WriteViewTag(writer, Id());
 			XmlAttributeHelper.WriteBoolAttribute(writer, "visible", Visible(), true);
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "sweepTime", SweepTime(), 0.0);
-			if (HasOffset()) writer.WriteAttributeString("offset", Offset().ToString());
+			if (HasOffset()) writer.WriteAttributeString("offset", Offset().ToString(CultureInfo.InvariantCulture));
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "offset2", Offset2(), double.NaN);
-			if (HasLength()) writer.WriteAttributeString("length", GetVisible().ToString());
+			if (HasLength()) writer.WriteAttributeString("length", GetVisible().ToString(CultureInfo.InvariantCulture));
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "length2", Length2(), double.NaN);
 			if (Alignment() != C1GaugeAlignment.Out)
 				writer.WriteAttributeString("alignment", Alignment().ToString());
@@ -282,7 +283,7 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteBoolAttribute(writer, "flipShape", FlipShape(), false);
 			if (Shape() != C1GaugePointerShape.Thumb)
 				writer.WriteAttributeString("shape", Shape().ToString());
-			if (HasWidth()) writer.WriteAttributeString("width", Width().ToString());
+			if (HasWidth()) writer.WriteAttributeString("width", Width().ToString(CultureInfo.InvariantCulture));
 		}
 
 		private void WriteViewChildren(XmlWriter writer)
