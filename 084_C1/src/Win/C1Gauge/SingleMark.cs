@@ -181,12 +181,12 @@ namespace C1.Win.C1Gauge
                 if (shape != value)
                 {
                     shape = value;
-                    // Switching to Custom resets the custom shape and returns before
-                    // NotifyChanged, so no change notice goes out for this switch. Other shapes
-                    // are copied into the custom shape's settings.
+                    // Switching to Custom resets the custom shape. Other shapes are copied into
+                    // the custom shape's settings.
                     if (value == C1GaugeMarkShape.Custom)
                     {
                         CustomShape.ResetToDefaults();
+                        NotifyChanged();
                         return;
                     }
                     CustomShape.ApplyMarkShape(value);
