@@ -4,7 +4,10 @@ using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
+using System.Text;
 using System.Windows.Forms;
+using System.Xml;
 using C1.Win.C1Gauge;
 using Xunit;
 
@@ -218,6 +221,41 @@ namespace C1.Tests
 
                 Assert.Equal(20, picture.Width);
                 picture.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AGaugeSavedUnderADecimalCommaCultureLoadsBackElsewhere()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            StringBuilder xml = new StringBuilder();
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+                C1RadialGauge saved = new C1RadialGauge();
+                C1GaugePointer pointer = new C1GaugePointer();
+                saved.MorePointers.AddPointer(pointer);
+                pointer.Value(12.5);
+                pointer.Width(6.5);
+                C1GaugeMarks marks = new C1GaugeMarks();
+                marks.SetWidth(1.5);
+                saved.Decorators.Add(marks);
+                using (XmlWriter writer = XmlWriter.Create(xml))
+                {
+                    saved.Save(writer);
+                }
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                XmlDocument document = new XmlDocument();
+                document.LoadXml(xml.ToString());
+                C1RadialGauge loaded = new C1RadialGauge();
+                loaded.Load(document);
+                Assert.Equal(12.5, loaded.MorePointers[0].Value());
+                Assert.Equal(6.5, loaded.MorePointers[0].Width());
+                Assert.Equal(1.5, ((C1GaugeMarks)loaded.Decorators[0]).GetWidth());
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
             }
         }
 
