@@ -64,6 +64,26 @@ namespace FennoRaData.Tests
 		}
 
 		[Fact]
+		public void CascadeDeleteInOneTableRemovesTheDeletedRow()
+		{
+			var set = new DataSet();
+			var table = new DataTable("Nodes");
+			set.Tables.Add(table);
+			table.Columns.Add("Id", typeof(int));
+			table.Columns.Add("Parent", typeof(int));
+			table.Rows.Add(1, 0);
+			table.Rows.Add(2, 3);
+			table.Rows.Add(3, 0);
+			table.Rows.Add(4, 0);
+			set.Relations.Add(new DataRelation("Tree", table.Columns["Id"], table.Columns["Parent"]));
+
+			// row 3 cascades to its child row 2, which stands before it
+			table.Rows[2].Delete();
+
+			Assert.Equal(new[] { 1, 4 }, table.Rows.Select(r => (int)r["Id"]).ToArray());
+		}
+
+		[Fact]
 		public void XmlRoundTripKeepsSchemaAndRows()
 		{
 			var set = new DataSet("Shop");
