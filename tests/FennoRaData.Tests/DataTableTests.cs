@@ -84,6 +84,15 @@ namespace FennoRaData.Tests
 		}
 
 		[Fact]
+		public void IsNullWithOneArgumentReturnsItsValue()
+		{
+			DataTable table = Orders();
+			table.Rows[0]["C"] = null;
+
+			Assert.Null(table.Compute("IsNull(C)", table.Rows[0]));
+		}
+
+		[Fact]
 		public void XmlRoundTripKeepsSchemaAndRows()
 		{
 			var set = new DataSet("Shop");
