@@ -176,7 +176,7 @@ namespace FennoRa.Uploader
                     // get response
                     _request.BeginGetResponse(new AsyncCallback(ResponseProceed), null);
                 }
-                catch (OutOfMemoryException oe)
+                catch (Exception oe)
                 {
                     OnUploadCompleted(false, false, new Exception("There was an error trying to send the upload request", oe), string.Empty);
                     return;
@@ -233,8 +233,11 @@ namespace FennoRa.Uploader
                     OnUploadCompleted(success, false, ex, strResponse);
 
                 }
-                catch (Exception)
+                catch (Exception exc)
                 {
+                    var webExc = exc as WebException;
+                    if (webExc != null && webExc.Response != null)
+                        webExc.Response.Close();
                     // Any failure while reading the response is reported with the same generic
                     // message, which includes the request URI.
                     OnUploadCompleted(false, false, new Exception(string.Format(Resources.Resources.ResourceManager.GetString("Uploader_Error_Message"), _request.RequestUri)), string.Empty);
