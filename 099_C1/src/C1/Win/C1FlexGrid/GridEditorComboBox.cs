@@ -101,7 +101,7 @@ namespace C1.Win.C1FlexGrid
 				if (IsCombo())
 				{
 					int pos = EditPosition(0);
-					if (SelectedIndex < 0)
+					if (SelectedIndex < 0 && (pos < Text.Length || Text.Length == 0))
 					{
 						// don't update list, but let the user type something.
 						Text = Text.Length > 0
