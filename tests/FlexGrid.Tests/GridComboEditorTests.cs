@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Reflection;
 using System.Windows.Forms;
 using C1.Win.C1FlexGrid;
 using Xunit;
@@ -27,6 +28,13 @@ public class GridComboEditorTests : IDisposable
         _form.Dispose();
     }
 
+    // a mouse move over the editor, as the framework raises it
+    static void MoveMouseOver(Control editor)
+    {
+        typeof(Control).GetMethod("OnMouseMove", BindingFlags.NonPublic | BindingFlags.Instance)
+            .Invoke(editor, new object[] { new MouseEventArgs(MouseButtons.None, 0, editor.Width / 2, editor.Height / 2, 0) });
+    }
+
     [Fact]
     public void APickFromADataMapOfNonStringValuesStoresItsKey()
     {
@@ -41,5 +49,22 @@ public class GridComboEditorTests : IDisposable
         editor.SelectedIndex = editor.Items.IndexOf("Tuesday");
         Assert.True(_grid.FinishEditing());
         Assert.Equal(2, _grid[1, 2]);
+    }
+
+    [Fact]
+    public void TheListEditorStaysOpenUnderTheMouseAndClosesAfterAPick()
+    {
+        _grid.Cols[1].ComboList = "one|two";
+        _grid.StartEditing(1, 1);
+        ComboBox editor = (ComboBox)_grid.Editor;
+        MoveMouseOver(editor);
+        Assert.Same(editor, _grid.Editor);
+
+        editor.DroppedDown = true;
+        editor.SelectedIndex = 1;
+        editor.DroppedDown = false;
+        MoveMouseOver(editor);
+        Assert.Null(_grid.Editor);
+        Assert.Equal("two", _grid[1, 1]);
     }
 }
