@@ -67,4 +67,19 @@ public class GridComboEditorTests : IDisposable
         Assert.Null(_grid.Editor);
         Assert.Equal("two", _grid[1, 1]);
     }
+
+    [Fact]
+    public void ATypedLetterPicksTheFirstItemStartingWithItAndAnEditKeepsTheWholeValue()
+    {
+        _grid.Cols[1].ComboList = "twoo|two";
+        _grid[2, 1] = "two";
+        _grid.Select(1, 1);
+        _grid.Type('t');
+        Assert.True(_grid.FinishEditing());
+        Assert.Equal("twoo", _grid[1, 1]);
+
+        _grid.StartEditing(2, 1);
+        Assert.True(_grid.FinishEditing());
+        Assert.Equal("two", _grid[2, 1]);
+    }
 }
