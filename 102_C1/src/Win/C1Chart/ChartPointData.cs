@@ -448,7 +448,7 @@ namespace C1.Win.C1Chart
 			{
 				// A write past the end of a shorter array grows it to just index + 1, padded with
 				// holes, and stores the new array back.
-				if (elementIndex >= ar.Length)
+				if (ar == null || elementIndex >= ar.Length)
 					ar = createExtendedArray(ar,elementIndex + 1,_hole);
 				ar[elementIndex] = value;
 				if (ar !=  orig) 
@@ -530,25 +530,30 @@ namespace C1.Win.C1Chart
 				double hole = _hole;
 				if (index >= m_xData.Length && !m_series.IsHole(value[0]) )
 					m_xData = extendArrayLength(m_xData, newLength, hole);
-				m_xData[index] = value[0];
+				if (index < m_xData.Length)
+					m_xData[index] = value[0];
 				if (index >= m_yData.Length && !m_series.IsHole(value[1]) )
 					m_yData = extendArrayLength(m_yData, newLength, hole);
-				m_yData[index] = value[1];
+				if (index < m_yData.Length)
+					m_yData[index] = value[1];
 				if (sc > 1) 
 				{
 				    if (index >= m_y1Data.Length && !m_series.IsHole(value[2]) )
 					    m_y1Data = extendArrayLength(m_y1Data, newLength, hole);
-				    m_y1Data[index] = value[2];
+				    if (index < m_y1Data.Length)
+					    m_y1Data[index] = value[2];
 				    if (sc > 2)
 				    {
 						if (index >= m_y2Data.Length && !m_series.IsHole(value[3]) )
 							m_y2Data = extendArrayLength(m_y2Data, newLength, hole);
-						m_y2Data[index] = value[3];
+						if (index < m_y2Data.Length)
+							m_y2Data[index] = value[3];
 						if (sc > 3)
 						{
 							if (index >= m_y3Data.Length && !m_series.IsHole(value[4]) )
 								m_y3Data = extendArrayLength(m_y3Data, newLength, hole);
-							m_y3Data[index] = value[4];
+							if (index < m_y3Data.Length)
+								m_y3Data[index] = value[4];
 						}
 				    }
 				}
