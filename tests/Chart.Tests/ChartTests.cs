@@ -276,4 +276,15 @@ public class ChartTests
         Assert.Equal(new double[] { 1, 3, 2, 5, 7 }, (double[])s.Y.CopyDataOut(typeof(double[])));
         Assert.Equal(new double[] { 1, 2, 3 }, (double[])s.X.CopyDataOut(typeof(double[])));
     }
+
+    [Fact]
+    public void RepaintsAgainAfterLoadingABrokenStringFailed()
+    {
+        C1Chart chart = NewChart(Chart2DTypeEnum.Bar);
+        Assert.ThrowsAny<Exception>(() => chart.LoadChartFromString("<Chart2DPropBag><Header>"));
+        int changes = 0;
+        chart.ChartChanged += delegate { changes++; };
+        chart.Header.Text = "Costs";
+        Assert.True(changes > 0, "the chart no longer repaints");
+    }
 }
