@@ -287,4 +287,13 @@ public class ChartTests
         chart.Header.Text = "Costs";
         Assert.True(changes > 0, "the chart no longer repaints");
     }
+
+    [Fact]
+    public void SetsAValueInAY1ArrayThatWasNeverSet()
+    {
+        C1Chart chart = NewChart(Chart2DTypeEnum.HiLo);
+        ChartDataSeries s = chart.ChartGroups[0].ChartData.SeriesList[0];
+        s.Y1[2] = 1.5;
+        Assert.Equal(1.5, (double)s.Y1[2]);
+    }
 }
