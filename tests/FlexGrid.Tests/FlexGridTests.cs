@@ -84,6 +84,24 @@ public class FlexGridTests : IDisposable
     }
 
     [Fact]
+    public void RemovingAColumnRangeKeepsEachCellWithItsColumn()
+    {
+        _grid.Cols.Count = 5;
+        _grid.Rows.Count = 2;
+        for (int c = 1; c < 5; c++)
+            _grid[1, c] = "c" + c;
+
+        _grid.Cols.RemoveRange(1, 2);
+        Assert.Equal("c3", _grid[1, 1]);
+        Assert.Equal("c4", _grid[1, 2]);
+
+        _grid.Cols.Add();
+        Assert.Null(_grid[1, 3]);
+        _grid[1, 3] = "new";
+        Assert.Equal("c3", _grid[1, 1]);
+    }
+
+    [Fact]
     public void SortingAColumnOrdersItsRowsBothWays()
     {
         Fill("b", 2, "c", 3, "a", 1);
@@ -125,6 +143,22 @@ public class FlexGridTests : IDisposable
         Assert.True(_grid.Rows[4].Visible);
         node.Expanded = true;
         Assert.True(_grid.Rows[2].Visible);
+    }
+
+    [Fact]
+    public void ANodesRangeStartsAtTheTreeColumn()
+    {
+        Fill("a", 1, "a", 2);
+        _grid.Subtotal(AggregateEnum.Sum, 0, 1, 2, null);
+        CellRange range = _grid.Rows[1].Node.GetCellRange();
+        Assert.True(range.IsValid);
+        Assert.Equal(0, range.c1);
+
+        _grid.Tree.Column = 1;
+        range = _grid.Rows[1].Node.GetCellRange();
+        Assert.Equal(1, range.c1);
+        Assert.Equal(2, range.c2);
+        Assert.Equal(3, range.r2);
     }
 
     [Fact]

@@ -82,4 +82,14 @@ public class GridComboEditorTests : IDisposable
         Assert.True(_grid.FinishEditing());
         Assert.Equal("two", _grid[2, 1]);
     }
+
+    [Fact]
+    public void AnEditableComboAppliesTheColumnsEditMask()
+    {
+        _grid.Cols[1].ComboList = "|10|20";
+        _grid.Cols[1].EditMask = "99";
+        Assert.True(_grid.StartEditing(1, 1));
+        _grid.Editor.Text = "4x";
+        Assert.Equal("4_", _grid.Editor.Text);
+    }
 }

@@ -4,7 +4,7 @@ using System.Threading;
 using C1.Win.C1FlexGrid;
 using Xunit;
 
-public class CellStyleFontTests
+public class CellStyleTests
 {
     [Fact]
     public void AStyleStringGivesBackTheFontsSizeAndEveryStyleFlag()
@@ -27,5 +27,19 @@ public class CellStyleFontTests
         {
             Thread.CurrentThread.CurrentCulture = culture;
         }
+    }
+
+    [Fact]
+    public void ACollectionWithoutAGridRemovesAndClearsItsOwnStyles()
+    {
+        CellStyleCollection styles = new CellStyleCollection("");
+        int builtIn = styles.Count;
+        styles.Add("Red");
+        styles.Remove("Red");
+        Assert.False(styles.Contains("Red"));
+
+        styles.Add("Blue");
+        styles.Clear();
+        Assert.Equal(builtIn, styles.Count);
     }
 }
