@@ -87,18 +87,18 @@ namespace C1.Win.C1Chart
 			// at a time.
 			if (axisX != null)
 			{
+				InnerList[0] = Axis.newAxisFromChartAxis(axisX);
 				m_parent.AxisX = axisX;
-				InnerList[0] = Area.newAreaFromChartArea(m_parent).AxisX;
 			}
 			if (axisY != null)
 			{
+				InnerList[1] = Axis.newAxisFromChartAxis(axisY);
 				m_parent.AxisY = axisY;
-				InnerList[1] = Area.newAreaFromChartArea(m_parent).AxisY;
 			}
 			if (axisY2 != null)
 			{
+				InnerList[2] = Axis.newAxisFromChartAxis(axisY2);
 				m_parent.AxisY2 = axisY2;
-				InnerList[2] = Area.newAreaFromChartArea(m_parent).AxisY2;
 			}
 
             // even if only some axes are set, all three axis objects
