@@ -49,20 +49,8 @@ namespace FennoRa.Data
 		}
 
 		/// <summary>
-		/// Each table is detached before the list is emptied, so none keeps pointing at this data
-		/// set.
-		/// </summary>
-		public void Clear()
-		{
-			foreach (var table in this)
-			{
-				table.SetDataSet(null);
-			}
-			base.Clear();
-		}
-
-		/// <summary>
-		/// Detaches each table when the list is emptied through any reference.
+		/// Each table is detached before the list is emptied, through any reference, so none keeps
+		/// pointing at this data set.
 		/// </summary>
 		protected override void ClearItems()
 		{
