@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Windows.Forms.Design;
 using System.Windows.Forms.Design.Behavior;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using C1.Win.C1Gauge;
 using C1.Shared.Design.C1Gauge;
@@ -40,10 +41,7 @@ namespace C1.Win.C1Gauge.Design
 		private static bool IsOwnCopy(byte[] data)
 		{
 			byte[] own = _copiedData;
-			if (own == null || data.Length != own.Length) return false;
-			for (int i = 0; i < own.Length; i++)
-				if (own[i] != data[i]) return false;
-			return true;
+			return own != null && own.SequenceEqual(data);
 		}
 
 		#region Table of components
