@@ -621,7 +621,7 @@ namespace C1.Win.C1FlexGrid
         // or while an editor is open.
         if (FocusRect != FocusRectEnum.None && Focused)
           return false;
-        if (Editor != null) // bug #1718
+        if (Editor != null)
           return false;
       }
       return result;

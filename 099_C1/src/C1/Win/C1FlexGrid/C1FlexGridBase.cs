@@ -131,7 +131,7 @@ namespace C1.Win.C1FlexGrid
         internal VisualStyle _visualStyle;
         ToolTip _cellLabel;                       // shows truncated cell text under the mouse
 
-        // AutoResize column widths after DataSource update. Bug# 20058
+        // AutoResize column widths after DataSource update.
         internal bool _autoResize;
 
         // buttons 3D or flat?
@@ -3644,11 +3644,11 @@ namespace C1.Win.C1FlexGrid
 
             // sort
             if (_grid.IsDataBound())
-            { // finish editing before sorting (bug# 548)
+            { // finish editing before sorting
                 // Any open edit is committed before the bound source sorts, so the edited value is
                 // not lost.
-                FinishEditing(); // changed this for 2.0 (it was being done in the child dataview)
-                _grid._dataSource.OnLostFocus(); // bug# 490.
+                FinishEditing();
+                _grid._dataSource.OnLostFocus();
 
                 _grid._dataSource.Sort(SortFlags.UseColSort, cg, col);
             }
@@ -3657,7 +3657,7 @@ namespace C1.Win.C1FlexGrid
                 Sort(SortFlags.UseColSort, cg, col);
             }
 
-            // show the result of the row's sorting (bug #511)
+            // show the result of the row's sorting
             ShowCell(Row, -1);
 
             // notify listeners that sort is done
@@ -3668,8 +3668,7 @@ namespace C1.Win.C1FlexGrid
         // *** internal (for scrolling and virtual mode only)
         protected virtual void UpdateViewRange()
         {
-            // NOTE: we previously allowed this to update _viewRange even if !Redraw.
-            //       this was changed for performance (see bug# 1867).
+            // NOTE: _viewRange is not updated while Redraw is off, for performance.
 
             // update _viewRange (used for scrolling)
             if (!Redraw || _grid == null) return;
@@ -3708,7 +3707,7 @@ namespace C1.Win.C1FlexGrid
 
             // keep editor positioned
             if (EditHandler.IsActive())
-            { // fix flickering caused by deferred scrolling (bug# 227)
+            { // avoid flickering caused by deferred scrolling
                 // Flush pending paint before moving the editor so it does not flicker behind the
                 // scroll.
                 this.Update();
@@ -4059,7 +4058,7 @@ namespace C1.Win.C1FlexGrid
             // cache important stuff
             int wTree = _grid._tree.TreeWidth(col);
 
-            // bug# 1026 - support tree icons
+            // support tree icons
             if (row == 0 && Rows.Fixed > 0 && wTree > 0 && _grid._tree.IsFlagSet(TreeStyleFlags.ButtonBar))
             {
                 _grid._tree.DrawButtonBar(g, s, rc, str, img);
@@ -4150,11 +4149,11 @@ namespace C1.Win.C1FlexGrid
         {
             // If this cell can be edited?
             if (!this.AllowEditing || !Cols[col].AllowEditing || !Rows[row].AllowEditing)
-            { // check column and row properties (TFS 50525)
+            { // check column and row properties
                 return false;
             }
             if (_grid.IsCellFixed(row, col))
-            { // always return false for fixed cells (TFS 50525)
+            { // always return false for fixed cells
                 return false;
             }
 
@@ -4259,7 +4258,7 @@ namespace C1.Win.C1FlexGrid
             { // Here we treat the following usual situation: user enters an improper value into a cell.
                 // Event ValidateEdit will be raised. If the value is not set by the user, grid will try to convert
                 // it to the Column.DataType. EditMask will be ignored in this conversion. As a result there will be
-                // FormatException. Let's make this exception as an OnGridError event (bug# 1569).
+                // FormatException. Let's make this exception as an OnGridError event.
                 string sMsg = string.Format("Cannot assign value '{0}' to column {1}.", data, col);
                 System.Exception ex = new ArgumentException(sMsg);
                 OnGridError(row, col, ex, true);
@@ -4419,8 +4418,7 @@ namespace C1.Win.C1FlexGrid
         {
             bool wasRedraw = this.Redraw;
 
-            // avoid extra repaint when not autosizing a single column (bug# 1463)
-            // (replaces:) Defect# L512: RFE (also optimization)
+            // avoid extra repaint when not autosizing a single column
             if (col1 != col2) this.Redraw = false;
             try
             {
@@ -4531,7 +4529,7 @@ namespace C1.Win.C1FlexGrid
 
             if (bSameSize && mx > -1)
             {
-                for (int c = col1; c <= col2; c++) // see bug#559
+                for (int c = col1; c <= col2; c++)
                     Cols[c].Width = mx + extra;
             }
         }
@@ -4627,7 +4625,7 @@ namespace C1.Win.C1FlexGrid
                 Invalidate(SelHandler.GetCursor());
             }
             if (_grid.IsDataBound())
-            { // see TFS 21209
+            {
                 _grid._dataSource.OnLostFocus();
             }
             base.OnLostFocus(e);
@@ -4815,7 +4813,7 @@ namespace C1.Win.C1FlexGrid
             }
             int fyRow = Rows.Fixed + Rows.Frozen;
             if (fyRow >= Rows.Count)
-            { // 1.2.7 handles frozen all rows (TFS-60707)
+            { // all rows are frozen
                 return;
             }
             // The tip row is found from the middle of the first scrollable row shifted by the new
@@ -4841,7 +4839,7 @@ namespace C1.Win.C1FlexGrid
         {
             get
             {
-                // before grid created (parent _grid.OnGridChanged interface), bug# 1102
+                // before grid created (parent _grid.OnGridChanged interface)
                 if (_grid != null)
                 {
                     return Styles.Normal.Font;
@@ -4886,7 +4884,7 @@ namespace C1.Win.C1FlexGrid
         {
             get
             {
-                // before grid created (grid.OnGridChanged requires Color), bug# 1102
+                // before grid created (grid.OnGridChanged requires Color)
                 if (_grid != null)
                 {
                     return Styles.Normal.BackColor;
@@ -4914,7 +4912,7 @@ namespace C1.Win.C1FlexGrid
         {
             get
             {
-                // before grid created (grid.OnGridChanged requires Color), bug# 1102
+                // before grid created (grid.OnGridChanged requires Color)
                 if (_grid != null)
                 {
                     return Styles.Normal.ForeColor;

@@ -125,7 +125,7 @@ namespace C1.Win.C1FlexGrid
 			// is drawn now.
 			EditorTypeEnum	nEditorType = GetEditorType(row, col);
 
-			// if editor is entered, we may not have a cell rect (bug #21489)
+			// if editor is entered, we may not have a cell rect
 			rc = _view.GetCellRectDisplay(row, col);
 
 			// handle mouse single click: only open pop editors
@@ -330,14 +330,14 @@ namespace C1.Win.C1FlexGrid
 				return EditorTypeEnum.DropDown;
 			}
 
-			// check enums (bug #15014)
+			// check enums
 			Type	t = _view._grid.GetCellDataType(row, col);
 			if (t != null && t.IsEnum)
 			{
 				return EditorTypeEnum.DropDown;
 			}
 
-			// check bool with format (bug #18340)
+			// check bool with format
 			if (_view._grid.GetCellDataType(row, col) == typeof(bool) && _view._grid.GetCellFormat(row, col) != null)
 			{
 				// A Boolean cell without a format falls through to the text box.

@@ -39,7 +39,7 @@ namespace C1.Win.C1FlexGrid
 				}
 			}
 
-			// otherwise show cell's formatted value without going to list(bug #15144)
+			// otherwise show cell's formatted value without going to list
 			if (SelectedIndex < 0)
 			{
 				Text = _view._grid.GetDataDisplay(row, col);

@@ -68,7 +68,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 		// emulating COMBO behavior
 		// must be derived in combobox classes since containers like
 		// C1FlexGrid can't tell the difference between combo and list
-		// in order to fix 32651 added IsCombo to emulate bahavior without
+		// IsCombo emulates that behavior without
 		// forcing users to derive from this class.
 		protected virtual bool IsCombo()
 		{
