@@ -198,7 +198,7 @@ namespace C1.Win.C1Chart
 		internal int unique()
 		{
 			if ( _chart != null)
-				return (int)_chart.unique();
+				return _chart.unique();
 			return 0;
 		}
 
@@ -562,7 +562,7 @@ namespace C1.Win.C1Chart
 			PointLists pl = new PointLists( m_hole, s.PointData.CopyDataOutPD() );
 			pl.ZeroHolesEx = true;
 			pl.makeLists( );
-			PointD[] p_list = (PointD[]) pl[ 0 ];
+			PointD[] p_list = pl[ 0 ];
 			if ( p_list.Length == 0 )  // all holes
 				return false; 
 			dataStack.StacksPoints( p_list, ( ft == FitTypeEnum.Spline ) );
@@ -761,7 +761,7 @@ namespace C1.Win.C1Chart
 		{
 			get
 			{
-				return (ChartDataSeries)m_series[index];
+				return m_series[index];
 			}
 		}
 

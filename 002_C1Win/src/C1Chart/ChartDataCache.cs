@@ -679,7 +679,7 @@ namespace C1.Win.C1Chart
 			int i;
 			for (i=0;i<count;i++)
 			{
-				stackedPoint spt = (stackedPoint)m_stacks[i];
+				stackedPoint spt = m_stacks[i];
 				if (spt.s == seriesIndex && spt.X == pf.X) 
 				{
 					pf.Y = spt.Y;

@@ -241,7 +241,7 @@ namespace C1.Win.C1Chart{
 					CFPen dspen = cds.LineStyle._createCFPen(_chart.m_osBmp);
 					baseSymbolDraw bsd = null;
 					if(cds.SymbolStyle.Shape != SymbolShapeEnum.None){
-						bsd = new baseSymbolDraw((SymbolShapeEnum)cds.SymbolStyle.Shape,
+						bsd = new baseSymbolDraw(cds.SymbolStyle.Shape,
 							cds.SymbolStyle.Color, cds.SymbolStyle.Size,
 							null); // null should be mtx but the symbol shape graphics-path is already flipped...
 					}

@@ -85,7 +85,7 @@ namespace C1.Win.C1Chart{
 						br = new SolidBrush(cds.LineStyle.Color);
 					baseSymbolDraw bsd = null;
 					if(cds.SymbolStyle.Shape != SymbolShapeEnum.None && ! fill){
-						bsd = new baseSymbolDraw((SymbolShapeEnum)cds.SymbolStyle.Shape,
+						bsd = new baseSymbolDraw(cds.SymbolStyle.Shape,
 							cds.SymbolStyle.Color, cds.SymbolStyle.Size,
 							null); // null should be mtx but the symbol shape graphics-path is already flipped...
 					}

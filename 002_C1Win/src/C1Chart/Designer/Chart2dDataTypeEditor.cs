@@ -84,7 +84,7 @@ namespace C1.Win.C1Chart.Designer
 				editorColumn[] eca = new editorColumn[2];
 				eca[0] = newEditorColumnFromType("X", typeof(float), cda.m_parent.X);
 				eca[1] = newEditorColumnFromType("Y", typeof(float), cda.m_parent.Y);
-				frm.editorColumnData = (editorColumn[])eca;
+				frm.editorColumnData = eca;
 			}
 			else
 			{
@@ -161,7 +161,7 @@ namespace C1.Win.C1Chart.Designer
 					eca[4] = newEditorColumnFromArray("Y3(" + C1Localizer.GetString("Close")+")", cds.Y3);
 					break;
 			}
-			frm.editorColumnData = (editorColumn[])eca;
+			frm.editorColumnData = eca;
 		}
 		private void modifyChartDataSeries(object value, Chart2dDataEditor frm)
 		{

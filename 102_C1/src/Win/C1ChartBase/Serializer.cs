@@ -384,12 +384,12 @@ namespace C1.Win.C1ChartBase
 				if(a.GetType().Equals(typeof(TypeSerializationAttribute)))
 				{
 					TypeSerializationAttribute tsa = (TypeSerializationAttribute)a;
-					t = (TypeSerialization)tsa.TypeSerialization;
+					t = tsa.TypeSerialization;
 				}
 				else if(a.GetType().Equals(typeof(DesignerSerializationVisibilityAttribute)))
 				{
 					DesignerSerializationVisibilityAttribute dsva = (DesignerSerializationVisibilityAttribute)a;
-					vis = (DesignerSerializationVisibility)dsva.Visibility;
+					vis = dsva.Visibility;
 				}
 				else if(a.GetType().Equals(typeof(XmlAttributeAttribute)))
 				{
