@@ -155,7 +155,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 								}
 								break;
 							default:
-								_mask += (char)c;
+								_mask += c;
 								break;
 						}
 					}
