@@ -666,8 +666,7 @@ namespace C1.Win.C1Chart
 			else 
 				dist += m_yoffset;
 
-			PointD pt = new PointD(angle,dist);
-			return pt;
+			return new PointD(angle,dist);
 		}
 
 		public virtual PointD getStackedChartDataValue(int seriesIndex, int pointIndex, PointD pf)

@@ -190,8 +190,7 @@ namespace C1.Win.C1Chart
 		internal static int getEnumModulo( Type type, int  seed, int len )
 		{
 			int div = len;
-			int mod = (seed % (div - 1)) + 1;
-			return mod;
+			return (seed % (div - 1)) + 1;
 		}
 
 		/// <summary>

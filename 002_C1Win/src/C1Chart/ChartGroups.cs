@@ -492,8 +492,7 @@ namespace C1.Win.C1Chart {
 
     public Rectangle DataIndexToRect(int SeriesIndex, int PointIndex)
     {
-      Rectangle r = this._plotCache.getRectFromDataIndex(SeriesIndex, PointIndex);
-      return r;
+      return this._plotCache.getRectFromDataIndex(SeriesIndex, PointIndex);
     }
 
     [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]

@@ -40,8 +40,7 @@ namespace C1.Win.C1Chart {
             // The new label gets a style rebuilt from the stored name under the given parent; only
             // the style and chart are carried over, not the other fields.
             baseChartStyle newStyle = parentStyle.createNewStyleFromName( m_styleName );
-            ChartLabel newLabel = new ChartLabel( newStyle, chart );
-            return newLabel;
+            return new ChartLabel( newStyle, chart );
         }
     
         internal void fromOther( ChartLabel other ) {

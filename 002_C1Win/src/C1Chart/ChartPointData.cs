@@ -282,8 +282,7 @@ namespace C1.Win.C1Chart
 
 		internal Type _getIndexedDataType(_arrayIndexEnum arrayIndex) 
 		{
-			Type ret = m_dataTypes[(int)arrayIndex];
-			return ret;
+			return m_dataTypes[(int)arrayIndex];
 		}
         /// <summary>
         /// Changing the type can change the numeric form of the array's hole (via cda.Hole), so the

@@ -47,8 +47,7 @@ namespace C1.Win.C1Chart
 
 		protected override string[] GetStrings(System.ComponentModel.ITypeDescriptorContext context)
 		{
-			string[] strs = getStrTypeList();
-			return strs;
+			return getStrTypeList();
 		}
 
 

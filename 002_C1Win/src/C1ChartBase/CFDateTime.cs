@@ -15,8 +15,7 @@ namespace C1.Win.C1ChartBase
 			long ticks = dt.Ticks - BaseOADate.Ticks;
 			// 864000000000 is the number of ticks in a day (24·3600·10⁷), so noon on 1899-12-31
 			// gives 1.5.
-			double OADateTime = ticks / 864000000000.0;
-			return OADateTime;
+			return ticks / 864000000000.0;
 		}
 
 		public static DateTime FromOADate(double d)

@@ -68,8 +68,7 @@ namespace C1.Win.C1Chart.Designer
 				o = Array.CreateInstance(cda.DataType, 0);
 			}
 			editorColumn.Converter cnv = new editorColumn.Converter(Convert);
-			editorColumn c = new editorColumn(name, o, cda.Hole, hc, cnv);
-			return c;
+			return new editorColumn(name, o, cda.Hole, hc, cnv);
 		}
 	
 

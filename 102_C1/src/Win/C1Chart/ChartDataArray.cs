@@ -207,8 +207,7 @@ namespace C1.Win.C1Chart
 				if (_isPointData)
 				{ // the nease case - return the PointF structure
 					ChartPointData cpd = m_parent.m_cpdata;
-					PointF p = cpd.getPoint(index).ToPointF();
-					return p;
+					return cpd.getPoint(index).ToPointF();
 				}
 				// for all other types:
 				// this is a pure double array delivered ..
@@ -216,8 +215,7 @@ namespace C1.Win.C1Chart
 				m_parent.m_cpdata.getArrayElementValue(m_arrayIndex, index, ref d);
 				// convert this to the type
 				C1ChartDataConverter hc = new C1ChartDataConverter(d);
-				object o = hc.toObject(_type);
-				return o;
+				return hc.toObject(_type);
 			}
 			set {
 				if (index < 0 || index > m_parent.Length)
@@ -294,8 +292,7 @@ namespace C1.Win.C1Chart
 		{
 			if (_isPointData)
 			{
-				PointF[] pd = m_parent.m_cpdata.getPointFData();
-				return pd;
+				return m_parent.m_cpdata.getPointFData();
 			}
 			double[] ar = m_parent.m_cpdata._getIndexedArray(m_arrayIndex);
 			object ret = null;
@@ -318,8 +315,7 @@ namespace C1.Win.C1Chart
 			{
 				if (!t.Equals(typeof(PointF)) && !t.Equals(typeof(PointF[])))
 					throw new ArgumentException(C1Localizer.GetString("PointF or PointF array type required"));
-				PointF[] pd = m_parent.m_cpdata.getPointFData();
-				return pd;
+				return m_parent.m_cpdata.getPointFData();
 			}
 			// the common way ...
 			double[] ar = m_parent.m_cpdata._getIndexedArray(m_arrayIndex);
@@ -349,8 +345,7 @@ namespace C1.Win.C1Chart
 		/// <returns></returns>
 		internal PointD[] CopyDataOutPD()
 		{
-			PointD[] pd = m_parent.m_cpdata.getPointDData();
-			return pd;
+			return m_parent.m_cpdata.getPointDData();
 		}
 
 		/// <summary>
@@ -361,8 +356,7 @@ namespace C1.Win.C1Chart
 		{
 			// Sorted points have their per-array holes replaced twice; the second pass changes
 			// nothing more, since both holes are already the chart hole.
-			PointD[] pd = m_parent.m_cpdata.getPointDData(m_parent.m_cpdata.getXSortedPoints());
-			return pd;
+			return m_parent.m_cpdata.getPointDData(m_parent.m_cpdata.getXSortedPoints());
 		}
 			
 		/// <summary>

@@ -259,8 +259,7 @@ namespace C1.Win.C1Chart
 				temp = sysPrefix + ts;
 			// Type.GetType returns null for a name it cannot resolve, and that null is stored into
 			// the data type slot.
-			Type t = Type.GetType(temp);
-			return t;
+			return Type.GetType(temp);
 		}
 
 		private void setTypes(ChartPointData cpd)

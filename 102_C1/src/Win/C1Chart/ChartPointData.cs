@@ -269,8 +269,7 @@ namespace C1.Win.C1Chart
 		/// <returns>the Type</returns>
 		internal Type _getIndexedDataType(_arrayIndexEnum arrayIndex)
 		{
-			Type t = m_dataTypes[(int)arrayIndex];
-			return t;
+			return m_dataTypes[(int)arrayIndex];
 		}
 
 		/// <summary>

@@ -90,8 +90,7 @@ namespace C1.Win.C1Chart
 			protected override object ObjFromString (object obj, string str)
 			{
 				Margin m = new Margin();
-				object retval = base.ObjFromString (m, str);
-				return retval;
+				return base.ObjFromString (m, str);
 			}
 		}
 	}

@@ -181,8 +181,7 @@ namespace C1.Win.C1ChartBase
 		//------------------------------------------------------------------------------
 		internal Style AddStyle( string s, baseChartStyle parent)
 		{
-			Style thisStyle = m_styles.AddStyle(s, parent.utilStyle());
-			return thisStyle;
+			return m_styles.AddStyle(s, parent.utilStyle());
 		}
 
 		internal baseChartStyle makeCtrlStyle( string name)
