@@ -293,8 +293,7 @@ namespace C1.Win.C1FlexGrid
 		// convert the specified object to its string representation
 		internal string ConvertToString(object data, int col)
 		{
-			string s = data.ToString();
-			return s;
+			return data.ToString();
 		}
         
         #endregion

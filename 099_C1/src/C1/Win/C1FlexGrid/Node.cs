@@ -263,8 +263,7 @@ namespace C1.Win.C1FlexGrid
 			if (rng.Y < 0)
 				rng.Y = rng.X;
 
-			CellRange cr = new CellRange(g, rng.X, Math.Max(g._tree.Column, 0), rng.Y, g._cols.Count - 1);
-			return cr;
+			return new CellRange(g, rng.X, Math.Max(g._tree.Column, 0), rng.Y, g._cols.Count - 1);
 		}
 
 		/// <summary>

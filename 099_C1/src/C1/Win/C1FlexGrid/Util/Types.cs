@@ -360,8 +360,7 @@ namespace C1.Win.C1FlexGrid.Util
 					// same order.
 					data = data.Substring(8, data.Length - 9);
 					string[] parts = data.Split(new char[] {','});
-					Margins m = new Margins( int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]));
-					return m;
+					return new Margins( int.Parse(parts[0]), int.Parse(parts[1]), int.Parse(parts[2]), int.Parse(parts[3]));
 				}
 
 				// enums
