@@ -493,7 +493,7 @@ namespace C1.Win.C1FlexGrid
 		/// </remarks>
 		public void DrawCell(DrawCellFlags flags)
 		{
-			//222932 - Retain the current properties of the style.
+			// Retain the current properties of the style.
 			Style _cs = _cellStyle._style;
 			bool restoreBack = false;
 			//See if there is any change in the style or its parent. If so save it and reset it.

@@ -275,7 +275,7 @@ namespace C1.Win.C1FlexGrid
 				_view.Focus();
 			}
 
-			// tell source that we lost focus when in edit mode (743514)
+			// tell source that we lost focus when in edit mode
 			if (!_view.Focused && _view._grid.IsDataBound())
 				_view._grid._dataSource.OnLostFocus();
 

@@ -361,7 +361,7 @@ namespace C1.Win.C1FlexGrid
 		protected override void OnKeyPress(KeyPressEventArgs e)
 		{
 			base.OnKeyPress(e);
-			if (e.Handled)  // MaskedEdit eating keys... (243808)
+			if (e.Handled)  // MaskedEdit eating keys...
 				return;
 
 			// call view
@@ -384,7 +384,7 @@ namespace C1.Win.C1FlexGrid
 			base.OnMouseMove(e);
 			// Mouse movement after the drop-down list has closed ends the edit.
 			if (_wasDown && !DroppedDown)
-				OnCloseUp(); // (32744)
+				OnCloseUp();
 		}
 		protected override void OnDropDown(EventArgs e)
 		{
@@ -485,7 +485,6 @@ namespace C1.Win.C1FlexGrid
 		}
 		int FindString(string s, int start)
 		{
-			// 158800:usd to be case senstive
 			for (int i = start; i < Items.Count; i++)
 			{
 				// FindString matches items that start with the string, ignoring case, so a buffer

@@ -71,7 +71,7 @@ namespace C1.Win.C1FlexGrid
 				bool handled = _view.OnKeyPressEdit(_row, _col, new KeyPressEventArgs(key));
 				if (handled)
 				{
-					// not Canceled, see (181508)
+					// not Canceled
 					_view.FinishEditing(true);
 					return;
 				}
@@ -298,7 +298,7 @@ namespace C1.Win.C1FlexGrid
 			if (handle)
 				e.Handled = true;
 
-			// 192779 - we get this character when the keyboard language is russian
+			// we get this character when the keyboard language is russian
 			if (e.KeyChar == '\u263B')
 				e.Handled = true;
 		}

@@ -48,7 +48,7 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
 			return (_mask.GetValidContent() != null);
 		}
 
-		// 106861: character that masks missing input
+		// character that masks missing input
 		public Char PlaceHolder
 		{
 			get {return _mask.PlaceHolder;}
