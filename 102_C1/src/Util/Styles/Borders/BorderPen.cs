@@ -122,7 +122,7 @@ namespace C1.Util.Styles.Borders
 		public BorderDashed(Color color, int thickness, DashStyle style) 
 		{
 			Pen pen = new Pen(color);
-			pen.DashStyle = (System.Drawing.Drawing2D.DashStyle)style;
+			pen.DashStyle = style;
 			SetPen(pen);
 			m_BorderStyle = BorderStyleEnum.Dashed;
 		}
