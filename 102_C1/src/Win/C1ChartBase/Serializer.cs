@@ -239,20 +239,20 @@ namespace C1.Win.C1ChartBase
 			{
 				// do not modify - carefully tested
 				BindingFlags bf = BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic;
-				PropertyInfo[] publicmembers = type.GetProperties(bf);
+				PropertyInfo[] nonPublicMembers = type.GetProperties(bf);
 				bf |= BindingFlags.Public;
 				props = type.GetProperties(bf);
 
-				if (publicmembers.Length > 0)
+				if (nonPublicMembers.Length > 0)
 				{
 					int a = 0;
 					int f = 0;
 					int count = 0;
-					for (; a < props.Length && f < publicmembers.Length; a++)
+					for (; a < props.Length && f < nonPublicMembers.Length; a++)
 					{
-						if (props[a].Equals(publicmembers[f]))
+						if (props[a].Equals(nonPublicMembers[f]))
 						{
-							bool visible = (publicmembers[f].GetCustomAttributes(typeof(DesignerSerializationVisibilityAttribute), false).Length > 0);
+							bool visible = (nonPublicMembers[f].GetCustomAttributes(typeof(DesignerSerializationVisibilityAttribute), false).Length > 0);
 							if (!visible)
 							{
 								props[a] = null;
@@ -264,15 +264,15 @@ namespace C1.Win.C1ChartBase
 					
 					if (count > 0)
 					{
-						publicmembers = (PropertyInfo[])props.Clone();
-						props = (PropertyInfo[])Array.CreateInstance(typeof(PropertyInfo), publicmembers.Length - count);
+						nonPublicMembers = (PropertyInfo[])props.Clone();
+						props = (PropertyInfo[])Array.CreateInstance(typeof(PropertyInfo), nonPublicMembers.Length - count);
 
 						int c = 0;
-						for (int k = 0; k < publicmembers.Length; k++)
+						for (int k = 0; k < nonPublicMembers.Length; k++)
 						{
-							if (publicmembers[k] != null)
+							if (nonPublicMembers[k] != null)
 							{
-								props[c] = publicmembers[k];
+								props[c] = nonPublicMembers[k];
 								c++;
 							}
 						}
