@@ -388,14 +388,13 @@ namespace C1.Util.Styles
 			int width = -r.Width;
 
 			// Add in text part
-			int textHeight = 0;
+			int textWidth = 0;
 			if (str != null && str.Length > 0)
 			{
 				Font f = (Font) s.GetAttribute("Font");
-				// Width is measured on one line with no wrapping. The variable is named textHeight
-				// but holds the text width.
-				textHeight = (int)g.MeasureString(str, f).Width+1;
-				width += textHeight;
+				// Width is measured on one line with no wrapping.
+				textWidth = (int)g.MeasureString(str, f).Width+1;
+				width += textWidth;
 			}
 			
 			// And then the img part
@@ -410,8 +409,8 @@ namespace C1.Util.Styles
 				}
 				else if (ImageOnTop(ai) || ImageOnBottom(ai))
 				{
-					if (img.Width > textHeight)
-						width +=  img.Width - textHeight;
+					if (img.Width > textWidth)
+						width +=  img.Width - textWidth;
 				}
 			}
 			return width;
