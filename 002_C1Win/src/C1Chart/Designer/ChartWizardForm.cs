@@ -1352,24 +1352,24 @@ namespace C1.Win.C1Chart.Designer
 		/// ToArgb is treated this way. Anything else counts as equal only when it is the same
 		/// instance.
 		/// </summary>
-		private bool _IsEqual(object obj1, object obj2)
+		private bool _IsEqual(object oldValue, object newValue)
 		{
-			if (obj1 != null && obj2 != null && obj1.GetType().Equals(obj2.GetType()))
+			if (oldValue != null && newValue != null && oldValue.GetType().Equals(newValue.GetType()))
 			{
 				// effort for Color classes
-				Type type = obj1.GetType();
+				Type type = oldValue.GetType();
 				if (type.Name.EndsWith("Color"))
 				{
 					MethodInfo mi = type.GetMethod("ToArgb");
 					if (mi != null)
 					{
-						int color1 = (int)mi.Invoke(obj1, null);
-						int color2 = (int)mi.Invoke(obj2, null);
-						return color1 == color2;
+						int oldArgb = (int)mi.Invoke(oldValue, null);
+						int newArgb = (int)mi.Invoke(newValue, null);
+						return oldArgb == newArgb;
 					}
 				}
 			}
-			return Object.ReferenceEquals(obj1, obj2);
+			return Object.ReferenceEquals(oldValue, newValue);
 		}
 	}
 }
