@@ -934,17 +934,17 @@ namespace C1.Win.C1FlexGrid
 			// and columns written.
 			for (int r = 0; r < rw.Length && rg.r1 + r <= rg.r2; r++)
 			{
-				string s1 = rw[r];
-                if (sepRow == '\r' && s1.Length > 0 && s1[0] == '\n')
-                    s1 = s1.Substring(1);
+				string rowText = rw[r];
+                if (sepRow == '\r' && rowText.Length > 0 && rowText[0] == '\n')
+                    rowText = rowText.Substring(1);
                 // A trailing row separator leaves an empty last piece, which is skipped and not
                 // pasted as a blank row.
                 if (sysSep &&
-					s1.Length == 0 && r == rw.Length - 1)
+					rowText.Length == 0 && r == rw.Length - 1)
                     break;
 
 				sz.Height++;
-				string[] cl = s1.Split(sepCol);
+				string[] cl = rowText.Split(sepCol);
 				for (int c = 0; c < cl.Length && rg.c1 + c <= rg.c2; c++)
 				{
 					SetData(rg.r1 + r, rg.c1 + c, cl[c]);

@@ -1195,8 +1195,8 @@ namespace C1.Win.C1FlexGrid
 				// Entries with an unparseable or out-of-range column number are skipped.
 				if ( col >= 0 && col < Count )
 				{
-					string s2 = str.Substring( idx + 1, idxEnd - idx - 1 ).Trim();
-					this[col].ParseString( s2 );
+					string cs = str.Substring( idx + 1, idxEnd - idx - 1 ).Trim();
+					this[col].ParseString( cs );
 				}
 				str = str.Substring( idxEnd + 1 );
 			}
