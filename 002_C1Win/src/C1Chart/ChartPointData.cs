@@ -169,10 +169,10 @@ namespace C1.Win.C1Chart
 				// does not use.
 				if (value < 0) value = 0;
 
-				double[] value1 = null;
+				double[] newX = null;
 				if (value > this.m_xData.Length) {
-					value1 = extendArrayLength(this.m_xData, value, this._hole);
-					m_xData = value1;
+					newX = extendArrayLength(this.m_xData, value, this._hole);
+					m_xData = newX;
 				}
 
 				else
