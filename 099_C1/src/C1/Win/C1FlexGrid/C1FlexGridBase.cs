@@ -3313,7 +3313,7 @@ namespace C1.Win.C1FlexGrid
             Rectangle rcView = this.ScrollRectangle;
             int ptCli = vertical ? rcView.Height : rcView.Width;
 
-            int ptRow = 0; int item2 = -1;
+            int ptRow = 0; int target = -1;
             for (int i = item; i < coll.Count; i++)
             {
                 ptRow += coll[i].SizeDisplay;
@@ -3321,22 +3321,22 @@ namespace C1.Win.C1FlexGrid
                 {
                     // Stop one item before the one that overflows the page, but never move
                     // backwards; e.g. 20-pixel rows on a 100-pixel view from row 5 give row 8.
-                    item2 = Math.Max(item, i - 1);
+                    target = Math.Max(item, i - 1);
                     break;
                 }
             }
 
             // The page reached past the end, so go to the last item.
-            if (item2 < 0)
+            if (target < 0)
             {
-                item2 = coll.Count - 1;
+                target = coll.Count - 1;
             }
 
             // skip hidden items
-            while (coll[item2].SizeDisplay == 0 && item2 > coll.Fixed)
-                item2--;
+            while (coll[target].SizeDisplay == 0 && target > coll.Fixed)
+                target--;
 
-            return item2;
+            return target;
         }
 
         internal int PreviousPage(RowColCollection coll, int item, bool vertical)
@@ -3345,7 +3345,7 @@ namespace C1.Win.C1FlexGrid
             Rectangle rcView = this.ScrollRectangle;
             int ptCli = vertical ? rcView.Height : rcView.Width;
 
-            int ptRow = 0; int item2 = -1;
+            int ptRow = 0; int target = -1;
             for (int i = item; i >= coll.Fixed; i--)
             {
                 ptRow += coll[i].SizeDisplay;
@@ -3353,21 +3353,21 @@ namespace C1.Win.C1FlexGrid
                 {
                     // Mirror of NextPage: stop one item after the overflowing one, never past the
                     // start item.
-                    item2 = Math.Min(item, i + 1);
+                    target = Math.Min(item, i + 1);
                     break;
                 }
             }
 
-            if (item2 < 0)
+            if (target < 0)
             {
-                item2 = coll.Fixed;
+                target = coll.Fixed;
             }
 
             // skip hidden items
-            while (coll[item2].SizeDisplay == 0 && item2 < coll.Count - 1)
-                item2++;
+            while (coll[target].SizeDisplay == 0 && target < coll.Count - 1)
+                target++;
 
-            return item2;
+            return target;
         }
 
         internal virtual int CheckNodeChildren(int row, int col, int level)
@@ -4514,8 +4514,8 @@ namespace C1.Win.C1FlexGrid
                             if (img != null || str.Length != 0)
                             {
                                 Style s = GetStyleDisplay(r, c);
-                                int s1 = s.GetWidth(g, str, img) + wTree;
-                                if (s1 > mx) mx = s1;
+                                int cellWidth = s.GetWidth(g, str, img) + wTree;
+                                if (cellWidth > mx) mx = cellWidth;
                             }
                         }
                     }
