@@ -404,11 +404,11 @@ namespace C1.Win.C1Chart
 					{
 						if (namedStyle.ParentName.Length >0)
 						{
-							C1.Util.Styles.Style s1 = this.StyleContext.GetStyle(namedStyle.Name);
-							C1.Util.Styles.Style s2 = this.StyleContext.GetStyle(namedStyle.ParentName);
+							C1.Util.Styles.Style style = this.StyleContext.GetStyle(namedStyle.Name);
+							C1.Util.Styles.Style parentStyle = this.StyleContext.GetStyle(namedStyle.ParentName);
 							// GetStyle on a parent name that was not saved presumably yields null;
 							// the shown code does not check it.
-							s1.SetParent(s2, false);
+							style.SetParent(parentStyle, false);
 						}
 					}
 				}
