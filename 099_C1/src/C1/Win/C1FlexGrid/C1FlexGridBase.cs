@@ -4074,8 +4074,8 @@ namespace C1.Win.C1FlexGrid
                 {
                     // get bitmap
                     SortFlags sort = _grid._mouseSortCol.Sort;
-                    Bitmap img2 = ((sort & SortFlags.Ascending) != 0) ? _glyphs[0] : _glyphs[1];
-                    int width = img2.Width + 6;
+                    Bitmap sortGlyph = ((sort & SortFlags.Ascending) != 0) ? _glyphs[0] : _glyphs[1];
+                    int width = sortGlyph.Width + 6;
 
                     Margins padding = (Margins)s.GetAttribute("Padding");
                     // Padding is widened so text leaves room for the sort glyph, then restored
@@ -4089,7 +4089,7 @@ namespace C1.Win.C1FlexGrid
 
                     // Red is drawn transparent, matching the TransparentColor set for the shared
                     // glyph style.
-                    CFGraphics.DrawImage(g, img2, rc, Color.Red); // overlay glyph
+                    CFGraphics.DrawImage(g, sortGlyph, rc, Color.Red); // overlay glyph
                     return;
                 }
             }

@@ -122,19 +122,19 @@ namespace C1.Win.C1FlexGrid
 				((System.ComponentModel.IComponent)_dataSource).Disposed += new EventHandler(DataSourceDisposed);
 			}
 
-			CurrencyManager bm1 = null;
+			CurrencyManager currencyManager = null;
 			IBindingList bl = null;
 
 			// DBNull and a missing BindingContext both leave the grid unbound with a null currency
 			// manager.
 			if (ds != null && _view.BindingContext != null && ds != System.Convert.DBNull)
 			{	// bind to data source through binding manager
-				bm1 = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
-				bl = bm1.List as IBindingList;
+				currencyManager = (CurrencyManager)_view.BindingContext[ds, bm.BindingMember];
+				bl = currencyManager.List as IBindingList;
 			}
 			// Handlers are only swapped when the manager or list object actually changes, so a
 			// forced refresh keeps the subscriptions it already has.
-			if (_currencyManager != bm1 || _bindingList != bl)
+			if (_currencyManager != currencyManager || _bindingList != bl)
 			{	// shutdown previous binding manager and binding list
 				// ListChanged is only subscribed when SupportsChangeNotification is true, so it is
 				// only unsubscribed under the same condition.
@@ -149,7 +149,7 @@ namespace C1.Win.C1FlexGrid
 				}
 
 				// hook up new binding manager and binding list
-				_currencyManager = bm1;
+				_currencyManager = currencyManager;
 				_bindingList = bl;
 				if (_currencyManager != null)
 				{

@@ -1276,10 +1276,10 @@ namespace C1.Win.C1FlexGrid
 				// The level is clamped to -1..5 before choosing a subtotal style, so indexes 8..14
 				// of the style collection are used. A level of 7, for example, gets the style at
 				// index 14.
-				int level2 = level;
-				if (level2 < -1) level2 = -1;
-				if (level2 > 5) level2 = 5;
-				row.Style = _styles[9 + level2];
+				int clampedLevel = level;
+				if (clampedLevel < -1) clampedLevel = -1;
+				if (clampedLevel > 5) clampedLevel = 5;
+				row.Style = _styles[9 + clampedLevel];
 			}
 
 			if (val != null)
