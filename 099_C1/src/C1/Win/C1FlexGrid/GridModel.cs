@@ -1279,7 +1279,7 @@ namespace C1.Win.C1FlexGrid
 				int clampedLevel = level;
 				if (clampedLevel < -1) clampedLevel = -1;
 				if (clampedLevel > 5) clampedLevel = 5;
-				row.Style = _styles[9 + clampedLevel];
+				row.Style = _styles[(int)CellStyleEnum.Subtotal0 + clampedLevel];
 			}
 
 			if (val != null)
