@@ -4074,7 +4074,7 @@ namespace C1.Win.C1FlexGrid
                 {
                     // get bitmap
                     SortFlags sort = _grid._mouseSortCol.Sort;
-                    Bitmap sortGlyph = ((sort & SortFlags.Ascending) != 0) ? _glyphs[0] : _glyphs[1];
+                    Bitmap sortGlyph = ((sort & SortFlags.Ascending) != 0) ? _glyphs[(int)GlyphEnum.Ascending] : _glyphs[(int)GlyphEnum.Descending];
                     int width = sortGlyph.Width + 6;
 
                     Margins padding = (Margins)s.GetAttribute("Padding");
