@@ -44,7 +44,7 @@ namespace C1.LiveLinq.Listeners
         /// Starts as a no-op delegate so OnChanged can invoke it without a null check, even after
         /// every subscriber has unsubscribed.
         /// </summary>
-        EventHandler _changed = (param0, param1) => { };
+        EventHandler _changed = (sender, e) => { };
 
         public event EventHandler Changed
         {

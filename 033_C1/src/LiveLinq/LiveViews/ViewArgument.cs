@@ -83,7 +83,7 @@ namespace C1.LiveLinq.LiveViews
 			WirePropertyPaths(RowChange<T>.Reset);
 
 			// The handler is kept in a field so Dispose can unsubscribe this exact delegate.
-			_deferredMaintenanceChangedHandler = (param0, param1) => _owner.UpdateDeferredMaintenance();
+			_deferredMaintenanceChangedHandler = (sender, e) => _owner.UpdateDeferredMaintenance();
 			View.DeferredMaintenanceChanged += _deferredMaintenanceChangedHandler;
 			_owner.UpdateDeferredMaintenance();
 		}

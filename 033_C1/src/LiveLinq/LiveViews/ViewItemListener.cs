@@ -22,7 +22,7 @@ namespace C1.LiveLinq.LiveViews {
 		/// <summary>
 		/// This event is triggered whenever a property of any items start listening on has changed.
 		/// </summary>
-		public event Action<T> Changed = param0 => { };
+		public event Action<T> Changed = item => { };
 
 		void StartListening(T item) {
 			_baseListener.StartListening(item);
