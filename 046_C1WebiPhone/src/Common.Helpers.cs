@@ -137,7 +137,7 @@ internal class DateUtil
 		{
                     public static DateTime AddDays(DateTime date, int count)
 				{
-					return date.AddDays((double)count);
+					return date.AddDays(count);
 				}
 
 			public static System.DateTime AddMonths(System.DateTime date, int count)
@@ -187,7 +187,7 @@ internal class DateUtil
 				// Steps back to the first day of the week; adding 7 keeps the modulo non-negative.
 				// For a Friday (5): with Sunday (0) first it goes back 5 days; with Monday (1)
 				// first, (5 - 1 + 7) % 7 = 4 days.
-				dateTime = dateTime.AddDays((double)(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7)));
+				dateTime = dateTime.AddDays(-(((int)date.DayOfWeek - (int)firstDayOfWeek + 7) % 7));
 				return dateTime;
 			}
 

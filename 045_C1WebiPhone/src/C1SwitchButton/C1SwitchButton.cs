@@ -190,7 +190,7 @@ namespace C1.Web.iPhone.C1SwitchButton
             }
             set
             {
-                if (OnClientCheckedChanged != (string)value)
+                if (OnClientCheckedChanged != value)
                 {
                     ViewState["OnClientCheckedChanged"] = value;
                 }

@@ -41,7 +41,7 @@ namespace C1.Web.iPhone.C1TabBarController
 
             if (collection is C1TabBarItemCollection)
             {
-                ((C1TabBarItemCollection)collection).Add((C1TabBarItemBase)(C1TabBarItem)item);
+                ((C1TabBarItemCollection)collection).Add((C1TabBarItem)item);
                 return true;
             }
 

@@ -915,7 +915,7 @@ namespace C1.Web.iPhone.C1Button
     {
       // The cache key combines control type and button type, e.g. "c1button" + "primary" gives
       // "c1buttonprimary", so each button type gets its own cached markup.
-      hashKey = this.GetType().Name.ToLower() + ((C1ButtonType)this.ButtonType).ToString().ToLower();
+      hashKey = this.GetType().Name.ToLower() + this.ButtonType.ToString().ToLower();
       imagesToCache = null;
       // The cached markup carries the C1Active class so the pressed-state styling for this button
       // type is part of the cached snippet.
@@ -988,7 +988,7 @@ namespace C1.Web.iPhone.C1Button
     {
       if (_postBackArgs != null)
       {
-        this.OnClick((EventArgs)_postBackArgs);
+        this.OnClick(_postBackArgs);
         // Clearing the args ensures Click fires only once per post-back even if RaiseLoadedEvents
         // is called again.
         _postBackArgs = null;

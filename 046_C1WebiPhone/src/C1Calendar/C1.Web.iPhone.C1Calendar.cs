@@ -153,7 +153,7 @@ namespace C1.Web.iPhone.C1Calendar
 					return string.Empty;
 				}
 
-				C1CalendarDayTemplate template = this.Calendar.DayTemplates[this.TemplateID] as C1CalendarDayTemplate;
+				C1CalendarDayTemplate template = this.Calendar.DayTemplates[this.TemplateID];
 
 				if (template == null || template.Content == null)
 				{

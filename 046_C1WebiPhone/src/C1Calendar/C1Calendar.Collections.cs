@@ -412,7 +412,7 @@ namespace C1.Web.iPhone.C1Calendar
 			// is not inserted again, and the index of the existing entry is returned.
 			if(this.Contains(date))
 			{
-				return this.IndexOf((Object)date);
+				return this.IndexOf(date);
 			}
 
 			System.Collections.IList list = this.List;

@@ -67,7 +67,7 @@ namespace C1.Web.iPhone.C1CoverFlow
         /// Gets or sets the angle in degrees between the central cover and side covers in a flow.
 		/// The default value is 70.
         /// </summary>
-        [Json(true, true, (int)70)]
+        [Json(true, true, 70)]
         [DefaultValue(70)]
         [C1Category("Category.Appearance")]
         [C1Description("C1CoverFlow.FlowAngle")]
@@ -131,7 +131,7 @@ namespace C1.Web.iPhone.C1CoverFlow
                 // Setting true while unset is a no-op, because the getter already reports true.
                 if (DisplayVisible != value)
                 {
-                    ViewState["DisplayVisible"] = (bool)value;
+                    ViewState["DisplayVisible"] = value;
                     OnPropertyChanged("DisplayVisible");
                 }
             }

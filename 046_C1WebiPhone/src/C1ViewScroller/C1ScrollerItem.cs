@@ -205,7 +205,7 @@ namespace C1.Web.iPhone.C1ViewScroller
                 // The search starts from the page's top-level controls on each call, so every read
                 // of ScrollToId repeats it.
                 Control cntrl = _owner.FindControl(_owner.Page.Controls, _owner.ScrollTargetId);
-                if (cntrl != null && ((Object)cntrl is C1NavigationList))
+                if (cntrl != null && (cntrl is C1NavigationList))
                 {
                     // A miss in the list returns the raw id, and the page is not searched.
                     C1NavigationListItem cc = ((C1NavigationList)(Object)cntrl).FindItemByID(id);

@@ -250,7 +250,7 @@ namespace C1.Web.iPhone.Design
 					this.AdditionalOptionsPanel.Height = 180 + sc.Margin.Vertical;
 					// Splits the panel in half, e.g. a 460-pixel-wide panel puts the splitter at
 					// 230.
-					sc.SplitterDistance = (int)(this.AdditionalOptionsPanel.Width / 2);
+					sc.SplitterDistance = this.AdditionalOptionsPanel.Width / 2;
 					this.AdditionalOptionsPanel.Visible = true;
 				}
 				else

@@ -57,10 +57,10 @@ namespace C1.Web.iPhone.Design
             // editable region.
             if (regions == null)
                 return base.GetDesignTimeHtml(regions);
-            TemplateDefinition templateDefinition = new TemplateDefinition((ControlDesigner)this, "Content", (object)this.Component, "Content");
-            EditableDesignerRegion editableDesignerRegion = (EditableDesignerRegion)new TemplatedEditableDesignerRegion(templateDefinition);
+            TemplateDefinition templateDefinition = new TemplateDefinition(this, "Content", this.Component, "Content");
+            EditableDesignerRegion editableDesignerRegion = new TemplatedEditableDesignerRegion(templateDefinition);
             editableDesignerRegion.Description = "Content";
-            regions.Add((DesignerRegion)editableDesignerRegion);
+            regions.Add(editableDesignerRegion);
             return base.GetDesignTimeHtml(regions);
         }
         protected override void OnClick(DesignerRegionMouseEventArgs e)
@@ -115,14 +115,14 @@ namespace C1.Web.iPhone.Design
             if (region != null)
             {
                 ITemplate template = ControlParser.ParseTemplate(designerHost, content);
-                PropertyDescriptor propertyDescriptor = (PropertyDescriptor)null;
+                PropertyDescriptor propertyDescriptor = null;
                 if (region.Name == "Content")
                 {
-                    propertyDescriptor = TypeDescriptor.GetProperties((object)this.Component)["Content"];
+                    propertyDescriptor = TypeDescriptor.GetProperties(this.Component)["Content"];
                 }
                 if (template != null)
                 {
-                    propertyDescriptor.SetValue((object)this.Component, (object)template);
+                    propertyDescriptor.SetValue(this.Component, template);
                 }
             }
         }
@@ -147,7 +147,7 @@ namespace C1.Web.iPhone.Design
                 if (_actions == null)
                 {
                     _actions = new DesignerActionListCollection();
-                    _actions.AddRange((DesignerActionListCollection)base.ActionLists);
+                    _actions.AddRange(base.ActionLists);
                     _actions.Add(new C1DialogActionList(this));
                 }
 

@@ -76,7 +76,7 @@ namespace C1.Web.iPhone.Design
             mainTreeView.Nodes.Clear();
 
             TreeNode pageNode = new TreeNode();
-            C1ItemInfo itemInfo = GetItemInfo((ItemType)GetItemType(_multiPage));
+            C1ItemInfo itemInfo = GetItemInfo(GetItemType(_multiPage));
             // A null ID falls back to the item info's default text so the root node never shows an
             // empty label.
             string nodeText = (_multiPage.ID == null) ? itemInfo.DefaultNodeText : _multiPage.ID.ToString();
@@ -88,7 +88,7 @@ namespace C1.Web.iPhone.Design
 
                 nodeText = item.Text;
 
-                itemInfo = GetItemInfo((ItemType)GetItemType(item));
+                itemInfo = GetItemInfo(GetItemType(item));
 
                 nodeInfo = new C1NodeInfo(item, itemInfo, nodeText);
 

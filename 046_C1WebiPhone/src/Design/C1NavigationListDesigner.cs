@@ -223,7 +223,7 @@ namespace C1.Web.iPhone.Design
 		public bool EditBindings()
 		{
 			C1NavigationListBindingsEditorForm form = new C1NavigationListBindingsEditorForm();
-			form.SetComponent((C1NavigationList)_control);
+			form.SetComponent(_control);
 			return ShowControlEditorForm(_control, form);
 		}
 		

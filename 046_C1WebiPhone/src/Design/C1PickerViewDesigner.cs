@@ -32,7 +32,7 @@ namespace C1.Web.iPhone.Design
                 if (_actions == null)
                 {
                     _actions = new DesignerActionListCollection();
-                    _actions.AddRange((DesignerActionListCollection)base.ActionLists);
+                    _actions.AddRange(base.ActionLists);
                     _actions.Add(new C1PickerViewActionList(this));
                 }
 
@@ -314,7 +314,7 @@ namespace C1.Web.iPhone.Design
                 case ItemType.PickerView:
                     C1PickerView pickerView = (C1PickerView)obj;
                     // With a null ID, the root node shows the default text "C1PickerView".
-                    nodeText = (object)pickerView.ID == null ? itemInfo.DefaultNodeText : ((object)pickerView.ID).ToString();
+                    nodeText = (object)pickerView.ID == null ? itemInfo.DefaultNodeText : pickerView.ID.ToString();
                     break;
                 case ItemType.Picker:
                     C1Picker picker = (C1Picker)obj;
@@ -460,18 +460,18 @@ namespace C1.Web.iPhone.Design
                 changedGridItem.PropertyDescriptor.Name == "ID"
                 && selectedNode.Text != changedGridItem.Value.ToString())
             {
-                selectedNode.Text = (string)changedGridItem.Value.ToString();
+                selectedNode.Text = changedGridItem.Value.ToString();
             }
             if (element is C1Picker && changedGridItem.PropertyDescriptor.Name == "Name"
                 && selectedNode.Text != changedGridItem.Value.ToString())
             {
-                selectedNode.Text = (string)changedGridItem.Value.ToString();
+                selectedNode.Text = changedGridItem.Value.ToString();
             }
 
             if (element is C1PickerItem && changedGridItem.PropertyDescriptor.Name == "Text"
                 && selectedNode.Text != changedGridItem.Value.ToString())
             {
-                selectedNode.Text = (string)changedGridItem.Value.ToString();
+                selectedNode.Text = changedGridItem.Value.ToString();
             }
         }
 

@@ -120,7 +120,7 @@ namespace C1.Web.iPhone.Design
                 case ItemType.ViewScroller:
                     C1.Web.iPhone.C1ViewScroller.C1ViewScroller control = (C1.Web.iPhone.C1ViewScroller.C1ViewScroller)obj;
                     // A null ID shows the default text "C1ViewScroller".
-                    text = control.ID == null ? (string)itemInfo.DefaultNodeText : control.ID.ToString();
+                    text = control.ID == null ? itemInfo.DefaultNodeText : control.ID.ToString();
                     break;
                 case ItemType.Item:
                     C1ScrollerItem item = (C1ScrollerItem)obj;
