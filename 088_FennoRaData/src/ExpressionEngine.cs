@@ -850,7 +850,7 @@ namespace FennoRa.Data
 			if (o is short) return (double)(short)o;
 
 			// keep decimals as doubles
-			if (o is decimal) return (double)(double)(decimal)o;
+			if (o is decimal) return (double)(decimal)o;
 
 			// doubles don't need to change
 			if (o is double) return (double)o;
