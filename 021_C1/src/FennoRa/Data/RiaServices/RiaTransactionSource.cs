@@ -94,7 +94,7 @@ namespace FennoRa.Data.RiaServices
                 .Where(a => a.setter != null && a.setter.GetParameters().Length == 1)
                 .Select(a => new
                 {
-                    setter = (MethodInfo)a.setter,
+                    setter = a.setter,
                     value = a.a.getter.Invoke(entity, null)
                 });
 
