@@ -161,17 +161,17 @@ namespace C1.Data.DataSource
                 case FilterOperator.IsGreaterThan:
                     // Uses invariant culture ordering; the comparer throws when the two values are
                     // not comparable.
-                    int num = Comparer.DefaultInvariant.Compare(a, b);
+                    int comparison = Comparer.DefaultInvariant.Compare(a, b);
                     switch (op)
                     {
                         case FilterOperator.IsGreaterThan:
-                            return num > 0;
+                            return comparison > 0;
                         case FilterOperator.IsGreaterThanOrEqualTo:
-                            return num >= 0;
+                            return comparison >= 0;
                         case FilterOperator.IsLessThan:
-                            return num < 0;
+                            return comparison < 0;
                         case FilterOperator.IsLessThanOrEqualTo:
-                            return num <= 0;
+                            return comparison <= 0;
                     }
                     break;
                 case FilterOperator.StartsWith:
@@ -187,7 +187,7 @@ namespace C1.Data.DataSource
 
                     // Non-string sequences are also matched element-wise: first element for
                     // StartsWith, last for EndsWith, any for Contains.
-                    var a1 =
+                    var aSequence =
                         a is IEnumerable && !(a is string)
                         ? ((IEnumerable)a).Cast<object>()
                         : null;
@@ -203,8 +203,8 @@ namespace C1.Data.DataSource
                         s2 = s2.ToLower();
                         if (b is string)
                             b = s2;
-                        if (a1 != null)
-                            a1 = a1.Select(x => new
+                        if (aSequence != null)
+                            aSequence = aSequence.Select(x => new
                             {
                                 x = x,
                                 str = x as string
@@ -216,14 +216,14 @@ namespace C1.Data.DataSource
                             // These element checks use reference equality between objects, so only
                             // the same instance or interned string matches; otherwise the text
                             // test decides.
-                            return a1 != null && a1.FirstOrDefault() == b
+                            return aSequence != null && aSequence.FirstOrDefault() == b
                                 || s1.StartsWith(s2);
                         case FilterOperator.EndsWith:
-                            return a1 != null && a1.LastOrDefault() == b
+                            return aSequence != null && aSequence.LastOrDefault() == b
                                 || s1.EndsWith(s2);
                         case FilterOperator.Contains:
                         case FilterOperator.IsContainedIn:
-                            return a1 != null && a1.Contains(b)
+                            return aSequence != null && aSequence.Contains(b)
                                  || s1.Contains(s2);
                     }
                     break;
@@ -234,7 +234,7 @@ namespace C1.Data.DataSource
         internal static Expression<Func<T, bool>> ToPredicate<T>(IList<FilterDescriptor> filters, FilterDescriptorLogicalOperator logicalOp, CultureInfo culture)
         {
             ParameterExpression x = Expression.Parameter(typeof(T), "x");
-            Expression expr1 = null;
+            Expression body = null;
             for (int i = 0; i < filters.Count; i++)
             {
                 FilterDescriptor filterDescriptor = filters[i];
@@ -244,40 +244,40 @@ namespace C1.Data.DataSource
                 // conversion to the member type.
                 if (!object.Equals((object)filterDescriptor.Value, (object)filterDescriptor.IgnoredValue))
                 {
-                    Expression expr2 = ResolvePropertyPath(x, filterDescriptor.PropertyPath);
-                    object obj = ConvertValue(filterDescriptor.Value, expr2.Type, culture);
-                    if (!object.Equals(obj, filterDescriptor.IgnoredValue))
+                    Expression member = ResolvePropertyPath(x, filterDescriptor.PropertyPath);
+                    object value = ConvertValue(filterDescriptor.Value, member.Type, culture);
+                    if (!object.Equals(value, filterDescriptor.IgnoredValue))
                     {
-                        if (expr2.Type != typeof(string) && filterDescriptor.Operator == FilterOperator.IsContainedIn)
+                        if (member.Type != typeof(string) && filterDescriptor.Operator == FilterOperator.IsContainedIn)
                         {
-                            if (!(obj is IEnumerable))
+                            if (!(value is IEnumerable))
                                 throw new NotSupportedException(EMData.FilterDescriptor_IsContainedInNull);
                             // Ensures the constant is an IEnumerable of the member type so
                             // Enumerable.Contains can be typed on it.
-                            if (!typeof(IEnumerable<>).MakeGenericType(expr2.Type).IsAssignableFrom(obj.GetType()))
+                            if (!typeof(IEnumerable<>).MakeGenericType(member.Type).IsAssignableFrom(value.GetType()))
                             {
-                                MethodInfo method = typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(expr2.Type);
-                                obj = method.Invoke(null, new object[]
+                                MethodInfo method = typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(member.Type);
+                                value = method.Invoke(null, new object[]
                                 {
-                            obj
+                            value
                                 });
                             }
                         }
-                        Expression expr3;
+                        Expression condition;
                         try
                         {
-                            Type type = expr2.Type;
+                            Type type = member.Type;
                             if (type != typeof(string))
                             {
                                 // The constant's declared type must suit the call: the collection
                                 // type for IsContainedIn, the element type for Contains on a
                                 // sequence member.
                                 if (filterDescriptor.Operator == FilterOperator.IsContainedIn)
-                                    type = obj.GetType();
+                                    type = value.GetType();
                                 else if (filterDescriptor.Operator == FilterOperator.Contains)
-                                    type = (expr2.Type).GetSequenceElementType();
+                                    type = (member.Type).GetSequenceElementType();
                             }
-                            expr3 = ApplyFilterToExpression(expr2, filterDescriptor.Operator, filterDescriptor.IsCaseSensitive, Expression.Constant(obj, type));
+                            condition = ApplyFilterToExpression(member, filterDescriptor.Operator, filterDescriptor.IsCaseSensitive, Expression.Constant(value, type));
                         }
                         catch (Exception ex)
                         {
@@ -286,14 +286,14 @@ namespace C1.Data.DataSource
                         }
                         // Filters are combined left to right with a single operator, all AndAlso
                         // unless the operator is Or.
-                        Expression left = expr1 != null ? (logicalOp != FilterDescriptorLogicalOperator.Or ? Expression.AndAlso(expr1, expr3) : Expression.OrElse(expr1, expr3)) : expr3;
-                        expr1 = left;
+                        Expression left = body != null ? (logicalOp != FilterDescriptorLogicalOperator.Or ? Expression.AndAlso(body, condition) : Expression.OrElse(body, condition)) : condition;
+                        body = left;
                     }
                 }
             }
-            if (expr1 == null)
+            if (body == null)
                 return null;
-            return Expression.Lambda<Func<T, bool>>(expr1, x);
+            return Expression.Lambda<Func<T, bool>>(body, x);
         }
 
         internal static Expression<Func<T, bool>> ToPredicate<T>(IList<FilterDescriptor> filters, FilterDescriptorLogicalOperator logicalOp, CultureInfo culture, out ClientViewSourceException error)
