@@ -286,8 +286,7 @@ namespace C1.Data.DataSource
                         }
                         // Filters are combined left to right with a single operator, all AndAlso
                         // unless the operator is Or.
-                        Expression left = body != null ? (logicalOp != FilterDescriptorLogicalOperator.Or ? Expression.AndAlso(body, condition) : Expression.OrElse(body, condition)) : condition;
-                        body = left;
+                        body = body != null ? (logicalOp != FilterDescriptorLogicalOperator.Or ? Expression.AndAlso(body, condition) : Expression.OrElse(body, condition)) : condition;
                     }
                 }
             }
