@@ -36,7 +36,7 @@ namespace C1.Data.DataSource
 
         internal static Expression ApplyFilterToExpression(Expression expr, FilterOperator op, bool isCaseSensitive, Expression value)
         {
-            Expression expr1 = expr;
+            Expression member = expr;
 
             // Case-insensitivity only applies to strings; every other type is compared as is.
             if (expr.Type != typeof(string))
@@ -77,8 +77,8 @@ namespace C1.Data.DataSource
                     {
                         // Guards the ToLower call on the member, which would fail on a null
                         // string.
-                        var expression2 = Expression.NotEqual(expr1, NullStr);
-                        return Expression.AndAlso(expression2, expression);
+                        var guard = Expression.NotEqual(member, NullStr);
+                        return Expression.AndAlso(guard, expression);
                     }
 
                 case FilterOperator.StartsWith:
@@ -98,7 +98,7 @@ namespace C1.Data.DataSource
                         methodName = FilterOperator.Contains.ToString();
                     }
                     Type[] types = new Type[] { value.Type };
-                    Expression expression3;
+                    Expression call;
                     if (op == FilterOperator.Contains || op == FilterOperator.IsContainedIn)
                     {
                         var method = expr.Type.GetMethod(methodName, types);
@@ -107,20 +107,20 @@ namespace C1.Data.DataSource
                         if (method == null)
                         {
                             expr = Expression.Call(typeof(Enumerable).GetMethod("Cast").MakeGenericMethod(types), expr);
-                            expression3 = Expression.Call(_linqContainsMethod.MakeGenericMethod(types), expr, value);
+                            call = Expression.Call(_linqContainsMethod.MakeGenericMethod(types), expr, value);
                         }
                         else
-                            expression3 = Expression.Call(expr, methodName, null, value);
+                            call = Expression.Call(expr, methodName, null, value);
                     }
                     else
-                        expression3 = Expression.Call(expr, methodName, null, value);
-                    // After the swap, expr1 still is the member but the call target is the
+                        call = Expression.Call(expr, methodName, null, value);
+                    // After the swap, member still is the member but the call target is the
                     // constant, so a null guard on the member is added only for string members.
-                    if (op == FilterOperator.IsContainedIn && expr1.Type != typeof(string))
-                        return expression3;
+                    if (op == FilterOperator.IsContainedIn && member.Type != typeof(string))
+                        return call;
 
-                    var expression4 = Expression.NotEqual(expr1, Expression.Constant(null, expr1.Type));
-                    return Expression.AndAlso(expression4, expression3);
+                    var notNull = Expression.NotEqual(member, Expression.Constant(null, member.Type));
+                    return Expression.AndAlso(notNull, call);
             }
             Ensure.Fail();
             return null;
