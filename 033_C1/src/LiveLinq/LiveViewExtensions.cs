@@ -2635,8 +2635,8 @@ namespace C1.LiveLinq
             // Sources that are also lists, generic or not, get the adapter that can use list
             // positions; others get the general adapter.
             var list = source as System.Collections.IList;
-            var list1 = source as IList<T>;
-            if (list != null || list1 != null)
+            var genericList = source as IList<T>;
+            if (list != null || genericList != null)
             {
                 src = new NotifyCollectionChangedToObservableAdapter<T>(source, null);
             }

@@ -650,7 +650,7 @@ namespace C1.LiveLinq
         /// </summary>
         public static IEnumerable<KeyValuePair<ParameterExpression, PropertyPath>> ExtractAll(LambdaExpression lambda)
         {
-            var array = new List<KeyValuePair<ParameterExpression, PropertyPath>>();
+            var paths = new List<KeyValuePair<ParameterExpression, PropertyPath>>();
 
             var stack = new Expressions.ExpressionStack();
 
@@ -666,7 +666,7 @@ namespace C1.LiveLinq
 
                 if(path != null && lambda.Parameters.Contains(parameter))
                 {
-                    array.Add(new KeyValuePair<ParameterExpression, PropertyPath>(parameter, path));
+                    paths.Add(new KeyValuePair<ParameterExpression, PropertyPath>(parameter, path));
                 }
                 else
                 {
@@ -674,7 +674,7 @@ namespace C1.LiveLinq
                 }
             }
 
-            return array;
+            return paths;
         }
 
         #endregion

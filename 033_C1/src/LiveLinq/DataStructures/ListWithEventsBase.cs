@@ -262,10 +262,10 @@ namespace C1.LiveLinq.DataStructures
 				return;
 			// Doubles the capacity, starting from 4 on an empty array. Growing from 4 to fit 5
 			// gives 8; to fit 20 gives 20.
-			int num = _items.Length == 0 ? 4 : _items.Length * 2;
-			if (num < min)
-				num = min;
-			SetCapacity(num);
+			int newCapacity = _items.Length == 0 ? 4 : _items.Length * 2;
+			if (newCapacity < min)
+				newCapacity = min;
+			SetCapacity(newCapacity);
 		}
 
 
