@@ -569,9 +569,9 @@ namespace C1.Web.iPhone.C1Button
         do
         {
           comparand = handler;
-          EventHandler handler3 = (EventHandler)Delegate.Combine(comparand, value);
+          EventHandler updated = (EventHandler)Delegate.Combine(comparand, value);
           handler = System.Threading.Interlocked.CompareExchange<EventHandler>(
-              ref _ClickHandler, handler3, comparand);
+              ref _ClickHandler, updated, comparand);
         }
         while (handler != comparand);
       }
@@ -584,9 +584,9 @@ namespace C1.Web.iPhone.C1Button
         do
         {
           comparand = handler;
-          EventHandler handler3 = (EventHandler)Delegate.Remove(comparand, value);
+          EventHandler updated = (EventHandler)Delegate.Remove(comparand, value);
           handler = System.Threading.Interlocked.CompareExchange<EventHandler>(
-              ref _ClickHandler, handler3, comparand);
+              ref _ClickHandler, updated, comparand);
         }
         while (handler != comparand);
       }

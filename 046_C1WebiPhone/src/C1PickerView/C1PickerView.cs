@@ -204,26 +204,26 @@ namespace C1.Web.iPhone.C1PickerView
 				// Lock-free add: the updated delegate is stored only if the field still holds the
 				// value read, and the loop retries when another thread changed it first.
 				SelectedIndexChangingHandler handler = _selectedIndexChangingHandler;
-				SelectedIndexChangingHandler newHandler;
+				SelectedIndexChangingHandler comparand;
 				do
 				{
-					newHandler = handler;
-					SelectedIndexChangingHandler value2 = (SelectedIndexChangingHandler)Delegate.Combine(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangingHandler, value2, newHandler);
-				} while (handler != newHandler);
+					comparand = handler;
+					SelectedIndexChangingHandler updated = (SelectedIndexChangingHandler)Delegate.Combine(comparand, value);
+					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangingHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				// Same compare-and-swap retry as add; removing a handler that is not attached
 				// leaves the delegate unchanged.
 				SelectedIndexChangingHandler handler = _selectedIndexChangingHandler;
-				SelectedIndexChangingHandler newHandler;
+				SelectedIndexChangingHandler comparand;
 				do
 				{
-					newHandler = handler;
-					SelectedIndexChangingHandler value2 = (SelectedIndexChangingHandler)Delegate.Remove(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangingHandler, value2, newHandler);
-				} while (handler != newHandler);
+					comparand = handler;
+					SelectedIndexChangingHandler updated = (SelectedIndexChangingHandler)Delegate.Remove(comparand, value);
+					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangingHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
@@ -236,24 +236,24 @@ namespace C1.Web.iPhone.C1PickerView
 			add
 			{
 				SelectedIndexChangedHandler handler = _selectedIndexChangedHandler;
-				SelectedIndexChangedHandler newHandler;
+				SelectedIndexChangedHandler comparand;
 				do
 				{
-					newHandler = handler;
-					SelectedIndexChangedHandler value2 = (SelectedIndexChangedHandler)Delegate.Combine(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangedHandler, value2, newHandler);
-				} while (handler != newHandler);
+					comparand = handler;
+					SelectedIndexChangedHandler updated = (SelectedIndexChangedHandler)Delegate.Combine(comparand, value);
+					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangedHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 			remove
 			{
 				SelectedIndexChangedHandler handler = _selectedIndexChangedHandler;
-				SelectedIndexChangedHandler newHandler;
+				SelectedIndexChangedHandler comparand;
 				do
 				{
-					newHandler = handler;
-					SelectedIndexChangedHandler value2 = (SelectedIndexChangedHandler)Delegate.Remove(newHandler, value);
-					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangedHandler, value2, newHandler);
-				} while (handler != newHandler);
+					comparand = handler;
+					SelectedIndexChangedHandler updated = (SelectedIndexChangedHandler)Delegate.Remove(comparand, value);
+					handler = System.Threading.Interlocked.CompareExchange(ref _selectedIndexChangedHandler, updated, comparand);
+				} while (handler != comparand);
 			}
 		}
 
