@@ -117,8 +117,8 @@ namespace C1.Web.iPhone.Design
         public static bool SwitchToHtmlViewAndSelectFunction(IServiceProvider provider, string function,string comment)
         {
 
-            const BindingFlags mi = BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty;
-            const BindingFlags mi1 = BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod;
+            const BindingFlags getPropertyFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty;
+            const BindingFlags invokeMethodFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.InvokeMethod;
 
             Assembly envdteAssembly;
             object oEnvDTEService;
@@ -159,13 +159,13 @@ namespace C1.Web.iPhone.Design
                     // the comment found is the one after that function.
                     t.InvokeMember("Collapse", BindingFlags.InvokeMethod, null, selection, new object[] {});
                     t.InvokeMember("FindText", BindingFlags.InvokeMethod, null, selection, new object[] { comment, 0 });
-                    object windowsObj = envdteAssembly.GetType("EnvDTE.HTMLWindow").InvokeMember("Parent", mi, null,
+                    object windowsObj = envdteAssembly.GetType("EnvDTE.HTMLWindow").InvokeMember("Parent", getPropertyFlags, null,
                                                                                   oActiveWindowObject, new object[] { });
 
                     t = envdteAssembly.GetType("EnvDTE.Window");
                     // Brings the editor window to the front so the user sees the selected text.
                     if (windowsObj != null)
-                        t.InvokeMember("Activate", mi1, null, windowsObj, new object[]{});
+                        t.InvokeMember("Activate", invokeMethodFlags, null, windowsObj, new object[]{});
 
                 }
             }
@@ -230,7 +230,7 @@ namespace C1.Web.iPhone.Design
         {
             try
             {
-                const BindingFlags mi = BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty;
+                const BindingFlags getPropertyFlags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty;
 
                 // EnvDTE is loaded by name at run time, so this code has no compile-time reference
                 // to that assembly.
@@ -239,13 +239,13 @@ namespace C1.Web.iPhone.Design
                 oEnvDTEService = provider.GetService(envdteAssembly.GetType("EnvDTE.DTE"));
 
                 Type t = envdteAssembly.GetType("EnvDTE.DTE");
-                oActiveDocument = t.InvokeMember("ActiveDocument", mi, null, oEnvDTEService, new object[] { });
+                oActiveDocument = t.InvokeMember("ActiveDocument", getPropertyFlags, null, oEnvDTEService, new object[] { });
 
                 t = envdteAssembly.GetType("EnvDTE.Document");
-                oActiveWindow = t.InvokeMember("ActiveWindow", mi, null, oActiveDocument, new object[] { });
+                oActiveWindow = t.InvokeMember("ActiveWindow", getPropertyFlags, null, oActiveDocument, new object[] { });
 
                 t = envdteAssembly.GetType("EnvDTE.Window");
-                oActiveWindowObject = t.InvokeMember("Object", mi, null, oActiveWindow, new object[] { });
+                oActiveWindowObject = t.InvokeMember("Object", getPropertyFlags, null, oActiveWindow, new object[] { });
 
                 t = envdteAssembly.GetType("EnvDTE.vsHTMLTabs");
 
