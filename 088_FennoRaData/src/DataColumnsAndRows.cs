@@ -917,12 +917,12 @@ namespace FennoRa.Data
 
 			// Children are matched by Equals on the key values, so a null parent key matches every
 			// child whose key is null.
-			var val = this[relation.ParentColumn];
+			var parentValue = this[relation.ParentColumn];
 			var ret = new List<DataRow>();
 			foreach (DataRow r in relation.ChildTable.Rows)
 			{
-				var val2 = r[relation.ChildColumn];
-				if (object.Equals(val, val2))
+				var childValue = r[relation.ChildColumn];
+				if (object.Equals(parentValue, childValue))
 					ret.Add(r);
 			}
 
