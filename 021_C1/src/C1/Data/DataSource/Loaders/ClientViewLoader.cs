@@ -41,10 +41,10 @@ namespace C1.Data.DataSource.Loaders
                 // only controls how much of it is fetched.
                 if (parameters.PageSize > 0)
                 {
-                    PagingView<T> view2 = view.Paging(orderKeys, parameters.PageSize);
-                    view2.LoadSize = parameters.LoadSize;
-                    view2.PageIndex = parameters.PageIndex;
-                    view = view2;
+                    PagingView<T> pagingView = view.Paging(orderKeys, parameters.PageSize);
+                    pagingView.LoadSize = parameters.LoadSize;
+                    pagingView.PageIndex = parameters.PageIndex;
+                    view = pagingView;
                 }
                 else
                     view = view.ProgressiveLoading(orderKeys, parameters.LoadSize);
