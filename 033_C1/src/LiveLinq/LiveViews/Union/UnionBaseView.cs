@@ -80,11 +80,11 @@ namespace C1.LiveLinq.LiveViews.Union
 				};
 				// Set views stay sets and list views keep their order, so the wrapper does not
 				// change the view's type.
-				ViewImpl<T> inner2 =
+				ViewImpl<T> wrapper =
 					inner.Type == ViewType.Set
 						? new ProjectionSetView<T, T>(vArgs, IdentityUnaryTransformation<T>.Instance)
 						: new ProjectionListView<T, T>(vArgs, IdentityUnaryTransformation<T>.Instance, inner.Order);
-				args.Inner = inner2.ToArg();
+				args.Inner = wrapper.ToArg();
 			}
 			return args;
 		}
