@@ -234,7 +234,7 @@ namespace FennoRa.CollectionView
             bool isNotDone = true;
             while (isNotDone && e.MoveNext())
             {
-                object i = e.Current;
+                object item = e.Current;
                 idx++;
 
                 // Advances idx through the exposed list until it reaches the enumerated item;
@@ -249,7 +249,7 @@ namespace FennoRa.CollectionView
                     }
 
                     // reached a group of interest:
-                    if (baseItemAccessor.GetAt(idx) == i)
+                    if (baseItemAccessor.GetAt(idx) == item)
                     {
                         List<int> indexes = new List<int>(groupCount);
                         e.FillCurrentGroupIndexes(indexes);
