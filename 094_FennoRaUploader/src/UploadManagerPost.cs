@@ -105,7 +105,7 @@ namespace FennoRa.Uploader
                     }
 
                     // iterate each file                    
-                    int f = 0;
+                    int fileIndex = 0;
                     foreach (UploadFilePartInfo fileInfo in _package)
                     {
                         // For split files, the part count and part number travel as separate form
@@ -128,7 +128,7 @@ namespace FennoRa.Uploader
                         // The field names are file0, file1 and so on, numbered by position within
                         // this package.
                         requestWriter.Write(ConvertToByteArray(string.Format("Content-Disposition: form-data; name=\"file{0}\"; filename=\"{1}\"\r\n",
-                                                            f,                  // name index
+                                                            fileIndex,          // name index
                                                             fileInfo.Name)));   // file name
 
                         if (_settings.TransferEncoding == MultipartPostEncoding.Base64)
@@ -153,7 +153,7 @@ namespace FennoRa.Uploader
                             requestWriter.Write(ConvertToByteArray("\r\n"));
                             requestWriter.Write(fileInfo.Data, 0, fileInfo.Data.Length);
                         }
-                        f++;
+                        fileIndex++;
                     }
 
                     // write trailer
