@@ -120,8 +120,7 @@ namespace C1.Web.iPhone
 		{
 			// The 'k' marker tells the client script that the call succeeded. For request id 7 and
 			// "ok", the reply is "k7|ok".
-			string v = "k"+_requestId+"|"+parameter;
-			return v;
+			return "k"+_requestId+"|"+parameter;
 		}
 
 		/// <summary>
@@ -133,8 +132,7 @@ namespace C1.Web.iPhone
 		{
 			// Only the exception's message is sent, after the 'e' marker. A '|' inside the message
 			// stays part of the payload, because the client splits only at the first '|'.
-			string v = "e" + _requestId + "|" + exception.Message;
-			return v;
+			return "e" + _requestId + "|" + exception.Message;
 		}
 
 		/// <summary>

@@ -492,8 +492,7 @@ namespace C1.Web.iPhone
 			if (instance != null)
 			{
 				Type objectType = instance.GetType();
-				PropertyInfo[] properties = objectType.GetProperties(BINDING_FLAGS);
-				return properties;
+				return objectType.GetProperties(BINDING_FLAGS);
 			}
 			else return new PropertyInfo[] { };
 		}
@@ -632,8 +631,7 @@ namespace C1.Web.iPhone
 				IDesignerHost designerHost = (IDesignerHost)GetService(typeof(IDesignerHost));
 				string templateContent = reader.ReadString();
 				templateContent = HttpUtility.UrlDecode(templateContent, Encoding.UTF32);
-				ITemplate template = ControlParser.ParseTemplate(designerHost, templateContent);
-				return template;
+				return ControlParser.ParseTemplate(designerHost, templateContent);
 			}
 			#endregion
 

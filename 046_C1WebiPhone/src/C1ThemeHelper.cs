@@ -151,8 +151,7 @@ namespace C1.Web.iPhone
 		{
 			string resourceName = "C1.Web.iPhone." + iPhoneControlType.Name + ".VisualStyles." + visualStyleName + ".styles.css";
 			// "&t" is escaped as "&amp;t" so the URL is valid inside an HTML attribute.
-			string result = page.ClientScript.GetWebResourceUrl(iPhoneControlType, resourceName).Replace("&t", "&amp;t");
-			return result;
+			return page.ClientScript.GetWebResourceUrl(iPhoneControlType, resourceName).Replace("&t", "&amp;t");
 		}
 
 		public static void RegisterRunTimeStyleSheet(string cssUrl, string cssID, Page page)

@@ -443,8 +443,7 @@ namespace C1.Web.iPhone
 			get
 			{
 				string userAgentString = GetUserAgentString(true);
-				bool bReturn = (userAgentString.Contains("blackberry"));
-				return bReturn;
+				return userAgentString.Contains("blackberry");
 			}			
 		}
 

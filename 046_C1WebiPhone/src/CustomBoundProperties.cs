@@ -70,14 +70,11 @@ internal class LocalizationHelper
 
 	internal static string GetString2(string Key)
 	{
-		string sRet = C1BaseLoader.GetString(Key);
-
-		return sRet;
+		return C1BaseLoader.GetString(Key);
 	}
 	internal static string GetStringForCulture(string Key, System.Globalization.CultureInfo culture)
 	{
-		string sRet = C1BaseLoader.GetString(Key, culture);
-		return sRet;
+		return C1BaseLoader.GetString(Key, culture);
 	}
 
 	/// <summary>

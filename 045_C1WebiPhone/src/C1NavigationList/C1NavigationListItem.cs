@@ -2148,8 +2148,7 @@ namespace C1.Web.iPhone.C1NavigationList
 		private object SaveItemViewStateSkipChilds()
 		{
 			this.ViewState["ID"] = ID;
-			object result = ((IStateManager) this.ViewState).SaveViewState();
-			return result;
+			return ((IStateManager) this.ViewState).SaveViewState();
 		}
 
 		/// <summary>
@@ -2402,8 +2401,7 @@ namespace C1.Web.iPhone.C1NavigationList
 			string valStr = val.ToString();
 			try
 			{
-				Unit result = Unit.Parse(valStr);
-				return result;
+				return Unit.Parse(valStr);
 			}
 			catch (Exception)
 			{ }
@@ -2510,8 +2508,7 @@ namespace C1.Web.iPhone.C1NavigationList
 
 		private Unit GetUnitPropertyValue(string propertyName)
 		{
-			Unit imagePadTopVal = (Unit)GetPropertyValue(propertyName);
-			return imagePadTopVal;
+			return (Unit)GetPropertyValue(propertyName);
 		}
 
 		/// <summary>

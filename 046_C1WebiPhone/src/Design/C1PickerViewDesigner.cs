@@ -140,8 +140,7 @@ namespace C1.Web.iPhone.Design
 
         public override string GetDesignTimeHtml(DesignerRegionCollection regions)
         {
-            string html = base.GetDesignTimeHtml(regions);
-            return html;
+            return base.GetDesignTimeHtml(regions);
         }
         /// <summary>
         /// Raises a changing and changed pair with no member, so the host marks the whole control

@@ -133,8 +133,7 @@ namespace C1.Web.iPhone.Design
 
         public override string GetDesignTimeHtml(DesignerRegionCollection regions)
         {
-            string content = base.GetDesignTimeHtml(regions);
-            return content;
+            return base.GetDesignTimeHtml(regions);
         }
         #endregion
         internal void NotifyChanged()
