@@ -42,8 +42,7 @@ namespace FennoRa.Data
 			// The current row is kept in a field, so this instance cannot serve two evaluations at
 			// once.
 			_currentRow = row;
-			var value = expression.Evaluate();
-			return value;
+			return expression.Evaluate();
 		}
 	}
 }
