@@ -90,8 +90,7 @@ namespace FennoRa.CollectionView
             // Boxes value-type results so one delegate signature serves every property type.
             var convBackE = System.Linq.Expressions.Expression.TypeAs(propE, typeof(Object));
             var getter = System.Linq.Expressions.Expression.Lambda<Func<object, object>>(convBackE, new[] { pE });
-            Func<object, object> d = getter.Compile();
-            return d;
+            return getter.Compile();
         }
     }
 
