@@ -2161,15 +2161,15 @@ namespace C1.Web.iPhone.C1NavigationList
 				for (int i = 0; i < arr.Count; i++)
 				{
 					System.Collections.Hashtable res = (System.Collections.Hashtable)arr[i];
-					string s = "-";
+					string itemClientId = "-";
 					if (items.Count > i)
-						s = items[i].ClientID;
-					string s1 = (string)res["ClientID"];
-					while (s != s1 && items.Count > i)
+						itemClientId = items[i].ClientID;
+					string dataClientId = (string)res["ClientID"];
+					while (itemClientId != dataClientId && items.Count > i)
 					{
 						items.RemoveAt(i);
 						if (items.Count > i)
-							s = items[i].ClientID;
+							itemClientId = items[i].ClientID;
 					}
 				}
 				while (items.Count > arr.Count)
@@ -2182,11 +2182,11 @@ namespace C1.Web.iPhone.C1NavigationList
 				for (int i = 0; i < arr.Count; i++)
 				{
 					System.Collections.Hashtable res = (System.Collections.Hashtable)arr[i];
-					string s = "-";
+					string itemClientId = "-";
 					if (items.Count > i)
-						s = items[i].ClientID;
-					string s1 = (string)res["ClientID"];
-					if (s != s1)
+						itemClientId = items[i].ClientID;
+					string dataClientId = (string)res["ClientID"];
+					if (itemClientId != dataClientId)
 					{
 						C1NavigationListItem item = CreateItemFromJsonData(res);
 						items.Insert(i, item);
@@ -2379,12 +2379,12 @@ namespace C1.Web.iPhone.C1NavigationList
 			string navigationItemPath = "";
 			string _items = "";
 
-			int i1;
+			int colonIndex;
 			if (eventName.StartsWith("item:"))
 			{
 				eventName = eventName.Substring("item:".Length);
-				i1 = eventName.IndexOf(":");
-				if (i1 == -1)
+				colonIndex = eventName.IndexOf(":");
+				if (colonIndex == -1)
 					return false;
 
 				LoadEventRelated(eventName, out eventName, out navigationItemPath, out _items);
@@ -2892,13 +2892,13 @@ namespace C1.Web.iPhone.C1NavigationList
 		/// </summary>
 		void LoadEventRelated(string postDataValue, out string eventArgument, out string itemPath, out string itemId)
 		{
-			int i1 = postDataValue.IndexOf(":");
-			eventArgument = postDataValue.Substring(i1 + 1);
-			string p = postDataValue.Substring(0, i1);
-			string[] s = p.Split('|');
-			itemPath = s[0];
-			if (s.Length > 1)
-				itemId = s[1];
+			int colonIndex = postDataValue.IndexOf(":");
+			eventArgument = postDataValue.Substring(colonIndex + 1);
+			string pathAndId = postDataValue.Substring(0, colonIndex);
+			string[] parts = pathAndId.Split('|');
+			itemPath = parts[0];
+			if (parts.Length > 1)
+				itemId = parts[1];
 			else
 				itemId = "";
 		}
