@@ -1,4 +1,4 @@
-// Stand-in for the third-party map's a marker symbol (drawn at a point, with an offset) (ESRI.ArcGIS.Client.Symbols.MarkerSymbol), with the properties
+// Stand-in for the third-party map's marker symbol (ESRI.ArcGIS.Client.Symbols.MarkerSymbol), drawn at a point with an offset, with the properties
 // that part 049's design metadata names.
 namespace ESRI.ArcGIS.Client.Symbols
 {

@@ -1,4 +1,4 @@
-// Stand-in for the third-party map's a simple marker symbol (a shape of a colour and size) (ESRI.ArcGIS.Client.Symbols.SimpleMarkerSymbol), with the properties
+// Stand-in for the third-party map's simple marker symbol (ESRI.ArcGIS.Client.Symbols.SimpleMarkerSymbol), a shape of a colour and size, with the properties
 // that part 049's design metadata names.
 using System.Windows.Media;
 

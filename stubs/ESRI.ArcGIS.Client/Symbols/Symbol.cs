@@ -1,4 +1,4 @@
-// Stand-in for the third-party map's the symbol base (ESRI.ArcGIS.Client.Symbols.Symbol), with the properties
+// Stand-in for the third-party map's symbol base (ESRI.ArcGIS.Client.Symbols.Symbol), with the properties
 // that part 049's design metadata names.
 using System.Windows;
 using System.Windows.Controls;
