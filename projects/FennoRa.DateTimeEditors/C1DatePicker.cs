@@ -49,7 +49,7 @@ namespace FennoRa.DateTimeEditors
         /// <summary>Identifies <see cref="Prompt"/>.</summary>
         public static readonly DependencyProperty PromptProperty = C1TimeEditor.PromptProperty.AddOwner(typeof(C1DatePicker));
         /// <summary>Gets or sets what is shown while there is no value.</summary>
-        public object Watermark { get { return (object)GetValue(WatermarkProperty); } set { SetValue(WatermarkProperty, value); } }
+        public object Watermark { get { return GetValue(WatermarkProperty); } set { SetValue(WatermarkProperty, value); } }
         /// <summary>Gets or sets whether the value can be changed by the user.</summary>
         public bool IsReadOnly { get { return (bool)GetValue(IsReadOnlyProperty); } set { SetValue(IsReadOnlyProperty, value); } }
         /// <summary>Gets or sets whether the value may be cleared.</summary>
