@@ -60,7 +60,7 @@ namespace System.ServiceModel.DomainServices.Client
         public IEnumerator<TEntity> GetEnumerator()
         {
             var set = Set;
-            var entities = set == null ? Enumerable.Empty<TEntity>() : ((IEnumerable)set).Cast<TEntity>().Where(_filter);
+            var entities = set == null ? Enumerable.Empty<TEntity>() : set.Cast<TEntity>().Where(_filter);
             return entities.ToList().GetEnumerator();
         }
 
