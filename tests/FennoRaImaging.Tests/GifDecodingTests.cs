@@ -24,7 +24,7 @@ namespace FennoRaImaging.Tests
         static void AssertPixel(System.Drawing.Bitmap png, int x, int y, int a, int r, int g, int b)
         {
             var c = png.GetPixel(x, y);
-            Assert.Equal(a, (int)c.A);
+            Assert.Equal(a, c.A);
             if (a != 0)
                 Assert.Equal(new[] { r, g, b }, new int[] { c.R, c.G, c.B });
         }
