@@ -85,7 +85,7 @@ namespace FennoRa.TileView
         {
             // Releasing the mouse anywhere on the control ends a drag: capture is released and -1
             // marks no grabbed tile.
-            MouseLeftButtonUp += (param0, param1) =>
+            MouseLeftButtonUp += (s, e) =>
                 {
                     ReleaseMouseCapture();
                     GrabbedIndex = -1;

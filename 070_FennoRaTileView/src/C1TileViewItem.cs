@@ -93,7 +93,7 @@ namespace FennoRa.TileView
         {
             // Both the state button and a header double-tap toggle only between Maximized and
             // Tiled. A minimized tile goes to Maximized.
-            _elementStateButton.Click += (param0, param1) =>
+            _elementStateButton.Click += (s, e) =>
             {
                 if (this.TiledState == TiledState.Maximized)
                     this.TiledState = TiledState.Tiled;
@@ -523,7 +523,7 @@ namespace FennoRa.TileView
             base.DefaultStyleKey = typeof(C1TileViewItem);
             // On Loaded the visual state is entered again without transitions, so a TiledState set
             // before loading shows immediately.
-            this.Loaded += (param0, param1) =>
+            this.Loaded += (s, e) =>
             {
                 ChangeVisualStateTiled(false);
             };

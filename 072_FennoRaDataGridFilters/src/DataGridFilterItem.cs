@@ -24,7 +24,7 @@ namespace FennoRa.DataGrid.Filters
     {
       DefaultStyleKey = typeof(DataGridFilterItem);
       // Applies the state again once the item is in the tree, this time with transitions.
-      Loaded += (param0, param1) =>
+      Loaded += (s, e) =>
       {
         this.ChangeVisualStateCurrency(true);
       };

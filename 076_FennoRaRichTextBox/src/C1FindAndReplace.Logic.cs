@@ -43,7 +43,7 @@ namespace FennoRa.RichTextBox
         {
             DefaultStyleKey = typeof(C1FindAndReplace);
 
-            this.Loaded += (param0, param1) => ChangeVisualStateCommon(false);
+            this.Loaded += (s, e) => ChangeVisualStateCommon(false);
             this.IsEnabledChanged += (s, a) =>
             {
                 // A disabled control cannot stay in the hover state; IsMouseOver is cleared before

@@ -331,7 +331,7 @@ namespace FennoRa.RichTextBox
 		public C1LengthTool()
 		{
 			this.DefaultStyleKey = typeof(C1LengthTool);
-			this.Loaded += (param0, param1) => this.ChangeVisualStateCommon(false);
+			this.Loaded += (s, e) => this.ChangeVisualStateCommon(false);
 			this.IsEnabledChanged += (s, a) =>
 				{
 					// A disabled control gets no MouseLeave, so hover is cleared here to avoid

@@ -207,7 +207,7 @@ namespace FennoRa.RichTextBox
             this.DefaultStyleKey = typeof(C1RichTextBoxToolbar);
             // On Loaded the state is set without transitions, so the first appearance does not
             // animate.
-            this.Loaded += (param0, param1) => ChangeVisualStateCommon(false);
+            this.Loaded += (s, e) => ChangeVisualStateCommon(false);
             this.IsEnabledChanged += (s, a) =>
             {
                 if (!IsEnabled)

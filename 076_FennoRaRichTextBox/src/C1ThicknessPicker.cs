@@ -207,7 +207,7 @@ namespace FennoRa.RichTextBox
         public C1ThicknessPicker()
         {
             this.DefaultStyleKey = typeof(C1ThicknessPicker);
-            this.Loaded += (param0, param1) => ChangeVisualStateCommon(false);
+            this.Loaded += (s, e) => ChangeVisualStateCommon(false);
             // Disabling clears the hover flag, so re-enabling starts in Normal.
             this.IsEnabledChanged += (s, a) =>
             {

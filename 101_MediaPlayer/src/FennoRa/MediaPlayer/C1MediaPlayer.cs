@@ -558,7 +558,7 @@ namespace FennoRa.MediaPlayer
 		/// </summary>
 		private void InitializeFullScreenElementPart()
 		{
-			_elementFullScreenElement.MouseMove += (param0, param1) => { Interacting(); };
+			_elementFullScreenElement.MouseMove += (s, e) => { Interacting(); };
 			_elementFullScreenElement.RemoveFromParent();
 			_fullScreenPopup.Child = _elementFullScreenElement;
 			_elementFullScreenElement.Width = Application.Current.Host().Content.ActualWidth;
@@ -756,12 +756,12 @@ namespace FennoRa.MediaPlayer
 		/// </summary>
 		private void InitializeControlPanelPart(FrameworkElement part)
 		{
-			part.MouseEnter += (param0, param1) =>
+			part.MouseEnter += (s, e) =>
 			{
 				this.IsMouseOverControlPanel = true;
 				this.Interacting();
 			};
-			part.MouseLeave += (param0, param1) =>
+			part.MouseLeave += (s, e) =>
 			{
 				this.IsMouseOverControlPanel = false;
 				this.Interacting();

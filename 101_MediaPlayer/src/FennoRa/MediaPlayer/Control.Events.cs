@@ -5,7 +5,7 @@ namespace FennoRa.MediaPlayer
 {
     public partial class C1MediaPlayer
     {
-		private void this_Loaded(object param0, RoutedEventArgs param1)
+		private void this_Loaded(object sender, RoutedEventArgs e)
 		{
 			ChangeVisualStateIdle(false);
 			ChangeVisualStateMedia(false);
