@@ -439,12 +439,12 @@ namespace FennoRa.TileView
         private static void OnMaximizedItemPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1TileView ctrl = d as C1TileView;
-            ctrl.OnMaximizedItemChanged((object)e.OldValue);
+            ctrl.OnMaximizedItemChanged(e.OldValue);
             if (ctrl.MaximizedItemChanged != null && ctrl._throwMaximizedItemChanged)
                 ctrl.MaximizedItemChanged(ctrl, new PropertyChangedEventArgs<object>()
                 {
-                    OldValue = (object)e.OldValue,
-                    NewValue = (object)e.NewValue
+                    OldValue = e.OldValue,
+                    NewValue = e.NewValue
                 });
         }
         /// <summary>

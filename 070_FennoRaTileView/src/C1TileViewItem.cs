@@ -401,7 +401,7 @@ namespace FennoRa.TileView
         private static void OnContentMaximizedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1TileViewItem @this = d as C1TileViewItem;
-            @this.OnContentMaximizedChanged((object)e.OldValue);
+            @this.OnContentMaximizedChanged(e.OldValue);
         }
 
         /// <summary>
@@ -423,7 +423,7 @@ namespace FennoRa.TileView
         private static void OnContentMinimizedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1TileViewItem @this = d as C1TileViewItem;
-            @this.OnContentMinimizedChanged((object)e.OldValue);
+            @this.OnContentMinimizedChanged(e.OldValue);
         }
 
         /// <summary>

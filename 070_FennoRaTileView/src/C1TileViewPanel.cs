@@ -441,7 +441,7 @@ namespace FennoRa.TileView {
 				for (int i = this._firstVisibleItemRank; i <= last; ++i) {
 					if (i == maximizedRank)
 						continue;
-					var child = (C1TileViewItem)this.Generate(panel.Ranking.IndexFromRank(i));
+					var child = this.Generate(panel.Ranking.IndexFromRank(i));
 					child.Offset = _paintOffset;
 					if (CalculatedDock.GetOrientation() == Orientation.Vertical)
 						_paintOffset += child.DesiredSize.Height;
