@@ -244,8 +244,7 @@ namespace FennoRa.DataGrid.Filters
     {
       if (value is bool && (bool)value)
       {
-        var item = Item.Content as IDataGridFilterUnity;
-        return item;
+        return Item.Content as IDataGridFilterUnity;
       }
       return null;
     }

@@ -117,8 +117,7 @@ namespace FennoRa.DataGrid.Filters
 
         protected override FrameworkElement CreateCellContent(DataGridColumn column)
         {
-            var filterTextBox = CreateTextBoxFilter(column);
-            return filterTextBox;
+            return CreateTextBoxFilter(column);
         }
 
         private C1TextBoxBase CreateTextBoxFilter(DataGridColumn column)

@@ -145,8 +145,7 @@ namespace FennoRa.DataGrid.Excel
 			var accessor = ColumnValueAccessorFactory.CreateAccessor(column);
 			if (accessor == null) return null;
 
-			var exportColumn = new ExportColumn(column, accessor);
-			return exportColumn;
+			return new ExportColumn(column, accessor);
 		}
 
 		private void FillExportColumns()
