@@ -27,8 +27,8 @@ namespace FennoRa.Analytics
                 case "ItemUnchecked":
                     // These events must carry SourcedEventArgs, otherwise the cast throws before
                     // anything is logged.
-                    SourcedEventArgs different = (SourcedEventArgs)eventArgs;
-                    analyticsEvent.ActionValue = ToString(different.Source);
+                    SourcedEventArgs itemArgs = (SourcedEventArgs)eventArgs;
+                    analyticsEvent.ActionValue = ToString(itemArgs.Source);
                     break;
             }
             Log(analyticsEvent);
