@@ -11,7 +11,7 @@ namespace FennoRa.MediaPlayer
 			ChangeVisualStateMedia(false);
 			ChangeVisualStateCommon(false);
 		}
-		private void this_IsEnabledChanged(object s, DependencyPropertyChangedEventArgs a)
+		private void this_IsEnabledChanged(object sender, DependencyPropertyChangedEventArgs e)
 		{
 			if (!this.IsEnabled)
 			{
