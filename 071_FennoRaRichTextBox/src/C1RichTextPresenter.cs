@@ -101,7 +101,7 @@ namespace FennoRa.RichTextBox
                     // GetAccumulatedClip replaces this initial value right away.
                     Rect clip = new Rect(0, 0, double.PositiveInfinity, double.PositiveInfinity);
                     clip = GetAccumulatedClip(this);
-                    // Eliminate the issue that text not display when put RichTextBox in Canvas and its position is under another element
+                    // A visible clip is widened to the rich text box's viewport, so the text still shows when the box is in a Canvas and placed under another element
                     if(clip.Height > 0 && clip.Width>0)
                     {
                         C1RichTextBox rtb = this.GetAllParents().OfType<C1RichTextBox>().FirstOrDefault();

@@ -1613,7 +1613,6 @@ namespace FennoRa.RichTextBox.Documents
 				// Restoring the run style on a new or empty run keeps text typed before the group
 				// with its own formatting.
 				var newRun = GetNewRun(false);
-				// Edge case: #142043
 				// MS Word always starts the body of the rtf document with an unclosed group
 				// which has the same style as the rest of the document.
 				// This can be different from the default styling of the RichTextBox.

@@ -656,7 +656,7 @@ namespace FennoRa.OrgChart
                         // it's an hierarchical template - get the item templates used to generate the items
                         // NOTE: we take the safest approach here, which is to use the ItemsSource property,
                         // which is the one that really matters. This handles templates that have children
-                        // but are empty (TFS 34882)
+                        // but are empty.
                         PropertyInfo pi = ItemTemplate.GetType().GetProperty("ItemsSource");
                         if (pi != null)
                         {
