@@ -33,9 +33,9 @@ namespace FennoRa.DataGrid.Filters
     
     public override void OnApplyTemplate()
     {
-      string text = string.Empty;
+      string errors = string.Empty;
       base.OnApplyTemplate();
-      if (!string.IsNullOrEmpty(text))
+      if (!string.IsNullOrEmpty(errors))
       {
         if (base.Template == null)
         {
@@ -43,7 +43,7 @@ namespace FennoRa.DataGrid.Filters
         }
         if (!PlatformIndependent.IsInDesignMode(this))
         {
-          throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Template cannot be applied to DataGridFilterItem.\nDetails: {0}", text));
+          throw new InvalidOperationException(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Template cannot be applied to DataGridFilterItem.\nDetails: {0}", errors));
         }
       }
       else
