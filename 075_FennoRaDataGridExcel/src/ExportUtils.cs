@@ -136,7 +136,7 @@ namespace FennoRa.DataGrid.Excel
 		/// <summary>
 		/// Maps weight names, as given by FontWeight.ToString(), to numeric weights for comparison.
 		/// </summary>
-		static readonly Dictionary<string, int> _fontWaitValues = new Dictionary<string, int>{
+		static readonly Dictionary<string, int> _fontWeightValues = new Dictionary<string, int>{
 			{"Thin", 100},
 			{"ExtraLight", 200},
 			{"Light", 300},
@@ -282,8 +282,8 @@ namespace FennoRa.DataGrid.Excel
 		public static int CompareFontWeights(FontWeight fw1, FontWeight fw2)
 		{
 			int v1, v2;
-			if (!_fontWaitValues.TryGetValue(fw1.ToString(), out v1)) return 0;
-			if (!_fontWaitValues.TryGetValue(fw2.ToString(), out v2)) return 0;
+			if (!_fontWeightValues.TryGetValue(fw1.ToString(), out v1)) return 0;
+			if (!_fontWeightValues.TryGetValue(fw2.ToString(), out v2)) return 0;
 			return v1 - v2;
 		}
 
