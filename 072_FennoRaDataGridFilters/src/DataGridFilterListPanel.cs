@@ -15,34 +15,34 @@ namespace FennoRa.DataGrid.Filters
   {
     protected override System.Windows.Size MeasureOverride(System.Windows.Size availableSize)
     {
-      double hd = availableSize.Height;
+      double remainingHeight = availableSize.Height;
       Queue<FrameworkElement> queue = new Queue<FrameworkElement>(Children.Cast<FrameworkElement>());
       Queue<FrameworkElement> aux = new Queue<FrameworkElement>();
       // Each pending child is offered an equal share. For example, with a height of 300 and three
       // children, each is offered 100. If the first child wants only 40, the remaining 260 is
       // split into 130 for each of the other two. With no children the share is infinite, but the
       // loop never runs.
-      double comp = hd / queue.Count;
+      double share = remainingHeight / queue.Count;
 
       while (queue.Count > 0)
       {
-        FrameworkElement actual = queue.Dequeue();
-        actual.Measure(new System.Windows.Size(availableSize.Width, comp));
+        FrameworkElement child = queue.Dequeue();
+        child.Measure(new System.Windows.Size(availableSize.Width, share));
         // A child that fills its share waits in aux. It is measured again only if a later child
         // frees space; otherwise it keeps its last measurement.
-        if (actual.DesiredSize.Height < comp)
+        if (child.DesiredSize.Height < share)
         {
           queue = new Queue<FrameworkElement>(queue.Concat(aux));
           aux.Clear();
           if (queue.Count > 0)
           {
-            hd = hd - actual.DesiredSize.Height;
-            comp = hd / queue.Count;
+            remainingHeight = remainingHeight - child.DesiredSize.Height;
+            share = remainingHeight / queue.Count;
           }
         }
         else
         {
-          aux.Enqueue(actual);
+          aux.Enqueue(child);
         }
       }
 
