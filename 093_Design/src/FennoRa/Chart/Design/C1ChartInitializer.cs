@@ -15,18 +15,18 @@ namespace FennoRa.Chart.Design
             ModelProperty p = item.Properties["Data"];
             // Series are attached to the ChartData before it is assigned to Data, so the chart
             // receives complete sample data in one set.
-            var c = ModelFactory.CreateItem(item.Context, typeof(ChartData));
-            var s = ModelFactory.CreateItem(item.Context, typeof(DataSeries));
-            s.Properties["Values"].SetValue("20, 22, 19, 24, 25");
-            s.Properties["Label"].SetValue("s1");
-            c.Properties["Children"].Collection.Add(s);
-            s = ModelFactory.CreateItem(item.Context, typeof(DataSeries));
-            s.Properties["Values"].SetValue("8, 12, 10, 12, 15");
-            s.Properties["Label"].SetValue("s2");
-            c.Properties["Children"].Collection.Add(s);
+            var chartData = ModelFactory.CreateItem(item.Context, typeof(ChartData));
+            var series = ModelFactory.CreateItem(item.Context, typeof(DataSeries));
+            series.Properties["Values"].SetValue("20, 22, 19, 24, 25");
+            series.Properties["Label"].SetValue("s1");
+            chartData.Properties["Children"].Collection.Add(series);
+            series = ModelFactory.CreateItem(item.Context, typeof(DataSeries));
+            series.Properties["Values"].SetValue("8, 12, 10, 12, 15");
+            series.Properties["Label"].SetValue("s2");
+            chartData.Properties["Children"].Collection.Add(series);
             // Five item names, one per value in each series.
-            c.Properties["ItemNames"].SetValue("P1 P2 P3 P4 P5");
-            item.Properties["Data"].SetValue(c);
+            chartData.Properties["ItemNames"].SetValue("P1 P2 P3 P4 P5");
+            item.Properties["Data"].SetValue(chartData);
             item.Properties["ChartType"].SetValue("Column");
             var legend = ModelFactory.CreateItem(item.Context, typeof(C1ChartLegend));
             item.Properties["Children"].Collection.Add(legend);

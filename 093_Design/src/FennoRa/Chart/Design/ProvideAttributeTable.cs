@@ -118,14 +118,14 @@ namespace FennoRa.Chart.Design
             if (destinationType != null && value is IList<string>)
             {
                 // Only IList of string is joined; other lists fall through to the base converter.
-                IList<string> e = (IList<string>)value;
+                IList<string> names = (IList<string>)value;
                 if (destinationType == typeof(string))
                 {
                     string s = "";
                     // Names are separated by one space, so { "P1", "P2" } becomes "P1 P2", which
                     // converts back to the same names.
-                    for (int i = 0; i < e.Count; i++)
-                        s += (i > 0 ? " " : "") + e[i];
+                    for (int i = 0; i < names.Count; i++)
+                        s += (i > 0 ? " " : "") + names[i];
                     return s;
                 }
             }
