@@ -103,10 +103,9 @@ namespace FennoRa.Chart.Design
             {
                 // Split() with no arguments splits at any white space and keeps empty entries, so
                 // "P1  P2" yields three names, one of them empty.
-                var a = s.Split();
                 // Returns a string array, which fits the IList-typed ItemNames without fixing a
                 // list type.
-                return a;
+                return s.Split();
             }
 
             return base.ConvertFrom(context, culture, value);
