@@ -29,25 +29,25 @@ namespace FennoRa.DataGrid.Filters
         /// <param name="filterInfo">Optional filter information, used for filters restoration.</param>
         protected override object CreateNewItem(DataGridFilterInfo filterInfo = null)
         {
-            var m = new DataGridMultiLineTextItem();
+            var line = new DataGridMultiLineTextItem();
 
             // we should repopulate item on filters restoration
             if (filterInfo != null)
             {
                 // Properties are filled in before the PropertyChanged subscription below, so
                 // restoring a line does not call UpdateFilter for each restored property.
-                m.Operation = filterInfo.FilterOperation;
+                line.Operation = filterInfo.FilterOperation;
                 // Convert.ToString turns a null saved value into an empty string, which matches
                 // the default value of a new line.
-                m.Value = Convert.ToString(filterInfo.Value);
+                line.Value = Convert.ToString(filterInfo.Value);
             }
 
             // subscribe to the property change to for filter update
-            m.PropertyChanged += this.line_PropertyChanged;
+            line.PropertyChanged += this.line_PropertyChanged;
             
             // Every item returned here is subscribed. ReleaseItem must run for it so that edits on
             // a discarded line no longer re-apply the filter.
-            return m;
+            return line;
         }
 
         /// <summary>
