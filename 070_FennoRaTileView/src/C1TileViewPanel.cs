@@ -166,12 +166,12 @@ namespace FennoRa.TileView {
 										tileview.Ranking.VirtualMove(itemIndex, newIndex);
 										tileview.Panel.InvalidateMeasure();
 									} else {
-										var o = tileview.Items[itemIndex];
+										var movedItem = tileview.Items[itemIndex];
 										// Remove then insert shifts later items. Moving index 2 to
 										// index 5 in a six-item list puts the item at the end, and
 										// items 3 to 5 move up by one.
 										list.RemoveAt(itemIndex);
-										list.Insert(newIndex, o);
+										list.Insert(newIndex, movedItem);
 										// The container is regenerated at its new index, so the
 										// grab state follows the item, and its last rectangle is
 										// kept so the next arrange animates from it.
