@@ -172,13 +172,13 @@ namespace FennoRa.DataGrid.Ria
                 {
                     // A rule whose property path matches no grid column's ActualFilterMemberPath
                     // is dropped, so the grid can show fewer filters than the source holds.
-                    DataGridColumn c = this.DataGrid.Columns.FirstOrDefault(c1 => c1.ActualFilterMemberPath.Equals(fd.PropertyPath));
-                    if (c != null)
+                    DataGridColumn column = this.DataGrid.Columns.FirstOrDefault(col => col.ActualFilterMemberPath.Equals(fd.PropertyPath));
+                    if (column != null)
                     {
                         // Each server rule becomes its own column entry with one filter info, so
                         // two rules on the same column come back as two entries, not one entry
                         // with two infos.
-                        CVS.Add(new DataGridColumnValue<DataGridFilterState>(c, new DataGridFilterState()
+                        CVS.Add(new DataGridColumnValue<DataGridFilterState>(column, new DataGridFilterState()
                         {
                             FilterInfo = new List<DataGridFilterInfo>()
                                 {ToFilterInfo(fd)}
