@@ -156,9 +156,7 @@ namespace FennoRa.DataGrid.Excel
 			// compares as equal, so it is bold too.
 			var bold = weight != null && CompareFontWeights(weight.Value, FontWeights.Medium) >= 0;
 			// Grid sizes are pixels while spreadsheet fonts use points: 16 px becomes 12 pt.
-			var result = new global::FennoRa.Excel.XLFont(family.Source, (float)PixelsToPoints(size), bold, italic, color);
-
-			return result;
+			return new global::FennoRa.Excel.XLFont(family.Source, (float)PixelsToPoints(size), bold, italic, color);
 		}
 
 		/// <summary>
