@@ -46,9 +46,9 @@ namespace C1.Shared.Design.C1Gauge
         {
         }
 
-        internal GaugeImage(IGaugeElement A_0)
+        internal GaugeImage(IGaugeElement host)
         {
-            host = A_0;
+            this.host = host;
         }
 
         internal void ResetRendering()
@@ -60,16 +60,16 @@ namespace C1.Shared.Design.C1Gauge
         /// Missing attributes take the same defaults that SaveToXml omits, so a save and load round
         /// trip restores every setting.
         /// </summary>
-        internal void LoadFromXml(XmlNode A_0)
+        internal void LoadFromXml(XmlNode node)
         {
             string rotateFlipText;
-            this.SetCommonImageName(XmlAttributeHelper.ReadStringAttribute(A_0, "commonImageName", string.Empty));
-            this.SetWidth(XmlAttributeHelper.ReadDoubleAttribute(A_0, "width", double.NaN));
-            this.SetHeight(XmlAttributeHelper.ReadDoubleAttribute(A_0, "height", double.NaN));
-            this.SetKeepAspectRatio(XmlAttributeHelper.ReadBoolAttribute(A_0, "keepAspectRatio", true));
-            SetKeepSize(XmlAttributeHelper.ReadBoolAttribute(A_0, "keepSize", false));
+            this.SetCommonImageName(XmlAttributeHelper.ReadStringAttribute(node, "commonImageName", string.Empty));
+            this.SetWidth(XmlAttributeHelper.ReadDoubleAttribute(node, "width", double.NaN));
+            this.SetHeight(XmlAttributeHelper.ReadDoubleAttribute(node, "height", double.NaN));
+            this.SetKeepAspectRatio(XmlAttributeHelper.ReadBoolAttribute(node, "keepAspectRatio", true));
+            SetKeepSize(XmlAttributeHelper.ReadBoolAttribute(node, "keepSize", false));
 
-            if ((rotateFlipText = XmlAttributeHelper.ReadStringAttribute(A_0, "rotateFlipType", string.Empty)).Length > 0)
+            if ((rotateFlipText = XmlAttributeHelper.ReadStringAttribute(node, "rotateFlipType", string.Empty)).Length > 0)
             {
                 // Enum.Parse throws on a name that is not a C1GaugeRotateFlipType member.
                 this.SetRotateFlipType((C1GaugeRotateFlipType) Enum.Parse(typeof(C1GaugeRotateFlipType), rotateFlipText));
@@ -79,54 +79,54 @@ namespace C1.Shared.Design.C1Gauge
                 this.SetRotateFlipType(C1GaugeRotateFlipType.RotateNoneFlipNone);
             }
 
-            this.SetHue(XmlAttributeHelper.ReadDoubleAttribute(A_0, "hue", 0.0));
-            SetSaturation(XmlAttributeHelper.ReadDoubleAttribute(A_0, "saturation", 0.0));
-            this.SetLightness(XmlAttributeHelper.ReadDoubleAttribute(A_0, "lightness", 0.0));
-            this.SetOpacity(XmlAttributeHelper.ReadDoubleAttribute(A_0, "opacity", 1.0));
-            SetSourceImage(XmlAttributeHelper.ReadImageAttribute(A_0, "image"));
+            this.SetHue(XmlAttributeHelper.ReadDoubleAttribute(node, "hue", 0.0));
+            SetSaturation(XmlAttributeHelper.ReadDoubleAttribute(node, "saturation", 0.0));
+            this.SetLightness(XmlAttributeHelper.ReadDoubleAttribute(node, "lightness", 0.0));
+            this.SetOpacity(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", 1.0));
+            SetSourceImage(XmlAttributeHelper.ReadImageAttribute(node, "image"));
         }
 
-        internal void SaveToXml(XmlWriter A_0, string A_1)
+        internal void SaveToXml(XmlWriter writer, string elementName)
         {
-            A_0.WriteStartElement(A_1);
-            XmlAttributeHelper.WriteStringAttribute(A_0, "commonImageName", this.GetCommonImageName(), string.Empty);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "width", this.GetWidth(), double.NaN);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "height", this.GetHeight(), double.NaN);
-            XmlAttributeHelper.WriteBoolAttribute(A_0, "keepAspectRatio", this.GetKeepAspectRatio(), true);
-            XmlAttributeHelper.WriteBoolAttribute(A_0, "keepSize", this.GetKeepSize(), false);
+            writer.WriteStartElement(elementName);
+            XmlAttributeHelper.WriteStringAttribute(writer, "commonImageName", this.GetCommonImageName(), string.Empty);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "width", this.GetWidth(), double.NaN);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "height", this.GetHeight(), double.NaN);
+            XmlAttributeHelper.WriteBoolAttribute(writer, "keepAspectRatio", this.GetKeepAspectRatio(), true);
+            XmlAttributeHelper.WriteBoolAttribute(writer, "keepSize", this.GetKeepSize(), false);
 
             // The default orientation is not written, and LoadFromXml restores it when the
             // attribute is absent.
             if (GetRotateFlipType() != C1GaugeRotateFlipType.RotateNoneFlipNone)
             {
-                A_0.WriteAttributeString("rotateFlipType", GetRotateFlipType().ToString());
+                writer.WriteAttributeString("rotateFlipType", GetRotateFlipType().ToString());
             }
 
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "hue", this.GetHue(), 0.0);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "saturation", this.GetSaturation(), 0.0);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "lightness", this.GetLightness(), 0.0);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "opacity", this.GetOpacity(), 1.0);
-            XmlAttributeHelper.WriteImageAttribute(A_0, "image", this.GetSourceImage());
-            A_0.WriteEndElement();
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "hue", this.GetHue(), 0.0);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "saturation", this.GetSaturation(), 0.0);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "lightness", this.GetLightness(), 0.0);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "opacity", this.GetOpacity(), 1.0);
+            XmlAttributeHelper.WriteImageAttribute(writer, "image", this.GetSourceImage());
+            writer.WriteEndElement();
         }
 
         /// <summary>
         /// Copies fields directly without change notification. The source picture object is shared,
         /// not duplicated, while the rendered cache is reset.
         /// </summary>
-        internal void CopyFrom(GaugeImage A_0)
+        internal void CopyFrom(GaugeImage source)
         {
-            this.commonImageName = A_0.commonImageName;
-            this.width = A_0.width;
-            this.height = A_0.height;
-            this.keepAspectRatio = A_0.keepAspectRatio;
-            this.keepSize = A_0.keepSize;
-            this.rotateFlipType = A_0.rotateFlipType;
-            this.hue = A_0.hue;
-            this.saturation = A_0.saturation;
-            this.lightness = A_0.lightness;
-            this.opacity = A_0.opacity;
-            this.AssignSourceImage(A_0.sourceImage);
+            this.commonImageName = source.commonImageName;
+            this.width = source.width;
+            this.height = source.height;
+            this.keepAspectRatio = source.keepAspectRatio;
+            this.keepSize = source.keepSize;
+            this.rotateFlipType = source.rotateFlipType;
+            this.hue = source.hue;
+            this.saturation = source.saturation;
+            this.lightness = source.lightness;
+            this.opacity = source.opacity;
+            this.AssignSourceImage(source.sourceImage);
         }
 
         [SpecialName]
@@ -136,17 +136,17 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetCommonImageName(string A_0)
+        public void SetCommonImageName(string value)
         {
             // Null is stored as an empty string, so null and empty count as the same name.
-            if (A_0 == null)
+            if (value == null)
             {
-                A_0 = string.Empty;
+                value = string.Empty;
             }
 
-            if (this.commonImageName != A_0)
+            if (this.commonImageName != value)
             {
-                this.commonImageName = A_0;
+                this.commonImageName = value;
                 this.NotifyChanged();
             }
         }
@@ -158,12 +158,12 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetWidth(double A_0)
+        public void SetWidth(double value)
         {
             // NaN means the picture's own size is used. Negative values are ignored.
-            if ((this.width != A_0) && (double.IsNaN(A_0) || (A_0 >= 0.0)))
+            if ((this.width != value) && (double.IsNaN(value) || (value >= 0.0)))
             {
-                this.width = A_0;
+                this.width = value;
                 this.InvalidateRendering();
             }
         }
@@ -175,11 +175,11 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetHeight(double A_0)
+        public void SetHeight(double value)
         {
-            if ((this.height != A_0) && (double.IsNaN(A_0) || (A_0 >= 0.0)))
+            if ((this.height != value) && (double.IsNaN(value) || (value >= 0.0)))
             {
-                this.height = A_0;
+                this.height = value;
                 this.InvalidateRendering();
             }
         }
@@ -191,11 +191,11 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetSourceImage(Image A_0)
+        public void SetSourceImage(Image value)
         {
-            if (this.sourceImage != A_0)
+            if (this.sourceImage != value)
             {
-                this.AssignSourceImage(A_0);
+                this.AssignSourceImage(value);
                 this.NotifyChanged();
             }
         }
@@ -204,11 +204,11 @@ namespace C1.Shared.Design.C1Gauge
         /// Drops the old cache before swapping the source. A render is only scheduled when there is
         /// a picture to render.
         /// </summary>
-        private void AssignSourceImage(Image A_0)
+        private void AssignSourceImage(Image image)
         {
             this.ClearRenderedImage();
-            this.sourceImage = A_0;
-            this.needsRender = A_0 != null;
+            this.sourceImage = image;
+            this.needsRender = image != null;
         }
 
         [SpecialName]
@@ -218,11 +218,11 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetKeepAspectRatio(bool A_0)
+        public void SetKeepAspectRatio(bool value)
         {
-            if (this.keepAspectRatio != A_0)
+            if (this.keepAspectRatio != value)
             {
-                this.keepAspectRatio = A_0;
+                this.keepAspectRatio = value;
                 this.InvalidateRendering();
             }
         }
@@ -234,11 +234,11 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetKeepSize(bool A_0)
+        public void SetKeepSize(bool value)
         {
-            if (this.keepSize != A_0)
+            if (this.keepSize != value)
             {
-                this.keepSize = A_0;
+                this.keepSize = value;
                 this.InvalidateRendering();
             }
         }
@@ -250,11 +250,11 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetRotateFlipType(C1GaugeRotateFlipType A_0)
+        public void SetRotateFlipType(C1GaugeRotateFlipType value)
         {
-            if (this.rotateFlipType != A_0)
+            if (this.rotateFlipType != value)
             {
-                this.rotateFlipType = A_0;
+                this.rotateFlipType = value;
                 this.InvalidateRendering();
             }
         }
@@ -266,25 +266,25 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetHue(double A_0)
+        public void SetHue(double value)
         {
             // A NaN hue is ignored. Any other value is brought into (-180, 180], e.g. 370 becomes
             // 10, 190 becomes -170, and -540 becomes 180.
-            if (!double.IsNaN(A_0))
+            if (!double.IsNaN(value))
             {
-                A_0 %= (double) 360;
-                if (A_0 > (double) 180)
+                value %= (double) 360;
+                if (value > (double) 180)
                 {
-                    A_0 -= (double) 360;
+                    value -= (double) 360;
                 }
-                else if (A_0 <= (double) -180)
+                else if (value <= (double) -180)
                 {
-                    A_0 += (double) 360;
+                    value += (double) 360;
                 }
 
-                if (this.hue != A_0)
+                if (this.hue != value)
                 {
-                    this.hue = A_0;
+                    this.hue = value;
                     this.InvalidateRendering();
                 }
             }
@@ -297,23 +297,23 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetSaturation(double A_0)
+        public void SetSaturation(double value)
         {
             // Values are clamped to -100..100. NaN passes both tests and is then rejected by the
             // IsNaN check.
-            if (A_0 < (double) -100)
+            if (value < (double) -100)
             {
-                A_0 = (double) -100;
+                value = (double) -100;
             }
 
-            if (A_0 > (double) 100)
+            if (value > (double) 100)
             {
-                A_0 = 100;
+                value = 100;
             }
 
-            if ((this.saturation != A_0) && !double.IsNaN(A_0))
+            if ((this.saturation != value) && !double.IsNaN(value))
             {
-                this.saturation = A_0;
+                this.saturation = value;
                 this.InvalidateRendering();
             }
         }
@@ -325,22 +325,22 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetLightness(double A_0)
+        public void SetLightness(double value)
         {
             // Values are clamped to -100..100 like saturation, and NaN leaves the value unchanged.
-            if (A_0 < (double) -100)
+            if (value < (double) -100)
             {
-                A_0 = (double) -100;
+                value = (double) -100;
             }
 
-            if (A_0 > (double) 100)
+            if (value > (double) 100)
             {
-                A_0 = 100;
+                value = 100;
             }
 
-            if ((this.lightness != A_0) && !double.IsNaN(A_0))
+            if ((this.lightness != value) && !double.IsNaN(value))
             {
-                this.lightness = A_0;
+                this.lightness = value;
                 this.InvalidateRendering();
             }
         }
@@ -352,13 +352,13 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         [SpecialName]
-        public void SetOpacity(double A_0)
+        public void SetOpacity(double value)
         {
             // Values outside 0..1 are ignored rather than clamped, which differs from saturation
             // and lightness.
-            if ((this.opacity != A_0) && ((A_0 >= 0.0) && (A_0 <= 1.0)))
+            if ((this.opacity != value) && ((value >= 0.0) && (value <= 1.0)))
             {
-                this.opacity = A_0;
+                this.opacity = value;
                 this.InvalidateRendering();
             }
         }
@@ -401,21 +401,21 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         /// <summary>
-        /// A_0 is a scale applied only to explicit sizes. For example, width 50 at scale 2 gives
+        /// The scale applies only to explicit sizes. For example, width 50 at scale 2 gives
         /// 100, while a NaN width gives the rendered picture's pixel width unscaled. Returns false
         /// with zero sizes when there is no picture.
         /// </summary>
-        internal bool TryGetSize(double A_0, out double A_1, out double A_2)
+        internal bool TryGetSize(double scale, out double width, out double height)
         {
             Image image = this.GetRenderedImage();
             if (image == null)
             {
-                A_1 = 0.0;
-                A_2 = 0.0;
+                width = 0.0;
+                height = 0.0;
                 return false;
             }
-            A_1 = double.IsNaN(this.GetWidth()) ? image.Width : (this.GetWidth() * A_0);
-            A_2 = double.IsNaN(this.GetHeight()) ? image.Height : (this.GetHeight() * A_0);
+            width = double.IsNaN(this.GetWidth()) ? image.Width : (this.GetWidth() * scale);
+            height = double.IsNaN(this.GetHeight()) ? image.Height : (this.GetHeight() * scale);
             return true;
         }
 
@@ -581,15 +581,15 @@ namespace C1.Shared.Design.C1Gauge
         }
 
         /// <summary>
-        /// Scales each pixel's alpha by A_1, which must be 0 to 1. This relies on 4 bytes per pixel
+        /// Scales each pixel's alpha by opacity, which must be 0 to 1. This relies on 4 bytes per pixel
         /// with alpha at offset 3, which holds for the 32bpp ARGB bitmap passed in.
         /// </summary>
-        private static void ApplyOpacity(Bitmap A_0, float A_1)
+        private static void ApplyOpacity(Bitmap bitmap, float opacity)
         {
-            int bitmapWidth = A_0.Width;
-            int bitmapHeight = A_0.Height;
-            BitmapData data = A_0.LockBits(new Rectangle(0, 0, bitmapWidth, bitmapHeight), ImageLockMode.ReadWrite,
-                                         A_0.PixelFormat);
+            int bitmapWidth = bitmap.Width;
+            int bitmapHeight = bitmap.Height;
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmapWidth, bitmapHeight), ImageLockMode.ReadWrite,
+                                         bitmap.PixelFormat);
             int stride = data.Stride;
             IntPtr scan0 = data.Scan0;
             int length = stride*bitmapHeight;
@@ -604,24 +604,24 @@ namespace C1.Shared.Design.C1Gauge
                     alphaIndex = ((y*stride) + (x << 2)) + 3; // get alpha index
                     // Rounded to the nearest value, e.g. alpha 200 at opacity 0.5 gives 100, and
                     // alpha 255 at 0.3 gives 77.
-                    bytes[alphaIndex] = (byte) ((A_1*bytes[alphaIndex]) + 0.5f);
+                    bytes[alphaIndex] = (byte) ((opacity*bytes[alphaIndex]) + 0.5f);
                 }
             }
 
             Marshal.Copy(bytes, 0, scan0, length);
-            A_0.UnlockBits(data);
+            bitmap.UnlockBits(data);
         }
 
         /// <summary>
-        /// Converts each pixel to HSL, shifts hue by A_1 degrees, scales saturation (A_2) and
-        /// lightness (A_3) by fractions from -1 to 1, scales alpha by A_4, and converts back.
+        /// Converts each pixel to HSL, shifts hue by hueShift degrees, scales saturation (saturationAmount) and
+        /// lightness (lightnessAmount) by fractions from -1 to 1, scales alpha by opacity, and converts back.
         /// </summary>
-        private static void ApplyHslAdjustment(Bitmap A_0, float A_1, float A_2, float A_3, float A_4)
+        private static void ApplyHslAdjustment(Bitmap bitmap, float hueShift, float saturationAmount, float lightnessAmount, float opacity)
         {
-            int bitmapWidth = A_0.Width;
-            int bitmapHeight = A_0.Height;
-            BitmapData data = A_0.LockBits(new Rectangle(0, 0, bitmapWidth, bitmapHeight), ImageLockMode.ReadWrite,
-                                         A_0.PixelFormat);
+            int bitmapWidth = bitmap.Width;
+            int bitmapHeight = bitmap.Height;
+            BitmapData data = bitmap.LockBits(new Rectangle(0, 0, bitmapWidth, bitmapHeight), ImageLockMode.ReadWrite,
+                                         bitmap.PixelFormat);
             IntPtr scan0 = data.Scan0;
             // Reads width*height ints as one block, which relies on a 32bpp stride of exactly
             // width*4 with no padding.
@@ -700,9 +700,9 @@ namespace C1.Shared.Design.C1Gauge
                     }
                 }
 
-                // A_1 lies in (-180, 180] and the pixel hue in [0, 360), so one wrap of 360 brings
+                // hueShift lies in (-180, 180] and the pixel hue in [0, 360), so one wrap of 360 brings
                 // it back into range.
-                pixelHue += A_1;
+                pixelHue += hueShift;
                 if (pixelHue < 0f)
                 {
                     pixelHue += 360f;
@@ -715,13 +715,13 @@ namespace C1.Shared.Design.C1Gauge
                 // Positive amounts move saturation toward 1 by that fraction of the remaining gap,
                 // and negative amounts scale it toward 0. For example, 0.4 with +0.5 becomes 0.7,
                 // and 0.4 with -0.5 becomes 0.2.
-                if (A_2 > 0f)
+                if (saturationAmount > 0f)
                 {
-                    pixelSaturation += (1f - pixelSaturation)*A_2;
+                    pixelSaturation += (1f - pixelSaturation)*saturationAmount;
                 }
                 else
                 {
-                    pixelSaturation += (pixelSaturation*A_2);
+                    pixelSaturation += (pixelSaturation*saturationAmount);
                 }
 
                 if (pixelSaturation < 0f)
@@ -735,13 +735,13 @@ namespace C1.Shared.Design.C1Gauge
 
                 // Lightness is scaled the same way, so +1 always gives white and -1 always gives
                 // black.
-                if (A_3 > 0f)
+                if (lightnessAmount > 0f)
                 {
-                    pixelLightness += (1f - pixelLightness)*A_3;
+                    pixelLightness += (1f - pixelLightness)*lightnessAmount;
                 }
                 else
                 {
-                    pixelLightness += (pixelLightness*A_3);
+                    pixelLightness += (pixelLightness*lightnessAmount);
                 }
 
                 if (pixelLightness < 0f)
@@ -770,7 +770,7 @@ namespace C1.Shared.Design.C1Gauge
                 pixelHue *= OneOver360;
                 // New alpha is rounded and placed back in the top byte, e.g. 255 at opacity 0.5
                 // gives 128.
-                alpha = ((int) ((uint) ((A_4*alpha) + 0.5f))) << 24;
+                alpha = ((int) ((uint) ((opacity*alpha) + 0.5f))) << 24;
                 // Red is sampled one third ahead on the hue wheel, green at the hue itself, and
                 // blue one third behind. Each is wrapped back into 0..1.
                 float channel = pixelHue + OneThird;
@@ -845,7 +845,7 @@ namespace C1.Shared.Design.C1Gauge
             }
 
             Marshal.Copy(pixels, 0, scan0, pixelCount);
-            A_0.UnlockBits(data);
+            bitmap.UnlockBits(data);
         }
     }
 }

@@ -4,67 +4,67 @@ namespace C1.Shared.Design.C1Gauge
 {
 	public abstract class GaugeRange2 : GaugeElement2
 	{
-        internal override void ReadAttributes(XmlNode A_0)
+        internal override void ReadAttributes(XmlNode node)
         {
-            base.ReadAttributes(A_0);
+            base.ReadAttributes(node);
             // The defaults here (NaN, -1) match the field initializers and the write defaults. A
             // missing attribute therefore loads as "unset", and unset values are written back out
             // the same way.
-            this.SetLocation2(XmlAttributeHelper.ReadDoubleAttribute(A_0, "location2", double.NaN));
-            this.SetFrom(XmlAttributeHelper.ReadDoubleAttribute(A_0, "from", double.NaN));
-            this.SetTo(XmlAttributeHelper.ReadDoubleAttribute(A_0, "to", double.NaN));
-            this.SetFromPointerIndex(XmlAttributeHelper.ReadIntAttribute(A_0, "fromPointerIndex", -1));
-            this.SetToPointerIndex(XmlAttributeHelper.ReadIntAttribute(A_0, "toPointerIndex", -1));
-            this.SetScaleFrom(XmlAttributeHelper.ReadDoubleAttribute(A_0, "scaleFrom", double.NaN));
-            this.SetScaleTo(XmlAttributeHelper.ReadDoubleAttribute(A_0, "scaleTo", double.NaN));
+            this.SetLocation2(XmlAttributeHelper.ReadDoubleAttribute(node, "location2", double.NaN));
+            this.SetFrom(XmlAttributeHelper.ReadDoubleAttribute(node, "from", double.NaN));
+            this.SetTo(XmlAttributeHelper.ReadDoubleAttribute(node, "to", double.NaN));
+            this.SetFromPointerIndex(XmlAttributeHelper.ReadIntAttribute(node, "fromPointerIndex", -1));
+            this.SetToPointerIndex(XmlAttributeHelper.ReadIntAttribute(node, "toPointerIndex", -1));
+            this.SetScaleFrom(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleFrom", double.NaN));
+            this.SetScaleTo(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleTo", double.NaN));
         }
-        internal override void WriteAttributes(XmlWriter A_0)
+        internal override void WriteAttributes(XmlWriter writer)
         {
             // The attribute names and defaults must stay in step with ReadAttributes, or saved
             // files will not load back the same values.
-            base.WriteAttributes(A_0);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "location2", this.GetLocation2(), double.NaN);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "from", this.GetFrom(), double.NaN);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "to", this.GetTo(), double.NaN);
-            XmlAttributeHelper.WriteIntAttribute(A_0, "fromPointerIndex", this.GetFromPointerIndex(), -1);
-            XmlAttributeHelper.WriteIntAttribute(A_0, "toPointerIndex", this.GetToPointerIndex(), -1);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "scaleFrom", this.GetScaleFrom(), double.NaN);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "scaleTo", this.GetScaleTo(), double.NaN);
+            base.WriteAttributes(writer);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "location2", this.GetLocation2(), double.NaN);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "from", this.GetFrom(), double.NaN);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "to", this.GetTo(), double.NaN);
+            XmlAttributeHelper.WriteIntAttribute(writer, "fromPointerIndex", this.GetFromPointerIndex(), -1);
+            XmlAttributeHelper.WriteIntAttribute(writer, "toPointerIndex", this.GetToPointerIndex(), -1);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "scaleFrom", this.GetScaleFrom(), double.NaN);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "scaleTo", this.GetScaleTo(), double.NaN);
         }
-        internal override void ReadDecoratorAttributes(XmlNode A_0)
+        internal override void ReadDecoratorAttributes(XmlNode node)
         {
             // Decorator data carries only location2. The range values are not part of it.
-            base.ReadDecoratorAttributes(A_0);
-            this.SetLocation2(XmlAttributeHelper.ReadDoubleAttribute(A_0, "location2", double.NaN));
+            base.ReadDecoratorAttributes(node);
+            this.SetLocation2(XmlAttributeHelper.ReadDoubleAttribute(node, "location2", double.NaN));
         }
-        internal override void WriteDecoratorAttributes(XmlWriter A_0)
+        internal override void WriteDecoratorAttributes(XmlWriter writer)
         {
-            base.WriteDecoratorAttributes(A_0);
-            XmlAttributeHelper.WriteDoubleAttribute(A_0, "location2", this.GetLocation2(), double.NaN);
+            base.WriteDecoratorAttributes(writer);
+            XmlAttributeHelper.WriteDoubleAttribute(writer, "location2", this.GetLocation2(), double.NaN);
         }
-        internal override void CopyFrom(GaugeElement2 A_0)
+        internal override void CopyFrom(GaugeElement2 source)
         {
-            base.CopyFrom(A_0);
+            base.CopyFrom(source);
             // The source must be a GaugeRange2. Any other element type makes this cast throw
             // InvalidCastException.
-            GaugeRange2 at_cast = (GaugeRange2)A_0;
-            this.location2 = at_cast.location2;
-            this.fromValue = at_cast.fromValue;
-            this.toValue = at_cast.toValue;
-            this.fromPointerIndex = at_cast.fromPointerIndex;
-            this.toPointerIndex = at_cast.toPointerIndex;
-            this.scaleFrom = at_cast.scaleFrom;
-            this.scaleTo = at_cast.scaleTo;
+            GaugeRange2 sourceRange = (GaugeRange2)source;
+            this.location2 = sourceRange.location2;
+            this.fromValue = sourceRange.fromValue;
+            this.toValue = sourceRange.toValue;
+            this.fromPointerIndex = sourceRange.fromPointerIndex;
+            this.toPointerIndex = sourceRange.toPointerIndex;
+            this.scaleFrom = sourceRange.scaleFrom;
+            this.scaleTo = sourceRange.scaleTo;
         }
         public double GetFrom()
         {
             return fromValue;
         }
-        public void SetFrom(double A_0)
+        public void SetFrom(double value)
         {
-            if (this.fromValue != A_0)
+            if (this.fromValue != value)
             {
-                this.fromValue = A_0;
+                this.fromValue = value;
                 this.NotifyChanged();
             }
         }
@@ -72,11 +72,11 @@ namespace C1.Shared.Design.C1Gauge
         {
             return toValue;
         }
-        public void SetTo(double A_0)
+        public void SetTo(double value)
         {
-            if (this.toValue != A_0)
+            if (this.toValue != value)
             {
-                this.toValue = A_0;
+                this.toValue = value;
                 this.NotifyChanged();
             }
         }
@@ -84,11 +84,11 @@ namespace C1.Shared.Design.C1Gauge
         {
             return this.fromPointerIndex;
         }
-        public void SetFromPointerIndex(int A_0)
+        public void SetFromPointerIndex(int value)
         {
-            if (this.fromPointerIndex != A_0)
+            if (this.fromPointerIndex != value)
             {
-                this.fromPointerIndex = A_0;
+                this.fromPointerIndex = value;
                 this.NotifyChanged();
             }
         }
@@ -96,11 +96,11 @@ namespace C1.Shared.Design.C1Gauge
         {
             return this.toPointerIndex;
         }
-        public void SetToPointerIndex(int A_0)
+        public void SetToPointerIndex(int value)
         {
-            if (this.toPointerIndex != A_0)
+            if (this.toPointerIndex != value)
             {
-                this.toPointerIndex = A_0;
+                this.toPointerIndex = value;
                 this.NotifyChanged();
             }
         }
@@ -108,11 +108,11 @@ namespace C1.Shared.Design.C1Gauge
         {
             return this.scaleFrom;
         }
-        public void SetScaleFrom(double A_0)
+        public void SetScaleFrom(double value)
         {
-            if (this.scaleFrom != A_0)
+            if (this.scaleFrom != value)
             {
-                this.scaleFrom = A_0;
+                this.scaleFrom = value;
                 this.NotifyChanged();
             }
         }
@@ -120,11 +120,11 @@ namespace C1.Shared.Design.C1Gauge
         {
             return this.scaleTo;
         }
-        public void SetScaleTo(double A_0)
+        public void SetScaleTo(double value)
         {
-            if (this.scaleTo != A_0)
+            if (this.scaleTo != value)
             {
-                this.scaleTo = A_0;
+                this.scaleTo = value;
                 this.NotifyChanged();
             }
         }
@@ -132,14 +132,14 @@ namespace C1.Shared.Design.C1Gauge
         {
             return this.location2;
         }
-        public void SetLocation2(double A_0)
+        public void SetLocation2(double value)
         {
             // Equals treats NaN as equal to NaN, so resetting an unset location2 to NaN raises no
             // change. The other setters use !=, which is always true for NaN. Setting them to NaN
             // therefore calls NotifyChanged even when they are already NaN.
-            if (!this.location2.Equals(A_0))
+            if (!this.location2.Equals(value))
             {
-                this.location2 = A_0;
+                this.location2 = value;
                 this.NotifyChanged();
             }
         }
@@ -163,7 +163,7 @@ namespace C1.Shared.Design.C1Gauge
         /// outputs are then incomplete. Example: gauge limits 0..100, from is NaN with no pointer,
         /// to is 150. The result is from 0 and to 100, and both scale bounds default to 0 and 100.
         /// </summary>
-        internal bool TryGetRange(out double A_0, out double A_1, out double A_2, out double A_3)
+        internal bool TryGetRange(out double from, out double to, out double scaleFrom, out double scaleTo)
         {
             double minimum = base.GetOwnerGauge().Minimum;
             double maximum = base.GetOwnerGauge().Maximum;
@@ -173,37 +173,37 @@ namespace C1.Shared.Design.C1Gauge
             {
                 GaugeHelper.Swap(ref minimum, ref maximum);
             }
-            A_0 = this.GetFrom();
-            A_1 = this.GetTo();
-            A_2 = this.GetScaleFrom();
-            A_3 = this.GetScaleTo();
+            from = this.GetFrom();
+            to = this.GetTo();
+            scaleFrom = this.GetScaleFrom();
+            scaleTo = this.GetScaleTo();
             // An explicit from value takes priority. The linked pointer is used only when from is
             // NaN, and the gauge minimum only when there is also no pointer (index below zero).
-            if (double.IsNaN(A_0))
+            if (double.IsNaN(from))
             {
                 if (this.GetFromPointerIndex() < 0)
                 {
-                    A_0 = minimum;
+                    from = minimum;
                 }
                 else
                 {
-                    A_0 = base.GetOwnerGauge().GetPointerValue(this.GetFromPointerIndex(), false);
-                    if (double.IsNaN(A_0))
+                    from = base.GetOwnerGauge().GetPointerValue(this.GetFromPointerIndex(), false);
+                    if (double.IsNaN(from))
                     {
                         return false;
                     }
                 }
             }
-            if (double.IsNaN(A_1))
+            if (double.IsNaN(to))
             {
                 if (this.GetToPointerIndex() < 0)
                 {
-                    A_1 = maximum;
+                    to = maximum;
                 }
                 else
                 {
-                    A_1 = base.GetOwnerGauge().GetPointerValue(this.GetToPointerIndex(), false);
-                    if (double.IsNaN(A_1))
+                    to = base.GetOwnerGauge().GetPointerValue(this.GetToPointerIndex(), false);
+                    if (double.IsNaN(to))
                     {
                         return false;
                     }
@@ -211,64 +211,64 @@ namespace C1.Shared.Design.C1Gauge
             }
             // The ends are swapped before clamping, so a pointer-linked end can sit on either side
             // of the other end.
-            if (A_0 > A_1)
+            if (from > to)
             {
-                GaugeHelper.Swap(ref A_0, ref A_1);
+                GaugeHelper.Swap(ref from, ref to);
             }
-            if (A_0 < minimum)
+            if (from < minimum)
             {
-                A_0 = minimum;
+                from = minimum;
             }
-            if (A_1 > maximum)
+            if (to > maximum)
             {
-                A_1 = maximum;
+                to = maximum;
             }
             // Unset scale bounds follow the already clamped range, not the raw from and to values.
-            if (double.IsNaN(A_2))
+            if (double.IsNaN(scaleFrom))
             {
-                A_2 = A_0;
+                scaleFrom = from;
             }
-            if (double.IsNaN(A_3))
+            if (double.IsNaN(scaleTo))
             {
-                A_3 = A_1;
+                scaleTo = to;
             }
-            if (A_2 > A_3)
+            if (scaleFrom > scaleTo)
             {
-                GaugeHelper.Swap(ref A_2, ref A_3);
+                GaugeHelper.Swap(ref scaleFrom, ref scaleTo);
             }
             // On a logarithmic gauge, non-positive scale bounds are replaced by the gauge minimum.
             if (base.GetOwnerGauge().IsLogarithmic)
             {
-                if (A_2 <= 0.0)
+                if (scaleFrom <= 0.0)
                 {
-                    A_2 = minimum;
+                    scaleFrom = minimum;
                 }
-                if (A_3 <= 0.0)
+                if (scaleTo <= 0.0)
                 {
-                    A_3 = minimum;
+                    scaleTo = minimum;
                 }
             }
             return true;
         }
         /// <summary>
-        /// Returns both positions multiplied by the factor in A_2. When location2 is NaN, the
+        /// Returns both positions multiplied by factor. When location2 is NaN, the
         /// second position follows the first. Example: location 0.5, location2 NaN and factor 200
         /// give 100 and 100.
         /// </summary>
-        internal void GetScaledPointer(out double A_0, out double A_1, double A_2)
+        internal void GetScaledPointer(out double location, out double location2, double factor)
         {
-            A_0 = this.GetLocation();
-            if (double.IsNaN(A_0))
+            location = this.GetLocation();
+            if (double.IsNaN(location))
             {
-                A_0 = this.IsVisible();
+                location = this.IsVisible();
             }
-            A_1 = this.GetLocation2();
-            if (double.IsNaN(A_1))
+            location2 = this.GetLocation2();
+            if (double.IsNaN(location2))
             {
-                A_1 = A_0;
+                location2 = location;
             }
-            A_0 *= A_2;
-            A_1 *= A_2;
+            location *= factor;
+            location2 *= factor;
         }
 		private double fromValue = double.NaN;
 		private double toValue = double.NaN;
