@@ -45,46 +45,45 @@ namespace C1.C1Flash.Base
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
 			stream.WriteByte(0x96);
-			uint num = 0;
+			uint length = 0;
 			uint type = this._type;
 			if (type == 0)
 			{
 				// The type byte, the string and its ending zero. For example, "abc" gives 5.
-				num = (uint)(this._string.Length + 2);
+				length = (uint)(this._string.Length + 2);
 			}
 			else if (type == 1)
 			{
-				num = 5;
+				length = 5;
 			}
 			else if (type == 5)
 			{
-				num = 2;
+				length = 2;
 			}
 			else if (type == 7)
 			{
-				num = 5;
+				length = 5;
 			}
-			stream.WriteWord(num);
+			stream.WriteWord(length);
 			// The type byte follows the length word and selects which value layout comes next.
 			stream.WriteByte(this._type);
-			uint num1 = this._type;
-			if (num1 == 0)
+			if (type == 0)
 			{
 				this._string.WriteToSWFStream(stream);
 				return;
 			}
-			if (num1 == 1)
+			if (type == 1)
 			{
 				stream.WriteDWord(System.BitConverter.ToUInt32(System.BitConverter.GetBytes(this._float), 0));
 				return;
 			}
-			if (num1 == 5)
+			if (type == 5)
 			{
 				stream.WriteByte(this._int);
-				num = 1;
+				length = 1;
 				return;
 			}
-			if (num1 != 7)
+			if (type != 7)
 			{
 				return;
 			}

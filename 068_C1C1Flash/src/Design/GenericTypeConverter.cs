@@ -19,8 +19,8 @@ namespace C1.C1Flash.Design
 
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
-			string str;
-			int num;
+			string typeName;
+			int lastDot;
 			int length;
 			if (destinationType == null)
 			{
@@ -30,16 +30,16 @@ namespace C1.C1Flash.Design
 			{
 				// For example, "C1.C1Flash.Foo" becomes "[Foo]". A name without a dot is returned
 				// as is, without brackets.
-				str = value.GetType().ToString();
-				if (str != null)
+				typeName = value.GetType().ToString();
+				if (typeName != null)
 				{
-					num = str.LastIndexOf('.');
-					if (num == -1)
+					lastDot = typeName.LastIndexOf('.');
+					if (lastDot == -1)
 					{
-						return str;
+						return typeName;
 					}
-					length = (int)str.Length - (num + 1);
-					return "[".Insert((int)"[".Length, str.Substring(num + 1, length)) + "]";
+					length = (int)typeName.Length - (lastDot + 1);
+					return "[".Insert((int)"[".Length, typeName.Substring(lastDot + 1, length)) + "]";
 				}
 			}
 			// A null value or a non-string target falls through to the base conversion.
