@@ -552,11 +552,11 @@ namespace C1.Win.C1Gauge
 				else
 				{
 					DoubleRectangle rect = new DoubleRectangle((double)minX, (double)minY, (double)(maxX - minX), (double)(maxY - minY));
-					Brush brush2 = this.GetFilling().CreateBrush(rect);
-					if (brush2 != null)
+					Brush fillBrush = this.GetFilling().CreateBrush(rect);
+					if (fillBrush != null)
 					{
-						graphics.FillPath(brush2, gp);
-						brush2.Dispose();
+						graphics.FillPath(fillBrush, gp);
+						fillBrush.Dispose();
 					}
 				}
 
@@ -572,12 +572,12 @@ namespace C1.Win.C1Gauge
 				Matrix matrix = new Matrix();
 				matrix.Translate((float)dx, (float)dy);
 				matrix.Rotate((float)angle);
-				Region region2 = new Region(gp);
-				region2.Transform(matrix);
+				Region pathRegion = new Region(gp);
+				pathRegion.Transform(matrix);
 				matrix.Dispose();
 				region = new HitRegion(this);
-				region.Union(region2);
-				region2.Dispose();
+				region.Union(pathRegion);
+				pathRegion.Dispose();
 			}
 
 			graphics.ResetTransform();
@@ -1010,9 +1010,9 @@ namespace C1.Win.C1Gauge
 			sweepAngle *= (endVal - startVal);
 			PointF[] outsidePoints = GetOutsidePoints(pointer, startAngle, sweepAngle, from, to);
 			PointF[] insidePoints = null;
-			bool flag = width > 0.0;
-			bool flag2 = width2 > 0.0;
-			if (flag || flag2)
+			bool hasWidth = width > 0.0;
+			bool hasWidth2 = width2 > 0.0;
+			if (hasWidth || hasWidth2)
 			{
 				// The inner edge is offset 1 pixel outward and reversed. The path then runs outer
 				// edge forward and inner edge back, forming one closed band.
@@ -1023,7 +1023,7 @@ namespace C1.Win.C1Gauge
 			gp.AddCurve(outsidePoints);
 			// Closing lines are added only where the band has thickness at that end. A zero-width
 			// end meets at a point.
-			if (flag2)
+			if (hasWidth2)
 			{
 				gp.AddLine(outsidePoints[outsidePoints.Length - 1], insidePoints[0]);
 			}
@@ -1031,7 +1031,7 @@ namespace C1.Win.C1Gauge
 			{
 				gp.AddCurve(insidePoints);
 			}
-			if (flag)
+			if (hasWidth)
 			{
 				gp.AddLine(insidePoints[insidePoints.Length - 1], outsidePoints[0]);
 			}
@@ -1061,16 +1061,16 @@ namespace C1.Win.C1Gauge
 					DoubleRectangle rect = new DoubleRectangle();
 					// The gradient box is the square around the centre with the band's largest
 					// outer radius.
-					double val = Math.Max((from + width), (to + width2));
-					rect.X = pointer.PointerX - val;
-					rect.Y = pointer.PointerY - val;
-					rect.Width = val + val;
+					double outerRadius = Math.Max((from + width), (to + width2));
+					rect.X = pointer.PointerX - outerRadius;
+					rect.Y = pointer.PointerY - outerRadius;
+					rect.Width = outerRadius + outerRadius;
 					rect.Height = rect.Width;
-					Brush brush2 = this.GetFilling().CreateBrush(rect);
-					if (brush2 != null)
+					Brush fillBrush = this.GetFilling().CreateBrush(rect);
+					if (fillBrush != null)
 					{
-						graphics.FillPath(brush2, gp);
-						brush2.Dispose();
+						graphics.FillPath(fillBrush, gp);
+						fillBrush.Dispose();
 					}
 				}
 				Pen pen = this.GetBorder().CreatePen(pointer.Thickness);
@@ -1079,10 +1079,10 @@ namespace C1.Win.C1Gauge
 					graphics.DrawPath(pen, gp);
 					pen.Dispose();
 				}
-				Region region2 = new Region(gp);
+				Region pathRegion = new Region(gp);
 				region = new HitRegion(this);
-				region.Union(region2);
-				region2.Dispose();
+				region.Union(pathRegion);
+				pathRegion.Dispose();
 			}
 			gp.Dispose();
 		}
@@ -1090,7 +1090,7 @@ namespace C1.Win.C1Gauge
 		private static PointF[] GetOutsidePoints(RadialPointer pointer, double startAngle, 
 			double diffAngle, double startRadius, double endRadius)
 		{
-			List<PointF> list = new List<PointF>();
+			List<PointF> points = new List<PointF>();
 			// The cast applies before dividing, so the point count is 3 per whole 15° of sweep.
 			// For example, 270° gives 54 points and 40° gives 6, which is raised to the floor of
 			// 9. Negative sweeps take the absolute count.
@@ -1105,7 +1105,7 @@ namespace C1.Win.C1Gauge
 			}
 			double x = (Math.Cos(startAngle * c_kToRAD) * startRadius) + pointer.PointerX;
 			double y = (Math.Sin(startAngle * c_kToRAD) * startRadius) + pointer.PointerY;
-			list.Add(new PointF((float)x, (float)y));
+			points.Add(new PointF((float)x, (float)y));
 			for (int i = 0; i < count; i++)
 			{
 				double part = ((double)(i + 1)) / ((double)count);
@@ -1115,9 +1115,9 @@ namespace C1.Win.C1Gauge
 				double angle = ((diffAngle * part) + startAngle) * c_kToRAD;
 				x = (Math.Cos(angle) * radius) + pointer.PointerX;
 				y = (Math.Sin(angle) * radius) + pointer.PointerY;
-				list.Add(new PointF((float)x, (float)y));
+				points.Add(new PointF((float)x, (float)y));
 			}
-			return list.ToArray();
+			return points.ToArray();
 		}
 
 		private void PaintByColors(
@@ -1285,7 +1285,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(x - this.m_center.X);
 			float tmpY = (float)(y - this.m_center.Y);
 			int i = 0;
@@ -1307,7 +1307,7 @@ namespace C1.Win.C1Gauge
 						float v2 = (mX * mX) + rY2;
 						if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 						{
-							array[i] = sample.color;
+							pixels[i] = sample.color;
 						}
 					}
 					i++;
@@ -1315,7 +1315,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY += 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw45(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1342,7 +1342,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(x - this.m_center.X);
 			float tmpY = (float)(y - this.m_center.Y);
 			int i = 0;
@@ -1366,7 +1366,7 @@ namespace C1.Win.C1Gauge
 							float v2 = (mX * mX) + rY2;
 							if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 							{
-								array[i] = sample.color;
+								pixels[i] = sample.color;
 							}
 						}
 					}
@@ -1375,7 +1375,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY += 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw90(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1402,7 +1402,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(this.m_center.X - x);
 			float tmpY = (float)(y - this.m_center.Y);
 			int i = 0;
@@ -1422,7 +1422,7 @@ namespace C1.Win.C1Gauge
 						float v2 = (mX * mX) + rY2;
 						if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 						{
-							array[i] = sample.color;
+							pixels[i] = sample.color;
 						}
 					}
 					i++;
@@ -1430,7 +1430,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY += 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw135(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1457,7 +1457,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(this.m_center.X - x);
 			float tmpY = (float)(y - this.m_center.Y);
 			int i = 0;
@@ -1479,7 +1479,7 @@ namespace C1.Win.C1Gauge
 							float v2 = (mX * mX) + rY2;
 							if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 							{
-								array[i] = sample.color;
+								pixels[i] = sample.color;
 							}
 						}
 					}
@@ -1488,7 +1488,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY += 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw180(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1515,7 +1515,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(this.m_center.X - x);
 			float tmpY = (float)(this.m_center.Y - y);
 			int i = 0;
@@ -1535,7 +1535,7 @@ namespace C1.Win.C1Gauge
 						float v2 = (mX * mX) + rY2;
 						if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 						{
-							array[i] = sample.color;
+							pixels[i] = sample.color;
 						}
 					}
 					i++;
@@ -1543,7 +1543,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY -= 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw225(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1570,7 +1570,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(this.m_center.X - x);
 			float tmpY = (float)(this.m_center.Y - y);
 			int i = 0;
@@ -1592,7 +1592,7 @@ namespace C1.Win.C1Gauge
 							float v2 = (mX * mX) + rY2;
 							if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 							{
-								array[i] = sample.color;
+								pixels[i] = sample.color;
 							}
 						}
 					}
@@ -1602,7 +1602,7 @@ namespace C1.Win.C1Gauge
 				tmpY -= 1f;
 			}
 
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw270(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1629,7 +1629,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(x - this.m_center.X);
 			float tmpY = (float)(this.m_center.Y - y);
 			int i = 0;
@@ -1649,7 +1649,7 @@ namespace C1.Win.C1Gauge
 						float v2 = (mX * mX) + rY2;
 						if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 						{
-							array[i] = sample.color;
+							pixels[i] = sample.color;
 						}
 					}
 					i++;
@@ -1657,7 +1657,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY -= 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		private void Draw315(Graphics graphics, float angleK, float angleF, float angleT)
@@ -1684,7 +1684,7 @@ namespace C1.Win.C1Gauge
 
 			int length = p * q;
 			PixelSample[] samples = this.m_samples;
-			int[] array = new int[length];
+			int[] pixels = new int[length];
 			float tmpX = (float)(x - this.m_center.X);
 			float tmpY = (float)(this.m_center.Y - y);
 			int i = 0;
@@ -1706,7 +1706,7 @@ namespace C1.Win.C1Gauge
 							float v2 = (mX * mX) + rY2;
 							if (v2 <= sample.outerRadiusSquared && v2 >= sample.innerRadiusSquared)
 							{
-								array[i] = sample.color;
+								pixels[i] = sample.color;
 							}
 						}
 					}
@@ -1715,7 +1715,7 @@ namespace C1.Win.C1Gauge
 				}
 				tmpY -= 1f;
 			}
-			GaugeHelper.DrawPixels(graphics, array, x, y, p, q);
+			GaugeHelper.DrawPixels(graphics, pixels, x, y, p, q);
 		}
 
 		/// <summary>
