@@ -1036,9 +1036,9 @@ namespace C1.Win.C1Gauge {
 				}
 
 
-				SizeF ms0 = g.MeasureString(str, cfnt);
-				float dx = - ms0.Width * 0.5f;
-				float dy = - ms0.Height * 0.5f;
+				SizeF textSize = g.MeasureString(str, cfnt);
+				float dx = - textSize.Width * 0.5f;
+				float dy = - textSize.Height * 0.5f;
 				// At 0 or 180 degrees the centre is moved half a box along or across, with the
 				// direction set by the reversed or negative flags.
 				if (angle == 0 || angle == 180) {
@@ -1080,7 +1080,7 @@ namespace C1.Win.C1Gauge {
 						Matrix m = new Matrix();
 						m.Translate(left, top);
 						m.Rotate((float)angle);
-						Region r = new Region(new RectangleF(dx, dy, ms0.Width, ms0.Height));
+						Region r = new Region(new RectangleF(dx, dy, textSize.Width, textSize.Height));
 						r.Transform(m);
 						m.Dispose();
 						if(hitObj == null)
@@ -1117,25 +1117,25 @@ namespace C1.Win.C1Gauge {
 						}
 					} else if (pointer.IsVertical) {
 						if (align == C1GaugeAlignment.Out) {
-							dy = isHourInv ? -ms0.Height : 0f;
+							dy = isHourInv ? -textSize.Height : 0f;
 						} else if (align == C1GaugeAlignment.In) {
-							dy = isHourInv ? 0f : -ms0.Height;
+							dy = isHourInv ? 0f : -textSize.Height;
 						}
 						if (orientation == C1GaugeAlignment.Out) {
-							dx = isTiltInv ? -ms0.Width : 0f;
+							dx = isTiltInv ? -textSize.Width : 0f;
 						} else if (orientation == C1GaugeAlignment.In) {
-							dx = isTiltInv ? 0f : -ms0.Width;
+							dx = isTiltInv ? 0f : -textSize.Width;
 						}
 					} else {
 						if (align == C1GaugeAlignment.Out) {
-							dx = isHourInv ? -ms0.Width : 0f;
+							dx = isHourInv ? -textSize.Width : 0f;
 						} else if (align == C1GaugeAlignment.In) {
-							dx = isHourInv ? 0f : -ms0.Width;
+							dx = isHourInv ? 0f : -textSize.Width;
 						}
 						if (orientation == C1GaugeAlignment.Out) {
-							dy = isTiltInv ? -ms0.Height : 0f;
+							dy = isTiltInv ? -textSize.Height : 0f;
 						} else if (orientation == C1GaugeAlignment.In) {
-							dy = isTiltInv ? 0f : -ms0.Height;
+							dy = isTiltInv ? 0f : -textSize.Height;
 						}
 					}
 					float left = (float)(zeroShift1 + posX);
@@ -1148,7 +1148,7 @@ namespace C1.Win.C1Gauge {
 						Matrix m = new Matrix();
 						m.Translate(left, top);
 						m.Rotate((float)angle);
-						Region r = new Region(new RectangleF(dx, dy, ms0.Width, ms0.Height));
+						Region r = new Region(new RectangleF(dx, dy, textSize.Width, textSize.Height));
 						r.Transform(m);
 						m.Dispose();
 						if(hitObj == null)

@@ -602,7 +602,7 @@ namespace C1.Win.C1Gauge
 			width += Math.Sign(width) * 0.5;
 			width2 += Math.Sign(width2) * 0.5;
 			Bitmap image = null;
-			Graphics graphics2 = graphics;
+			Graphics targetGraphics = graphics;
 			if (this.m_antiAliasing != C1GaugeRangeAntiAliasing.None)
 			{
 				float scale = (this.m_antiAliasing == C1GaugeRangeAntiAliasing.LowQuality) ? 2f : 4f;
@@ -632,7 +632,7 @@ namespace C1.Win.C1Gauge
 				to *= scale;
 				image = new Bitmap((int)(rect.Width * scale + 0.5f), (int)(rect.Height * scale + 0.5f), PixelFormat.Format32bppPArgb);
 				image.SetResolution(graphics.DpiX, graphics.DpiY);
-				graphics2 = Graphics.FromImage(image);
+				targetGraphics = Graphics.FromImage(image);
 			}
 
 			ColorInterpolator[] stops = new ColorInterpolator[colors.Count];
@@ -730,7 +730,7 @@ namespace C1.Win.C1Gauge
 							}
 							rowStart += w;
 						}
-						GaugeHelper.DrawPixels(graphics2, pixels, left, top, w, h);
+						GaugeHelper.DrawPixels(targetGraphics, pixels, left, top, w, h);
 					}
 				}
 				else
@@ -790,7 +790,7 @@ namespace C1.Win.C1Gauge
 								}
 							}
 						}
-						GaugeHelper.DrawPixels(graphics2, pixels, left, top, w, h);
+						GaugeHelper.DrawPixels(targetGraphics, pixels, left, top, w, h);
 					}
 				}
 			}
@@ -856,7 +856,7 @@ namespace C1.Win.C1Gauge
 							}
 						}
 					}
-					GaugeHelper.DrawPixels(graphics2, pixels, left, top, w, h);
+					GaugeHelper.DrawPixels(targetGraphics, pixels, left, top, w, h);
 				}
 			}
 			else
@@ -919,13 +919,13 @@ namespace C1.Win.C1Gauge
 							}
 						}
 					}
-					GaugeHelper.DrawPixels(graphics2, pixels, left, top, w, h);
+					GaugeHelper.DrawPixels(targetGraphics, pixels, left, top, w, h);
 				}
 			}
 
 			if (image != null)
 			{
-				graphics2.Dispose();
+				targetGraphics.Dispose();
 				RectangleF srcRect = new RectangleF(0f, 0f, (float)image.Width, (float)image.Height);
 				InterpolationMode interpolationMode = graphics.InterpolationMode;
 				graphics.InterpolationMode = (this.m_antiAliasing == C1GaugeRangeAntiAliasing.LowQuality) ? InterpolationMode.Bilinear : InterpolationMode.HighQualityBilinear;
@@ -1132,7 +1132,7 @@ namespace C1.Win.C1Gauge
 			width += Math.Sign(width) * 0.5;
 			width2 += Math.Sign(width2) * 0.5;
 			Bitmap image = null;
-			Graphics graphics2 = graphics;
+			Graphics targetGraphics = graphics;
 			if (this.m_antiAliasing == C1GaugeRangeAntiAliasing.None)
 			{
 				this.m_center = new PointF((float)pointer.PointerX, (float)pointer.PointerY);
@@ -1150,7 +1150,7 @@ namespace C1.Win.C1Gauge
 				this.m_center = new PointF((((float)pointer.PointerX) - rect.X) * scale, (((float)pointer.PointerY) - rect.Y) * scale);
 				image = new Bitmap((int)((rect.Width * scale) + 0.5f), (int)((rect.Height * scale) + 0.5f), PixelFormat.Format32bppPArgb);
 				image.SetResolution(graphics.DpiX, graphics.DpiY);
-				graphics2 = Graphics.FromImage(image);
+				targetGraphics = Graphics.FromImage(image);
 			}
 			this.m_colors = new ColorInterpolator[colors.Count];
 			for (int i = 0; i < colors.Count; i++)
@@ -1226,14 +1226,14 @@ namespace C1.Win.C1Gauge
 				// [0,1] and can index the tangent table.
 				switch (octant)
 				{
-					case 0: this.Draw00(graphics2, angleK, angleF, angleT); break;
-					case 1: this.Draw45(graphics2, angleK, angleF, angleT); break;
-					case 2: this.Draw90(graphics2, angleK, angleF, angleT); break;
-					case 3: this.Draw135(graphics2, angleK, angleF, angleT); break;
-					case 4: this.Draw180(graphics2, angleK, angleF, angleT); break;
-					case 5: this.Draw225(graphics2, angleK, angleF, angleT); break;
-					case 6: this.Draw270(graphics2, angleK, angleF, angleT); break;
-					case 7: this.Draw315(graphics2, angleK, angleF, angleT); break;
+					case 0: this.Draw00(targetGraphics, angleK, angleF, angleT); break;
+					case 1: this.Draw45(targetGraphics, angleK, angleF, angleT); break;
+					case 2: this.Draw90(targetGraphics, angleK, angleF, angleT); break;
+					case 3: this.Draw135(targetGraphics, angleK, angleF, angleT); break;
+					case 4: this.Draw180(targetGraphics, angleK, angleF, angleT); break;
+					case 5: this.Draw225(targetGraphics, angleK, angleF, angleT); break;
+					case 6: this.Draw270(targetGraphics, angleK, angleF, angleT); break;
+					case 7: this.Draw315(targetGraphics, angleK, angleF, angleT); break;
 				}
 				octant++;
 				if (octant == 8)
@@ -1244,7 +1244,7 @@ namespace C1.Win.C1Gauge
 			}
 			if (image != null)
 			{
-				graphics2.Dispose();
+				targetGraphics.Dispose();
 				RectangleF srcRect = new RectangleF(0f, 0f, (float)image.Width, (float)image.Height);
 				InterpolationMode interpolationMode = graphics.InterpolationMode;
 				graphics.InterpolationMode = (this.m_antiAliasing == C1GaugeRangeAntiAliasing.LowQuality) ? InterpolationMode.Bilinear : InterpolationMode.HighQualityBilinear;

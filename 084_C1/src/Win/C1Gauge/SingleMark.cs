@@ -1256,17 +1256,17 @@ namespace C1.Win.C1Gauge
                             graphics.DrawPath(pen, graphicsPath);
                             pen.Dispose();
                         }
-                        Matrix matrix2 = new Matrix();
-                        matrix2.Translate((float)centerX, (float)centerY);
-                        matrix2.Rotate((float)gamma);
-                        Region region2 = new Region(graphicsPath);
+                        Matrix hitMatrix = new Matrix();
+                        hitMatrix.Translate((float)centerX, (float)centerY);
+                        hitMatrix.Rotate((float)gamma);
+                        Region pathRegion = new Region(graphicsPath);
                         // Same translate and rotate as the drawing transform, so hit testing
                         // matches the shape on screen.
-                        region2.Transform(matrix2);
-                        matrix2.Dispose();
+                        pathRegion.Transform(hitMatrix);
+                        hitMatrix.Dispose();
                         hitRegion = new HitRegion(this);
-                        hitRegion.Union(region2);
-                        region2.Dispose();
+                        hitRegion.Union(pathRegion);
+                        pathRegion.Dispose();
                     }
                     // The path is disposed in both the shadow and normal branches, because it was
                     // only created when there is no image.
@@ -1701,15 +1701,15 @@ namespace C1.Win.C1Gauge
                             graphics.DrawPath(pen, graphicsPath);
                             pen.Dispose();
                         }
-                        Matrix matrix2 = new Matrix();
-                        matrix2.Translate(drawX, drawY);
-                        matrix2.Rotate((float)rotation);
-                        Region region2 = new Region(graphicsPath);
-                        region2.Transform(matrix2);
-                        matrix2.Dispose();
+                        Matrix hitMatrix = new Matrix();
+                        hitMatrix.Translate(drawX, drawY);
+                        hitMatrix.Rotate((float)rotation);
+                        Region pathRegion = new Region(graphicsPath);
+                        pathRegion.Transform(hitMatrix);
+                        hitMatrix.Dispose();
                         hitRegion = new HitRegion(this);
-                        hitRegion.Union(region2);
-                        region2.Dispose();
+                        hitRegion.Union(pathRegion);
+                        pathRegion.Dispose();
                     }
                     graphicsPath.Dispose();
                 }
