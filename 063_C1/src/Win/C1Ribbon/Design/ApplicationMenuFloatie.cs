@@ -89,8 +89,8 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnChangeImageClick(object sender, EventArgs args)
 		{
-			EditCommand tempRef0 = new ChangeImageCommand(menu);
-			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, tempRef0);
+			EditCommand command = new ChangeImageCommand(menu);
+			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, command);
 		}
 
 		private void OnTextSettingsClick(object sender, EventArgs args)

@@ -90,7 +90,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void SetupContextMenuCommands(bool isMsmenu)
 		{
-			bool flag = false;
+			bool canReset = false;
 			GridItem gi = this.SelectedGridItem;
 			if (gi != null && gi.GridItemType == GridItemType.Property)
 			{
@@ -103,27 +103,27 @@ namespace C1.Win.C1Ribbon.Design
 					object[] ob = this.SelectedObjects;
 					if (ob.Length == 1)
 					{
-						flag = pd.CanResetValue(ob[0]);
+						canReset = pd.CanResetValue(ob[0]);
 					}
 					else
 					{
-						flag = pd.CanResetValue(ob);
+						canReset = pd.CanResetValue(ob);
 					}
 				}
 				else if (giParent.GridItemType == GridItemType.Property)
 				{
-					flag = pd.CanResetValue(giParent.Value);
+					canReset = pd.CanResetValue(giParent.Value);
 				}
 			}
 
 			if (!isMsmenu)
 			{
-				_tsmiReset.Enabled = flag;
+				_tsmiReset.Enabled = canReset;
 				_tsmiDescription.Checked = HelpVisible;
 			}
 			else
 			{
-				_miReset.Enabled = flag;
+				_miReset.Enabled = canReset;
 				_miDescription.Checked = HelpVisible;
 			}
 		}

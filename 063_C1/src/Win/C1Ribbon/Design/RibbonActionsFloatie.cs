@@ -64,28 +64,28 @@ namespace C1.Win.C1Ribbon.Design
 			// the left or right pane instead.
 			if (designer.IsSuppressed())
 			{
-				object tempRefObj = designer.GetCurrentGroup();
-				string str = string.Empty;
-				if (tempRefObj is C1StatusBar)
+				object currentGroup = designer.GetCurrentGroup();
+				string groupName = string.Empty;
+				if (currentGroup is C1StatusBar)
 				{
 					if (!designer.GetOverlayE2().IsRightPane())
 					{
-						str = LocalizedStrings.GetString("C1StatusBar LeftPaneItems");
+						groupName = LocalizedStrings.GetString("C1StatusBar LeftPaneItems");
 					}
 					else
 					{
-						str = LocalizedStrings.GetString("C1StatusBar RightPaneItems");
+						groupName = LocalizedStrings.GetString("C1StatusBar RightPaneItems");
 					}
 				}
-				else if (tempRefObj is RibbonQatGroupButton)
+				else if (currentGroup is RibbonQatGroupButton)
 				{
-					str = ((RibbonQatGroupButton)tempRefObj).InnerGroup.ToString();
+					groupName = ((RibbonQatGroupButton)currentGroup).InnerGroup.ToString();
 				}
-				else if (tempRefObj != null)
+				else if (currentGroup != null)
 				{
-					str = tempRefObj.ToString();
+					groupName = currentGroup.ToString();
 				}
-				designer.SetGroupNameChanged(str);
+				designer.SetGroupNameChanged(groupName);
 			}
 		}
 
@@ -268,16 +268,16 @@ namespace C1.Win.C1Ribbon.Design
 
 		protected virtual RibbonTab CreateTab(XmlNode node)
 		{
-			RibbonTab tempRefObj = new RibbonTab();
-			tempRefObj.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
-			return tempRefObj;
+			RibbonTab tab = new RibbonTab();
+			tab.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
+			return tab;
 		}
 
 		protected virtual RibbonGroup CreateGroup(XmlNode node)
 		{
-			RibbonGroup tempRefObj2 = new RibbonGroup();
-			tempRefObj2.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
-			return tempRefObj2;
+			RibbonGroup group = new RibbonGroup();
+			group.Name = XmlAttributeReader.GetAttribute(node, "id", string.Empty);
+			return group;
 		}
 
 		protected virtual RibbonItem CreateItem(XmlNode node)
@@ -291,35 +291,35 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				return;
 			}
-			string tempRef0 = Clipboard.GetData(ClipboardFormat) as string;
-			if (string.IsNullOrEmpty(tempRef0))
+			string xml = Clipboard.GetData(ClipboardFormat) as string;
+			if (string.IsNullOrEmpty(xml))
 			{
 				return;
 			}
-			StringReader reader = new StringReader(tempRef0);
+			StringReader reader = new StringReader(xml);
 			XmlDocument doc = new XmlDocument();
 			// Turns off external entity and DTD resolution while the clipboard text is loaded.
 			doc.XmlResolver = null;
 			doc.Load(reader);
 			XmlNode node = doc.SelectSingleNode("ribbon");
-			string str6 = XmlAttributeReader.GetAttribute(node, "element", string.Empty);
+			string elementKind = XmlAttributeReader.GetAttribute(node, "element", string.Empty);
 			// Only the first child element is used; the loop breaks after it. The "element"
 			// attribute picks Item, Group or Tab. Any other value creates nothing.
-			foreach (XmlNode node2 in node.ChildNodes)
+			foreach (XmlNode child in node.ChildNodes)
 			{
-				if (node2.NodeType == XmlNodeType.Element)
+				if (child.NodeType == XmlNodeType.Element)
 				{
-					if (str6 == "Item")
+					if (elementKind == "Item")
 					{
-						this.CreateItem(node2);
+						this.CreateItem(child);
 					}
-					else if (str6 == "Group")
+					else if (elementKind == "Group")
 					{
-						this.CreateGroup(node2);
+						this.CreateGroup(child);
 					}
-					else if (str6 == "Tab")
+					else if (elementKind == "Tab")
 					{
-						this.CreateTab(node2);
+						this.CreateTab(child);
 					}
 					break;
 				}
@@ -369,7 +369,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		bool IFloatieHost.IsActive()
 		{
-			bool flag = false;
+			bool isActive = false;
 			// The floatie is active only at design time, with no guides shown, a clean adorner and
 			// no hover. A hidden owner control also hides it.
 			if (RibbonDesignContext.IsDesignTimeActive() && 
@@ -381,14 +381,14 @@ namespace C1.Win.C1Ribbon.Design
 				RibbonItemContext item = this.IsVisible as RibbonItemContext;
 				if (item != null && item.GetOwnerControl() != null)
 				{
-					flag = item.GetOwnerControl().Visible;
+					isActive = item.GetOwnerControl().Visible;
 				}
 				else
 				{
-					flag = true;
+					isActive = true;
 				}
 			}
-			return flag;
+			return isActive;
 		}
 
 		Form IFloatieHost.HostForm()

@@ -63,7 +63,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal override bool CanShow()
 		{
-			bool flag = false;
+			bool isSelected = false;
 			DropIndicatorGlyph glyph = designer.GetOverlayE2();
 			if (glyph != null && !this.m_component.IsDisposed && glyph.IsVisible() && glyph.IsRightPane() == this.m_isRight && designer.IsCursorOverGlyph(glyph))
 			{
@@ -71,12 +71,12 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					if (ReferenceEquals(component, this.m_component))
 					{
-						flag = true;
+						isSelected = true;
 						break;
 					}
 				}
 			}
-			return flag;
+			return isSelected;
 		}
 
 		internal override Point HostForm()
