@@ -237,36 +237,36 @@ namespace LorvoVik
 					foreach (string file in fileList)
 					{
 						// use backslash as path separator
-						string file2 = file.Replace('/', '\\');
+						string backslashPath = file.Replace('/', '\\');
 
 						// see if that "file" matches our wildcard
-						if (!parentRx.IsMatch(file2))
+						if (!parentRx.IsMatch(backslashPath))
 							continue;
 
 						// check only immediate files, no subdirectories
 						if (!recurse)
 						{
 							// test the directory against parent
-							string dir = System.IO.Path.GetDirectoryName(file2);
+							string dir = System.IO.Path.GetDirectoryName(backslashPath);
 							if (!StringComparer.OrdinalIgnoreCase.Equals(dir, parentFolder))
 								continue;
 						}
 
 						// if it matches, add a clone
-						var item2 = item.Clone(); // this will make the item be an exact same COPY, so that we don't modify existing items
+						var clone = item.Clone(); // this will make the item be an exact same COPY, so that we don't modify existing items
 						// The clone keeps the backslash form, the same form used for matching and
 						// sorting.
-						item2.ZipPath = file2;
+						clone.ZipPath = backslashPath;
 
 						// rectify the matched "path" of "file", as specified in our configuration
-						if (skipLength != -1 && file2.Length > skipLength)
+						if (skipLength != -1 && backslashPath.Length > skipLength)
 						{
 							// Example: ZipPath "bin\*\x.dll" gives skipLength 4; match
 							// "bin\sub\x.dll" gives tail "sub\x.dll", so Path "*" becomes "sub".
-							string tail = file2.Substring(skipLength);
-							item2.Path = item2.Path.Replace("*", System.IO.Path.GetDirectoryName(tail));
+							string tail = backslashPath.Substring(skipLength);
+							clone.Path = clone.Path.Replace("*", System.IO.Path.GetDirectoryName(tail));
 						}
-						clones.Add(item2);
+						clones.Add(clone);
 					}
 
 					// sort product items by ZipPath

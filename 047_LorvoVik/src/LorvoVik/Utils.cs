@@ -167,12 +167,12 @@ namespace LorvoVik
                     // first or the new list would be added to its end.
                     Utils.DeleteFile(fileName);
                     File.AppendAllText(fileName, string.Format("--- Installed C1 products, ElveRa build {0}, created {1}\r\n", "2.3.20133.52211", DateTime.Now));
-                    int num = 0;
+                    int count = 0;
                     foreach (Product p in UpdateEngine.Products.FindAll(delegate(Product p_) { return p_.Installed; }))
                     {
                         // Only installed products are counted. The number is zero-padded to three
                         // digits, e.g. 7 becomes "007".
-                        File.AppendAllText(fileName, string.Format("{0:D3}: {1}\r\n", ++num, p.Name));
+                        File.AppendAllText(fileName, string.Format("{0:D3}: {1}\r\n", ++count, p.Name));
                         foreach (ProductItemGroup g in p.Groups)
                         {
                             File.AppendAllText(fileName, string.Format("\tGroup: {0}\r\n", g.Main.ZipPath));
@@ -189,7 +189,7 @@ namespace LorvoVik
                             }
                         }
                     }
-                    File.AppendAllText(fileName, string.Format("--- Total products: {0}.", num));
+                    File.AppendAllText(fileName, string.Format("--- Total products: {0}.", count));
                 }
             }
         }
