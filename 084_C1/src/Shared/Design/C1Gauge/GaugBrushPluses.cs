@@ -90,15 +90,15 @@ namespace C1.Shared.Design.C1Gauge
 
             // The setters silently ignore NaN and out-of-range values, so a bad attribute keeps
             // the value this object already had rather than the default.
-            SetCenterPointX(XmlAttributeHelper.ReadDoubleAttribute(node, "centerPointX", (double)0.5));
-            SetCenterPointY(XmlAttributeHelper.ReadDoubleAttribute(node, "centerPointY", (double)0.5));
-            SetFocus(XmlAttributeHelper.ReadDoubleAttribute(node, "focus", (double)0.5));
+            SetCenterPointX(XmlAttributeHelper.ReadDoubleAttribute(node, "centerPointX", 0.5));
+            SetCenterPointY(XmlAttributeHelper.ReadDoubleAttribute(node, "centerPointY", 0.5));
+            SetFocus(XmlAttributeHelper.ReadDoubleAttribute(node, "focus", 0.5));
             SetFocusScaleX(XmlAttributeHelper.ReadDoubleAttribute(node, "focusScaleX", 0.0));
             SetFocusScaleY(XmlAttributeHelper.ReadDoubleAttribute(node, "focusScaleY", 0.0));
             SetTranslateX(XmlAttributeHelper.ReadDoubleAttribute(node, "translateX", 0.0));
             SetTranslateY(XmlAttributeHelper.ReadDoubleAttribute(node, "translateY", 0.0));
-            SetScaleX(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleX", (double)1));
-            SetScaleY(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleY", (double)1));
+            SetScaleX(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleX", 1));
+            SetScaleY(XmlAttributeHelper.ReadDoubleAttribute(node, "scaleY", 1));
         }
 
 		/// <summary>
@@ -689,7 +689,7 @@ namespace C1.Shared.Design.C1Gauge
                 SetHatchStyle(C1GaugeHatchStyle.Percent50);
             }
 
-            SetOpacity(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", (double)0.6));
+            SetOpacity(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", 0.6));
         }
 
         internal void WriteXml(XmlWriter writer, string elName)
@@ -913,7 +913,7 @@ namespace C1.Shared.Design.C1Gauge
                 ResetColor1();
             }
 
-            SetOpacity1(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", (double)1));
+            SetOpacity1(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity", 1));
             str = XmlAttributeHelper.ReadStringAttribute(node, "color2", string.Empty);
 
             if (str.Length > 0)
@@ -925,7 +925,7 @@ namespace C1.Shared.Design.C1Gauge
                 ResetColor2();
             }
 
-            SetOpacity2(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity2", (double)1));
+            SetOpacity2(XmlAttributeHelper.ReadDoubleAttribute(node, "opacity2", 1));
             SetSwapColors(XmlAttributeHelper.ReadBoolAttribute(node, "swapColors", false));
             str = XmlAttributeHelper.ReadStringAttribute(node, "hatchStyle", string.Empty);
 

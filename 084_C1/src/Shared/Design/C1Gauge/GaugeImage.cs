@@ -272,14 +272,14 @@ namespace C1.Shared.Design.C1Gauge
             // 10, 190 becomes -170, and -540 becomes 180.
             if (!double.IsNaN(value))
             {
-                value %= (double) 360;
-                if (value > (double) 180)
+                value %= 360;
+                if (value > 180)
                 {
-                    value -= (double) 360;
+                    value -= 360;
                 }
-                else if (value <= (double) -180)
+                else if (value <= -180)
                 {
-                    value += (double) 360;
+                    value += 360;
                 }
 
                 if (this.hue != value)
@@ -301,12 +301,12 @@ namespace C1.Shared.Design.C1Gauge
         {
             // Values are clamped to -100..100. NaN passes both tests and is then rejected by the
             // IsNaN check.
-            if (value < (double) -100)
+            if (value < -100)
             {
-                value = (double) -100;
+                value = -100;
             }
 
-            if (value > (double) 100)
+            if (value > 100)
             {
                 value = 100;
             }
@@ -328,12 +328,12 @@ namespace C1.Shared.Design.C1Gauge
         public void SetLightness(double value)
         {
             // Values are clamped to -100..100 like saturation, and NaN leaves the value unchanged.
-            if (value < (double) -100)
+            if (value < -100)
             {
-                value = (double) -100;
+                value = -100;
             }
 
-            if (value > (double) 100)
+            if (value > 100)
             {
                 value = 100;
             }
