@@ -38,13 +38,12 @@ namespace C1.C1Flash.Design
 					{
 						return typeName;
 					}
-					length = (int)typeName.Length - (lastDot + 1);
-					return "[".Insert((int)"[".Length, typeName.Substring(lastDot + 1, length)) + "]";
+					length = typeName.Length - (lastDot + 1);
+					return "[".Insert("[".Length, typeName.Substring(lastDot + 1, length)) + "]";
 				}
 			}
 			// A null value or a non-string target falls through to the base conversion.
-			object obj = base.ConvertTo(context, culture, value, destinationType);
-			return obj;
+			return base.ConvertTo(context, culture, value, destinationType);
 		}
 	}
 }
