@@ -155,8 +155,7 @@ namespace LorvoVik
                 {
                     return null;
                 }
-                String rslt = ZipUtils.GetTextFile(s, file);
-                return rslt;
+                return ZipUtils.GetTextFile(s, file);
             }
 
             public String getFileList(String prefix, String yearV)

@@ -1485,8 +1485,7 @@ namespace LorvoVik
 			ResourceManager resources = new ResourceManager("ElveRaResource.ElveRa", r);
 			// The info icon is loaded from the resource DLL next to the executable. If the file is
 			// missing, LoadFrom throws during grid setup.
-			System.Drawing.Image icon = (System.Drawing.Image)resources.GetObject(COLNAME_INFO);
-			return icon;
+			return (System.Drawing.Image)resources.GetObject(COLNAME_INFO);
 		}
 
 		// opens a readme for a specifed product from the grid

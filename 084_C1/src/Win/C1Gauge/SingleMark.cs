@@ -789,8 +789,7 @@ namespace C1.Win.C1Gauge
         {
             // The location is overridden only when the mark is in a sequence and has a value to
             // place it by, either a fixed one or one taken from a pointer.
-            bool flag = SequenceNo > -1 && (!double.IsNaN(Value) || PointerIndex >= 0);
-            return flag;
+            return SequenceNo > -1 && (!double.IsNaN(Value) || PointerIndex >= 0);
         }
 
         internal override void OnLayoutReset()

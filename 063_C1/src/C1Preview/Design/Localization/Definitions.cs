@@ -220,26 +220,22 @@ namespace C1.C1Preview.Design.Localization
 
 		public static Type GetType(Assembly assembly, string typeName)
 		{
-			Type type = assembly.GetType(typeName, false);
-			return type;
+			return assembly.GetType(typeName, false);
 		}
 
 		public static PropertyInfo GetPropertyInfo(Type type, string propertyName)
 		{
-			PropertyInfo propertyInfo = type.GetProperty(propertyName);
-			return propertyInfo;
+			return type.GetProperty(propertyName);
 		}
 
 		public static FieldInfo GetFieldInfo(Type type, string fieldName)
 		{
-			FieldInfo fieldInfo = type.GetField(fieldName);
-			return fieldInfo;
+			return type.GetField(fieldName);
 		}
 
 		public static MethodInfo GetMethodInfo(Type type, string methodName)
 		{
-			MethodInfo methodInfo = type.GetMethod(methodName);
-			return methodInfo;
+			return type.GetMethod(methodName);
 		}
 
 		public static object prjReferenceTypeAssembly

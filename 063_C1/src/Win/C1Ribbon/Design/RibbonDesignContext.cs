@@ -592,8 +592,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		internal Point GetAdornerOffset()
 		{
-			Point p = behaviorService.ControlToAdornerWindow(hostView);
-			return p;
+			return behaviorService.ControlToAdornerWindow(hostView);
 		}
 
 		internal bool IsCursorOverControl()

@@ -87,8 +87,7 @@ namespace C1.Win.C1Ribbon.Design
 		
 		public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
 		{
-			object edited = base.EditValue(context, provider, value);
-			return edited;
+			return base.EditValue(context, provider, value);
 		}
 	}
 }
