@@ -110,12 +110,12 @@ namespace C1.Win.C1Gauge
 		/// <summary>
 		/// Gets the name of the XML element of the gauge's definition.
 		/// </summary>
-		internal abstract string GetOwner();
+		internal abstract string GetElementName();
 
 		/// <summary>
 		/// Creates an empty gauge of the same kind (through the designer host when sited).
 		/// </summary>
-		internal abstract GaugeBase GetBehavior();
+		internal abstract GaugeBase CreateInstance();
 
 		internal abstract GaugeElement CreateGeometry();
 
@@ -396,10 +396,10 @@ namespace C1.Win.C1Gauge
 		/// </summary>
 		public void Load(XmlDocument document)
 		{
-			XmlNode node = document.SelectSingleNode(this.GetOwner());
+			XmlNode node = document.SelectSingleNode(this.GetElementName());
 			if (node == null)
 			{
-				throw new XmlException(string.Format("Definition of the {0} is not found.", this.GetOwner()));
+				throw new XmlException(string.Format("Definition of the {0} is not found.", this.GetElementName()));
 			}
 			this.LoadDefinition(node);
 		}
@@ -427,7 +427,7 @@ namespace C1.Win.C1Gauge
 		/// </summary>
 		public void Save(XmlWriter writer)
 		{
-			writer.WriteStartElement(this.GetOwner());
+			writer.WriteStartElement(this.GetElementName());
 			this.WriteXml(writer);
 			this.WriteCap(writer);
 			writer.WriteEndElement();
@@ -785,7 +785,7 @@ namespace C1.Win.C1Gauge
 
 		object ICloneable.Clone()
 		{
-			GaugeBase clone = this.GetBehavior();
+			GaugeBase clone = this.CreateInstance();
 			clone.CopyFrom(this);
 			return clone;
 		}

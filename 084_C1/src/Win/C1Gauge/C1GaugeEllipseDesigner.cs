@@ -188,7 +188,7 @@ namespace C1.Win.C1Gauge
         {
         }
 
-        internal override string IsVisible()
+        internal override string GetElementName()
         {
             return "ellipse";
         }
@@ -210,7 +210,7 @@ namespace C1.Win.C1Gauge
             XmlAttributeHelper.WriteDoubleAttribute(writer, "rotateAngle", this.rotateAngle,  0.0);
         }
 
-        internal override GaugeShape IsLocked()
+        internal override GaugeShape CreateInstance()
         {
             return new EllipseShape();
         }

@@ -58,7 +58,7 @@ namespace C1.Win.C1Gauge
 		#region Element name
 
 		// 返回元素的类名
-		internal override string IsVisible()
+		internal override string GetElementName()
 		{
 			return "caption";
 		}
@@ -185,7 +185,7 @@ namespace C1.Win.C1Gauge
 		#region Clone (2)
 
 		// 创建此类型的新实例。
-		internal override GaugeShape IsLocked()
+		internal override GaugeShape CreateInstance()
 		{
 			return new CaptionShape();
 		}

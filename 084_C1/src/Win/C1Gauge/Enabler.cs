@@ -435,7 +435,7 @@ namespace C1.Win.C1Gauge
 		{
 			get
 			{
-				return this.container.GetOwner();
+				return this.container.GetShadow();
 			}
 		}
 

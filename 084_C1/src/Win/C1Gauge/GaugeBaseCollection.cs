@@ -236,7 +236,7 @@ namespace C1.Win.C1Gauge
                 System.ComponentModel.IContainer cont = _Owner.ContainerAccessor();
                 if (cont != null)
                 {
-                    cont.Add(item, GaugeHelper.CreateUniqueName(cont, item.GetOwner()));
+                    cont.Add(item, GaugeHelper.CreateUniqueName(cont, item.GetElementName()));
                 }
             }
         }

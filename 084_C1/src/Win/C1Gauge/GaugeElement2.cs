@@ -42,16 +42,16 @@ namespace C1.Win.C1Gauge
 		/// <summary>
 		/// Returns the XML element name used by LoadFromDocument and WriteElement.
 		/// </summary>
-		internal abstract string GetOwner();
+		internal abstract string GetElementName();
 		/// <summary>
 		/// Used by Clone to create the new empty instance that CopyFrom then fills.
 		/// </summary>
-		internal abstract GaugeElement2 IsLocked();
+		internal abstract GaugeElement2 CreateInstance();
 		/// <summary>
 		/// Supplies the default location; it is used as the constructor value, the XML fallback and
 		/// the value WriteAttributes omits.
 		/// </summary>
-		internal abstract double IsVisible();
+		internal abstract double GetDefaultLocation();
 		internal abstract void Draw(Graphics g, bool shadow);
 
 		/// <summary>
@@ -63,7 +63,7 @@ namespace C1.Win.C1Gauge
 			this._key = GaugeHelper.NextId();
 			// Calls an abstract member from the constructor, so the derived override runs before
 			// the derived constructor body.
-			this._location = this.IsVisible();
+			this._location = this.GetDefaultLocation();
 			this._clippings = new ClippingCollection(this);
 			this._valueColors = new ValueColorCollection(this);
 			this._shadow = new ShadowSettings((IGaugeElement)this,false);
@@ -80,9 +80,9 @@ namespace C1.Win.C1Gauge
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void LoadFromDocument(XmlDocument doc)
 		{
-			// GetOwner is an XPath from the document root; when nothing matches, the element is
+			// GetElementName is an XPath from the document root; when nothing matches, the element is
 			// left untouched.
-			XmlNode node = doc.SelectSingleNode(this.GetOwner());
+			XmlNode node = doc.SelectSingleNode(this.GetElementName());
 			if(node != null)
 			{
 				ReadElement(node);
@@ -105,7 +105,7 @@ namespace C1.Win.C1Gauge
 			this.SetHitTestable(XmlAttributeHelper.ReadBoolAttribute(node,"hitTestable",true));
 			// The fallback is the derived default, matching WriteAttributes, which omits the
 			// location when it equals that default.
-			this.SetLocation(XmlAttributeHelper.ReadDoubleAttribute(node,"location",this.IsVisible()));
+			this.SetLocation(XmlAttributeHelper.ReadDoubleAttribute(node,"location",this.GetDefaultLocation()));
 			string align = XmlAttributeHelper.ReadStringAttribute(node,"alignment",String.Empty);
 			if(align.Length > 0)
 			{   
@@ -158,7 +158,7 @@ namespace C1.Win.C1Gauge
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteElement(XmlWriter writer)
 		{
-			writer.WriteStartElement(GetOwner());
+			writer.WriteStartElement(GetElementName());
 			WriteAttributes(writer);
 			WriteChildren(writer);
 			writer.WriteEndElement();
@@ -170,9 +170,9 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteViewTag(writer,GetElementId());
 			XmlAttributeHelper.WriteBoolAttribute(writer,"visible",GetVisible2(),true);
 			XmlAttributeHelper.WriteBoolAttribute(writer,"hitTestable",GetHitTestable(),true);
-			// The location attribute is omitted when equal to IsVisible(), which ReadAttributes
+			// The location attribute is omitted when equal to GetDefaultLocation(), which ReadAttributes
 			// uses as its fallback.
-			XmlAttributeHelper.WriteDoubleAttribute(writer,"location",GetLocation(),IsVisible());
+			XmlAttributeHelper.WriteDoubleAttribute(writer,"location",GetLocation(),GetDefaultLocation());
 			// Center and Linear are not written; the readers restore them when the attribute is
 			// missing.
 			if(this.GetAlignment()!= C1GaugeAlignment.Center )
@@ -227,7 +227,7 @@ namespace C1.Win.C1Gauge
 		internal virtual void ReadDecoratorAttributes(XmlNode node)
 		{
 			this.SetVisible(XmlAttributeHelper.ReadBoolAttribute(node,"visible",true));
-			this.SetLocation(XmlAttributeHelper.ReadDoubleAttribute(node,"location",this.IsVisible()));
+			this.SetLocation(XmlAttributeHelper.ReadDoubleAttribute(node,"location",this.GetDefaultLocation()));
 			string align = XmlAttributeHelper.ReadStringAttribute(node,"alignment",String.Empty);
 			if(align.Length > 0)
 			{
@@ -290,7 +290,7 @@ namespace C1.Win.C1Gauge
 		{
 			XmlAttributeHelper.WriteViewTag(writer,GetElementId());
 			XmlAttributeHelper.WriteBoolAttribute(writer,"visible",GetVisible2(),true);
-			XmlAttributeHelper.WriteDoubleAttribute(writer,"location",GetLocation(),IsVisible());
+			XmlAttributeHelper.WriteDoubleAttribute(writer,"location",GetLocation(),GetDefaultLocation());
 			if(this.GetAlignment()!= C1GaugeAlignment.Center )
 			{
 				writer.WriteAttributeString("alignment",GetAlignment().ToString());
@@ -331,7 +331,7 @@ namespace C1.Win.C1Gauge
 
 		object System.ICloneable.Clone()
 		{
-			GaugeElement2 clone = IsLocked();
+			GaugeElement2 clone = CreateInstance();
 			clone.CopyFrom(this);
 			return clone;
 		}
@@ -633,7 +633,7 @@ namespace C1.Win.C1Gauge
 		/// </summary>
 		protected bool HasCustomLocation()
 		{
-			return _location != IsVisible();
+			return _location != GetDefaultLocation();
 		}
 
 		/// <summary>
@@ -641,7 +641,7 @@ namespace C1.Win.C1Gauge
 		/// </summary>
 		protected void ResetLocation()
 		{
-			SetLocation(IsVisible());
+			SetLocation(GetDefaultLocation());
 		}
 
 		#endregion Location

@@ -17,7 +17,7 @@ namespace C1.Win.C1Gauge {
     /// <summary>
     /// Gets component element name.
     /// </summary>
-		internal override string GetOwner() {
+		internal override string GetElementName() {
       return "labels";
     }
 
@@ -139,7 +139,7 @@ namespace C1.Win.C1Gauge {
       if (IsFlipApplicable()) writer.WriteAttributeString("allowFlip", AllowFlip.ToString());
 		}
 
-		internal override GaugeElement2 IsLocked() {
+		internal override GaugeElement2 CreateInstance() {
 			return new GaugeLabels();
 		}
 
@@ -372,7 +372,7 @@ namespace C1.Win.C1Gauge {
     #region Methods
     #region overrides
 
-    internal override double IsVisible() {
+    internal override double GetDefaultLocation() {
 			return 65d;
 		}
 

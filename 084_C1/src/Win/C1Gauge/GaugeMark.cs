@@ -54,7 +54,7 @@ namespace C1.Win.C1Gauge
 			base.OnDispose();
 		}
 
-		internal override string GetOwner()
+		internal override string GetElementName()
 		{
 			return "marks";
 		}
@@ -286,7 +286,7 @@ namespace C1.Win.C1Gauge
 			}
 		}
 
-		internal override GaugeElement2 IsLocked()
+		internal override GaugeElement2 CreateInstance()
 		{
 			return new GaugeMark();
 		}
@@ -692,7 +692,7 @@ namespace C1.Win.C1Gauge
 		}
 		#endregion
 
-		internal override double IsVisible()
+		internal override double GetDefaultLocation()
 		{
 			return 85;
 		}

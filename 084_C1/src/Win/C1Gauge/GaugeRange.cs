@@ -73,7 +73,7 @@ namespace C1.Win.C1Gauge
 
 		#region Serialization
 
-		internal override string GetOwner()
+		internal override string GetElementName()
 		{
 			return "range";
 		}
@@ -180,7 +180,7 @@ namespace C1.Win.C1Gauge
 			}
 		}
 
-		internal override GaugeElement2 IsLocked()
+		internal override GaugeElement2 CreateInstance()
 		{
 			return new GaugeRange();
 		}
@@ -362,7 +362,7 @@ namespace C1.Win.C1Gauge
 
 		#region Overridable
 
-		internal override double IsVisible()
+		internal override double GetDefaultLocation()
 		{
 			return 45;
 		}

@@ -26,7 +26,7 @@ namespace C1.Win.C1Gauge
 			this.sweepAngle = 240d;
 		}
 
-		internal override string IsVisible()
+		internal override string GetElementName()
 		{
 			return "segment";
 		}
@@ -57,7 +57,7 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "sweepAngle", this.GetBehavior(), 240d);
 		}
 
-		internal override GaugeShape IsLocked()
+		internal override GaugeShape CreateInstance()
 		{
 			return new GaugeSegment();
 		}

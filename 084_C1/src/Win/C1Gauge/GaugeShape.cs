@@ -28,12 +28,12 @@ namespace C1.Win.C1Gauge
 		/// <summary>
 		/// Gets the name of the XML element that holds the shape.
 		/// </summary>
-		internal abstract string IsVisible();
+		internal abstract string GetElementName();
 
 		/// <summary>
 		/// Creates a new instance of the same shape type.
 		/// </summary>
-		internal abstract GaugeShape IsLocked();
+		internal abstract GaugeShape CreateInstance();
 
 		/// <summary>
 		/// Draws the shape within the given bounds.
@@ -60,7 +60,7 @@ namespace C1.Win.C1Gauge
 		{
 			// If the document has no element with this shape's name, nothing is read and the
 			// current values are kept.
-			XmlNode node = doc.SelectSingleNode(this.IsVisible());
+			XmlNode node = doc.SelectSingleNode(this.GetElementName());
 			if (node != null)
 				this.ReadXml(node);
 		}
@@ -103,7 +103,7 @@ namespace C1.Win.C1Gauge
 		[EditorBrowsable(EditorBrowsableState.Never)]
 		public void WriteXml(XmlWriter writer)
 		{
-			writer.WriteStartElement(this.IsVisible());
+			writer.WriteStartElement(this.GetElementName());
 			this.WriteAttributes(writer);
 			WriteChildren(writer);
 			writer.WriteEndElement();
@@ -139,7 +139,7 @@ namespace C1.Win.C1Gauge
 
 		object ICloneable.Clone()
 		{
-			GaugeShape clone = IsLocked();
+			GaugeShape clone = CreateInstance();
 			clone.CopyFrom(this);
 			return clone;
 		}

@@ -32,7 +32,7 @@ namespace C1.Win.C1Gauge
 			image.ResetRendering();
 		}
 
-		internal override string IsVisible()
+		internal override string GetElementName()
 		{
 			return "image";
 		}
@@ -91,7 +91,7 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteImageAttribute(writer, "image", this.GetBehavior());
 		}
 
-		internal override GaugeShape IsLocked()
+		internal override GaugeShape CreateInstance()
 		{
 			return new ImageElement();
 		}

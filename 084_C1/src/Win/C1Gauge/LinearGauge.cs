@@ -18,7 +18,7 @@ namespace C1.Win.C1Gauge
 		{
 		}
 
-		internal override string GetOwner()
+		internal override string GetElementName()
 		{
 			return "linearGauge";
 		}
@@ -86,7 +86,7 @@ namespace C1.Win.C1Gauge
 		/// Inside a designer the gauge is created through the host so it is sited and tracked;
 		/// otherwise a plain instance is made.
 		/// </summary>
-		internal override GaugeBase GetBehavior()
+		internal override GaugeBase CreateInstance()
 		{
 			if (Site != null)
 			{

@@ -42,7 +42,7 @@ namespace C1.Win.C1Gauge
             base.Dispose(disposing);
         }
 
-        internal override string GetOwner()
+        internal override string GetElementName()
         {
             return "radialGauge";
         }
@@ -130,7 +130,7 @@ namespace C1.Win.C1Gauge
         /// Inside a designer, the component is created through the host so that it is sited and
         /// tracked. Otherwise a plain instance is returned.
         /// </summary>
-        internal override GaugeBase GetBehavior()
+        internal override GaugeBase CreateInstance()
         {
             if (this.Site != null)
             {

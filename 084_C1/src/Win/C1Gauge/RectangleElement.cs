@@ -31,7 +31,7 @@ namespace C1.Win.C1Gauge
 		{
 		}
 
-		internal override string IsVisible()
+		internal override string GetElementName()
 		{
 			return "rectangle";
 		}
@@ -70,7 +70,7 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "rightBottom", this.GetBehavior(), double.NaN);
 		}
 
-		internal override GaugeShape IsLocked()
+		internal override GaugeShape CreateInstance()
 		{
 			return new RectangleElement();
 		}

@@ -33,7 +33,7 @@ namespace C1.Win.C1Gauge
 		{
 		}
 
-		internal override string IsVisible()
+		internal override string GetElementName()
 		{
 			return "sector";
 		}
@@ -69,7 +69,7 @@ namespace C1.Win.C1Gauge
 			XmlAttributeHelper.WriteDoubleAttribute(writer, "sweepAngle", this.SweepAngle(), 45);
 		}
 
-		internal override GaugeShape IsLocked()
+		internal override GaugeShape CreateInstance()
 		{
 			return new SectorShape();
 		}

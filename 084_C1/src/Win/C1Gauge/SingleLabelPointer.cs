@@ -34,7 +34,7 @@ namespace C1.Win.C1Gauge
         {
         }
 
-        internal override string GetOwner()
+        internal override string GetElementName()
         {
             return "singleLabel";
         }
@@ -266,7 +266,7 @@ namespace C1.Win.C1Gauge
             }
         }
 
-        internal override GaugeElement2 IsLocked()
+        internal override GaugeElement2 CreateInstance()
         {
             return new SingleLabelPointer();
         }
@@ -704,7 +704,7 @@ namespace C1.Win.C1Gauge
         }
 
         [SpecialName]
-        internal override double IsVisible()
+        internal override double GetDefaultLocation()
         {
             return 65.0;
         }

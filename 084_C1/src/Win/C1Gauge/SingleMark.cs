@@ -387,7 +387,7 @@ namespace C1.Win.C1Gauge
             base.OnDispose();
         }
 
-        internal override string GetOwner()
+        internal override string GetElementName()
         {
             return "singleMark";
         }
@@ -664,7 +664,7 @@ namespace C1.Win.C1Gauge
             }
         }
 
-        internal override GaugeElement2 IsLocked()
+        internal override GaugeElement2 CreateInstance()
         {
             return new SingleMark();
         }
@@ -756,7 +756,7 @@ namespace C1.Win.C1Gauge
         /// <summary>
         /// Fixed default location for this element.
         /// </summary>
-        internal override double IsVisible()
+        internal override double GetDefaultLocation()
         {
             return 85d;
         }

@@ -271,7 +271,7 @@ namespace C1.Shared.Design.C1Gauge
             // settings rather than leaving them unchanged.
             this.HotBrushValue().ReadFromXml(XmlAttributeHelper.SelectNodeOrDummy(node, "hotBrush"));
             this.ViewportValue().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "viewport"));
-            this.GetOwner().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "shadow"));
+            this.GetShadow().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "shadow"));
             // Each common collection is emptied before reading, so items from the file replace the
             // old ones instead of being added to them.
             this.CommonBordersValue().ReinitializeAll();
@@ -366,7 +366,7 @@ namespace C1.Shared.Design.C1Gauge
             }
             if (this.ShadowAny())
             {
-                this.GetOwner().WriteXml(writer, "shadow");
+                this.GetShadow().WriteXml(writer, "shadow");
             }
             if (this.CommonBordersAny())
             {
@@ -566,7 +566,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             this.HotBrushValue().ReadFromXml(XmlAttributeHelper.SelectNodeOrDummy(node, "hotBrush"));
             this.ViewportValue().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "viewport"));
-            this.GetOwner().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "shadow"));
+            this.GetShadow().ReadXml(XmlAttributeHelper.SelectNodeOrDummy(node, "shadow"));
             this.CommonBordersValue().ReinitializeAll();
             foreach (XmlNode borderNode in node.SelectNodes("commonBorders/commonBorder"))
             {
@@ -669,7 +669,7 @@ namespace C1.Shared.Design.C1Gauge
             }
             if (this.ShadowAny())
             {
-                this.GetOwner().WriteXml(writer, "shadow");
+                this.GetShadow().WriteXml(writer, "shadow");
             }
             if (this.CommonBordersAny())
             {
@@ -1135,7 +1135,7 @@ namespace C1.Shared.Design.C1Gauge
             return (this.commonShapes.Count > 0);
         }
 
-        internal ShadowSettings GetOwner()
+        internal ShadowSettings GetShadow()
         {
             return this.shadow;
         }
@@ -1963,7 +1963,7 @@ namespace C1.Shared.Design.C1Gauge
                     }
                 }
                 // Without shadows, each item is painted once, with false.
-                if (!this.GetOwner().Visible)
+                if (!this.GetShadow().Visible)
                 {
                     if (useBackgroundCache)
                     {

@@ -260,7 +260,7 @@ namespace C1.Shared.Design.C1Gauge
             location = this.GetLocation();
             if (double.IsNaN(location))
             {
-                location = this.IsVisible();
+                location = this.GetDefaultLocation();
             }
             location2 = this.GetLocation2();
             if (double.IsNaN(location2))

@@ -558,7 +558,7 @@ namespace C1.Shared.Design.C1Gauge
 
             if (double.IsNaN(computedOffsetX))
             {
-                computedOffsetX = container.GetOwner().OffsetX;
+                computedOffsetX = container.GetShadow().OffsetX;
             }
 
             // Offsets are stored relative to thickness. For example, an offset of 1.0 with a
@@ -567,19 +567,19 @@ namespace C1.Shared.Design.C1Gauge
 
             if (double.IsNaN(computedOffsetY))
             {
-                computedOffsetY = container.GetOwner().OffsetY;
+                computedOffsetY = container.GetShadow().OffsetY;
             }
 
             computedOffsetY *= ((LayoutBounds)container.LayoutValue()).Thickness;
 
             if (computedColor.IsEmpty)
             {
-                computedColor = container.GetOwner().Color;
+                computedColor = container.GetShadow().Color;
             }
 
             if (double.IsNaN(computedOpacity))
             {
-                computedOpacity = container.GetOwner().Opacity;
+                computedOpacity = container.GetShadow().Opacity;
             }
 
             // Rounding to the nearest integer: for example, opacity 0.2 gives alpha 51. An opacity
