@@ -1214,12 +1214,12 @@ namespace C1.Win.C1Gauge
 			return this;
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			return this.container;
 		}
 
-		void IGaugeElement.SetActive(bool clearCaches)
+		void IGaugeElement.NotifyChanged(bool clearCaches)
 		{
 			this.Invalidate(clearCaches);
 		}

@@ -79,11 +79,11 @@ namespace C1.Win.C1Gauge
 
 		// Interfaces IGaugeItem Members (2)
 		// Private
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return this.Filling;
 		}
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return this.Gradient;
 		}

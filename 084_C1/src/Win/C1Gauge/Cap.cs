@@ -161,25 +161,25 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeHost
-		bool IGaugeHost.IsLocked()
+		bool IGaugeHost.IsHitTestEnabled()
 		{
 			return hitTestable && gauge.HitTestable;
 		}
 
 		// from IGaugeHost
-		IGaugeRenderer IGaugeHost.GetOwner()
+		IGaugeRenderer IGaugeHost.GetRenderer()
 		{
 			return gauge;
 		}
 
 		// from IGaugeItem
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return Filling();
 		}
 
 		// from IGaugeItem
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return Gradient();
 		}
@@ -191,13 +191,13 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeElement
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			return gauge.GetContainer();
 		}
 
 		// from IGaugeElement
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			Invalidate();
 		}
@@ -228,7 +228,7 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeHost
-		bool IGaugeHost.IsVisible()
+		bool IGaugeHost.GetHitTestable()
 		{
 			return HitTestable();
 		}
@@ -251,7 +251,7 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeHost
-		void IGaugeHost.SetActive(bool value)
+		void IGaugeHost.SetHitTestable(bool value)
 		{
 			HitTestable(value);
 		}

@@ -50,25 +50,25 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeElement
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
-			return (owner == null) ? null : ((IGaugeElement)owner).GetBehavior();
+			return (owner == null) ? null : ((IGaugeElement)owner).GetContainer();
 		}
 
 		// from IGaugeElement
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			GetBehavior();
 		}
 
 		// from IGaugeItem
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return Filling();
 		}
 
 		// from IGaugeItem
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return Gradient();
 		}

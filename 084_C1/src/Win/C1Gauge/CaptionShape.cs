@@ -649,7 +649,7 @@ namespace C1.Win.C1Gauge
 				{
 					(gauge.CommonFonts as CommonItemCollection).CopyNamesTo(list);
 				}
-				GaugeContainer container = (this.GetOwnerRef() as IGaugeElement).GetBehavior();
+				GaugeContainer container = (this.GetOwnerRef() as IGaugeElement).GetContainer();
 				if (container != null)
 				{
 					(container.CommonFontsValue() as CommonItemCollection).CopyNamesTo(list);
@@ -709,7 +709,7 @@ namespace C1.Win.C1Gauge
 			{
 				// With no font anywhere, the container's font is used. This font is not owned here
 				// and must not be disposed.
-				textFont = (this.GetOwnerRef() as IGaugeElement).GetBehavior().FontValue();
+				textFont = (this.GetOwnerRef() as IGaugeElement).GetContainer().FontValue();
 			}
 			// 设置了文本字体大小
 			if (!double.IsNaN(textSize))
@@ -732,7 +732,7 @@ namespace C1.Win.C1Gauge
 			// 未设置文本颜色
 			if (textColor.IsEmpty)
 			{
-				textColor = (this.GetOwnerRef() as IGaugeElement).GetBehavior().ForeColorValue();
+				textColor = (this.GetOwnerRef() as IGaugeElement).GetContainer().ForeColorValue();
 			}
 			SolidBrush brush = new SolidBrush(textColor);
 			// 标题的尺寸
@@ -832,7 +832,7 @@ namespace C1.Win.C1Gauge
 				}
 				if (commonFont == null)
 				{
-					commonFont = (this.GetOwnerRef() as IGaugeElement).GetBehavior().CommonFontsValue()[name];
+					commonFont = (this.GetOwnerRef() as IGaugeElement).GetContainer().CommonFontsValue()[name];
 				}
 			}
 			return commonFont;

@@ -114,7 +114,7 @@ namespace C1.Win.C1Gauge
 				{
 					GaugeHelper.CollectNames(list, gauge.FaceShapes, gauge.CoverShapes);
 				}
-				GaugeContainer container = owner.GetBehavior();
+				GaugeContainer container = owner.GetContainer();
 				if (container != null)
 				{
 					GaugeHelper.CollectNames(list, container.FaceShapesValue(), container.CoverShapesValue());
@@ -157,7 +157,7 @@ namespace C1.Win.C1Gauge
 
 		internal void Invalidate()
 		{
-			if (owner != null) owner.SetActive(true);
+			if (owner != null) owner.NotifyChanged(true);
 		}
 	}
 }

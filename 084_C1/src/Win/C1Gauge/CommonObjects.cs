@@ -735,12 +735,12 @@ namespace C1.Win.C1Gauge
 		/// With no Owner this returns null instead of throwing, so the element can be used before
 		/// it is attached.
 		/// </summary>
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			if (Owner() == null) {
 				return null;
 			}
-			return Owner().GetBehavior();
+			return Owner().GetContainer();
 		}
 
 		GaugeBase IGaugeElement.GetOwner()
@@ -754,7 +754,7 @@ namespace C1.Win.C1Gauge
 		/// <summary>
 		/// The argument is ignored; any call only raises a change on this element.
 		/// </summary>
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			NotifyChanged();
 		}
@@ -1000,12 +1000,12 @@ namespace C1.Win.C1Gauge
 			valueImages.DetachAll();
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			if (Owner() == null) {
 				return null;
 			}
-			return Owner().GetBehavior();
+			return Owner().GetContainer();
 		}
 
 		GaugeBase IGaugeElement.GetOwner()
@@ -1016,7 +1016,7 @@ namespace C1.Win.C1Gauge
 			return Owner().GetOwner();
 		}
 
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			NotifyChanged();
 		}

@@ -969,7 +969,7 @@ namespace C1.Win.C1Gauge
 				IGaugeHost hovered = this.container.@CurrentHost();
 				if (hovered != null)
 				{
-					IGaugeRenderer renderer = hovered.GetOwner();
+					IGaugeRenderer renderer = hovered.GetRenderer();
 					if (renderer != null)
 					{
 						renderer.NotifyEnter(hovered);
@@ -998,7 +998,7 @@ namespace C1.Win.C1Gauge
 				IGaugeHost hovered = this.container.@CurrentHost();
 				if (hovered != null)
 				{
-					IGaugeRenderer renderer = hovered.GetOwner();
+					IGaugeRenderer renderer = hovered.GetRenderer();
 					if (renderer != null)
 					{
 						renderer.NotifyLeave(hovered);
@@ -1026,7 +1026,7 @@ namespace C1.Win.C1Gauge
 				if (hovered != null)
 				{
 					this.container.SetCurrentHost((IGaugeHost)null);
-					IGaugeRenderer renderer = hovered.GetOwner();
+					IGaugeRenderer renderer = hovered.GetRenderer();
 					if (renderer != null)
 					{
 						renderer.NotifyReset(hovered);
@@ -1082,7 +1082,7 @@ namespace C1.Win.C1Gauge
 				{
 					if (hit != null)
 					{
-						renderer = hit.GetOwner();
+						renderer = hit.GetRenderer();
 						if (renderer != null)
 						{
 							renderer.HandleMouseDown(hit, e);
@@ -1094,7 +1094,7 @@ namespace C1.Win.C1Gauge
 					this.container.SetCurrentHost(hit);
 					if (hovered != null)
 					{
-						renderer = hovered.GetOwner();
+						renderer = hovered.GetRenderer();
 						if (renderer != null)
 						{
 							renderer.NotifyReset(hovered);
@@ -1103,7 +1103,7 @@ namespace C1.Win.C1Gauge
 					}
 					if (hit != null)
 					{
-						renderer = hit.GetOwner();
+						renderer = hit.GetRenderer();
 						if (renderer != null)
 						{
 							renderer.NotifyClick(hit);
@@ -1146,7 +1146,7 @@ namespace C1.Win.C1Gauge
 				}
 				if (element != null)
 				{
-					IGaugeRenderer renderer = element.GetOwner();
+					IGaugeRenderer renderer = element.GetRenderer();
 					if (renderer != null)
 					{
 						if (leftButton)
@@ -1186,7 +1186,7 @@ namespace C1.Win.C1Gauge
 					{
 						this.container.SetPreviousHost((IGaugeHost)null);
 					}
-					IGaugeRenderer renderer = element.GetOwner();
+					IGaugeRenderer renderer = element.GetRenderer();
 					if (e.Button == MouseButtons.Left)
 					{
 						this.container.SetSkipFlag(false);
@@ -1559,7 +1559,7 @@ namespace C1.Win.C1Gauge
 				this.container.SetCurrentHost(hit);
 				if (hovered != null)
 				{
-					IGaugeRenderer renderer = hovered.GetOwner();
+					IGaugeRenderer renderer = hovered.GetRenderer();
 					if (renderer != null)
 					{
 						renderer.NotifyReset(hovered);
@@ -1568,7 +1568,7 @@ namespace C1.Win.C1Gauge
 				}
 				if (hit != null)
 				{
-					IGaugeRenderer renderer = hit.GetOwner();
+					IGaugeRenderer renderer = hit.GetRenderer();
 					if (renderer != null)
 					{
 						renderer.NotifyClick(hit);

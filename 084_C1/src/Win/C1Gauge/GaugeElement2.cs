@@ -473,13 +473,13 @@ namespace C1.Win.C1Gauge
 		#endregion ICustomTypeDescriptor Members
 
 		#region IGaugeHost, IGaugeElement & IGaugeDrawable Members
-		bool IGaugeHost.IsLocked()
+		bool IGaugeHost.IsHitTestEnabled()
 		{
 			// True only with hit testing on and an owner in design mode.
 			return this._hitTestable && _owner != null && _owner.HitTestable;
 		}
 
-		IGaugeRenderer IGaugeHost.GetOwner()
+		IGaugeRenderer IGaugeHost.GetRenderer()
 		{
 			return _owner;
 		}
@@ -489,16 +489,16 @@ namespace C1.Win.C1Gauge
 			return _owner;
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			if(_owner == null)
 			{
 				return null;
 			}
-			return ((IGaugeElement)_owner).GetBehavior();
+			return ((IGaugeElement)_owner).GetContainer();
 		}
 
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			this.NotifyChanged();
 		}
@@ -520,12 +520,12 @@ namespace C1.Win.C1Gauge
 			return _shadow.ResolveAppearance();
 		}
 
-		bool IGaugeHost.IsVisible()
+		bool IGaugeHost.GetHitTestable()
 		{
 			return this.GetHitTestable();
 		}
 
-		void IGaugeHost.SetActive(bool value)
+		void IGaugeHost.SetHitTestable(bool value)
 		{
 			this.SetHitTestable(value);
 		}

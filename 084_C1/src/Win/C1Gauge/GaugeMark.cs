@@ -360,18 +360,18 @@ namespace C1.Win.C1Gauge
 			return GetOwnerGauge();
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			return GetOwnerGauge() != null ? GetOwnerGauge().GetContainer() : null;
 		}
 
 		#region IGaugeItem interface
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return GetFilling();
 		}
 
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return GetGradient();
 		}

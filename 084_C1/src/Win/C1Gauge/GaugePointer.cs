@@ -462,13 +462,13 @@ namespace C1.Win.C1Gauge
 
 		#endregion ICustomTypeDescriptor Members
 
-		bool IGaugeHost.IsLocked()
+		bool IGaugeHost.IsHitTestEnabled()
 		{
 			// Locking only holds for a pointer that can be hit-tested and belongs to a gauge.
 			return hitTestable && gauge != null && gauge.HitTestable;
 		}
 
-		IGaugeRenderer IGaugeHost.GetOwner()
+		IGaugeRenderer IGaugeHost.GetRenderer()
 		{
 			return gauge;
 		}
@@ -494,12 +494,12 @@ namespace C1.Win.C1Gauge
 			return FlipShape();
 		}
 
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return Filling();
 		}
 
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return Gradient();
 		}
@@ -508,12 +508,12 @@ namespace C1.Win.C1Gauge
 
 		#region IGaugeHost Members
 
-		bool IGaugeHost.IsVisible()
+		bool IGaugeHost.GetHitTestable()
 		{
 			return IsHitTestable();
 		}
 
-		void IGaugeHost.SetActive(bool value)
+		void IGaugeHost.SetHitTestable(bool value)
 		{
 			SetHitTestable(value);
 		}
@@ -527,14 +527,14 @@ namespace C1.Win.C1Gauge
 			return gauge;
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			if (gauge == null)
 				return null;
-			return ((IGaugeElement) gauge).GetBehavior();
+			return ((IGaugeElement) gauge).GetContainer();
 		}
 
-		void IGaugeElement.SetActive(bool value)
+		void IGaugeElement.NotifyChanged(bool value)
 		{
 			Invalidate();
 		}

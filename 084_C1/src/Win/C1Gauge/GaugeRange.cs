@@ -212,12 +212,12 @@ namespace C1.Win.C1Gauge
 
 		#region Properties
 
-		GaugeBrush IGaugeItem.IsVisible()
+		GaugeBrush IGaugeItem.GetFilling()
 		{
 			return this.GetFilling();
 		}
 
-		GaugeGradient IGaugeItem.IsLocked()
+		GaugeGradient IGaugeItem.GetGradient()
 		{
 			return this.GetGradient();
 		}

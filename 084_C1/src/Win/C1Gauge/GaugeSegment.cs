@@ -748,8 +748,8 @@ namespace C1.Win.C1Gauge
 	public delegate void GaugeChangedHandler(object sender, GaugeRenderEventArgs e);
 	internal interface IGaugeItem : IGaugeElement
 	{
-		GaugeBrush IsVisible();
-		GaugeGradient IsLocked();
+		GaugeBrush GetFilling();
+		GaugeGradient GetGradient();
 	}
 	public delegate void GaugeStateChangedHandler(object sender, ElementHitEventArgs e);
 	internal interface IGaugeRenderer : IGaugeElement
@@ -783,8 +783,8 @@ namespace C1.Win.C1Gauge
 	internal interface IGaugeElement
 	{
 		GaugeBase GetOwner();
-		GaugeContainer GetBehavior();
-		void SetActive(bool value);
+		GaugeContainer GetContainer();
+		void NotifyChanged(bool value);
 	}
 	internal interface IGaugeFlags : IGaugeElement
 	{
@@ -795,10 +795,10 @@ namespace C1.Win.C1Gauge
 	public delegate void GaugeValueHandler(object sender, GaugeValueEventArgs e);
 	internal interface IGaugeHost
 	{
-		bool IsVisible();
-		void SetActive(bool value);
-		bool IsLocked();
-		IGaugeRenderer GetOwner();
+		bool GetHitTestable();
+		void SetHitTestable(bool value);
+		bool IsHitTestEnabled();
+		IGaugeRenderer GetRenderer();
 	}
 	internal interface IStyledControl
 	{

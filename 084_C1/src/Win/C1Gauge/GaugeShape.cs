@@ -160,7 +160,7 @@ namespace C1.Win.C1Gauge
 			this.ReleaseResources();
 		}
 
-		bool IGaugeHost.IsLocked()
+		bool IGaugeHost.IsHitTestEnabled()
 		{
 			// Hit testing requires both the shape's own flag and an owner that allows it: a
 			// GaugeContainer always does, while a GaugeBase does so only if its hit test is
@@ -169,7 +169,7 @@ namespace C1.Win.C1Gauge
 				m_owner is GaugeBase && ((GaugeBase)m_owner).HitTestable);
 		}
 
-		IGaugeRenderer IGaugeHost.GetOwner()
+		IGaugeRenderer IGaugeHost.GetRenderer()
 		{
 			return m_owner;
 		}
@@ -179,14 +179,14 @@ namespace C1.Win.C1Gauge
 			return m_owner as GaugeBase;
 		}
 
-		GaugeContainer IGaugeElement.GetBehavior()
+		GaugeContainer IGaugeElement.GetContainer()
 		{
 			if (m_owner == null)
 				return null;
-			return ((IGaugeElement)m_owner).GetBehavior();
+			return ((IGaugeElement)m_owner).GetContainer();
 		}
 
-		void IGaugeElement.SetActive(bool active)
+		void IGaugeElement.NotifyChanged(bool active)
 		{
 			this.Invalidate();
 		}
@@ -203,7 +203,7 @@ namespace C1.Win.C1Gauge
 			return m_hitTestable;
 		}
 
-		bool IGaugeHost.IsVisible()
+		bool IGaugeHost.GetHitTestable()
 		{
 			return this.HitTestable();
 		}
@@ -221,7 +221,7 @@ namespace C1.Win.C1Gauge
 					// enabled.
 					if (gauge == null || gauge.HitTestable)
 					{
-						GaugeContainer container = ((IGaugeElement)m_owner).GetBehavior();
+						GaugeContainer container = ((IGaugeElement)m_owner).GetContainer();
 						Enabler enabler = container != null ? (Enabler)container.OwnerControl() : null;
 						if (enabler != null && enabler.Enabled)
 							container.PostNotification(m_owner, this, false);
@@ -230,7 +230,7 @@ namespace C1.Win.C1Gauge
 			}
 		}
 
-		void IGaugeHost.SetActive(bool active)
+		void IGaugeHost.SetHitTestable(bool active)
 		{
 			this.SetHitTestable(active);
 		}
@@ -315,7 +315,7 @@ namespace C1.Win.C1Gauge
 				// Invalidate skips hidden shapes and could not trigger the repaint that removes
 				// one.
 				if (m_owner != null)
-					((IGaugeElement)m_owner).SetActive(true);
+					((IGaugeElement)m_owner).NotifyChanged(true);
 			}
 		}
 
@@ -408,24 +408,24 @@ namespace C1.Win.C1Gauge
 
 		internal void RenderWithOwner(Graphics g)
 		{
-			((IGaugeElement)m_owner).GetBehavior().ApplyClipping(g, m_owner, this as FillableShape, m_clippings);
+			((IGaugeElement)m_owner).GetContainer().ApplyClipping(g, m_owner, this as FillableShape, m_clippings);
 		}
 
 		internal void PaintOwner(Graphics g)
 		{
-			((IGaugeElement)m_owner).GetBehavior().RestoreClipping(g);
+			((IGaugeElement)m_owner).GetContainer().RestoreClipping(g);
 		}
 
 		internal void ApplyEffects(HitRegion region)
 		{
-			((IGaugeElement)m_owner).GetBehavior().BitmapCacheValue().Add(region);
+			((IGaugeElement)m_owner).GetContainer().BitmapCacheValue().Add(region);
 		}
 
 		internal void Invalidate()
 		{
 			// Changes to a hidden or unowned shape do not cause a repaint.
 			if (m_owner != null && this.Visible())
-				((IGaugeElement)m_owner).SetActive(true);
+				((IGaugeElement)m_owner).NotifyChanged(true);
 		}
 	}
 }

@@ -390,7 +390,7 @@ namespace C1.Win.C1Gauge
 				{
 					((CommonItemCollection)gauge.CommonImages).CopyNamesTo(list);
 				}
-				GaugeContainer container = ((IGaugeElement)this.GetOwnerRef()).GetBehavior();
+				GaugeContainer container = ((IGaugeElement)this.GetOwnerRef()).GetContainer();
 				if (container != null)
 				{
 					((CommonItemCollection)container.CommonImagesValue()).CopyNamesTo(list);
@@ -497,8 +497,8 @@ namespace C1.Win.C1Gauge
 				}
 				if (result == null)
 				{
-					// GetBehavior is not null-checked here, unlike in FillCommonImageNames.
-					result = ((IGaugeElement)this.GetOwnerRef()).GetBehavior().CommonImagesValue()[name];
+					// GetContainer is not null-checked here, unlike in FillCommonImageNames.
+					result = ((IGaugeElement)this.GetOwnerRef()).GetContainer().CommonImagesValue()[name];
 				}
 			}
 			return result;

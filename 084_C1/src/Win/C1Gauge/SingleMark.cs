@@ -743,12 +743,12 @@ namespace C1.Win.C1Gauge
             return FlipShape;
         }
 
-        GaugeBrush IGaugeItem.IsVisible()
+        GaugeBrush IGaugeItem.GetFilling()
         {
             return Filling;
         }
 
-        GaugeGradient IGaugeItem.IsLocked()
+        GaugeGradient IGaugeItem.GetGradient()
         {
             return Gradient;
         }

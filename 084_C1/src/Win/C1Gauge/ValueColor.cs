@@ -354,7 +354,7 @@ namespace C1.Win.C1Gauge
                 Color result = color;
                 if (result.IsEmpty)
                 {
-                    result = owner.GetBehavior().ForeColorValue();
+                    result = owner.GetContainer().ForeColorValue();
                 }
 
                 if (opacity < 1.0)
@@ -374,7 +374,7 @@ namespace C1.Win.C1Gauge
                 Color result = color;
                 if (result.IsEmpty)
                 {
-                    result = owner.GetBehavior().BackColorValue();
+                    result = owner.GetContainer().BackColorValue();
                 }
 
                 if (opacity < 1.0)
@@ -406,7 +406,7 @@ namespace C1.Win.C1Gauge
         {
             if (owner != null)
             {
-                owner.SetActive(true);
+                owner.NotifyChanged(true);
             }
         }
 

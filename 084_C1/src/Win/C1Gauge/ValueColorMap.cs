@@ -35,16 +35,16 @@ namespace C1.Win.C1Gauge
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        GaugeContainer IGaugeElement.GetBehavior()
+        GaugeContainer IGaugeElement.GetContainer()
         {
             if (this.Owner() == null)
             {
                 return null;
             }
-            return this.Owner().GetBehavior();
+            return this.Owner().GetContainer();
         }
 
-        void IGaugeElement.SetActive(bool active)
+        void IGaugeElement.NotifyChanged(bool active)
         {
             // A change in any child color is reported as a change of this map.
             this.NotifyChanged();

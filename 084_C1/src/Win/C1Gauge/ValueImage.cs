@@ -8,7 +8,7 @@ namespace C1.Win.C1Gauge
 {
     /// <summary>
     /// Image tied to a pointer value or a pointer index. Acts as the IGaugeElement owner of its own
-    /// GaugeImage, so changes to the image flow up through SetActive and then Invalidate.
+    /// GaugeImage, so changes to the image flow up through NotifyChanged and then Invalidate.
     /// </summary>
     public class C1GaugeValueImage : ICloneable, IDisposable, IGaugeElement
     {
@@ -162,11 +162,11 @@ namespace C1.Win.C1Gauge
             return null;
         }
 
-        GaugeContainer IGaugeElement.GetBehavior()
+        GaugeContainer IGaugeElement.GetContainer()
         {
             if (owner != null)
             {
-                return owner.GetBehavior();
+                return owner.GetContainer();
             }
 
             return null;
@@ -176,7 +176,7 @@ namespace C1.Win.C1Gauge
         /// The active flag is ignored, and any change in a child element is always passed on to
         /// this item's owner.
         /// </summary>
-        void IGaugeElement.SetActive(bool active)
+        void IGaugeElement.NotifyChanged(bool active)
         {
             Invalidate();
         }
@@ -363,7 +363,7 @@ namespace C1.Win.C1Gauge
         {
             if (owner != null)
             {
-                owner.SetActive(true);
+                owner.NotifyChanged(true);
             }
         }
 

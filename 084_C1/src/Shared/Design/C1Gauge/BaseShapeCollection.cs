@@ -114,7 +114,7 @@ namespace C1.Shared.Design.C1Gauge
 				items.Add(shape);
 				this.AttachItem(shape);
 			}
-			((IGaugeElement)this.renderer).SetActive(true);
+			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}
 
 		public void InsertShape(int index, GaugeShape shape)
@@ -169,20 +169,20 @@ namespace C1.Shared.Design.C1Gauge
 		protected override void OnInsertComplete(int index, object value)
 		{
 			this.AttachItem(value);
-			((IGaugeElement)this.renderer).SetActive(true);
+			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}
 
 		protected override void OnRemoveComplete(int index, object value)
 		{
 			this.DetachItem(value);
-			((IGaugeElement)this.renderer).SetActive(true);
+			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}
 
 		protected override void OnSetComplete(int index, object oldValue, object newValue)
 		{
 			this.DetachItem(oldValue);
 			this.AttachItem(newValue);
-			((IGaugeElement)this.renderer).SetActive(true);
+			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}
 
 		protected override void OnClear()
@@ -196,7 +196,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected override void OnClearComplete()
 		{
-			((IGaugeElement)this.renderer).SetActive(true);
+			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}
 		
 		protected override void OnValidate(object value)

@@ -140,7 +140,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		private void OnChanged()
 		{
-			if (owner != null) owner.SetActive(true);
+			if (owner != null) owner.NotifyChanged(true);
 		}
 
 		internal Pen CreatePen(double scale)
@@ -156,7 +156,7 @@ namespace C1.Shared.Design.C1Gauge
 				}
 				if (commonBorder == null)
 				{
-					commonBorder = owner.GetBehavior().CommonBordersValue()[name];
+					commonBorder = owner.GetContainer().CommonBordersValue()[name];
 				}
 			}
 
@@ -181,7 +181,7 @@ namespace C1.Shared.Design.C1Gauge
 
 			if (penColor.IsEmpty)
 			{
-				penColor = owner.GetBehavior().ForeColorValue();
+				penColor = owner.GetContainer().ForeColorValue();
 			}
 			if (width < 0)
 			{

@@ -41,7 +41,7 @@ namespace C1.Shared.Design.C1Gauge
                 OnInsertComplete(item);
             }
 
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         internal void Insert(int index, Clipping item)
         {
@@ -83,12 +83,12 @@ namespace C1.Shared.Design.C1Gauge
         protected override void OnInsertComplete(int index, object value)
         {
             OnInsertComplete(value);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         protected override void OnRemoveComplete(int index, object value)
         {
             OnRemoveComplete(value);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         /// <summary>
         /// A replace unlinks the old item before linking the new one, so putting the same item back
@@ -98,7 +98,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             OnRemoveComplete(oldValue);
             OnInsertComplete(newValue);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
 
         /// <summary>
@@ -114,7 +114,7 @@ namespace C1.Shared.Design.C1Gauge
         }
         protected override void OnClearComplete()
         {
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
 
         protected override void OnValidate(object value)

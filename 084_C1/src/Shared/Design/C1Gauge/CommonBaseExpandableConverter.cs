@@ -77,7 +77,7 @@ namespace C1.Shared.Design.C1Gauge
 						CommonItemCollection coll = GetGaugeItems(gauge);
 						coll.CopyNamesTo(items);
 					}
-					GaugeContainer container = owner.GetBehavior();
+					GaugeContainer container = owner.GetContainer();
 					if (container != null)
 					{
 						CommonItemCollection coll = GetContainerItems(container);

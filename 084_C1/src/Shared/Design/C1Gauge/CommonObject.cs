@@ -125,12 +125,12 @@ namespace C1.Shared.Design.C1Gauge
         protected override void OnInsertComplete(int index, object value)
         {
             AttachItem(value);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         protected override void OnRemoveComplete(int index, object value)
         {
             DetachItem(value);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         /// <summary>
         /// Detaching comes first so the same item can be set back into its own slot without hitting
@@ -140,7 +140,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             DetachItem(oldValue);
             AttachItem(newValue);
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         /// <summary>
         /// Called by Clear before removal, while the items can still be enumerated.
@@ -155,7 +155,7 @@ namespace C1.Shared.Design.C1Gauge
         }
         protected override void OnClearComplete()
         {
-            _Owner.SetActive(true);
+            _Owner.NotifyChanged(true);
         }
         #endregion
 
@@ -213,7 +213,7 @@ namespace C1.Shared.Design.C1Gauge
             return this.List.Add(item);
         }
         /// <summary>
-        /// Bypasses the CollectionBase hooks so that SetActive runs once for the whole batch. If an
+        /// Bypasses the CollectionBase hooks so that NotifyChanged runs once for the whole batch. If an
         /// item throws partway, the earlier items stay added; an item that fails the owner check
         /// has already been added to InnerList before it throws.
         /// </summary>
@@ -227,7 +227,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonBorder2 item)
         {
@@ -320,7 +320,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonFilling2 item)
         {
@@ -411,7 +411,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonFont2 item)
         {
@@ -501,7 +501,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonGradient2 item)
         {
@@ -578,7 +578,7 @@ namespace C1.Shared.Design.C1Gauge
             return this.List.Add(item);
         }
         /// <summary>
-        /// Uses the same batch pattern, with one SetActive call for the whole array.
+        /// Uses the same batch pattern, with one NotifyChanged call for the whole array.
         /// </summary>
         internal void AddRange(CommonImage2[] items)
         {
@@ -590,7 +590,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonImage2 item)
         {
@@ -679,7 +679,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonShadow2 item)
         {
@@ -768,7 +768,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, CommonShape2 item)
         {
@@ -857,7 +857,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, ValueColorMap item)
         {
@@ -963,7 +963,7 @@ namespace C1.Shared.Design.C1Gauge
                 base.AttachItem(item);
             }
 
-            Owner.SetActive(true);
+            Owner.NotifyChanged(true);
         }
         internal void Insert(int index, ImageMap item)
         {

@@ -7,7 +7,7 @@ namespace C1.Shared.Design.C1Gauge
 {
     /// <summary>
     /// Placement rules for a gauge element inside its parent area. Every setter calls
-    /// owner.SetActive, so owner must not be null.
+    /// owner.NotifyChanged, so owner must not be null.
     /// </summary>
     public class ElementLayout
     {
@@ -160,7 +160,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     marginX = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     marginY = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -194,7 +194,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     positionX = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -211,7 +211,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     positionY = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -228,7 +228,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     width = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -245,7 +245,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     height = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -267,7 +267,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     translateX = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     translateY = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -307,7 +307,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     scaleX = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -324,7 +324,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     scaleY = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -348,7 +348,7 @@ namespace C1.Shared.Design.C1Gauge
                     {
                         aspectRatio = value;
 
-                        owner.SetActive(true);
+                        owner.NotifyChanged(true);
                     }
                 }
             }
@@ -366,7 +366,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     aspectPinX = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }
@@ -383,7 +383,7 @@ namespace C1.Shared.Design.C1Gauge
                 {
                     aspectPinY = value;
 
-                    owner.SetActive(true);
+                    owner.NotifyChanged(true);
                 }
             }
         }

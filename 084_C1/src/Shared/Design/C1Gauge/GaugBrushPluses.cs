@@ -433,7 +433,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             // Objects built without an owner raise no notification.
             if (_page != null)
-                ((IGaugeElement)_page).SetActive(true);
+                ((IGaugeElement)_page).NotifyChanged(true);
         }
 
         #endregion
@@ -556,7 +556,7 @@ namespace C1.Shared.Design.C1Gauge
 
             // The setters keep both focus scales between 0 and 1.
             brush.FocusScales = new PointF((float)this.GetFocusScaleX(), (float)this.GetFocusScaleY());
-            brush.WrapMode = _page.IsVisible().GetWrapMode();
+            brush.WrapMode = _page.GetFilling().GetWrapMode();
 
             return brush;
         }
@@ -591,7 +591,7 @@ namespace C1.Shared.Design.C1Gauge
                 brush.SetSigmaBellShape((float)this.GetFocus());
             }
 
-            brush.WrapMode = _page.IsVisible().GetWrapMode();
+            brush.WrapMode = _page.GetFilling().GetWrapMode();
 
             return brush;
         }
@@ -617,7 +617,7 @@ namespace C1.Shared.Design.C1Gauge
 
                 if (result == null)
                 {
-                    result = _page.GetBehavior().CommonGradientsValue()[commonGradientName];
+                    result = _page.GetContainer().CommonGradientsValue()[commonGradientName];
                 }
             }
 
@@ -1299,7 +1299,7 @@ namespace C1.Shared.Design.C1Gauge
                         // a solid brush of the first colour instead of a gradient.
                         if (rect != null && rect.Width > 1 && rect.Height > 1)
                         {
-                            result = _page.IsLocked().CreateBrush(rect, this.GetColor(), this.GetSecondColor());
+                            result = _page.GetGradient().CreateBrush(rect, this.GetColor(), this.GetSecondColor());
                         }
                         else
                         {
@@ -1353,7 +1353,7 @@ namespace C1.Shared.Design.C1Gauge
                     case C1GaugeBrushType.Gradient:
                         if (rect != null && rect.Width > 1 && rect.Height > 1)
                         {
-                            result = _page.IsLocked().CreateBrush(rect, this.GetColor(color1), this.GetSecondColor(color1));
+                            result = _page.GetGradient().CreateBrush(rect, this.GetColor(color1), this.GetSecondColor(color1));
                         }
                         else
                         {
@@ -1438,7 +1438,7 @@ namespace C1.Shared.Design.C1Gauge
             // An empty colour falls back to the back colour from the page's behaviour.
             if (color.IsEmpty)
             {
-                color = _page.GetBehavior().BackColorValue();
+                color = _page.GetContainer().BackColorValue();
             }
 
             // Opacity replaces the colour's alpha only when it is below 1, so at 1 the colour's
@@ -1458,7 +1458,7 @@ namespace C1.Shared.Design.C1Gauge
 
             if (color.IsEmpty)
             {
-                color = _page.GetBehavior().BackColorValue();
+                color = _page.GetContainer().BackColorValue();
             }
 
             if (this.GetOpacity2() < 1)
@@ -1490,7 +1490,7 @@ namespace C1.Shared.Design.C1Gauge
 
                 if (result == null)
                 {
-                    result = _page.GetBehavior().CommonFillingsValue()[commonFillingName];
+                    result = _page.GetContainer().CommonFillingsValue()[commonFillingName];
                 }
             }
 
@@ -1505,7 +1505,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             // Objects built without an owner raise no notification.
             if (_page != null)
-                ((IGaugeElement)_page).SetActive(true);
+                ((IGaugeElement)_page).NotifyChanged(true);
         }
 
         #endregion

@@ -768,12 +768,12 @@ namespace C1.Shared.Design.C1Gauge
             return null;
         }
 
-        GaugeContainer IGaugeElement.GetBehavior()
+        GaugeContainer IGaugeElement.GetContainer()
         {
             return this;
         }
 
-        void IGaugeElement.SetActive(bool active)
+        void IGaugeElement.NotifyChanged(bool active)
         {
             this.Invalidate(active);
         }

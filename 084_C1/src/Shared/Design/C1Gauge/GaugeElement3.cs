@@ -87,7 +87,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (this.owner != null)
 			{
-				this.owner.SetActive(true);
+				this.owner.NotifyChanged(true);
 			}
 		}
 

@@ -384,7 +384,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             if (this.host != null)
             {
-                this.host.SetActive(true);
+                this.host.NotifyChanged(true);
             }
         }
 
@@ -396,7 +396,7 @@ namespace C1.Shared.Design.C1Gauge
             if ((this.host != null) && (this.sourceImage != null))
             {
                 this.needsRender = true;
-                this.host.SetActive(true);
+                this.host.NotifyChanged(true);
             }
         }
 

@@ -95,8 +95,8 @@ namespace C1.Shared.Design.C1Gauge
 
 		internal void Detach(GaugeContainer container)
 		{
-			IGaugeRenderer owner = m_element.GetOwner();
-			if (object.ReferenceEquals(owner, m_renderer) && object.ReferenceEquals(container, ((IGaugeElement)m_renderer).GetBehavior()))
+			IGaugeRenderer owner = m_element.GetRenderer();
+			if (object.ReferenceEquals(owner, m_renderer) && object.ReferenceEquals(container, ((IGaugeElement)m_renderer).GetContainer()))
 			{
 				owner.NotifyDispose(m_element);
 			}
@@ -158,7 +158,7 @@ namespace C1.Shared.Design.C1Gauge
 			for (int i = regions.Count - 1; i >= 0; i--)
 			{
 				HitRegion region = regions[i];
-				if (region.Owner.IsLocked() && region.HitTest(x, y, graphics))
+				if (region.Owner.IsHitTestEnabled() && region.HitTest(x, y, graphics))
 				{
 					return region.Owner;
 				}
@@ -189,9 +189,9 @@ namespace C1.Shared.Design.C1Gauge
 			for (int i = regions.Count - 1; i >= 0; i--)
 			{
 				IGaugeHost element = regions[i].Owner;
-				if (element.IsLocked())
+				if (element.IsHitTestEnabled())
 				{
-					IGaugeRenderer renderer = element.GetOwner();
+					IGaugeRenderer renderer = element.GetRenderer();
 					if (renderer != null)
 					{
 						container.PostNotification(renderer, element, false);
@@ -207,9 +207,9 @@ namespace C1.Shared.Design.C1Gauge
 			for (int i = regions.Count - 1; i >= 0; i--)
 			{
 				IGaugeHost element = regions[i].Owner;
-				if (element.IsVisible())
+				if (element.GetHitTestable())
 				{
-					IGaugeRenderer renderer = element.GetOwner();
+					IGaugeRenderer renderer = element.GetRenderer();
 					if (object.ReferenceEquals(renderer, gauge))
 					{
 						container.PostNotification(renderer, element, false);

@@ -153,7 +153,7 @@ namespace C1.Shared.Design.C1Gauge
 			this.m_o = o;
 			// The casts in the constructor and the getters fail at run time unless the hit object
 			// implements IGaugeElement, and IsEnabled also needs IGaugeHost.
-			m_container = ((IGaugeElement)o).GetBehavior();
+			m_container = ((IGaugeElement)o).GetContainer();
 		}
 
 		/// <summary>
@@ -192,7 +192,7 @@ namespace C1.Shared.Design.C1Gauge
 				IGaugeHost gr = (IGaugeHost)this.m_o;
 				// A command counts as enabled only when the host is locked and the command exists,
 				// so every other case reports false.
-				if (gr.IsLocked())
+				if (gr.IsHitTestEnabled())
 				{
 					Enabler gi = this.Command;
 					if (gi != null)

@@ -543,7 +543,7 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			if (this.owner != null)
 			{
-				this.owner.SetActive(true);
+				this.owner.NotifyChanged(true);
 			}
 		}
 
@@ -553,7 +553,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		internal void ResetToDefaults()
 		{
-			GaugeContainer container = this.owner.GetBehavior();
+			GaugeContainer container = this.owner.GetContainer();
 			if (container == null || container.PaintEnabledValue())
 			{
 				this.scaleStartRadius = true;
@@ -739,7 +739,7 @@ namespace C1.Shared.Design.C1Gauge
 				}
 				if (commonShape == null)
 				{
-					commonShape = this.owner.GetBehavior().CommonShapesValue()[name];
+					commonShape = this.owner.GetContainer().CommonShapesValue()[name];
 				}
 			}
 			// A named shape is looked up first among the gauge's custom shapes and then among the

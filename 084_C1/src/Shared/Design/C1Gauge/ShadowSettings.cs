@@ -454,7 +454,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             if (owner != null)
             {
-                owner.SetActive(true);
+                owner.NotifyChanged(true);
             }
         }
 
@@ -462,7 +462,7 @@ namespace C1.Shared.Design.C1Gauge
         {
             if (owner != null && Visible)
             {
-                owner.SetActive(true);
+                owner.NotifyChanged(true);
             }
         }
 
@@ -529,7 +529,7 @@ namespace C1.Shared.Design.C1Gauge
 
                 if (commonShadow == null)
                 {
-                    commonShadow = owner.GetBehavior().CommonShadowsValue()[name];
+                    commonShadow = owner.GetContainer().CommonShadowsValue()[name];
                 }
             }
 
@@ -554,7 +554,7 @@ namespace C1.Shared.Design.C1Gauge
                 isVisible = Visible;
             }
 
-            GaugeContainer container = owner.GetBehavior();
+            GaugeContainer container = owner.GetContainer();
 
             if (double.IsNaN(computedOffsetX))
             {

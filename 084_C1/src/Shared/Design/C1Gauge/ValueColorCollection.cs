@@ -64,7 +64,7 @@ namespace C1.Shared.Design.C1Gauge
 				items.Add(color);
 				this.AttachItem(color);
 			}
-			this.owner.SetActive(true);
+			this.owner.NotifyChanged(true);
 		}
 
 		public void InsertColor(int index, ValueColor color)
@@ -100,20 +100,20 @@ namespace C1.Shared.Design.C1Gauge
 		protected override void OnInsertComplete(int index, object value)
 		{
 			this.AttachItem(value);
-			this.owner.SetActive(true);
+			this.owner.NotifyChanged(true);
 		}
 
 		protected override void OnRemoveComplete(int index, object value)
 		{
 			this.DetachItem(value);
-			this.owner.SetActive(true);
+			this.owner.NotifyChanged(true);
 		}
 
 		protected override void OnSetComplete(int index, object oldValue, object newValue)
 		{
 			this.DetachItem(oldValue);
 			this.AttachItem(newValue);
-			this.owner.SetActive(true);
+			this.owner.NotifyChanged(true);
 		}
 
 		protected override void OnClear()
@@ -127,7 +127,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		protected override void OnClearComplete()
 		{
-			this.owner.SetActive(true);
+			this.owner.NotifyChanged(true);
 		}
 
 		protected override void OnValidate(object value)
