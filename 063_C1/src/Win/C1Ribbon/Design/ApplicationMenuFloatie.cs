@@ -90,17 +90,17 @@ namespace C1.Win.C1Ribbon.Design
 		private void OnChangeImageClick(object sender, EventArgs args)
 		{
 			EditCommand command = new ChangeImageCommand(menu);
-			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, command);
+			designer.GetDesignHost().AttachFloatie(popup, sender as ToolStripItem, command);
 		}
 
 		private void OnTextSettingsClick(object sender, EventArgs args)
 		{
-			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new TextFloatieForm(menu));
+			designer.GetDesignHost().AttachFloatie(popup, sender as ToolStripItem, new TextFloatieForm(menu));
 		}
 
 		private void OnMiscSettingsClick(object sender, EventArgs args)
 		{
-			designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(menu));
+			designer.GetDesignHost().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(menu));
 		}
 	}
 }

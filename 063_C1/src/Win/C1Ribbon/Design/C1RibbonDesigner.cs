@@ -157,47 +157,47 @@ namespace C1.Win.C1Ribbon.Design
 
 		#region [IRibbonDesignHost]
 
-		bool IRibbonDesignHost.IsActive()
+		bool IRibbonDesignHost.IsFloatieFormShown()
 		{
 			return _floatieFormShown;
 		}
 
-		void IRibbonDesignHost.AllowResize(bool value)
+		void IRibbonDesignHost.SetFloatieFormShown(bool value)
 		{
 			_floatieFormShown = value;
 		}
 
-		bool IRibbonDesignHost.HostForm()
+		bool IRibbonDesignHost.IsDropDownVisible()
 		{
 			return drop_down_visible;
 		}
 
-		void IRibbonDesignHost.AllowMove(bool value)
+		void IRibbonDesignHost.SetDropDownVisible(bool value)
 		{
 			drop_down_visible = value;
 		}
 
-		bool IRibbonDesignHost.ShowGuides()
+		bool IRibbonDesignHost.IsInplaceFormVisible()
 		{
 			return _inplaceFormVisible;
 		}
 
-		void IRibbonDesignHost.ShowGuides(bool value)
+		void IRibbonDesignHost.SetInplaceFormVisible(bool value)
 		{
 			_inplaceFormVisible = value;
 		}
 
-		InplaceTextForm IRibbonDesignHost.IsVisible()
+		InplaceTextForm IRibbonDesignHost.GetInplaceForm()
 		{
 			return _inplaceForm;
 		}
 
-		void IRibbonDesignHost.Location()
+		void IRibbonDesignHost.SetFloatieDeactivated()
 		{
 			_floatieDeactivated = true;
 		}
 
-		void IRibbonDesignHost.Opacity()
+		void IRibbonDesignHost.CloseMainFloatie()
 		{
 		    if (_mainFloatie != null)
 		        _mainFloatie.IsOpen = false;
@@ -269,7 +269,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		void IRibbonDesignHost.Hide()
 		{
-			(this as IRibbonDesignHost).AllowResize(true);
+			(this as IRibbonDesignHost).SetFloatieFormShown(true);
 			//hide help text in main floatie
 			_mainFloatie.ShowHelp = false;
 			if(_floatieOwners != null)
@@ -280,7 +280,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		void IRibbonDesignHost.RestoreState()
 		{
-			(this as IRibbonDesignHost).AllowResize(false);
+			(this as IRibbonDesignHost).SetFloatieFormShown(false);
 			if(_floatieOwners != null)
 				for (int i = 0; i < _floatieOwners.Count; i++)
 					_floatieOwners[i].ShowHelp();
@@ -797,12 +797,12 @@ namespace C1.Win.C1Ribbon.Design
 		private void actionsButton_DropDownOpening(object sender, EventArgs e)
 		{
 			(this as IRibbonDesignHost).Show();
-			(this as IRibbonDesignHost).AllowMove(true);
+			(this as IRibbonDesignHost).SetDropDownVisible(true);
 		}
 
 		private void actionsButton_DropDownClosed(object sender, EventArgs e)
 		{
-			(this as IRibbonDesignHost).AllowMove(false);
+			(this as IRibbonDesignHost).SetDropDownVisible(false);
 		}
 
 		private void addTabMenuItem_Click(object sender, EventArgs e)
@@ -879,9 +879,9 @@ namespace C1.Win.C1Ribbon.Design
 
 		bool IFloatieHost.IsActive()
 		{
-			// The floatie stays inactive while guides are shown, even when the smart designer is
+			// The floatie stays inactive while the in-place editor is shown, even when the smart designer is
 			// enabled.
-			return RibbonDesignContext.IsDesignTimeActive() && !(this as IRibbonDesignHost).ShowGuides();
+			return RibbonDesignContext.IsDesignTimeActive() && !(this as IRibbonDesignHost).IsInplaceFormVisible();
 		}
 
 		Form IFloatieHost.HostForm()

@@ -118,39 +118,39 @@ namespace C1.Win.C1Ribbon.Design {
 
         #region  IRibbonDesignHost members
         
-        bool IRibbonDesignHost.IsActive() {
+        bool IRibbonDesignHost.IsFloatieFormShown() {
             return _floatieFormShown;
         }
 
-        void IRibbonDesignHost.AllowResize(bool value) {
+        void IRibbonDesignHost.SetFloatieFormShown(bool value) {
             _floatieFormShown = value;
         }
 
-        bool IRibbonDesignHost.HostForm() {
+        bool IRibbonDesignHost.IsDropDownVisible() {
             return _dropDownVisible;
         }
 
-        void IRibbonDesignHost.AllowMove(bool value) {
+        void IRibbonDesignHost.SetDropDownVisible(bool value) {
             _dropDownVisible = value;
         }
 
-        bool IRibbonDesignHost.ShowGuides() {
+        bool IRibbonDesignHost.IsInplaceFormVisible() {
             return _inplaceFormVisible;
         }
 
-        void IRibbonDesignHost.ShowGuides(bool value) {
+        void IRibbonDesignHost.SetInplaceFormVisible(bool value) {
             _inplaceFormVisible = value;
         }
         
-        InplaceTextForm IRibbonDesignHost.IsVisible() {
+        InplaceTextForm IRibbonDesignHost.GetInplaceForm() {
             return _inplaceForm;
         }
         
-        void IRibbonDesignHost.Location() {
+        void IRibbonDesignHost.SetFloatieDeactivated() {
             _floatieDeactivated = true;
         }
 
-        void IRibbonDesignHost.Opacity() {
+        void IRibbonDesignHost.CloseMainFloatie() {
         }
 
         void IRibbonDesignHost.ReportError(Exception e) {
@@ -222,7 +222,7 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         void IRibbonDesignHost.Hide() {
-            ((IRibbonDesignHost)this).AllowResize(true);
+            ((IRibbonDesignHost)this).SetFloatieFormShown(true);
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
                     _floatieOwners[i].HideHelp();
@@ -232,7 +232,7 @@ namespace C1.Win.C1Ribbon.Design {
         }
 
         void IRibbonDesignHost.RestoreState() {
-            ((IRibbonDesignHost)this).AllowResize(false);
+            ((IRibbonDesignHost)this).SetFloatieFormShown(false);
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
                     _floatieOwners[i].ShowHelp();

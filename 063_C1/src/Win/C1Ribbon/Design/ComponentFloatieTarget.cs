@@ -63,7 +63,7 @@ namespace C1.Win.C1Ribbon.Design
 				}
 				catch (InvalidOperationException exp)
 				{
-					host.GetErrorHandler().ReportError(exp);
+					host.GetDesignHost().ReportError(exp);
 				}
 			}
 		}

@@ -29,7 +29,7 @@ namespace C1.Win.C1Ribbon.Design
         public DropIndicatorGlyph(RibbonDesignContext EC) : base(null)
         {
             m_EC = EC;
-            m_EC.SetOverlayE2(this);
+            m_EC.SetItemGlyph(this);
         }
         internal bool IsVisible()
         {

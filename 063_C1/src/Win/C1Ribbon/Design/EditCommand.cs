@@ -212,7 +212,7 @@ namespace C1.Win.C1Ribbon.Design
 					}
 					catch (InvalidOperationException exc)
 					{
-						host.GetErrorHandler().ReportError(exc);
+						host.GetDesignHost().ReportError(exc);
 						return;
 					}
 					RefreshState();
@@ -234,7 +234,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (InvalidOperationException exc)
 			{
-				host.GetErrorHandler().ReportError(exc);
+				host.GetDesignHost().ReportError(exc);
 			}
 			return ok;
 		}
@@ -308,8 +308,8 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					ow.InOwnerDropDown = false;
 				}
-				host.GetErrorHandler().Location();
-				host.GetErrorHandler().Show();
+				host.GetDesignHost().SetFloatieDeactivated();
+				host.GetDesignHost().Show();
 			}
 			base.OnDeactivate(e);
 		}

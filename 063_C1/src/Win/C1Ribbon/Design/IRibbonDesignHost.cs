@@ -13,38 +13,38 @@ namespace C1.Win.C1Ribbon.Design
 	internal interface IRibbonDesignHost
 	{
 		[SpecialName]
-		bool IsActive();
+		bool IsFloatieFormShown();
 
 		[SpecialName]
-		void AllowResize(bool value);
+		void SetFloatieFormShown(bool value);
 
 		/// <summary>
-		/// Unlike IFloatieHost.HostForm, this one returns a bool and not a Form.
+		/// Whether a drop-down of the designer is open.
 		/// </summary>
 		[SpecialName]
-		bool HostForm();
+		bool IsDropDownVisible();
 
 		[SpecialName]
-		void AllowMove(bool value);
+		void SetDropDownVisible(bool value);
 
 		/// <summary>
-		/// Pairs with the setter below, which takes a bool argument.
+		/// Pairs with the setter below.
 		/// </summary>
 		[SpecialName]
-		bool ShowGuides();
+		bool IsInplaceFormVisible();
 
 		[SpecialName]
-		void ShowGuides(bool value);
+		void SetInplaceFormVisible(bool value);
 
 		/// <summary>
-		/// Returns the in-place edit form, despite the name.
+		/// Returns the in-place edit form.
 		/// </summary>
 		[SpecialName]
-		InplaceTextForm IsVisible();
+		InplaceTextForm GetInplaceForm();
 
-		void Location();
+		void SetFloatieDeactivated();
 
-		void Opacity();
+		void CloseMainFloatie();
 
 		void ReportError(Exception exception);
 

@@ -44,7 +44,7 @@ namespace C1.Win.C1Ribbon.Design
 			this._textbox.Size = bounds.Size;
 			this._textbox.Font = font;
 			_cancelEdit = false;
-			_helper.GetErrorHandler().ShowGuides(true);
+			_helper.GetDesignHost().SetInplaceFormVisible(true);
 			this.Show();
 			this.BringToFront();
 			this._textbox.SelectionStart = 0;
@@ -105,7 +105,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			// Losing focus commits the edit, because _cancelEdit is still false here.
 			this.Hide();
-			_helper.GetErrorHandler().ShowGuides(false);
+			_helper.GetDesignHost().SetInplaceFormVisible(false);
 			base.OnDeactivate(e);
 		}
 
@@ -120,7 +120,7 @@ namespace C1.Win.C1Ribbon.Design
 				{
 					_cancelEdit = (e.KeyCode == Keys.Escape); // escape key cancels edit
 					this.Hide();
-					_helper.GetErrorHandler().ShowGuides(false);
+					_helper.GetDesignHost().SetInplaceFormVisible(false);
 					e.SuppressKeyPress = true;
 				}
 			}

@@ -133,7 +133,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (Exception exp)
 			{
-				host.GetErrorHandler().ReportError(exp);
+				host.GetDesignHost().ReportError(exp);
 			}
 			// Reloads so the boxes show the clamped values. The guard in LoadValues keeps this
 			// from re-marking the form dirty.

@@ -56,7 +56,7 @@ namespace C1.Win.C1Ribbon.Design
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					host.GetErrorHandler().ReportError(ex);
+					host.GetDesignHost().ReportError(ex);
 				}
 			}
 		}
@@ -72,7 +72,7 @@ namespace C1.Win.C1Ribbon.Design
 				}
 				catch (System.InvalidOperationException ex)
 				{
-					host.GetErrorHandler().ReportError(ex);
+					host.GetDesignHost().ReportError(ex);
 				}
 			}
 		}

@@ -68,7 +68,7 @@ namespace C1.Win.C1Ribbon.Design
 				string groupName = string.Empty;
 				if (currentGroup is C1StatusBar)
 				{
-					if (!designer.GetOverlayE2().IsRightPane())
+					if (!designer.GetItemGlyph().IsRightPane())
 					{
 						groupName = LocalizedStrings.GetString("C1StatusBar LeftPaneItems");
 					}
@@ -151,13 +151,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		protected virtual void ShowActions()
 		{
-			designer.GetErrorHandler().Show();
-			designer.GetErrorHandler().AllowMove(true);
+			designer.GetDesignHost().Show();
+			designer.GetDesignHost().SetDropDownVisible(true);
 		}
 
 		protected virtual void HideActions()
 		{
-			designer.GetErrorHandler().AllowMove(false);
+			designer.GetDesignHost().SetDropDownVisible(false);
 		}
 
 		private void OnCutClick(object sender, EventArgs args)
@@ -350,7 +350,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		protected virtual void RefreshSelection()
 		{
-			designer.GetErrorHandler().Opacity();
+			designer.GetDesignHost().CloseMainFloatie();
 		}
 
 		protected virtual void OnHidden()
@@ -370,10 +370,10 @@ namespace C1.Win.C1Ribbon.Design
 		bool IFloatieHost.IsActive()
 		{
 			bool isActive = false;
-			// The floatie is active only at design time, with no guides shown, a clean adorner and
+			// The floatie is active only at design time, with no in-place editor shown, a clean adorner and
 			// no hover. A hidden owner control also hides it.
 			if (RibbonDesignContext.IsDesignTimeActive() && 
-				!designer.GetErrorHandler().ShowGuides() && 
+				!designer.GetDesignHost().IsInplaceFormVisible() && 
 				!designer.IsAdornerDirty() && 
 				!designer.IsHoverActive()
 			)

@@ -331,7 +331,7 @@ namespace C1.Win.C1Ribbon.Design
     /// </summary>
     private void MiscSettingsHandler(object sender, EventArgs e)
     {
-      designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
+      designer.GetDesignHost().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(configToolBar));
     }
 
     #endregion //Event handlers 

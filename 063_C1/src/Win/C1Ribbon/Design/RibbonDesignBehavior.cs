@@ -342,7 +342,7 @@ namespace C1.Win.C1Ribbon.Design
                             // moving to (14,10) starts the drag.
                             if (Math.Abs(mouseLoc.X - m_ptMouseDown.X) >= dragSize.Width || Math.Abs(mouseLoc.Y - m_ptMouseDown.Y) >= dragSize.Height)
                             {
-                                m_EC.GetErrorHandler().Show();
+                                m_EC.GetDesignHost().Show();
                                 IMenuCommandService menuCommands = m_EC.GetMenuCommandService();
                                 // A menu command service holds one command per ID. The current
                                 // Escape (KeyCancel) command is therefore removed and kept in

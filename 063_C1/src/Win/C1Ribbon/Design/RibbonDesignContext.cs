@@ -200,8 +200,8 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		internal void ShowInplaceEditor(string text, Rectangle absoluteRectangle, Font font)
 		{
-			designHost.Opacity();
-			InplaceTextForm editForm = designHost.IsVisible();
+			designHost.CloseMainFloatie();
+			InplaceTextForm editForm = designHost.GetInplaceForm();
 			Rectangle rect = hostView.RectangleToScreen(absoluteRectangle);
 			editForm.ShowEditor((Component)ResolveQatItem(currentGroup), text, rect, font);
 			Application.DoEvents();
@@ -336,12 +336,12 @@ namespace C1.Win.C1Ribbon.Design
 			configToolBarGlyph = value;
 		}
 
-		internal DropIndicatorGlyph GetOverlayE2()
+		internal DropIndicatorGlyph GetItemGlyph()
 		{
 			return itemGlyph;
 		}
 
-		internal void SetOverlayE2(DropIndicatorGlyph value)
+		internal void SetItemGlyph(DropIndicatorGlyph value)
 		{
 			itemGlyph = value;
 		}
@@ -424,9 +424,9 @@ namespace C1.Win.C1Ribbon.Design
 
 		private void OnIdleTimerTick(object sender, EventArgs e)
 		{
-			// Nothing is applied while adorners are being rebuilt or guides are showing; the
+			// Nothing is applied while adorners are being rebuilt or the in-place editor is showing; the
 			// pending flags stay set so the work runs on a later tick.
-			if (timerStopped || adornerDirty || designHost.ShowGuides())
+			if (timerStopped || adornerDirty || designHost.IsInplaceFormVisible())
 				return;
 
 			// A hover highlight is cleared when another process takes the foreground, so the
@@ -570,7 +570,7 @@ namespace C1.Win.C1Ribbon.Design
 			return ribbonHost;
 		}
 
-		internal IRibbonDesignHost GetErrorHandler()
+		internal IRibbonDesignHost GetDesignHost()
 		{
 			return designHost;
 		}

@@ -308,9 +308,9 @@ namespace C1.Win.C1Ribbon.Design
                     bool showRP = false;
                     bool wantStatusbarProperties = false;
                     bool isRightPanePlaceholder = false;
-                    if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetOverlayE2()))
+                    if (_behBehavior.IsCursorOverGlyph(_behBehavior.GetItemGlyph()))
                     {
-                        wantStatusbarProperties = _behBehavior.GetOverlayE2().IsRightPane();
+                        wantStatusbarProperties = _behBehavior.GetItemGlyph().IsRightPane();
                         showRP = true;
                     }
                     else if (curHoverItem == null)
@@ -397,8 +397,8 @@ namespace C1.Win.C1Ribbon.Design
                     _behBehavior.GetOverlayC().UpdateTarget();
                 if (_behBehavior.GetOverlayD() != null)
                     _behBehavior.GetOverlayD().UpdateTarget();
-                if (_behBehavior.GetOverlayE2() != null)
-                    _behBehavior.GetOverlayE2().RefreshPaneState();
+                if (_behBehavior.GetItemGlyph() != null)
+                    _behBehavior.GetItemGlyph().RefreshPaneState();
                 // The previous element is repainted so its highlight is removed, and the new one
                 // is repainted so its highlight is drawn.
                 if (lastHoverItem != null && !object.ReferenceEquals(curHoverItem, lastHoverItem))

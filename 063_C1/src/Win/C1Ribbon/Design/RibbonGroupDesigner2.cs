@@ -661,13 +661,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		#region Events for appearance
 		private void OnSettingMiscClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.OwnerGroup));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.OwnerGroup));
 		}
 		private void OnChangeFontClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.OwnerGroup));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.OwnerGroup));
 		}
 		private void OnChangeImageClick(object sender, EventArgs e) {
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ImageFloatie(this.OwnerGroup));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ImageFloatie(this.OwnerGroup));
 		}
 
 		/// <summary>

@@ -140,7 +140,7 @@ namespace C1.Win.C1Ribbon.Design
           designer.NotifyComponentChanged((Component)owner, property);
           // Child collections are cleared on the design surface before disposal, while the target
           // is already out of its owner's list.
-          target.ClearCollectionsOnDesignSurface((IDesignerContext)designer.GetErrorHandler());
+          target.ClearCollectionsOnDesignSurface((IDesignerContext)designer.GetDesignHost());
           target.Dispose();
           dt.Commit();
         }
@@ -430,7 +430,7 @@ namespace C1.Win.C1Ribbon.Design
       {
         cc = new ImageFloatie(item);
       }
-      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, cc);
+      designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, cc);
     }
 
     /// <summary>
@@ -448,10 +448,10 @@ namespace C1.Win.C1Ribbon.Design
         item is RibbonTextBox ||
         item is RibbonTimePicker)
       {
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatie(item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatie(item));
         return;
       }
-      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
+      designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(item));
     }
 
     /// <summary>
@@ -463,24 +463,24 @@ namespace C1.Win.C1Ribbon.Design
 
       if (item is RibbonToggleButton)
       {
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ToggleButtonFloatieForm((RibbonToggleButton)item));
       }
       else if (item is RibbonComboBox || item is RibbonTextBox)
       {
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComboEditMiscFloatie(item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ComboEditMiscFloatie(item));
       }
       else if (item is RibbonProgressBar)
       {
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ProgressBarFloatieForm((RibbonProgressBar)item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ProgressBarFloatieForm((RibbonProgressBar)item));
       }
       else if (item is RibbonTrackBar)
       {
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TrackBarFloatieForm((RibbonTrackBar)item));
       }
       else
       {
         //To other common controls a general configuration may be applied:
-        designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
+        designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(item));
       }
     }
 
@@ -622,12 +622,12 @@ namespace C1.Win.C1Ribbon.Design
 
     private void TextSettingsClick(object sender, EventArgs e)
     {
-      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
+      designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TextFloatieForm(this.item));
     }
 
     private void MiscSettingsClick(object sender, EventArgs e)
     {
-      designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
+      designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.item));
     }
   }
 }

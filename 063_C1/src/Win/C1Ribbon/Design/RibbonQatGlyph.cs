@@ -252,7 +252,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		private void OnSettings(object sender, EventArgs e)
 		{
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new QatFloatieForm(this.m_qat));
 		}
 
 		private RibbonQat m_qat;

@@ -187,13 +187,13 @@ namespace C1.Win.C1Ribbon.Design
 		/// </summary>
 		protected override void ShowActions()
 		{
-			designer.GetErrorHandler().Show();
+			designer.GetDesignHost().Show();
 			this.pasteItem.Enabled = false;
 			if (Clipboard.ContainsData(RibbonActionsFloatie.ClipboardFormat))
 			{
 				this.pasteItem.Enabled = true;
 			}
-			designer.GetErrorHandler().AllowMove(true);
+			designer.GetDesignHost().SetDropDownVisible(true);
 		}
 
 		/// <summary>
@@ -229,17 +229,17 @@ namespace C1.Win.C1Ribbon.Design
 		private void OnClickImageSetting(object sender, EventArgs e)
 		{
 			EditCommand image = new ImageFloatie(this.m_tab);
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, image);
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, image);
 		}
 
 		private void OnClickText(object sender, EventArgs e)
 		{
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new TabGroupTextFloatieForm(this.m_tab));
 		}
 
 		private void OnClickTabSetting(object sender, EventArgs e)
 		{
-			designer.GetErrorHandler().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
+			designer.GetDesignHost().AttachFloatie(this.popup, sender as ToolStripItem, new ComponentFloatieTarget(this.m_tab));
 		}
 
 		private RibbonTab m_tab;

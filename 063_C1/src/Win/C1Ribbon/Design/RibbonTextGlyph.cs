@@ -105,13 +105,13 @@ namespace C1.Win.C1Ribbon.Design
 
 		public override void Paint(PaintEventArgs args)
 		{
-			IRibbonDesignHost itemDesignerUtil = designer.GetErrorHandler();
+			IRibbonDesignHost itemDesignerUtil = designer.GetDesignHost();
 			// Skips drawing when there is no text, or when the design surface or host is busy with
 			// another mode.
 			if (
 				text == null ||
 				(!designer.IsSuppressed() && !designer.IsCursorOverControl()) ||
-				(!RibbonDesignContext.IsDesignTimeActive() || itemDesignerUtil.IsActive() || itemDesignerUtil.HostForm() || itemDesignerUtil.ShowGuides())
+				(!RibbonDesignContext.IsDesignTimeActive() || itemDesignerUtil.IsFloatieFormShown() || itemDesignerUtil.IsDropDownVisible() || itemDesignerUtil.IsInplaceFormVisible())
 			)
 			{
 				return;

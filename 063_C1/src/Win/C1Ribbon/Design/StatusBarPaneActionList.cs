@@ -64,7 +64,7 @@ namespace C1.Win.C1Ribbon.Design
 		internal override bool CanShow()
 		{
 			bool isSelected = false;
-			DropIndicatorGlyph glyph = designer.GetOverlayE2();
+			DropIndicatorGlyph glyph = designer.GetItemGlyph();
 			if (glyph != null && !this.m_component.IsDisposed && glyph.IsVisible() && glyph.IsRightPane() == this.m_isRight && designer.IsCursorOverGlyph(glyph))
 			{
 				foreach (IComponent component in designer.GetSelectionService().GetSelectedComponents())

@@ -135,7 +135,7 @@ namespace C1.Win.C1Ribbon.Design {
 			{
 				// A rejected Label stops the commit, and Text and ToolTip are not written. The
 				// flag is already cleared, so those edits are not retried.
-				host.GetErrorHandler().ReportError(ex);
+				host.GetDesignHost().ReportError(ex);
 				return;
 			}
 

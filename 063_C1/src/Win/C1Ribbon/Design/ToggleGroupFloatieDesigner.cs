@@ -105,7 +105,7 @@ namespace C1.Win.C1Ribbon.Design
     #region tsb_Click
     private void tsb_Click(object sender, EventArgs e)
     {
-        designer.GetErrorHandler().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
+        designer.GetDesignHost().AttachFloatie(popup, sender as ToolStripItem, new ComponentFloatieTarget(_button));
     }
     #endregion
   }

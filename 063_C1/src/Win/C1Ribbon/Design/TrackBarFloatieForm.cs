@@ -125,7 +125,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch ( Exception ex )
 			{
-				host.GetErrorHandler().ReportError( ex );
+				host.GetDesignHost().ReportError( ex );
 			}
 			// Reloading shows the clamped values and whatever the track bar actually kept, even
 			// after a reported error.

@@ -246,7 +246,7 @@ namespace C1.Win.C1Ribbon.Design
 			}
 			catch (InvalidOperationException ex)
 			{
-				host.GetErrorHandler().ReportError(ex);
+				host.GetDesignHost().ReportError(ex);
 				return;
 			}
 
