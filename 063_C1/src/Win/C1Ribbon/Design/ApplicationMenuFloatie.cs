@@ -19,22 +19,22 @@ namespace C1.Win.C1Ribbon.Design
 			menu = applicationMenu;
 		}
 
-		internal override ViewElement IsVisible
+		internal override ViewElement TargetElement
 		{
 			get { return menu.GetViewElement(); }
 		}
 
-		protected override bool Opacity()
+		protected override bool CanCopy()
 		{
 			return false;
 		}
 
-		protected override bool Location()
+		protected override bool CanPaste()
 		{
 			return false;
 		}
 
-		protected override bool Show()
+		protected override bool CanDelete()
 		{
 			return false;
 		}
@@ -52,7 +52,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Puts the popup at the bottom-left corner of the menu element, converted to screen
 		/// coordinates.
 		/// </summary>
-		internal override System.Drawing.Point HostForm()
+		internal override System.Drawing.Point GetPopupLocation()
 		{
 			System.Drawing.Rectangle itemBounds = designer.GetRootControl().GetElementBounds(menu.GetViewElement());
 			return designer.GetRootControl().PointToScreen(new System.Drawing.Point(itemBounds.X, itemBounds.Y + itemBounds.Height));
@@ -62,7 +62,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Called by Attach when there is no popup yet. It has to set popup, since Attach then uses
 		/// it.
 		/// </summary>
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			popup = new PopupFloatie(this);
 			popup.HelpVisibleChanged += new EventHandler(this.OnHelpVisibleChanged);

@@ -324,7 +324,7 @@ namespace C1.Win.C1Ribbon.Design
 			if(_floatieOwners != null)
 				foreach (RibbonActionsFloatie fo in _floatieOwners)
 				{
-					if ((object)fo.IsVisible == (object)element)
+					if ((object)fo.TargetElement == (object)element)
 						return fo;
 				}
 			return null;
@@ -414,7 +414,7 @@ namespace C1.Win.C1Ribbon.Design
 					// Owners are matched by reference to the config element they were attached
 					// for; the loop runs backwards so RemoveAt does not skip the next entry, and
 					// every match is disposed before removal.
-					if (object.ReferenceEquals(_floatieOwners[i].IsVisible, element))
+					if (object.ReferenceEquals(_floatieOwners[i].TargetElement, element))
 					{
 						_floatieOwners[i].Dispose();
 						_floatieOwners.RemoveAt(i);

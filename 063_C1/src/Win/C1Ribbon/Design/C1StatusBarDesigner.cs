@@ -274,7 +274,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal RibbonActionsFloatie GetFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 foreach (RibbonActionsFloatie fo in _floatieOwners) {
-                    if ((object)fo.IsVisible == (object)element) {
+                    if ((object)fo.TargetElement == (object)element) {
                         return fo;
                     }
                 }
@@ -337,7 +337,7 @@ namespace C1.Win.C1Ribbon.Design {
         internal void RemoveFloatieOwner(ViewElement element) {
             if (_floatieOwners != null) {
                 for (int i = 0; i < _floatieOwners.Count; i++) {
-                    if (ReferenceEquals(_floatieOwners[i].IsVisible, element)) {
+                    if (ReferenceEquals(_floatieOwners[i].TargetElement, element)) {
                         _floatieOwners[i].Dispose();
                         _floatieOwners.RemoveAt(i);
                         return;

@@ -41,7 +41,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Used for showing popup floatie.
 		/// </summary>
 		/// <returns></returns>
-		internal override System.Drawing.Point HostForm() {
+		internal override System.Drawing.Point GetPopupLocation() {
 			// The cursor position is saved when the bar opens, and TryInsertItem later uses it as
 			// the insert point.
 			this.newRibbonItemLocation = Cursor.Position;

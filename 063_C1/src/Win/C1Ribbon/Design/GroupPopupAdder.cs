@@ -40,7 +40,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Used for showing popup floatie.
 		/// </summary>
 		/// <returns></returns>
-		internal override System.Drawing.Point HostForm() {
+		internal override System.Drawing.Point GetPopupLocation() {
 			ViewElement tab = this.OwnerGroup.GetViewElement();
 			PopupHost calcObject = designer.GetHostElement(tab) as PopupHost;
 			

@@ -31,10 +31,10 @@ namespace C1.Win.C1Ribbon.Design
 		/// Subclasses supply the element, the visibility test, the screen location and popup
 		/// creation.
 		/// </summary>
-		internal abstract ViewElement IsVisible { get; }
+		internal abstract ViewElement TargetElement { get; }
 		internal abstract bool CanShow();
-		internal abstract Point HostForm();
-		internal abstract void IsActive();
+		internal abstract Point GetPopupLocation();
+		internal abstract void CreatePopup();
 
 		public void Dispose()
 		{
@@ -48,11 +48,11 @@ namespace C1.Win.C1Ribbon.Design
 		internal virtual void Attach(RibbonDesignContext context)
 		{
 			designer = context;
-			// IsActive must assign popup before it is used on the next line. The popup is created
+			// CreatePopup must assign popup before it is used on the next line. The popup is created
 			// only once per instance.
 			if (popup == null)
 			{
-				this.IsActive();
+				this.CreatePopup();
 				popup.AutoPopupDelay = TimeSpan.Zero;
 			}
 		}
@@ -166,7 +166,7 @@ namespace C1.Win.C1Ribbon.Design
 			{
 				// Cut needs both the copy check and the delete check to pass. Subclasses can turn
 				// off either one.
-				if (this.Opacity() && this.Show())
+				if (this.CanCopy() && this.CanDelete())
 				{
 					this.CutItems();
 				}
@@ -181,7 +181,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			try
 			{
-				if (this.Opacity())
+				if (this.CanCopy())
 				{
 					this.CopyToClipboard();
 				}
@@ -196,7 +196,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			try
 			{
-				if (this.Location())
+				if (this.CanPaste())
 				{
 					this.PasteFromClipboard();
 				}
@@ -211,9 +211,9 @@ namespace C1.Win.C1Ribbon.Design
 		{
 			try
 			{
-				if (this.Show())
+				if (this.CanDelete())
 				{
-					this.Hide();
+					this.DeleteItems();
 				}
 			}
 			catch (Exception e)
@@ -222,17 +222,17 @@ namespace C1.Win.C1Ribbon.Design
 			}
 		}
 
-		protected virtual bool Opacity()
+		protected virtual bool CanCopy()
 		{
 			return true;
 		}
 
-		protected virtual bool Location()
+		protected virtual bool CanPaste()
 		{
 			return true;
 		}
 
-		protected virtual bool Show()
+		protected virtual bool CanDelete()
 		{
 			return true;
 		}
@@ -244,7 +244,7 @@ namespace C1.Win.C1Ribbon.Design
 		protected virtual void CutItems()
 		{
 			this.CopyToClipboard();
-			this.Hide();
+			this.DeleteItems();
 		}
 
 		protected virtual void WriteItemXml(XmlTextWriter writer)
@@ -328,7 +328,7 @@ namespace C1.Win.C1Ribbon.Design
 			designer.GetRibbonControl().UpdateLayout();
 		}
 
-		protected virtual void Hide()
+		protected virtual void DeleteItems()
 		{
 		}
 
@@ -378,7 +378,7 @@ namespace C1.Win.C1Ribbon.Design
 				!designer.IsHoverActive()
 			)
 			{
-				RibbonItemContext item = this.IsVisible as RibbonItemContext;
+				RibbonItemContext item = this.TargetElement as RibbonItemContext;
 				if (item != null && item.GetOwnerControl() != null)
 				{
 					isActive = item.GetOwnerControl().Visible;
@@ -408,7 +408,7 @@ namespace C1.Win.C1Ribbon.Design
 
 		Point IFloatieHost.Location()
 		{
-			return this.HostForm();
+			return this.GetPopupLocation();
 		}
 
 		double IFloatieHost.Opacity()

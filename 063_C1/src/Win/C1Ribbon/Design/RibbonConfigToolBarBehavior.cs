@@ -36,7 +36,7 @@ namespace C1.Win.C1Ribbon.Design
 
 #region Proprietà
 
-    internal override ViewElement IsVisible
+    internal override ViewElement TargetElement
     {
       get
       {
@@ -48,17 +48,17 @@ namespace C1.Win.C1Ribbon.Design
 
 #region Metodi
 
-    protected override bool Opacity()
+    protected override bool CanCopy()
     {
       return false;
     }
 
-    protected override bool Location()
+    protected override bool CanPaste()
     {
       return false;
     }
 
-    protected override bool Show()
+    protected override bool CanDelete()
     {
       return false;
     }
@@ -73,7 +73,7 @@ namespace C1.Win.C1Ribbon.Design
       return glyph != null && !configToolBar.IsLocked && object.ReferenceEquals(glyph.GetCurrentToolBar(), configToolBar) && designer.ContainsGroup(configToolBar) && designer.IsCursorOverGlyph(glyph);
     }
 
-    internal override Point HostForm()
+    internal override Point GetPopupLocation()
     {
       // The floatie is anchored in screen coordinates at the bottom-left corner of the toolbar
       // bounds.
@@ -81,7 +81,7 @@ namespace C1.Win.C1Ribbon.Design
       return designer.GetRootControl().PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
-    internal override void IsActive()
+    internal override void CreatePopup()
     {
       // A fresh popup is built on each call. The drop-down button must be created before
       // AddMenuEntry runs, because entries are added to its DropDown.

@@ -78,7 +78,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// Get Owner
 		/// </summary>
-		internal override ViewElement IsVisible {
+		internal override ViewElement TargetElement {
 			get { 
 				// The floatie is tied to the group's own element, which its designer matches owners by.
 				return this.OwnerGroup.GetViewElement();
@@ -101,7 +101,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Initialize launcher button buttons.
 		/// </summary>
 		private void InitializeLauncherButtonButtons() {
-			// Exactly one button of the pair is visible at a time. This method assumes IsActive
+			// Exactly one button of the pair is visible at a time. This method assumes CreatePopup
 			// has already created both buttons, so calling it earlier would dereference null
 			// fields.
 			if (this.OwnerGroup.HasLauncherButton) {
@@ -289,7 +289,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// Called when this group should be removed.
 		/// </summary>
-		protected override void Hide() {
+		protected override void DeleteItems() {
 			// The selection is cleared first so that no selected component points at the group
 			// after it is disposed.
 			designer.GetSelectionService().SetSelectedComponents(new IComponent[] {}, SelectionTypes.Replace);
@@ -332,7 +332,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// Initialize.
 		/// </summary>
-		internal override void IsActive() {
+		internal override void CreatePopup() {
 			// initialize floatie
 			this.popup = new PopupFloatie(this);
 			// The dropdown gets its standard entries first, then a separator, then one entry for

@@ -36,7 +36,7 @@ namespace C1.Win.C1Ribbon.Design
       }
     }
 
-    internal override ViewElement IsVisible
+    internal override ViewElement TargetElement
     {
       get
       {
@@ -74,7 +74,7 @@ namespace C1.Win.C1Ribbon.Design
       this.parentItem = context.ResolveQatItem(this.item) as RibbonItem;
     }
 
-    internal override Point HostForm()
+    internal override Point GetPopupLocation()
     {
       // The floatie is anchored in screen coordinates below the item's view element bounds.
       Rectangle r = designer.GetRootControl().GetElementBounds(this.item.GetViewElement());
@@ -91,7 +91,7 @@ namespace C1.Win.C1Ribbon.Design
     /// Removes TargetItem from its owner's item list as one undoable step. Nothing happens when the
     /// target has no owner or is locked.
     /// </summary>
-    protected override void Hide()
+    protected override void DeleteItems()
     {
       RibbonItem target = this.TargetItem;
       RibbonElement owner = target.GetParent();
@@ -302,7 +302,7 @@ namespace C1.Win.C1Ribbon.Design
     protected override void RefreshSelection()
     {
       base.RefreshSelection();
-      // The QAT and hot-item buttons exist only when the item allowed the QAT in IsActive. The
+      // The QAT and hot-item buttons exist only when the item allowed the QAT in CreatePopup. The
       // null checks keep the update from running when they were never built.
       if (this.addToQatButton != null)
         this.UpdateQatButtons();
@@ -352,7 +352,7 @@ namespace C1.Win.C1Ribbon.Design
       this.addToHotItemsButton.Visible = true;
     }
 
-    internal override void IsActive()
+    internal override void CreatePopup()
     {
       this.popup = new PopupFloatie(this);
       this.popup.HelpVisibleChanged += new EventHandler(this.OnHelpVisibleChanged);
@@ -593,17 +593,17 @@ namespace C1.Win.C1Ribbon.Design
       controlHost = host;
     }
 
-    protected override bool Opacity()
+    protected override bool CanCopy()
     {
       return false;
     }
 
-    protected override bool Location()
+    protected override bool CanPaste()
     {
       return false;
     }
 
-    internal override void IsActive()
+    internal override void CreatePopup()
     {
       this.popup = new PopupFloatie(this);
       this.popup.HelpVisibleChanged += new EventHandler(this.OnHelpVisibleChanged);

@@ -28,7 +28,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// The element the toolbar is tied to is the bar's own view.
 		/// </summary>
-		internal override ViewElement IsVisible
+		internal override ViewElement TargetElement
 		{
 			get
 			{
@@ -36,17 +36,17 @@ namespace C1.Win.C1Ribbon.Design
 			}
 		}
 
-		protected override bool Opacity()
+		protected override bool CanCopy()
 		{
 			return false;
 		}
 
-		protected override bool Location()
+		protected override bool CanPaste()
 		{
 			return false;
 		}
 
-		protected override bool Show()
+		protected override bool CanDelete()
 		{
 			return false;
 		}
@@ -67,7 +67,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Places the toolbar at the bar's lower left corner, turned into screen coordinates
 		/// through the root control.
 		/// </summary>
-		internal override Point HostForm()
+		internal override Point GetPopupLocation()
 		{
 			Rectangle bounds = designer.GetLabelGlyphBounds(this.m_qat, false);
 			// Adding the height puts the top of the toolbar on the bar's bottom edge, e.g. bounds
@@ -79,7 +79,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// Builds the popup: one drop-down holding an entry per item type the bar accepts, then a
 		/// settings button. Each entry's order in the drop-down follows the order of the Add calls.
 		/// </summary>
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			this.popup = new PopupFloatie(this);
 			this.popup.HelpVisibleChanged += OnHelpVisibleChanged;
@@ -371,7 +371,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// The four buttons are all created here; UpdateQatButtons and UpdateMenuButtons then
 		/// choose which of each pair to show.
 		/// </summary>
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			this.popup = new PopupFloatie(this);
 			this.popup.HelpVisibleChanged += OnHelpVisibleChanged;
@@ -415,7 +415,7 @@ namespace C1.Win.C1Ribbon.Design
 		{
 		}
 
-		internal override Point HostForm()
+		internal override Point GetPopupLocation()
 		{
 			Rectangle bounds = designer.GetRootControl().GetElementBounds(this.item.GetViewElement());
 			// Lifts the toolbar 7 pixels above the separator's bottom edge, e.g. bounds Y 20 and
@@ -423,7 +423,7 @@ namespace C1.Win.C1Ribbon.Design
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height - 7));
 		}
 
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			this.popup = new PopupFloatie(this);
 			this.popup.HelpVisibleChanged += OnHelpVisibleChanged;

@@ -24,7 +24,7 @@ namespace C1.Win.C1Ribbon.Design
 			this.m_tab = tab;
 		}
 
-		internal override ViewElement IsVisible
+		internal override ViewElement TargetElement
 		{
 			get
 			{
@@ -43,7 +43,7 @@ namespace C1.Win.C1Ribbon.Design
 					!designer.IsCursorOverAnyAdorner();
 		}
 		
-		internal override Point HostForm()
+		internal override Point GetPopupLocation()
 		{
 			Rectangle bounds = designer.GetRootControl().GetElementBounds(this.m_tab.GetViewElement());
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(bounds.X, bounds.Y + bounds.Height));
@@ -119,7 +119,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// Removes the tab. Selection is cleared first so that no removed component stays selected.
 		/// </summary>
-		protected override void Hide()
+		protected override void DeleteItems()
 		{
 			DesignerTransaction transaction;
 			designer.GetSelectionService().SetSelectedComponents(new IComponent[] { }, SelectionTypes.Replace);
@@ -148,7 +148,7 @@ namespace C1.Win.C1Ribbon.Design
 			designer.ResetGroup();
 		}
 
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			this.popup = new PopupFloatie(this);
 			this.popup.HelpVisibleChanged += OnHelpVisibleChanged;

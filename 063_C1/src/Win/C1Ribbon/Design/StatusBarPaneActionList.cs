@@ -26,7 +26,7 @@ namespace C1.Win.C1Ribbon.Design
 		/// <summary>
 		/// Picks the right or left pane view from the flag given at construction.
 		/// </summary>
-		internal override ViewElement IsVisible
+		internal override ViewElement TargetElement
 		{
 			get
 			{
@@ -42,17 +42,17 @@ namespace C1.Win.C1Ribbon.Design
 			}
 		}
 
-		protected override bool Opacity()
+		protected override bool CanCopy()
 		{
 			return false;
 		}
 
-		protected override bool Location()
+		protected override bool CanPaste()
 		{
 			return false;
 		}
 
-		protected override bool Show()
+		protected override bool CanDelete()
 		{
 			return false;
 		}
@@ -79,7 +79,7 @@ namespace C1.Win.C1Ribbon.Design
 			return isSelected;
 		}
 
-		internal override Point HostForm()
+		internal override Point GetPopupLocation()
 		{
 			// The side flag is passed as the element argument here, unlike the other toolbars
 			// which pass an element.
@@ -87,7 +87,7 @@ namespace C1.Win.C1Ribbon.Design
 			return ((Control)designer.GetRootControl()).PointToScreen(new Point(screenBounds.X, screenBounds.Y + screenBounds.Height));
 		}
 
-		internal override void IsActive()
+		internal override void CreatePopup()
 		{
 			this.popup = new PopupFloatie(this);
 			this.popup.HelpVisibleChanged += OnHelpVisibleChanged;

@@ -41,7 +41,7 @@ namespace C1.Win.C1Ribbon.Design
             designer.IsCursorOverGlyph(ag);
     }
 
-    internal override Point HostForm()
+    internal override Point GetPopupLocation()
     {
         Rectangle r = designer.GetLabelGlyphBounds(_button, false);
         // Anchors the popup at the bottom-left corner of the item, converted from root-control
@@ -49,7 +49,7 @@ namespace C1.Win.C1Ribbon.Design
         return ((Control)(designer.GetRootControl())).PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
-    internal override void IsActive()
+    internal override void CreatePopup()
     {
         popup = new PopupFloatie(this);
         popup.HelpVisibleChanged += new EventHandler(OnHelpVisibleChanged);

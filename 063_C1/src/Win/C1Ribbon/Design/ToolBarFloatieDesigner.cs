@@ -41,14 +41,14 @@ namespace C1.Win.C1Ribbon.Design
             designer.IsCursorOverGlyph(tbig);
     }
 
-    internal override Point HostForm()
+    internal override Point GetPopupLocation()
     {
         Rectangle r = designer.GetLabelGlyphBounds(_button, false);
         // The popup opens just below the toolbar's left edge, in screen coordinates.
         return ((Control)(designer.GetRootControl())).PointToScreen(new Point(r.X, r.Y + r.Height));
     }
 
-    internal override void IsActive()
+    internal override void CreatePopup()
     {
         popup = new PopupFloatie(this);
         popup.HelpVisibleChanged += new EventHandler(OnHelpVisibleChanged);
