@@ -48,7 +48,7 @@ namespace C1.Win.C1Gauge
 			shadow = new ShadowSettings(this, false);
 		}
 
-		internal void GetBehavior()
+		internal void ResetRendering()
 		{
 			customImage.ResetRendering();
 		}

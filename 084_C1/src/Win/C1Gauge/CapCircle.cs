@@ -58,7 +58,7 @@ namespace C1.Win.C1Gauge
 		// from IGaugeElement
 		void IGaugeElement.NotifyChanged(bool value)
 		{
-			GetBehavior();
+			InvalidateOwner();
 		}
 
 		// from IGaugeItem
@@ -88,7 +88,7 @@ namespace C1.Win.C1Gauge
 			if (radius != value && value >= 0d)
 			{
 				radius = value;
-				GetBehavior();
+				InvalidateOwner();
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace C1.Win.C1Gauge
 		{
 			if (value == null) return;
 			filling.CopyFrom(value);
-			GetBehavior();
+			InvalidateOwner();
 		}
 
 		protected bool HasFilling()
@@ -123,7 +123,7 @@ namespace C1.Win.C1Gauge
 		{
 			if (value == null) return;
 			gradient.CopyFrom(value);
-			GetBehavior();
+			InvalidateOwner();
 		}
 
 		protected bool HasGradient()
@@ -153,7 +153,7 @@ namespace C1.Win.C1Gauge
 			}
 		}
 
-		internal void GetBehavior()
+		internal void InvalidateOwner()
 		{
 			if (owner != null) owner.Invalidate();
 		}

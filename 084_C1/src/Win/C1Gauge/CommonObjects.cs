@@ -780,7 +780,7 @@ namespace C1.Win.C1Gauge
 
 		#region internal properties
 
-		internal GaugeImage GetBehavior()
+		internal GaugeImage GetGaugeImage()
 		{
 			return image;
 		}

@@ -829,7 +829,7 @@ namespace C1.Win.C1Gauge
 				image = GetCustomImage();
 				CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
 				if (commonImage != null)
-					image = commonImage.GetBehavior();
+					image = commonImage.GetGaugeImage();
 				fixsz = image.TryGetSize(pointer.Thickness, out szX, out szY);
 				// A custom image with a fixed zero size means nothing can be drawn, so no mark is
 				// drawn at all.
@@ -1252,7 +1252,7 @@ namespace C1.Win.C1Gauge
 				image = GetCustomImage();
 				CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
 				if (commonImage != null)
-					image = commonImage.GetBehavior();
+					image = commonImage.GetGaugeImage();
 				fixsz = image.TryGetSize(pointer.Length, out szX, out szY);
 				if (fixsz && ((szX == 0) || (szY == 0)))
 					return;

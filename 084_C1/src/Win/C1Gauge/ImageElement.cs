@@ -413,7 +413,7 @@ namespace C1.Win.C1Gauge
 			CommonImage2 commonImage = this.FindCommonImage();
 			if (commonImage != null)
 			{
-				gaugeImage = commonImage.GetBehavior();
+				gaugeImage = commonImage.GetGaugeImage();
 			}
 			else
 			{

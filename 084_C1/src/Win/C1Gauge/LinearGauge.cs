@@ -402,7 +402,7 @@ namespace C1.Win.C1Gauge
 			GaugeImage iMap = P.GetBehavior();
 			CommonImage2 commonImage = FindCommonImage(iMap.GetCommonImageName());
 			if (commonImage != null)
-				iMap = commonImage.GetBehavior();
+				iMap = commonImage.GetGaugeImage();
 			// only use image when is available
 			bool useImgMap = iMap.TryGetSize(gauge.Length, out imgWidth, out imgHeight);
 			if (useImgMap)

@@ -36,7 +36,7 @@ namespace C1.Win.C1Gauge
             // internally.
             if (disposing && !this.InternallyCreated)
             {
-                this.basePointer.GetBehavior();
+                this.basePointer.ResetRendering();
             }
 
             base.Dispose(disposing);
@@ -587,7 +587,7 @@ namespace C1.Win.C1Gauge
             CommonImage2 commonImage = this.FindCommonImage(pointerImg.GetCommonImageName());
             if (commonImage != null)
             {
-                pointerImg = commonImage.GetBehavior();
+                pointerImg = commonImage.GetGaugeImage();
             }
 
             bool imgStyle = pointerImg.TryGetSize(pointerOriginXY.Thickness, out imageWidth, out imageHeight);
@@ -810,7 +810,7 @@ namespace C1.Win.C1Gauge
             CommonImage2 commonImage = this.FindCommonImage(capImg.GetCommonImageName());
             if (commonImage != null)
             {
-                capImg = commonImage.GetBehavior();
+                capImg = commonImage.GetGaugeImage();
             }
 
             bool imgStyle = capImg.TryGetSize(pointerOriginXY.Thickness, out imageWidth, out imageHeight);

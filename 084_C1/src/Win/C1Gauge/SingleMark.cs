@@ -916,7 +916,7 @@ namespace C1.Win.C1Gauge
                 CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
                 if (commonImage != null)
                 {
-                    image = commonImage.GetBehavior();
+                    image = commonImage.GetGaugeImage();
                 }
             }
             double imageWidth;
@@ -1348,7 +1348,7 @@ namespace C1.Win.C1Gauge
                 CommonImage2 commonImage = GetOwnerGauge().FindCommonImage(image.GetCommonImageName());
                 if (commonImage != null)
                 {
-                    image = commonImage.GetBehavior();
+                    image = commonImage.GetGaugeImage();
                 }
             }
             // A linear mark sizes against pointer.Length, where a radial one uses Thickness.

@@ -115,7 +115,7 @@ namespace C1.Shared.Design.C1Gauge
 
                 list.Insert(toIndex, item);
 
-                item.GetBehavior();
+                item.InvalidateOwner();
             }
         }
 

@@ -218,7 +218,7 @@ namespace C1.Shared.Design.C1Gauge
 			{
 				ValueImage image = (ValueImage)items[index];
 				CommonImage2 commonImage = gauge.FindCommonImage(image.Image.GetCommonImageName());
-				image.RenderImage = commonImage != null ? commonImage.GetBehavior() : image.Image;
+				image.RenderImage = commonImage != null ? commonImage.GetGaugeImage() : image.Image;
 				image.RenderOrder = index;
 				if (!double.IsNaN(image.Value))
 				{
