@@ -9,7 +9,7 @@ namespace C1.C1Flash.Base
 		/// </summary>
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x22);
+			stream.WriteByte((uint)FActions.GetProperty);
 		}
 	}
 }

@@ -31,7 +31,7 @@ namespace C1.C1Flash.Base
 			FSWFStream fSWFStreams = new FSWFStream();
 			this._url.WriteToSWFStream(fSWFStreams);
 			this._window.WriteToSWFStream(fSWFStreams);
-			stream.WriteByte(0x83);
+			stream.WriteByte((uint)FActions.GetURL);
 			// The length word counts only the url and window bytes, not the action code or the
 			// length word itself.
 			stream.WriteWord(fSWFStreams.Size);

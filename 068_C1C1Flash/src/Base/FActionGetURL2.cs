@@ -28,7 +28,7 @@ namespace C1.C1Flash.Base
 		/// </summary>
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x9a);
+			stream.WriteByte((uint)FActions.GetURL2);
 			stream.WriteByte(0x01);
 			stream.WriteByte(0x00);
 			// The enum value goes straight into the top two bits: None=0, GET=1, POST=2.

@@ -11,7 +11,7 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x81);
+			stream.WriteByte((uint)FActions.GotoFrame);
 			// The payload length is 2 because the frame index is a single word.
 			stream.WriteWord(2);
 			stream.WriteWord(this._frameIndex);

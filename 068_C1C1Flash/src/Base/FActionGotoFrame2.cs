@@ -11,7 +11,7 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x9f);
+			stream.WriteByte((uint)FActions.GotoFrame2);
 			// The payload length is 1 because only the play flag byte follows.
 			stream.WriteWord(1);
 			// A true value writes 1, so playback continues after the jump; false writes 0.

@@ -12,7 +12,7 @@ namespace C1.C1Flash.Base
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
 			// The action code is followed by a length word, then the label string.
-			stream.WriteByte(0x8c);
+			stream.WriteByte((uint)FActions.GotoLabel);
 			stream.WriteWord((uint)(this._label.Length + 1));
 			this._label.WriteToSWFStream(stream);
 		}

@@ -10,7 +10,7 @@ namespace C1.C1Flash.Base
 		/// </summary>
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x4);
+			stream.WriteByte((uint)FActions.NextFrame);
 		}
 	}
 }

@@ -44,7 +44,7 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x96);
+			stream.WriteByte((uint)FActions.Push);
 			uint length = 0;
 			uint type = this._type;
 			if (type == 0)

@@ -8,7 +8,7 @@ namespace C1.C1Flash.Base
 		{
 			// Writes only a one-byte action code. This action carries no payload, so no length
 			// word follows.
-			stream.WriteByte(0x23);
+			stream.WriteByte((uint)FActions.SetProperty);
 		}
 	}
 }

@@ -12,7 +12,7 @@ namespace C1.C1Flash.Base
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
 			// The action code is followed by a length word, then the target name.
-			stream.WriteByte(0x8b);
+			stream.WriteByte((uint)FActions.SetTarget);
 			stream.WriteWord((uint)(this._targetName.Length + 1));
 			this._targetName.WriteToSWFStream(stream);
 		}

@@ -14,7 +14,7 @@ namespace C1.C1Flash.Base
 
 		public override void WriteToSWFStream(FSWFStream stream)
 		{
-			stream.WriteByte(0x8a);
+			stream.WriteByte((uint)FActions.WaitForFrame);
 			// The length is 3: a two-byte frame index followed by a one-byte skip count.
 			stream.WriteWord(3);
 			stream.WriteWord(this._frameIndex);

@@ -13,7 +13,7 @@ namespace C1.C1Flash.Base
 		{
 			// Uses its own action code, distinct from FActionWaitForFrame; the payload holds only the
 			// one-byte skip count.
-			stream.WriteByte(0x8d);
+			stream.WriteByte((uint)FActions.WaitForFrame2);
 			stream.WriteWord(1);
 			stream.WriteByte(this._skipCount);
 		}
