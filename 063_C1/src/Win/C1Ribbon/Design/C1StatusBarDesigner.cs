@@ -200,7 +200,7 @@ namespace C1.Win.C1Ribbon.Design {
                 }
 
                 _floatieForm = null;
-                // Floatie help is restored only when the editor closed by itself; when Location
+                // Floatie help is restored only when the editor closed by itself; when SetFloatieDeactivated
                 // set _floatieDeactivated, restoring is skipped and the flag is reset for the next
                 // editor.
                 if (!_floatieDeactivated) {
