@@ -212,7 +212,7 @@ namespace C1.Win.C1Gauge
 		}
 
 		// from IGaugeDrawable
-		bool IGaugeDrawable.IsVisible()
+		bool IGaugeDrawable.IsShadowVisible()
 		{
 			return shadow.ResolveAppearance();
 		}

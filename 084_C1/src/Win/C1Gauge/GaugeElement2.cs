@@ -515,7 +515,7 @@ namespace C1.Win.C1Gauge
 			this.OnLayoutReset();
 		}
 
-		bool IGaugeDrawable.IsVisible()
+		bool IGaugeDrawable.IsShadowVisible()
 		{
 			return _shadow.ResolveAppearance();
 		}

@@ -550,7 +550,7 @@ namespace C1.Win.C1Gauge
 				gauge.Draw(graphics, this, drawShadow);
 		}
 
-		bool IGaugeDrawable.IsVisible()
+		bool IGaugeDrawable.IsShadowVisible()
 		{
 			return shadow.ResolveAppearance();
 		}

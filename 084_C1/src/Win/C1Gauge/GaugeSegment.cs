@@ -775,8 +775,8 @@ namespace C1.Win.C1Gauge
 	}
 	internal interface IGaugeDrawable
 	{
-		void Draw(System.Drawing.Graphics g, bool selected);
-		bool IsVisible();
+		void Draw(System.Drawing.Graphics g, bool shadow);
+		bool IsShadowVisible();
 	}
 	public delegate void GaugeSelectedHandler(object sender, HitElementEventArgs e);
 	public delegate void GaugeMouseHandler(object sender, ElementMouseEventArgs e);

@@ -16,15 +16,15 @@ namespace C1.Shared.Design.C1Gauge
 			this.renderer = renderer;
 		}
 
-		void IGaugeDrawable.Draw(Graphics graphics, bool flag)
+		void IGaugeDrawable.Draw(Graphics graphics, bool shadow)
 		{
 			this.renderer.Render(graphics, this);
 		}
 
 		/// <summary>
-		/// Always reports not visible, whatever the shapes hold.
+		/// Always reports no visible shadow, whatever the shapes hold.
 		/// </summary>
-		bool IGaugeDrawable.IsVisible()
+		bool IGaugeDrawable.IsShadowVisible()
 		{
 			return false;
 		}

@@ -2013,13 +2013,13 @@ namespace C1.Shared.Design.C1Gauge
                 else if (!useBackgroundCache)
                 {
                     // With shadows, each visible item is drawn with true and queued. The queue is
-                    // drawn again with false when an item reporting IsVisible false comes up, and
+                    // drawn again with false when an item reporting IsShadowVisible false comes up, and
                     // once more at the end, so the order of items is kept within each group.
                     bool shadowed = false;
                     for (int index = 0; index < directCount; index++)
                     {
                         IGaugeDrawable item = foregroundItems[index];
-                        if (item.IsVisible())
+                        if (item.IsShadowVisible())
                         {
                             GaugeElement2 element = item as GaugeElement2;
                             if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
@@ -2071,7 +2071,7 @@ namespace C1.Shared.Design.C1Gauge
                         this.hitLayers.SetActiveLayer(ElementMode.Medium);
                         foreach (IGaugeDrawable item in backgroundItems)
                         {
-                            if (item.IsVisible())
+                            if (item.IsShadowVisible())
                             {
                                 GaugeElement2 element = item as GaugeElement2;
                                 if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
@@ -2140,7 +2140,7 @@ namespace C1.Shared.Design.C1Gauge
                     for (int index = 0; index < directCount; index++)
                     {
                         IGaugeDrawable item = foregroundItems[index];
-                        if (item.IsVisible())
+                        if (item.IsShadowVisible())
                         {
                             GaugeElement2 element = item as GaugeElement2;
                             if ((element != null) && (!element.GetOwnerGauge().IsShadowPass() && element.IsLocationOverridden()))
