@@ -124,17 +124,17 @@ namespace C1.C1Preview.Design.Localization
 		/// </summary>
 		public void SetGlobalStringList(string name, IList values)
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < values.Count; i++)
 			{
 				string str = values[i] as string;
 				if (str != null)
 				{
 					SetGlobalString(string.Format(ValueFormat, name, i), str);
-					num++;
+					count++;
 				}
 			}
-			SetGlobalInt(name + CountSuffix, num);
+			SetGlobalInt(name + CountSuffix, count);
 		}
 
 		public int GetInt(string name, int defaultValue)
