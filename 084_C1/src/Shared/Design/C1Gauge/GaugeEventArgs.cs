@@ -145,15 +145,15 @@ namespace C1.Shared.Design.C1Gauge
 	/// </summary>
 	public class ElementHitEventArgs : EventArgs
 	{
-		private object m_o;
+		private object m_hitObject;
 		private GaugeContainer m_container;
 
-		internal ElementHitEventArgs(object o)
+		internal ElementHitEventArgs(object hitObject)
 		{
-			this.m_o = o;
+			this.m_hitObject = hitObject;
 			// The casts in the constructor and the getters fail at run time unless the hit object
 			// implements IGaugeElement, and IsEnabled also needs IGaugeHost.
-			m_container = ((IGaugeElement)o).GetContainer();
+			m_container = ((IGaugeElement)hitObject).GetContainer();
 		}
 
 		/// <summary>
@@ -161,7 +161,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		public GaugeBase Gauge 
 		{
-			get { return ((IGaugeElement)this.m_o).GetOwner(); }
+			get { return ((IGaugeElement)this.m_hitObject).GetOwner(); }
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		public object HitObject
 		{
-			get { return this.m_o; }
+			get { return this.m_hitObject; }
 		}
 
 		/// <summary>
@@ -189,8 +189,8 @@ namespace C1.Shared.Design.C1Gauge
 		{
 			get
 			{
-				IGaugeHost gr = (IGaugeHost)this.m_o;
-				// A command counts as enabled only when the host is locked and the command exists,
+				IGaugeHost gr = (IGaugeHost)this.m_hitObject;
+				// A command counts as enabled only when hit testing is enabled for the host and the command exists,
 				// so every other case reports false.
 				if (gr.IsHitTestEnabled())
 				{
@@ -214,7 +214,7 @@ namespace C1.Shared.Design.C1Gauge
 				GaugeContainer gci = m_container;
 				// Active needs the container's skip flag to be set and the very same object
 				// instance as the active element; an equal but distinct object does not count.
-				return gci != null && gci.SkipFlagValue() && object.ReferenceEquals(gci.PreviousHost(), this.m_o);
+				return gci != null && gci.SkipFlagValue() && object.ReferenceEquals(gci.PreviousHost(), this.m_hitObject);
 			}
 		}
 
@@ -223,7 +223,7 @@ namespace C1.Shared.Design.C1Gauge
 		/// </summary>
 		public bool IsHovered
 		{
-			get { return this.m_container != null && object.ReferenceEquals(this.m_container.CurrentHost(), this.m_o); }
+			get { return this.m_container != null && object.ReferenceEquals(this.m_container.CurrentHost(), this.m_hitObject); }
 		}
 	}
 
