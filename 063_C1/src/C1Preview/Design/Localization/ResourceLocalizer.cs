@@ -214,10 +214,10 @@ namespace C1.C1Preview.Design.Localization
 		}
 
 		/// <summary>
-		/// Despite its name, this writes through WriteValue, so the value is kept per screen size,
+		/// Writes through WriteValue, so the value is kept per screen size,
 		/// where GetRectangle reads it.
 		/// </summary>
-		public void SetGlobalRectangle(string name, Rectangle value)
+		public void SetRectangle(string name, Rectangle value)
 		{
 			WriteValue(name, GeometryFormatter.FormatRectangle(value));
 		}
@@ -229,7 +229,7 @@ namespace C1.C1Preview.Design.Localization
 			SetEnum("WindowState", form.WindowState, typeof(FormWindowState));
 			if (form.WindowState == FormWindowState.Normal)
 			{
-				SetGlobalRectangle("Bounds", form.Bounds);
+				SetRectangle("Bounds", form.Bounds);
 			}
 		}
 
