@@ -680,7 +680,7 @@ namespace C1.C1Flash
 
 				// fill mode
 				case EmfPlusRecordType.EmfSetPolyFillMode :
-					FillMode fill		= (br.ReadInt32() == (int)ALTERNATE)
+					FillMode fill		= (br.ReadInt32() == ALTERNATE)
 											? FillMode.Alternate
 											: FillMode.Winding;
 					_fillMode			= fill;

@@ -1537,7 +1537,7 @@ namespace C1.C1Flash
         private static float GetLineSpacing(Font font)
         {
             FontFamily family = font.FontFamily;
-            int lineSpacing = (int)family.GetLineSpacing(font.Style);
+            int lineSpacing = family.GetLineSpacing(font.Style);
             int emHeight = family.GetEmHeight(font.Style);
             // The result is in the font's own size unit: the family's line spacing scaled by
             // font.Size over the em height. For example, size 10, line spacing 2355 and em height

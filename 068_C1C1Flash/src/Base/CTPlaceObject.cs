@@ -39,7 +39,7 @@ namespace C1.C1Flash.Base
 			
 			// The tag length is the payload size measured after every field has been written into
 			// the separate data stream.
-			stream.AppendTag(SWFTags.PlaceObject,(uint)dataStream.Size,dataStream);
+			stream.AppendTag(SWFTags.PlaceObject,dataStream.Size,dataStream);
 		}
 
 	}

@@ -56,9 +56,9 @@ namespace C1.C1Flash.Base
 
 			// The alpha flag alone decides between the two lossless tag types.
 			if(_alpha)
-				stream.AppendTag(SWFTags.DefineBitsLossless2,(uint)dataStream.Size,dataStream);
+				stream.AppendTag(SWFTags.DefineBitsLossless2,dataStream.Size,dataStream);
 			else
-				stream.AppendTag(SWFTags.DefineBitsLossless,(uint)dataStream.Size,dataStream);
+				stream.AppendTag(SWFTags.DefineBitsLossless,dataStream.Size,dataStream);
 		}
 	}
 

@@ -94,28 +94,28 @@ namespace C1.C1Flash.Base
 		public void WriteDWord(uint data)
 		{
 			// Writes the low byte first so the word is stored little-endian.
-			uint nByteWrite = (uint)((data << 24)>>24);
+			uint nByteWrite = (data << 24)>>24;
 			WriteBits(nByteWrite, 8);
-			nByteWrite = (uint)((data << 16)>>24);
+			nByteWrite = (data << 16)>>24;
 			WriteBits(nByteWrite, 8);
-			nByteWrite = (uint)((data << 8)>>24);
+			nByteWrite = (data << 8)>>24;
 			WriteBits(nByteWrite, 8);
-			nByteWrite = (uint)((data >> 24));
+			nByteWrite = data >> 24;
 			WriteBits(nByteWrite, 8);
 		}
 
 		public void WriteWord(uint data)
 		{
-			uint nByteWrite = (uint)((data << 24)>>24);
+			uint nByteWrite = (data << 24)>>24;
 			WriteBits(nByteWrite, 8);
-			nByteWrite = (uint)((data << 16)>>24);
+			nByteWrite = (data << 16)>>24;
 			WriteBits(nByteWrite, 8);
 		}
 
 		public void WriteByte(uint data)
 		{
 			uint nByteWrite = 0;
-			nByteWrite = (uint)((data << 24)>>24);
+			nByteWrite = (data << 24)>>24;
 			WriteBits(nByteWrite, 8);
 		}
 
