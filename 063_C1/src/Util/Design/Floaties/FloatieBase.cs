@@ -564,7 +564,7 @@ namespace C1.Util.Design.Floaties
 					return;
 				case 0x001C: // WM_ACTIVATEAPP
 					base.WndProc(ref m);
-					if ((int)(IntPtr)m.WParam == 0)
+					if ((int)m.WParam == 0)
 					{
 						this.Hide();
 					}
@@ -572,7 +572,7 @@ namespace C1.Util.Design.Floaties
 				case 0x0006: // WM_ACTIVATE
 					// When activated, sends WM_NCACTIVATE to the root window so its title bar
 					// keeps looking active.
-					if ((((int)(IntPtr)m.WParam) & 0x1111) != 0)
+					if ((((int)m.WParam) & 0x1111) != 0)
 					{
 						IntPtr h = GetRootWindow();
 						if (h != IntPtr.Zero)
