@@ -558,18 +558,18 @@ namespace C1.Util.Design.Floaties
 
 			switch (m.Msg)
 			{
-				case 0x000F: // WM_PAINT
+				case Win.NativeMethods.WindowMessages.Paint:
 					DrawShadow();
 					base.WndProc(ref m);
 					return;
-				case 0x001C: // WM_ACTIVATEAPP
+				case Win.NativeMethods.WindowMessages.ActivateApp:
 					base.WndProc(ref m);
 					if ((int)m.WParam == 0)
 					{
 						this.Hide();
 					}
 					break;
-				case 0x0006: // WM_ACTIVATE
+				case Win.NativeMethods.WindowMessages.Activate:
 					// When activated, sends WM_NCACTIVATE to the root window so its title bar
 					// keeps looking active.
 					if ((((int)m.WParam) & 0x1111) != 0)
@@ -582,7 +582,7 @@ namespace C1.Util.Design.Floaties
 					}
 					base.WndProc(ref m);
 					return;
-				case 0x0021: // WM_MOUSEACTIVATE
+				case Win.NativeMethods.WindowMessages.MouseActivate:
 					m.Result = (IntPtr)3; // MA_NOACTIVATE
 					return;
 				default:
@@ -772,9 +772,9 @@ namespace C1.Util.Design.Floaties
 		{
 			switch (m.Msg)
 			{
-				case 0x0014:	// WM_ERASEBKGND: ignored, the layered window is drawn by OnDraw.
+				case Win.NativeMethods.WindowMessages.EraseBackground:	// ignored, the layered window is drawn by OnDraw.
 					break;
-				case 0x0021: // WM_MOUSEACTIVATE
+				case Win.NativeMethods.WindowMessages.MouseActivate:
 					// Clicks on the shadow neither activate it nor reach the window beneath.
 					m.Result = new IntPtr(4); // MA_NOACTIVATEANDEAT
 					break;
