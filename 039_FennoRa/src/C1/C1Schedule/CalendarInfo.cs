@@ -559,16 +559,16 @@ namespace C1.C1Schedule
 		{
 			// A week numbered above 52 can belong to week 1 of the next year. If the day one week
 			// later is week 2, the day is counted as week 1.
-			int num = CultureInfo.Calendar.GetWeekOfYear(date.Date, CultureInfo.DateTimeFormat.CalendarWeekRule, WeekStart);
-			if(num > 52)
+			int week = CultureInfo.Calendar.GetWeekOfYear(date.Date, CultureInfo.DateTimeFormat.CalendarWeekRule, WeekStart);
+			if(week > 52)
 			{
 				if(CultureInfo.Calendar.GetWeekOfYear(
 					date.Date.AddDays(7),
 					CultureInfo.DateTimeFormat.CalendarWeekRule,
 					WeekStart) == 2)
-					num = 1;
+					week = 1;
 			}
-			return num;
+			return week;
 		}
 		internal bool IsWorkingDay(DateTime day)
         {
@@ -684,23 +684,23 @@ namespace C1.C1Schedule
 		internal static string GetInstanceName(WeekOfMonthEnum instance, CultureInfo culture)
 		{
 			string lang = culture.TwoLetterISOLanguageName;
-			string num = "", res = "";
+			string englishName = "", res = "";
 			switch (instance)
 			{
 				case WeekOfMonthEnum.First:
-					num = "first";
+					englishName = "first";
 					break;
 				case WeekOfMonthEnum.Second:
-					num = "second";
+					englishName = "second";
 					break;
 				case WeekOfMonthEnum.Third:
-					num = "third";
+					englishName = "third";
 					break;
 				case WeekOfMonthEnum.Fourth:
-					num = "fourth";
+					englishName = "fourth";
 					break;
 				case WeekOfMonthEnum.Last:
-					num = "last";
+					englishName = "last";
 					break;
 				default:
 					return "";
@@ -729,7 +729,7 @@ namespace C1.C1Schedule
 				return res;
 			// Outside English and Japanese, a resource identical to the English word is treated as
 			// untranslated, and the numeric enum value is returned instead.
-			if (!(lang == "en" || lang == "ja") && res.Equals(num))
+			if (!(lang == "en" || lang == "ja") && res.Equals(englishName))
 				return ((int)instance).ToString();
 			return res;
 		}

@@ -411,7 +411,7 @@ namespace FennoRa.Schedule
             {
                 _cmbMonth.ItemsSource = _months.Collection;
                 UpdateCmbMonth();
-                _cmbMonth.SelectionChanged += (param0, param1) => { 
+                _cmbMonth.SelectionChanged += (sender, e) => { 
                     // SelectedIndex is -1 while the source list is cleared and refilled; that
                     // transient state must not be pushed back as a selection.
                     if (_cmbMonth.SelectedIndex != -1)
@@ -422,7 +422,7 @@ namespace FennoRa.Schedule
             {
                 _cmbYear.ItemsSource = _years.Collection;
                 UpdateCmbYear();
-                _cmbYear.SelectionChanged += (param0, param1) => { if (_cmbYear.SelectedIndex != -1) _years.SelectedValue = (DateTimeInfo)_cmbYear.SelectedValue; };
+                _cmbYear.SelectionChanged += (sender, e) => { if (_cmbYear.SelectedIndex != -1) _years.SelectedValue = (DateTimeInfo)_cmbYear.SelectedValue; };
             }
         }
 

@@ -473,8 +473,8 @@ namespace FennoRa.Schedule
                     // added explicitly, so the appointment still shows somewhere.
                     for (int i = nextIndex; i >= 0 && i < count; i += incr)
                     {
-                        FrameworkElement obj = allPresenters[i];
-                        VisualInterval vi = (VisualInterval)obj.DataContext;
+                        FrameworkElement presenter = allPresenters[i];
+                        VisualInterval vi = (VisualInterval)presenter.DataContext;
 
                         // are above or below?
                         if (vi.EndTime <= start || vi.StartTime >= end)
@@ -483,19 +483,19 @@ namespace FennoRa.Schedule
                             if (action == CoverPaneChunkActionEnum.ResizeBeginning && vi.StartTime == start
                                 && start == end)
                             {
-                                presenters.Add(obj);
+                                presenters.Add(presenter);
                             }
                             // for zero interval for resize we also need previous element too!
                             if (action == CoverPaneChunkActionEnum.ResizeEnding && vi.StartTime == start
                                 && start == end)
                             {
-                                presenters.Add(obj);
+                                presenters.Add(presenter);
                             }
                             break;
                         }
 
                         // got it ?
-                        presenters.Add(obj);
+                        presenters.Add(presenter);
                     }
 
                     // if we walked backwards then order is wrong
@@ -694,7 +694,7 @@ namespace FennoRa.Schedule
                 List<FrameworkElement> list = pane.HostElementsList;
                 AppointmentFilterEnum filter = AppointmentsCoverPane.GetAppointmentFilter((FrameworkElement)pane);
 
-                for (int num1 = list.Count, index = 0; index < num1; index++)
+                for (int elementCount = list.Count, index = 0; index < elementCount; index++)
                 {
                     FrameworkElement fe = list[index];
                     VisualInterval interval = fe.DataContext as VisualInterval;
@@ -704,35 +704,35 @@ namespace FennoRa.Schedule
                         List<Appointment> appts = new List<Appointment>();
                         interval.CollectAppointments(host, filter, ref appts);
 
-                        int num2 = appts.Count;
-                        if (num2 > 0)
+                        int appointmentCount = appts.Count;
+                        if (appointmentCount > 0)
                         {
                             // Sorting within each slot gives a stable stacking order from one
                             // redraw to the next.
                             appts.Sort(AppointmentComparison);
 
-                            for (int i = 0; i < num2; i++)
+                            for (int i = 0; i < appointmentCount; i++)
                             {
                                 Appointment app = appts[i];
 
-                                IList<FrameworkElement> list2 = null;
-                                for (int num3 = objectElements.Count, j = 0; j < num3; j++)
+                                IList<FrameworkElement> elements = null;
+                                for (int pairCount = objectElements.Count, j = 0; j < pairCount; j++)
                                 {
                                     KeyValuePair<object, IList<FrameworkElement>> pair = objectElements[j];
                                     if (pair.Key == app)
                                     {
-                                        list2 = objectElements[j].Value;
+                                        elements = objectElements[j].Value;
                                         break;
                                     }
                                 }
 
-                                if (list2 == null)
+                                if (elements == null)
                                 {
-                                    list2 = new List<FrameworkElement>();
-                                    objectElements.Add(new KeyValuePair<object, IList<FrameworkElement>>(app, list2));
+                                    elements = new List<FrameworkElement>();
+                                    objectElements.Add(new KeyValuePair<object, IList<FrameworkElement>>(app, elements));
                                 }
 
-                                list2.Add(list[index]);
+                                elements.Add(list[index]);
                             }
                         }
                     }

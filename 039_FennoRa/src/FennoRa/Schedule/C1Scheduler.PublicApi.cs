@@ -378,30 +378,30 @@ namespace FennoRa.Schedule
 				start = SelectedDateTimeInterval.Start;
 				end = SelectedDateTimeInterval.End;
 			}
-			var obj = new Appointment();
-			obj.ReminderSet = Settings.SetReminder;
-			obj.ReminderTimeBeforeStart = Settings.ReminderTimeBeforeStart;
-			obj.Start = start;
-			obj.End = end;
+			var appointment = new Appointment();
+			appointment.ReminderSet = Settings.SetReminder;
+			appointment.ReminderTimeBeforeStart = Settings.ReminderTimeBeforeStart;
+			appointment.Start = start;
+			appointment.End = end;
 			// A range that starts and ends at midnight and covers at least one day becomes an
 			// all-day appointment.
 			if (start == start.Date && end == end.Date && end > start)
 			{
-				obj.AllDayEvent = true;
+				appointment.AllDayEvent = true;
 			}
-			obj.ParentCollection = _appCollection;
-			obj.SetOwner(forInterval.Owner, null, _groupBy);
-			InitializeAppointmentByPane(obj);
-			AddingAppointmentEventArgs ae = new AddingAppointmentEventArgs(obj);
+			appointment.ParentCollection = _appCollection;
+			appointment.SetOwner(forInterval.Owner, null, _groupBy);
+			InitializeAppointmentByPane(appointment);
+			AddingAppointmentEventArgs ae = new AddingAppointmentEventArgs(appointment);
 			OnUserAddingAppointment(ae);
 			if (ae.Handled)
 				return;
 			// A handler may replace the appointment or set it to null to cancel adding it.
-			obj = ae.Appointment;
-			if (obj == null)
+			appointment = ae.Appointment;
+			if (appointment == null)
 				return;
-			_appCollection.Add(obj);
-			SelectedAppointment = obj;
+			_appCollection.Add(appointment);
+			SelectedAppointment = appointment;
 			// The new appointment receives focus later so in-place editing can start on it.
 			_needFocusSelectedAppointment = true;
 		}
@@ -440,29 +440,29 @@ namespace FennoRa.Schedule
 		/// <param name="groupOwner">Appointment group owner.</param>
 		public void NewAppointmentDialog(DateTime start, DateTime end, bool? allDayEvent, BaseObject groupOwner)
 		{
-			var obj = new Appointment();
-			obj.ReminderSet = Settings.SetReminder;
-			obj.ReminderTimeBeforeStart = Settings.ReminderTimeBeforeStart;
-			obj.Start = start;
-			obj.End = end;
+			var appointment = new Appointment();
+			appointment.ReminderSet = Settings.SetReminder;
+			appointment.ReminderTimeBeforeStart = Settings.ReminderTimeBeforeStart;
+			appointment.Start = start;
+			appointment.End = end;
 			if (allDayEvent != null && allDayEvent == true)
 			{
-				obj.AllDayEvent = true;
+				appointment.AllDayEvent = true;
 			}
-			obj.ParentCollection = _appCollection;
-			obj.SetOwner(groupOwner, null, _groupBy);
-			InitializeAppointmentByPane(obj);
-			AddingAppointmentEventArgs ae = new AddingAppointmentEventArgs(obj);
+			appointment.ParentCollection = _appCollection;
+			appointment.SetOwner(groupOwner, null, _groupBy);
+			InitializeAppointmentByPane(appointment);
+			AddingAppointmentEventArgs ae = new AddingAppointmentEventArgs(appointment);
 			OnUserAddingAppointment(ae);
 			if (ae.Handled)
 				return;
-			obj = ae.Appointment;
-			if (obj == null)
+			appointment = ae.Appointment;
+			if (appointment == null)
 				return;
 			// The parent collection is set again because the handler may have supplied a different
 			// appointment object.
-			obj.ParentCollection = _appCollection;
-			EditAppointmentInternal(obj);
+			appointment.ParentCollection = _appCollection;
+			EditAppointmentInternal(appointment);
 		}
 
 		/// <summary>

@@ -61,8 +61,8 @@ namespace FennoRa.Schedule
                     {
                         // Numbers are read as ticks; if conversion fails the value is silently
                         // left unconverted.
-                        long num = Convert.ToInt64(value, System.Globalization.CultureInfo.InvariantCulture);
-                        value = TimeSpan.FromTicks(num);
+                        long ticks = Convert.ToInt64(value, System.Globalization.CultureInfo.InvariantCulture);
+                        value = TimeSpan.FromTicks(ticks);
                     }
                     catch
                     {

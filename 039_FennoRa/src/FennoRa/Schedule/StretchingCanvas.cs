@@ -55,19 +55,19 @@ namespace FennoRa.Schedule {
     protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeSize) {
       foreach (UIElement child in this.Children) {
         if (child != null) {
-          double num1 = 0.0;
-          double num2 = 0.0;
+          double x = 0.0;
+          double y = 0.0;
           double left = StretchingCanvas.GetLeft(child);
           if (!double.IsNaN(left) && !double.IsInfinity(left))
-            num1 = left;
+            x = left;
           double top = StretchingCanvas.GetTop(child);
           if (!double.IsNaN(top) && !double.IsInfinity(top))
-            num2 = top;
+            y = top;
           // Width is the larger of the panel's current width and the child's desired width, so a
           // child is never narrower than the panel. With a panel 300 wide, a child wanting 120
           // gets 300 and one wanting 450 gets 450.
           System.Windows.Size finalSize = new System.Windows.Size(Math.Max(this.ActualWidth, child.DesiredSize.Width), child.DesiredSize.Height);
-          child.Arrange(new Rect(new Point(num1, num2), finalSize));
+          child.Arrange(new Rect(new Point(x, y), finalSize));
         }
       }
       return arrangeSize;
