@@ -5,16 +5,16 @@ namespace FennoRa.Schedule
     // the delegates that the scheduler's events with explicit add and remove accessors keep
     public partial class C1Scheduler
     {
-        private EventHandler<AppointmentActionEventArgs> an;
-        private EventHandler<AppointmentActionEventArgs> ao;
-        private EventHandler<ReminderActionEventArgs> ap;
-        private EventHandler<ReminderActionEventArgs> aq;
-        private EventHandler<ReminderActionEventArgs> ar;
-        private EventHandler<ReminderActionEventArgs> at;
-        private EventHandler<ReminderActionEventArgs> au;
-        private EventHandler<DateTimePropertyChangeEventArgs> av;
-        private EventHandler<DateTimePropertyChangeEventArgs> aw;
-        private EventHandler<DateTimePropertyChangeEventArgs> ax;
-        private EventHandler<PropertyChangeEventArgsBase> ay;
+        private EventHandler<AppointmentActionEventArgs> _appointmentRecurrenceStateChanged;
+        private EventHandler<AppointmentActionEventArgs> _appointmentCustomAction;
+        private EventHandler<ReminderActionEventArgs> _reminderFire;
+        private EventHandler<ReminderActionEventArgs> _reminderAdded;
+        private EventHandler<ReminderActionEventArgs> _reminderChanged;
+        private EventHandler<ReminderActionEventArgs> _reminderSnoozed;
+        private EventHandler<ReminderActionEventArgs> _reminderRemoved;
+        private EventHandler<DateTimePropertyChangeEventArgs> _startChanged;
+        private EventHandler<DateTimePropertyChangeEventArgs> _endChanged;
+        private EventHandler<DateTimePropertyChangeEventArgs> _selectedDateTimeChanged;
+        private EventHandler<PropertyChangeEventArgsBase> _selectedAppointmentChanged;
     }
 }

@@ -44,8 +44,8 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.AppointmentRecurrenceStateChanged", "Occurs when Appointment.RecurrenceState is changed.")]
         public event EventHandler<AppointmentActionEventArgs> AppointmentRecurrenceStateChanged
         {
-            add { an += value; }
-            remove { an -= value; }
+            add { _appointmentRecurrenceStateChanged += value; }
+            remove { _appointmentRecurrenceStateChanged -= value; }
         }
         /// <summary>
         /// Raises the AppointmentRecurrenceStateChanged event.
@@ -54,7 +54,7 @@ namespace FennoRa.Schedule
         {
             // Copy the delegate to a local first so that an unsubscribe between the null check and
             // the call cannot leave it null. The other On* methods below follow the same pattern.
-            var a = an;
+            var a = _appointmentRecurrenceStateChanged;
             if (a != null)
             {
                 a(this, e);
@@ -68,15 +68,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.AppointmentCustomAction", "Fired when a custom action of an Appointment executes.")]
         public event EventHandler<AppointmentActionEventArgs> AppointmentCustomAction
         {
-            add { ao += value; }
-            remove { ao -= value; }
+            add { _appointmentCustomAction += value; }
+            remove { _appointmentCustomAction -= value; }
         }
         /// <summary>
         /// Raises the AppointmentCustomAction event.
         /// </summary>
         protected virtual void OnAppointmentCustomAction(AppointmentActionEventArgs e)
         {
-            var a = ao;
+            var a = _appointmentCustomAction;
             if (a != null)
             {
                 a(this, e);
@@ -90,15 +90,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.ReminderFire", "Fired before the Reminder is executed.")]
         public event EventHandler<ReminderActionEventArgs> ReminderFire
         {
-            add { ap += value; }
-            remove { ap -= value; }
+            add { _reminderFire += value; }
+            remove { _reminderFire -= value; }
         }
         /// <summary>
         /// Fires before the Reminder execution.
         /// </summary>
         protected virtual void OnReminderFire(ReminderActionEventArgs e)
         {
-            var a = ap;
+            var a = _reminderFire;
             if (a != null)
             {
                 a(this, e);
@@ -112,15 +112,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.ReminderAdded", "Fired after Reminder is added.")]
         public event EventHandler<ReminderActionEventArgs> ReminderAdded
         {
-            add { aq += value; }
-            remove { aq -= value; }
+            add { _reminderAdded += value; }
+            remove { _reminderAdded -= value; }
         }
         /// <summary>
         /// Fires after the Reminder is added.
         /// </summary>
         protected virtual void OnReminderAdded(ReminderActionEventArgs e)
         {
-            var a = aq;
+            var a = _reminderAdded;
             if (a != null)
             {
                 a(this, e);
@@ -134,15 +134,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.ReminderChanged", "Fired after Reminder is changed.")]
         public event EventHandler<ReminderActionEventArgs> ReminderChanged
         {
-            add { ar += value; }
-            remove { ar -= value; }
+            add { _reminderChanged += value; }
+            remove { _reminderChanged -= value; }
         }
         /// <summary>
         /// Fires after the Reminder is changed.
         /// </summary>
         protected virtual void OnReminderChanged(ReminderActionEventArgs e)
         {
-            var a = ar;
+            var a = _reminderChanged;
             if (a != null)
             {
                 a(this, e);
@@ -156,15 +156,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.ReminderSnooze", "Fired when Reminder is snoozed.")]
         public event EventHandler<ReminderActionEventArgs> ReminderSnooze
         {
-            add { at += value; }
-            remove { at -= value; }
+            add { _reminderSnoozed += value; }
+            remove { _reminderSnoozed -= value; }
         }
         /// <summary>
         /// Fires when Reminder is snoozed. Fired only by UI.
         /// </summary>
         protected virtual void OnReminderSnooze(ReminderActionEventArgs e)
         {
-            var a = at;
+            var a = _reminderSnoozed;
             if (a != null)
             {
                 a(this, e);
@@ -178,15 +178,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.ReminderRemoved", "Fired when Reminder is removed.")]
         public event EventHandler<ReminderActionEventArgs> ReminderRemoved
         {
-            add { au += value; }
-            remove { au -= value; }
+            add { _reminderRemoved += value; }
+            remove { _reminderRemoved -= value; }
         }
         /// <summary>
         /// Fires when Reminder is removed. Fired only by UI.
         /// </summary>
         protected virtual void OnReminderRemoved(ReminderActionEventArgs e)
         {
-            var a = au;
+            var a = _reminderRemoved;
             if (a != null)
             {
                 a(this, e);
@@ -200,15 +200,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.StartChanged", "Occurs when the Start property value has been changed.")]
         public event EventHandler<DateTimePropertyChangeEventArgs> StartChanged
         {
-            add { av += value; }
-            remove { av -= value; }
+            add { _startChanged += value; }
+            remove { _startChanged -= value; }
         }
         /// <summary>
         /// Occurs when the Start property value has been changed.
         /// </summary>
         protected virtual void OnStartChanged(DateTimePropertyChangeEventArgs e)
         {
-            var a = av;
+            var a = _startChanged;
             if (a != null)
             {
                 a(this, e);
@@ -222,15 +222,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.EndChanged", "Occurs when the End property value has been changed.")]
         public event EventHandler<DateTimePropertyChangeEventArgs> EndChanged
         {
-            add { aw += value; }
-            remove { aw -= value; }
+            add { _endChanged += value; }
+            remove { _endChanged -= value; }
         }
         /// <summary>
         /// Occurs when the End property value has been changed.
         /// </summary>
         protected virtual void OnEndChanged(DateTimePropertyChangeEventArgs e)
         {
-            var a = aw;
+            var a = _endChanged;
             if (a != null)
             {
                 a(this, e);
@@ -244,15 +244,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.SelectedDateTimeChanged", "Occurs when the SelectedDateTime property value has been changed.")]
         public event EventHandler<DateTimePropertyChangeEventArgs> SelectedDateTimeChanged
         {
-            add { ax += value; }
-            remove { ax -= value; }
+            add { _selectedDateTimeChanged += value; }
+            remove { _selectedDateTimeChanged -= value; }
         }
         /// <summary>
         /// Occurs when the SelectedDateTime property value has been changed.
         /// </summary>
         protected virtual void OnSelectedDateTimeChanged(DateTimePropertyChangeEventArgs e)
         {
-            var a = ax;
+            var a = _selectedDateTimeChanged;
             if (a != null)
             {
                 a(this, e);
@@ -266,15 +266,15 @@ namespace FennoRa.Schedule
         [C1Description("C1Scheduler.SelectedAppointmentChanged", "Occurs when the SelectedAppointment property value has been changed.")]
         public event EventHandler<PropertyChangeEventArgsBase> SelectedAppointmentChanged
         {
-            add { ay += value; }
-            remove { ay -= value; }
+            add { _selectedAppointmentChanged += value; }
+            remove { _selectedAppointmentChanged -= value; }
         }
         /// <summary>
         /// Occurs when the SelectedAppointment property value has been changed.
         /// </summary>
         protected virtual void OnSelectedAppointmentChanged(PropertyChangeEventArgsBase e)
         {
-            var a = ay;
+            var a = _selectedAppointmentChanged;
             if (a != null)
             {
                 a(this, e);
