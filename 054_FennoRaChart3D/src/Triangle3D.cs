@@ -212,7 +212,7 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt1).To2D());
+                            items.Add(pt1.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -231,8 +231,8 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt2).To2D());
-                            items.Add(((Point3D)pt3).To2D());
+                            items.Add(pt2.To2D());
+                            items.Add(pt3.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -250,7 +250,7 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt2).To2D());
+                            items.Add(pt2.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -268,8 +268,8 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt1).To2D());
-                            items.Add(((Point3D)pt3).To2D());
+                            items.Add(pt1.To2D());
+                            items.Add(pt3.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -287,7 +287,7 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt3).To2D());
+                            items.Add(pt3.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -305,8 +305,8 @@ namespace FennoRa.Chart3D
                                 items.Add(l.Point1);
                                 items.Add(l.Point2);
                             }
-                            items.Add(((Point3D)pt1).To2D());
-                            items.Add(((Point3D)pt2).To2D());
+                            items.Add(pt1.To2D());
+                            items.Add(pt2.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                     }
@@ -333,32 +333,32 @@ namespace FennoRa.Chart3D
                         //lines3 also join lines1 and lines2 but do not meet the criteria in above if blocks.
                         if (lines2DArray[j][0].ID == 2 && lines2DArray[j - 1][0].ID == 3)
                         {
-                            items.Add(((Point3D)pt3).To2D());
+                            items.Add(pt3.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else if (lines2DArray[j][0].ID == 2 && lines2DArray[j - 1][0].ID == 5)
                         {
-                            items.Add(((Point3D)pt2).To2D());
+                            items.Add(pt2.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else if (lines2DArray[j][0].ID == 4 && lines2DArray[j - 1][0].ID == 1)
                         {
-                            items.Add(((Point3D)pt3).To2D());
+                            items.Add(pt3.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else if (lines2DArray[j][0].ID == 4 && lines2DArray[j - 1][0].ID == 5)
                         {
-                            items.Add(((Point3D)pt1).To2D());
+                            items.Add(pt1.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else if (lines2DArray[j][0].ID == 6 && lines2DArray[j - 1][0].ID == 1)
                         {
-                            items.Add(((Point3D)pt2).To2D());
+                            items.Add(pt2.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else if (lines2DArray[j][0].ID == 6 && lines2DArray[j - 1][0].ID == 3)
                         {
-                            items.Add(((Point3D)pt1).To2D());
+                            items.Add(pt1.To2D());
                             AddLevelPolygon(ct, elements, fill, zorder, items.ToArray());
                         }
                         else
@@ -380,25 +380,25 @@ namespace FennoRa.Chart3D
                         switch (lines2DArray[j - 1][0].ID)
                         {
                             case 1: //"zone1"
-                                        items.Add(((Point3D)pt2).To2D());
-                        items.Add(((Point3D)pt3).To2D());
+                                        items.Add(pt2.To2D());
+                        items.Add(pt3.To2D());
                         break;
                     case 2:  //"zone2"
-                        items.Add(((Point3D)pt1).To2D());
+                        items.Add(pt1.To2D());
                         break;
                     case 3: //"zone3"
-                        items.Add(((Point3D)pt1).To2D());
-                        items.Add(((Point3D)pt3).To2D());
+                        items.Add(pt1.To2D());
+                        items.Add(pt3.To2D());
                         break;
                     case 4: //"zone4"
-                        items.Add(((Point3D)pt2).To2D());
+                        items.Add(pt2.To2D());
                         break;
                     case 5: //"zone5"
-                        items.Add(((Point3D)pt1).To2D());
-                        items.Add(((Point3D)pt2).To2D());
+                        items.Add(pt1.To2D());
+                        items.Add(pt2.To2D());
                         break;
                     case 6: //"zone6"
-                        items.Add(((Point3D)pt3).To2D());
+                        items.Add(pt3.To2D());
                         break;
                     // Ids are only 1 to 6, so this only guards against an unexpected id.
                     default:

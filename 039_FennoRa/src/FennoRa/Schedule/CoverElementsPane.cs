@@ -1233,7 +1233,7 @@ namespace FennoRa.Schedule
 		{
 			double result = double.NaN;
 
-			if (((SizingType)sizingType) == SizingType.Proportional) // All sizes are equal. 
+			if (sizingType == SizingType.Proportional) // All sizes are equal. 
 			{
 				// Proportional splits the space evenly. For example, 60 across 3 lanes gives 20
 				// each. Zero lanes give an infinite or NaN size.
@@ -1242,7 +1242,7 @@ namespace FennoRa.Schedule
 			else // Fixed and ExtendedSingle
 			{
 				// ExtendedSingle. The only one lane in chunk. Fill all available space.
-				if (((SizingType)sizingType) == SizingType.ExtendedSingle && totalLanes <= 1)
+				if (sizingType == SizingType.ExtendedSingle && totalLanes <= 1)
 				{
 					// ExtendedSingle fills the space only when there is at most one lane; with
 					// more lanes it falls through to the fixed size.

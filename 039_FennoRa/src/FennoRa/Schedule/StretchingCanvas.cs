@@ -41,7 +41,7 @@ namespace FennoRa.Schedule {
       if (uiElement == null)
         return;
       // Only a direct StretchingCanvas parent is re-arranged.
-      StretchingCanvas parent = VisualTreeHelper.GetParent((DependencyObject)uiElement) as StretchingCanvas;
+      StretchingCanvas parent = VisualTreeHelper.GetParent(uiElement) as StretchingCanvas;
       if (parent == null)
         return;
       parent.InvalidateArrange();
@@ -49,7 +49,7 @@ namespace FennoRa.Schedule {
 
     public StretchingCanvas() {
       // Arrange reads ActualWidth, so a resize must re-arrange the children.
-      this.SizeChanged += (SizeChangedEventHandler)((s, e) => this.InvalidateArrange());
+      this.SizeChanged += (s, e) => this.InvalidateArrange();
     }
 
     protected override System.Windows.Size ArrangeOverride(System.Windows.Size arrangeSize) {

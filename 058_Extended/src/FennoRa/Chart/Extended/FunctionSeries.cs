@@ -29,7 +29,7 @@ namespace FennoRa.Chart.Extended
         ///  This enables animation, styling, binding, etc.
         /// </summary>
         public static readonly DependencyProperty SampleCountProperty =
-          DependencyProperty.Register("SampleCount", typeof(int), typeof(FunctionSeries), new PropertyMetadata((int)100, new PropertyChangedCallback(OnDPChanged)));
+          DependencyProperty.Register("SampleCount", typeof(int), typeof(FunctionSeries), new PropertyMetadata(100, new PropertyChangedCallback(OnDPChanged)));
 
         #endregion Dependency properties
 
