@@ -393,16 +393,16 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
                 case "td":
                 case "th":
                     var cell = new C1TableCell();
-                    int num;
+                    int span;
                     // A missing attribute is turned into "" so that TryParse fails and the cell
                     // keeps its default span.
-                    if (int.TryParse(hf.Node.Attributes["colspan"] ?? "", out num))
+                    if (int.TryParse(hf.Node.Attributes["colspan"] ?? "", out span))
                     {
-                        cell.ColumnSpan = num;
+                        cell.ColumnSpan = span;
                     }
-                    if (int.TryParse(hf.Node.Attributes["rowspan"] ?? "", out num))
+                    if (int.TryParse(hf.Node.Attributes["rowspan"] ?? "", out span))
                     {
-                        cell.RowSpan = num;
+                        cell.RowSpan = span;
                     }
                     return cell;
                 case "col":
@@ -625,11 +625,11 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
             {
                 id += string.Format(" name=\"{0}\"", HttpUtility.HtmlEncode(e.Name));
             }
-            object obj;
-            if (e.Style.TryGetValue(C1TextElement.ToolTipProperty, out obj) && obj is string)
+            object toolTip;
+            if (e.Style.TryGetValue(C1TextElement.ToolTipProperty, out toolTip) && toolTip is string)
             {
                 // Add title attribute
-                id += " title=\"" + HttpUtility.HtmlEncode((string)obj) + "\"";
+                id += " title=\"" + HttpUtility.HtmlEncode((string)toolTip) + "\"";
             }
             var tag = BuildTag(e, id, styleDef, styleSheet);
             sb.Append(tag);

@@ -161,11 +161,11 @@ namespace FennoRa.Chart3D
         double m = this.Point1._c;
         double M = this.Point2._c;
         double o = this.Point3._c;
-        int num = dataContourLevels.Length;
+        int levelCount = dataContourLevels.Length;
         // Holds the level line found for each contour level, or null when the level misses this
         // facet; the next level reads the previous entry to close the band between them.
-        List<Line2D>[] lines2DArray = new List<Line2D>[num];
-        for (int j = 0; j < num; j++)
+        List<Line2D>[] lines2DArray = new List<Line2D>[levelCount];
+        for (int j = 0; j < levelCount; j++)
         {
             double value = dataContourLevels[j];
             // Skips levels that lie below all three corner values.
