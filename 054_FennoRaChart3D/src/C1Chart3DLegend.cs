@@ -368,8 +368,7 @@ namespace FennoRa.Chart3D
             double v = cv.Value;            
             // An explicit FormatString takes precedence over rounding to the computed precision.
             var s = string.IsNullOrEmpty(FormatString) ? System.Math.Round(v, prec).ToString() : v.ToString(FormatString);
-            var tb = new TextBlock() { Text = s };
-            return tb;
+            return new TextBlock() { Text = s };
         }
 
         private Size GetSize(FrameworkElement el)

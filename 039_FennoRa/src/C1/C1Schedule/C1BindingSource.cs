@@ -1274,9 +1274,7 @@ namespace C1.C1Schedule
 		private static IList CreateListFromType(Type type)
 		{
 			Type desiredItemType = DetermineItemTypeForDataSource(type, null);
-			IList typeBasedList = CreateBindingList(desiredItemType);
-
-			return typeBasedList;
+			return CreateBindingList(desiredItemType);
 		}
 
 		/// <summary>
@@ -1325,8 +1323,7 @@ namespace C1.C1Schedule
 			{
 				// Result is (finally) whatever item or instance we wind up creating on
 				// below call to Value (Object instance)
-				var returnValue = pi.GetValue(dataList, null);
-				return returnValue;
+				return pi.GetValue(dataList, null);
 			}
 
 			return null;

@@ -397,8 +397,7 @@ namespace FennoRa.Schedule
         IList<ICoverElementsPane> ICoverPaneHost.GetRegisteredPanes()
         {
             // Return a copy so that callers can iterate while panes register or unregister.
-            List<ICoverElementsPane> panes = new List<ICoverElementsPane>(_coverPanes);
-            return panes;
+            return new List<ICoverElementsPane>(_coverPanes);
         }
 
         bool ICoverPaneHost.IsValidDragPoint(Point point, ICoverElementsPane pane, CoverPaneChunkActionEnum action)
@@ -495,8 +494,7 @@ namespace FennoRa.Schedule
             // 3.5 hours. pane.Owner indexes _groupItems, so it must be a valid index into that
             // collection.
             VisualInterval vi = new VisualInterval(this, _groupItems[pane.Owner], minStart, maxStart - minStart, false);
-            IntervalAppointment intApp = new IntervalAppointment(vi, appointment);
-            return intApp;
+            return new IntervalAppointment(vi, appointment);
         }
 
         DataTemplate ICoverPaneHost.GetChunkDataTemplate(CoverElementChunk chunk)

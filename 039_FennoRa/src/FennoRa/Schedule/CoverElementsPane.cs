@@ -1319,9 +1319,7 @@ namespace FennoRa.Schedule
 				dy += border.BorderThickness.Top;
 			}
 
-			Point result = gt.Transform(new Point(dx, dy));
-
-			return result;
+			return gt.Transform(new Point(dx, dy));
 		}
 
 		/// <summary>
@@ -1342,9 +1340,7 @@ namespace FennoRa.Schedule
 				dy -= border.BorderThickness.Bottom;
 			}
 
-			Point result = gt.Transform(new Point(dx, dy));
-
-			return result;
+			return gt.Transform(new Point(dx, dy));
 		}
 		#endregion Layouting methods
 

@@ -35,8 +35,7 @@ namespace FennoRa.Schedule
         {
             // Yields null when the property holds no XmlLanguage; GetCulture then keeps the
             // current culture.
-            XmlLanguage language = element.GetValue(FrameworkElement.LanguageProperty) as XmlLanguage;
-            return language;
+            return element.GetValue(FrameworkElement.LanguageProperty) as XmlLanguage;
         }
         internal static CultureInfo GetCulture(FrameworkElement element)
         {

@@ -36,8 +36,7 @@ namespace FennoRa.Schedule
 
         protected override DependencyObject GetContainerForItemOverride()
         {
-            VisualIntervalPresenter visualInterval = new VisualIntervalPresenter() { Owner = this };
-            return visualInterval;
+            return new VisualIntervalPresenter() { Owner = this };
         }
 
         [CLSCompliant(false)]

@@ -202,8 +202,7 @@ namespace FennoRa.Theming
 				cp.After.Add(new C1ThemePart { Assembly = resAssembly3, UriSource = name3 });
 
 
-			Stream stream = Merge(cp);
-			return stream;
+			return Merge(cp);
 		}
 		static Stream Merge(C1ThemeParts parts)
 		{
@@ -219,9 +218,7 @@ namespace FennoRa.Theming
 
 			AddParts(session, parts.After);
 
-			var ms = Merge(session);
-
-			return ms;
+			return Merge(session);
 		}
 		#endregion combine/overlay
         /// <summary>
@@ -283,8 +280,7 @@ namespace FennoRa.Theming
 						string.Format(CultureInfo.CurrentCulture, "Resource not found at {0}", resourceName),
 						new Uri(resourceName, UriKind.Relative));
 				}
-				XDocument doc = ms.Load();
-				return doc;
+				return ms.Load();
 			}
 		}
 

@@ -7,8 +7,7 @@ namespace FennoRa.Chart.Extended
     {
         public static object CreatePETemplate(Type type)
         {
-            object obj =  Activator.CreateInstance(type);
-            return obj;
+            return Activator.CreateInstance(type);
         }
 
         public static object EvalJS(string js)
@@ -16,8 +15,7 @@ namespace FennoRa.Chart.Extended
             var window = HtmlPage.Window;
             // Evaluates the text in the hosting page's script context, so it only works with an
             // HTML bridge to the page.
-            object eval = window.Eval(js);
-            return eval;
+            return window.Eval(js);
         }
     }
 }
