@@ -23,7 +23,7 @@ namespace FennoRa.Chart3D
         /// data for the y-coordinate update.
         /// </summary>
         private Matrix3D _matrix, _matrix0, _matrix1, _matrixx;
-        private EventHandler h = null;
+        private EventHandler _render = null;
         /// <summary>
         /// Edges of the normalized cube, four per axis direction. Each edge is compared by exact
         /// value against entries of vertices, so corners must use the same -1/+1 literals.
@@ -235,27 +235,27 @@ namespace FennoRa.Chart3D
         {
             add
             {
-                EventHandler handler2;
-                EventHandler handler = this.h;
+                EventHandler previous;
+                EventHandler current = this._render;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler handler3 = (EventHandler)Delegate.Combine(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.h, handler3, handler2);
+                    previous = current;
+                    EventHandler updated = (EventHandler)Delegate.Combine(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._render, updated, previous);
                 }
-                while (handler != handler2);
+                while (current != previous);
             }
             remove
             {
-                EventHandler handler2;
-                EventHandler handler = this.h;
+                EventHandler previous;
+                EventHandler current = this._render;
                 do
                 {
-                    handler2 = handler;
-                    EventHandler handler3 = (EventHandler)Delegate.Remove(handler2, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this.h, handler3, handler2);
+                    previous = current;
+                    EventHandler updated = (EventHandler)Delegate.Remove(previous, value);
+                    current = System.Threading.Interlocked.CompareExchange<EventHandler>(ref this._render, updated, previous);
                 }
-                while (handler != handler2);
+                while (current != previous);
             }
         }
 
@@ -281,8 +281,8 @@ namespace FennoRa.Chart3D
         /// </summary>
         public void OnRender()
         {
-            if (this.h != null)
-                this.h(this, EventArgs.Empty);
+            if (this._render != null)
+                this._render(this, EventArgs.Empty);
         }
 
         /// <summary>

@@ -827,9 +827,9 @@ namespace FennoRa.Schedule
 
 			// make sure it isn't just a series of clicks
 			_leftButtonDown = false;
-			double d1 = _lastPoint.X - p.X;
-			double d2 = _lastPoint.Y - p.Y;
-			double moveSquared = (d1 * d1) + (d2 * d2);
+			double dx = _lastPoint.X - p.X;
+			double dy = _lastPoint.Y - p.Y;
+			double moveSquared = (dx * dx) + (dy * dy);
 			double clickInterval = now.Subtract(_lastTime).TotalMilliseconds;
 			// A second press within 400 ms and within 2 units of the last one, measured as squared
 			// distance 4, is passed on unhandled, so double-clicks reach the base control without

@@ -46,20 +46,20 @@ namespace FennoRa.Schedule
 		/// </summary>
 		public override bool NamesMatch(object groupName, object itemName)
 		{
-			var list1 = groupName as object[];
-			var list2 = itemName as object[];
-			if (list1 == null && list2 == null)
+			var groupNames = groupName as object[];
+			var itemNames = itemName as object[];
+			if (groupNames == null && itemNames == null)
 			{
 				return object.Equals(groupName, itemName);
 			}
-			if (list1 == null || list2 == null || list1.Length != list2.Length)
+			if (groupNames == null || itemNames == null || groupNames.Length != itemNames.Length)
 			{
 				return false;
 			}
 
-			for (int i = 0; i < list1.Length; i++)
+			for (int i = 0; i < groupNames.Length; i++)
 			{
-				if (!object.Equals(list1[i], list2[i]))
+				if (!object.Equals(groupNames[i], itemNames[i]))
 				{
 					return false;
 				}

@@ -197,12 +197,12 @@ namespace FennoRa.RichTextBox.PdfFilter
 
 		private static Color GetColor(Brush br)
 		{
-			var b1 = br as SolidColorBrush;
-			if (b1 != null) return b1.Color;
-			var b2 = br as LinearGradientBrush;
-			if (b2 != null) return GetColor(b2.GradientStops);
-			var b3 = br as RadialGradientBrush;
-			if (b3 != null) return GetColor(b3.GradientStops);
+			var solid = br as SolidColorBrush;
+			if (solid != null) return solid.Color;
+			var linear = br as LinearGradientBrush;
+			if (linear != null) return GetColor(linear.GradientStops);
+			var radial = br as RadialGradientBrush;
+			if (radial != null) return GetColor(radial.GradientStops);
 			return Colors.Transparent;
 		}
 
