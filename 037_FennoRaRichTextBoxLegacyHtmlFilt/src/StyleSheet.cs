@@ -45,24 +45,24 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
             // Comments are stripped first so braces or commas inside them cannot split rules; the
             // pattern stops at the first '*', so a comment containing '*' is not removed whole.
             styleSheet = StyleSheet._rxComments.Replace(styleSheet, string.Empty);
-            int index1 = 0;
-            while (index1 < styleSheet.Length)
+            int position = 0;
+            while (position < styleSheet.Length)
             {
-                int index2 = styleSheet.IndexOf('{', index1);
-                if (index2 < 0)
+                int openBrace = styleSheet.IndexOf('{', position);
+                if (openBrace < 0)
                     return;
                 // Text before '{' is a comma-separated selector list; each selector gets the same
                 // declarations.
-                string[] strArray = styleSheet.Substring(index1, index2 - index1).Split(',');
-                for (int index3 = 0; index3 < strArray.Length; ++index3)
-                    strArray[index3] = strArray[index3].Trim().ToLower();
-                index1 = index2 + 1;
-                int index4 = styleSheet.IndexOf('}', index1);
-                if (index4 < 0)
+                string[] selectors = styleSheet.Substring(position, openBrace - position).Split(',');
+                for (int i = 0; i < selectors.Length; ++i)
+                    selectors[i] = selectors[i].Trim().ToLower();
+                position = openBrace + 1;
+                int closeBrace = styleSheet.IndexOf('}', position);
+                if (closeBrace < 0)
                     return;
-                string style = styleSheet.Substring(index1, index4 - index1);
+                string style = styleSheet.Substring(position, closeBrace - position);
                 HtmlStyle source = new HtmlStyle(style);
-                foreach (string key in strArray)
+                foreach (string key in selectors)
                 {
                     HtmlStyle target;
                     if (!this.TryGetValue(key, out target))
@@ -74,7 +74,7 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
                     // font-size:24pt; }" both apply to H1.
                     target.MergeWith(source);
                 }
-                index1 = index4 + 1;
+                position = closeBrace + 1;
             }
         }
 

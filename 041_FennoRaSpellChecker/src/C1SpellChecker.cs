@@ -353,8 +353,8 @@ namespace FennoRa.SpellChecker
             if (range.Count == 0)
             {
                 sctb.EndSpell();
-                CheckControlCompletedEventArgs args0 = new CheckControlCompletedEventArgs(null, sctb, false);
-                this.OnCheckControlCompleted(args0);
+                CheckControlCompletedEventArgs args = new CheckControlCompletedEventArgs(null, sctb, false);
+                this.OnCheckControlCompleted(args);
                 return;
             }
 
@@ -404,8 +404,8 @@ namespace FennoRa.SpellChecker
             }
             // Only a Cancel result counts as cancelled; any other close reports a completed check.
             bool cancel = ((C1Window)sender).DialogResult == MessageBoxResult.Cancel;
-            CheckControlCompletedEventArgs args2 = new CheckControlCompletedEventArgs(dlg, dlg.Editor, cancel);
-            this.OnCheckControlCompleted(args2);
+            CheckControlCompletedEventArgs args = new CheckControlCompletedEventArgs(dlg, dlg.Editor, cancel);
+            this.OnCheckControlCompleted(args);
         }
 
         /// <summary>

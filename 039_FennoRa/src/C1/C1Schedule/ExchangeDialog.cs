@@ -63,14 +63,14 @@ namespace C1.C1Schedule
                 // Remove any information in brackets
                 while (true)
                 {
-                    int index1 = result.IndexOf("(");
-                    int index2 = result.IndexOf(")");
-                    if (index1 < 0 || index2 < 0)
+                    int openParen = result.IndexOf("(");
+                    int closeParen = result.IndexOf(")");
+                    if (openParen < 0 || closeParen < 0)
                         break;
                     // Each pass removes the first "(" together with the first ")" after it. The
                     // loop ends once either bracket is gone.
-                    if (index2 > index1)
-                        result = result.Remove(index1, index2 - index1 + 1).Trim();
+                    if (closeParen > openParen)
+                        result = result.Remove(openParen, closeParen - openParen + 1).Trim();
                 }
                 if (result.Contains("Standard Time"))
                     result = result.Substring(0, result.IndexOf("Standard Time")).Trim();

@@ -175,7 +175,7 @@ namespace FennoRa.Schedule
 					{
 						if (View.Groups != null)
 						{
-							IList<object> list2 = (IList<object>)View.Groups;
+							IList<object> viewGroups = (IList<object>)View.Groups;
 							VisualIntervalCollection grps = SchedulerGroup.VisualIntervalGroups;
 							grps.BeginUpdate();
 							for (int i = grps.Count - 1; i >= 0; i--)
@@ -188,9 +188,9 @@ namespace FennoRa.Schedule
 							}
 							grps.Clear();
 
-							foreach (CollectionViewGroup group2 in list2)
+							foreach (CollectionViewGroup viewGroup in viewGroups)
 							{
-								VisualInterval visualGroup = AdjustGroupDataContext(group2, ItemContainerGenerator);
+								VisualInterval visualGroup = AdjustGroupDataContext(viewGroup, ItemContainerGenerator);
 								if (grps != null)
 								{
 									grps.Add(visualGroup);

@@ -1279,10 +1279,10 @@ namespace FennoRa.Schedule
                     }
                     else
                     {
-                        ItemsControl control2 = element as ItemsControl;
-                        if ((control2 != null) && (control2 != this))
+                        ItemsControl itemsControl = element as ItemsControl;
+                        if ((itemsControl != null) && (itemsControl != this))
                         {
-                            PrepareItemsControl(control2, item, this);
+                            PrepareItemsControl(itemsControl, item, this);
                         }
                     }
                 }
