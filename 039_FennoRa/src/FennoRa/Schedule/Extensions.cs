@@ -18,19 +18,19 @@ namespace FennoRa.Schedule
         /// </summary>
         internal static FrameworkElement FindCommonVisualAncestor(this FrameworkElement element, FrameworkElement otherElement)
         {
-            List<FrameworkElement> l1 = new List<FrameworkElement>();
-            FrameworkElement p1 = element, p2 = null;
-            while ((p2 = VisualTreeHelper.GetParent(p1) as FrameworkElement) != null)
+            List<FrameworkElement> ancestors = new List<FrameworkElement>();
+            FrameworkElement current = element, parent = null;
+            while ((parent = VisualTreeHelper.GetParent(current) as FrameworkElement) != null)
             {
-                p1 = p2;
-                l1.Add(p1);
+                current = parent;
+                ancestors.Add(current);
             }
-            p1 = otherElement;
-            while ((p2 = VisualTreeHelper.GetParent(p1) as FrameworkElement) != null)
+            current = otherElement;
+            while ((parent = VisualTreeHelper.GetParent(current) as FrameworkElement) != null)
             {
-                p1 = p2;
-                if (l1.Contains(p1))
-                    return p1;
+                current = parent;
+                if (ancestors.Contains(current))
+                    return current;
             }
             return null;
         }
