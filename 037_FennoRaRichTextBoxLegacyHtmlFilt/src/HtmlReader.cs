@@ -215,25 +215,25 @@ namespace FennoRa.RichTextBox.LegacyHtmlFilter
         //  character inside a quoted string...
         static int IndexOfUnquoted(string str, char chrFind, int start)
         {
-            bool inQuota1 = false, inQuota2 = false;
+            bool inSingleQuotes = false, inDoubleQuotes = false;
             for (int n = start; n < str.Length; n++)
             {
                 // Quote tracking is separate for single and double quotes, so an apostrophe inside
                 // "…" does not change state.
                 if (str[n] == chrFind)
                 {
-                    if (!inQuota1 && !inQuota2)
+                    if (!inSingleQuotes && !inDoubleQuotes)
                     {
                         return n;
                     }
                 }
-                else if (str[n] == '\'' && !inQuota2)
+                else if (str[n] == '\'' && !inDoubleQuotes)
                 {
-                    inQuota1 = !inQuota1;
+                    inSingleQuotes = !inSingleQuotes;
                 }
-                else if (str[n] == '"' && !inQuota1)
+                else if (str[n] == '"' && !inSingleQuotes)
                 {
-                    inQuota2 = !inQuota2;
+                    inDoubleQuotes = !inDoubleQuotes;
                 }
             }
             return -1;

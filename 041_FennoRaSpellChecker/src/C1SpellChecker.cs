@@ -555,13 +555,13 @@ namespace FennoRa.SpellChecker
             {
                 for (int index = 1; index < (count - 1); index++)
                 {
-                    string test0 = word.Substring(0, index);
-                    if (this.CheckWord(test0))
+                    string head = word.Substring(0, index);
+                    if (this.CheckWord(head))
                     {
-                        string test1 = word.Substring(index);
-                        if (this.CheckWord(test1))
+                        string tail = word.Substring(index);
+                        if (this.CheckWord(tail))
                         {
-                            string test = string.Format("{0} {1}", test0, test1);
+                            string test = string.Format("{0} {1}", head, tail);
                             // Same cap and duplicate rule as TryWord. A split phrase is added
                             // without being checked again as a whole.
                             if ((list.Count < maxCount) && (!list.Contains(test)))

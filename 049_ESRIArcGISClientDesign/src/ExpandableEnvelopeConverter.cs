@@ -24,15 +24,15 @@ namespace ESRI.ArcGIS.Client.Design
         private object convertFromString(string text)
         {
             if (text == null) return null;
-            string string1 = text.Trim();
+            string trimmed = text.Trim();
             // Blank or whitespace-only text yields no envelope rather than an error.
-            if (string1.Length == 0) return null;
+            if (trimmed.Length == 0) return null;
             // Attempt to convert the string into 4 double values
             System.Globalization.CultureInfo cul = System.Globalization.CultureInfo.InvariantCulture;
             // Invariant culture makes the separator a comma and the decimal mark a period whatever
             // the designer's locale, so "0.5,1,2,3" parses the same everywhere.
             char chartouse = cul.TextInfo.ListSeparator[0];
-            string[] doublestrings = string1.Split(chartouse);
+            string[] doublestrings = trimmed.Split(chartouse);
             double[] doublevals = new double[doublestrings.Length];
             for (int i = 0; i < doublestrings.Length; i++)
             {

@@ -528,10 +528,10 @@ namespace FennoRa.Chart3D
 				Canvas.SetTop(title, y - 0.5 * sz.Height);
 				// This converts the axis direction to degrees and folds it into -90..90 so the
 				// title is never drawn upside down. For example, 135 becomes -45.
-				double a2 = Math.Atan2(dy, dx) / Utils.PIdiv180;
-				if (a2 > 90) a2 -= 180;
-				if (a2 < -90) a2 += 180;
-				_titleTransform.Angle = a2;
+				double titleAngle = Math.Atan2(dy, dx) / Utils.PIdiv180;
+				if (titleAngle > 90) titleAngle -= 180;
+				if (titleAngle < -90) titleAngle += 180;
+				_titleTransform.Angle = titleAngle;
 				// TitleContainer is a single cached control, so it is added only once even when
 				// rendering repeats.
 				if (!elements.Contains(title))

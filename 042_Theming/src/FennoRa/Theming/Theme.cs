@@ -83,11 +83,11 @@ namespace FennoRa.Theming
 		{
 			// LoadTheme takes ownership of the stream: it is disposed here, so callers must not
 			// read it afterwards.
-			using (var themeResourceStream1 = themeResourceStream)
+			using (var stream = themeResourceStream)
 			{
 				// The parsed XAML text is kept so GetNewResourceDictionary can rebuild independent
 				// copies later.
-				_xamlCopy = ResourceParser.ParseXaml(themeResourceStream1, true);
+				_xamlCopy = ResourceParser.ParseXaml(stream, true);
 
 				// and load the stuff...
 				var rd = System.Windows.Markup.XamlReader.Parse(_xamlCopy) as ResourceDictionary;

@@ -29,7 +29,7 @@ namespace FennoRa.Schedule.Design
         #region implementation
 
         /// <summary>
-        /// The attribute objects created below (commonCategory, commonCategory2, browsable,
+        /// The attribute objects created below (commonCategory, viewCategory, browsable,
         /// advanced, calendarCategory) are single instances shared by every registration that uses
         /// them. Changing one of them changes every property it is attached to.
         /// </summary>
@@ -173,7 +173,7 @@ namespace FennoRa.Schedule.Design
 			AddCustomAttributes((C1Scheduler i) => (object)i.ShowEmptyGroupItem, commonCategory);
             AddCustomAttributes((C1Scheduler i) => (object)i.IsTotalGroupItemEnabled, commonCategory);
 			//theme category
-            C1CategoryAttribute commonCategory2 = new C1CategoryAttribute("View");
+            C1CategoryAttribute viewCategory = new C1CategoryAttribute("View");
             // Style and Theme are marked browsable explicitly and given Visible serialization, so
             // they show in the View category and are written to markup whatever other metadata
             // would otherwise decide.
@@ -181,27 +181,27 @@ namespace FennoRa.Schedule.Design
 			// The array form and the params form below attach the same set of attributes. They
 			// differ only in syntax.
 			AddCustomAttributes((C1Scheduler i) => (object)i.Style, new Attribute[]{
-                commonCategory2, 
+                viewCategory, 
                 browsable,
                 new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Visible)});
-			AddCustomAttributes((C1Scheduler i) => i.Theme, commonCategory2, browsable,
+			AddCustomAttributes((C1Scheduler i) => i.Theme, viewCategory, browsable,
                 new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Visible));
             // EditorBrowsableState.Advanced keeps the style and template properties in the View
             // category but places them among the advanced entries instead of the main list.
             EditorBrowsableAttribute advanced = new EditorBrowsableAttribute(EditorBrowsableState.Advanced);
-            AddCustomAttributes((C1Scheduler i) => i.MonthStyle, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.TimeLineStyle, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.WeekStyle, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.WorkingWeekStyle, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.OneDayStyle, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.EditAppointmentTemplate, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.EditRecurrenceTemplate, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.IntervalAppointmentTemplate, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.GroupHeaderTemplate, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.SelectFromListTemplate, new Attribute[] { commonCategory2, advanced });
-            AddCustomAttributes((C1Scheduler i) => i.ShowRemindersTemplate, new Attribute[] { commonCategory2, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.MonthStyle, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.TimeLineStyle, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.WeekStyle, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.WorkingWeekStyle, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.OneDayStyle, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.EditAppointmentTemplate, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.EditRecurrenceTemplate, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.IntervalAppointmentTemplate, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.GroupHeaderTemplate, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.SelectFromListTemplate, new Attribute[] { viewCategory, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.ShowRemindersTemplate, new Attribute[] { viewCategory, advanced });
             // Template is treated like the other templates: View category, advanced only.
-            AddCustomAttributes((C1Scheduler i) => i.Template, new Attribute[] { commonCategory2, advanced });
+            AddCustomAttributes((C1Scheduler i) => i.Template, new Attribute[] { viewCategory, advanced });
 			//calendar category
             C1CategoryAttribute calendarCategory = new C1CategoryAttribute("Calendar");
             // CalendarHelper is shown as one entry in the Calendar category. How its own members
@@ -235,19 +235,19 @@ namespace FennoRa.Schedule.Design
 
             // C1Calendar reuses the scheduler's View category and browsable instance, so both
             // controls list Theme in the same place with the same serialization.
-            AddCustomAttributes((C1Calendar i) => i.Theme, commonCategory2, browsable,
+            AddCustomAttributes((C1Calendar i) => i.Theme, viewCategory, browsable,
                 new DesignerSerializationVisibilityAttribute(DesignerSerializationVisibility.Visible));
 
-            AddCustomAttributes((C1Calendar i) => i.DaySlotStyle, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.DaysPanel, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.DaySlotTemplate, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.DaysOfWeekPanel, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.DayOfWeekSlotTemplate, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.DayOfWeekSlotStyle, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.MonthCalendarStyle, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.MonthSlotStyle, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.MonthsPanel, commonCategory2, advanced);//style
-            AddCustomAttributes((C1Calendar i) => i.Template, commonCategory2, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DaySlotStyle, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DaysPanel, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DaySlotTemplate, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DaysOfWeekPanel, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DayOfWeekSlotTemplate, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.DayOfWeekSlotStyle, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.MonthCalendarStyle, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.MonthSlotStyle, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.MonthsPanel, viewCategory, advanced);//style
+            AddCustomAttributes((C1Calendar i) => i.Template, viewCategory, advanced);//style
 
             // Same grouping as C1Scheduler.CalendarHelper, so calendar rules appear in one
             // category on both controls.

@@ -12,8 +12,8 @@ namespace FennoRa.Tile.Design
         {
             // PointerDownAnimation is an attached property owned by C1TileService, so it is looked
             // up by owner type and name.
-            var itm = item.Properties[new Microsoft.Windows.Design.Metadata.PropertyIdentifier(typeof(C1TileService), "PointerDownAnimation")];
-            itm.SetValue(true);
+            var pointerDownAnimation = item.Properties[new Microsoft.Windows.Design.Metadata.PropertyIdentifier(typeof(C1TileService), "PointerDownAnimation")];
+            pointerDownAnimation.SetValue(true);
             // The base defaults are applied after the animation flag is set.
             base.InitializeDefaults(item, context);
         }
