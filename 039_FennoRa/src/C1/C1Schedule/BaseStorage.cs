@@ -295,29 +295,29 @@ namespace C1.C1Schedule
 		{
 			add
 			{
-				DataSourceItemSynchronizedEventHandler eh;
-				DataSourceItemSynchronizedEventHandler eh2 = _dataSourceItemSynchronized;
+				DataSourceItemSynchronizedEventHandler previous;
+				DataSourceItemSynchronizedEventHandler current = _dataSourceItemSynchronized;
 
 				// Lock-free add and remove: the swap is retried until no other thread replaced the
 				// delegate in between.
 				do
 				{
-					eh = eh2;
-					eh2 = System.Threading.Interlocked.CompareExchange(ref _dataSourceItemSynchronized,
-						(DataSourceItemSynchronizedEventHandler)Delegate.Combine(eh, value), eh);
-				} while (eh2 != eh);
+					previous = current;
+					current = System.Threading.Interlocked.CompareExchange(ref _dataSourceItemSynchronized,
+						(DataSourceItemSynchronizedEventHandler)Delegate.Combine(previous, value), previous);
+				} while (current != previous);
 			}
 			remove
 			{
-				DataSourceItemSynchronizedEventHandler eh;
-				DataSourceItemSynchronizedEventHandler eh2 = _dataSourceItemSynchronized;
+				DataSourceItemSynchronizedEventHandler previous;
+				DataSourceItemSynchronizedEventHandler current = _dataSourceItemSynchronized;
 
 				do
 				{
-					eh = eh2;
-					eh2 = System.Threading.Interlocked.CompareExchange(ref _dataSourceItemSynchronized,
-						(DataSourceItemSynchronizedEventHandler)Delegate.Remove(eh, value), eh);
-				} while (eh2 != eh);
+					previous = current;
+					current = System.Threading.Interlocked.CompareExchange(ref _dataSourceItemSynchronized,
+						(DataSourceItemSynchronizedEventHandler)Delegate.Remove(previous, value), previous);
+				} while (current != previous);
 			}
 		}
 

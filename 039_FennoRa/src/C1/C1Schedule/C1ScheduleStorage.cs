@@ -38,23 +38,23 @@ namespace C1.C1Schedule
 			{
 				// Lock-free add and remove: the swap is retried until the delegate was not
 				// replaced by another thread in between.
-				EventHandler eh = _appointmentsLoaded;
-				EventHandler eh2 = _appointmentsLoaded;
+				EventHandler previous = _appointmentsLoaded;
+				EventHandler current = _appointmentsLoaded;
 				do
 				{
-					eh = eh2;
-					eh2 = System.Threading.Interlocked.CompareExchange(ref _appointmentsLoaded, (EventHandler)Delegate.Combine(eh, value), eh);
-				} while (eh2 != eh);
+					previous = current;
+					current = System.Threading.Interlocked.CompareExchange(ref _appointmentsLoaded, (EventHandler)Delegate.Combine(previous, value), previous);
+				} while (current != previous);
 			}
 			remove
 			{
-				EventHandler eh = _appointmentsLoaded;
-				EventHandler eh2 = _appointmentsLoaded;
+				EventHandler previous = _appointmentsLoaded;
+				EventHandler current = _appointmentsLoaded;
 				do
 				{
-					eh = eh2;
-					eh2 = System.Threading.Interlocked.CompareExchange(ref _appointmentsLoaded, (EventHandler)Delegate.Remove(eh, value), eh);
-				} while (eh2 != eh);
+					previous = current;
+					current = System.Threading.Interlocked.CompareExchange(ref _appointmentsLoaded, (EventHandler)Delegate.Remove(previous, value), previous);
+				} while (current != previous);
 			}
 		}
 		internal void OnAppointmentsLoaded()

@@ -504,14 +504,14 @@ namespace C1.C1Schedule
 				excRules.Add(excRule);
 				exrules.RemoveAt(0);
 			}
-			RecurrencePattern pattern1 = master.GetRecurrencePattern();
-			patterns[0].FillPattern(pattern1, _storage.Info);
-			fpatterns.Add(pattern1);
+			RecurrencePattern masterPattern = master.GetRecurrencePattern();
+			patterns[0].FillPattern(masterPattern, _storage.Info);
+			fpatterns.Add(masterPattern);
 			// Each EXRULE is expanded over the range of the first pattern, and its dates are added
 			// to the excluded dates, each date added once.
 			while (excRPatterns.Count > 0)
 			{
-				List<DateTime> validDates = excRPatterns[0].GetValidDates(pattern1.PatternStartDate, pattern1.PatternEndDate, _storage.Info);
+				List<DateTime> validDates = excRPatterns[0].GetValidDates(masterPattern.PatternStartDate, masterPattern.PatternEndDate, _storage.Info);
 				foreach (DateTime dt in validDates)
 				{
 					if (!exdates.Contains(dt))
@@ -569,7 +569,7 @@ namespace C1.C1Schedule
 				exceptionApp.ParentRecurrence = master;
 				exceptionApp.RecurrenceState = RecurrenceStateEnum.Exception;
 				if (master.Reminder != null) exceptionApp.SetReminder();
-				pattern1.Exceptions.Add(exceptionApp);
+				masterPattern.Exceptions.Add(exceptionApp);
 			}
 			// The patterns are marked dirty so their occurrences are computed again with the added
 			// removals and exceptions.

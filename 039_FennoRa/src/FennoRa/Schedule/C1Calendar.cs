@@ -1481,8 +1481,8 @@ namespace FennoRa.Schedule
 					// Rounds the day distance down to whole weeks. For example, 31 days becomes
 					// 28. A week is added if the shifted start is still in the old month.
 					itemcount = itemcount - itemcount % 7;
-					DateTime dtemp1 = selectedDatesMinDate.AddDays(itemcount);
-					if (dtemp1.Month == selectedDatesMinDate.Month)
+					DateTime shiftedStart = selectedDatesMinDate.AddDays(itemcount);
+					if (shiftedStart.Month == selectedDatesMinDate.Month)
 						itemcount += 7;
 				}
 				else if (SelectedDates[SelectedDates.Count - 1] > currentMaxMonthDate)
@@ -1493,12 +1493,12 @@ namespace FennoRa.Schedule
 					}
 					else
 					{
-						DateTime dtemp1 = SelectedDates[SelectedDates.Count - 1];
-						itemcount = (currentMaxMonthDate - new DateTime(dtemp1.Year, dtemp1.Month, 1).AddMonths(1)).Days;
+						DateTime lastSelected = SelectedDates[SelectedDates.Count - 1];
+						itemcount = (currentMaxMonthDate - new DateTime(lastSelected.Year, lastSelected.Month, 1).AddMonths(1)).Days;
 					}
 					itemcount = itemcount - itemcount % 7 - 7;
-					DateTime dtemp2 = selectedDatesMinDate.AddDays(itemcount);
-					if (dtemp2.Month != selectedDatesMinDate.AddMonths(increment).Month)
+					DateTime shiftedStart = selectedDatesMinDate.AddDays(itemcount);
+					if (shiftedStart.Month != selectedDatesMinDate.AddMonths(increment).Month)
 						itemcount += 7;
 				}
 				for (int i = 0; i < SelectedDates.Count; i++)

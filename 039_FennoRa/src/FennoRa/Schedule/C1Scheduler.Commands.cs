@@ -812,9 +812,9 @@ namespace FennoRa.Schedule
 		{
 			foreach (C1Window win in _appointmentWindows)
 			{
-				Appointment app2 = (Appointment)win.Content;
+				Appointment windowAppointment = (Appointment)win.Content;
 				// Matches either the edited copy itself or the original stored in its Tag.
-				if (app2 == app || app2.Tag == app)
+				if (windowAppointment == app || windowAppointment.Tag == app)
 				{
 					return win;
 				}

@@ -481,8 +481,8 @@ namespace FennoRa.Schedule
 				{
 					foreach (ICoverElementsPane pane in _coverPanes)
 					{
-						AppointmentsCoverPane pane1 = pane as AppointmentsCoverPane;
-						Canvas cnv = pane1.ElementsCanvas;
+						AppointmentsCoverPane appointmentsPane = pane as AppointmentsCoverPane;
+						Canvas cnv = appointmentsPane.ElementsCanvas;
 						try
 						{
 							GeneralTransform gt = fe.TransformToVisual(cnv);
@@ -491,7 +491,7 @@ namespace FennoRa.Schedule
 							Point pt = gt.Transform(new Point(2, 2));
 							if (pt.X < 0 || pt.X > cnv.ActualWidth || pt.Y < 0 || pt.Y > cnv.ActualHeight)
 								continue;
-							pane1.InitializeAppointment(appointment);
+							appointmentsPane.InitializeAppointment(appointment);
 							return;
 						}
 						catch { } // can be exception if there are no any transformations
