@@ -718,12 +718,12 @@ namespace FennoRa.Chart3D
                     if (this._elements[k] is GridDataSeries)
                     {
                         gd = (GridDataSeries)this._elements[k];
-                        List<IElement3D> em3 = gd.GetElement3DList();
-                        if (em3 != null)
+                        List<IElement3D> seriesElements = gd.GetElement3DList();
+                        if (seriesElements != null)
                         {
-                            for (int i = 0, numi = em3.Count; i < numi; i++)
+                            for (int i = 0, numi = seriesElements.Count; i < numi; i++)
                             {
-                                x = em3[i] as Triangle3D;
+                                x = seriesElements[i] as Triangle3D;
                                 if (x != null)
                                 {
                                     Point3D s = Matrix3DHelper.Transform(this.Matrix, x.Point1);
