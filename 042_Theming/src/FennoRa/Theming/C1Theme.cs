@@ -206,8 +206,6 @@ namespace FennoRa.Theming
 		}
 		static Stream Merge(C1ThemeParts parts)
 		{
-			DateTime t0 = DateTime.Now;
-
 			ThemingSession session = new ThemingSession();
 
 			AddParts(session, parts.Before);
