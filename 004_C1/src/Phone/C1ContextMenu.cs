@@ -262,7 +262,7 @@ namespace C1.Phone
                     // completes.
                     var overlay = _overlay;
                     var popup = this._popup;
-                    _resizeStoryboard.Completed += (param0, param1) =>
+                    _resizeStoryboard.Completed += (s, e) =>
                     {
                         if (popup != null)
                         {

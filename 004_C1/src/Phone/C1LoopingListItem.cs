@@ -60,7 +60,7 @@ namespace C1.Phone
             this.DefaultStyleKey = typeof(C1LoopingListItem);
             // The visual state is applied again on Loaded, without transitions, so a container
             // that is reused or added late starts in the right state without animating.
-            this.Loaded += delegate(object param0, RoutedEventArgs param1)
+            this.Loaded += delegate(object sender, RoutedEventArgs e)
             {
                 this.ChangeVisualStateVisibility(false);
             };

@@ -134,7 +134,7 @@ namespace C1.Phone
             _scrollStoryboard.Completed += OnAnimationStoryboardCompleted;
             // Pausing on unload keeps the storyboard from driving offsets on a panel that is no
             // longer in the tree.
-            this.Unloaded += (param0, param1) => { StopAnimation(); };
+            this.Unloaded += (s, e) => { StopAnimation(); };
         }
 
         /// <summary>

@@ -58,7 +58,7 @@ namespace C1.Phone
                 e.Handled = true;
             };
             // Takes the popup out of the panel so it does not outlive this control on the page.
-            this.Unloaded += (param0, param1) =>
+            this.Unloaded += (s, e) =>
             {
                 RemovePopup(_parentPanel);
             };
@@ -67,7 +67,7 @@ namespace C1.Phone
             InitAnimation(_closeStoryboard, "Close");
             // After the flip-out, opacities are restored before the popup leaves the panel. The
             // panel reference is dropped last so the next open finds a fresh one.
-            _closeStoryboard.Completed += (param0, param1) =>
+            _closeStoryboard.Completed += (s, e) =>
             {
                 RestoreParentPanel();
                 if (this.IsOpen)
@@ -82,7 +82,7 @@ namespace C1.Phone
             InitAnimation(_openStoryboard, "Open");
             // Siblings are hidden only once the flip-in ends, so the page stays visible behind the
             // rotating content.
-            _openStoryboard.Completed += (param0, param1) =>
+            _openStoryboard.Completed += (s, e) =>
             {
                 HideParentPanel();
             };

@@ -65,7 +65,7 @@ namespace C1.Phone
         public C1ProgressBar()
         {
             this.DefaultStyleKey = typeof(C1ProgressBar);
-            this.Loaded += (param0, param1) =>
+            this.Loaded += (s, e) =>
             {
                 this.ChangeVisualStateCommon(false);
             };

@@ -117,7 +117,7 @@ namespace C1.Phone
             this.DefaultStyleKey = typeof(C1ValidationDecorator);
             // On load, the state is applied without transitions, so the control's first appearance
             // does not animate.
-            this.Loaded += (param0, param1) => ChangeVisualStateValidationStates(false);
+            this.Loaded += (s, e) => ChangeVisualStateValidationStates(false);
             SetCustomDefaultValues();
         }
 
