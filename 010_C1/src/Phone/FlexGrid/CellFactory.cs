@@ -370,7 +370,7 @@ namespace C1.Phone.FlexGrid
             Column c = grid.Columns[rng.Column];
             if (c.HeaderTemplate != null)
             {
-                // when templating, don't copy the padding from TB to border (#59772)
+                // when templating, don't copy the padding from TB to border
                 bdr.Padding = GetTemplatePadding(bdr.Padding);
                 bdr.Child = c.HeaderTemplate.LoadContent() as UIElement;
             }
@@ -688,7 +688,7 @@ namespace C1.Phone.FlexGrid
             // bind cell to column content, convert with GroupHeaderConverter if needed
             if (r.DataItem != null && c.CellTemplate != null && panel.CellType == CellType.Cell)
             {
-                // when templating, don't copy the padding from TB to border (#59772)
+                // when templating, don't copy the padding from TB to border
                 bdr.Padding = GetTemplatePadding(bdr.Padding);
                 bdr.Child = c.CellTemplate.LoadContent() as UIElement;
 
@@ -752,8 +752,8 @@ namespace C1.Phone.FlexGrid
                         }
                         // HACK: remove default margin from checkkbox
                         chk.Margin = new Thickness(-14d);
-                        // HACK: fix for #80924. Because the parent of CheckBox 
-                        // in the visual tree must be Border. (CheckBox.Parent.Parent == Cell as Border) 
+                        // HACK: the CheckBox sits in a Grid, because the parent of its parent
+                        // in the visual tree must be the cell Border. (CheckBox.Parent.Parent == Cell as Border) 
                         Grid panel1= new Grid() { Background = new SolidColorBrush(Colors.Transparent) };
                         panel1.Children.Add(chk);
                         bdr.Child = panel1;
