@@ -754,9 +754,9 @@ namespace C1.Phone.FlexGrid
                         chk.Margin = new Thickness(-14d);
                         // HACK: the CheckBox sits in a Grid, because the parent of its parent
                         // in the visual tree must be the cell Border. (CheckBox.Parent.Parent == Cell as Border) 
-                        Grid panel1= new Grid() { Background = new SolidColorBrush(Colors.Transparent) };
-                        panel1.Children.Add(chk);
-                        bdr.Child = panel1;
+                        Grid checkBoxPanel= new Grid() { Background = new SolidColorBrush(Colors.Transparent) };
+                        checkBoxPanel.Children.Add(chk);
+                        bdr.Child = checkBoxPanel;
                         if (b != null)
                         {
                             chk.SetBinding(ToggleButton.IsCheckedProperty, b);
