@@ -738,8 +738,7 @@ namespace C1.Phone
       if (ctor == null)
         throw new InvalidOperationException(string.Format("Cannot find a default constructor for type {0}", type.FullName));
 
-      var obj = (T)ctor.Invoke(new object[] { });
-      return obj;
+      return (T)ctor.Invoke(new object[] { });
     }
 
     public static T New<T>(this Type type, Action<T> initializers)
@@ -882,8 +881,7 @@ namespace C1.Phone
         uriString = baseString.Substring(0, pos + 1) + uriString;
       }
 
-      Uri targetUri = new Uri(uriString, UriKind.Absolute);
-      return targetUri;
+      return new Uri(uriString, UriKind.Absolute);
     }
 
     /// <summary>

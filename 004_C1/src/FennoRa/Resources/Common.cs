@@ -87,8 +87,7 @@ namespace FennoRa.Resources
 					catch { }
 				}
 
-				string res2 = _resMgrC1.GetString(name, culture);
-				return res2;
+				return _resMgrC1.GetString(name, culture);
 			}
 		}
 	}
