@@ -100,8 +100,7 @@ namespace C1.Phone.PdfViewer
             }
 
             sb.Append("' />");
-            var path = PlatformIndependent.C1LoadXaml<System.Windows.Shapes.Path>(sb.ToString());
-            return path;
+            return PlatformIndependent.C1LoadXaml<System.Windows.Shapes.Path>(sb.ToString());
         }
         public Geometry BuildGeometryProgrammatically(FillRule rule)
         {

@@ -80,15 +80,13 @@ namespace C1.Phone.PdfViewer
         public PdfObject GetPdfObject(string key)
         {
             object value = GetValue(key);
-            PdfObject result = value as PdfObject;
-            return result;
+            return value as PdfObject;
         }
 
         public Dictionary<string, object> GetDictionary(string key)
         {
             object obj = GetValue(key);
-            Dictionary<string, object> result = AsDict(obj);
-            return result;
+            return AsDict(obj);
         }
 
         /// <summary>
@@ -126,8 +124,7 @@ namespace C1.Phone.PdfViewer
         public List<object> GetList(string key)
         {
             object obj = GetValue(key);
-            List<object> result = AsList(obj);
-            return result;
+            return AsList(obj);
         }
 
         internal static List<object> AsList(object obj)
@@ -159,8 +156,7 @@ namespace C1.Phone.PdfViewer
         public int GetInt(string key)
         {
             string s = GetString(key);
-            var result = int.Parse(s);
-            return result;
+            return int.Parse(s);
         }
 
         public byte[] GetStreamData()

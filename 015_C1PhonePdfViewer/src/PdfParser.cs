@@ -629,8 +629,7 @@ namespace C1.Phone.PdfViewer
             {
                 try
                 {
-                    var result = GetList(br);
-                    return result;
+                    return GetList(br);
                 }
                 catch( Exception ex )
                 {
