@@ -24,8 +24,7 @@ namespace C1.Phone.RichTextBox.Documents
             get
             {
                 // Defaults to 1 unless set.
-                int value = GetValue<int>(StartIndexProperty);
-                return value;
+                return GetValue<int>(StartIndexProperty);
             }
             set { 
                 SetValue<int>(StartIndexProperty, value); 

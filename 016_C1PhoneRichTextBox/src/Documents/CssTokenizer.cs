@@ -105,8 +105,7 @@ namespace C1.Phone.RichTextBox.Documents
 				var match = kv.Value.Match(value, index);
                 if (match.Success)
                 {
-					var tokval= new CssTokenValue(kv.Key, match.Value);
-					return tokval;
+					return new CssTokenValue(kv.Key, match.Value);
                 }
             }
             return null;

@@ -666,8 +666,7 @@ namespace C1.Phone.RichTextBox.Documents
         {
             var doc = ConvertToHtmlDocument(html);
             doc.BaseUri = baseUri;
-            C1Document c1Doc = ConvertToDocument(doc);
-            return c1Doc;
+            return ConvertToDocument(doc);
         }
 
         /// <summary>
