@@ -451,7 +451,7 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 			string name = controlAssemblyFullName.Name;
 			// Appending the full assembly name makes the later Type.GetType calls
 			// assembly-qualified, so the control assembly can be resolved.
-			string publicKeyToken = ", " + controlAssemblyFullName.ToString();
+			string assemblyQualifier = ", " + controlAssemblyFullName.ToString();
 			Stream stream = null;
 
 			if (stream == null)
@@ -472,34 +472,34 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 			XDocument xDocument = XDocument.Load(new StreamReader(stream));
 			foreach (XElement xElement in xDocument.Descendants("member"))
 			{
-				string str = (string)xElement.Attribute("name");
-				bool flag = str.StartsWith("T:", StringComparison.OrdinalIgnoreCase);
-				if ((flag || str.StartsWith("P:", StringComparison.OrdinalIgnoreCase)))
+				string memberName = (string)xElement.Attribute("name");
+				bool isType = memberName.StartsWith("T:", StringComparison.OrdinalIgnoreCase);
+				if ((isType || memberName.StartsWith("P:", StringComparison.OrdinalIgnoreCase)))
 				{
-					int length = str.Length;
-					string buf;//要查找的类的名字
-					if (flag)
+					int length = memberName.Length;
+					string typeName;//要查找的类的名字
+					if (isType)
 					{
-						buf = str.Substring(2);
+						typeName = memberName.Substring(2);
 						// Documentation names containing "Silverlight" are mapped to "WPF" before
 						// lookup.
-						buf = buf.Replace("Silverlight", "WPF");
+						typeName = typeName.Replace("Silverlight", "WPF");
 					}
 					else
 					{
 						// Members with a '(' in the name are indexed properties and are skipped.
-						if (str.Contains("("))
+						if (memberName.Contains("("))
 						{
 							continue;
 						}
 						// For "P:Ns.Type.Prop", length marks the last dot, so the type is
 						// "Ns.Type" and the property name is taken after it.
-						length = str.LastIndexOf('.');
-						buf = str.Substring(2, length - 2);
-						buf = buf.Replace("Silverlight", "WPF");
+						length = memberName.LastIndexOf('.');
+						typeName = memberName.Substring(2, length - 2);
+						typeName = typeName.Replace("Silverlight", "WPF");
 					}
-					buf += publicKeyToken;
-					Type type = Type.GetType(buf);
+					typeName += assemblyQualifier;
+					Type type = Type.GetType(typeName);
 					// Only public classes derived from FrameworkElement receive descriptions.
 					if (type != null 
 						&& type.IsPublic 
@@ -507,32 +507,32 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 						&& type.IsSubclassOf(typeof(FrameworkElement))
 						)
 					{
-						string str4 = ParseDescription(xElement);
-						if (str4 == null)
+						string description = ParseDescription(xElement);
+						if (description == null)
 						{
 							continue;
 						}
-						str4 = str4.Trim();
+						description = description.Trim();
 						// Collapses whitespace runs from the XML into single spaces.
-						str4 = string.Join(" ", str4.Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
-						if (flag)
+						description = string.Join(" ", description.Split(new char[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries));
+						if (isType)
 						{
 							// An explicit DescriptionAttribute on the type or property is never
 							// overridden.
 							if (!HasDescriptionAttribute(type))
 							{
-								b.AddCustomAttributes(type, new DescriptionAttribute(str4));
+								b.AddCustomAttributes(type, new DescriptionAttribute(description));
 							}
 						}
 						else
 						{
-							string a = str.Substring(length + 1);
+							string propertyName = memberName.Substring(length + 1);
 							// DeclaredOnly means inherited properties documented on a base type
 							// are matched only on that base type.
-							PropertyInfo pi = type.GetProperty(a, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+							PropertyInfo pi = type.GetProperty(propertyName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
 							if (pi != null && !HasDescriptionAttribute(pi))
 							{
-								b.AddCustomAttributes(type, a, new DescriptionAttribute(str4));
+								b.AddCustomAttributes(type, propertyName, new DescriptionAttribute(description));
 							}
 						}
 					}
