@@ -542,8 +542,7 @@ public abstract class ProvideAttributeTableBase : IProvideAttributeTable
 
 		private static List<string> GetPossibleXmlLocations()
 		{
-			var possibleLocations = new List<string>();
-			return possibleLocations;
+			return new List<string>();
 		}
 
 		private static Boolean HasDescriptionAttribute(Type type)

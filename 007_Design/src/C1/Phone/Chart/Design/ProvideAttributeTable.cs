@@ -97,8 +97,7 @@ namespace C1.Phone.Chart.Design
             {
                 // Splitting on a null separator array breaks on any whitespace, so "P1 P2 P3 P4
                 // P5" gives five names; runs of spaces yield empty entries.
-                string[] strs = s.Split(null as char[]);
-                return strs;
+                return s.Split(null as char[]);
             }
             return base.ConvertFrom(context, culture, value);
         }
