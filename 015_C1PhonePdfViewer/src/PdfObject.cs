@@ -641,35 +641,35 @@ namespace C1.Phone.PdfViewer
 
             public void Prepare4Key(byte[] key, int off, int len)
             {
-                int index1 = 0;
-                int index2 = 0;
-                for (int index3 = 0; index3 < 256; ++index3)
-                    _state[index3] = (byte)index3;
+                int keyIndex = 0;
+                int j = 0;
+                for (int i = 0; i < 256; ++i)
+                    _state[i] = (byte)i;
                 _x = 0;
                 _y = 0;
-                byte num;
-                for (int index3 = 0; index3 < 256; ++index3)
+                byte swap;
+                for (int i = 0; i < 256; ++i)
                 {
-                    index2 = (int)key[index1 + off] + _state[index3] + index2 & (int)byte.MaxValue;
-                    num = _state[index3];
-                    _state[index3] = _state[index2];
-                    _state[index2] = num;
-                    index1 = (index1 + 1) % len;
+                    j = (int)key[keyIndex + off] + _state[i] + j & (int)byte.MaxValue;
+                    swap = _state[i];
+                    _state[i] = _state[j];
+                    _state[j] = swap;
+                    keyIndex = (keyIndex + 1) % len;
                 }
             }
 
             public void Encrypt4(byte[] dataIn, int off, int len, byte[] dataOut, int offOut)
             {
-                int index1 = len + off;
-                byte num;
-                for (int index2 = off; index2 < index1; ++index2)
+                int end = len + off;
+                byte swap;
+                for (int i = off; i < end; ++i)
                 {
                     _x = _x + 1 & byte.MaxValue;
                     _y = (int)_state[_x] + _y & (int)byte.MaxValue;
-                    num = _state[_x];
+                    swap = _state[_x];
                     _state[_x] = _state[_y];
-                    _state[_y] = num;
-                    dataOut[index2 - off + offOut] = (byte)((uint)dataIn[index2] ^ (uint)_state[(int)_state[_x] + (int)_state[_y] & (int)byte.MaxValue]);
+                    _state[_y] = swap;
+                    dataOut[i - off + offOut] = (byte)((uint)dataIn[i] ^ (uint)_state[(int)_state[_x] + (int)_state[_y] & (int)byte.MaxValue]);
                 }
             }
 

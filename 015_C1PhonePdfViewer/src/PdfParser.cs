@@ -881,7 +881,7 @@ namespace C1.Phone.PdfViewer
 
                 var md5 = new MD5Managed();
                 data = (byte[])data.Clone();
-                List<byte> arr1 = new List<byte>();
+                List<byte> hashInput = new List<byte>();
 
                 var vType = _encrypt.GetInt("/V");
                 var perms = _encrypt.GetInt("/P");
@@ -889,22 +889,22 @@ namespace C1.Phone.PdfViewer
                 var length = vType == 1 ? 40 : _encrypt.GetInt("/Length");
 
                 foreach (byte b in GetPswd(UserPassword))
-                    arr1.Add(b);
+                    hashInput.Add(b);
 
                 foreach (byte b in passO)
-                    arr1.Add(b);
+                    hashInput.Add(b);
 
-                arr1.Add((byte)(perms));
-                arr1.Add((byte)(perms >> (byte)8));
-                arr1.Add((byte)(perms >> (byte)16));
-                arr1.Add((byte)(perms >> (byte)24));
+                hashInput.Add((byte)(perms));
+                hashInput.Add((byte)(perms >> (byte)8));
+                hashInput.Add((byte)(perms >> (byte)16));
+                hashInput.Add((byte)(perms >> (byte)24));
 
                 if (_ID != null && _ID.Count > 0)
                 {
                     foreach (byte b in (byte[])_ID[0])
-                        arr1.Add(b);
+                        hashInput.Add(b);
                 }
-                md5.ComputeHash(arr1.ToArray());
+                md5.ComputeHash(hashInput.ToArray());
                 byte[] hash = md5.Hash;
 
                 if (length == 128)
@@ -981,7 +981,7 @@ namespace C1.Phone.PdfViewer
             var md5 = new MD5Managed();
             byte[] passData;
 
-            List<byte> arr1 = new List<byte>();
+            List<byte> hashInput = new List<byte>();
 
             var vType = _encrypt.GetInt("/V");
             var perms = _encrypt.GetInt("/P");
@@ -990,23 +990,23 @@ namespace C1.Phone.PdfViewer
             var length = vType == 1 ? 40 : _encrypt.GetInt("/Length");
 
             foreach (byte b in GetPswd(userPassword))
-                arr1.Add(b);
+                hashInput.Add(b);
 
             foreach (byte b in passO)
-                arr1.Add(b);
+                hashInput.Add(b);
 
 
-            arr1.Add((byte)(perms));
-            arr1.Add((byte)(perms >> (byte)8));
-            arr1.Add((byte)(perms >> (byte)16));
-            arr1.Add((byte)(perms >> (byte)24));
+            hashInput.Add((byte)(perms));
+            hashInput.Add((byte)(perms >> (byte)8));
+            hashInput.Add((byte)(perms >> (byte)16));
+            hashInput.Add((byte)(perms >> (byte)24));
 
             if (_ID != null && _ID.Count > 0)
             {
                 foreach (byte b in (byte[])_ID[0])
-                    arr1.Add(b);
+                    hashInput.Add(b);
             }
-            md5.ComputeHash(arr1.ToArray());
+            md5.ComputeHash(hashInput.ToArray());
 
             byte[] hash = new byte[length / 8];
             byte[] md5Mem = new byte[hash.Length];
@@ -1155,7 +1155,7 @@ namespace C1.Phone.PdfViewer
             while (true)
             {
                 // read start of object list
-                int start2;
+                int firstObjectNumber;
                 string token = GetToken(br);
                 if (token == "trailer")
                 {
@@ -1202,11 +1202,11 @@ namespace C1.Phone.PdfViewer
                         }
                     }
                 }
-                if( !int.TryParse( token, out start2)) 
+                if( !int.TryParse( token, out firstObjectNumber)) 
                     return;
                 // read xref section
                 int count = int.Parse(GetToken(br));
-                for (int i1 = 0; i1 < count; i1++)
+                for (int entryIndex = 0; entryIndex < count; entryIndex++)
                 {
                     int offset = int.Parse(GetToken(br));
                     int generation = int.Parse(GetToken(br));
@@ -1215,10 +1215,10 @@ namespace C1.Phone.PdfViewer
                     {
                         // save object info
                         PdfObject info;
-                        if (!_objects.TryGetValue(start2 + i1, out info))
+                        if (!_objects.TryGetValue(firstObjectNumber + entryIndex, out info))
                         {
-                            info = new PdfObject(this, start2 + i1, generation);
-                            _objects.Add(start2 + i1, info);
+                            info = new PdfObject(this, firstObjectNumber + entryIndex, generation);
+                            _objects.Add(firstObjectNumber + entryIndex, info);
                         }
                         if (info.Offset < 0)
                         {
