@@ -533,12 +533,11 @@ namespace C1.Phone.PdfViewer
 
         private Run[] GetRunArray(TextBlock tb)
         {
-            Run[] runs1 = tb.Inlines.Where(inline => inline is Run)
+            return tb.Inlines.Where(inline => inline is Run)
                 .Select(inline => new { inline, run = inline as Run })
                 .Where(a => a.run.FontSize == tb.FontSize)
                 .Select(a => a.run)
                 .ToArray();
-            return runs1;
         }
 
         private void BlackoutTextBlock(TextBlock textBlock, int start, int count)
