@@ -112,15 +112,15 @@ namespace C1.Phone.RichTextBox
             // from [0,10) leaves [0,3) and [5,10).
             if (end == start)
             {
-                T current1 = _ranges[start];
-                T2 cmp1 = _end(range);
-                if (cmp1.CompareTo(_end(current1)) < 0)
+                T current = _ranges[start];
+                T2 rangeEnd = _end(range);
+                if (rangeEnd.CompareTo(_end(current)) < 0)
                 {
-                    T2 cmp2 = _start(range);
-                    if (cmp2.CompareTo(_start(current1)) > 0)
+                    T2 rangeStart = _start(range);
+                    if (rangeStart.CompareTo(_start(current)) > 0)
                     {
-                        _ranges[start] = _create(_start(current1), _start(range));
-                        _ranges.Insert(start + 1, _create(_end(range), _end(current1)));
+                        _ranges[start] = _create(_start(current), _start(range));
+                        _ranges.Insert(start + 1, _create(_end(range), _end(current)));
                         return;
                     }
                 }
@@ -188,21 +188,21 @@ namespace C1.Phone.RichTextBox
 
             if (index >= 0)
             {
-                T2 pos1 = _end(_ranges[index]);
-                if (pos1.CompareTo(_start(range)) > 0)
+                T2 storedEnd = _end(_ranges[index]);
+                if (storedEnd.CompareTo(_start(range)) > 0)
                     return true;
             }
 
-            int index2 = Find(_end(range));
+            int endIndex = Find(_end(range));
 
-            if (index2 > index && index2 < _ranges.Count)
+            if (endIndex > index && endIndex < _ranges.Count)
             {
-                if (_start(_ranges[index2]).CompareTo(_end(range)) < 0)
+                if (_start(_ranges[endIndex]).CompareTo(_end(range)) < 0)
                     return true;
             }
 
             // Any stored range lying fully between the two found indexes overlaps.
-            return index2 - index > 1;
+            return endIndex - index > 1;
         }
 
         public void Clear()

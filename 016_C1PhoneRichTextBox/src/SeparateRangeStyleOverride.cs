@@ -167,8 +167,8 @@ namespace C1.Phone.RichTextBox
                 do
                 {
                     comparand = handler;
-                    EventHandler<StyleOverrideChangeEventArgs> value2 = (EventHandler<StyleOverrideChangeEventArgs>)Delegate.Combine(comparand, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref this._stylesChanged, value2, comparand);
+                    EventHandler<StyleOverrideChangeEventArgs> combined = (EventHandler<StyleOverrideChangeEventArgs>)Delegate.Combine(comparand, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref this._stylesChanged, combined, comparand);
                 } while (handler != comparand);
             }
             remove

@@ -78,11 +78,11 @@ namespace C1.Phone.RichTextBox {
 					spaceWidth = TextHelper.Measure(' ', '\0', '\0', pack, fontSize);
 				}
 
-				var end2 = (end.Element == run ? end.Offset : run.Text.Length);
+				var runEnd = (end.Element == run ? end.Offset : run.Text.Length);
 
 				// A fragment ends at the style boundary, at a whitespace change, at a tab or
 				// newline, or after the first character that exceeds the remaining width.
-				for (; offset < end2; offset++) {
+				for (; offset < runEnd; offset++) {
 					var c = run.Text[offset];
 					if (c == '\n') {
 						// A newline or tab always gets a fragment of its own, so text before it is
@@ -247,11 +247,11 @@ namespace C1.Phone.RichTextBox {
 
 			const double subscriptRatio = 0.15;
 
-			Func<double, C1TextDecorationUnit, double> convertThickness = (length1, unit) => {
+			Func<double, C1TextDecorationUnit, double> convertThickness = (amount, unit) => {
 				switch (unit) {
-					case C1TextDecorationUnit.Font: return length1 * fragment.FontSize;
-					case C1TextDecorationUnit.Line: return length1 * fragment.Parent.Height;
-					default: return length1;
+					case C1TextDecorationUnit.Font: return amount * fragment.FontSize;
+					case C1TextDecorationUnit.Line: return amount * fragment.Parent.Height;
+					default: return amount;
 				}
 			};
 
@@ -280,7 +280,7 @@ namespace C1.Phone.RichTextBox {
 				// of blurring across two.
 				y = Math.Round(y - 0.5) + 0.5;
 
-				var line1 = new Line {
+				var decorationLine = new Line {
 					Stroke = fragment.Foreground,
 					StrokeThickness = Math.Ceiling(convertThickness(decoration.Thickness, decoration.ThicknessUnit)),
 					X1 = x,
@@ -290,8 +290,8 @@ namespace C1.Phone.RichTextBox {
 				};
 
 				if (decoration.Style != null)
-					line1.ApplyStyle(decoration.Style);
-				context.PaintInline(line, 0, 0, C1PaintLayer.Text, line1);
+					decorationLine.ApplyStyle(decoration.Style);
+				context.PaintInline(line, 0, 0, C1PaintLayer.Text, decorationLine);
 			}
 		}
 	}
