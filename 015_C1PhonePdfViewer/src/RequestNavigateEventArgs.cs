@@ -4,7 +4,7 @@ namespace C1.Phone.PdfViewer
 {
     /// <summary>
     /// Provides data for the <see cref="C1PdfViewer.RequestNavigate"/> event: a link of the document
-    /// was followed to an address outside it (ported from the FennoRa viewer's twin).
+    /// was followed to an address outside it.
     /// </summary>
     public class RequestNavigateEventArgs : EventArgs
     {
