@@ -106,21 +106,21 @@ namespace C1.Phone.Calendar.Design
       {
         s = s.Trim().ToLower();
         {
-          foreach (DayOfWeek i in AllWeekDays)
+          foreach (DayOfWeek day in AllWeekDays)
           {
-            if (culture.DateTimeFormat.GetDayName(i).ToLower() == s)
+            if (culture.DateTimeFormat.GetDayName(day).ToLower() == s)
             {
-              return i;
+              return day;
             }
           }
           // From here on the variable holds en-US, so the base fallback below also receives en-US,
           // not the caller's culture.
           culture = new CultureInfo("en-US"); // getting english dayname
-          foreach (DayOfWeek i in AllWeekDays)
+          foreach (DayOfWeek day in AllWeekDays)
           {
-            if (culture.DateTimeFormat.GetDayName(i).ToLower() == s)
+            if (culture.DateTimeFormat.GetDayName(day).ToLower() == s)
             {
-              return i;
+              return day;
             }
           }
         }
@@ -206,7 +206,7 @@ namespace C1.Phone.Calendar.Design
     {
       System.Collections.Generic.List<DayOfWeek> list =
         Activator.CreateInstance(workDaysType) as System.Collections.Generic.List<DayOfWeek>;
-      DayOfWeekConverter doc = new DayOfWeekConverter();
+      DayOfWeekConverter dayConverter = new DayOfWeekConverter();
       char[] delimiter = new char[] { ',' };
       // Invariant culture names are English, so the stored text does not depend on the designer's
       // culture.
@@ -215,7 +215,7 @@ namespace C1.Phone.Calendar.Design
       DayOfWeek item;
       foreach (string str in names)
       {
-        item = (DayOfWeek)doc.ConvertFrom(null, culture, str.Trim());
+        item = (DayOfWeek)dayConverter.ConvertFrom(null, culture, str.Trim());
         if (!list.Contains(item))
         {
           list.Add(item);
@@ -233,12 +233,12 @@ namespace C1.Phone.Calendar.Design
       System.Collections.Generic.List<DayOfWeek> list =
         value as System.Collections.Generic.List<DayOfWeek>;
       char[] delimiter = new char[] { ',' };
-      DayOfWeekConverter doc = new DayOfWeekConverter();
+      DayOfWeekConverter dayConverter = new DayOfWeekConverter();
       CultureInfo culture = CultureInfo.InvariantCulture;
       System.Text.StringBuilder builder = new System.Text.StringBuilder();
       foreach (DayOfWeek item in list)
       {
-        builder.Append(doc.ConvertTo(null, culture, item, typeof(string)));
+        builder.Append(dayConverter.ConvertTo(null, culture, item, typeof(string)));
         builder.Append(delimiter);
       }
       // This drops the trailing comma. An empty list gives an empty string.
