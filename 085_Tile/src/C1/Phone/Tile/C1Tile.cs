@@ -57,7 +57,7 @@ namespace C1.Phone.Tile
         /// </summary>
         public object BackContent
         {
-            get { return (object)GetValue(BackContentProperty); }
+            get { return GetValue(BackContentProperty); }
             set { SetValue(BackContentProperty, value); }
         }
 
