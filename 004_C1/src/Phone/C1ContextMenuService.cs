@@ -71,7 +71,7 @@ namespace C1.Phone
             // The handler is static and shared by every owner; the menu is found again at hold
             // time through the hidden attached property, so no per-owner closure is kept.
             owner.Gestures().Holding += OnHold;
-            ((DependencyObject)owner).SetValue(ContextMenuObjectProperty, menu);
+            owner.SetValue(ContextMenuObjectProperty, menu);
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace C1.Phone
             // the menu never opens relative to an element that has no on-screen position.
             if (owner != null && VisualTreeHelper.GetParent(owner) != null && PlatformIndependent.IsInVisualTree(owner))
             {
-                var menu = ((DependencyObject)owner).GetValue(ContextMenuObjectProperty) as C1ContextMenu;
+                var menu = owner.GetValue(ContextMenuObjectProperty) as C1ContextMenu;
                 if (menu != null)
                 {
                     // The position is relative to the owner, so the menu opens at the touch point;
@@ -106,7 +106,7 @@ namespace C1.Phone
             // Removing the handler only when a menu object was recorded keeps this balanced with
             // RegisterContextMenu. The recorded menu is not cleared here, so setting the property
             // to null still leaves it stored.
-            if (((DependencyObject)owner).GetValue(ContextMenuObjectProperty) != null)
+            if (owner.GetValue(ContextMenuObjectProperty) != null)
             {
                 owner.Gestures().Holding -= OnHold;
             }

@@ -328,7 +328,7 @@ namespace C1.Phone
     private static void OnSelectedItemPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       C1ListBox ctrl = d as C1ListBox;
-      object oldValue = e.OldValue as object;
+      object oldValue = e.OldValue;
       ctrl.OnSelectedItemChanged(oldValue);
     }
 

@@ -417,7 +417,7 @@ namespace C1.Phone
         /// </summary>
         protected virtual void AfterItemPrepared(C1ListViewerItem listBoxItem)
         {
-            (listBoxItem as UIElement).RenderTransform = _transform;
+            listBoxItem.RenderTransform = _transform;
         }
 
         /// <summary>
@@ -425,7 +425,7 @@ namespace C1.Phone
         /// </summary>
         protected virtual void BeforeItemRecycled(C1ListViewerItem listBoxItem)
         {
-            (listBoxItem as UIElement).RenderTransform = null;
+            listBoxItem.RenderTransform = null;
         }
 
         #endregion

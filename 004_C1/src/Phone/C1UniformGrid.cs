@@ -399,7 +399,7 @@ namespace C1.Phone
                         // When neither is set, the grid is the smallest square holding the
                         // children. For example, 7 gives a truncated root of 2, bumped to 3, so
                         // the grid is 3 x 3.
-                        _rows = (int)Math.Sqrt((double)visibleChildrenCount);
+                        _rows = (int)Math.Sqrt(visibleChildrenCount);
                         if ((_rows * _rows) < visibleChildrenCount)
                         {
                             _rows++;

@@ -201,7 +201,7 @@ namespace C1.Phone
     internal static void RemoveFromParent(this FrameworkElement elem)
     {
       if (elem == null) return;
-      var parent = VisualTreeHelper.GetParent(elem) as DependencyObject;
+      var parent = VisualTreeHelper.GetParent(elem);
       if (parent == null) return;
 
       if (parent is Panel)
@@ -270,7 +270,7 @@ namespace C1.Phone
     {
       Rect accumClip;
       // The starting clip is the whole root visual, so a clip can only shrink from there.
-      var root = PlatformIndependent.C1GetRootVisual(element)  as FrameworkElement;
+      var root = PlatformIndependent.C1GetRootVisual(element);
       accumClip = new Rect(0, 0, root.ActualWidth, root.ActualHeight);
 
       // Intersects one rectangle, given in a parent's own coordinates, into accumClip. Example:
@@ -1034,7 +1034,7 @@ namespace C1.Phone
       }
       else
       {
-        var borderDirect = control.GetVisualChildren().FirstOrDefault() as FrameworkElement;
+        var borderDirect = control.GetVisualChildren().FirstOrDefault();
         if (borderDirect != null)
         {
           var itemsPresenter = borderDirect.GetLogicalDescendents().OfType<ItemsPresenter>().FirstOrDefault();

@@ -94,7 +94,7 @@ namespace C1.Phone
 
 			// Lookup key is the Key hash times 256 plus the platform code, negated when Shift is
 			// up; e.g. a hash of 10 and code 5 gives 2565, or -2565 without Shift.
-			var ky = (e.Key.GetHashCode() * 256) + ((int)e.PlatformKeyCode);
+			var ky = (e.Key.GetHashCode() * 256) + e.PlatformKeyCode;
 			if (!Shift)
 				ky *= -1;
 			char r;
