@@ -340,7 +340,7 @@ namespace C1.Phone.PdfViewer
                     }
                     if (ch < '!' || ch > 'u')
                         throw new ArgumentException("Illegal character in ASCII85decode");
-                    chn[state] = (int)ch - '!';
+                    chn[state] = ch - '!';
                     ++state;
                     if (state == 5)
                     {

@@ -427,7 +427,7 @@ namespace C1.Phone.RichTextBox
             {
                 //update touch handles variables, check if last caret position is calculated in this paintcall
                 //and update all corresponding properties
-                C1RichTextPresenter presenter = context.Presenter.Instance as C1RichTextPresenter;
+                C1RichTextPresenter presenter = context.Presenter.Instance;
                 GeneralTransform gt = presenter.C1TransformToVisual(this.TextBox.Parent as FrameworkElement);
                 Point position = gt.Transform(new Point(line.Left + start, line.Top + top - presenter.Source.Top));
                 if (line.LastCaretPosition != null && line.LastCaretPosition.Element != null)

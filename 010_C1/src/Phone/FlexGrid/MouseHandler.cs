@@ -99,7 +99,7 @@ namespace C1.Phone.FlexGrid
             tapHelper.Tapped += OnTapped;
             tapHelper.DoubleTapped += OnDoubleTapped;
 
-			((UIElement)_grid).MouseLeftButtonDown += new MouseButtonEventHandler(OnMouseLeftButtonDown);
+			_grid.MouseLeftButtonDown += new MouseButtonEventHandler(OnMouseLeftButtonDown);
 		}
 
 		//------------------------------------------------------------------------
