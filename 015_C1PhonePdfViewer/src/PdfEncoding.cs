@@ -541,17 +541,17 @@ namespace C1.Phone.PdfViewer
                                 var split = line.Split(new string[] { "[", "]" }, StringSplitOptions.RemoveEmptyEntries);
                                 if (line.Contains('['))
                                 {
-                                    var xx = split[0].Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
-                                    if (xx.Length == 2)
+                                    var bounds = split[0].Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
+                                    if (bounds.Length == 2)
                                     {
-                                        int from = int.Parse(xx[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
-                                        int to = int.Parse(xx[1].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
+                                        int from = int.Parse(bounds[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
+                                        int to = int.Parse(bounds[1].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
                                         if (split.Length == 2)
                                         {
-                                            var aa = split[1].Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
-                                            for (int j = from; j <= to && j - from < aa.Length; j++)
+                                            var codes = split[1].Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
+                                            for (int j = from; j <= to && j - from < codes.Length; j++)
                                             {
-                                                AddToUnicodeMap(j, j, aa[j - from].Trim(' ', '<', '>'));
+                                                AddToUnicodeMap(j, j, codes[j - from].Trim(' ', '<', '>'));
                                             }
                                         }
                                         else if (!line.Contains(']'))
@@ -579,32 +579,32 @@ namespace C1.Phone.PdfViewer
                                 }
                                 else
                                 {
-                                    var aa = line.Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
-                                    if (aa.Length >= 2)
+                                    var codes = line.Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
+                                    if (codes.Length >= 2)
                                     {
-                                        ushort key1 = ushort.Parse(aa[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
-                                        ushort key2 = ushort.Parse(aa[1].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
-                                        if (isCodeSpace && aa.Length == 2)
+                                        ushort key1 = ushort.Parse(codes[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
+                                        ushort key2 = ushort.Parse(codes[1].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
+                                        if (isCodeSpace && codes.Length == 2)
                                         {
                                             for (int j = key1; j <= key2; j++)
                                             {
                                                 AddToUnicodeMap(j, j, "0020");
                                             }
                                         }
-                                        else if (aa.Length == 3)
+                                        else if (codes.Length == 3)
                                         {
-                                            AddToUnicodeMap(key1, key2, aa[2].Trim(' ', '<', '>', '[', ']'));
+                                            AddToUnicodeMap(key1, key2, codes[2].Trim(' ', '<', '>', '[', ']'));
                                         }
                                     }
                                 }
                             }
                             else if (isToUnicodeMap)
                             {
-                                var aa = line.Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
-                                if (aa.Length == 2)
+                                var codes = line.Split(new string[] { "><", "> <" }, StringSplitOptions.RemoveEmptyEntries);
+                                if (codes.Length == 2)
                                 {
-                                    int key = int.Parse(aa[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
-                                    AddToUnicodeMap(key, key, aa[1].Trim(' ', '<', '>'));
+                                    int key = int.Parse(codes[0].Trim(' ', '<', '>'), System.Globalization.NumberStyles.HexNumber);
+                                    AddToUnicodeMap(key, key, codes[1].Trim(' ', '<', '>'));
                                 }
                             }
                         }

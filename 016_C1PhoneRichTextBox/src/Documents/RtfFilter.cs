@@ -384,8 +384,8 @@ namespace C1.Phone.RichTextBox.Documents
 					GetNewRun().Foreground = new SolidColorBrush(GetColor(token.Parameter));
 					break;
 				case "highlight":
-					C1Run huh = GetNewRun();
-					huh.Background = token.Parameter > 0 ? new SolidColorBrush(GetColor(token.Parameter)) : (SolidColorBrush)null;
+					C1Run highlightRun = GetNewRun();
+					highlightRun.Background = token.Parameter > 0 ? new SolidColorBrush(GetColor(token.Parameter)) : (SolidColorBrush)null;
 					break;
 				case "b":
 					GetNewRun().FontWeight = (token.HasParameter && token.Parameter == 0) ? FontWeights.Normal : FontWeights.Bold;
