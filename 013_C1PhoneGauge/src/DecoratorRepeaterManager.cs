@@ -98,9 +98,9 @@ namespace C1.Phone.Gauge
                     // check where to insert to maintain order of "layers"
                     for (; insertPos < _data[value].Count; insertPos++)
                     {
-                        var dec1 = _data[value][insertPos];
+                        var existing = _data[value][insertPos];
                         IList<C1GaugeDecorator> decs = context.Gauge.Decorators;
-                        if (decs.IndexOf(dec1) > decs.IndexOf(dec))
+                        if (decs.IndexOf(existing) > decs.IndexOf(dec))
                         {
                             break;
                         }
