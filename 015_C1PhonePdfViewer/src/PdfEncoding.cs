@@ -923,21 +923,21 @@ namespace C1.Phone.PdfViewer
             if (bytes.Length > 0 && bytes[0] == 0)
             {
                 int c = 0x1d;
-                var c0 = new List<byte>();
+                var mappedBytes = new List<byte>();
                 foreach (var b in bytes)
                 {
                     if (b == 0)
                     {
                         continue;
                     }
-                    byte b0 = b;
-                    if (!_charMap.TryGetValue(b, out b0))
+                    byte mapped = b;
+                    if (!_charMap.TryGetValue(b, out mapped))
                     {
-                        b0 = (byte)(b + c);
+                        mapped = (byte)(b + c);
                     }
-                    c0.Add(b0);
+                    mappedBytes.Add(mapped);
                 }
-                bytes = c0.ToArray();
+                bytes = mappedBytes.ToArray();
                 return Encoding.Default.GetString(bytes, 0, bytes.Length).Trim('\0');
             }
             return Encoding.Default.GetString(bytes, 0, bytes.Length).Trim('\0');

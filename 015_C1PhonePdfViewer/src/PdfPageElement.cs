@@ -114,24 +114,24 @@ namespace C1.Phone.PdfViewer
                 transform.Angle = _page.Rotate;
                 group.Children.Add(transform);
 
-                TranslateTransform tr2 = new TranslateTransform();
+                TranslateTransform rotationOffset = new TranslateTransform();
 
                 switch ((int) _page.Rotate)
                 {
                     case 90:
-                        tr2.X = this.Height;
+                        rotationOffset.X = this.Height;
                         break;
                     case 180:
-                        tr2.X = this.Width;
-                        tr2.Y = this.Height;
+                        rotationOffset.X = this.Width;
+                        rotationOffset.Y = this.Height;
                         break;
                     case 270:
-                        tr2.X = this.Width - this.Height;
-                        tr2.Y = this.Height;
+                        rotationOffset.X = this.Width - this.Height;
+                        rotationOffset.Y = this.Height;
                         break;
                 }
 
-                group.Children.Add(tr2);
+                group.Children.Add(rotationOffset);
             }
         }
 
@@ -1042,8 +1042,8 @@ namespace C1.Phone.PdfViewer
                 byte[] encodedString = o as byte[];
                 if (encodedString != null)
                 {
-                    string s1 = _tState.GetString(encodedString);
-                    ShowString(s1.Replace(' ', '\u00A0'));
+                    string decoded = _tState.GetString(encodedString);
+                    ShowString(decoded.Replace(' ', '\u00A0'));
 
                 }
                 else if (o is string)
