@@ -42,7 +42,7 @@ namespace C1.Phone.Tile
 		private static TimeSpan _updateInterval;
 
 		// suspension ticks
-		private static int _maxSSeconds;
+		private static int _maxHalfSeconds;
 
 		#region Constructor
 		/// <summary>
@@ -59,7 +59,7 @@ namespace C1.Phone.Tile
 
 			_maxAnimationNumber = 1;
 			_updateInterval = TimeSpan.FromSeconds(5);
-			_maxSSeconds = 10;
+			_maxHalfSeconds = 10;
 
 			_timer.Tick += OnTimerTick;
 
@@ -104,7 +104,7 @@ namespace C1.Phone.Tile
 				// The interval is kept in half-second units for the random tick delay; 5 seconds
 				// gives 10, so the next tick waits between 0.5 and 5 seconds. Intervals under 500
 				// ms give 0, which makes every later tick wait 500 ms.
-				_maxSSeconds = (int)value.TotalMilliseconds / 500;
+				_maxHalfSeconds = (int)value.TotalMilliseconds / 500;
                 StartTimer();
 			}
 		}
@@ -427,7 +427,7 @@ namespace C1.Phone.Tile
 				return;
 			}
 
-            _timer.Interval = TimeSpan.FromMilliseconds(_random.Next(1, _maxSSeconds + 1) * 500);
+            _timer.Interval = TimeSpan.FromMilliseconds(_random.Next(1, _maxHalfSeconds + 1) * 500);
             _timer.Start();
 		}
 
