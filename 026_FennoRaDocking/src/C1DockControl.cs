@@ -1451,13 +1451,13 @@ namespace FennoRa.Docking
 			// When the mouse cursor is on the docked host area, the sliding tabcontrol has to be closed.
 			_elementDockedHost.AddHandler(
 				MouseLeftButtonDownEvent,
-				new MouseButtonEventHandler((param0, param1) =>
+				new MouseButtonEventHandler((s, e) =>
 				{
 					_elementSlidingHost.Hide();
 				}),
 				true);
 
-			_elementDockedHost.GotFocus += (param0, param1) =>
+			_elementDockedHost.GotFocus += (s, e) =>
 				{
 					_elementSlidingHost.Hide();
 				};

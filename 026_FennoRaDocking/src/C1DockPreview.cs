@@ -113,7 +113,7 @@ namespace FennoRa.Docking
             DefaultStyleKey = typeof(C1DockPreview);
             // The Loaded handler re-applies the current state without transitions, because
             // GoToState has no effect until the template parts exist.
-            Loaded += (param0, param1) => ChangeVisualStatePreview(false);
+            Loaded += (s, e) => ChangeVisualStatePreview(false);
         }
 
         /// <devdoc>

@@ -190,7 +190,7 @@ namespace FennoRa.Extended
         {
             // The state is applied on Loaded and after the template, because IsEnabled changes
             // have no handler and do not update the look on their own.
-            this.Loaded += (object param0, RoutedEventArgs param1) => ChangeVisualStateCommon(false);
+            this.Loaded += (object s, RoutedEventArgs e) => ChangeVisualStateCommon(false);
             MouseEnter += new MouseEventHandler(C1Control_MouseEnter);
             MouseLeave += new MouseEventHandler(C1Control_MouseLeave);
             this.DefaultStyleKey = typeof(C1ColorButton);

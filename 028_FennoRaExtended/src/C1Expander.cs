@@ -435,7 +435,7 @@ namespace FennoRa.Extended
             // in the tree may not take effect; no transitions are used, so the first paint shows
             // the final state.
             DefaultStyleKey = typeof(C1Expander);
-            this.Loaded += (param0, param1) =>
+            this.Loaded += (s, e) =>
             {
                 ChangeVisualStateExpansion(false);
                 ChangeVisualStateDirection(false);

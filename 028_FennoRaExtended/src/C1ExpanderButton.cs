@@ -258,7 +258,7 @@ namespace FennoRa.Extended
             DefaultStyleKey = typeof(C1ExpanderButton);
             // Direction is reapplied on Loaded, without transitions, because states set before the
             // button is in the tree may not show.
-            this.Loaded += (param0, param1) =>
+            this.Loaded += (s, e) =>
             {
                 ChangeVisualStateDirection(false);
             };

@@ -312,7 +312,7 @@ namespace FennoRa.Extended
             // run in the constructor so that SelectedObjects and the attribute collections are
             // never null once the template is applied.
             DefaultStyleKey = typeof(C1PropertyGrid);
-            Loaded += (param0, param1) =>
+            Loaded += (s, e) =>
                 {
                     ChangeVisualStateCommon(false);
                     ChangeVisualStateFocus(false);

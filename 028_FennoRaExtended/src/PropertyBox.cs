@@ -1101,7 +1101,7 @@ namespace FennoRa.Extended
             // The default style is looked up by this type, so the built-in template applies unless
             // a style replaces it.
             DefaultStyleKey = typeof(PropertyBox);
-            Loaded += (param0, param1) =>
+            Loaded += (s, e) =>
                 {
                     ChangeVisualStateResetButton(false);
                     ChangeVisualStateCommon(false);

@@ -191,7 +191,7 @@ namespace FennoRa.OutlookBar
         {
             // The expand button only flips IsExpanded. Layout and visual state follow from that
             // property's change handler.
-            _elementExpandButton.Click += (param0, param1) =>
+            _elementExpandButton.Click += (s, e) =>
             {
                 IsExpanded = !IsExpanded;
             };
@@ -543,7 +543,7 @@ namespace FennoRa.OutlookBar
 
 			// Double-tapping the resizer toggles expansion like the expand button.
 			C1TapHelper tapHelper = new C1TapHelper(_elementHorizontalResizer, false);
-            tapHelper.DoubleTapped += ( param0, param1 ) =>
+            tapHelper.DoubleTapped += ( s, e ) =>
             {
                 IsExpanded = !IsExpanded;
             };
@@ -667,7 +667,7 @@ namespace FennoRa.OutlookBar
 
                     // A menu click toggles the pane's visibility and updates the marker to match.
                     // The pane is captured per loop pass, so each entry acts on its own pane.
-                    item.Click += (param0, param1) =>
+                    item.Click += (s, e) =>
                     {
                         if (outlookItem != null)
                         {
@@ -905,7 +905,7 @@ namespace FennoRa.OutlookBar
             {
                 CanExecuteChanged(this, EventArgs.Empty);
             }
-            public event EventHandler CanExecuteChanged = (param0, param1) => { };
+            public event EventHandler CanExecuteChanged = (s, e) => { };
             public void Execute(object parameter)
             {
                 // Never moves the boundary past Items.Count.
@@ -925,7 +925,7 @@ namespace FennoRa.OutlookBar
             {
                 CanExecuteChanged(this, EventArgs.Empty);
             }
-            public event EventHandler CanExecuteChanged = (param0, param1) => { };
+            public event EventHandler CanExecuteChanged = (s, e) => { };
             public void Execute(object parameter)
             {
                 OutlookBar.FirstOverflowIndex = Math.Max(0, OutlookBar.FirstOverflowIndex - 1);
@@ -1357,7 +1357,7 @@ namespace FennoRa.OutlookBar
 
             // Visual states are applied again on load without transitions, so the initial dock and
             // expansion appear without animation.
-            Loaded += (param0, param1) =>
+            Loaded += (s, e) =>
             {
                 ChangeVisualStateDock(false);
                 ChangeVisualStateExpansion(false);

@@ -57,7 +57,7 @@ namespace FennoRa.OutlookBar
 
 			// Visual states are applied again on Loaded without transitions, so the item starts in
 			// the right state even when the template was applied earlier.
-			this.Loaded += (param0, param1) =>
+			this.Loaded += (s, e) =>
 			{
 				ChangeVisualStateSelection(false);
 				ChangeVisualStateCommon(false);
@@ -103,7 +103,7 @@ namespace FennoRa.OutlookBar
 		private void SetCustomDefaultValues()
 		{
 			// Clicking only selects. Clicking an already selected item does not deselect it.
-			this.MouseLeftButtonDown += (param0, param1) =>
+			this.MouseLeftButtonDown += (s, e) =>
 			{
 				this.IsSelected = true;
 			};
