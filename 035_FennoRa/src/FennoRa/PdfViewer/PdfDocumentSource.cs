@@ -949,24 +949,24 @@ namespace FennoRa.PdfViewer
                         break;
                     }
                 }
-                var text2 = GetText(pageWrapper.PageElement, 0, index);
+                var textBefore = GetText(pageWrapper.PageElement, 0, index);
                 int start;
                 for (var len = 0; ; len++)
                 {
                     start = index - len;
-                    if (len == text2.Length || char.IsWhiteSpace(text2[text2.Length - len - 1]))
+                    if (len == textBefore.Length || char.IsWhiteSpace(textBefore[textBefore.Length - len - 1]))
                     {
                         break;
                     }
                 }
                 // The page-local start is converted to a global index by adding the text lengths
                 // of the earlier pages.
-                var start2 = start;
+                var documentStart = start;
                 for (var i = 0; i < _pagesWrappers.Count && _pagesWrappers[i] != pageWrapper; i++)
                 {
-                    start2 += _pagesWrappers[i].Page.PageText.Length;
+                    documentStart += _pagesWrappers[i].Page.PageText.Length;
                 }
-                Select(start2, end - start);
+                Select(documentStart, end - start);
             }
         }
 

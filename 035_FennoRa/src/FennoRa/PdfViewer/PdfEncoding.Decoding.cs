@@ -67,7 +67,7 @@ namespace FennoRa.PdfViewer
 					ix = currowString.IndexOf("begincodespacerange");
 					if (ix >= 0)
 					{
-						int num1 = Convert.ToInt32(currowString.Substring(0, ix));
+						int entryCount = Convert.ToInt32(currowString.Substring(0, ix));
 						currowString = currowString.Substring(ix + 19).Trim();
 						isrange = charmap = true;
 						iscoderange = true;
@@ -92,7 +92,7 @@ namespace FennoRa.PdfViewer
 					ix = currowString.IndexOf("beginbfrange");
 					if (ix >= 0)
 					{
-						int num1 = Convert.ToInt32(currowString.Substring(0, ix));
+						int entryCount = Convert.ToInt32(currowString.Substring(0, ix));
 						currowString = currowString.Substring(ix + 12).Trim();
 						isrange = true;
 						if (currowString.Length == 0) continue;
@@ -116,7 +116,7 @@ namespace FennoRa.PdfViewer
 					ix = currowString.IndexOf("beginbfchar");
 					if (ix >= 0)
 					{
-						int num1 = Convert.ToInt32(currowString.Substring(0, ix));
+						int entryCount = Convert.ToInt32(currowString.Substring(0, ix));
 						currowString = currowString.Substring(ix + 11).Trim();
 						charmap = true;
 						if (currowString.Length == 0) continue;
@@ -140,7 +140,7 @@ namespace FennoRa.PdfViewer
 					ix = currowString.IndexOf("begincidrange");
 					if (ix >= 0)
 					{
-						int num1 = Convert.ToInt32(currowString.Substring(0, ix));
+						int entryCount = Convert.ToInt32(currowString.Substring(0, ix));
 						currowString = currowString.Substring(ix + 13).Trim();
 						iscid = true;
 						if (currowString.Length == 0) continue;

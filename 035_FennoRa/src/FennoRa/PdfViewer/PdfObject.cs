@@ -768,34 +768,34 @@ namespace FennoRa.PdfViewer
 
             public void Prepare4Key(byte[] key, int off, int len)
             {
-                int index1 = 0;
-                int index2 = 0;
-                for (int index3 = 0; index3 < 256; ++index3)
+                int keyIndex = 0;
+                int j = 0;
+                for (int i = 0; i < 256; ++i)
                 {
-                    _state[index3] = (byte)index3;
+                    _state[i] = (byte)i;
                 }
                 _x = 0;
                 _y = 0;
-                for (int index3 = 0; index3 < 256; ++index3)
+                for (int i = 0; i < 256; ++i)
                 {
-                    index2 = (int)key[index1 + off] + (int)_state[index3] + index2 & (int)byte.MaxValue;
-                    byte num = _state[index3];
-                    _state[index3] = _state[index2];
-                    _state[index2] = num;
-                    index1 = (index1 + 1) % len;
+                    j = (int)key[keyIndex + off] + (int)_state[i] + j & (int)byte.MaxValue;
+                    byte swap = _state[i];
+                    _state[i] = _state[j];
+                    _state[j] = swap;
+                    keyIndex = (keyIndex + 1) % len;
                 }
             }
 
             public void Encrypt4(byte[] dataIn, int off, int len, byte[] dataOut, int offOut)
             {
-                int num1 = len + off;
-                for (int index = off; index < num1; ++index)
+                int end = len + off;
+                for (int index = off; index < end; ++index)
                 {
                     _x = _x + 1 & (int)byte.MaxValue;
                     _y = (int)_state[_x] + _y & (int)byte.MaxValue;
-                    byte num2 = _state[_x];
+                    byte swap = _state[_x];
                     _state[_x] = _state[_y];
-                    _state[_y] = num2;
+                    _state[_y] = swap;
                     dataOut[index - off + offOut] = (byte)((uint)dataIn[index] ^ (uint)_state[(int)_state[_x] + (int)_state[_y] & (int)byte.MaxValue]);
                 }
             }

@@ -96,8 +96,8 @@ namespace FennoRa.PdfViewer
                         {
                             for (int i = 0; i < names.Count; i += 2)
                             {
-                                var obj1 = PdfEncoding.GetString(names[i] as byte[]);
-                                if (obj1.Equals(name))
+                                var entryName = PdfEncoding.GetString(names[i] as byte[]);
+                                if (entryName.Equals(name))
                                 {
                                     var directArr = names[i + 1] as List<object>;
                                     if (directArr != null && directArr.Count > 0)
