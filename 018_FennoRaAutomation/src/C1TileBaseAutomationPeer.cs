@@ -65,21 +65,21 @@ namespace FennoRa.Automation
         {
             // Order of name sources: explicit automation name, then the labeling element's name,
             // then the tile's ToString as last resort.
-            string str = base.GetNameCore();
-            if (string.IsNullOrEmpty(str))
+            string name = base.GetNameCore();
+            if (string.IsNullOrEmpty(name))
             {
                 AutomationPeer lblPeer = GetLabeledByCore();
                 if (lblPeer != null)
                 {
-                    str = lblPeer.GetName();
+                    name = lblPeer.GetName();
                 }
               
-                if (string.IsNullOrEmpty(str))
+                if (string.IsNullOrEmpty(name))
                 {
-                    str =Tile.ToString();
+                    name =Tile.ToString();
                 }
             }
-            return str;
+            return name;
         }
 
         /// <summary>

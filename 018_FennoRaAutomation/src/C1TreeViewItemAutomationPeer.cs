@@ -43,22 +43,22 @@ namespace FennoRa.Automation
 
 		protected override string GetNameCore()
 		{
-			string str = base.GetNameCore();
-			if (string.IsNullOrEmpty(str))
+			string name = base.GetNameCore();
+			if (string.IsNullOrEmpty(name))
 			{
 				AutomationPeer peer = GetLabeledByCore();
 				if (peer != null)
 				{
-					str = peer.GetName();
+					name = peer.GetName();
 				}
 				// The header is the last fallback, used only when neither the element's own name
 				// nor its label gives a non-empty string.
-				if (string.IsNullOrEmpty(str) && (_owner.Header != null))
+				if (string.IsNullOrEmpty(name) && (_owner.Header != null))
 				{
-					str = _owner.Header.ToString();
+					name = _owner.Header.ToString();
 				}
 			}
-			return str;
+			return name;
 		}
 
 

@@ -1592,7 +1592,7 @@ namespace FennoRa.Excel
 				StringBuilder sb = new StringBuilder();
 				while (Char != '\0')
 				{
-					bool flag = false;
+					bool atEnd = false;
 					foreach (char ch in ends)
 					{
 						if (Char == ch)
@@ -1606,12 +1606,12 @@ namespace FennoRa.Excel
 							}
 							else
 							{
-								flag = true;
+								atEnd = true;
 							}
 							break;
 						}
 					}
-					if (flag)
+					if (atEnd)
 					{
 						break;
 					}

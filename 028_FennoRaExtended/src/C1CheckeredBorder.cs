@@ -39,11 +39,11 @@ namespace FennoRa.Extended
         /// </summary>
         public override void OnApplyTemplate()
         {
-            string str = string.Empty;
+            string errors = string.Empty;
             base.OnApplyTemplate();
-            // Missing required parts are collected into str, not thrown at once, so the part can
+            // Missing required parts are collected into errors, not thrown at once, so the part can
             // still be null here and is checked before use.
-            _elementBackground = this.GetTemplateChild<Canvas>(BackgroundElementName, true, ref str);
+            _elementBackground = this.GetTemplateChild<Canvas>(BackgroundElementName, true, ref errors);
 
             if (_elementBackground != null)
             {
@@ -51,10 +51,10 @@ namespace FennoRa.Extended
             }
 
 
-            // A non-empty str means a required part is missing; outside design mode this throws
+            // A non-empty errors means a required part is missing; outside design mode this throws
             // and the template is rejected, while with no template at all the method returns
             // quietly.
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(errors))
             {
                 if (this.Template == null)
                     return;
@@ -63,7 +63,7 @@ namespace FennoRa.Extended
                     throw new InvalidOperationException(
                         string.Format(CultureInfo.InvariantCulture,
                                       "Template cannot be applied to C1CheckeredBorder.\n" +
-                        "Details: {0}", new object[] { str }));
+                        "Details: {0}", new object[] { errors }));
                 }
             }
             else

@@ -199,12 +199,12 @@ namespace FennoRa.Extended
 
         public override void OnApplyTemplate()
         {
-            string str = string.Empty;
+            string errors = string.Empty;
             base.OnApplyTemplate();
             _isLoaded = true;
-            // str is never filled here, so this method always takes the else branch and applies
+            // errors is never filled here, so this method always takes the else branch and applies
             // the state.
-            if (!string.IsNullOrEmpty(str))
+            if (!string.IsNullOrEmpty(errors))
             {
                 _isLoaded = false;
                 if (this.Template == null)
@@ -215,7 +215,7 @@ namespace FennoRa.Extended
                                                                       "Template cannot be applied to C1ColorButton.\n" +
                     "Details: {0}", new object[1]
             {
-              (object) str
+              (object) errors
             }));
                 }
             }

@@ -280,9 +280,9 @@ namespace FennoRa.Extended
             bool isReadOnly = false;
             // The editor is bound only when every selected object has the same non-null, writable
             // value. Otherwise the editor shows its default.
-            bool flag = ValidateSameValue(out val, out isReadOnly);
+            bool sameValue = ValidateSameValue(out val, out isReadOnly);
             _updateControlValue = true;
-            if (flag && !isReadOnly && val != null)
+            if (sameValue && !isReadOnly && val != null)
             {
                 var binding = new Binding(Properties[0].MemberName);
                 binding.Converter = ValueConverter;

@@ -18,8 +18,8 @@ namespace FennoRa.Extended
         /// </summary>
         internal static bool IsBelongtoGroup(this PropertyAttribute prop, PropertyGroup group)
         {
-            bool flag = !group.Properties.Contains(prop);
-            flag = (group.MemberName == prop.MemberName) &&
+            bool belongs = !group.Properties.Contains(prop);
+            belongs = (group.MemberName == prop.MemberName) &&
              (group.DisplayName == prop.DisplayName) &&
              (group.PropertyInfoType == prop.PropertyInfo.PropertyType) &&
              (group.Category == prop.Category) &&
@@ -29,14 +29,14 @@ namespace FennoRa.Extended
             // bound.
             if (!double.IsNaN(prop.MaximumValue))
             {
-                flag = flag && (group.MaximumValue == prop.MaximumValue);
+                belongs = belongs && (group.MaximumValue == prop.MaximumValue);
             }
             if (!double.IsNaN(prop.MinimumValue))
             {
-                flag = flag && (group.MinimumValue == prop.MinimumValue);
+                belongs = belongs && (group.MinimumValue == prop.MinimumValue);
             }
-            flag = flag && (group.Properties.FirstOrDefault(x => x.SelectedObject == prop.SelectedObject) == null);
-            return flag;
+            belongs = belongs && (group.Properties.FirstOrDefault(x => x.SelectedObject == prop.SelectedObject) == null);
+            return belongs;
         }
         internal static PropertyGroup InitGroupbyPropertyAttribute(PropertyGroup group, PropertyAttribute pa)
         {

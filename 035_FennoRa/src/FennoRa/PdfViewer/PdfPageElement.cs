@@ -114,8 +114,8 @@ namespace FennoRa.PdfViewer
 
             if (_page.Rotate != 0)
             {
-                var str = new RotateTransform() { Angle = _page.Rotate };
-                tg.Children.Add(str);
+                var rotation = new RotateTransform() { Angle = _page.Rotate };
+                tg.Children.Add(rotation);
 
                 // The rotation turns about the origin, so this translation brings the rotated page
                 // back into the canvas. For 90°, shifting by Height is enough.
