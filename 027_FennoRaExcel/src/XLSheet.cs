@@ -761,7 +761,7 @@ namespace FennoRa.Excel
 		{
 			// The name starts from the sheet count plus one and moves up until it is unused. For
 			// example, with 2 sheets where "Sheet3" exists, the result is "Sheet4".
-			int nSheet = (int)book.Sheets.Count;
+			int nSheet = book.Sheets.Count;
 			while (true)
 			{
 				string name = string.Format("Sheet{0}", nSheet + 1);

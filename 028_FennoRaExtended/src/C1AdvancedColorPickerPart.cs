@@ -176,9 +176,9 @@ namespace FennoRa.Extended
               if (this.Template == null)
                 return;  
               else if (!PlatformIndependent.IsInDesignMode(this))
-                throw new InvalidOperationException(string.Format((IFormatProvider) CultureInfo.InvariantCulture, "Template cannot be applied to C1AdvancedColorPickerPart.\nDetails: {0}", new object[1]
+                throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture, "Template cannot be applied to C1AdvancedColorPickerPart.\nDetails: {0}", new object[1]
                 {
-                  (object) errors
+                  errors
                 }));
               
             }

@@ -211,11 +211,11 @@ namespace FennoRa.Extended
                     return;
                 if (!PlatformIndependent.IsInDesignMode(this))
                 {
-                    throw new InvalidOperationException(string.Format((IFormatProvider)CultureInfo.InvariantCulture,
+                    throw new InvalidOperationException(string.Format(CultureInfo.InvariantCulture,
                                                                       "Template cannot be applied to C1ColorButton.\n" +
                     "Details: {0}", new object[1]
             {
-              (object) errors
+              errors
             }));
                 }
             }

@@ -778,7 +778,7 @@ namespace FennoRa.PdfViewer
                 _y = 0;
                 for (int i = 0; i < 256; ++i)
                 {
-                    j = (int)key[keyIndex + off] + (int)_state[i] + j & (int)byte.MaxValue;
+                    j = key[keyIndex + off] + _state[i] + j & byte.MaxValue;
                     byte swap = _state[i];
                     _state[i] = _state[j];
                     _state[j] = swap;
@@ -791,12 +791,12 @@ namespace FennoRa.PdfViewer
                 int end = len + off;
                 for (int index = off; index < end; ++index)
                 {
-                    _x = _x + 1 & (int)byte.MaxValue;
-                    _y = (int)_state[_x] + _y & (int)byte.MaxValue;
+                    _x = _x + 1 & byte.MaxValue;
+                    _y = _state[_x] + _y & byte.MaxValue;
                     byte swap = _state[_x];
                     _state[_x] = _state[_y];
                     _state[_y] = swap;
-                    dataOut[index - off + offOut] = (byte)((uint)dataIn[index] ^ (uint)_state[(int)_state[_x] + (int)_state[_y] & (int)byte.MaxValue]);
+                    dataOut[index - off + offOut] = (byte)(dataIn[index] ^ _state[_state[_x] + _state[_y] & byte.MaxValue]);
                 }
             }
 
