@@ -127,8 +127,7 @@ namespace C1.Phone.Gauge
 				Size itemSize = new Size(actualLength * Math.Max(0, CapSize.Width), actualLength * Math.Max(0, CapSize.Height)); 
 				content.Measure(itemSize);
 
-				var result = content.DesiredSize;
-				return result;
+				return content.DesiredSize;
 			}
 
 			return new Size(0, 0);

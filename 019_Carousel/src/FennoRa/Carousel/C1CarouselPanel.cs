@@ -1396,8 +1396,7 @@ namespace FennoRa.Carousel
 
         protected ItemsControl GetItemsControl()
         {
-            var itemsControl = ItemsControl.GetItemsOwner(this);
-            return itemsControl;
+            return ItemsControl.GetItemsOwner(this);
         }
 
         protected int GetItemsCount()

@@ -440,8 +440,7 @@ namespace FennoRa.Design
 
 		private static List<string> GetPossibleXmlLocations(string rtAsmName)
 		{
-			var extLocs = new List<string>();
-			return extLocs;
+			return new List<string>();
 		}
 
 		/// <summary>

@@ -88,8 +88,7 @@ namespace FennoRa.PdfViewer
             sb.Append("' />");
 
             // return the path element from string
-            var p = PlatformIndependent.C1LoadXaml<System.Windows.Shapes.Path>(sb.ToString());
-            return p;
+            return PlatformIndependent.C1LoadXaml<System.Windows.Shapes.Path>(sb.ToString());
         }
 
         public Geometry BuildGeometryProgrammatically(FillRule rule)
@@ -123,8 +122,7 @@ namespace FennoRa.PdfViewer
 
         internal Geometry BuildRectangleGeometryProgrammatically()
         {
-            var result = new RectangleGeometry() { Rect = GetPointsRect(Path) };
-            return result;
+            return new RectangleGeometry() { Rect = GetPointsRect(Path) };
         }
 
         internal Rect GetPointsRect(List<Point> points)
