@@ -153,8 +153,8 @@ namespace FennoRa.Extended
         private static void OnSquareBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1CheckeredBorder owner = d as C1CheckeredBorder;
-            Brush oldValue1 = (Brush)e.OldValue;
-            owner.OnSquareBrushChanged(oldValue1);
+            Brush oldValue = (Brush)e.OldValue;
+            owner.OnSquareBrushChanged(oldValue);
             // The event is raised only while _throwSquareBrushChanged is true; the squares are
             // redrawn before handlers run.
             if ((owner.SquareBrushChanged != (EventHandler<PropertyChangedEventArgs<Brush>>)null) && owner._throwSquareBrushChanged)
@@ -192,8 +192,8 @@ namespace FennoRa.Extended
         private static void OnAlternatingSquareBrushPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1CheckeredBorder owner = d as C1CheckeredBorder;
-            Brush oldValue1 = (Brush)e.OldValue;
-            owner.OnAlternatingSquareBrushChanged(oldValue1);
+            Brush oldValue = (Brush)e.OldValue;
+            owner.OnAlternatingSquareBrushChanged(oldValue);
             // The event is raised after the squares are redrawn with the new brush, and only while
             // _throwAlternatingSquareBrushChanged is true.
             if ((owner.AlternatingSquareBrushChanged != (EventHandler<PropertyChangedEventArgs<Brush>>)null) && owner._throwAlternatingSquareBrushChanged)
@@ -239,8 +239,8 @@ namespace FennoRa.Extended
         private static void OnSquareWidthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1CheckeredBorder owner = d as C1CheckeredBorder;
-            double oldValue1 = (double)e.OldValue;
-            owner.OnSquareWidthChanged(oldValue1);
+            double oldValue = (double)e.OldValue;
+            owner.OnSquareWidthChanged(oldValue);
             // When a non-positive width is refused, handlers see the refused value as NewValue,
             // after the nested change event for the restored width has already been raised.
             if ((owner.SquareWidthChanged != (EventHandler<PropertyChangedEventArgs<double>>)null) && owner._throwSquareWidthChanged)

@@ -64,8 +64,8 @@ namespace FennoRa.Extended
         private static void OnIsSelectedPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1ColorButton owner = d as C1ColorButton;
-            bool oldValue1 = (bool)e.OldValue;
-            owner.OnIsSelectedChanged(oldValue1);
+            bool oldValue = (bool)e.OldValue;
+            owner.OnIsSelectedChanged(oldValue);
             // The event is raised only while _throwIsSelectedChanged is true; the z-index is
             // updated first and the visual state after the handlers.
             if ((owner.IsSelectedChanged != (EventHandler<PropertyChangedEventArgs<bool>>)null) && owner._throwIsSelectedChanged)
@@ -94,8 +94,8 @@ namespace FennoRa.Extended
         private static void OnIsMouseOverPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             C1ColorButton owner = d as C1ColorButton;
-            bool oldValue1 = (bool)e.OldValue;
-            owner.OnIsMouseOverChanged(oldValue1);
+            bool oldValue = (bool)e.OldValue;
+            owner.OnIsMouseOverChanged(oldValue);
             if ((owner.IsMouseOverChanged != (EventHandler<PropertyChangedEventArgs<bool>>)null) && owner._throwIsMouseOverChanged)
                 owner.IsMouseOverChanged((object)owner, new PropertyChangedEventArgs<bool>() { OldValue = (bool)e.OldValue, NewValue = (bool)e.NewValue });
 

@@ -140,20 +140,20 @@ namespace FennoRa.Extended
         private bool ValidateSameValue(out object val, out bool isReadOnly)
         {
             val = null;
-            var temp = Properties[0].PropertyInfo.GetValue(Properties[0].SelectedObject, null);
+            var firstValue = Properties[0].PropertyInfo.GetValue(Properties[0].SelectedObject, null);
             isReadOnly = !Properties[0].PropertyInfo.CanWrite;
             for (int i = 1; i < Properties.Count; i++)
             {
-                var temp1 = Properties[i].PropertyInfo.GetValue(Properties[i].SelectedObject, null);
-                if (temp != null && temp1 != null)
+                var otherValue = Properties[i].PropertyInfo.GetValue(Properties[i].SelectedObject, null);
+                if (firstValue != null && otherValue != null)
                 {
-                    if (temp.ToString() != temp1.ToString())
+                    if (firstValue.ToString() != otherValue.ToString())
                         return false;
                 }
-                else if (temp == null ^ temp1 == null)
+                else if (firstValue == null ^ otherValue == null)
                     return false;
             }
-            val = temp;
+            val = firstValue;
             return true;
 
         }
