@@ -26,10 +26,10 @@ namespace FennoRa.PdfViewer
         /// </summary>
         private static void OnColumnsChanged(object sender, DependencyPropertyChangedEventArgs args)
         {
-            var sender1 = sender as Panel;
-            if (sender1 != null)
+            var panel = sender as Panel;
+            if (panel != null)
             {
-                sender1.InvalidateMeasure();
+                panel.InvalidateMeasure();
             }
         }
 
