@@ -157,8 +157,8 @@ namespace FennoRa.Extended
             owner.OnSquareBrushChanged(oldValue);
             // The event is raised only while _throwSquareBrushChanged is true; the squares are
             // redrawn before handlers run.
-            if ((owner.SquareBrushChanged != (EventHandler<PropertyChangedEventArgs<Brush>>)null) && owner._throwSquareBrushChanged)
-                owner.SquareBrushChanged((object)owner, new PropertyChangedEventArgs<Brush>(){OldValue=(Brush)e.OldValue, NewValue=(Brush)e.NewValue});
+            if ((owner.SquareBrushChanged != null) && owner._throwSquareBrushChanged)
+                owner.SquareBrushChanged(owner, new PropertyChangedEventArgs<Brush>(){OldValue=(Brush)e.OldValue, NewValue=(Brush)e.NewValue});
 
         }
 
@@ -196,8 +196,8 @@ namespace FennoRa.Extended
             owner.OnAlternatingSquareBrushChanged(oldValue);
             // The event is raised after the squares are redrawn with the new brush, and only while
             // _throwAlternatingSquareBrushChanged is true.
-            if ((owner.AlternatingSquareBrushChanged != (EventHandler<PropertyChangedEventArgs<Brush>>)null) && owner._throwAlternatingSquareBrushChanged)
-                owner.AlternatingSquareBrushChanged((object)owner, new PropertyChangedEventArgs<Brush>() { OldValue = (Brush)e.OldValue, NewValue = (Brush)e.NewValue });
+            if ((owner.AlternatingSquareBrushChanged != null) && owner._throwAlternatingSquareBrushChanged)
+                owner.AlternatingSquareBrushChanged(owner, new PropertyChangedEventArgs<Brush>() { OldValue = (Brush)e.OldValue, NewValue = (Brush)e.NewValue });
 
         }
 
@@ -243,8 +243,8 @@ namespace FennoRa.Extended
             owner.OnSquareWidthChanged(oldValue);
             // When a non-positive width is refused, handlers see the refused value as NewValue,
             // after the nested change event for the restored width has already been raised.
-            if ((owner.SquareWidthChanged != (EventHandler<PropertyChangedEventArgs<double>>)null) && owner._throwSquareWidthChanged)
-                owner.SquareWidthChanged((object)owner, new PropertyChangedEventArgs<double>() { OldValue = (double)e.OldValue, NewValue = (double)e.NewValue });
+            if ((owner.SquareWidthChanged != null) && owner._throwSquareWidthChanged)
+                owner.SquareWidthChanged(owner, new PropertyChangedEventArgs<double>() { OldValue = (double)e.OldValue, NewValue = (double)e.NewValue });
 
         }
 

@@ -68,8 +68,8 @@ namespace FennoRa.Extended
             owner.OnIsSelectedChanged(oldValue);
             // The event is raised only while _throwIsSelectedChanged is true; the z-index is
             // updated first and the visual state after the handlers.
-            if ((owner.IsSelectedChanged != (EventHandler<PropertyChangedEventArgs<bool>>)null) && owner._throwIsSelectedChanged)
-                owner.IsSelectedChanged((object)owner, new PropertyChangedEventArgs<bool>(){OldValue=(bool)e.OldValue, NewValue=(bool)e.NewValue});
+            if ((owner.IsSelectedChanged != null) && owner._throwIsSelectedChanged)
+                owner.IsSelectedChanged(owner, new PropertyChangedEventArgs<bool>(){OldValue=(bool)e.OldValue, NewValue=(bool)e.NewValue});
 
             owner.ChangeVisualStateCommon(true);
         }
@@ -96,8 +96,8 @@ namespace FennoRa.Extended
             C1ColorButton owner = d as C1ColorButton;
             bool oldValue = (bool)e.OldValue;
             owner.OnIsMouseOverChanged(oldValue);
-            if ((owner.IsMouseOverChanged != (EventHandler<PropertyChangedEventArgs<bool>>)null) && owner._throwIsMouseOverChanged)
-                owner.IsMouseOverChanged((object)owner, new PropertyChangedEventArgs<bool>() { OldValue = (bool)e.OldValue, NewValue = (bool)e.NewValue });
+            if ((owner.IsMouseOverChanged != null) && owner._throwIsMouseOverChanged)
+                owner.IsMouseOverChanged(owner, new PropertyChangedEventArgs<bool>() { OldValue = (bool)e.OldValue, NewValue = (bool)e.NewValue });
 
             // The state changes with transitions here, while Loaded and OnApplyTemplate change it
             // without them.
