@@ -193,13 +193,13 @@ namespace FennoRa.Extended
         private T GetTemplateChild<T>(string childName, bool required, ref string errors) where T : class
         {
             DependencyObject templateChild = this.GetTemplateChild(childName);
-            ApplyTemplateHelper.VerifyTemplateChild(typeof(T), "template part", childName, (object)templateChild, required, ref errors);
+            ApplyTemplateHelper.VerifyTemplateChild(typeof(T), "template part", childName, templateChild, required, ref errors);
             return templateChild as T;
         }
 
         private static T GetTemplateChildResource<T>(FrameworkElement root, string resourceName, bool required, ref string errors) where T : class
         {
-            object resource = root.Resources[(object)resourceName];
+            object resource = root.Resources[resourceName];
             ApplyTemplateHelper.VerifyTemplateChild(typeof(T), "resource", resourceName, resource, required, ref errors);
             return resource as T;
         }

@@ -185,7 +185,7 @@ namespace FennoRa.Extended
                 // Dragging to the left moves the offset forward. One cover step equals half a
                 // NearSeparation in pixels, and the offset is clamped to the range 0 to
                 // Items.Count.
-                _offset = Math.Max(0, Math.Min(Items.Count, _offset - (double)e.DeltaTranslation.X / (NearSeparation / 2)));
+                _offset = Math.Max(0, Math.Min(Items.Count, _offset - e.DeltaTranslation.X / (NearSeparation / 2)));
                 SelectedIndex = GetClosestCoverIndex(_offset);
             }
         }

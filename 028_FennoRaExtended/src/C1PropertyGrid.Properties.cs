@@ -19,7 +19,7 @@ namespace FennoRa.Extended
         /// <summary>
         /// Gets or sets the object selected for displaying and modifying.
         /// </summary>
-        public object SelectedObject { get { return (object)GetValue(SelectedObjectProperty); } set { SetValue(SelectedObjectProperty, value); } }
+        public object SelectedObject { get { return GetValue(SelectedObjectProperty); } set { SetValue(SelectedObjectProperty, value); } }
 
         /// <summary>
         /// Identifies the SelectedObject dependency property.

@@ -1043,7 +1043,7 @@ namespace FennoRa.OutlookBar
 		/// </summary>
 		public object SelectedItem
 		{
-			get { return (object)GetValue(SelectedItemProperty); }
+			get { return GetValue(SelectedItemProperty); }
 			set { SetValue(SelectedItemProperty, value); }
 		}
 
@@ -1062,7 +1062,7 @@ namespace FennoRa.OutlookBar
 		private static void OnSelectedItemPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			C1OutlookBar source = d as C1OutlookBar;
-			object oldValue = (object)e.OldValue;
+			object oldValue = e.OldValue;
 			source.OnSelectedItemChanged(oldValue);
 
 			if(source.SelectedItemChanged != null && source._throwSelectedItemChanged)
@@ -1107,7 +1107,7 @@ namespace FennoRa.OutlookBar
 		/// </summary>
 		public object CollapsedContent
 		{
-			get { return (object)GetValue(CollapsedContentProperty); }
+			get { return GetValue(CollapsedContentProperty); }
 			set { SetValue(CollapsedContentProperty, value); }
 		}
 
@@ -1121,7 +1121,7 @@ namespace FennoRa.OutlookBar
 		private static void OnCollapsedContentPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
 			C1OutlookBar source = d as C1OutlookBar;
-			object oldValue = (object)e.OldValue;
+			object oldValue = e.OldValue;
 			source.OnCollapsedContentChanged(oldValue);
 		}
 
@@ -1207,7 +1207,7 @@ namespace FennoRa.OutlookBar
 		/// Identifies the FirstOverflowIndex dependency property.
 		/// </summary>
 		public static readonly DependencyProperty FirstOverflowIndexProperty =
-			DependencyProperty.Register("FirstOverflowIndex", typeof(int), typeof(C1OutlookBar),  new PropertyMetadata((int)5, OnFirstOverflowIndexPropertyChanged));
+			DependencyProperty.Register("FirstOverflowIndex", typeof(int), typeof(C1OutlookBar),  new PropertyMetadata(5, OnFirstOverflowIndexPropertyChanged));
 
 
 		private static void OnFirstOverflowIndexPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

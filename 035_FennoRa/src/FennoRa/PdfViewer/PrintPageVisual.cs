@@ -36,7 +36,7 @@ namespace FennoRa.PdfViewer
                 var scale = new ScaleTransform();
                 // After the rotation, the content's height lies along the sheet's width. Example:
                 // content 800x600 on a 600x800 sheet gives min(600/600, 800/800) = 1.
-                var scaleFactor = Math.Min(pageSize.Width / (double)content.ActualHeight, pageSize.Height / (double)content.ActualWidth);
+                var scaleFactor = Math.Min(pageSize.Width / content.ActualHeight, pageSize.Height / content.ActualWidth);
                 scale.ScaleX = scale.ScaleY = Math.Min(1, scaleFactor);
                 tg.Children.Add(scale);
 
@@ -56,7 +56,7 @@ namespace FennoRa.PdfViewer
                 this.Height = pageSize.Height;
 
                 var scale = new ScaleTransform();
-                var scaleFactor = Math.Min(pageSize.Width / (double)content.ActualWidth, pageSize.Height / (double)content.ActualHeight);
+                var scaleFactor = Math.Min(pageSize.Width / content.ActualWidth, pageSize.Height / content.ActualHeight);
                 scale.ScaleX = scale.ScaleY = Math.Min(1, scaleFactor);
                 tg.Children.Add(scale);
             }
