@@ -1000,8 +1000,8 @@ namespace FennoRa.Docking
 				{
 					var tabControl = (C1DockTabControl)item;
 
-					DockMode t = tabControl.ActualDockMode;
-					if (t == DockMode.Sliding)
+					DockMode dockMode = tabControl.ActualDockMode;
+					if (dockMode == DockMode.Sliding)
 					{
 						switch (tabControl.Dock)
 						{

@@ -211,14 +211,14 @@ namespace FennoRa.Docking
             st = new Storyboard();
 
             C1DockControl root = GetRootVisually();
-            TimeSpan d = (root == null ? TimeSpan.FromSeconds(0.2) : root.SlidingDuration);
-            d = TimeSpan.FromTicks((long)(d.Ticks * Math.Abs(to - Time)));
+            TimeSpan duration = (root == null ? TimeSpan.FromSeconds(0.2) : root.SlidingDuration);
+            duration = TimeSpan.FromTicks((long)(duration.Ticks * Math.Abs(to - Time)));
 
             st.Children.Add(
                 new DoubleAnimation
                 {
                     To = to,
-                    Duration = new Duration(d),
+                    Duration = new Duration(duration),
                 }
             );
 

@@ -182,11 +182,11 @@ namespace FennoRa.Legacy
             Size imageSize = _elementImage.RenderSize;
             Size magnifierContentSize = _elementMagnifierContent.RenderSize;
 
-            var mm = _elementMagnifier.BorderThickness;
+            var borderThickness = _elementMagnifier.BorderThickness;
             // The border thickness is added so the clamp and centring use the lens's full outer
             // size, not just its content area.
-            magnifierContentSize.Width += mm.Left + mm.Right;
-            magnifierContentSize.Height += mm.Top + mm.Bottom;
+            magnifierContentSize.Width += borderThickness.Left + borderThickness.Right;
+            magnifierContentSize.Height += borderThickness.Top + borderThickness.Bottom;
 
             Point origin = ImageOrigin;
 
