@@ -1074,7 +1074,7 @@ namespace FennoRa.Excel
 			int count = 0;
 			foreach (short ifmt in _book._formats.Keys)
 			{
-				if (ifmt >= 176)
+				if (ifmt >= C1XLBook.FIRSTUSERFORMAT)
 				{
 					count++;
 				}
@@ -1087,7 +1087,7 @@ namespace FennoRa.Excel
 
 				foreach (short ifmt in _book._formats.Keys)
 				{
-					if (ifmt >= 176)
+					if (ifmt >= C1XLBook.FIRSTUSERFORMAT)
 					{
 						writer.WriteStartElement("numFmt");
 						writer.WriteAttributeString("numFmtId", ifmt.ToString());

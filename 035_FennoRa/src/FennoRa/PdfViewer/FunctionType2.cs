@@ -30,7 +30,7 @@ namespace FennoRa.PdfViewer
         /// Constructor.
         /// </summary>
         public FunctionType2()
-            : base(2)
+            : base(TYPE_2)
         {
         }
 
