@@ -280,12 +280,12 @@ namespace FennoRa.Chart.Editor
             string text = this.Text == null ? null : this.Text.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
             // Invariant culture writes an offset of 1.5 as "1.5". A culture using "1,5" would
             // break the "{1},{2}" offset pair.
-            string str = string.Format(System.Globalization.CultureInfo.InvariantCulture, deftempl, this.Alignment, this.OffsetX, this.OffsetY, text);
+            string xaml = string.Format(System.Globalization.CultureInfo.InvariantCulture, deftempl, this.Alignment, this.OffsetX, this.OffsetY, text);
             // Any load failure returns null instead of throwing, so a bad template removes labels
             // rather than stopping the editor.
             try
             {
-                DataTemplate tmpl = System.Windows.Markup.XamlReader.Parse(str) as DataTemplate;
+                DataTemplate tmpl = System.Windows.Markup.XamlReader.Parse(xaml) as DataTemplate;
                 return tmpl;
             }
             catch

@@ -1102,11 +1102,11 @@ namespace FennoRa.PdfViewer
                         sstopOffset = GetSize(tbRun).Width; // get size of the truncated textblock at the end of selection
                     }
 
-                    var str = GetSize(tb);
+                    var blockSize = GetSize(tb);
                     lastRect = PaintHighlight(pageElement, tb.RenderTransform, lastRect,
                         new Rect(sstartOffset, 0,
-                            Math.Max(str.Width - sstartOffset - sstopOffset, 0),
-                            str.Height), isSpecializedPages);
+                            Math.Max(blockSize.Width - sstartOffset - sstopOffset, 0),
+                            blockSize.Height), isSpecializedPages);
                 }
 
                 // TextBlockIndex is assumed to be ordered by index, so the loop stops once it

@@ -126,10 +126,10 @@ namespace FennoRa.PdfViewer
 
         public string GetString(string key)
         {
-            var str = Dereference(GetValue(key));
-            var s = (str is byte[])
-                ? PdfEncoding.GetString((byte[])str)
-                : str as string;
+            var value = Dereference(GetValue(key));
+            var s = (value is byte[])
+                ? PdfEncoding.GetString((byte[])value)
+                : value as string;
             return PdfParser.UnquoteString(s);
         }
 

@@ -28,10 +28,10 @@ namespace FennoRa.PdfViewer
             {
                 if (PdfObject != null)
                 {
-                    var str = PdfObject.Dereference(PdfObject.GetValue("/Title"));
-                    var s = (str is byte[])
-                        ? PdfEncoding.GetString((byte[])str)
-                        : str as string;
+                    var title = PdfObject.Dereference(PdfObject.GetValue("/Title"));
+                    var s = (title is byte[])
+                        ? PdfEncoding.GetString((byte[])title)
+                        : title as string;
                     return PdfParser.UnquoteString(s);
                 }
                 return null;
