@@ -46,8 +46,7 @@ namespace FennoRa.Automation
         {
             // Children are passed through unfiltered, so the editor's inner elements are exposed
             // as the base peer finds them.
-            List<AutomationPeer> children = base.GetChildrenCore();
-            return children;
+            return base.GetChildrenCore();
         }
 
         /// <summary>

@@ -285,8 +285,7 @@ namespace FennoRa.Chart.Editor
             // rather than stopping the editor.
             try
             {
-                DataTemplate tmpl = System.Windows.Markup.XamlReader.Parse(xaml) as DataTemplate;
-                return tmpl;
+                return System.Windows.Markup.XamlReader.Parse(xaml) as DataTemplate;
             }
             catch
             {

@@ -1153,8 +1153,7 @@ namespace FennoRa.Excel
 
         internal XLFont Clone()
         {
-            XLFont result = (XLFont)this.MemberwiseClone();
-            return result;
+            return (XLFont)this.MemberwiseClone();
         }
 
         /// <summary>

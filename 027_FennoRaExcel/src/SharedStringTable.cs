@@ -71,8 +71,7 @@ namespace FennoRa.Excel
     public int IndexOf(string value)
     {
     	// A string that was never added makes the dictionary throw rather than return -1.
-    	int result = _ht[value];
-    	return result;
+    	return _ht[value];
     }
   }
 }

@@ -328,8 +328,7 @@ namespace FennoRa.PdfViewer
 					</ControlTemplate>";
 
             // Parsed on each call, so every annotation gets its own template instance.
-            ControlTemplate template = PlatformIndependent.C1LoadXaml<ControlTemplate>(xaml);
-            return template;
+            return PlatformIndependent.C1LoadXaml<ControlTemplate>(xaml);
         }
 
         internal void SetAnnotationInfo(Dictionary<string, object> annot)
