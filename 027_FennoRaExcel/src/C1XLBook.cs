@@ -522,11 +522,11 @@ namespace FennoRa.Excel
 
 			// Index 0 is treated as transparent white before the palette is consulted.
 			if (index == 0)
-				return System.Windows.Media.Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255);
+				return System.Windows.Media.Color.FromArgb(0, 255, 255, 255);
 
 			// Palette colours are returned fully opaque whatever alpha they are stored with.
 			if (Palette != null && index < Palette.Length)
-				return System.Windows.Media.Color.FromArgb((byte)255, Palette[index].R, Palette[index].G, Palette[index].B);
+				return System.Windows.Media.Color.FromArgb(255, Palette[index].R, Palette[index].G, Palette[index].B);
 
 			return XLStyle.ColorFromIndex(index);
 		}
@@ -568,14 +568,14 @@ namespace FennoRa.Excel
 				return;
 
 			var p = new List<System.Windows.Media.Color>();
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)0));//transparent
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)255));//white
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)255, (byte)0, (byte)0));//red
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)255, (byte)0));//green
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)0, (byte)255));//blue
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)255, (byte)255, (byte)0));//yellow
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)255, (byte)0, (byte)255));//magenta
-			p.Add(System.Windows.Media.Color.FromArgb((byte)0, (byte)0, (byte)255, (byte)255));//cyan
+			p.Add(System.Windows.Media.Color.FromArgb(0, 0, 0, 0));//transparent
+			p.Add(System.Windows.Media.Color.FromArgb(0, 255, 255, 255));//white
+			p.Add(System.Windows.Media.Color.FromArgb(0, 255, 0, 0));//red
+			p.Add(System.Windows.Media.Color.FromArgb(0, 0, 255, 0));//green
+			p.Add(System.Windows.Media.Color.FromArgb(0, 0, 0, 255));//blue
+			p.Add(System.Windows.Media.Color.FromArgb(0, 255, 255, 0));//yellow
+			p.Add(System.Windows.Media.Color.FromArgb(0, 255, 0, 255));//magenta
+			p.Add(System.Windows.Media.Color.FromArgb(0, 0, 255, 255));//cyan
 
 			//first 8 entry may just same as default entry,so skip them.
 			if (exist)//whether palette does exit in the style table
@@ -909,7 +909,7 @@ namespace FennoRa.Excel
 						{
 							if (row._style != null)
 							{
-								row._ixfe = GetStyleIndex((XLStyle)row.Style);
+								row._ixfe = GetStyleIndex(row.Style);
 							}
 							// minColPerRow starts above any valid index and maxColPerRow at zero.
 							// If no cell counts, the check after the loop collapses both to zero,
@@ -922,7 +922,7 @@ namespace FennoRa.Excel
 								var cel = sheet.GetCell(i, j);
 								if (cel != null)
 								{
-									cel._ixfe = GetStyleIndex((XLStyle)cel.Style);
+									cel._ixfe = GetStyleIndex(cel.Style);
 
 									if (cel.Value != null && cel.Value is string && ((string)cel.Value).Length > 0)
 									{

@@ -1087,17 +1087,17 @@ namespace FennoRa.Excel
 
         public bool Bold
         {
-            get { return ((byte)(_ff & XLFontFlags.Bold)) != 0; }
+            get { return (_ff & XLFontFlags.Bold) != 0; }
         }
 
         public bool Italic
         {
-            get { return ((byte)(_ff & XLFontFlags.Italic)) != 0; }
+            get { return (_ff & XLFontFlags.Italic) != 0; }
         }
 
         public bool Strikeout
         {
-            get { return ((byte)(_ff & XLFontFlags.Strikeout)) != 0; }
+            get { return (_ff & XLFontFlags.Strikeout) != 0; }
         }
 
         public XLUnderlineStyle Underline
