@@ -211,7 +211,7 @@ namespace FennoRa.Automation
                 // Other states fall through and do nothing.
                 case WindowVisualState.Maximized: // not supported, but expand own the flyout
                     {
-                        ((dynamic)_owner).SlideOpen();
+                        _owner.SlideOpen();
                         break;
                     }
                 case WindowVisualState.Minimized:
@@ -349,7 +349,7 @@ namespace FennoRa.Automation
         {
             // With no enclosing dock control, closing does nothing.
             if (DockControl != null)
-                ((dynamic)DockControl).SlideClose(true);
+                DockControl.SlideClose(true);
         }
 
         /// <summary>
@@ -369,7 +369,7 @@ namespace FennoRa.Automation
                 if (parent == null)
                     return;
 
-                ((dynamic)parent.Items).Remove(element);
+                parent.Items.Remove(element);
                 // Stops climbing at the dock control itself, at a container that still holds other
                 // items, or at a named container; only unnamed containers left empty are removed
                 // along with the element. Without this stop, a move would strip shared layout

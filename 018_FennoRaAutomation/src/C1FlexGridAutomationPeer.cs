@@ -215,7 +215,7 @@ namespace FennoRa.Automation
             // the selection is always empty.
             if (_cellsPeer != null)
             {
-                var selection = (dynamic)_owner.Selection;
+                var selection = _owner.Selection;
 
                 var start_row = (int)selection.TopRow;
 

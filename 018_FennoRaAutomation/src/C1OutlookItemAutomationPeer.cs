@@ -98,7 +98,7 @@ namespace FennoRa.Automation
       get 
       { 
         // FromElement returns an existing peer only; it does not create one for the bar.
-        FrameworkElementAutomationPeer parent = FrameworkElementAutomationPeer.FromElement(((dynamic)_owner).OutlookBar);
+        FrameworkElementAutomationPeer parent = FrameworkElementAutomationPeer.FromElement(_owner.OutlookBar);
         return parent == null ? null : base.ProviderFromPeer(parent);
       }
     }

@@ -19,7 +19,7 @@ namespace FennoRa.Automation
         private dynamic _owner;
         public C1TabControlAutomationPeer(ItemsControl owner) :base(owner)
         {
-            this._owner = (object)owner;
+            this._owner = owner;
         }
         protected override AutomationControlType GetAutomationControlTypeCore()
         {

@@ -79,7 +79,7 @@ namespace FennoRa.Automation
         {
             // Reports the runtime type name of the container rather than the peer's own class
             // name.
-            return ((dynamic)_owner).GetType().Name;
+            return _owner.GetType().Name;
         }
 
         /// <summary>
@@ -112,7 +112,7 @@ namespace FennoRa.Automation
         protected override string GetNameCore()
         {
             // Header is converted to text, whatever its type.
-            object header = ((dynamic)_owner).Header;
+            object header = _owner.Header;
             return header != null ? header.ToString() : null;
         }
 
@@ -129,8 +129,8 @@ namespace FennoRa.Automation
             // IsEnabled and IsTabStop say.
             if (_parent == null || !_parent.IsEnabled)
                 return false;
-            return ((dynamic)_owner).IsEnabled &&
-                   ((dynamic)_owner).IsTabStop;
+            return _owner.IsEnabled &&
+                   _owner.IsTabStop;
         }
     #endregion
 
@@ -163,7 +163,7 @@ namespace FennoRa.Automation
         {
             get
             {
-                return ((dynamic)_owner).IsSelected;
+                return _owner.IsSelected;
             }
         }
 
@@ -178,7 +178,7 @@ namespace FennoRa.Automation
 
         private void Select(bool value = true)
         {
-            ((dynamic)_owner).IsSelected = value;
+            _owner.IsSelected = value;
         }
     #endregion
 
@@ -198,7 +198,7 @@ namespace FennoRa.Automation
         {
             get
             {
-                return ((dynamic)_owner).Parent;
+                return _owner.Parent;
             }
         }
     }
