@@ -293,7 +293,7 @@ namespace FennoRa.Chart.Editor
                     // is also set to null on the axis.
                     Utils.AddAutoButton(e.PropertyBox, (pb) =>
                     {
-                        if ((e.PropertyBox.PropertyAttribute as MemberAttribute).MemberName == "Foreground")
+                        if (e.PropertyBox.PropertyAttribute.MemberName == "Foreground")
                         {
                             Axis axis = (Axis)(pg.SelectedObject);
                             axis.Foreground = null;
@@ -314,7 +314,7 @@ namespace FennoRa.Chart.Editor
             // box must carry a MemberAttribute or the cast leaves null and the lookup throws.
             foreach (var pb in grid.PropertyBoxes)
             {
-                if ((pb.PropertyAttribute as MemberAttribute).MemberName == name)
+                if (pb.PropertyAttribute.MemberName == name)
                 {
                     return pb;
                 }
@@ -402,7 +402,7 @@ namespace FennoRa.Chart.Editor
                 {
                     Utils.AddAutoButton(e.PropertyBox, (pb) =>
                     {
-                        UpdateTheme((e.PropertyBox.PropertyAttribute as MemberAttribute).MemberName);
+                        UpdateTheme(e.PropertyBox.PropertyAttribute.MemberName);
                     });
                 };
         }

@@ -150,9 +150,9 @@ namespace FennoRa.Docking
                     C1DockGroup group = item.Object as C1DockGroup;
                     // Unnamed objects get no Name attribute. A tab item saved without a name
                     // cannot be matched when it is restored with preserveTabItems.
-                    if (!string.IsNullOrEmpty(((FrameworkElement)group).Name))
+                    if (!string.IsNullOrEmpty(group.Name))
                     {
-                        XAttribute nameAttribute = new XAttribute("Name", ((FrameworkElement)group).Name);
+                        XAttribute nameAttribute = new XAttribute("Name", group.Name);
                         item.Element.Add(nameAttribute);
                     }
                 }
@@ -160,9 +160,9 @@ namespace FennoRa.Docking
                 if (item.Object is C1DockTabControl)
                 {
                     C1DockTabControl tabControl = item.Object as C1DockTabControl;
-                    if (!string.IsNullOrEmpty(((FrameworkElement)tabControl).Name))
+                    if (!string.IsNullOrEmpty(tabControl.Name))
                     {
-                        XAttribute nameAttribute = new XAttribute("Name", ((FrameworkElement)tabControl).Name);
+                        XAttribute nameAttribute = new XAttribute("Name", tabControl.Name);
                         item.Element.Add(nameAttribute);
                     }
                     // check if tab control is floating
@@ -193,9 +193,9 @@ namespace FennoRa.Docking
                         item.Element.Add(nameAttribute);
                     }
 
-                    if (!string.IsNullOrEmpty(((FrameworkElement)tabControlItem).Name))
+                    if (!string.IsNullOrEmpty(tabControlItem.Name))
                     {
-                        XAttribute nameAttribute = new XAttribute("Name", ((FrameworkElement)tabControlItem).Name);
+                        XAttribute nameAttribute = new XAttribute("Name", tabControlItem.Name);
                         item.Element.Add(nameAttribute);
                     }
                 }

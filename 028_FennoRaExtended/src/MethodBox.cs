@@ -136,7 +136,7 @@ namespace FennoRa.Extended
                 "FocusCuesVisibility",
                 typeof(Visibility),
                 typeof(MethodBox), 
-                new PropertyMetadata((Visibility)Visibility.Visible));
+                new PropertyMetadata(Visibility.Visible));
             
         /// <summary>Identifies the DisabledCuesVisibility dependency property.</summary>
         public static readonly DependencyProperty DisabledCuesVisibilityProperty =
@@ -144,7 +144,7 @@ namespace FennoRa.Extended
                 "DisabledCuesVisibility",
                 typeof(Visibility),
                 typeof(MethodBox), 
-                new PropertyMetadata((Visibility)Visibility.Visible));
+                new PropertyMetadata(Visibility.Visible));
             
 
         public Visibility FocusCuesVisibility

@@ -1010,7 +1010,7 @@ namespace FennoRa.Carousel
                 return;
             }
 
-            var normalizedOffset = (int)GetNormalizedOffset(offset);
+            var normalizedOffset = GetNormalizedOffset(offset);
             if (!NumberUtils.ApproxEqual(normalizedOffset, OffsetLengthInternal))
             {
                 _offsetRequest = normalizedOffset;
@@ -1307,7 +1307,7 @@ namespace FennoRa.Carousel
             {
                 if (idx == curLastVisibleChildIdx) // not measurable item as first visible - there's no enter effect for it
                 {
-                    idx = (int)curFirstVisibleChildIdx + 1;
+                    idx = curFirstVisibleChildIdx + 1;
                 }
                 this.SetOffsetLengthInternal(idx);
             }

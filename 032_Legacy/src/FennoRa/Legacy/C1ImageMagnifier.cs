@@ -450,7 +450,7 @@ namespace FennoRa.Legacy
         /// </summary>
         public static readonly DependencyProperty ZoomIncrementProperty =
             DependencyProperty.Register("ZoomIncrement", typeof(double), typeof(C1ImageMagnifier),
-            new PropertyMetadata((double)0.1));
+            new PropertyMetadata(0.1));
 
         public double ZoomIncrement
         {
@@ -515,7 +515,7 @@ namespace FennoRa.Legacy
         /// </summary>
         public static readonly DependencyProperty ZoomProperty =
             DependencyProperty.Register("Zoom", typeof(double), typeof(C1ImageMagnifier),
-            new PropertyMetadata((double)1.5, OnZoomPropertyChanged));
+            new PropertyMetadata(1.5, OnZoomPropertyChanged));
 
         public double Zoom
         {

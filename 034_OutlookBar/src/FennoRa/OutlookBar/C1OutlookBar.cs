@@ -1013,7 +1013,7 @@ namespace FennoRa.OutlookBar
 		/// </summary>
 		public static readonly DependencyProperty SelectedIndexProperty =
 			DependencyProperty.Register("SelectedIndex", typeof(int), typeof(C1OutlookBar),
-			  new PropertyMetadata((int)-1, OnSelectedIndexPropertyChanged));
+			  new PropertyMetadata(-1, OnSelectedIndexPropertyChanged));
 
 		/// <summary>
 		/// Occurs when the SelectedIndex property value changes.
@@ -1275,7 +1275,7 @@ namespace FennoRa.OutlookBar
 		/// Identifies the ExpandedWidth dependency property.
 		/// </summary>
 		public static readonly DependencyProperty ExpandedWidthProperty =
-			DependencyProperty.Register("ExpandedWidth", typeof(double), typeof(C1OutlookBar),  new PropertyMetadata((double)400.0, OnExpandedWidthPropertyChanged));
+			DependencyProperty.Register("ExpandedWidth", typeof(double), typeof(C1OutlookBar),  new PropertyMetadata(400.0, OnExpandedWidthPropertyChanged));
 
 
 		private static void OnExpandedWidthPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

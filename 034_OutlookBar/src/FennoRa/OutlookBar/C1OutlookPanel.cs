@@ -127,7 +127,7 @@ namespace FennoRa.OutlookBar
             // Arrange the non-overflow widgets.
             for (int i = 0; i < itemEnd; i++)
             {
-                UIElement element = (UIElement)Children[i];
+                UIElement element = Children[i];
                 element.Arrange(new Rect(0, height, finalSize.Width, element.DesiredSize.Height));
                 height += element.DesiredSize.Height;
             }

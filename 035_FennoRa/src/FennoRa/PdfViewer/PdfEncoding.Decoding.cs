@@ -331,7 +331,7 @@ namespace FennoRa.PdfViewer
 					char ch = str[i];
 					string slot;
 					char mapped;
-					if (_differences.TryGetValue(str.Length == bytes.Length ? (int)bytes[i] : ch, out slot))
+					if (_differences.TryGetValue(str.Length == bytes.Length ? bytes[i] : ch, out slot))
 					{
 						if (slot.Length > 1 && slot.StartsWith("g") && _toUnicodes!=null)
 						{

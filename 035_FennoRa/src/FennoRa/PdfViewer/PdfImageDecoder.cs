@@ -636,9 +636,9 @@ namespace FennoRa.PdfViewer
             {
                 // Color channels are premultiplied by alpha, which WriteableBitmap expects; e.g.
                 // alpha 128 scales red 200 to 100.
-                r = (byte)(r * ((double)a / 255.0));
-                g = (byte)(g * ((double)a / 255.0));
-                b = (byte)(b * ((double)a / 255.0));
+                r = (byte)(r * (a / 255.0));
+                g = (byte)(g * (a / 255.0));
+                b = (byte)(b * (a / 255.0));
             }
 
             // Packed as ARGB in one int, the pixel format used by WriteableBitmap.Pixels.

@@ -415,10 +415,10 @@ namespace FennoRa.PdfViewer
                     if (char.IsWhiteSpace((char)ch)) continue;
                     if (ch == 'z' && state == 0)
                     {
-                        outp.WriteByte((byte)0);
-                        outp.WriteByte((byte)0);
-                        outp.WriteByte((byte)0);
-                        outp.WriteByte((byte)0);
+                        outp.WriteByte(0);
+                        outp.WriteByte(0);
+                        outp.WriteByte(0);
+                        outp.WriteByte(0);
                         continue;
                     }
                     if (ch < '!' || ch > 'u') throw new ArgumentException("Illegal character in ASCII85decode");

@@ -2618,11 +2618,11 @@ namespace FennoRa.PdfViewer
             // is transparent, and any other count is white.
             if (nums.Length == 1)
             {
-                return Color.FromArgb((byte)255, (byte)(nums[0] * 255), (byte)(nums[0] * 255), (byte)(nums[0] * 255));
+                return Color.FromArgb(255, (byte)(nums[0] * 255), (byte)(nums[0] * 255), (byte)(nums[0] * 255));
             }
             else if (nums.Length == 3)
             {
-                return Color.FromArgb((byte)255, (byte)(nums[0] * 255), (byte)(nums[1] * 255), (byte)(nums[2] * 255));
+                return Color.FromArgb(255, (byte)(nums[0] * 255), (byte)(nums[1] * 255), (byte)(nums[2] * 255));
             }
             else if (nums.Length == 4)
             {
@@ -2634,7 +2634,7 @@ namespace FennoRa.PdfViewer
                 byte g = (byte)((m * (k - 1) + 1 - k) * 255);
                 byte b = (byte)((y * (k - 1) + 1 - k) * 255);
 
-                return Color.FromArgb((byte)255, r, g, b);
+                return Color.FromArgb(255, r, g, b);
             }
             return Colors.White;
         }

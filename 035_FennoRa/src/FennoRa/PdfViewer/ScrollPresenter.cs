@@ -222,10 +222,10 @@ namespace FennoRa.PdfViewer
                 pdfPage.InvalidateMeasure();
                 return;
             }
-            int childrenCount = VisualTreeHelper.GetChildrenCount(element as DependencyObject);
+            int childrenCount = VisualTreeHelper.GetChildrenCount(element);
             for (int i = 0; i < childrenCount; i++)
             {
-                var uiElement = VisualTreeHelper.GetChild(element as DependencyObject, i) as UIElement;
+                var uiElement = VisualTreeHelper.GetChild(element, i) as UIElement;
                 if (uiElement != null)
                 {
                     InvalidateMeasure(uiElement);

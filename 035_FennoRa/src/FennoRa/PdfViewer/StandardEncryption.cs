@@ -43,7 +43,7 @@ namespace FennoRa.PdfViewer
 			// hash.
 			if (revision >= 4 && !encryptMetadata)
 			{
-				for (int i = 0; i < 4; i++) { temp.Add((byte)0xFF); }
+				for (int i = 0; i < 4; i++) { temp.Add(0xFF); }
 			}
 			MD5Managed md5 = new MD5Managed();
 			md5.ComputeHash(temp.ToArray());

@@ -254,7 +254,7 @@ namespace C1.Phone.PdfViewer
                     if (W.Count == 3 && W[0] is string && W[1] is string && W[2] is string)
                     {
                         int first = 0;
-                        int second = Math.Min(int.Parse(W[1].ToString()), (int)ushort.MaxValue);
+                        int second = Math.Min(int.Parse(W[1].ToString()), ushort.MaxValue);
                         List<object> widths = new List<object>();
                         widths.Add(first.ToString());
                         List<object> wdths = new List<object>();
