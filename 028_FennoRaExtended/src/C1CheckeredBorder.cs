@@ -51,7 +51,7 @@ namespace FennoRa.Extended
             }
 
 
-            // A non-empty errors means a required part is missing; outside design mode this throws
+            // Non-empty errors mean a required part is missing; outside design mode this throws
             // and the template is rejected, while with no template at all the method returns
             // quietly.
             if (!string.IsNullOrEmpty(errors))
