@@ -121,9 +121,7 @@ namespace FennoRa.Chart3D
             pointsInHull.Add(bottomPoint);
             pointsInHull.Add(pointsToProcess[0]);
 
-            // Removes from the input list, not the working list; the input passed in is changed by
-            // this.
-            points.RemoveAt(0);
+            pointsToProcess.RemoveAt(0);
 
             PointToProcess end1 = pointsInHull[1];
             PointToProcess end2 = pointsInHull[0];
