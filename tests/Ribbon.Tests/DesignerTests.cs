@@ -379,5 +379,31 @@ namespace C1.Tests
 				Assert.Contains(keep, components);
 			}
 		}
+
+		[Fact]
+		public void ClearingAGroupOrTabTheChangeServiceRefusesLeavesItsItems()
+		{
+			using (Designed d = new Designed())
+			{
+				RibbonDesignContext context = d.SmartDesigners();
+				RibbonTab tab = new RibbonTab { Text = "Home" };
+				d.Ribbon.Tabs.Add(tab);
+				RibbonGroup group = new RibbonGroup { Text = "Clipboard" };
+				tab.Groups.Add(group);
+				RibbonButton paste = new RibbonButton { Text = "Paste" };
+				group.Items.Add(paste);
+
+				// a read-only document refuses every change; each refusal is reported in a message box
+				IComponentChangeService changes = (IComponentChangeService)d.Host.GetService(typeof(IComponentChangeService));
+				ComponentChangingEventHandler readOnly = delegate { throw new CheckoutException("read-only"); };
+				changes.ComponentChanging += readOnly;
+				Modal.Close(() => { context.ClearGroup(group); context.ClearTab(tab); });
+				changes.ComponentChanging -= readOnly;
+
+				Assert.Equal(new[] { group }, tab.Groups.Cast<RibbonGroup>());
+				Assert.Equal(new RibbonItem[] { paste }, group.Items.Cast<RibbonItem>());
+				Assert.Contains(paste, d.Host.Container.Components.Cast<IComponent>());
+			}
+		}
 	}
 }

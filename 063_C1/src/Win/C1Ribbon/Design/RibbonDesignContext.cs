@@ -932,7 +932,8 @@ namespace C1.Win.C1Ribbon.Design
 				item.ClearCollectionsOnDesignSurface((IDesignerContext)designHost);
 			}
 			PropertyDescriptor p = TypeDescriptor.GetProperties(group).Find("Items", false);
-			NotifyComponentChanging(group, p);
+			if (!NotifyComponentChanging(group, p))
+				return;
 			((RibbonItemCollectionBase)group.Items).ClearAndDispose();
 			NotifyComponentChanged(group, p);
 		}
@@ -946,7 +947,8 @@ namespace C1.Win.C1Ribbon.Design
 				ClearGroup(group);
 			}
 			PropertyDescriptor p = TypeDescriptor.GetProperties(tab).Find("Groups", false);
-			NotifyComponentChanging(tab, p);
+			if (!NotifyComponentChanging(tab, p))
+				return;
 			tab.Groups.ClearAndDispose();
 			NotifyComponentChanged(tab, p);
 		}
