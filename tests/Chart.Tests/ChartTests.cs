@@ -209,6 +209,16 @@ public class ChartTests
     }
 
     [Fact]
+    public void ATypeNamedInLoadedXmlIsTakenOnlyWhenItIsTheChartsOwnOrASimpleValue()
+    {
+        string xml = "<Pair><First type=\"System.Text.StringBuilder\"><Capacity>4</Capacity></First>"
+            + "<Second type=\"C1.Win.C1ChartBase.Pair\"><First type=\"System.Double\">2.5</First></Second></Pair>";
+        C1.Win.C1ChartBase.Pair pair = (C1.Win.C1ChartBase.Pair)new C1.Win.C1ChartBase.Serializer().Deserialize(xml, typeof(C1.Win.C1ChartBase.Pair));
+        Assert.Null(pair.First);
+        Assert.Equal(2.5, ((C1.Win.C1ChartBase.Pair)pair.Second).First);
+    }
+
+    [Fact]
     public void TellsWhichPartOfTheChartAPointIsIn()
     {
         C1Chart chart = NewChart(Chart2DTypeEnum.XYPlot);

@@ -736,7 +736,9 @@ namespace C1.Win.C1ChartBase
 					if (newType == null)
 					{
 						newType = Type.GetType(reader.Value); // type attr
-						if (newType != null && type != null && !type.IsAssignableFrom(newType))
+						// only the chart's own types and the simple values written as text are taken
+						if (newType != null && ((type != null && !type.IsAssignableFrom(newType))
+							|| (newType.Assembly != typeof(Serializer).Assembly && !CFTools.IsSimpleType(newType))))
 							newType = null;
 					}
 				}
