@@ -30,11 +30,11 @@ namespace ESRI.ArcGIS.Client.Design
                      new CategoryAttribute(ESRI.ArcGIS.Client.Design.Properties.Resources.CommonProperties));
                 builder.AddCustomAttributes("FeatureSymbol", new EditorBrowsableAttribute(EditorBrowsableState.Advanced),
                      new CategoryAttribute(ESRI.ArcGIS.Client.Design.Properties.Resources.CommonProperties));
-                // The expandable converter lets the grid open Geometry into its sub-properties
-                // instead of showing one text value.
+                // The expandable envelope converter lets the grid open Geometry into its
+                // sub-properties and takes an extent typed as "XMin,YMin,XMax,YMax".
                 builder.AddCustomAttributes("Geometry",
                      new CategoryAttribute(ESRI.ArcGIS.Client.Design.Properties.Resources.CommonProperties),
-                     new TypeConverterAttribute(typeof(ExpandableObjectConverter)));
+                     new TypeConverterAttribute(typeof(ExpandableEnvelopeConverter)));
                 builder.AddCustomAttributes("OutFields",
                      new CategoryAttribute(ESRI.ArcGIS.Client.Design.Properties.Resources.CommonProperties));
                 builder.AddCustomAttributes("Text",
