@@ -155,7 +155,7 @@ namespace C1.Phone.RichTextBox.Documents
 				p => 
                 {
                     // Undo splits at the old boundary and then restores the second run's original
-                    // style: keys it lacked are cleared, missing keys are set back.
+                    // style: keys it lacked are cleared, missing or changed keys are set back.
                     var joinPoint = p.Element.Split(oldEnd, true);
                     var target = joinPoint.Element.Children[joinPoint.Offset];
                     
@@ -169,7 +169,7 @@ namespace C1.Phone.RichTextBox.Documents
                     // rewrite properties
                     foreach (var kv in oldStyle)
                     {
-                        if (!target.Style.ContainsKey(kv.Key))
+                        if (!target.Style.ContainsKey(kv.Key) || !Equals(target.Style[kv.Key], kv.Value))
                             target.SetValue(kv.Key, kv.Value);
                     }
                 } ,
