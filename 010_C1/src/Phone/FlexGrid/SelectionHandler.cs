@@ -78,9 +78,11 @@ namespace C1.Phone.FlexGrid
 		{
 			// old selection/new selection
 			var oldSel = _sel;
-			// Rows are clamped to the grid only after the SelectionChanging event, so handlers see
-			// the unclamped range.
 			var newSel = new CellRange(row, col, row2, col2);
+
+			// keep selection within reasonable bounds
+			newSel.Row = Math.Min(newSel.Row, _grid.Rows.Count - 1);
+			newSel.Row2 = Math.Min(newSel.Row2, _grid.Rows.Count - 1);
 
 			// adjust selection to match selection model
 			newSel = AdjustSelection(newSel, false);
@@ -108,10 +110,6 @@ namespace C1.Phone.FlexGrid
 			{
 				return;
 			}
-
-			// keep selection within reasonable bounds
-			newSel.Row = Math.Min(newSel.Row, _grid.Rows.Count - 1);
-			newSel.Row2 = Math.Min(newSel.Row2, _grid.Rows.Count - 1);
 
 			// update selection
 			_sel = newSel;
