@@ -184,11 +184,7 @@ namespace FennoRa.Chart.Editor
     public class Editor : UserControl
     {
 
-        /// <summary>
-        /// This is an instance field, so DependencyProperty.Register runs again for each Editor
-        /// created with the same name and owner type.
-        /// </summary>
-        private DependencyProperty DataContextInternalProperty =
+        private static readonly DependencyProperty DataContextInternalProperty =
     DependencyProperty.Register(
         "DataContextInternal",
         typeof(object),
