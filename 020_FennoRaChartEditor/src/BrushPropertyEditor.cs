@@ -23,6 +23,12 @@ namespace FennoRa.Chart.Editor
             // A new picker is built on every update, so any earlier handlers go away along with
             // the previous picker.
             var cp = new AutoColorPicker { SelectedColor = AutoColor };
+            var b = val as SolidColorBrush;
+            if (b != null) cp.SelectedColor = b.Color;
+            else cp.SelectedColor = AutoColor;
+
+            // The handler is attached after the initial colour so that setting up the picker does
+            // not write back a value.
             cp.SelectedColorChanged += (s, e) =>
             {
                 FieldValue = cp.SelectedBrush;
@@ -40,10 +46,6 @@ namespace FennoRa.Chart.Editor
                     }
                 }
             };
-
-            var b = val as SolidColorBrush;
-            if (b != null) cp.SelectedColor = b.Color;
-            else cp.SelectedColor = AutoColor;
 
             var grid = CreateGrid();
             grid.Width = FieldWidth;
