@@ -95,6 +95,8 @@ namespace FennoRa.Chart.Editor
         /// </summary>
         internal bool HasAuto { get; set; }
 
+        bool _updating;
+
         internal event EventHandler AutoClicked;
         internal event EventHandler ValueChanged;
 
@@ -191,13 +193,16 @@ namespace FennoRa.Chart.Editor
                     tb.AcceptsReturn = true;
                     tb.TextChanged += (s, e) =>
                     {
-                        if (FieldValue == null && tb.Text.Length == 0) return;
+                        if (_updating || FieldValue == null && tb.Text.Length == 0) return;
                         FieldValue = tb.Text;
                         OnValueChanged(this, EventArgs.Empty);
                     };
                 }
-                // A null value clears the text the box already holds.
+                // A null value clears the text the box already holds; the TextChanged this raises
+                // is ignored.
+                _updating = true;
                 tb.Text = (string)val ?? string.Empty;
+                _updating = false;
                 editor.Content = tb;
             }
         }

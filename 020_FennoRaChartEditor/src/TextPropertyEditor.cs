@@ -8,6 +8,8 @@ namespace FennoRa.Chart.Editor
     /// </summary>
     public class TextPropertyEditor : PropertyEditor
     {
+        bool _updating;
+
         protected override void UpdateEditor()
         {
             var tb = editor.Content as TextBox;
@@ -18,13 +20,16 @@ namespace FennoRa.Chart.Editor
                 tb.AcceptsReturn = true;
                 tb.TextChanged += (s, e) =>
                 {
+                    if (_updating) return;
                     FieldValue = tb.Text;
                     OnValueChanged(this, EventArgs.Empty);
                 };
             }
-            // A null or non-string value clears the text box, which raises TextChanged and writes
-            // "" back to FieldValue.
+            // A null or non-string value clears the text box; the TextChanged this raises is
+            // ignored, so FieldValue keeps its value.
+            _updating = true;
             tb.Text = val as string ?? "";
+            _updating = false;
             editor.Content = tb;
         }
     }
