@@ -660,9 +660,11 @@ namespace FennoRa.Extended
         /// <param name="oldValue">The old SelectedObjects property value.</param>
         void OnSelectedObjectsChanged(object oldValue)
         {
-            // Assigning a new collection refreshes the grid, but CollectionChanged is not moved to
-            // the new collection. Its later edits do not refresh, and SelectedObject does not
-            // follow it.
+            // CollectionChanged moves to the new collection, so its later edits refresh the grid
+            // and keep SelectedObject in step.
+            var oldObjects = oldValue as ObservableCollection<object>;
+            if (oldObjects != null) oldObjects.CollectionChanged -= SelectedObjects_CollectionChanged;
+            if (SelectedObjects != null) SelectedObjects.CollectionChanged += SelectedObjects_CollectionChanged;
             Refresh(true);
         }
 

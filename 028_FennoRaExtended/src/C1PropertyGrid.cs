@@ -341,10 +341,9 @@ namespace FennoRa.Extended
         {
             AvailableEditors = new List<ITypeEditorControl>();
             // The SelectedObjects property is given a new collection here. Its change callback
-            // runs Refresh, which returns early at this point because the template parts are still
-            // null.
+            // hooks CollectionChanged and runs Refresh, which returns early at this point because
+            // the template parts are still null.
             SelectedObjects = new ObservableCollection<object>();
-            SelectedObjects.CollectionChanged += SelectedObjects_CollectionChanged;
             AvailableEditors.Add(new BoolEditor());
             AvailableEditors.Add(new ColorEditor());
             AvailableEditors.Add(new BrushEditor());
