@@ -66,8 +66,9 @@ namespace FennoRa.Extended.PropertyGrid
 		}
 		private void SetDefaultValue()
 		{
-			// Writes the group's default colour into every writable member property. Members that
-			// throw on write are skipped, so one bad target does not stop the rest.
+			// Writes the group's default colour into every writable member property that holds no
+			// value yet. Members that throw on write are skipped, so one bad target does not stop
+			// the rest.
 			if (_selectedGroup.Properties.Count > 0 && _selectedGroup.DefaultValue != null)
 			{
 				var color = WebColor.ToColor(_selectedGroup.DefaultValue.ToString());
@@ -76,7 +77,7 @@ namespace FennoRa.Extended.PropertyGrid
 					var info = _selectedGroup.Properties[i].PropertyInfo;
 					try
 					{
-						if (info.CanWrite)
+						if (info.CanWrite && (!info.CanRead || info.GetValue(_selectedGroup.Properties[i].SelectedObject, null) == null))
 						{
 							info.SetValue(_selectedGroup.Properties[i].SelectedObject, color, null);
 						}
