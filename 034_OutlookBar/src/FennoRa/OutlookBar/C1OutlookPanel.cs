@@ -53,9 +53,6 @@ namespace FennoRa.OutlookBar
                 if (widget != null)
                     widget.State = owner.IsExpanded ? OutlookItemState.Expanded : OutlookItemState.Collapsed;
                 element.Measure(new Size(availableSize.Width, double.PositiveInfinity));
-                // The strip is grown by a stacked item's height too, so the reserve stays large
-                // enough if this item later moves to overflow.
-                overflowHeight = Math.Max(overflowHeight, element.DesiredSize.Height);
 
                 if (availableSize.Height < ItemSize().Height + element.DesiredSize.Height + overflowHeight)
                     break;
