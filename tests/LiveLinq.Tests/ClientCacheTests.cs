@@ -122,6 +122,16 @@ namespace LiveLinq.Tests
             Assert.Equal(new[] { "x", "a", "y", "c" }, asList);
         }
 
+        [Fact]
+        public void EntityMetadataSetsAStringProperty()
+        {
+            var context = new ShopContext(new InMemoryDomainClient((query, parameters) => new List<Customer>()));
+            var city = new RiaClientCache(context).Database.GetEntityType(typeof(Customer)).Properties["City"];
+            var customer = new Customer { City = "Oslo" };
+            city.SetValue(customer, "Bergen");
+            Assert.Equal("Bergen", customer.City);
+        }
+
         private static void LoadFilterAndPage(QueuedContext ui)
         {
             var server = Enumerable.Range(1, 25).Select(i => new Customer { Id = i, City = i % 2 == 0 ? "Oslo" : "Bergen" }).ToList();

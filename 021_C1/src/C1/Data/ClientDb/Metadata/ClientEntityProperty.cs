@@ -106,10 +106,9 @@ namespace C1.Data.ClientDb.Metadata
             return Accessors.Item1(entity);
         }
         /// <summary>
-        /// value is typed bool, so the setter casts it to the property type; any other property
-        /// type fails at that cast.
+        /// The setter casts value to the property type.
         /// </summary>
-        public void   SetValue(object entity, bool value)
+        public void   SetValue(object entity, object value)
         {
             if (IsReadOnly)
                 throw new InvalidOperationException();
