@@ -196,6 +196,16 @@ namespace LiveLinq.Tests
         }
 
         [Fact]
+        public void AggregatesWithOtherPredicatesOrSelectorsOnOneViewKeepTheirOwnResults()
+        {
+            var people = People().AsLive();
+            Assert.Equal(2, people.LiveCount(p => p.City == "Oslo").Value);
+            Assert.Equal(1, people.LiveCount(p => p.City == "Bergen").Value);
+            Assert.Equal(92, people.LiveSum(p => p.Age).Value);
+            Assert.Equal(9, people.LiveSum(p => p.Name.Length).Value);
+        }
+
+        [Fact]
         public void MaxFollowsRemovalOfTheMaximum()
         {
             var people = People();

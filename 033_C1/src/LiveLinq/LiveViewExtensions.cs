@@ -1156,10 +1156,10 @@ namespace C1.LiveLinq
             this View<T> source,
             Expression<Func<T, bool>> predicate)
         {
-            // The cache key here is the kind alone, without the predicate.
+            // The predicate is part of the cache key.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.CountWithPredicate,
+                new AggregationKey(AggregationKind.CountWithPredicate, predicate),
                 () => new CountViewWithPredicate<T>(source.ToArg(), predicate.ToFunc()));
         }
 
@@ -1215,7 +1215,7 @@ namespace C1.LiveLinq
             // The selector projects each element before combining.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSource_int,
+                new AggregationKey(AggregationKind.MinTSource_int, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, int>(
                     source.ToArg(),
                     new Function<int, int, int>((a, x) => Math.Min(a, x)),
@@ -1234,7 +1234,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceNullable_int,
+                new AggregationKey(AggregationKind.MinTSourceNullable_int, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, int>(
                     source.ToArg(),
                     new Function<int, int, int>((a, x) => Math.Min(a, x)),
@@ -1284,7 +1284,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSource_int,
+                new AggregationKey(AggregationKind.MaxTSource_int, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, int>(
                     source.ToArg(),
                     new Function<int, int, int>((a, x) => Math.Max(a, x)),
@@ -1303,7 +1303,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceNullable_int,
+                new AggregationKey(AggregationKind.MaxTSourceNullable_int, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, int>(
                     source.ToArg(),
                     new Function<int, int, int>((a, x) => Math.Max(a, x)),
@@ -1353,7 +1353,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSource_decimal,
+                new AggregationKey(AggregationKind.MinTSource_decimal, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, decimal>(
                     source.ToArg(),
                     new Function<decimal, decimal, decimal>((a, x) => Math.Min(a, x)),
@@ -1372,7 +1372,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceNullable_decimal,
+                new AggregationKey(AggregationKind.MinTSourceNullable_decimal, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, decimal>(
                     source.ToArg(),
                     new Function<decimal, decimal, decimal>((a, x) => Math.Min(a, x)),
@@ -1422,7 +1422,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSource_decimal,
+                new AggregationKey(AggregationKind.MaxTSource_decimal, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, decimal>(
                     source.ToArg(),
                     new Function<decimal, decimal, decimal>((a, x) => Math.Max(a, x)),
@@ -1441,7 +1441,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceNullable_decimal,
+                new AggregationKey(AggregationKind.MaxTSourceNullable_decimal, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, decimal>(
                     source.ToArg(),
                     new Function<decimal, decimal, decimal>((a, x) => Math.Max(a, x)),
@@ -1491,7 +1491,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSource_long,
+                new AggregationKey(AggregationKind.MinTSource_long, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, long>(
                     source.ToArg(),
                     new Function<long, long, long>((a, x) => Math.Min(a, x)),
@@ -1510,7 +1510,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceNullable_long,
+                new AggregationKey(AggregationKind.MinTSourceNullable_long, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, long>(
                     source.ToArg(),
                     new Function<long, long, long>((a, x) => Math.Min(a, x)),
@@ -1560,7 +1560,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSource_long,
+                new AggregationKey(AggregationKind.MaxTSource_long, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, long>(
                     source.ToArg(),
                     new Function<long, long, long>((a, x) => Math.Max(a, x)),
@@ -1579,7 +1579,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceNullable_long,
+                new AggregationKey(AggregationKind.MaxTSourceNullable_long, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, long>(
                     source.ToArg(),
                     new Function<long, long, long>((a, x) => Math.Max(a, x)),
@@ -1629,7 +1629,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSource_double,
+                new AggregationKey(AggregationKind.MinTSource_double, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, double>(
                     source.ToArg(),
                     new Function<double, double, double>((a, x) => Math.Min(a, x)),
@@ -1648,7 +1648,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceNullable_double,
+                new AggregationKey(AggregationKind.MinTSourceNullable_double, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, double>(
                     source.ToArg(),
                     new Function<double, double, double>((a, x) => Math.Min(a, x)),
@@ -1698,7 +1698,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSource_double,
+                new AggregationKey(AggregationKind.MaxTSource_double, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, double>(
                     source.ToArg(),
                     new Function<double, double, double>((a, x) => Math.Max(a, x)),
@@ -1717,7 +1717,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceNullable_double,
+                new AggregationKey(AggregationKind.MaxTSourceNullable_double, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, double>(
                     source.ToArg(),
                     new Function<double, double, double>((a, x) => Math.Max(a, x)),
@@ -1767,7 +1767,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSource_float,
+                new AggregationKey(AggregationKind.MinTSource_float, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, float>(
                     source.ToArg(),
                     new Function<float, float, float>((a, x) => Math.Min(a, x)),
@@ -1786,7 +1786,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceNullable_float,
+                new AggregationKey(AggregationKind.MinTSourceNullable_float, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, float>(
                     source.ToArg(),
                     new Function<float, float, float>((a, x) => Math.Min(a, x)),
@@ -1836,7 +1836,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSource_float,
+                new AggregationKey(AggregationKind.MaxTSource_float, selector),
                 () => new MinMaxWithSelectorViewImpl<TSource, float>(
                     source.ToArg(),
                     new Function<float, float, float>((a, x) => Math.Max(a, x)),
@@ -1855,7 +1855,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceNullable_float,
+                new AggregationKey(AggregationKind.MaxTSourceNullable_float, selector),
                 () => new NullableMinMaxWithSelectorViewImpl<TSource, float>(
                     source.ToArg(),
                     new Function<float, float, float>((a, x) => Math.Max(a, x)),
@@ -1877,7 +1877,7 @@ namespace C1.LiveLinq
             // The last argument picks the direction: true gives the minimum, false the maximum.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MinTSourceTResultComparable,
+                new AggregationKey(AggregationKind.MinTSourceTResultComparable, selector),
                 () => new ComparableMinMaxWithSelectorViewImpl<TSource, TResult>(
                         source.ToArg(),
                         selector.ToFunc(),
@@ -1918,7 +1918,7 @@ namespace C1.LiveLinq
             // false selects the maximum.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.MaxTSourceTResultComparable,
+                new AggregationKey(AggregationKind.MaxTSourceTResultComparable, selector),
                 () => new ComparableMinMaxWithSelectorViewImpl<TSource, TResult>(
                         source.ToArg(),
                         selector.ToFunc(),
@@ -2016,7 +2016,7 @@ namespace C1.LiveLinq
             // The selector projects each element to the value being summed.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSource_int,
+                new AggregationKey(AggregationKind.SumTSource_int, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2045,7 +2045,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSourceNullable_int,
+                new AggregationKey(AggregationKind.SumTSourceNullable_int, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2129,7 +2129,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSource_decimal,
+                new AggregationKey(AggregationKind.SumTSource_decimal, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2158,7 +2158,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSourceNullable_decimal,
+                new AggregationKey(AggregationKind.SumTSourceNullable_decimal, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2241,7 +2241,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSource_long,
+                new AggregationKey(AggregationKind.SumTSource_long, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2270,7 +2270,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSourceNullable_long,
+                new AggregationKey(AggregationKind.SumTSourceNullable_long, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2354,7 +2354,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSource_double,
+                new AggregationKey(AggregationKind.SumTSource_double, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2383,7 +2383,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSourceNullable_double,
+                new AggregationKey(AggregationKind.SumTSourceNullable_double, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2466,7 +2466,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSource_float,
+                new AggregationKey(AggregationKind.SumTSource_float, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
@@ -2495,7 +2495,7 @@ namespace C1.LiveLinq
         {
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                AggregationKind.SumTSourceNullable_float,
+                new AggregationKey(AggregationKind.SumTSourceNullable_float, selector),
                 () =>
                     {
                         var sourceArg = source.ToArg();
