@@ -196,13 +196,15 @@ namespace LiveLinq.Tests
         }
 
         [Fact]
-        public void AggregatesWithOtherPredicatesOrSelectorsOnOneViewKeepTheirOwnResults()
+        public void AggregatesWithOtherPredicatesSelectorsOrSeedsOnOneViewKeepTheirOwnResults()
         {
             var people = People().AsLive();
             Assert.Equal(2, people.LiveCount(p => p.City == "Oslo").Value);
             Assert.Equal(1, people.LiveCount(p => p.City == "Bergen").Value);
             Assert.Equal(92, people.LiveSum(p => p.Age).Value);
             Assert.Equal(9, people.LiveSum(p => p.Name.Length).Value);
+            Assert.Equal(92, people.LiveAggregate(0, (a, p) => a + p.Age, (a, p) => a - p.Age, (a, p) => true).Value);
+            Assert.Equal(192, people.LiveAggregate(100, (a, p) => a + p.Age, (a, p) => a - p.Age, (a, p) => true).Value);
         }
 
         [Fact]

@@ -253,11 +253,11 @@ namespace C1.LiveLinq
             Expression<Func<TAccumulate, TSource, bool>> funcRemoveDefined,
             Expression<Func<TAccumulate, TResult>> resultSelector)
         {
-            // The key holds all four functions, so a different seed alone does not make a
+            // The key holds all four functions and the seed, so a different seed makes a
             // different key. Elements pass through unchanged by way of the identity selector.
             return AggregationKey.FindInSourceOrCreate(
                 source,
-                new AggregationKey(AggregationKind.AggregateSeed, funcAdd, funcRemove, funcRemoveDefined, resultSelector),
+                new AggregationKey(AggregationKind.AggregateSeed, funcAdd, funcRemove, funcRemoveDefined, resultSelector, Expression.Lambda(Expression.Constant(seed, typeof(TAccumulate)))),
                 () => new AggregationViewWithSeed<TSource, TSource, TAccumulate, TResult>(source.ToArg(), seed, funcAdd.ToFunc(), funcRemove.ToFunc(), funcRemoveDefined.ToFunc(), IdentityFunction<TSource>.Function, resultSelector.ToFunc()));
         }
 
