@@ -71,8 +71,8 @@ namespace FennoRa.Schedule
 
             public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
             {
-                // Target edits never flow back to the source through this converter.
-                return BindingUtils.DoNothing;
+                // Target edits flow back to the source unchanged.
+                return value;
             }
             #endregion
 
