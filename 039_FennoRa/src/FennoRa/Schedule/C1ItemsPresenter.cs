@@ -337,9 +337,9 @@ namespace FennoRa.Schedule
                     UIElement child = _generator.GenerateNext() as UIElement;
                     if (child != null)
                     {
-                        // Replaced containers overwrite the existing children at the same offsets
-                        // used for adds, keeping the child count unchanged.
-                        panelChildren[pos.Index + 1 + i] = child;
+                        // Replaced containers overwrite the existing children from the replaced
+                        // container's own index, keeping the child count unchanged.
+                        panelChildren[pos.Index + i] = child;
                         _generator.PrepareItemContainer(child);
                     }
                 }
