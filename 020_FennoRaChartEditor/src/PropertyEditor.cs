@@ -95,7 +95,7 @@ namespace FennoRa.Chart.Editor
         /// </summary>
         internal bool HasAuto { get; set; }
 
-        bool _updating;
+        protected bool _updating;
 
         internal event EventHandler AutoClicked;
         internal event EventHandler ValueChanged;

@@ -8,8 +8,6 @@ namespace FennoRa.Chart.Editor
     /// </summary>
     public class TextPropertyEditor : PropertyEditor
     {
-        bool _updating;
-
         protected override void UpdateEditor()
         {
             var tb = editor.Content as TextBox;
