@@ -190,6 +190,23 @@ namespace Schedule.Tests
             Assert.Null(apps2[reviewId]);
         }
 
+        [Fact]
+        public void BindingSourceTakesAPlainEnumerableAndLeavesAReplacedList()
+        {
+            // a query result is copied into the source's own list
+            C1BindingSource source = new C1BindingSource(new[] { "a", "b", "c" }.Where(s => s != "b"), "");
+            Assert.Equal(new object[] { "a", "c" }, source.Cast<object>().ToArray());
+
+            // once another list is bound, changes of the old one raise nothing
+            var first = new System.Collections.ObjectModel.ObservableCollection<string> { "a" };
+            source.DataSource = first;
+            source.DataSource = new System.Collections.ObjectModel.ObservableCollection<string> { "b" };
+            int changes = 0;
+            source.ListChanged += (s, e) => changes++;
+            first.Add("c");
+            Assert.Equal(0, changes);
+        }
+
         [Theory]
         [InlineData(FileFormatEnum.iCal)]
         [InlineData(FileFormatEnum.XML)]

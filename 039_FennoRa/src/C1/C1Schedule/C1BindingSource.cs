@@ -879,9 +879,10 @@ namespace C1.C1Schedule
 		{
 			// Set up defaults first
 			ISupportInitializeNotification sourceNotification = ActualDataSource as ISupportInitializeNotification;
-			// These are cleared before the early return below, so a source that is still
-			// initializing leaves no notifier and no original enumerable from the previous
-			// binding.
+			// The previous list is detached, and these are cleared, before the early return
+			// below, so a source that is still initializing leaves no notifier and no original
+			// enumerable from the previous binding.
+			DetachFromList();
 			_sourceCollectionChanged = null;
 			_initialSource = null;
 
@@ -928,10 +929,10 @@ namespace C1.C1Schedule
 					list = CreateBindingList(_itemType);
 
 					// A plain enumerable is copied into a typed local list, and the enumerable is
-					// kept as the original source. The cast assumes the enumerable also raises
-					// collection change notifications; any other enumerable makes this line throw.
+					// kept as the original source. Its collection change notifications are followed
+					// when it raises them.
 					IEnumerable enumerableSource = _initialSource = (IEnumerable)actualSource;
-					_sourceCollectionChanged = (INotifyCollectionChanged)actualSource;
+					_sourceCollectionChanged = actualSource as INotifyCollectionChanged;
 
 					foreach (var item in enumerableSource)
 					{
