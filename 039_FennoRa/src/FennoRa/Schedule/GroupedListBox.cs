@@ -863,6 +863,7 @@ namespace FennoRa.Schedule
                     _selectedItems.Add(itemToSelect);
                 }
             }
+            RaiseOnSelectionChanged();
         }
 
         /// <summary>
