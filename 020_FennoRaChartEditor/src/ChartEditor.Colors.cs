@@ -107,10 +107,9 @@ namespace FennoRa.Chart.Editor
         //     true if the editor is appropriate; otherwise false.
         public bool Supports(PropertyAttribute Property)
         {
-            // Only properties of type DoubleCollection are reported as supported, although this
-            // control edits brushes.
+            // Only properties of type Brush, the type of the bound SelectedBrush, are supported.
             Type propertyType = Property.PropertyInfo.PropertyType;
-            if (propertyType == typeof(System.Windows.Media.DoubleCollection))
+            if (propertyType == typeof(System.Windows.Media.Brush))
             {
                 return true;
             }
