@@ -434,8 +434,9 @@ namespace FennoRa.Toolbar
                         bool tooBig = isVertical ? (height + (hasOverflow ? ddsize.Height : 0.0)) >= original.Height : (width + (hasOverflow ? ddsize.Width : 0.0)) >= original.Width;
 
                         // With overflow off (also inside a C1ToolbarGroup), nothing is hidden and
-                        // the desired size can exceed the available size.
-                        if (overflowType != ToolbarOverflow.None && tooBig)
+                        // the desired size can exceed the available size. An item that is its own
+                        // container cannot leave the strip's panel, so it stays in the strip too.
+                        if (overflowType != ToolbarOverflow.None && tooBig && cont != item)
                         {
                             // Take the item's size back out so the later items and the final size
                             // only count what stays visible in the strip.
