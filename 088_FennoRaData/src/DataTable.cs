@@ -420,10 +420,23 @@ namespace FennoRa.Data
             }
 
             DataTable dtChanged = new DataTable(Name);
-            // The copy shares this table's column list object, so its columns, including their
-            // auto-increment counters, are the same instances.
-            dtChanged._columns = Columns;
-            dtChanged.PrimaryKey = PrimaryKey;
+            // The copy gets its own columns with this table's settings and auto-increment counters,
+            // so column edits on the copy leave this table alone.
+            foreach (DataColumn column in Columns)
+            {
+                DataColumn copy = dtChanged.Columns.Add(column.ColumnName, column.DataType, column.Expression);
+                copy.Caption = column.Caption;
+                copy.ReadOnly = column.ReadOnly;
+                copy.DefaultValue = column.DefaultValue;
+                copy.AllowDBNull = column.AllowDBNull;
+                copy.AutoIncrement = column.AutoIncrement;
+                copy.AutoIncrementSeed = column.AutoIncrementSeed;
+                copy.AutoIncrementStep = column.AutoIncrementStep;
+                copy.AutoIncrementValue = column.AutoIncrementValue;
+                copy.MaxLength = column.MaxLength;
+                copy.ColumnMapping = column.ColumnMapping;
+            }
+            dtChanged.PrimaryKey = PrimaryKey == null ? null : dtChanged.Columns[PrimaryKey.Ordinal];
 
             foreach (DataRow row in Rows)
             {

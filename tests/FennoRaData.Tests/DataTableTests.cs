@@ -84,6 +84,25 @@ namespace FennoRaData.Tests
 		}
 
 		[Fact]
+		public void ColumnEditsOnGetChangesLeaveTheSourceTable()
+		{
+			DataTable table = Orders();
+			table.Columns[0].AutoIncrement = true;
+			table.AcceptChanges();
+			table.Rows[1]["A"] = 7;
+
+			DataTable changes = table.GetChanges();
+			changes.Columns.Add("D", typeof(int));
+			changes.Columns.RemoveAt(2);
+
+			Assert.Equal(new[] { "A", "B", "C" }, table.Columns.Select(c => c.ColumnName).ToArray());
+			Assert.Same(table, table.Columns[0].Table);
+			Assert.Equal(new[] { "A", "B", "D" }, changes.Columns.Select(c => c.ColumnName).ToArray());
+			Assert.Equal(new object[] { 7, 4.0 }, new[] { changes.Rows[0]["A"], changes.Rows[0]["B"] });
+			Assert.True(changes.Columns[0].AutoIncrement);
+		}
+
+		[Fact]
 		public void IsNullWithOneArgumentReturnsItsValue()
 		{
 			DataTable table = Orders();
