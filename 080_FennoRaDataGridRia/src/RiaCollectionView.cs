@@ -147,14 +147,19 @@ namespace FennoRa.DataGrid.Ria
                 case DataGridFilterOperation.GreaterThanOrEqualTo:
                     FD.Operator = System.Windows.Controls.FilterOperator.IsGreaterThanOrEqualTo;
                     break;
-                // Null, NotNull and EmptyString set no Operator, so the descriptor keeps the
-                // default operator of FilterDescriptor with the info's value; these grid
-                // operations are not mapped to a server rule of their own.
+                // Null and NotNull compare with null, and EmptyString with the empty string,
+                // whatever value the info holds.
                 case DataGridFilterOperation.Null:
+                    FD.Operator = System.Windows.Controls.FilterOperator.IsEqualTo;
+                    FD.Value = null;
                     break;
                 case DataGridFilterOperation.NotNull:
+                    FD.Operator = System.Windows.Controls.FilterOperator.IsNotEqualTo;
+                    FD.Value = null;
                     break;
                 case DataGridFilterOperation.EmptyString:
+                    FD.Operator = System.Windows.Controls.FilterOperator.IsEqualTo;
+                    FD.Value = string.Empty;
                     break;
             }
 
