@@ -448,9 +448,7 @@ namespace FennoRa.Design
 				// Translate Justify to Center
 				if (value is TextAlignment && (TextAlignment)value == TextAlignment.Justify)
 				{
-					// Writes Center back into the model as well, so the stored markup holds the
-					// value shown on the design surface, not only the rendered copy.
-					item.Properties[TextAlignmentPropName].SetValue(TextAlignment.Center);
+					// Only the design surface shows Center; the stored markup keeps Justify.
 					return TextAlignment.Center;
 				}
 
