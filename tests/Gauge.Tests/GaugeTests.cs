@@ -260,6 +260,20 @@ namespace C1.Tests
         }
 
         [Fact]
+        public void AddRangeLeavesAnItemOwnedByAnotherGaugeOutOfItsList()
+        {
+            C1RadialGauge first = new C1RadialGauge();
+            C1RadialGauge second = new C1RadialGauge();
+            CommonBorder border = new CommonBorder();
+            System.Reflection.MethodInfo addRange = first.CommonBorders.GetType().GetMethod("AddRange",
+                System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            addRange.Invoke(first.CommonBorders, new object[] { new CommonBorder[] { border } });
+            Exception error = Record.Exception(() => addRange.Invoke(second.CommonBorders, new object[] { new CommonBorder[] { border } }));
+            Assert.IsType<ApplicationException>(error.InnerException);
+            Assert.Empty(second.CommonBorders);
+        }
+
+        [Fact]
         public void AboutBoxShowsTheEvaluationState()
         {
             using (C1Gauge control = new C1Gauge())

@@ -215,7 +215,7 @@ namespace C1.Shared.Design.C1Gauge
         /// <summary>
         /// Bypasses the CollectionBase hooks so that NotifyChanged runs once for the whole batch. If an
         /// item throws partway, the earlier items stay added; an item that fails the owner check
-        /// has already been added to InnerList before it throws.
+        /// is not added.
         /// </summary>
         internal void AddRange(CommonBorder2[] items)
         {
@@ -223,8 +223,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonBorder2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -316,8 +316,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonFilling2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -398,7 +398,7 @@ namespace C1.Shared.Design.C1Gauge
             return this.List.Add(item);
         }
         /// <summary>
-        /// Uses the same batch pattern: it validates, appends and attaches each item, then
+        /// Uses the same batch pattern: it validates, attaches and appends each item, then
         /// activates the owner once.
         /// </summary>
         internal void AddRange(CommonFont2[] items)
@@ -407,8 +407,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonFont2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -488,7 +488,7 @@ namespace C1.Shared.Design.C1Gauge
             return this.List.Add(item);
         }
         /// <summary>
-        /// Uses the same batch pattern; an item that is already owned throws after it has been
+        /// Uses the same batch pattern; an item that is already owned throws before it is
         /// added.
         /// </summary>
         internal void AddRange(CommonGradient2[] items)
@@ -497,8 +497,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonGradient2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -586,8 +586,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonImage2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -675,8 +675,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonShadow2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -764,8 +764,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (CommonShape2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -853,8 +853,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (ValueColorMap item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
@@ -959,8 +959,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (ImageMap item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 base.AttachItem(item);
+                innerList.Add(item);
             }
 
             Owner.NotifyChanged(true);
