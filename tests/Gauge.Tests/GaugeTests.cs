@@ -271,6 +271,10 @@ namespace C1.Tests
             Exception error = Record.Exception(() => addRange.Invoke(second.CommonBorders, new object[] { new CommonBorder[] { border } }));
             Assert.IsType<ApplicationException>(error.InnerException);
             Assert.Empty(second.CommonBorders);
+            C1GaugePointer pointer = new C1GaugePointer();
+            first.MorePointers.AddRange(new C1GaugePointer[] { pointer });
+            Assert.Throws<ApplicationException>(() => second.MorePointers.AddRange(new C1GaugePointer[] { pointer }));
+            Assert.Empty(second.MorePointers);
         }
 
         [Fact]

@@ -120,8 +120,8 @@ namespace C1.Win.C1Gauge
             foreach (GaugeBase item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 OnInsertComplete(item);
+                innerList.Add(item);
             }
 
             _Owner.Invalidate(true);

@@ -103,7 +103,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		/// <summary>
 		/// Adds without per-item hooks and activates the renderer once; a shape already owned
-		/// throws after it was put in the list.
+		/// throws before it is put in the list.
 		/// </summary>
 		public void AddRange(GaugeShape[] shapes)
 		{
@@ -111,8 +111,8 @@ namespace C1.Shared.Design.C1Gauge
 			foreach (GaugeShape shape in shapes)
 			{
 				OnValidate(shape);
-				items.Add(shape);
 				this.AttachItem(shape);
+				items.Add(shape);
 			}
 			((IGaugeElement)this.renderer).NotifyChanged(true);
 		}

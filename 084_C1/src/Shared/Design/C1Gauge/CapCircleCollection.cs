@@ -70,9 +70,9 @@ namespace C1.Shared.Design.C1Gauge
             {
                 OnValidate(item);
 
-                list.Add(item);
-
                 RegisterItem(item);
+
+                list.Add(item);
             }
 
             owner.Invalidate();

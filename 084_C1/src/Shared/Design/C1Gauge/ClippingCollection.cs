@@ -37,8 +37,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (Clipping item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 OnInsertComplete(item);
+                innerList.Add(item);
             }
 
             _Owner.NotifyChanged(true);

@@ -120,8 +120,8 @@ namespace C1.Shared.Design.C1Gauge
             foreach (GaugeElement2 item in items)
             {
                 OnValidate(item);
-                innerList.Add(item);
                 OnInsertComplete(item);
+                innerList.Add(item);
             }
 
             OwnerGauge.Invalidate(true);

@@ -108,7 +108,7 @@ namespace C1.Shared.Design.C1Gauge
 
 		/// <summary>
 		/// Fills the inner list directly so the gauge is notified once with true instead of once
-		/// per item; a pointer already in a gauge throws after it has been added to the list.
+		/// per item; a pointer already in a gauge throws before it is added to the list.
 		/// </summary>
 		public void AddRange(GaugePointer[] pointers)
 		{
@@ -116,8 +116,8 @@ namespace C1.Shared.Design.C1Gauge
 			foreach (GaugePointer pointer in pointers)
 			{
 				OnValidate(pointer);
-				items.Add(pointer);
 				this.AttachItem(pointer);
+				items.Add(pointer);
 			}
 			this.gauge.OnPointersChanged(true);
 		}

@@ -61,8 +61,8 @@ namespace C1.Shared.Design.C1Gauge
 			foreach (ValueColor color in colors)
 			{
 				OnValidate(color);
-				items.Add(color);
 				this.AttachItem(color);
+				items.Add(color);
 			}
 			this.owner.NotifyChanged(true);
 		}

@@ -62,8 +62,8 @@ namespace C1.Shared.Design.C1Gauge
 			foreach (ValueImage image in images)
 			{
 				OnValidate(image);
-				items.Add(image);
 				this.AttachItem(image);
+				items.Add(image);
 			}
 			this.owner.NotifyChanged(true);
 		}
