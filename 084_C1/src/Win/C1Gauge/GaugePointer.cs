@@ -684,8 +684,8 @@ namespace C1.Win.C1Gauge
 			if (parent != null && !parent.IsDisposed && !currentValue.Equals(newValue))
 			{
 				currentValue = newValue;
-				// Animation is skipped, so the pointer jumps, unless painting is enabled or there
-				// is no container.
+				// Animation is skipped, so the pointer jumps, when there is no container or while
+				// the container's painting is locked during initialization.
 				UpdateAnimation(parent.GetContainer() == null || parent.GetContainer().PaintEnabledValue());
 				parent.Invalidate(false);
 				parent.OnPointerValueChanged(this);
