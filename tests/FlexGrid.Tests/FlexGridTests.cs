@@ -283,6 +283,20 @@ public class FlexGridTests : IDisposable
     }
 
     [Fact]
+    public void OnlyTheAllowedScrollBarShows()
+    {
+        _form.Show();
+        _grid.Cols.Count = 30;
+        _grid.Rows.Count = 50;
+        _grid.ScrollBars = ScrollBars.Horizontal;
+        Assert.True(_grid.Controls.OfType<HScrollBar>().Single().Visible);
+        Assert.False(_grid.Controls.OfType<VScrollBar>().Single().Visible);
+        _grid.ScrollBars = ScrollBars.Vertical;
+        Assert.False(_grid.Controls.OfType<HScrollBar>().Single().Visible);
+        Assert.True(_grid.Controls.OfType<VScrollBar>().Single().Visible);
+    }
+
+    [Fact]
     public void AWrongLicenceTokenShowsTheEvaluationMessage()
     {
         List<string> boxes = CloseMessageBoxes(() => _grid.LicensingInformation.LicenseToken = "not a key");

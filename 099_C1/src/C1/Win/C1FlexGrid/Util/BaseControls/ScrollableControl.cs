@@ -305,10 +305,10 @@ namespace C1.Win.C1FlexGrid.Util.BaseControls
                     _sbVert = _sbHorz = false;
                     break;
                 case ScrollBars.Horizontal:
-                    _sbHorz = false;
+                    _sbVert = false;
                     break;
                 case ScrollBars.Vertical:
-                    _sbVert = false;
+                    _sbHorz = false;
                     break;
             }
             // size scroll bars appropriately
