@@ -282,6 +282,42 @@ public class FlexGridTests : IDisposable
         }
     }
 
+    // a grid that paints into a given graphics and takes mouse events from the test
+    class InputGrid : C1FlexGrid
+    {
+        public void PaintTo(Graphics g) { OnPaint(new PaintEventArgs(g, new Rectangle(Point.Empty, Size))); }
+        public void Mouse(int kind, int x, int y)
+        {
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, x, y, 0);
+            if (kind == 0) OnMouseDown(e);
+            if (kind == 1) OnMouseMove(e);
+            if (kind == 2) OnMouseUp(e);
+        }
+    }
+
+    [Fact]
+    public void ARowThatHasNowhereToGoStaysWhenReleasedAfterTheDragStarts()
+    {
+        InputGrid grid = new InputGrid { Dock = DockStyle.Fill };
+        _form.Controls.Remove(_grid);
+        _form.Controls.Add(grid);
+        _form.Show();
+        grid.Cols.Count = 2;
+        grid.Rows.Count = 4;
+        grid.AllowDragging = AllowDraggingEnum.Rows;
+        grid[1, 1] = "a";
+        grid[2, 1] = "b";
+        grid[3, 1] = "c";
+        grid.Rows[1].AllowDragging = false;
+        grid.Rows[3].AllowDragging = false;
+        Rectangle rc = grid.GetCellRect(2, 0, false);
+        grid.Mouse(0, rc.X + 3, rc.Y + 3);
+        grid.Capture = true;
+        grid.Mouse(1, rc.X + 3, rc.Y + 20);
+        grid.Mouse(2, rc.X + 3, rc.Y + 20);
+        Assert.Equal(new object[] { "a", "b", "c" }, new[] { grid[1, 1], grid[2, 1], grid[3, 1] });
+    }
+
     [Fact]
     public void OnlyTheAllowedScrollBarShows()
     {

@@ -1153,8 +1153,6 @@ namespace C1.Win.C1FlexGrid
 			Rectangle rc, rcMin, rcMax;
 			if (start)
 			{
-				_state = MouseStateEnum.DraggingRow;
-
 				// figure out minimum and maximum positions when dragging rows
 				for (_dragMax = _dragMin = _htDown.Row; _dragMin > _view.Rows.Fixed; _dragMin--)
 				{
@@ -1165,11 +1163,12 @@ namespace C1.Win.C1FlexGrid
 				{
 					if (!AllowDragRow(_dragMax + 1))break;
 				}
-				// Only one movable row; returning here leaves the state as DraggingRow, already
-				// set above, unlike the column case.
+				// With only the clicked row movable there is nowhere to drop, so the state stays
+				// PreDraggingRow.
 				if (_dragMax == _dragMin) return;
 																																   
 				// initialize marquee
+				_state = MouseStateEnum.DraggingRow;
 				rcMin = _view.GetCellRectDisplay(_dragMin, 0, true);
 				rcMax = _view.GetCellRectDisplay(_dragMax, _view.Cols.Fixed - 1, true);
 				rc = Rectangle.Union(rcMin, rcMax);		
