@@ -319,6 +319,19 @@ public class FlexGridTests : IDisposable
     }
 
     [Fact]
+    public void ClearingAColumnsDataKeepsItHiddenAndSized()
+    {
+        Fill("a", 1);
+        _grid.Cols[2].Width = 33;
+        _grid.Cols[2].Visible = false;
+        _grid.Cols[2].Clear(ClearFlags.Content | ClearFlags.UserData);
+        Assert.False(_grid.Cols[2].Visible);
+        Assert.Equal(33, _grid.Cols[2].Width);
+        _grid.Cols[2].Clear(ClearFlags.All);
+        Assert.True(_grid.Cols[2].Visible);
+    }
+
+    [Fact]
     public void OnlyTheAllowedScrollBarShows()
     {
         _form.Show();

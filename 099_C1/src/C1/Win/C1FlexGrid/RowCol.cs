@@ -698,10 +698,13 @@ namespace C1.Win.C1FlexGrid
 				_format = null;
 				_style = _styleFixed = null;
 			}
-			// Flags are reset whatever the clear mask, so hidden, selected, merge and edit
-			// settings always revert; the size also returns to the default.
-			_flags = RowColFlags.None;
-			_size = -1;
+			// Clearing everything also reverts the hidden, selected, merge and edit settings and
+			// returns the size to the default.
+			if (clear == ClearFlags.All)
+			{
+				_flags = RowColFlags.None;
+				_size = -1;
+			}
 			SetDirty();
 		}
 		#endregion
