@@ -296,6 +296,27 @@ public class FlexGridTests : IDisposable
     }
 
     [Fact]
+    public void ADottedBorderPaintsInItsOwnColorWithGaps()
+    {
+        InputGrid grid = new InputGrid { Size = new Size(200, 100) };
+        grid.Cols.Count = 2;
+        grid.Rows.Count = 2;
+        grid.Styles.Normal.Border.Style = BorderStyleEnum.Dotted;
+        grid.Styles.Normal.Border.Color = Color.Red;
+        Rectangle rc = grid.GetCellRect(1, 1, false);
+        using (Bitmap bmp = new Bitmap(200, 100))
+        {
+            using (Graphics g = Graphics.FromImage(bmp))
+                grid.PaintTo(g);
+            int red = 0;
+            for (int y = rc.Top; y < rc.Bottom - 1; y++)
+                if (bmp.GetPixel(rc.Right - 1, y).ToArgb() == Color.Red.ToArgb())
+                    red++;
+            Assert.InRange(red, 2, rc.Height - 3);
+        }
+    }
+
+    [Fact]
     public void ARowThatHasNowhereToGoStaysWhenReleasedAfterTheDragStarts()
     {
         InputGrid grid = new InputGrid { Dock = DockStyle.Fill };

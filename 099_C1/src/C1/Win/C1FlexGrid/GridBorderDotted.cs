@@ -1,5 +1,6 @@
 using C1.Win.C1FlexGrid.Util.Styles;
 using System.Drawing;
+using System.Drawing.Drawing2D;
 
 namespace C1.Win.C1FlexGrid
 {
@@ -9,10 +10,10 @@ namespace C1.Win.C1FlexGrid
 		public GridBorderDotted(Color color, int horz, int vert)
 		{
 			_color = color;
-			// Insets only mark which edges are drawn. Render always draws 1 pixel in LightGray;
-			// the chosen color is kept only in _color.
+			// Insets only mark which edges are drawn. Render draws 1 pixel in the chosen color,
+			// every other pixel set (a 50% hatch), so the line is dotted.
 			_insets = new Util.Margins(0, vert, 0, horz);
-			_brush = new SolidBrush(Color.LightGray);
+			_brush = new HatchBrush(HatchStyle.Percent50, color, Color.Transparent);
 		}
 
 		public override void Render(Graphics g, System.Drawing.Rectangle r)
