@@ -299,6 +299,22 @@ public class ChartTests
     }
 
     [Fact]
+    public void ADashedBorderLeavesGapsInItsLine()
+    {
+        C1Chart chart = NewChart(Chart2DTypeEnum.XYPlot);
+        chart.Style.Border.BorderStyle = C1.Win.C1ChartBase.BorderStyleEnum.Dashed;
+        chart.Style.Border.Color = Color.Magenta;
+        using (Bitmap bmp = (Bitmap)chart.GetImage())
+        {
+            int top = 0;
+            for (int x = 0; x < bmp.Width; x++)
+                if (bmp.GetPixel(x, 0).ToArgb() == Color.Magenta.ToArgb())
+                    top++;
+            Assert.InRange(top, bmp.Width / 2, bmp.Width - 20);
+        }
+    }
+
+    [Fact]
     public void SetsAValueInAY1ArrayThatWasNeverSet()
     {
         C1Chart chart = NewChart(Chart2DTypeEnum.HiLo);

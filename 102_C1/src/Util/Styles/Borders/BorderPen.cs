@@ -115,6 +115,7 @@ namespace C1.Util.Styles.Borders
 		public BorderDashed(Color color, int thickness) 
 		{
 			Pen pen = new Pen(color);
+			pen.DashStyle = DashStyle.Dash;
 			SetPen(pen);
 			m_BorderStyle = BorderStyleEnum.Dashed;
 		}
