@@ -169,6 +169,22 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void APlacementWithANameAndAClipDepthWritesTheNameFirst()
+		{
+			Assembly flash = typeof(C1FlashMovie).Assembly;
+			object name = Activator.CreateInstance(flash.GetType("C1.C1Flash.Base.FString"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { "a", true }, null);
+			object place = Activator.CreateInstance(flash.GetType("C1.C1Flash.Base.CTPlaceObject2"), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null,
+				new object[] { true, false, true, false, (ushort)1, (ushort)2, null, null, (ushort)0, name, (ushort)5 }, null);
+			C1.C1Flash.Base.FSWFStream stream = new C1.C1Flash.Base.FSWFStream();
+			place.GetType().GetMethod("WriteToSWFStream").Invoke(place, new object[] { stream });
+			byte[] bytes = stream.GetBuffer().Take((int)stream.Size).ToArray();
+
+			// the tag header (code 26, length 9), flags (clip depth, name, character), depth,
+			// character, name, then clip depth
+			Assert.Equal(new byte[] { 0x89, 0x06, 0x62, 1, 0, 2, 0, (byte)'a', 0, 5, 0 }, bytes);
+		}
+
+		[Fact]
 		public void EachActionOfCode0x80OrMoreGivesTheLengthOfWhatFollows()
 		{
 			C1.C1Flash.Base.FSWFStream stream = new C1.C1Flash.Base.FSWFStream();

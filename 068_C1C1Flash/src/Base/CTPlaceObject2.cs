@@ -87,11 +87,11 @@ namespace C1.C1Flash.Base
 			if(_hasRatio)
 				dataStream.WriteWord(_ratio);
 			
-			if(_hasClipDepth)
-				dataStream.WriteWord(_clipDepth);
-
 			if(_name != null)
 				_name.WriteToSWFStream(dataStream);
+
+			if(_hasClipDepth)
+				dataStream.WriteWord(_clipDepth);
 
 			stream.AppendTag(SWFTags.PlaceObject2,dataStream.Size,dataStream);
 		}
