@@ -204,10 +204,6 @@ namespace C1.C1Flash
 		#region Constructors
 		internal C1FlashMovie(bool internalUse)
 		{
-			// The character ID counter is static and shared by every movie, so each new movie
-			// resets it; creating a second movie while the first is still being built restarts
-			// numbering for both.
-			FObjCollection._characterID = 0;
 		}
 		internal C1FlashMovie(int width, int height, bool internalUse)
 		{
@@ -218,7 +214,6 @@ namespace C1.C1Flash
 			}
 			_width = width;
 			_height = height;
-			FObjCollection._characterID = 0;
 		}
 
         /// <summary>
@@ -228,7 +223,6 @@ namespace C1.C1Flash
 		public C1FlashMovie()
 		{
 			ProviderInfo.Validate(typeof(C1FlashMovie), this);
-			FObjCollection._characterID = 0;
 		}
 
         /// <summary>

@@ -185,6 +185,21 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void AMovieStillBeingBuiltKeepsItsCharacterIdsWhenASecondMovieIsMade()
+		{
+			C1FlashMovie first = DismissingNag(() => new C1FlashMovie(2000, 2000));
+			FRectangle rect = new FRectangle(0, 0, 100, 100);
+			rect.Depth = 1;
+			first.Frames(0).AddObject(rect);
+			new C1FlashMovie(2000, 2000);
+			FRectangle other = new FRectangle(200, 0, 100, 100);
+			other.Depth = 2;
+			first.Frames(0).AddObject(other);
+
+			Assert.NotEqual(rect.ID, other.ID);
+		}
+
+		[Fact]
 		public void EachActionOfCode0x80OrMoreGivesTheLengthOfWhatFollows()
 		{
 			C1.C1Flash.Base.FSWFStream stream = new C1.C1Flash.Base.FSWFStream();

@@ -14,15 +14,18 @@ namespace C1.C1Flash.Base
 		internal const byte Version = 6;
 
 		/// <summary>
-		/// The last character ID given out; IDs start at 1.
+		/// The last character ID given out; IDs start at 1. The count is shared by every movie and
+		/// not reset, so movies built at the same time never give one ID twice.
 		/// </summary>
 		internal static ushort _characterID;
+		private static readonly object _idLock = new object();
 
 		private ArrayList _objs = new ArrayList();
 
 		internal static ushort CreateID()
 		{
-			return ++_characterID;
+			lock (_idLock)
+				return ++_characterID;
 		}
 
 		public void AddFObj(FObj obj)
