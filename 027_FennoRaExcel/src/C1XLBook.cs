@@ -461,16 +461,14 @@ namespace FennoRa.Excel
 		// useful conversion methods
 		internal int CharsToTwips(int value)
 		{
-			// Both the adjustment and the final scaling use integer division before converting, so
-			// TwipsPerChar below 72 gives an adjustment of 0.
-			var adj = (double)(TwipsPerChar / 72);
+			var adj = (double)TwipsPerChar / 72;
 			var n = (int)decimal.Truncate((decimal)((256 * value - 9216 / TwipsPerChar) / 256) * (decimal)adj);
 			return n * 15;
 		}
 
 		internal int TwipsToChars(int value)
 		{
-			var adj = (double)(TwipsPerChar / 72);
+			var adj = (double)TwipsPerChar / 72;
 			return (int)decimal.Truncate((decimal)(value * 96) / (decimal)adj / (decimal)1440 + 3 * (decimal)adj / (decimal)4);
 		}
 

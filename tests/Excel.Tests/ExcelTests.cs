@@ -249,5 +249,15 @@ namespace FennoRa.Excel.Tests
             Assert.Equal("A3*2+$A$1", back.Sheets["Calc"][2, 1].Formula);
             Assert.Equal("ABS(1)", back.Sheets["Calc"][0, 0].Formula);
         }
+
+        [Fact]
+        public void WidthsConvertWithTheFractionOfADigitThatTheDefaultFontGives()
+        {
+            // Arial 6 gives 67 twips per character, a digit of 67 / 72 pixels
+            var book = new C1XLBook();
+            book.DefaultFont = new XLFont("Arial", 6);
+            Assert.Equal(103, book.TwipsToChars(1440));
+            Assert.Equal(120, book.CharsToTwips(10));
+        }
     }
 }
