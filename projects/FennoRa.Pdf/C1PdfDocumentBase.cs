@@ -11,8 +11,9 @@ namespace FennoRa.Pdf
 {
     /// <summary>
     /// A PDF document built page by page and written by <see cref="Save"/>. Drawing goes to the
-    /// current page (the last one); the document starts with one page and <see cref="NewPage"/>
-    /// adds the next. Coordinates are points (1/72 inch) from the top-left corner of the page.
+    /// current page (the last one, unless <see cref="CurrentPageIndex"/> picks another); the
+    /// document starts with one page and <see cref="NewPage"/> adds the next. Coordinates are
+    /// points (1/72 inch) from the top-left corner of the page.
     /// Text uses the standard PDF fonts (Helvetica, Times, Courier), so no font is embedded.
     /// </summary>
     public abstract class C1PdfDocumentBase
@@ -52,6 +53,11 @@ namespace FennoRa.Pdf
         }
 
         /// <summary>
+        /// Gets or sets the index of the page that drawing goes to.
+        /// </summary>
+        public int CurrentPageIndex { get; set; }
+
+        /// <summary>
         /// Converts a length in screen pixels (1/96 inch) to points (1/72 inch).
         /// </summary>
         public static double ToPoints(double pixels)
@@ -78,6 +84,7 @@ namespace FennoRa.Pdf
         public void NewPage()
         {
             _pages.Add(new StringBuilder());
+            CurrentPageIndex = _pages.Count - 1;
         }
 
         /// <summary>
@@ -255,7 +262,7 @@ namespace FennoRa.Pdf
 
         StringBuilder CurrentPage
         {
-            get { return _pages[_pages.Count - 1]; }
+            get { return _pages[CurrentPageIndex]; }
         }
 
         // PDF's y axis goes up from the bottom of the page

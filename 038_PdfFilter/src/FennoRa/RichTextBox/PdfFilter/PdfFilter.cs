@@ -165,13 +165,17 @@ namespace FennoRa.RichTextBox.PdfFilter
 								else
 								{
 									// A remote image is drawn later, when its download completes,
-									// and may land on whichever page is current by then.
+									// on the page that it was laid out on.
+									var pageIndex = pdf.CurrentPageIndex;
 									wcm.GenerateWebClient(uri, (s, e) =>
 									{
 										if (!e.Cancelled && e.Error == null)
 										{
 											bi.SetSource(e.Result);
+											var current = pdf.CurrentPageIndex;
+											pdf.CurrentPageIndex = pageIndex;
 											DrawImage(bs, pdf, point);
+											pdf.CurrentPageIndex = current;
 										}
 										// The count is decremented even on failure or
 										// cancellation, so the completion callback still fires.
