@@ -199,7 +199,8 @@ namespace C1.C1Flash
 		private int _height = 8000;
 		private Color _backColor = Color.Empty;
 		internal Hashtable _displayList = new Hashtable();
-		internal int _internalID;
+		private static int s_lastInternalID;
+		internal int _internalID = System.Threading.Interlocked.Increment(ref s_lastInternalID);
 		private int _framesInUse;
 		#region Constructors
 		internal C1FlashMovie(bool internalUse)
@@ -417,8 +418,9 @@ namespace C1.C1Flash
 			// longer belong to this movie.
 			_frames = new FrameList();
 			_framesInUse = 0;
-			// Bumped on every Clean so holders of the ID can tell the movie content was reset.
-			_internalID++;
+			// A new ID on every Clean, as for every new movie, so holders of the ID can tell the
+			// movie content was reset.
+			_internalID = System.Threading.Interlocked.Increment(ref s_lastInternalID);
 		}
 		#endregion
 

@@ -200,6 +200,21 @@ namespace C1.Tests
 		}
 
 		[Fact]
+		public void AnObjectPlacedInASecondMovieIsDefinedThereToo()
+		{
+			FRectangle rect = new FRectangle(0, 0, 100, 100);
+			rect.Depth = 1;
+			C1FlashMovie first = DismissingNag(() => new C1FlashMovie(2000, 2000));
+			first.Frames(0).AddObject(rect);
+			C1FlashMovie second = new C1FlashMovie(2000, 2000);
+			second.Frames(0).AddObject(rect);
+			MemoryStream ms = new MemoryStream();
+			second.RenderToStream(ms);
+
+			Assert.Equal(new[] { DefineShape3, PlaceObject2, ShowFrame, End }, new SwfFile(ms.ToArray()).TagCodes);
+		}
+
+		[Fact]
 		public void EachActionOfCode0x80OrMoreGivesTheLengthOfWhatFollows()
 		{
 			C1.C1Flash.Base.FSWFStream stream = new C1.C1Flash.Base.FSWFStream();
