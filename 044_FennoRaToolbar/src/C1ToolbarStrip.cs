@@ -446,7 +446,7 @@ namespace FennoRa.Toolbar
 
                             // Detach the item from its container so it can be re-parented into the
                             // overflow Grid below. A UIElement can have only one parent.
-                            if (cont != item) cont.Content = null;
+                            cont.Content = null;
 
                             if (overflowPanel != null)
                             {
