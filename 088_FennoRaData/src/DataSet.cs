@@ -1682,7 +1682,7 @@ namespace FennoRa.Data
             xw.WriteAttributeString("xsi", "type", null, EncodeDataType(value.GetType()));
             xw.WriteAttributeString("xmlns", "xs", null, XS);
             xw.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
-            xw.WriteRaw(EncodeValue(value));
+            xw.WriteString(EncodeValue(value));
             xw.WriteEndElement();
         }
 

@@ -130,5 +130,26 @@ namespace FennoRaData.Tests
 			Assert.Equal(3, table.Rows.Count);
 			Assert.Equal(DataRowState.Unchanged, table.Rows[0].RowState);
 		}
+
+		private static DataSet RoundTrip(DataSet set)
+		{
+			var stream = new MemoryStream();
+			set.WriteXml(stream);
+			var copy = new DataSet();
+			copy.ReadXml(new MemoryStream(stream.ToArray()));
+			return copy;
+		}
+
+		[Fact]
+		public void ObjectColumnTextWithMarkupRoundTrips()
+		{
+			var table = new DataTable("Notes");
+			table.Columns.Add("Text", typeof(object)).ColumnMapping = MappingType.Element;
+			table.Rows.Add("a <b> & c");
+			var set = new DataSet("Shop");
+			set.Tables.Add(table);
+
+			Assert.Equal("a <b> & c", RoundTrip(set).Tables["Notes"].Rows[0]["Text"]);
+		}
 	}
 }
