@@ -1144,7 +1144,7 @@ namespace FennoRa.Data
             col.DefaultValue = GetAttributeValue(xr, "default", col.DataType, null);
 
             // allow null            
-            if (xr.NodeType == XmlNodeType.Attribute)
+            if (col.ColumnMapping == MappingType.Attribute)
             {
                 // Attribute columns allow null unless use is "required". Element columns allow
                 // null only when minOccurs is 0, and the default minOccurs of 1 disallows null.

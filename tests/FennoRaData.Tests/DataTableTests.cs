@@ -151,5 +151,19 @@ namespace FennoRaData.Tests
 
 			Assert.Equal("a <b> & c", RoundTrip(set).Tables["Notes"].Rows[0]["Text"]);
 		}
+
+		[Fact]
+		public void NonNullableElementColumnReadsBackNonNullable()
+		{
+			var table = new DataTable("Orders");
+			DataColumn column = table.Columns.Add("Name", typeof(string));
+			column.ColumnMapping = MappingType.Element;
+			column.AllowDBNull = false;
+			table.Rows.Add("Pencil");
+			var set = new DataSet("Shop");
+			set.Tables.Add(table);
+
+			Assert.False(RoundTrip(set).Tables["Orders"].Columns["Name"].AllowDBNull);
+		}
 	}
 }
