@@ -1295,10 +1295,7 @@ namespace FennoRa.Data
             {
                 xw.WriteAttributeString("UseCurrentLocale", MSDATA, _useCurrentLocale.ToString(CultureInfo.InvariantCulture).ToLowerInvariant());
             }
-            if (!_caseSensitive)
-            {
-                xw.WriteAttributeString("CaseSensitive", MSDATA, _caseSensitive.ToString(CultureInfo.InvariantCulture));
-            }
+            xw.WriteAttributeString("CaseSensitive", MSDATA, _caseSensitive.ToString(CultureInfo.InvariantCulture));
             if (_enforceConstraints == false) // avoid serializing "true", but serialize "false"
             {
                 xw.WriteAttributeString("EnforceConstraints", MSDATA, "false");

@@ -165,5 +165,15 @@ namespace FennoRaData.Tests
 
 			Assert.False(RoundTrip(set).Tables["Orders"].Columns["Name"].AllowDBNull);
 		}
+
+		[Fact]
+		public void CaseSensitiveDataSetReadsBackCaseSensitive()
+		{
+			var set = new DataSet("Shop");
+			set.Tables.Add(Orders());
+			set.CaseSensitive = true;
+
+			Assert.True(RoundTrip(set).CaseSensitive);
+		}
 	}
 }
