@@ -368,7 +368,7 @@ namespace C1.Util.Win {
 		[DllImport("Gdi32.dll", CharSet=CharSet.Auto)]
 		public static extern IntPtr CreateFontIndirect(LogFontW logFont);
 		[DllImport("Kernel32.dll", CharSet=CharSet.Auto)]
-		public static extern int GetLocaleInfo(uint locale, uint type, string data, int length);
+		public static extern int GetLocaleInfo(uint locale, uint type, StringBuilder data, int length);
 		[DllImport("winspool.drv", CharSet=CharSet.Auto)]
 		public static extern bool EnumPrinters(int flags, string name, int level, IntPtr buffer, int bufferSize, out int needed, out int returned);
 		[DllImport("Kernel32.dll")]
