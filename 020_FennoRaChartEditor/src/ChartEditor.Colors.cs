@@ -577,12 +577,10 @@ namespace FennoRa.Chart.Editor
             if (nb != null)
             {
                 // For numeric properties NaN stands for 'Auto', and the watermark shows that word
-                // while the box is empty.
+                // while the box is empty. Allowing null coerces the bound value again, so a NaN
+                // property shows 'Auto' and a number keeps showing.
                 nb.AllowNull = true;
                 nb.Watermark = FennoRa_Chart_Editor.Auto;
-                // The box starts at NaN, so it shows 'Auto' even when the property already holds a
-                // number.
-                nb.Value = double.NaN;
 
             }
 
