@@ -207,6 +207,18 @@ namespace Schedule.Tests
             Assert.Equal(0, changes);
         }
 
+        public class Owner
+        {
+            public System.Collections.Generic.List<Contact> Contacts { get; set; }
+        }
+
+        [Fact]
+        public void BindingSourceOnAnEmptyListAndAMemberOfItsItemsMakesItemsOfThatMember()
+        {
+            C1BindingSource source = new C1BindingSource(new System.Collections.Generic.List<Owner>(), "Contacts");
+            Assert.IsType<Contact>(source.AddNew());
+        }
+
         [Theory]
         [InlineData(FileFormatEnum.iCal)]
         [InlineData(FileFormatEnum.XML)]

@@ -1415,9 +1415,9 @@ namespace C1.C1Schedule
 				{
 					return typeof(Object);
 				}
-				// A null property value falls back to the type of the PropertyInfo object, not the
-				// property's declared type.
-				sourceObject = pi.GetValue(source, null) ?? pi.GetType();
+				// The property is read from the item the source resolves to; a null value (as with an
+				// empty list) falls back to the property's declared type.
+				sourceObject = GetResolvedSource(source, dataMember) ?? pi.PropertyType;
 			}
 
 			// Check for instance or type
