@@ -84,6 +84,18 @@ namespace FennoRaImaging.Tests
         }
 
         [Fact]
+        public void AnAnimationPlayedThroughPlaysAgainWithItsLoopCount()
+        {
+            var bmp = new C1Bitmap(Animation());
+            var source = bmp.ImageSource; // plays frames 0 and 1 three times
+            bmp.Frames.Stop();
+            bmp.Frames.BeginAnimation();
+
+            Assert.Equal(13, bmp.GetImageSource().Shown.Count);
+            Assert.Equal(2, bmp.Frames.LoopCount);
+        }
+
+        [Fact]
         public void AnInterlacedFrameFillsItsRowsInPassOrder()
         {
             // 5x9, row y in colour y % 4: long runs, so the LZW data holds table codes and codes

@@ -47,6 +47,7 @@ namespace FennoRa.Imaging
     {
         private C1Bitmap _bmp;
         private int _loopCount;
+        private int _loopsLeft;
         private int _frameIndex;
         private Storyboard _sb;
 
@@ -89,6 +90,7 @@ namespace FennoRa.Imaging
                     }
 
                     _sb.Stop();
+                    _loopsLeft = LoopCount;
                     _frameIndex = 0;
                     ShowCurrentFrame();
                 }
@@ -160,11 +162,11 @@ namespace FennoRa.Imaging
         void _sb_Completed(object sender, EventArgs e)
         {
             _frameIndex++;
-            // Looping is allowed only while LoopCount stays positive. When it reaches zero after
-            // the last frame, the index stays past the end and playback stops.
-            if (_frameIndex >= this.Count && LoopCount > 0)
+            // Looping is allowed only while the loops left of LoopCount stay positive. When they reach
+            // zero after the last frame, the index stays past the end and playback stops.
+            if (_frameIndex >= this.Count && _loopsLeft > 0)
             {
-                LoopCount--;
+                _loopsLeft--;
                 _frameIndex = 0;
             }
             if (_frameIndex < this.Count)
